@@ -1,0 +1,109 @@
+using TalsaTix.Classes;
+using TalsaTix.Interfaces;
+using TalsaTix.Xml;
+
+namespace TalsaTix.DatabaseManager.Entities
+{
+    /// <summary>
+    /// Grid settings for one report, saved as a repeatable KIMUTATAS_AKKU element.
+    /// </summary>
+    public class SettingsKimutatasAkku : EntityBase, IXmlStore
+    {
+        public const string XML_NODE_NAME = "KIMUTATAS_AKKU"; // DataGrid-ek;
+
+        static SettingsKimutatasAkku _alap;
+        public static SettingsKimutatasAkku Alap
+        {
+            get
+            {
+                var settings = new SettingsKimutatasAkku();
+                settings.Init();
+                return settings;
+            }
+        }
+
+        #region Statikus konstruktor
+        static SettingsKimutatasAkku()
+        {
+            _alap = new SettingsKimutatasAkku();
+            _alap.Init();
+        }
+        #endregion Statikus konstruktor
+
+        string _name = "";
+        #region Konstruktor
+        /// <summary>
+        /// DGS is set at once, so Clear and SaveToXml never meet a null grid from a fresh instance.
+        /// </summary>
+        public SettingsKimutatasAkku()
+        {
+            Name = "";
+            DGS = new DataGridSettings();
+        }
+
+        public SettingsKimutatasAkku(XmlExtendedElement element)
+            : this()
+        {
+            LoadFromXml(element);
+        }
+
+        #endregion Konstruktor
+
+        /// <summary>
+        /// Swaps in a new DataGridSettings object, unlike Clear, which empties the existing one in
+        /// place.
+        /// </summary>
+        public void Init()
+        {
+            DGS = new DataGridSettings();
+        }
+
+        public void Clear()
+        {
+            DGS.Clear();
+        }
+
+        public string Name
+        {
+            get { return _name; }
+            set
+            {
+                _name = value;
+            }
+        }
+
+        DataGridSettings _dgs;
+        public DataGridSettings DGS
+        {
+            get { return _dgs; }
+            set
+            {
+                if (_dgs != value)
+                {
+                    _dgs = value;
+                    OnPropertyChanged("DGS");
+                }
+            }
+        }
+
+        /// <summary>
+        /// A null element keeps the defaults. A missing DATA_GRID_SETTINGS child passes null to the
+        /// DataGridSettings constructor.
+        /// </summary>
+        public void LoadFromXml(XmlExtendedElement element)
+        {
+            if (element == null) return;
+            Name = element.CheckAttribute("NAME", "");
+            DGS = new DataGridSettings(element.SelectSingleNode("DATA_GRID_SETTINGS") as XmlExtendedElement);
+        }
+
+        public void SaveToXml(XmlExtendedElement parent)
+        {
+            // [new()] appends a new element on each save, so repeated saves under one parent add
+            // siblings.
+            XmlExtendedElement node = (XmlExtendedElement)parent.AddNodeWithPath(string.Format("{0}[new()]", XML_NODE_NAME));
+            node.AddNodeWithPath("@NAME", Name);
+            DGS.SaveToXml(node);
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace TalsaTix.DatabaseManager.Entities
+{
+    /// <summary>
+    /// Tranzakció állapotát meghatározó enum.
+    /// </summary>
+    public enum TranzakcioAllapotEnum
+    {
+        /// <summary>
+        /// Folyamatban is 0, so a transaction that was never given a state counts as in progress.
+        /// </summary>
+        Folyamatban = 0,
+        Belepve = 1,
+        Kilepve = 2,
+        Lezarva = 3,
+        Virtualis = 4,
+    }
+}

@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+
+namespace TalsaTix.Devices
+{
+    /// <summary>
+    /// Paraméter csoportok konstansai
+    /// </summary>
+    public static class ParameterGroups
+    {
+        public const int Altalanos = 1;
+        public const int Ertesites= 2;
+        public const int ErtesitesParameter = 3;
+        public const int Kommunikacio = 4;
+        public const int Energiagazdalkodas = 5;
+        public const int Adatgyujtes= 6;
+        public const int Periferiak = 7;
+        public const int Specialis = 8;
+
+        /// <summary>
+        /// Public and mutable; every group constant must have an entry here or a lookup by group
+        /// throws KeyNotFoundException.
+        /// </summary>
+        public static Dictionary<int, string> DictParameterGroup;
+
+        static ParameterGroups()
+        {
+            DictParameterGroup = new Dictionary<int, string>();
+            DictParameterGroup.Add(Altalanos, "Általános");
+            DictParameterGroup.Add(Ertesites, "Értesítés");
+            DictParameterGroup.Add(ErtesitesParameter, "Értesítés beállítás");
+            DictParameterGroup.Add(Kommunikacio, "Kommunikáció");
+            // The display name keeps a trailing space as given.
+            DictParameterGroup.Add(Energiagazdalkodas, "Energiagazdálkodás ");
+            DictParameterGroup.Add(Adatgyujtes, "Adatgyűjtás");
+            DictParameterGroup.Add(Periferiak, "Perifériák");
+            DictParameterGroup.Add(Specialis, "Speciális");
+        }
+
+    }
+}

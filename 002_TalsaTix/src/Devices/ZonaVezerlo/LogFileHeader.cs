@@ -1,0 +1,210 @@
+using System;
+using System.IO;
+using TalsaTix.Communications;
+using TalsaTix.Communications.BabilonFilePackets;
+
+namespace TalsaTix.Devices.ZonaVezerlo
+{
+	/// <summary>
+	/// Fixed 21-byte file header: write index, read index, record index, an eight-byte timestamp,
+	/// record count, data length and structure id.
+	/// </summary>
+	public class LogFileHeader : IPacket
+	{
+        /// <summary>
+        /// Field widths in the order read and written: 2 + 2 + 4 + 8 + 1 + 2 + 2 = 21. ToBytes and
+        /// FromBytes must keep this order.
+        /// </summary>
+        public const int Size = 2 + 2 + 4 + 8 + 1 + 2 + 2;
+
+        /// <summary>
+        /// Az utolsó beírandó rekord kezdőcíme.
+        /// </summary>
+        ushort _writeIndex;
+
+        /// <summary>
+        /// Az első kiólvasandó rekord kezdőcíme.
+        /// </summary>
+        ushort _readIndex;
+
+        uint _recordIndex;
+        /// <summary>
+        /// Rekord sorszáma.
+        /// </summary>
+        public uint RecordIndex
+        {
+          get { return _recordIndex; }
+          set { _recordIndex = value; }
+        }
+
+		MicroDateTime _dateTime;
+
+        /// <summary>
+        /// A RekordIndex generálása utáni első esemény időpontja.
+        /// </summary>
+        public MicroDateTime DateTime
+        {
+            get { return _dateTime; }
+            set { _dateTime = value; }
+        }
+		
+        /// <summary>
+        /// A csomaban levő rekordok száma.
+        /// </summary>
+        byte _logFileCount;
+
+        /// <summary>
+        /// A csomag teljes hossza.
+        /// </summary>
+        ushort _logFileLength;
+
+        /// <summary>
+        /// Az éppen futó szoftver StructureId-ja.
+        /// </summary>
+        uint _structureId;
+
+		DateTime _dtDatumIdo;
+		
+		public LogFileHeader()
+		{
+            // Starts at DateTime.MinValue so DateTime is never null before parsing.
+            DateTime = new MicroDateTime(System.DateTime.MinValue);
+            _writeIndex = 0;
+            _readIndex = 0;
+            _logFileCount = 0;
+            _logFileLength = 0;
+			// Starts empty so the checksum loop in LogFile can run before any header was parsed.
+			Adat = new Byte[0];
+		}
+
+        /// <summary>
+        /// Az utolsó beírandó rekord kezdőcíme.
+        /// </summary>
+        public ushort WriteIndex
+        {
+            get { return _writeIndex; }
+            set { _writeIndex = value; }
+        }
+
+        /// <summary>
+        /// Az első kiólvasandó rekord kezdőcíme
+        /// </summary>
+        public ushort ReadIndex
+        {
+            get { return _readIndex; }
+            set { _readIndex = value; }
+        }
+        /// <summary>
+        /// A csomaban levő rekordok száma.
+        /// </summary>
+        public byte LogFileCount
+        {
+            get { return _logFileCount; }
+            set { _logFileCount = value; }
+        }
+
+        /// <summary>
+        /// A csomag teljes hossza.
+        /// </summary>
+        public ushort LogFileLength
+        {
+            get { return _logFileLength; }
+            set { _logFileLength = value; }
+        }
+
+        /// <summary>
+        /// Az éppen futó szoftver StructureId-ja.
+        /// </summary>
+        public uint StructureId
+        {
+            get { return _structureId; }
+            set { _structureId = value; }
+        }
+
+
+		public byte[] Adat
+		{
+			get;
+			private set;
+		}
+		
+		public DateTime DTDatumIdo { get { return _dtDatumIdo; } set { _dtDatumIdo = value; } }
+
+		public int GetSize()
+        {
+			return Size;
+        }
+
+		/// <summary>
+		/// A bemenő byte adatok mérete.
+		/// </summary>
+		/// <returns><see cref="int" />.</returns>
+		public int GetSizeFromBytes()
+		{
+			return Size;
+		}
+		
+		/// <summary>
+		/// Összeállítja a byte adatsort a <see cref=
+		/// "LogFileHeader" /> csomagból.
+		/// </summary>
+		/// <returns><see cref="T:System.Byte[]" />.</returns>
+		public byte[] ToBytes()
+		{
+			using (MemoryStream ms = new MemoryStream(GetSize()))
+			{
+				BinaryWriter bw = new BinaryWriter(ms);
+
+                bw.Write(WriteIndex);
+                bw.Write(ReadIndex);
+                bw.Write(RecordIndex);
+				bw.Write(DateTime.ToBytes());
+                bw.Write(LogFileCount);
+                bw.Write(LogFileLength);
+                bw.Write(StructureId);
+				
+				bw.Flush();
+				
+				// GetBuffer returns the whole internal array, so the result is as long as the
+				// stream capacity of 21 bytes.
+				return ms.GetBuffer();
+			}
+		}
+
+		/// <summary>
+		/// Bejövő byte adat feldolgozása
+		/// </summary>
+		/// <param name="data">Bejövő byte vektor. Nem lehet null és beteltt feltételezi a teljes csomagot.</param>
+		public void FromBytes(byte[] data)
+		{
+			if(data == null)
+				throw new ArgumentNullException("A 'data' értéke null.");
+
+			if(data.Length < GetSizeFromBytes())
+				throw new PacketException("A 'data' mérete túl kicsi.");
+
+            // Adat keeps the raw bytes given, which may be longer than 21; LogFile's checksum then
+            // runs over all of them.
+            Adat = data;
+
+			using (MemoryStream ms = new MemoryStream(data))
+			{
+				BinaryReader br = new BinaryReader(ms);
+
+                Packets.ReadFromReader(br, ref _writeIndex);
+                Packets.ReadFromReader(br, ref _readIndex);
+                Packets.ReadFromReader(br, ref _recordIndex);
+				// The timestamp is read into the existing object, so _dateTime must already be
+				// non-null, which the constructor guarantees.
+				Packets.ReadFromReader(br, _dateTime);
+                Packets.ReadFromReader(br, ref _logFileCount);
+                Packets.ReadFromReader(br, ref _logFileLength);
+                Packets.ReadFromReader(br, ref _structureId);
+                // The timestamp is turned into local time, and DateTime is then rebuilt from that
+                // value, so after parsing it no longer holds the value read from the device.
+                DTDatumIdo = DateTime.ToDateTime().ToLocalTime();
+                DateTime = new MicroDateTime(DTDatumIdo); //jelenlegi HostDateTime
+            }
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace TalsaTix.Interfaces
+{
+    /// <summary>
+    /// Exposes an element count.
+    /// </summary>
+    public interface ICount
+    {
+        int Count { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace TalsaTix.Interfaces
+{
+    /// <summary>
+    /// Signed integer identifier.
+    /// </summary>
+    public interface IId
+    {
+        int Id { get; }
+    }
+}

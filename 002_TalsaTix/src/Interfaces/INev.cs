@@ -1,0 +1,10 @@
+namespace TalsaTix.Interfaces
+{
+    /// <summary>
+    /// Display name.
+    /// </summary>
+    public interface INev
+    {
+        string Nev { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace TalsaTix.Interfaces
+{
+    /// <summary>
+    /// Ordinal number.
+    /// </summary>
+    public interface ISorszam
+    {
+        int Sorszam { get; }
+    }
+}
