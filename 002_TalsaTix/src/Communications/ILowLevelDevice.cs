@@ -7,7 +7,6 @@ namespace TalsaTix.Communications
     using System.Collections.Generic;
     using System.Threading;
     using TalsaTix.Log;
-    using TalsaTix.Protocols;
 
     /// <summary>
     /// One device handled by a low-level server, with its own thread, logger and interpreters.

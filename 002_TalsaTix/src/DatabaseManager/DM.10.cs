@@ -3,15 +3,11 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Data;
 
-using TalsaTix.FileManager;
 using TalsaTix.Log;
-using TalsaTix.StringManager;
 using TalsaTix.Database;
-using TalsaTix.FileIO;
 using TalsaTix.Devices;
 
 using Babilon;
-using TalsaTix.Altalanos;
 
 namespace TalsaTix.DatabaseManager
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using TalsaTix.Database;
 using TalsaTix.Log;
-using TalsaTix.Actions;
 using System.Linq;
 using TalsaTix.Communications;
 

@@ -8,7 +8,6 @@ using TalsaTix.Classes;
 
 using TalsaTix.Database;
 using TalsaTix.Log;
-using TalsaTix.Security;
 
 #endregion
 

@@ -3,17 +3,8 @@ using System.Collections.Generic;
 using System.Data;
 
 using TalsaTix.Database;
-using TalsaTix.Debugger;
-using TalsaTix.DatabaseManager.Tables;
 using TalsaTix.Log;
-using TalsaTix.DatabaseManager.Event;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.DatabaseManager.Entities.Statistics;
-using TalsaTix.Libraries.Activator;
-using TalsaTix.Utility;
-using TalsaTix.DatabaseManager.QueryData;
-using TalsaTix.DatabaseManager.Serializables;
-using TalsaTix.DatabaseManager.ReportData.Query;
 
 
 namespace TalsaTix.DatabaseManager

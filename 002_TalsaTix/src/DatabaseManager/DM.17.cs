@@ -13,7 +13,6 @@ using System.Data.Common;
 using System.Data.OleDb;
 using System.IO;
 using System.Xml.Serialization;
-using TalsaTix.DatabaseManager.Entities.Tipusok;
 using System.Windows;
 
 using System.Data.SqlClient;

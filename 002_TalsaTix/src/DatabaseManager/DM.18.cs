@@ -1,7 +1,5 @@
 using TalsaTix.Devices;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.Classes.Control;
-using TalsaTix.QuarinorIO.FileHandling;
 namespace TalsaTix.DatabaseManager
 {
     /// <summary>

@@ -5,7 +5,6 @@ using TalsaTix.Database;
 using TalsaTix.DatabaseManager.Entities;
 using FirebirdSql.Data.FirebirdClient;
 using TalsaTix.Log;
-using TalsaTix.DatabaseManager.Converters;
 
 namespace TalsaTix.DatabaseManager
 {

@@ -11,11 +11,6 @@ using FirebirdSql.Data.FirebirdClient;
 using TalsaTix.Database;
 using TalsaTix.Devices;
 using TalsaTix.Log;
-using TalsaTix.Scripts;
-using TalsaTix.IPC;
-using TalsaTix.WideStringArray;
-using TalsaTix.WideStringMatrix;
-using TalsaTix.TalsaTixException;
 
 
 namespace TalsaTix.DatabaseManager

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using TalsaTix.DatabaseManager.Entities;
 using System.Diagnostics;
 using TalsaTix.Classes;
-using TalsaTix.Utility;
 using TalsaTix.Devices;
 
 namespace TalsaTix.DatabaseManager

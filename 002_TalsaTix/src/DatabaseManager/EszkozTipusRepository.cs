@@ -7,7 +7,6 @@ using System.Data.SqlClient;
 using System.Data;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Classes;
-using TalsaTix.Exceptions;
 using TalsaTix.Devices;
 using System.Windows.Threading;
 using TalsaTix.Xml;

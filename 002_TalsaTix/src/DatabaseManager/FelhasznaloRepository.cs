@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TalsaTix.DatabaseManager.Entities;
 using System.Data;
-using TalsaTix.DatabaseManager.Messages;
-using TalsaTix.DatabaseManager.ClientMessages;
 using TalsaTix.Classes;
 using System.Timers;
 

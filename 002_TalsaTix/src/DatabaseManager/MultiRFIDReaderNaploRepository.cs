@@ -6,7 +6,6 @@ using System.Text;
 using TalsaTix.Interfaces;
 using TalsaTix.Classes;
 using TalsaTix.Devices.MultiRFIDReader;
-using TalsaTix.Data;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices;
 

@@ -4,8 +4,6 @@ using System.Data;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Classes;
-using TalsaTix.Classes.Security;
-using TalsaTix.Classes.Helpers;
 
 namespace TalsaTix.DatabaseManager
 {

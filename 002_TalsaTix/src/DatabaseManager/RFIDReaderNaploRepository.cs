@@ -5,8 +5,6 @@ using System.Linq;
 using System.Text;
 using TalsaTix.Classes;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.DatabaseManager.Entities.Result;
-using TalsaTix.Server.Interfaces;
 using TalsaTix.Devices;
 using TalsaTix.Devices.RFIDReader;
 

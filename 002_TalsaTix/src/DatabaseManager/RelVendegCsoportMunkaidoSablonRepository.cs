@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.DatabaseManager.Entities.Reports;
 using TalsaTix.Classes;
-using TalsaTix.DatabaseManager.DatabaseProvider;
 using TalsaTix.DatabaseManager;
-using TalsaTix.DatabaseManager.SearchTools;
-using TalsaTix.Classes.ResourceHelpers;
 
 namespace TalsaTix.DatabaseManager
 {

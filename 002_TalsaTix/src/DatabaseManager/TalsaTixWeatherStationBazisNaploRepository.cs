@@ -3,7 +3,6 @@ using FirebirdSql.Data.FirebirdClient;
 using System;
 using System.Data;
 using System.Collections.Generic;
-using Quarinor.Logger;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices.TalsaTixWeatherStationBazis;
 

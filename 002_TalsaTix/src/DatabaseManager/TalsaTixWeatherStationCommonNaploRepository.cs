@@ -4,7 +4,6 @@ using System.Data;
 using System.Diagnostics;
 using System.Linq;
 using System.Text;
-using TalsaTix.QuarinorCommon;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices.TalsaTixWeatherStationCommon;
 using TalsaTix.Interfaces;

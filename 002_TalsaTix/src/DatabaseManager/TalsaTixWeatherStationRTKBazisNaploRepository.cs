@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
 
-using TalsaTix.QuarinorCommon;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Interfaces;
 

@@ -1,7 +1,6 @@
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Classes;
 using System.Data;
-using TalsaTix.DatabaseManager.Entities.Admin;
 using System;
 using System.Collections.Generic;
 

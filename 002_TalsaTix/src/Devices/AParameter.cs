@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using TalsaTix.Classes;
 using TalsaTix.Communications;
-using TalsaTix.UI.Common;
 using TalsaTix.Xml;
 
 namespace TalsaTix.Devices

@@ -4,7 +4,6 @@ using System.IO;
 using System.Text;
 using System.Windows.Data;
 using TalsaTix.Communications;
-using TalsaTix.UI.Common;
 using TalsaTix.Xml;
 
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using TalsaTix.Communications;
-using TalsaTix.UI.Common;
 using TalsaTix.Xml;
 using System.Collections.Generic;
 

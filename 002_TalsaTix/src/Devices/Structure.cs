@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 using TalsaTix.Xml;
 using TalsaTix.Communications;
 using System.IO;
-using TalsaTix.Util;
 
 namespace TalsaTix.Devices
 {

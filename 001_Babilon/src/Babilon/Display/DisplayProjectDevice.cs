@@ -9,7 +9,6 @@ using TalsaTix;
 using TalsaTix.Communications;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.DatabaseManager.Exceptions;
 using TalsaTix.Log;
 using TalsaTix.Devices;
 using TalsaTix.Xml;

@@ -3,8 +3,6 @@ using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices;
 using TalsaTix.WPF.Windows;
 using Newtonsoft.Json;
-using ServerCommunicationLibrary;
-using ServerCommunicationLibrary.Packets;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Net.NetworkInformation;
 using System.Windows.Resources;
-using Babilon.Display.Languages;
 using TalsaTix.DatabaseManager.Entities;
 
 namespace Babilon.Display

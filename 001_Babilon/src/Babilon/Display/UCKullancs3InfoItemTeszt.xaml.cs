@@ -1,7 +1,6 @@
 namespace Babilon.Display {
     using TalsaTix.Devices;
     using TalsaTix.Devices.Kullancs3;
-    using TalsaTix.Utilities;
     using TalsaTix.WPF.Controls;
     using System;
     using System.Windows;

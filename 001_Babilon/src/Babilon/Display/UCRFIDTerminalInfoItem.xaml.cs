@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 
-using TalsaTix.ColorExtensions;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 

@@ -4,9 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.ColorExtensions;
 using TalsaTix.WPF.Controls;
-using TalsaTix.Extensions;
 
 using TalsaTix.Devices.SMSKuldo;
 

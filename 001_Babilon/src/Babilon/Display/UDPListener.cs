@@ -4,15 +4,12 @@ using System.Net.Sockets;
 using System.Threading;
 using TalsaTix;
 using TalsaTix.Communications;
-using TalsaTix.Libraries;
 using System.Linq;
 using System.Collections.Generic;
 using TalsaTix.Log;
-using TalsaTix.WPF.Media.Base;
 using TalsaTix.Collections;
 using TalsaTix.DatabaseManager.Entities;
 using System.Globalization;
-using Babilon.Display.Windows.Toolbars;
 
 namespace Babilon.Display
 {

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.DatabaseManager.Database;
 using TalsaTix.WPF.Controls;
 using Elvelor.Display.Regisztracio;
 

@@ -6,7 +6,6 @@ using System.Windows.Data;
 using System.Globalization;
 using TalsaTix.Devices.Kullancs2;
 using TalsaTix.DatabaseManager.Entities;
-using SystemLibWrapper;
 using TalsaTix.Devices;
 using TalsaTix.WPF.Controls;
 using TalsaTix.WPF.Windows;

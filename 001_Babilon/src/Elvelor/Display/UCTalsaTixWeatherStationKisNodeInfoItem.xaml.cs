@@ -1,7 +1,6 @@
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices;
-using TalsaTix.Devices.TalsaTixWeatherStationKisFelder;
 using TalsaTix.Devices.TalsaTixWeatherStationKisNode;
 using System;
 using System.Windows;

@@ -1,6 +1,5 @@
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices;
-using TalsaTix.Devices.TalsaTixWeatherStationKisFelder;
 using TalsaTix.Devices.TalsaTixWeatherStationNagyNode;
 using System;
 using System.Windows;

@@ -1,6 +1,5 @@
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices;
-using TalsaTix.Devices.TalsaTixWeatherStationKisFelder;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using TalsaTix.Classes;
-using TalsaTix.NUT2;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using System.Transactions;

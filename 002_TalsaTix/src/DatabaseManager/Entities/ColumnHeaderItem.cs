@@ -1,5 +1,4 @@
 using TalsaTix.Classes;
-using TalsaTix.DatabaseManager.Interfaces;
 using TalsaTix.Interfaces;
 using TalsaTix.WPF.Controls;
 using TalsaTix.Xml;

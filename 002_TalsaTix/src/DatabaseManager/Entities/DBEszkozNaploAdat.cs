@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Data;
 using System.Windows.Threading;
-using TalsaTix.Object;
 
 using TalsaTix.Classes;
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using TalsaTix.Xml;
 using TalsaTix.Classes;
 using TalsaTix.Log;
-using TalsaTix.DatabaseManager.Classes;
-using TalsaTix.DatabaseManager.Interfaces;
 using TalsaTix.Interfaces;
 
 namespace TalsaTix.DatabaseManager.Entities

@@ -5,8 +5,6 @@ using TalsaTix.Interfaces;
 using System.Windows.Controls;
 using System.Data;
 using TalsaTix.Database;
-using TalsaTix.DatabaseManager.Classes;
-using TalsaTix.DatabaseManager.Interfaces;
 
 namespace TalsaTix.DatabaseManager.Entities
 {

@@ -1,7 +1,6 @@
 namespace TalsaTix.DatabaseManager.Entities
 {
     using TalsaTix.Classes;
-    using TalsaTix.Data;
     using TalsaTix.Database;
     using System;
     using System.Data;

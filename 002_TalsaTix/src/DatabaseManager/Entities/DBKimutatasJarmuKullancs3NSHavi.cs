@@ -5,7 +5,6 @@ namespace TalsaTix.DatabaseManager.Entities
     using System;
     using System.Collections.Generic;
     using TalsaTix.Xml;
-    using TalsaTix.Data;
     using TalsaTix.Classes;
     using System.Data;
     using System.Xml;

@@ -2,7 +2,6 @@ using TalsaTix.Classes;
 using TalsaTix.Communications;
 using TalsaTix.Database;
 using TalsaTix.Interfaces;
-using TalsaTix.Utilities;
 using System;
 using System.Data;
 

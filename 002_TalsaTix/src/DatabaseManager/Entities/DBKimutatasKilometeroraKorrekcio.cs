@@ -1,7 +1,6 @@
 using TalsaTix.Classes;
 using TalsaTix.Communications;
 using TalsaTix.Interfaces;
-using TalsaTix.Utilities;
 using System;
 using System.Data;
 using System.Text;

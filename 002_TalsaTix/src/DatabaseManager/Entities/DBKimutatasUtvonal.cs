@@ -4,7 +4,6 @@ using TalsaTix.Classes;
 using TalsaTix.Database;
 using TalsaTix.Interfaces;
 using TalsaTix.Xml;
-using TalsaTix.DatabaseManager.DevExpressHelpers;
 
 namespace TalsaTix.DatabaseManager.Entities
 {

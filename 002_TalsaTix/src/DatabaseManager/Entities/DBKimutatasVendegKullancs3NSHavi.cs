@@ -7,7 +7,6 @@ using TalsaTix.Classes;
 using TalsaTix.Database;
 using TalsaTix.Interfaces;
 using TalsaTix.Xml;
-using TalsaTix.DatabaseManager.DevExpressHelpers;
 
 namespace TalsaTix.DatabaseManager.Entities
 {

@@ -6,7 +6,6 @@ using TalsaTix.Database;
 using System.Windows.Media.Imaging;
 using System.Windows;
 using TalsaTix.Interfaces;
-using TalsaTix.DatabaseManager.DevExpressHelpers;
 using TalsaTix.Xml;
 using System.Windows.Navigation;
 

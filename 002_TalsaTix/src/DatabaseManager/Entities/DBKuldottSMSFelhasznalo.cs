@@ -4,7 +4,6 @@ using TalsaTix.Classes;
 using TalsaTix.Database;
 using System.Windows;
 using TalsaTix.Interfaces;
-using TalsaTix.DatabaseManager.DevExpressHelpers;
 using TalsaTix.Xml;
 
 namespace TalsaTix.DatabaseManager.Entities

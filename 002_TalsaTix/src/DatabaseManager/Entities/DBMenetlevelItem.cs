@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TalsaTix.CircusMeteor.Common.Enums;
 using TalsaTix.Xml;
 
 namespace TalsaTix.DatabaseManager.Entities

@@ -1,6 +1,5 @@
 using TalsaTix.Classes;
 using TalsaTix.Database;
-using TalsaTix.Database.CsProperty;
 
 namespace TalsaTix.DatabaseManager.Entities
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TalsaTix.CircusMeteor.Common.Enums;
 
 namespace TalsaTix.DatabaseManager.Entities
 {

@@ -1,7 +1,5 @@
 using TalsaTix.Classes;
-using TalsaTix.Csatolmanyok;
 using TalsaTix.Database;
-using TalsaTix.Sms;
 using System.Data;
 
 namespace TalsaTix.DatabaseManager.Entities

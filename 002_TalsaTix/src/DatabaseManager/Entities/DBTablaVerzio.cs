@@ -2,7 +2,6 @@ using TalsaTix.Communications;
 using TalsaTix.Classes;
 using System;
 using System.Data;
-using TalsaTix.Classes.EventArguments;
 
 namespace TalsaTix.DatabaseManager.Entities
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using TalsaTix.CustomComponents.Components;
 using TalsaTix.DatabaseManager.Entities;
 
 namespace TalsaTix.DatabaseManager.Entities

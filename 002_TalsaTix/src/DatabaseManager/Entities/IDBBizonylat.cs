@@ -1,5 +1,4 @@
 using System;
-using TalsaTix.CommonUtilities;
 
 namespace TalsaTix.DatabaseManager.Entities
 {

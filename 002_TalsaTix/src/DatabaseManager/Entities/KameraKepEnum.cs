@@ -1,4 +1,3 @@
-using TalsaTix.CommonUtilities;
 
 namespace TalsaTix.DatabaseManager.Entities
 {

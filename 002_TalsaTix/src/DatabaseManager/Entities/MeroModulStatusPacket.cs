@@ -4,7 +4,6 @@ using System.Text;
 using System.Windows.Media;
 using TalsaTix.Classes;
 using TalsaTix.Communications;
-using TalsaTix.UI;
 
 namespace TalsaTix.DatabaseManager.Entities
 {

@@ -2,8 +2,6 @@ using System.Windows.Forms;
 using System.Windows;
 using TalsaTix.Xml;
 using TalsaTix.Classes;
-using TalsaTix.Functions ;
-using TalsaTix.Modules ;
 using TalsaTix.WPF.Controls;
 
 namespace TalsaTix.DatabaseManager.Entities

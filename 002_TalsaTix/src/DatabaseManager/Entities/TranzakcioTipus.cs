@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TalsaTix.CircusMeteor.Common.Enums;
 
 namespace TalsaTix.DatabaseManager.Entities
 {

@@ -1,6 +1,5 @@
 using System;
 using TalsaTix.Classes;
-using TalsaTix.Database.CsProperty;
 using TalsaTix.Database;
 using System.Data;
 

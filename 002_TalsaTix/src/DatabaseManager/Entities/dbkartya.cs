@@ -4,7 +4,6 @@ using TalsaTix.Classes;
 using TalsaTix.Database;
 using System.Collections.Generic;
 using System.Text;
-using TalsaTix.Database.CsProperty;
 
 namespace TalsaTix.DatabaseManager.Entities
 {

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using TalsaTix.Classes;
 using TalsaTix.Database;
-using TalsaTix.Database.CsProperty;
 
 namespace TalsaTix.DatabaseManager.Entities
 {

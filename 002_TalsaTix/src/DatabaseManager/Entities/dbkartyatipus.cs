@@ -1,4 +1,3 @@
-using TalsaTix.Database.CsProperty;
 using System.Data;
 using TalsaTix.Classes;
 using System;

@@ -4,7 +4,6 @@ using TalsaTix.Database;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Classes;
 using System.Data;
-using TalsaTix.Database.CsProperty;
 
 namespace TalsaTix.DatabaseManager.Entities
 {

@@ -4,7 +4,6 @@ using TalsaTix.Communications.Packets;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Log;
-using TalsaTix.Shared.Classes;
 using TalsaTix.Xml;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using TalsaTix.Classes;
-using TalsaTix.Logging;
 using System.Collections.Generic;
 
 namespace TalsaTix.Devices.AtfolyasMero

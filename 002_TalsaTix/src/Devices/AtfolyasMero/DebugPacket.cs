@@ -1,6 +1,4 @@
-using _459QuarinorTest;
 using TalsaTix.Communications;
-using TalsaTix.Logging;
 using System;
 using System.Data;
 using System.IO;

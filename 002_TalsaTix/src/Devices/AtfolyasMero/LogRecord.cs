@@ -1,7 +1,5 @@
-using _459QuarinorTest;
 using TalsaTix.Communications;
 using TalsaTix.Database;
-using TalsaTix.Logging;
 using System;
 using System.Data;
 using System.IO;

@@ -1,5 +1,4 @@
 using TalsaTix.Communications;
-using TalsaTix.Logging;
 using System;
 using System.IO;
 

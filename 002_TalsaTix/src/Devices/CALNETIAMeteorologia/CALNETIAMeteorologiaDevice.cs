@@ -7,13 +7,7 @@ using System.Threading;
 using TalsaTix.Log;
 using TalsaTix.Classes;
 using TalsaTix.Communications;
-using TalsaTix.Communications.Links.Udp;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.DatabaseManager.Repositories;
-using TalsaTix.ICP_Collections;
-using TalsaTix.ICP_Ini;
-using TalsaTix.ICP_DB;
-using TalsaTix.Parameters;
 
 namespace TalsaTix.Devices.CALNETIAMeteorologia
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using TalsaTix.Communications;
-using TalsaTix.Encoding;
 
 namespace TalsaTix.Devices.CALNETIAMeteorologia
 {

@@ -3,9 +3,7 @@ using System.IO;
 using System.Data;
 
 using TalsaTix.Log;
-using TalsaTix.Windows;
 using TalsaTix.Communications;
-using TalsaTix.HelperLibrary;
 
 namespace TalsaTix.Devices.Infopult
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using TalsaTix.Communications;
 using System.IO;
 using System.Windows;
-using TalsaTix.Parameters;
 
 
 

@@ -4,9 +4,7 @@ using System.Linq;
 using System.IO;
 
 using TalsaTix.Communications;
-using TalsaTix.Types;
 using TalsaTix.Interfaces;
-using TalsaTix.HelperLibrary;
 
 namespace TalsaTix.Devices.Infopult
 {

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 
 using TalsaTix.Communications;
-using TalsaTix.HelperLibrary;
 
 namespace TalsaTix.Devices.Infopult
 {

@@ -2,9 +2,6 @@ using System;
 using System.IO;
 
 using TalsaTix.Communications;
-using TalsaTix.CRC;
-using TalsaTix.HelperLibrary;
-using TalsaTix.Devices.Infopult.SocketServer;
 
 namespace TalsaTix.Devices.Infopult
 {

@@ -2,8 +2,6 @@ using System;
 using System.IO;
 
 using TalsaTix.Communications;
-using TalsaTix.HelperLibrary;
-using TalsaTix.Types;
 
 namespace TalsaTix.Devices.Infopult
 {

@@ -4,10 +4,6 @@ using System.IO;
 using TalsaTix;
 using TalsaTix.Communications;
 using TalsaTix.Log;
-using TalsaTix.CRC;
-using TalsaTix.HelperLibrary;
-using TalsaTix.Devices.Infopult.SocketServer;
-using TalsaTix.Devices.Infopult.NaploServer;
 
 namespace TalsaTix.Devices.Infopult
 {

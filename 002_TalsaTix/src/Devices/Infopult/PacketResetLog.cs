@@ -3,7 +3,6 @@ using System.IO;
 using System.Data;
 
 using TalsaTix.Communications;
-using TalsaTix.HelperLibrary;
 
 
 namespace TalsaTix.Devices.Infopult

@@ -10,18 +10,8 @@ using Babilon.Szerver;
 using Newtonsoft.Json;
 using TalsaTix;
 using TalsaTix.Classes;
-using TalsaTix.Extensions;
-using TalsaTix.FileTools;
 using TalsaTix.Communications;
-using TalsaTix.Tools;
-using TalsaTix.Hardware.GPS;
-using TalsaTix.SecuritySystem.Kullancs;
-using TalsaTix.Elohely;
 using TalsaTix.DatabaseManager;
-using TalsaTix.WebIO;
-using TalsaTix.WebIO.Elohely;
-using Babilon.Szerver.Classes;
-using Babilon.Szerver.Events;
 
 namespace TalsaTix.Devices.Kullancs {
     // ================================================================================================================

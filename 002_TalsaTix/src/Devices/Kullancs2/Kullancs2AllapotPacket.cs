@@ -3,7 +3,6 @@ using System.Data;
 using System.IO;
 using TalsaTix.Communications;
 using Newtonsoft.Json;
-using TalsaTix.CRC;
 
 namespace TalsaTix.Devices.Kullancs2
 {

@@ -1,5 +1,4 @@
 using TalsaTix.Communications;
-using TalsaTix.CRC;
 using System;
 using System.Text;
 using TalsaTix.Classes;

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using TalsaTix.Classes;
 using TalsaTix.Communications;
-using TalsaTix.Utility;
 
 
 namespace TalsaTix.Devices.Kullancs2

@@ -1,6 +1,5 @@
 using System.IO;
 using TalsaTix.Communications;
-using TalsaTix.Utility;
 
 
 namespace TalsaTix.Devices.Kullancs2

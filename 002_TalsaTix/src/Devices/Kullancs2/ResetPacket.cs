@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using TalsaTix.Communications;
-using TalsaTix.Utility;
 
 
 namespace TalsaTix.Devices.Kullancs2

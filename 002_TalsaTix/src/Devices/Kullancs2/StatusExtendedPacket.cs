@@ -3,8 +3,6 @@ using System.IO;
 using TalsaTix.Classes;
 using TalsaTix.Communications;
 using System.Timers;
-using TalsaTix.Devices.EKAER;
-using TalsaTix.Devices.RF;
 using System.Drawing.Imaging;
 
 namespace TalsaTix.Devices.Kullancs2

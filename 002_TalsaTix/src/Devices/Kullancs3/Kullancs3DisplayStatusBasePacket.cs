@@ -6,7 +6,6 @@ using System.IO;
 using TalsaTix;
 using TalsaTix.Communications;
 using TalsaTix.Devices;
-using TalsaTix.Devices.ADatas;
 
 namespace TalsaTix.Devices.Kullancs3
 {

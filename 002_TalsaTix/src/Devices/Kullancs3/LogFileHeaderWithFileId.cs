@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using TalsaTix.Communications;
-using TalsaTix.Inertial;
 using TalsaTix;
 
 namespace TalsaTix.Devices.Kullancs3

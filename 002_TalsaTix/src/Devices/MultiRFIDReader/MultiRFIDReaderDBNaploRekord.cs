@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.Common;
 using TalsaTix;
 using TalsaTix.Classes;
-using TalsaTix.Logging;
 using TalsaTix.Database;
 using TalsaTix.Interfaces;
 using TalsaTix.Communications;

@@ -1,20 +1,11 @@
 using TalsaTix.Communications;
-using TalsaTix.Communications.Commands;
 using TalsaTix.Database;
 using System;
 using System.IO;
-using Parser = TalsaTix.Devices.ParkolohelyFigyeloParser;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.Communications.PacketDispatcher;
-using TalsaTix.Devices.ZonaVezerlo.MaglabBetonfuro;
-using TalsaTix.Devices.Commands;
-using TalsaTix.Bvte;
 using TalsaTix.Devices.ZonaVezerlo;
-using TalsaTix.Database.Enums;
-using TalsaTix.Communications.PacketGenerators;
 using TalsaTix.Classes;
 using TalsaTix.Xml;
-using TalsaTix.DatabaseManager.Enums;
 
 namespace TalsaTix.Devices.ParkolohelyFigyelo
 {

@@ -1,7 +1,4 @@
 using TalsaTix.Communications;
-using TalsaTix.Encoding;
-using TalsaTix.Messages;
-using TalsaTix.Parameters;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -7,7 +7,6 @@ using System.IO;
 using TalsaTix.Communications;
 using System.Timers;
 using TalsaTix.Classes;
-using BabilonNetSDK;
 
 
 namespace TalsaTix.Devices.ProcesszFigyelo

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Communications;
 using TalsaTix.Devices;
-using TalsaTix.Extensions;
 
 namespace TalsaTix.Devices.RFIDReader
 {

@@ -5,7 +5,6 @@ using TalsaTix;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Communications;
 using TalsaTix.Classes;
-using TalsaTix.Extensions;
 using TalsaTix.Database;
 using TalsaTix.Interfaces;
 

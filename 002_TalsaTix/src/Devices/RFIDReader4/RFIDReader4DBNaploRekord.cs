@@ -2,7 +2,6 @@ using System;
 using System.Data;
 
 using TalsaTix.Database;
-using TalsaTix.Extensions;
 using TalsaTix.Interfaces;
 using TalsaTix.Classes;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using talsatix.packets;
 using System.IO;
 
 namespace TalsaTix.Devices.RFIDReader4

@@ -7,7 +7,6 @@ using System.Text;
 using TalsaTix;
 using TalsaTix.Classes;
 using TalsaTix.Communications;
-using TalsaTix.Communications.CommunicationLogicLayer;
 using TalsaTix.Devices;
 using TalsaTix.Log;
 using TalsaTix.DatabaseManager;

@@ -3,7 +3,6 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Xml.Serialization;
 using TalsaTix.Communications;
-using TalsaTix.Security;
 using TalsaTix.Classes;
 
 namespace TalsaTix.Devices.RFIDReader4Pin

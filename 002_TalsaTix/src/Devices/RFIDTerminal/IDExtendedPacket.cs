@@ -1,7 +1,6 @@
 using System;
 using TalsaTix.Communications;
 using System.IO;
-using TalsaTix.Core;
 
 namespace TalsaTix.Devices.RFIDTerminal
 {

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using TalsaTix.Communications;
-using TalsaTix.Classes.DrawingHelper;
 using TalsaTix.Devices.RFIDTerminal;
 
 namespace TalsaTix.Devices.RFIDTerminal

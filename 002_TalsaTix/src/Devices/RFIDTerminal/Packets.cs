@@ -3,9 +3,6 @@ using System.Text;
 using TalsaTix.Communications;
 using System.IO;
 using System.Data;
-using TalsaTix.ErrorManagement;
-using TalsaTix.Core;
-using TalsaTix.Logging;
 using TalsaTix.Database;
 
 namespace TalsaTix.Devices.RFIDTerminal

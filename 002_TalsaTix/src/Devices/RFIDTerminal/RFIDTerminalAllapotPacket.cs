@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Windows;
 using TalsaTix.Classes;
-using TalsaTix.Classes.DrawingHelper;
 using TalsaTix.Communications;
 
 namespace TalsaTix.Devices.RFIDTerminal

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using TalsaTix.Classes;
-using TalsaTix.Classes.DrawingHelper;
 using TalsaTix.Communications;
 
 namespace TalsaTix.Devices.RFIDTerminal

@@ -15,7 +15,6 @@ using System.IO;
 using TalsaTix.Xml;
 using System.Net;
 using System.Net.Sockets;
-using TalsaTix.Communications.Packets.Kbfi;
 using TalsaTix.Collections;
 using TalsaTix.DatabaseManager;
 

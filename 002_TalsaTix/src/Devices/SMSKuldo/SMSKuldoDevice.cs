@@ -7,7 +7,6 @@ using TalsaTix.Classes;
 using TalsaTix.Communications;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.Exceptions;
 
 namespace TalsaTix.Devices.SMSKuldo
 {

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using TalsaTix.Communications;
 using System.IO;
-using TalsaTix.Communications.XDR;
 using TalsaTix.Classes;
-using Action = TalsaTix.Classes.Action;
 using Newtonsoft.Json;
 
 namespace TalsaTix.Devices.TalsaTixBSSD

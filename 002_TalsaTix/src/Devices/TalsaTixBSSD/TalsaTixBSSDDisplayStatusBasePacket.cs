@@ -2,10 +2,8 @@ using System;
 using TalsaTix;
 using TalsaTix.Communications;
 using TalsaTix.Devices;
-using TalsaTix.ExtensionMethods;
 using System.Text;
 using System.IO;
-using TalsaTixWPF.ViewModels;
 
 namespace TalsaTix.Devices.TalsaTixBSSD
 {

@@ -10,7 +10,6 @@ using TalsaTix.Xml;
 using TalsaTix.Classes;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.DatabaseManager.FirebirdProviders;
 using System.Data;
 
 namespace TalsaTix.Devices.TalsaTixWeatherStation

@@ -1,8 +1,6 @@
 using System;
 using TalsaTix.Communications;
 using System.IO;
-using Quarinor.Datagrams;
-using TalsaTix.Messages;
 using TalsaTix.Classes;
 
 namespace TalsaTix.Devices.TalsaTixWeatherStation

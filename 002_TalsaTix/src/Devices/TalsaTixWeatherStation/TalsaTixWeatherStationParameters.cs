@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections.Generic;
 using TalsaTix.Classes;
 using TalsaTix.Communications;
-using TalsaTix.Utility;
 
 namespace TalsaTix.Devices.TalsaTixWeatherStation
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Threading;
 using TalsaTix.Communications;
-using TalsaTix.Output.Schemas;
 using System.IO.Ports;
 using System.IO;
 using System.Windows.Threading;
@@ -13,13 +12,11 @@ using TalsaTix.Xml;
 using Babilon.Szerver.Providers;
 using TalsaTix.DatabaseManager;
 using Babilon.Szerver;
-using TalsaTix.PingDataCollector;
 using TalsaTix.Log;
 using TalsaTix.Devices.TalsaTixWeatherStationNagyNode;
 using TalsaTix.Devices.TalsaTixWeatherStationKisNode;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices.TalsaTixWeatherStationCommon;
-using TalsaTix.Converters;
 
 namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
 {

@@ -1,17 +1,12 @@
 using System;
 using System.Globalization;
 using System.Data;
-using TalsaTix.FileTools.Firebird;
 using TalsaTix.Devices.TalsaTixWeatherStationCommon;
 using TalsaTix.Communications;
 using System.IO;
 using TalsaTix.Database;
-using TalsaTix.SecurityServiceBus;
-using TalsaTix.Communications.Connections;
 using TalsaTix.Communications.Packets;
-using TalsaTix.Classes.Gps;
 using TalsaTix.Classes;
-using TalsaTix.Devices.TalsaTixWeatherStationCommon.Firebird;
 
 namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
 {

@@ -4,8 +4,6 @@ using TalsaTix.DatabaseManager.Entities;
 using System;
 using TalsaTix;
 using TalsaTix.Devices;
-using TalsaTix.Common;
-using TalsaTix.TalsaTixSystem;
 
 namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
 {

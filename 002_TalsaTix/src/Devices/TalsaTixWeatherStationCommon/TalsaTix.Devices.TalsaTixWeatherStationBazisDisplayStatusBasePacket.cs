@@ -3,13 +3,10 @@ using System.IO;
 using System.Text;
 using System.Windows.Forms;
 
-using TalsaTix.Data;
 using TalsaTix.Communications;
 using TalsaTix.Communications.Packets;
 using TalsaTix.Classes;
 using System.Xml.Serialization;
-using WebServerCommon;
-using TalsaTix.Devices.Bazis;
 
 namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
 {

@@ -1,5 +1,4 @@
 using TalsaTix.Communications;
-using TalsaTix.TalsaTixSystem;
 using System;
 using System.Collections.Generic;
 using System.Windows;

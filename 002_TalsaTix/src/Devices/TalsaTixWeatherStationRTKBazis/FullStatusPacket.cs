@@ -2,7 +2,6 @@ using System;
 using System.IO;
 
 using TalsaTix.Classes;
-using TalsaTix.Utility;
 using TalsaTix.Communications;
 using TalsaTix.Devices.TalsaTixWeatherStationCommon;
 

@@ -3,7 +3,6 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationRTKBazis
     using Babilon.Szerver.Providers;
     using TalsaTix.Classes;
     using TalsaTix.Communications;
-    using TalsaTix.Communications.PacketCreator;
     using TalsaTix.Communications.Packets;
     using TalsaTix.DatabaseManager;
     using TalsaTix.DatabaseManager.Entities;

@@ -1,11 +1,7 @@
 using Babilon.Szerver;
 using TalsaTix.Classes;
 using TalsaTix.Communications;
-using TalsaTix.Database.Repository;
-using TalsaTix.DataMapping;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.Forms;
-using TalsaTix.Log.Elvalin.Devices;
 using System;
 using System.Collections.Generic;
 using System.IO;

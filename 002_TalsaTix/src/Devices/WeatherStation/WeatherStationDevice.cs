@@ -13,7 +13,6 @@ using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Classes;
 using TalsaTix.Log;
 using TalsaTix.Xml;
-using TalsaTix.Khp;
 
 namespace TalsaTix.Devices.WeatherStation
 {

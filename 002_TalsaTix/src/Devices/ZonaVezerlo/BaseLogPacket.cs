@@ -1,11 +1,6 @@
 using System;
 using System.IO;
 using TalsaTix.Communications;
-using TalsaTix.Communications.BabilonFilePackets;
-using TalsaTix.Communications.BabilonPackets;
-using TalsaTix.Communications.BabilonProtocol;
-using TalsaTix.Communications.Binary;
-using TalsaTix.Extensions;
 
 namespace TalsaTix.Devices.ZonaVezerlo
 {

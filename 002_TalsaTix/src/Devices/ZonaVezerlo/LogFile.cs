@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using TalsaTix.Communications;
-using TalsaTix.Communications.BabilonFilePackets;
 using TalsaTix.Devices.ZonaVezerlo;
 
 namespace TalsaTix.Devices.ZonaVezerlo

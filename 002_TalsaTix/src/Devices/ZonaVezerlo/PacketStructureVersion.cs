@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using TalsaTix.Communications;
-using TalsaTix.Communications.Binary;
 
 namespace TalsaTix.Devices.ZonaVezerlo
 {

@@ -6,13 +6,11 @@ using System.Drawing;
 using TalsaTix.Communications;
 using TalsaTix.Devices.Device;
 using TalsaTix.DatabaseManager;
-using TalsaTix.DatabaseManager.Postgres;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Classes;
 using System.IO;
 using System.Threading;
 using TalsaTix.Xml;
-using TalsaTix.Classes.Xml;
 using System.Data;
 using Babilon.Szerver;
 

@@ -4,7 +4,6 @@ using TalsaTix.Classes;
 using TalsaTix.Communications;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.Devices.Application.Interfaces;
 using FirebirdSql.Data.FirebirdClient;
 
 namespace TalsaTix.Devices.ZonaVezerlo

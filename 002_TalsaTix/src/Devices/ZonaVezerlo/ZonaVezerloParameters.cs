@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
-using TalsaTix.Devices.ParkolasVezerlo;
 
 namespace TalsaTix.Devices.ZonaVezerlo
 {

@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 using TalsaTix.Communications;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.Application.Log;
 using System.Data;
 
 namespace TalsaTix.Devices.ZonaVezerlo

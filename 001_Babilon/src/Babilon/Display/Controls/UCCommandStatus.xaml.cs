@@ -1,7 +1,5 @@
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.Firebird;
-using TalsaTix.HttpServices;
 using TalsaTix.Log;
 using System;
 using System.Collections.Concurrent;

@@ -1,4 +1,3 @@
-using TalsaTix.DatabaseManager.AccessDb;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Interfaces;
 using TalsaTix.Log;

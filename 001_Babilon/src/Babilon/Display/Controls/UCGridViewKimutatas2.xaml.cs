@@ -11,7 +11,6 @@ using System.Windows.Media.Imaging;
 using Babilon.Display.Utils;
 using TalsaTix.Classes;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.DatabaseManager.Firebird;
 using TalsaTix.WPF;
 using TalsaTix.WPF.Controls;
 using TalsaTix.WPF.Windows;

@@ -1,6 +1,4 @@
 using TalsaTix.DatabaseManager;
-using TalsaTix.Firebird;
-using TalsaTix.HttpServices;
 using System.Net.Http;
 using System.Windows;
 using System.Windows.Controls;

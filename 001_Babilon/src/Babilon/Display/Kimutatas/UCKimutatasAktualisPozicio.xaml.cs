@@ -1,4 +1,3 @@
-using Babilon.Display.Utils;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices;
@@ -11,9 +10,7 @@ using System.Threading;
 using System.Web.UI.WebControls;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Threading;
-using WpfApplication2;
 using DataTable = System.Data.DataTable;
 using Timer = System.Windows.Forms.Timer;
 

@@ -3,7 +3,6 @@ using Babilon.Display.Windows;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices;
-using TalsaTix.TachoStatistic;
 using TalsaTix.WPF;
 using TalsaTix.WPF.Controls;
 using System;
@@ -13,11 +12,7 @@ using System.IO.Ports;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Threading;
-using WpfApplication2;
-using DataPoint = System.Windows.Controls.DataVisualization.Charting.DataPoint;
-using DataSeries = System.Windows.Controls.DataVisualization.Charting.DataSeries;
 
 namespace Babilon.Display.Kimutatas
 {

@@ -11,7 +11,6 @@ using TalsaTix.WPF;
 using Babilon.Display.Controls;
 using Babilon.Display.Utils;
 using System.Threading;
-using Babilon.Display.Class;
 
 
 namespace Babilon.Display.Kimutatas

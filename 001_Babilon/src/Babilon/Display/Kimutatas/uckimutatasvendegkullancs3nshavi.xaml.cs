@@ -12,7 +12,6 @@ using TalsaTix.Classes;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
-using TalsaTix.WPF.Extensions;
 using Microsoft.Reporting.WinForms;
 namespace Babilon.Display.Kimutatas
 {

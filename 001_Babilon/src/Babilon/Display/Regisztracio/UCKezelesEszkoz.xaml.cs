@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using TalsaTix.DatabaseManager.DAL;
 using TalsaTix.WPF.Windows;
 using TalsaTix.Classes;
 using Babilon.Display.Utils;

@@ -5,7 +5,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using TalsaTix.Classes;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.WPF.Helpers;
 using TalsaTix.WPF.Windows;
 
 namespace Babilon.Display.Regisztracio

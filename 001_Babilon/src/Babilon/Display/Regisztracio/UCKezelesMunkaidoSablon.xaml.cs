@@ -5,7 +5,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using TalsaTix.DatabaseManager.DAL;
 using TalsaTix.WPF.Windows;
 using TalsaTix.Classes;
 using Babilon.Display.Utils;

@@ -2,10 +2,8 @@ using System;
 using System.Windows;
 using Babilon.Display.Regisztracio;
 using Babilon.Display.Utils;
-using Babilon.Display.Nyilvantarto;
 using TalsaTix.Classes;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.ExceptionHandler;
 using TalsaTix.WPF.Windows;
 
 namespace Babilon.Display.Regisztracio

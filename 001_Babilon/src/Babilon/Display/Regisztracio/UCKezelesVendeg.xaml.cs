@@ -8,7 +8,6 @@ using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Classes;
 using System.Windows.Data;
-using TalsaTix.Utility;
 using TalsaTix.WPF.Windows;
 using Babilon.Display.Utils;
 

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using TalsaTix.Classes;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.WPF.Helpers;
 using TalsaTix.WPF.Windows;
 
 namespace Babilon.Display.Regisztracio

@@ -5,8 +5,6 @@ using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Log;
 using TalsaTix.WPF.Windows;
-using TalsaTix.WPF.Validator;
-using TalsaTix.WPF.GlobalCommands;
 
 namespace Babilon.Display.Regisztracio
 {

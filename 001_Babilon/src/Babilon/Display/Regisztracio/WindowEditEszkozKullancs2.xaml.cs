@@ -11,7 +11,6 @@ using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Log;
 using TalsaTix.WPF;
 using TalsaTix.WPF.Controls;
-using TalsaTix.WPF.UC;
 using TalsaTix.WPF.Windows;
 
 namespace Babilon.Display.Regisztracio

@@ -4,7 +4,6 @@ using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Log;
 using TalsaTix.WPF.Windows;
-using TalsaTix.WPF.Windows.Settings;
 
 namespace Babilon.Display.Regisztracio
 {

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using TalsaTix.Classes;
 using TalsaTix.DatabaseManager.Entities;
-using Babilon.Display.Datasets;
 
 namespace Babilon.Display.Windows
 {

@@ -2,18 +2,13 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using TalsaTix;
-using TalsaTix.UsefulCodes;
 using TalsaTix.Classes;
-using TalsaTix.SQLbaseLib;
-using TalsaTix.OEMconv;
 using TalsaTix.WPF.Windows;
 using Microsoft.Win32;
 using System.ComponentModel;
 using FirebirdSql.Data.FirebirdClient;
-using TalsaTix.RecipeHandler.DevEngine;
 using Babilon.Display.Controls;
 using TalsaTix.Interfaces;
-using TalsaTix.RecipeHandler;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 

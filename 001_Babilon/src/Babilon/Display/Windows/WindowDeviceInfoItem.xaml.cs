@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
-using TalsaTix.WPF.Values;
 
 namespace Babilon.Display.Windows
 {

@@ -6,12 +6,8 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Collections.ObjectModel;
-using Babilon.Display.Resource;
 
 using TalsaTix.DatabaseManager.Entities;
-using Babilon.Display.Classes;
-using TalsaTix.Presentation.Common;
-using TalsaTix.DatabaseManager.Analyzers;
 
 namespace Babilon.Display.Windows
 {

@@ -7,13 +7,11 @@ using System.ComponentModel;
 using TalsaTix;
 using TalsaTix.Classes;
 using TalsaTix.WPF.Controls;
-using TalsaTix.WPF.Styles;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices;
 using TalsaTix.Devices.RFIDReader4;
 using TalsaTix.Devices.RFIDReader4Pin;
 using Babilon.Display.Regisztracio;
-using Babilon.Display.Belepteto;
 
 namespace Babilon.Display.Windows {
 	public partial class WindowEszkozTipusValasztas : MyMemoryWindow, INotifyPropertyChanged {

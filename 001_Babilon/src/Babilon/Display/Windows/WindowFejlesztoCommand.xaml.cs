@@ -7,21 +7,11 @@ using System.Windows.Input;
 using System.Data;
 using System.IO;
 using TalsaTix;
-using TalsaTix.CsaladKezeles;
-using TalsaTix.CsaladKezeles.Options;
-using TalsaTix.CsaladKezeles.Partners;
 using TalsaTix.WPF.Windows;
 using TalsaTix.WPF;
-using TalsaTix.WPF.Coordinates;
 using TalsaTix.DatabaseManager;
 using TalsaTix.Communications;
-using TalsaTix.WPF.GoPageControl;
-using TalsaTix.WPF.GoPageControl.Controls;
-using TalsaTix.WPF.GoPageControl.Edits;
 using TalsaTix.WPF.Controls;
-using TalsaTix.WPF.PaginatorControl;
-using TalsaTix.WPF.EditWithHistory;
-using TalsaTix.WPF.XtraGrid2.ViewOptions;
 
 namespace Babilon.Display.Windows
 {

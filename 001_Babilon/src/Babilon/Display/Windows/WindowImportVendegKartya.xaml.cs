@@ -8,17 +8,12 @@ using Babilon.Display.Windows;
 using TalsaTix.Classes;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.Enums;
 using TalsaTix.WPF.Controls;
-using TalsaTix.WPF.ExtraButtons.CSV;
-using TalsaTix.WPF.ExtraButtons.CSV.Controls;
 using TalsaTix.WPF.Windows;
-using UDV.DataGridPager;
 using Microsoft.Win32;
 using System.ComponentModel;
 using System.Windows.Forms;
 using TalsaTix.Interfaces;
-using Excel;
 using System.Windows;
 
 namespace Babilon.Display.Windows

@@ -8,7 +8,6 @@ using System.Windows.Media;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Windows;
-using Color = TalsaTix.Classes.Color;
 
 namespace Babilon.Display.Windows
 {

@@ -10,7 +10,6 @@ namespace Babilon.Display.Windows {
     using System.Windows.Forms;
     using System.Windows.Threading;
     using TalsaTix.WPF.Controls;
-    using TalsaTix.Classes.Service;
     using TalsaTix.Devices.ParkolohelyFigyelo;
     using TalsaTix.Devices.ZonaVezerlo;
 

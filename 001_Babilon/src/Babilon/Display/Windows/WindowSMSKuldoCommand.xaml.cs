@@ -10,7 +10,6 @@ using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Threading;
 using TalsaTix.Communications;
-using TalsaTix.CSUK.Devices;
 using System.Reflection;
 using System.ServiceModel;
 using TalsaTix.DatabaseManager;

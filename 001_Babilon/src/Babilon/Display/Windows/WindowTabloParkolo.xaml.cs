@@ -13,7 +13,6 @@ namespace Babilon.Display.Windows {
     using System.Windows.Forms;
     using System.Windows.Threading;
     using TalsaTix.WPF.Controls;
-    using TalsaTix.Classes.Service;
     using TalsaTix.Devices.ParkolohelyFigyelo;
 
     using FirebirdSql.Data.FirebirdClient;

@@ -8,12 +8,8 @@ using TalsaTix.WPF.Controls;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Windows;
-using TalsaTix.Logger;
-using ReportWindows = TalsaTix.ReportManager.Windows;
 using DataSources = TalsaTix.DatabaseManager.DataSources;
 using TalsaTix;
-using TalsaTix.HID.RFID.ACS;
-using TalsaTix.HID.RFID.ACS.ACR122;
 
 namespace Babilon.Display.Windows
 {

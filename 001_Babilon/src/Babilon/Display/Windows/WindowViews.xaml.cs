@@ -5,13 +5,11 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
-using Babilon.Display.Windows.Toolbars;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
 using TalsaTix.WPF.Windows;
 using Newtonsoft.Json;
-using Color = TalsaTix.Classes.Color;
 
 namespace Babilon.Display.Windows
 {

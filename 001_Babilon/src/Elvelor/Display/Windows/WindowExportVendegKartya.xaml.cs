@@ -9,10 +9,6 @@ using Elvelor.Display.Regisztracio;
 using TalsaTix.DatabaseManager.Entities;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
-using TalsaTix.Helpers;
-using DevExpress.Xpf.Editors.Settings;
-using MainFrame.Classes;
-using Elvelor.Display.Vendeg;
 using TalsaTix.DatabaseManager;
 using TalsaTix.Interfaces;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using TalsaTix.Classes;
-using TalsaTix.Enums;
 using TalsaTix.Interfaces;
 using TalsaTix.Devices;
 using Babilon.Display;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 using TalsaTix.Classes;
 using TalsaTix.Interfaces;
-using TalsaTix.DatabaseManager.DataConn;
 using Babilon.Display;
 using FirebirdSql.Data;
 using FirebirdSql.Data.FirebirdClient;

@@ -2,7 +2,6 @@ using TalsaTix.Classes;
 using TalsaTix.Communications;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.Devices.Adagolo.Parameters;
 using TalsaTix.WPF.Controls;
 using Babilon.Display;
 using Babilon.Display.Utils;
@@ -11,19 +10,13 @@ using System.Collections.Generic;
 using System.Text;
 using System.Threading;
 using System.Windows;
-using TalsaTix.WPF.Converters;
-using Babilon.Display.Entities;
 using Microsoft.Win32;
 using System.CodeDom.Compiler;
 using System.IO;
-using TalsaTix.Utils.File;
 using System.ComponentModel;
 using TalsaTix.Interfaces;
 using System.Windows.Threading;
 using System.Windows.Controls;
-using System.Windows.Ports;
-using TalsaTix.WPF.Charts;
-using Babilon.Display.Messages;
 using System.Reflection;
 
 namespace TalsaTix.Devices.Adagolo

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Windows;
-using Babilon.Display.Devices;
 using Babilon.Display.Windows;
-using TalsaTix.Classes.Devices;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices.Command;
 using TalsaTix.WPF.Controls;

@@ -9,12 +9,10 @@ using Babilon.Display.Controls;
 using System.ServiceModel;
 using System.Collections.ObjectModel;
 using System.Windows.Media.Imaging;
-using Babilon.Display.Events;
 using Babilon.Display;
 using System.Windows;
 using Babilon.Display.Windows;
 using System.Windows.Controls;
-using Babilon.Display.Pages;
 using System.Threading;
 
 namespace TalsaTix.Devices.Infopult

@@ -1,6 +1,5 @@
 using Babilon.Display;
 using TalsaTix.Classes;
-using TalsaTix.Common;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
 using System;

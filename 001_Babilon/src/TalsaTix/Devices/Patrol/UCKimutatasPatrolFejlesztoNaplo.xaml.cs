@@ -9,7 +9,6 @@ using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Utils;
 using TalsaTix.WPF.Controls;
 using TalsaTix.Classes;
-using TalsaTix.Enums;
 
 namespace TalsaTix.Devices.Patrol
 {

@@ -8,12 +8,10 @@ using TalsaTix.DatabaseManager.Entities;
 using System.Collections.ObjectModel;
 using TalsaTix.DatabaseManager;
 using TalsaTix.WPF.Controls;
-using TalsaTix.WPF.Dialogs.MessageBox;
 using Babilon.Display;
 using Babilon.Display.Utils;
 using Babilon.Display.Controls;
 using System.Windows.Controls.Primitives;
-using Babilon.Display.Dialogs;
 
 namespace TalsaTix.Devices.Patrol
 {

@@ -1,6 +1,5 @@
 using Babilon.Display;
 using TalsaTix.Classes;
-using TalsaTix.Localization;
 using TalsaTix.WPF.Controls;
 using Microsoft.Win32;
 using System;

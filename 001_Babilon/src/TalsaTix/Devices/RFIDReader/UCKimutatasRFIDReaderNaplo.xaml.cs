@@ -10,7 +10,6 @@ using System.Windows.Controls;
 using TalsaTix.Classes;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices.RFIDReader4;
-using TalsaTix.Devices.WinusbInterface;
 using TalsaTix.WPF.Controls;
 using Babilon.Display;
 using Babilon.Display.Utils;

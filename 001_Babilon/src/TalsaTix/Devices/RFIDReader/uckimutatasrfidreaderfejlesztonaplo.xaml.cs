@@ -8,11 +8,8 @@ using TalsaTix.Classes;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
-using TalsaTix.WPF.Impl;
 using Babilon.Display;
 using Babilon.Display.Utils;
-using TalsaTix.TaskManager;
-using TalsaTix.WPF.BaseClasses;
 
 namespace TalsaTix.Devices.RFIDReader
 {

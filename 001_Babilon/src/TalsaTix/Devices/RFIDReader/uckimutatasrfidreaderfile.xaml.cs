@@ -9,12 +9,9 @@ using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Interfaces;
 using TalsaTix.Log;
-using TalsaTix.WPF.Impl;
 using TalsaTix.WPF.Controls;
-using TalsaTix.WPF.BaseClasses;
 using Babilon.Display;
 using Babilon.Display.Utils;
-using TalsaTix.TaskManager;
 
 namespace TalsaTix.Devices.RFIDReader
 {

@@ -10,7 +10,6 @@ using TalsaTix.Devices;
 using TalsaTix.WPF.Controls;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.Language;
 
 namespace TalsaTix.Devices.RFIDReader4
 {

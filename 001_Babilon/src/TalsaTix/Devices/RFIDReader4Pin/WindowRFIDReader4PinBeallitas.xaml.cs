@@ -4,7 +4,6 @@ using TalsaTix.Devices.RFIDReader4Pin;
 using TalsaTix.Classes;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.Messages;
 using TalsaTix.WPF.Controls;
 using System;
 using System.Collections.Generic;

@@ -12,7 +12,6 @@ using TalsaTix.Classes;
 using TalsaTix.Communications;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.DatabaseManager.Netlink;
 using TalsaTix.Log;
 using TalsaTix.WPF.Controls;
 using System.ComponentModel;

@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.Icons.MyUCIcon;
 using TalsaTix.WPF.Controls;
 using Babilon.Display;
 using Babilon.Display.Utils;

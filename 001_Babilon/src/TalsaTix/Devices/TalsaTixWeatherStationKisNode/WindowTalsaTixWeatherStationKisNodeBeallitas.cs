@@ -1,5 +1,5 @@
 using System;using System.Collections.Generic;using System.Diagnostics;using System.Net;using System.Threading;using System.Windows;using System.Windows.Shapes;
-using TalsaTix.DatabaseManager.Entities;using Babilon.Display;using Babilon.Display.Common;using Babilon.Display.Windows;using Babilon.Display.DataSourceProviders;using Babilon.Display.Controls;
+using TalsaTix.DatabaseManager.Entities;using Babilon.Display;using Babilon.Display.Windows;using Babilon.Display.Controls;
 using TalsaTix.DatabaseManager;
 using System.Windows.Input;using System.Windows.Controls.Primitives;using System.Windows.Controls;using System.Windows.Media;using System.Collections.ObjectModel;using System.ComponentModel;
 using TalsaTix.Devices.TalsaTixWeatherStationCommon;

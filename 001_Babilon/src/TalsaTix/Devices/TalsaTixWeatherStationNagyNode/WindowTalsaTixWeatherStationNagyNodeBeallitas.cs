@@ -5,7 +5,6 @@ using System.Linq;
 using System.Collections.Generic;  
 
 using Babilon.Display.Windows;
-using TalsaTix.UI.Utilities;
 using TalsaTix.Devices.TalsaTixWeatherStationCommon;
 
 namespace TalsaTix.Devices.TalsaTixWeatherStationNagyNode

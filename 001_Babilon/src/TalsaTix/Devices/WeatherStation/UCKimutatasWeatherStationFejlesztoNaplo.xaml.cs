@@ -7,19 +7,10 @@ using System.Windows.Controls;
 using TalsaTix.Log;
 using TalsaTix.WPF.Controls;
 using Babilon.Display;
-using Babilon.Display.Dialogs;
 using TalsaTix.DatabaseManager.Entities;
-using Babilon.Display.Reports.Maps;
-using Babilon.Display.Reports.FWhitelistaReport;
 using Babilon.Display.Utils;
 using TalsaTix.Classes;
-using Babilon.Display.Dialogs.FWhitelista;
-using CMRServer;
-using Babilon.Display.Reports.DebugKimutatasReport;
-using DebugReport;
-using TalsaTix.ES;
 using TalsaTix.DatabaseManager;
-using Babilon.Display.UsefulWindows;
 using TalsaTix.WPF.Utils;
 
 namespace TalsaTix.Devices.WeatherStation
