@@ -46,7 +46,7 @@ namespace TalsaTix.DatabaseManager
                    ADOSZAM                 STRING_32 NOT NULL,
                    VERZIO                  UINT32 NOT NULL,               
                    DATUM_IDO               DATETIME NOT NULL,
-                   D                       BOOLEAN NOT NULL
+                   D                       SMALLINT NOT NULL
                    );");
 
                 // kulcsok létrehozása

@@ -289,8 +289,8 @@ END");
                    MEGJEGYZES  STRING_1000 NOT NULL,
                    VERZIO      UINT32 NOT NULL,
                    DATUM_IDO   DATETIME NOT NULL,
-                   D           BOOLEAN NOT NULL,
-                   S           BOOLEAN NOT NULL                
+                   D           SMALLINT NOT NULL,
+                   S           SMALLINT NOT NULL                
                 );");
 
                 sqlCommandList.Add("ALTER TABLE ESZKOZ_CS ADD CONSTRAINT PK_ESZKOZ_CS PRIMARY KEY (ID)");
@@ -360,10 +360,10 @@ END");
                    ID                   INT32 NOT NULL,                         
                    ESZKOZ_CSOPORT_ID    INT32 NOT NULL,
                    VENDEG_CSOPORT_ID    INT32 NOT NULL,
-                   JOG                  BOOLEAN NOT NULL,
+                   JOG                  SMALLINT NOT NULL,
                    VERZIO               UINT32 NOT NULL,
                    DATUM_IDO            DATETIME NOT NULL,
-                   D                    BOOLEAN NOT NULL                   
+                   D                    SMALLINT NOT NULL                   
                 );");
 
                 sqlCommandList.Add("ALTER TABLE JOG_ESZKOZ_CS_VENDEG_CS ADD CONSTRAINT PK_JOG_ESZKOZ_CS_VENDEG_CS PRIMARY KEY (ID)");

@@ -490,12 +490,12 @@ namespace TalsaTix.DatabaseManager
                 // Starting from 0, the first inserted row gets VERZIO 1.
                 _parancs_lista.Add("SET GENERATOR GEN_KALENDAR_VERZIO_ID TO 0");
 
-                // INT32, DATETIME, BOOLEAN, STRING_250 and UINT32 are domains that must already be
+                // INT32, DATETIME, STRING_250 and UINT32 are domains that must already be
                 // present in the schema.
                 _parancs_lista.Add("CREATE TABLE KALENDAR (\r\n" +
                                    "                   ID          INT32 NOT NULL,                         \r\n" +
                                    "                   DATUM       DATETIME NOT NULL,\r\n" +                                  
-                                   "                   MUNKANAP    BOOLEAN NOT NULL,\r\n" +
+                                   "                   MUNKANAP    SMALLINT NOT NULL,\r\n" +
                                    "                   MEGJEGYZES  STRING_250 NOT NULL,\r\n" +
                                    "                   VERZIO      UINT32 NOT NULL,\r\n" +
                                    "                   DATUM_IDO   DATETIME NOT NULL                                           \r\n" +

@@ -110,8 +110,8 @@ namespace TalsaTix.DatabaseManager
                 MEGJEGYZES              STRING_1000,
                 XML                     BLOB_512_STRING NOT NULL,
                 DATUM_IDO               DATETIME NOT NULL,
-                D                       BOOLEAN NOT NULL,
-                S                       BOOLEAN NOT NULL,
+                D                       SMALLINT NOT NULL,
+                S                       SMALLINT NOT NULL,
                 VERZIO                  UINT32 NOT NULL
                 );");
 
@@ -449,8 +449,8 @@ END");
                 PARAMETER_INDEX         STRING_32 NOT NULL,
                 VERZIO                  UINT32 NOT NULL,
                 DATUM_IDO               DATETIME NOT NULL,
-                D                       BOOLEAN NOT NULL,
-                S                       BOOLEAN NOT NULL               
+                D                       SMALLINT NOT NULL,
+                S                       SMALLINT NOT NULL               
                 );");
 
                 lista.Add("ALTER TABLE BEALLITAS_PC ADD CONSTRAINT PK_BEALLITAS_PC PRIMARY KEY (ID)");

@@ -452,10 +452,10 @@ END");
                 NEV                     STRING_1000 NOT NULL,                
                 MEGJEGYZES              STRING_8192 NOT NULL,
                 APA_ID                  INT32 NOT NULL,           
-                AKTIV                   BOOLEAN NOT NULL,
+                AKTIV                   SMALLINT NOT NULL,
                 DATUM_IDO               DATETIME NOT NULL,
-                D                       BOOLEAN NOT NULL,
-                S                       BOOLEAN NOT NULL               
+                D                       SMALLINT NOT NULL,
+                S                       SMALLINT NOT NULL               
                 );");
 
                 // The commands run in list order, so the primary key is added only after the table
@@ -498,7 +498,7 @@ END");
                 // The column is added without NOT NULL, because existing rows have no value until
                 // ESZKOZ_TIPUS_TABLA_AKTIV_OSZLOP_INICIALIZALAS (version 29) fills it.
                 string Command =
-                        string.Format(@"alter table ESZKOZ_TIPUS add AKTIV BOOLEAN");
+                        string.Format(@"alter table ESZKOZ_TIPUS add AKTIV SMALLINT");
 
                 _DBPort.ExecuteCommand(Command, false, 10);
 
@@ -596,8 +596,8 @@ END");
                 KEP                     BLOB_512,
                 VERZIO                  UINT32 NOT NULL,
                 DATUM_IDO               DATETIME NOT NULL,
-                D                       BOOLEAN NOT NULL,
-                S                       BOOLEAN NOT NULL               
+                D                       SMALLINT NOT NULL,
+                S                       SMALLINT NOT NULL               
                 );");
                 
                 Commands.Add("ALTER TABLE TERULET ADD CONSTRAINT PK_TERULET PRIMARY KEY (ID)");
@@ -800,7 +800,7 @@ END");
                 // The column is added without NOT NULL, because existing rows stay NULL until
                 // PROGRAM_FUNKCIO_TABLA_AKTIV_OSZLOP_INICIALIZALAS (version 34) fills it.
                 string Command =
-                        string.Format(@"alter table PROGRAM_FUNKCIO add AKTIV BOOLEAN");
+                        string.Format(@"alter table PROGRAM_FUNKCIO add AKTIV SMALLINT");
 
                 _DBPort.ExecuteCommand(Command, false, 10);
 

@@ -246,7 +246,7 @@ namespace TalsaTix.DatabaseManager
                                             "                VERZIO                  UINT32 NOT NULL,\r\n" +
                                             "                ERTESITES_DATUM_IDO     DATETIME NOT NULL,\r\n" +
                                             "                DATUM_IDO               DATETIME NOT NULL,\r\n" +
-                                            "                D                       BOOLEAN NOT NULL\r\n" +
+                                            "                D                       SMALLINT NOT NULL\r\n" +
                                             "                );");
 
                     _SQLCommandTextList.Add("ALTER TABLE ERTESITES ADD CONSTRAINT PK_ERTESITES PRIMARY KEY (ID)");
@@ -328,7 +328,7 @@ namespace TalsaTix.DatabaseManager
                                             "                SMS_DATUM_IDO           DATETIME,\r\n" +
                                             "                OLVASVA_DATUM_IDO       DATETIME,\r\n" +
                                             "                VERZIO                  UINT32 NOT NULL,\r\n" +
-                                            "                D                       BOOLEAN NOT NULL\r\n" +
+                                            "                D                       SMALLINT NOT NULL\r\n" +
                                             "                );");
 
                     _SQLCommandTextList.Add("ALTER TABLE FELHASZNALO_ERTESITES ADD CONSTRAINT PK_FELHASZNALO_ERTESITES PRIMARY KEY (ID)");

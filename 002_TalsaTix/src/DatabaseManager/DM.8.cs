@@ -321,7 +321,7 @@ END");
                 SZOFTVER_VERZIO         BYTE NOT NULL,       
                 CRC_ADD                 BYTE NOT NULL,
                 CRC_XOR                 BYTE NOT NULL,            
-                SERULT                  BOOLEAN NOT NULL,
+                SERULT                  SMALLINT NOT NULL,
                 FOGADAS_DATUM_IDO       DATETIME NOT NULL,
                 ADAT                    BLOB_32
                 );");

@@ -13,7 +13,7 @@ namespace TalsaTix.DatabaseManager
 
         /// <summary>
         /// Creates the CSATOLO table with its ID generator, insert trigger and grant, and records
-        /// schema version 97 in the same transaction. The domains STRING_250 and BOOLEAN must
+        /// schema version 97 in the same transaction. The domain STRING_250 must
         /// already exist, or CREATE TABLE fails.
         /// </summary>
         public void CSATOLO_TABLA_LETREHOZAS()
@@ -34,7 +34,7 @@ namespace TalsaTix.DatabaseManager
                    ID                      SMALLINT NOT NULL,           
                    APA_ID                  SMALLINT NOT NULL,                                           
                    NEV                     STRING_250 NOT NULL,
-                   D                       BOOLEAN NOT NULL                    
+                   D                       SMALLINT NOT NULL                    
                    );");
 
                 _commands.Add("ALTER TABLE CSATOLO ADD CONSTRAINT PK_CSATOLO PRIMARY KEY (ID)");
@@ -457,7 +457,7 @@ namespace TalsaTix.DatabaseManager
                    CSATOLMANY              BLOB_32,
                    VERZIO                  UINT32 NOT NULL,               
                    DATUM_IDO               DATETIME NOT NULL,
-                   D                       BOOLEAN NOT NULL
+                   D                       SMALLINT NOT NULL
                    );");
 
                 _commands.Add("ALTER TABLE JARMU ADD CONSTRAINT PK_JARMU PRIMARY KEY (ID)");

@@ -131,7 +131,7 @@ namespace TalsaTix.DatabaseManager
                    CSATOLO_ID              SMALLINT DEFAULT 1 NOT NULL,
                    VERZIO                  UINT32 NOT NULL,               
                    DATUM_IDO               DATETIME NOT NULL,
-                   D                       BOOLEAN NOT NULL
+                   D                       SMALLINT NOT NULL
                    );");
 
                 list.Add("ALTER TABLE UTVONAL_2 ADD CONSTRAINT PK_UTVONAL_2 PRIMARY KEY (ID)");
@@ -208,7 +208,7 @@ namespace TalsaTix.DatabaseManager
                    SZABVANY                INT32 NOT NULL,
                    VERZIO                  UINT32 NOT NULL,               
                    DATUM_IDO               DATETIME NOT NULL,
-                   D                       BOOLEAN NOT NULL
+                   D                       SMALLINT NOT NULL
                    );");
 
                 list.Add("ALTER TABLE UTVONAL_CSOMOPONT_2 ADD CONSTRAINT PK_UTVONAL_CSOMOPONT_2 PRIMARY KEY (ID)");
@@ -454,7 +454,7 @@ namespace TalsaTix.DatabaseManager
                    VEG                     TIME NOT NULL,                
                    VERZIO                  UINT32 NOT NULL,               
                    DATUM_IDO               DATETIME NOT NULL,
-                   D                       BOOLEAN NOT NULL
+                   D                       SMALLINT NOT NULL
                    );");
 
                 list.Add("ALTER TABLE MUNKAIDO_SABLON ADD CONSTRAINT PK_MUNKAIDO_SABLON PRIMARY KEY (ID)");

@@ -96,7 +96,7 @@ namespace TalsaTix.DatabaseManager
                    AZONOSITO               UINT32 NOT NULL,
                    VERZIO                  UINT32 NOT NULL,               
                    DATUM_IDO               DATETIME NOT NULL,
-                   D                       BOOLEAN NOT NULL
+                   D                       SMALLINT NOT NULL
                    );");
 
                 qry.Add("ALTER TABLE UTVONAL ADD CONSTRAINT PK_UTVONAL PRIMARY KEY (ID)");
@@ -164,7 +164,7 @@ namespace TalsaTix.DatabaseManager
                    CIM                     STRING_250,                   
                    VERZIO                  UINT32 NOT NULL,               
                    DATUM_IDO               DATETIME NOT NULL,
-                   D                       BOOLEAN NOT NULL
+                   D                       SMALLINT NOT NULL
                    );");
 
                 qry.Add("ALTER TABLE UTVONAL_CSOMOPONT ADD CONSTRAINT PK_UTVONAL_CSOMOPONT PRIMARY KEY (ID)");
@@ -226,7 +226,7 @@ namespace TalsaTix.DatabaseManager
                    UTVONAL_CSOMOPONT_ID    INT32 NOT NULL,
                    SORSZAM                 BYTE NOT NULL,
                    IDO                     TIME NOT NULL,
-                   D                       BOOLEAN NOT NULL
+                   D                       SMALLINT NOT NULL
                    );");
 
                 qry.Add("ALTER TABLE REL_UTVONAL_UCS ADD CONSTRAINT PK_REL_UTVONAL_UCS PRIMARY KEY (ID)");
@@ -292,7 +292,7 @@ namespace TalsaTix.DatabaseManager
                    ID                      INT32 NOT NULL,
                    ESZKOZ_ID               UINT32 NOT NULL,
                    UTVONAL_ID              INT32 NOT NULL,
-                   D                       BOOLEAN NOT NULL
+                   D                       SMALLINT NOT NULL
                    );");
 
                 qry.Add("ALTER TABLE REL_ESZKOZ_UTVONAL ADD CONSTRAINT PK_REL_ESZKOZ_UTVONAL PRIMARY KEY (ID)");

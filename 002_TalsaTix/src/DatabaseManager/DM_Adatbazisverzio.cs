@@ -127,7 +127,7 @@ namespace TalsaTix.DatabaseManager
                 ExecuteCommandList(cls.GetEnumerator());
                 // Registered inside the same transaction, so the version row is kept only if every
                 // table was created.
-                AdatbazisVerzioRegisztacio(AdatbazisVerzio.BSSD_NAPLO_FILE_TABLA_LETREHOZAS);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.BSSD_NAPLO_FILE_TABLA_LETREHOZAS);
                 _commit();
                 _logInformation(String.Format("AdatbázisVerzió >> {0} sikeres",methodName));
             }
@@ -215,7 +215,7 @@ namespace TalsaTix.DatabaseManager
                     END");
                 cls.Add(@"GRANT ALL ON BEALLITAS_DIN TO BABILON WITH GRANT OPTION");
                 ExecuteCommandList(cls.GetEnumerator());
-                AdatbazisVerzioRegisztacio(AdatbazisVerzio.BEALLITAS_DINAMIKUS_TABLA_LETREHOZAS);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.BEALLITAS_DINAMIKUS_TABLA_LETREHOZAS);
                 _commit();
                 _logInformation(String.Format("AdatbázisVerzió >> {0} sikeres", methodName));
             }
@@ -410,7 +410,7 @@ END");
 
                 // Registered before the commit, so the procedure change and the version row are
                 // kept or rolled back together.
-                AdatbazisVerzioRegisztacio(AdatbazisVerzio.SP_GET_VERZIOK_FRISSITES_7);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_GET_VERZIOK_FRISSITES_7);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_GET_VERZIOK_FRISSITES_7 sikeres");
             }
@@ -450,7 +450,7 @@ END");
                 SZOFTVER_VERZIO         BYTE NOT NULL,       
                 CRC_ADD                 BYTE NOT NULL,
                 CRC_XOR                 BYTE NOT NULL,            
-                SERULT                  BOOLEAN NOT NULL,                
+                SERULT                  SMALLINT NOT NULL,                
                 ADAT                    BLOB_32,
                 IRASI_INDEX             UINT32 NOT NULL,
                 DATUM_IDO               DATETIME NOT NULL,

@@ -628,8 +628,8 @@ END");
                    SZIN                    INT32 NOT NULL,                  
                    VERZIO                  INT32 NOT NULL,               
                    DATUM_IDO               DATETIME NOT NULL,
-                   D                       BOOLEAN NOT NULL, 
-                   S                       BOOLEAN NOT NULL                 
+                   D                       SMALLINT NOT NULL, 
+                   S                       SMALLINT NOT NULL                 
                    );");
 
                 qList.Add("ALTER TABLE MOZGAS_JOGCIM ADD CONSTRAINT PK_MOZGAS_JOGCIM PRIMARY KEY (ID)");

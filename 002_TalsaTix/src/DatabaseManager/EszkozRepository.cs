@@ -42,7 +42,7 @@ namespace TalsaTix.DatabaseManager
                 SZOFTVER_VERZIO         BYTE NOT NULL,       
                 CRC_ADD                 BYTE NOT NULL,
                 CRC_XOR                 BYTE NOT NULL,            
-                SERULT                  BOOLEAN NOT NULL,                
+                SERULT                  SMALLINT NOT NULL,                
                 ADAT                    BLOB_32,
                 IRASI_INDEX             UINT32 NOT NULL,
                 DATUM_IDO               DATETIME NOT NULL,
