@@ -657,15 +657,10 @@ namespace TalsaTix.DatabaseManager
 
                 _beginTransaction(true);
 
-                // This writes the NOT NULL flag straight into the Firebird system table. Rows that
-                // already hold NULL in KARTYA.SZABVANY are left as they are. The names must be
-                // uppercase as Firebird stores them. If nothing matches, the update affects zero
-                // rows and version 115 is still recorded.
+                // Sets KARTYA.SZABVANY NOT NULL. Firebird 3 refuses updates of the system table, so
+                // this is its own ALTER, which fails while a row still holds NULL in SZABVANY.
                 string sql = String.Format(
-                    "update RDB$RELATION_FIELDS set\r\n" +
-                    "RDB$NULL_FLAG = 1\r\n" +
-                    "where (RDB$FIELD_NAME = 'SZABVANY') and\r\n" +
-                    "(RDB$RELATION_NAME = 'KARTYA')"
+                    "ALTER TABLE KARTYA ALTER COLUMN SZABVANY SET NOT NULL"
                     );
 
                 _DBPort.ExecuteCommand(sql);

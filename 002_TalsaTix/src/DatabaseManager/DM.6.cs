@@ -732,10 +732,10 @@ END", @"""");
 
                 List<string> SQL_LIST = new List<string>();
 
-                // Repoints PARANCS.KOD to the INT32 domain by editing the system catalog directly.
-                // This statement rewrites no stored value itself. It relies on step 71 having
-                // already left every KOD as decimal digits, so 71 must run before 72.
-                string SQL = string.Format(@" update RDB$RELATION_FIELDS set RDB$FIELD_SOURCE = 'INT32' where (RDB$FIELD_NAME = 'KOD') and (RDB$RELATION_NAME = 'PARANCS')");
+                // Repoints PARANCS.KOD to the INT32 domain. Firebird 3 refuses updates of the system
+                // catalog, so this is its own ALTER; it cannot turn a character column into a number,
+                // so the schema script creates KOD as INT32 already.
+                string SQL = string.Format(@"ALTER TABLE PARANCS ALTER COLUMN KOD TYPE INT32");
 
                 _DBPort.ExecuteCommand(SQL, false, 10);
 
