@@ -169,6 +169,34 @@ namespace TalsaTix.Database
             catch { return defaultValue; }
         }
 
+        /// <summary>
+        /// The generic and extension form in which callers write the overloads above
+        /// (DataRowValue.GetRowValue&lt;T&gt;(row, ...) and row.GetRowValue(...)); it calls the overload for T.
+        /// </summary>
+        public static T GetRowValue<T>(this DataRow row, string column, T defaultValue)
+        {
+            object d = defaultValue;
+            object r;
+            if (typeof(T) == typeof(byte)) r = GetRowValue(row, column, (byte)d);
+            else if (typeof(T) == typeof(sbyte)) r = GetRowValue(row, column, (sbyte)d);
+            else if (typeof(T) == typeof(ushort)) r = GetRowValue(row, column, (ushort)d);
+            else if (typeof(T) == typeof(uint)) r = GetRowValue(row, column, (uint)d);
+            else if (typeof(T) == typeof(ulong)) r = GetRowValue(row, column, (ulong)d);
+            else if (typeof(T) == typeof(short)) r = GetRowValue(row, column, (short)d);
+            else if (typeof(T) == typeof(int)) r = GetRowValue(row, column, (int)d);
+            else if (typeof(T) == typeof(long)) r = GetRowValue(row, column, (long)d);
+            else if (typeof(T) == typeof(double)) r = GetRowValue(row, column, (double)d);
+            else if (typeof(T) == typeof(float)) r = GetRowValue(row, column, (float)d);
+            else if (typeof(T) == typeof(bool)) r = GetRowValue(row, column, (bool)d);
+            else if (typeof(T) == typeof(string)) r = GetRowValue(row, column, (string)d);
+            else if (typeof(T) == typeof(char)) r = GetRowValue(row, column, (char)d);
+            else if (typeof(T) == typeof(DateTime)) r = GetRowValue(row, column, (DateTime)d);
+            else if (typeof(T) == typeof(TimeSpan)) r = GetRowValue(row, column, (TimeSpan)d);
+            else if (typeof(T) == typeof(byte[])) r = GetRowValue(row, column, (byte[])d);
+            else throw new NotSupportedException(typeof(T).FullName);
+            return (T)r;
+        }
+
         public static bool GetBoolCharRowValue(DataRow row, string column)
         {
             if (!row.Table.Columns.Contains(column)) return false;

@@ -7,7 +7,6 @@ using TalsaTix.Log;
 using TalsaTix.Database;
 using TalsaTix.Devices;
 
-using Babilon;
 
 namespace TalsaTix.DatabaseManager
 {

@@ -4,12 +4,7 @@ using System.Linq;
 using System.Security.Cryptography;
 
 using FirebirdSql.Data.FirebirdClient;
-using TalsaTix.Szerver;
-using TalsaTix.Szerver.Comm;
 using TalsaTix.Database;
-using TalsaTix.Util;
-using TalsaTix.Util.Encryption;
-using TalsaTix.Util.Log;
 
 namespace TalsaTix.DatabaseManager
 {

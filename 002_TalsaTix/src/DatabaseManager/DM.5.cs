@@ -85,7 +85,7 @@ namespace TalsaTix.DatabaseManager
                 // its version behind. The rethrow then keeps the failure from being swallowed.
                 _rollback();
                 LogException(e, "TRANZAKCIO_ESEMENY_AI_TRIGGER_LETREHOZAS", "Hiba TRANZAKCIO_ESEMENY_AI trigger létrehozásakor");
-                throw new TalsaTix.Database.DBException(e);
+                throw new TalsaTix.DatabaseManager.DBException(e);
             }
         }
 
@@ -127,7 +127,7 @@ where ((t2.d = 0) and (t2.s = 0));");
             {
                 _rollback();
                 LogException(e, "VW_VENDEG_TARTOZKODASI_HELY_LETREHOZAS", "Hiba az VW_VENDEG_TARTOZKODASI_HELY nézet létrehozásakor");
-                throw new TalsaTix.Database.DBException(e);
+                throw new TalsaTix.DatabaseManager.DBException(e);
             }
         }
 
@@ -151,7 +151,7 @@ where ((t2.d = 0) and (t2.s = 0));");
             {
                 _rollback();
                 LogException(e, "CSATORNA_TABLA_KOMMUNIKACIOS_HATARIDO_OSZLOP_LETREHOZAS", "Hiba az CSATORNA_TABLA_KOMMUNIKACIOS_HATARIDO_OSZLOP_LETREHOZAS eljárásban");
-                throw new TalsaTix.Database.DBException(e);
+                throw new TalsaTix.DatabaseManager.DBException(e);
             }
         }
 
@@ -201,7 +201,7 @@ where ((t2.d = 0) and (t2.s = 0));");
             {
                 _rollback();
                 LogException(e, "CSATORNA_TABLA_KOMMUNIKACIOS_HATARIDO_ADAT_FRISSITES", "Hiba az CSATORNA_TABLA_KOMMUNIKACIOS_HATARIDO_ADAT_FRISSITES eljárásban");
-                throw new TalsaTix.Database.DBException(e);
+                throw new TalsaTix.DatabaseManager.DBException(e);
             }
         }
 
@@ -272,7 +272,7 @@ END");
             {
                 _rollback();
                 LogException(e, "SP_I_CSATORNA_2_LETREHOZAS", "Hiba az SP_I_CSATORNA_2 tárolt eljárás létrehozásakor");
-                throw new TalsaTix.Database.DBException(e);
+                throw new TalsaTix.DatabaseManager.DBException(e);
             }
         }
 
@@ -346,7 +346,7 @@ END");
             {
                 _rollback();
                 LogException(e, "SP_U_CSATORNA_2_LETREHOZAS", "Hiba az SP_U_CSATORNA_2 tárolt eljárás létrehozásakor");
-                throw new TalsaTix.Database.DBException(e);
+                throw new TalsaTix.DatabaseManager.DBException(e);
             }
         }
 
@@ -403,7 +403,7 @@ END");
             {
                 _rollback();
                 LogException(e, "NR_ATFOLYAS_MERO_TABLA_LETREHOZAS", "Hiba az NR_ATFOLYAS_MERO_TABLA_LETREHOZAS tábla létrehozásakor");
-                throw new TalsaTix.Database.DBException(e);
+                throw new TalsaTix.DatabaseManager.DBException(e);
             }
         }
 
@@ -458,7 +458,7 @@ END");
             {
                 _rollback();
                 LogException(e, "ATFOLYAS_MERO_TANKOLAS_TABLA_LETREHOZAS", "Hiba az ATFOLYAS_MERO_TANKOLAS tábla létrehozásakor");
-                throw new TalsaTix.Database.DBException(e);
+                throw new TalsaTix.DatabaseManager.DBException(e);
             }
         }
 
@@ -506,7 +506,7 @@ END");
             {
                 _rollback();
                 LogException(e, "SP_U_ESZKOZ_2_LETREHOZAS", "Hiba az SP_U_ESZKOZ_2 tárolt eljárás létrehozásakor");
-                throw new TalsaTix.Database.DBException(e);
+                throw new TalsaTix.DatabaseManager.DBException(e);
             }
         }
 
@@ -630,7 +630,7 @@ END");
             {
                 _rollback();
                 LogException(e, "ESZKOZ_BU_TRIGGER_FRISSITES", "Hiba ESZKOZ_BU trigger frissítés");
-                throw new TalsaTix.Database.DBException(e);
+                throw new TalsaTix.DatabaseManager.DBException(e);
             }
         }
 

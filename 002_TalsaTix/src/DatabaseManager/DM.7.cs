@@ -5,7 +5,7 @@ using TalsaTix.Log;
 
 namespace TalsaTix.DatabaseManager
 {
-    public partial class DM : TalsaTix.DatabaseManager.IDataProvider, TalsaTix.Log.ILog2
+    public partial class DM : TalsaTix.DatabaseManager.IDataProvider, TalsaTix.DatabaseManager.ILog2
     {
         #region PARANCS t n
         /// <summary>

@@ -4,16 +4,9 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using TalsaTix.Database;
-using TalsaTix.Database.Connection;
-using TalsaTix.Database.Database1;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Log;
 using TalsaTix.Classes;
-using TalsaTix.RIA.Data.Database;
-using TalsaTix.RIA.Data.DataManager;
-using TalsaTix.RIA.Data.EntitiesXml;
-using TalsaTix.RIA.Data.Xml;
-using DmEntityRIA;
 using FirebirdSql.Data.FirebirdClient;
 
 

@@ -2,14 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using TalsaTix.Cryptography;
 using TalsaTix.Database;
-using TalsaTix.Database.Queries;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices.RFIDReader;
-using TalsaTix.Extensions;
-using TalsaTix.ExternalDevice;
-using TalsaTix.Localization;
 using TalsaTix.Log;
 
 namespace TalsaTix.DatabaseManager

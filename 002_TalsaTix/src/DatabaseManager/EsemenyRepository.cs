@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Classes;
-using TalsaTix.Utility;
 
 namespace TalsaTix.DatabaseManager
 {

@@ -70,7 +70,7 @@ namespace TalsaTix.DatabaseManager
                     EsemenyRepository eer = new EsemenyRepository(this._ri);
                     // The event detail is cut to 1000 characters; the group ID is cast to uint and
                     // the device ID slot is 0, since a group has no single device.
-                    eer.EsemenyRegisztracio(new DBEsemeny(EsemenyTipus.EszkozCsoportFelvetel, "", (uint)entity.Id, ARepository.CutString(entity.ToStringAll(), 1000), "", 0));
+                    eer.EsemenyRegisztracio(new DBEsemeny(EsemenyTipus.EszkozCsoportFelvetel, "", (uint)entity.Id, CutString(entity.ToStringAll(), 1000), "", 0));
                     
                 }
                 else if (error == 1)
@@ -184,7 +184,7 @@ namespace TalsaTix.DatabaseManager
 
                 // esemény hozzáadása
                 EsemenyRepository eer = new EsemenyRepository(this._ri);
-                eer.EsemenyRegisztracio(new DBEsemeny(EsemenyTipus.EszkozCsoportTorles, "", (uint)entity.Id, ARepository.CutString(entity.ToStringAll(), 1000), "", 0));
+                eer.EsemenyRegisztracio(new DBEsemeny(EsemenyTipus.EszkozCsoportTorles, "", (uint)entity.Id, CutString(entity.ToStringAll(), 1000), "", 0));
 
                 if (!istransaction)
                     this._dataProvider.Commit();

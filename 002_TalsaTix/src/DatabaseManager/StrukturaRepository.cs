@@ -45,7 +45,7 @@ namespace TalsaTix.DatabaseManager
                 // esemény hozzáadása
                 EsemenyRepository eer = new EsemenyRepository(this._ri);
                 eer.EsemenyRegisztracio(new DBEsemeny(EsemenyTipus.StrukturaFelvetel, "", entity.Id,
-                    ARepository.CutString(entity.ToStringAll(), 1000), "", entity.Eszkoz.Id));
+                    CutString(entity.ToStringAll(), 1000), "", entity.Eszkoz.Id));
 
                 if (!istransaction)
                     this._dataProvider.Commit();

@@ -7,6 +7,7 @@ using System.Text;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices.TalsaTixWeatherStationCommon;
 using TalsaTix.Interfaces;
+using DBNaploRekord = TalsaTix.Devices.TalsaTixWeatherStationCommon.DBNaploRekord;
 
 
 namespace TalsaTix.DatabaseManager

@@ -52,7 +52,7 @@ namespace TalsaTix.DatabaseManager
                    
                     // esemény hozzáadása
                     EsemenyRepository eer = new EsemenyRepository(this._ri);
-                    eer.EsemenyRegisztracio(new DBEsemeny(EsemenyTipus.TeruletFelvetel, "", (uint)entity.Id, ARepository.CutString(entity.ToStringAll(), 1000), "", 0));
+                    eer.EsemenyRegisztracio(new DBEsemeny(EsemenyTipus.TeruletFelvetel, "", (uint)entity.Id, CutString(entity.ToStringAll(), 1000), "", 0));
                 }
                 else if (error == 1)
                     retval.Message = "Terület létrehozása sikertelen! Ilyen névvel már szerepel terület az adatbázisban!";
@@ -104,7 +104,7 @@ namespace TalsaTix.DatabaseManager
                     retval.Message = "Terület frissítése sikeres!";
                     // esemény hozzáadása
                     EsemenyRepository eer = new EsemenyRepository(this._ri);
-                    eer.EsemenyRegisztracio(new DBEsemeny(EsemenyTipus.TeruletFrissites, "", (uint)entity.Id, ARepository.CutString(originalEntity.ToStringAll(), 1000), ARepository.CutString(entity.ToStringAll(), 1000), 0));
+                    eer.EsemenyRegisztracio(new DBEsemeny(EsemenyTipus.TeruletFrissites, "", (uint)entity.Id, CutString(originalEntity.ToStringAll(), 1000), CutString(entity.ToStringAll(), 1000), 0));
                 }
                 else if (error == 1)
                     retval.Message = "Terület frissítése sikertelen! Ilyen névvel már szerepel terület az adatbázisban!";
@@ -144,7 +144,7 @@ namespace TalsaTix.DatabaseManager
 
                 // esemény hozzáadása
                 EsemenyRepository eer = new EsemenyRepository(this._ri);
-                eer.EsemenyRegisztracio(new DBEsemeny(EsemenyTipus.TeruletTorles, "", (uint)entity.Id, ARepository.CutString(entity.ToStringAll(), 1000), "", 0));
+                eer.EsemenyRegisztracio(new DBEsemeny(EsemenyTipus.TeruletTorles, "", (uint)entity.Id, CutString(entity.ToStringAll(), 1000), "", 0));
             
                 if (!istransaction)
                     this._dataProvider.Commit();

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TalsaTix.DatabaseManager.Entities;
 using System.Data;
-using TalsaTix.PortableCommunicationProtocol;
 
 namespace TalsaTix.DatabaseManager
 {

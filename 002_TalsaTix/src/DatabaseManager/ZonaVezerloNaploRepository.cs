@@ -9,6 +9,7 @@ using TalsaTix.Classes;
 using TalsaTix.Devices.ZonaVezerlo;
 using TalsaTix.Devices;
 using TalsaTix.Devices.WeatherStation;
+using LogFileWithFileId = TalsaTix.Devices.ZonaVezerlo.LogFileWithFileId;
 
 namespace TalsaTix.DatabaseManager
 {

@@ -5,6 +5,7 @@ using TalsaTix.Interfaces;
 using System.Windows.Controls;
 using System.Data;
 using TalsaTix.Database;
+using TalsaTix.Classes;
 
 namespace TalsaTix.DatabaseManager.Entities
 {
