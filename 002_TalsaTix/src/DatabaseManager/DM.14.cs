@@ -121,13 +121,13 @@ namespace TalsaTix.DatabaseManager
                                             "INNER JOIN kartya_csoport t3 ON (t3.id = t1.kartya_csoport_id);");
 
                 // UTASÍTÁS VÉGREHAJTÁSA
-                _DBPort.ExecuteCommand(_parancs, false, SZINKRON_TIPUS.ADATBAZIS_MODOSITAS);
+                _DBPort.ExecuteCommand(_parancs, false, 10);
 
                 // GRANT is issued again after the ALTER VIEW, in the same transaction.
                 String _parancs_2 = String.Format("GRANT ALL ON VW_KARTYA_2 TO BABILON WITH GRANT OPTION"); 
                 
                 // UTASÍTÁS VÉGREHAJTÁSA
-                _DBPort.ExecuteCommand(_parancs_2, false, SZINKRON_TIPUS.ADATBAZIS_MODOSITAS);
+                _DBPort.ExecuteCommand(_parancs_2, false, 10);
 
                 // ADATBÁZIS VERZIÓ REGISZTRÁCIÓ
                 this.AdatbazisVerzioRegisztacio(195);
@@ -186,7 +186,7 @@ namespace TalsaTix.DatabaseManager
                                                 "END");
 
                 // UTASÍTÁS VÉGREHAJTÁSA
-                _DBPort.ExecuteCommand(_parancs, false, SZINKRON_TIPUS.ADATBAZIS_MODOSITAS);
+                _DBPort.ExecuteCommand(_parancs, false, 10);
 
                 // ADATBÁZIS VERZIÓ REGISZTRÁCIÓ
                 this.AdatbazisVerzioRegisztacio(196);
@@ -241,7 +241,7 @@ namespace TalsaTix.DatabaseManager
                                                 "END");
 
                 // UTASÍTÁS VÉGREHAJTÁSA
-                _DBPort.ExecuteCommand(_parancs, false, SZINKRON_TIPUS.ADATBAZIS_MODOSITAS);
+                _DBPort.ExecuteCommand(_parancs, false, 10);
 
                 // ADATBÁZIS VERZIÓ REGISZTRÁCIÓ
                 this.AdatbazisVerzioRegisztacio(197);
@@ -285,7 +285,7 @@ namespace TalsaTix.DatabaseManager
                 String _parancs = String.Format("ALTER TABLE KARTYA ADD CONSTRAINT U_KARTYA UNIQUE (SZABVANY, SZAM);");
 
                 // UTASÍTÁS VÉGREHAJTÁSA
-                _DBPort.ExecuteCommand(_parancs, false, SZINKRON_TIPUS.ADATBAZIS_MODOSITAS);
+                _DBPort.ExecuteCommand(_parancs, false, 10);
 
                 // ADATBÁZIS VERZIÓ REGISZTRÁCIÓ
                 this.AdatbazisVerzioRegisztacio(198);
@@ -350,7 +350,7 @@ namespace TalsaTix.DatabaseManager
                                                 "END");
 
                 // UTASÍTÁS VÉGREHAJTÁSA
-                _DBPort.ExecuteCommand(_parancs, false, SZINKRON_TIPUS.ADATBAZIS_MODOSITAS);
+                _DBPort.ExecuteCommand(_parancs, false, 10);
 
                 // ADATBÁZIS VERZIÓ REGISZTRÁCIÓ
                 this.AdatbazisVerzioRegisztacio(199);
