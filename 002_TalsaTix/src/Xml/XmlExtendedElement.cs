@@ -321,6 +321,14 @@ namespace TalsaTix.Xml
             }
         }
 
+        /// <summary>
+        /// Instance form of XmlExtendedDocument.CheckAttribute.
+        /// </summary>
+        public string CheckAttribute(string attribute_name, string default_value)
+        {
+            return XmlExtendedDocument.CheckAttribute(this, attribute_name, default_value);
+        }
+
         public void CopyTo(XmlNode TargetNode)
         {
             CopyTo(TargetNode, true);
