@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using TalsaTix.DatabaseManager;
+using TalsaTix.DatabaseManager.Entities;
+using Xunit;
+
+namespace Babilon.Tests.Database
+{
+    public class DatabaseTests
+    {
+        [Fact]
+        public void UpdateDatabase_registers_every_step_and_a_second_run_changes_nothing()
+        {
+            using (var db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                List<int> verziok = db.DM.AdatbazisVerzioLekerdezes();
+                foreach (int v in Enum.GetValues(typeof(UpdateVerzio)))
+                    Assert.Contains(v, verziok);
+
+                db.DM.UpdateDatabase();
+                Assert.Equal(verziok.OrderBy(v => v), db.DM.AdatbazisVerzioLekerdezes().OrderBy(v => v));
+            }
+        }
+
+        [Fact]
+        public void VendegCsoport_insert_list_update_and_soft_delete()
+        {
+            using (var db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                DM.Felhasznalo.ListCsatolo.Add(0, new DBCsatolo { Id = 0 });
+                var repo = new VendegCsoportRepository(new RepositoryInfo(db.DM));
+                var nincs = new List<DBVendegCsoportTulajdonsag>();
+                var torolt = new List<DBTulajdonsag>();
+
+                var csoport = new DBVendegCsoport { Nev = "Úszók", Megjegyzes = "első" };
+                repo.VendegCsoportRegisztracio(csoport, nincs, torolt, null, false);
+                Assert.True(csoport.Id > 0);
+                Assert.Equal("Úszók", repo.VendegCsoportOsszesLekerdezes()[csoport.Id].Nev);
+
+                var uj = new DBVendegCsoport { Id = csoport.Id, Nev = "Úszók 2", Megjegyzes = "második" };
+                repo.VendegCsoportFrissites(csoport, uj, nincs, torolt, null, false);
+                Assert.Equal("Úszók 2", repo.VendegCsoportOsszesLekerdezes()[csoport.Id].Nev);
+
+                Assert.Equal(0, repo.VendegCsoportTorles(uj).Error);
+                Assert.False(repo.VendegCsoportOsszesLekerdezes().ContainsKey(csoport.Id));
+                Assert.Equal("1", db.DM.DBPort.ReadOneData("select t1.d from vendeg_csoport t1 where t1.id = " + csoport.Id));
+            }
+        }
+
+        [Fact]
+        public void EszkozRepository_creates_the_log_file_table_and_a_log_file_is_stored_and_read_back()
+        {
+            using (var db = new TestDatabase())
+            {
+                const int eszkozId = 7;
+                var ri = new RepositoryInfo(db.DM);
+                new EszkozRepository(ri).ESZKOZ_NAPLO_FILE_TABLA_LETREHOZAS(eszkozId);
+
+                var naplo = new NaploRepository(ri);
+                var file = new DBNaploFile3(eszkozId, 12, 3456, 20, 16, 5, 0x11, 0x22, new DateTime(2024, 5, 6, 7, 8, 9), 1, 3476, new byte[] { 1, 2, 3 });
+                naplo.NaploFileRegisztracio(file);
+
+                DBNaploFile3 vissza = naplo.UtolsoEszkozNaploFileLekerdezes(eszkozId);
+                Assert.Equal(file.Id, vissza.Id);
+                Assert.Equal(12, vissza.Sorszam);
+                Assert.Equal(3456u, vissza.OlvasasiIndex);
+                Assert.Equal(new DateTime(2024, 5, 6, 7, 8, 9), vissza.FileDatumIdo);
+                Assert.Equal(1, vissza.Serult);
+                Assert.Equal(3476u, vissza.IrasiIndex);
+            }
+        }
+
+        [Fact]
+        public void A_rolled_back_DBPort_transaction_leaves_nothing_behind()
+        {
+            using (var db = new TestDatabase())
+            {
+                var port = db.DM.DBPort;
+                port.BeginTransaction(true);
+                port.ExecuteCommand("insert into zona (nev, kapacitas) values (@nev, @kapacitas)",
+                    new List<IDbDataParameter> { port.CreateDataParameter("@nev", "Raktár"), port.CreateDataParameter("@kapacitas", 5) });
+                Assert.Equal("1", port.ReadOneData("select count(*) from zona"));
+                port.Rollback();
+
+                Assert.False(port.IsTransactionOpen);
+                Assert.Equal("0", port.ReadOneData("select count(*) from zona"));
+            }
+        }
+    }
+}
