@@ -127,7 +127,7 @@ namespace TalsaTix.DatabaseManager
                 + " from esemeny t1 "
                 + " inner join felhasznalo t2 on (t1.felhasznalo_id = t2.id) "
                 + " where {0} and {1} and {2} order by t1.id ",
-                    string.Format(" (t1.tipus = {0} or t1.tipus = {1}) ",(uint)EsemenyTipusok.FELHASZNALO_BEJELENTKEZES, (uint)EsemenyTipusok.FELHASZNALO_KIJELENTKEZES),
+                    string.Format(" (t1.tipus = {0} or t1.tipus = {1}) ",(uint)EsemenyTipus.Bejelentkezes, (uint)EsemenyTipus.Kijelentkezes),
                     _createDTWhereClause(fdt, "datum_ido", "t1"), _createEntityListWhereClause(listFelhasznalo, "felhasznalo_id", "t1"));
 
                 DataTable dt = _dataProvider.ReadDataTable(query);

@@ -518,7 +518,7 @@ namespace TalsaTix.DatabaseManager
                 _log.Info("Eszköz Regisztracio;  eszkoz: {0}", entity.Nev);
                 // Unknown types fall to the default branch. It returns Error = 1 without throwing,
                 // so nothing is written and the commit is empty.
-                switch (entity.EszkozTipus.Id)
+                switch ((EszkozTipus)entity.EszkozTipus.Id)
                 {
                     case EszkozTipus.EQBALL_KULLANCS_20:
                         eResp = EszkozKullancsRegisztracio(entity);
@@ -607,7 +607,7 @@ namespace TalsaTix.DatabaseManager
                 if (!tranOpen) _dataProvider.BeginTransaction(true);
 
                 _log.Info("Eszköz beléptető Regisztracio;  eszkoz: {0}", entity.Nev);
-                switch (entity.EszkozTipus.Id)
+                switch ((EszkozTipus)entity.EszkozTipus.Id)
                 {
 
                     case EszkozTipus.RFID_READER:

@@ -25,5 +25,11 @@ namespace TalsaTix.DatabaseManager.Entities
         /// A csatorna egy fix IP-s kommunikáció.
         /// </summary>
         FIX_TCP_IP = 3,
+
+        // database manager and server: the names DBCsatorna and FormSzerver use for the two IP channel kinds above
+        TCP = 2,
+        UDP = 3,
+        IPv4 = 2,
+        IPv6 = 3,
     }
 }

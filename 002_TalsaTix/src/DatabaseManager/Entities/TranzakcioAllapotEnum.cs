@@ -13,5 +13,7 @@ namespace TalsaTix.DatabaseManager.Entities
         Kilepve = 2,
         Lezarva = 3,
         Virtualis = 4,
+        // database manager: the state DBTranzakcio gives the rows it makes from an event in the middle of a visit
+        Event = 5,
     }
 }
