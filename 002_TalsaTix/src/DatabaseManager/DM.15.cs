@@ -1,5 +1,6 @@
 using TalsaTix.Database;
 using TalsaTix.Log;
+using TalsaTix.DatabaseManager.Entities;
 using System;
 using System.Collections.Generic;
 using System.Data;

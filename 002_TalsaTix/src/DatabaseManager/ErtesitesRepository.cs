@@ -49,8 +49,8 @@ namespace TalsaTix.DatabaseManager
 
                 // These are parameter names looked up in the PC parameter dictionary, not values;
                 // a missing key throws KeyNotFoundException before the procedure runs.
-                listIDPs.Add(_dataProvider.CreateDataParameter("@par_kuldott_sms_darab_nev", ParametersPC.DictParametersPC[ParameterNamePC.PAR_KULDOTT_SMS_DARAB]));
-                listIDPs.Add(_dataProvider.CreateDataParameter("@par_kuldott_sms_hatar_nev", ParametersPC.DictParametersPC[ParameterNamePC.PAR_KULDOTT_SMS_HATAR]));
+                listIDPs.Add(_dataProvider.CreateDataParameter("@par_kuldott_sms_darab_nev", ParametersPC.DictParametersPC[ParameterNamePC.KULDOTT_SMS_DARAB]));
+                listIDPs.Add(_dataProvider.CreateDataParameter("@par_kuldott_sms_hatar_nev", ParametersPC.DictParametersPC[ParameterNamePC.KULDOTT_SMS_HATAR]));
                 _dataProvider.ExecuteStoredProcedure("sp_i_ertesites", listIDPs);
 
             }

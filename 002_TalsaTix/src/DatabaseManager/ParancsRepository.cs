@@ -119,7 +119,7 @@ namespace TalsaTix.DatabaseManager
 
                 parameters.Add(_dataProvider.CreateDataParameter("@par_eszkoz_id", id));
                 // Lists commands not yet executed and not soft deleted (d = 0) for the device.
-                parameters.Add(_dataProvider.CreateDataParameter("@par_allapot", (Int16)DBParancsAllapot.Vegrehajtva));
+                parameters.Add(_dataProvider.CreateDataParameter("@par_allapot", (Int16)DBParancsAllapot.Elvegezve));
 
                 string query = String.Format(
                 "select t1.id, t1.eszkoz_id, t1.kod, t1.parameterek,\r\nt1.allapot, t1.cim from parancs t1\r\nwhere (t1.eszkoz_id = @par_eszkoz_id and t1.allapot <> @par_allapot and t1.d = 0)");
@@ -187,7 +187,7 @@ namespace TalsaTix.DatabaseManager
 
                 // Executed commands and soft deleted rows (d = 1) are left out of the pending
                 // list.
-                string query = String.Format("select t1.id, t1.eszkoz_id, t1.kod, t1.parameterek, t1.valasz, t1.datum_ido, t1.allapot, t1.allapot_datum_ido, t1.d  from parancs t1 where (t1.allapot <> {0}) and (t1.d = 0)", (Int16)DBParancsAllapot.Vegrehajtva);
+                string query = String.Format("select t1.id, t1.eszkoz_id, t1.kod, t1.parameterek, t1.valasz, t1.datum_ido, t1.allapot, t1.allapot_datum_ido, t1.d  from parancs t1 where (t1.allapot <> {0}) and (t1.d = 0)", (Int16)DBParancsAllapot.Elvegezve);
 
                 DataTable dataTable = _dataProvider.ReadDataTable(query);
 
@@ -245,7 +245,7 @@ namespace TalsaTix.DatabaseManager
 
                 // One row per pending command, so a device id can repeat; duplicates are dropped
                 // below and first-seen order is kept.
-                string query = String.Format("select t1.eszkoz_id from parancs t1 where (t1.allapot <> {0}) and (t1.d = 0)", (Int16)DBParancsAllapot.Vegrehajtva);
+                string query = String.Format("select t1.eszkoz_id from parancs t1 where (t1.allapot <> {0}) and (t1.d = 0)", (Int16)DBParancsAllapot.Elvegezve);
 
                 DataTable dataTable = _dataProvider.ReadDataTable(query);
 

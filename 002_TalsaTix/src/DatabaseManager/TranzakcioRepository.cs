@@ -153,12 +153,12 @@ namespace TalsaTix.DatabaseManager
 
                         // BelepesiZona comes from the left-joined zona, so it may be empty when
                         // the zone is missing.
-                        if (item.Tipus == (int)RequestType.VRTTipusBelepes)
+                        if (item.Tipus == (int)TranzakcioEsemenyTipusEnum.Belepes)
                         {
                             tempEntity.BelepesDatumIdo = item.DatumIdo;
                             tempEntity.BelepesiZona = item.Zona;
                         }
-                        else if (item.Tipus == (int)RequestType.VRTTipusKilepes)
+                        else if (item.Tipus == (int)TranzakcioEsemenyTipusEnum.Kilepes)
                         {
                             // A lone exit closes at once. KezdoDatumIdo and VegDatumIdo are equal,
                             // so its duration is zero.
@@ -174,7 +174,7 @@ namespace TalsaTix.DatabaseManager
                     {
                         // A second entry while a visit is open closes the open visit without an
                         // exit time and starts a new one.
-                        if (item.Tipus == (int)RequestType.VRTTipusBelepes)
+                        if (item.Tipus == (int)TranzakcioEsemenyTipusEnum.Belepes)
                         {
                             tempEntity.RefreshIdotartam();
                             resultList.Add(tempEntity);
@@ -190,7 +190,7 @@ namespace TalsaTix.DatabaseManager
                                 BelepesiZona = item.Zona
                             };
                         }
-                        else if (item.Tipus == (int)RequestType.VRTTipusKilepes)
+                        else if (item.Tipus == (int)TranzakcioEsemenyTipusEnum.Kilepes)
                         {
                             tempEntity.KilepesDatumIdo = item.DatumIdo;
                             tempEntity.VegDatumIdo = item.DatumIdo;
@@ -342,11 +342,11 @@ namespace TalsaTix.DatabaseManager
                             VegDatumIdo = item.DatumIdo
                         };
 
-                        if (item.Tipus == (int)RequestType.VRTTipusBelepes)
+                        if (item.Tipus == (int)TranzakcioEsemenyTipusEnum.Belepes)
                         {
                             tempEntity.BelepesDatumIdo = item.DatumIdo;
                         }
-                        else if (item.Tipus == (int)RequestType.VRTTipusKilepes)
+                        else if (item.Tipus == (int)TranzakcioEsemenyTipusEnum.Kilepes)
                         {
                             tempEntity.KilepesDatumIdo = item.DatumIdo;
                             tempEntity.VegDatumIdo = item.DatumIdo;
@@ -365,7 +365,7 @@ namespace TalsaTix.DatabaseManager
                     }
                     else
                     {
-                        if (item.Tipus == (int)RequestType.VRTTipusBelepes)
+                        if (item.Tipus == (int)TranzakcioEsemenyTipusEnum.Belepes)
                         {
                             tempEntity.RefreshIdotartam();
                             resultList.Add(tempEntity);
@@ -380,7 +380,7 @@ namespace TalsaTix.DatabaseManager
                                 BelepesDatumIdo = item.DatumIdo
                             };
                         }
-                        else if (item.Tipus == (int)RequestType.VRTTipusKilepes)
+                        else if (item.Tipus == (int)TranzakcioEsemenyTipusEnum.Kilepes)
                         {
                             tempEntity.KilepesDatumIdo = item.DatumIdo;
                             tempEntity.VegDatumIdo = item.DatumIdo;

@@ -12,6 +12,16 @@ namespace TalsaTix.DatabaseManager.Entities {
     /// float, and NaN stands for "no data".
     /// </summary>
     public abstract class ADBMeteorologiaSzarmaztatottAdat : EntityBase {
+        /// <summary>
+        /// ALLAPOT of a derived-data row once it is made: 2 made from measurements, 3 made for a period
+        /// with none (the values the weather station devices write; 0 is a new, empty row).
+        /// </summary>
+        public enum ALLAPOT
+        {
+            GENERALVA = 2,
+            KESZ = 3,
+        }
+
         #region Konstruktorok
 
         /// <summary>

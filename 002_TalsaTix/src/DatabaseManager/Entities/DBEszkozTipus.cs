@@ -21,6 +21,18 @@ namespace TalsaTix.DatabaseManager.Entities
     public class DBEszkozTipus : EntityBase
     {
         /// <summary>
+        /// The four CR1000 weather station types whose measurement tables step V217 extends. This code base
+        /// defines no such device type (none is in ESZKOZ_TIPUS), so the codes match no device.
+        /// </summary>
+        public enum EszkozTipusEnum
+        {
+            METEOROLOGIAI_AZ_M_CR1000_EURO = -1,
+            METEOROLOGIAI_AZ_M_CR1000_SRBIJA = -2,
+            METEOROLOGIAI_AZ_M_CR1000_ROMANIA = -3,
+            METEOROLOGIAI_AZ_M_CR1000_AUSTRIA = -4,
+        }
+
+        /// <summary>
         /// The public static instances are shared and writable. Changing a property on one changes
         /// it for every caller holding it, so use Copy when an independent instance is needed.
         /// </summary>

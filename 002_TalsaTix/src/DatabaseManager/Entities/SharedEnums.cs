@@ -338,6 +338,9 @@ namespace TalsaTix.DatabaseManager.Entities
         Mifare = 2,
         Tiris = 3,
         PIN = 254,
+        // database manager: the standard step V164 gives the card numbers it fills into old reader log rows;
+        // no reader of this code base writes it
+        OldPSTA = 0,
     }
 
     /// <summary>
