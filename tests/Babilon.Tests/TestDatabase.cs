@@ -24,6 +24,8 @@ namespace Babilon.Tests
 
         public TestDatabase()
         {
+            // The programs run in hu-HU; the code writes dates into SQL text in the current culture.
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("hu-HU");
             Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "babilon-test-" + Guid.NewGuid().ToString("N") + ".fdb");
             RunSetup(Path);
             DM = Connect();
