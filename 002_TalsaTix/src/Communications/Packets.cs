@@ -430,62 +430,62 @@ namespace TalsaTix.Communications
 
         #region ReadFromReader
 
-        public static void ReadFromReader(BinaryReader reader, ref byte item)
+        public static void ReadFromReader(this BinaryReader reader, ref byte item)
         {
             item = reader.ReadByte();
         }
 
-        public static void ReadFromReader(BinaryReader reader, ref sbyte item)
+        public static void ReadFromReader(this BinaryReader reader, ref sbyte item)
         {
             item = reader.ReadSByte();
         }
 
-        public static void ReadFromReader(BinaryReader reader, ref UInt16 item)
+        public static void ReadFromReader(this BinaryReader reader, ref UInt16 item)
         {
             item = reader.ReadUInt16();
         }
 
-        public static void ReadFromReader(BinaryReader reader, ref UInt32 item)
+        public static void ReadFromReader(this BinaryReader reader, ref UInt32 item)
         {
             item = reader.ReadUInt32();
         }
 
-        public static void ReadFromReader(BinaryReader reader, ref UInt64 item)
+        public static void ReadFromReader(this BinaryReader reader, ref UInt64 item)
         {
             item = reader.ReadUInt64();
         }
 
-        public static void ReadFromReader(BinaryReader reader, ref Int16 item)
+        public static void ReadFromReader(this BinaryReader reader, ref Int16 item)
         {
             item = reader.ReadInt16();
         }
 
-        public static void ReadFromReader(BinaryReader reader, ref Int32 item)
+        public static void ReadFromReader(this BinaryReader reader, ref Int32 item)
         {
             item = reader.ReadInt32();
         }
 
-        public static void ReadFromReader(BinaryReader reader, ref Int64 item)
+        public static void ReadFromReader(this BinaryReader reader, ref Int64 item)
         {
             item = reader.ReadInt64();
         }
 
-        public static void ReadFromReader(BinaryReader reader, ref bool item)
+        public static void ReadFromReader(this BinaryReader reader, ref bool item)
         {
             item = reader.ReadBoolean();
         }
 
-        public static void ReadFromReader(BinaryReader reader, ref char item)
+        public static void ReadFromReader(this BinaryReader reader, ref char item)
         {
             item = reader.ReadChar();
         }
 
-        public static void ReadFromReader(BinaryReader reader, ref float item)
+        public static void ReadFromReader(this BinaryReader reader, ref float item)
         {
             item = reader.ReadSingle();
         }
 
-        public static void ReadFromReader(BinaryReader reader, ref double item)
+        public static void ReadFromReader(this BinaryReader reader, ref double item)
         {
             item = reader.ReadDouble();
         }
@@ -494,12 +494,12 @@ namespace TalsaTix.Communications
         /// Consumes exactly GetSize() bytes. If the stream ends early, ReadBytes returns a shorter
         /// array, which FromBytes then receives.
         /// </summary>
-        public static void ReadFromReader(BinaryReader reader, IPacket item)
+        public static void ReadFromReader(this BinaryReader reader, IPacket item)
         {
             item.FromBytes(reader.ReadBytes(item.GetSize()));
         }
 
-        public static void ReadFromReader(BinaryReader reader, IPacket item, int count)
+        public static void ReadFromReader(this BinaryReader reader, IPacket item, int count)
         {
             item.FromBytes(reader.ReadBytes(count));
         }
@@ -509,7 +509,7 @@ namespace TalsaTix.Communications
         /// The existing array's length sets how many characters are read, so the caller must
         /// presize it. ReadChars counts characters, not bytes, in the reader's encoding.
         /// </summary>
-        public static void ReadFromReader(BinaryReader reader, ref char[] item)
+        public static void ReadFromReader(this BinaryReader reader, ref char[] item)
         {
             item = reader.ReadChars(item.Length);
         }
@@ -518,12 +518,12 @@ namespace TalsaTix.Communications
         /// The existing array's length sets the byte count, and the reference is replaced with the
         /// bytes read.
         /// </summary>
-        public static void ReadFromReader(BinaryReader reader, ref byte[] item)
+        public static void ReadFromReader(this BinaryReader reader, ref byte[] item)
         {
             item = reader.ReadBytes(item.Length);
         }
 
-        public static void ReadFromReader(BinaryReader reader, ref UInt16[] item)
+        public static void ReadFromReader(this BinaryReader reader, ref UInt16[] item)
         {
             for (int i = 0; i < item.Length; i++)
             {
@@ -531,7 +531,7 @@ namespace TalsaTix.Communications
             }
         }
 
-        public static void ReadFromReader(BinaryReader reader, ref UInt32[] item)
+        public static void ReadFromReader(this BinaryReader reader, ref UInt32[] item)
         {
             for (int i = 0; i < item.Length; i++)
             {
@@ -539,7 +539,7 @@ namespace TalsaTix.Communications
             }
         }
 
-        public static void ReadFromReader(BinaryReader reader, ref UInt64[] item)
+        public static void ReadFromReader(this BinaryReader reader, ref UInt64[] item)
         {
             for (int i = 0; i < item.Length; i++)
             {
@@ -547,7 +547,7 @@ namespace TalsaTix.Communications
             }
         }
 
-        public static void ReadFromReader(BinaryReader reader, ref Int16[] item)
+        public static void ReadFromReader(this BinaryReader reader, ref Int16[] item)
         {
             for (int i = 0; i < item.Length; i++)
             {
@@ -555,7 +555,7 @@ namespace TalsaTix.Communications
             }
         }
 
-        public static void ReadFromReader(BinaryReader reader, ref Int32[] item)
+        public static void ReadFromReader(this BinaryReader reader, ref Int32[] item)
         {
             for (int i = 0; i < item.Length; i++)
             {
@@ -563,7 +563,7 @@ namespace TalsaTix.Communications
             }
         }
 
-        public static void ReadFromReader(BinaryReader reader, ref Int64[] item)
+        public static void ReadFromReader(this BinaryReader reader, ref Int64[] item)
         {
             for (int i = 0; i < item.Length; i++)
             {
@@ -575,7 +575,7 @@ namespace TalsaTix.Communications
         /// Every element must already be instantiated, because each one reads its own GetSize()
         /// bytes in order.
         /// </summary>
-        public static void ReadFromReader(BinaryReader reader, IPacket[] item)
+        public static void ReadFromReader(this BinaryReader reader, IPacket[] item)
         {
             for (int i = 0; i < item.Length; i++)
             {
@@ -583,14 +583,14 @@ namespace TalsaTix.Communications
             }
         }
 
-        public static void ReadFromReader(BinaryReader reader, ref string item,int length)
+        public static void ReadFromReader(this BinaryReader reader, ref string item,int length)
         {
             item = GetStringFromBytes(reader.ReadBytes(length));
         }
 
         #endregion ReadFromReader
 
-        public static byte[] ReadFromReaderReturnValue(BinaryReader reader, IPacket item)
+        public static byte[] ReadFromReaderReturnValue(this BinaryReader reader, IPacket item)
         {
             byte[] bData = reader.ReadBytes(item.GetSize());
             item.FromBytes(bData);
@@ -601,19 +601,19 @@ namespace TalsaTix.Communications
         /// The CheckLength variants read only when enough bytes remain and otherwise leave item
         /// unchanged. This requires a seekable base stream that reports Length.
         /// </summary>
-        public static void ReadFromReaderCheckLength(BinaryReader reader, ref byte item)
+        public static void ReadFromReaderCheckLength(this BinaryReader reader, ref byte item)
         {
             if (reader.BaseStream.Position < reader.BaseStream.Length)
                 item = reader.ReadByte();
         }
 
-        public static void ReadFromReaderCheckLength(BinaryReader reader, ref bool item)
+        public static void ReadFromReaderCheckLength(this BinaryReader reader, ref bool item)
         {
             if (reader.BaseStream.Position < reader.BaseStream.Length)
                 item = reader.ReadBoolean();
         }
 
-        public static void ReadFromReaderCheckLength(BinaryReader reader, ref Int16 item)
+        public static void ReadFromReaderCheckLength(this BinaryReader reader, ref Int16 item)
         {
             // "Position < Length - 1" means at least 2 bytes remain. The 4- and 8-byte variants
             // use -3 and -7 in the same way.
@@ -621,31 +621,31 @@ namespace TalsaTix.Communications
                 item = reader.ReadInt16();
         }
 
-        public static void ReadFromReaderCheckLength(BinaryReader reader, ref UInt16 item)
+        public static void ReadFromReaderCheckLength(this BinaryReader reader, ref UInt16 item)
         {
             if (reader.BaseStream.Position < reader.BaseStream.Length - 1)
                 item = reader.ReadUInt16();
         }
 
-        public static void ReadFromReaderCheckLength(BinaryReader reader, ref Int32 item)
+        public static void ReadFromReaderCheckLength(this BinaryReader reader, ref Int32 item)
         {
             if (reader.BaseStream.Position < reader.BaseStream.Length - 3)
                 item = reader.ReadInt32();
         }
 
-        public static void ReadFromReaderCheckLength(BinaryReader reader, ref UInt32 item)
+        public static void ReadFromReaderCheckLength(this BinaryReader reader, ref UInt32 item)
         {
             if (reader.BaseStream.Position < reader.BaseStream.Length - 3)
                 item = reader.ReadUInt32();
         }
 
-        public static void ReadFromReaderCheckLength(BinaryReader reader, ref UInt64 item)
+        public static void ReadFromReaderCheckLength(this BinaryReader reader, ref UInt64 item)
         {
             if (reader.BaseStream.Position < reader.BaseStream.Length - 7)
                 item = reader.ReadUInt64();
         }
 
-        public static void ReadFromReaderCheckLength(BinaryReader reader, ref double item)
+        public static void ReadFromReaderCheckLength(this BinaryReader reader, ref double item)
         {
             if (reader.BaseStream.Position < reader.BaseStream.Length - 7)
                 item = reader.ReadDouble();
@@ -655,7 +655,7 @@ namespace TalsaTix.Communications
         /// The condition requires at least item.Length bytes to remain. For an empty array it is
         /// Position &lt; Length + 1.
         /// </summary>
-        public static void ReadFromReaderCheckLength(BinaryReader reader, ref byte[] item)
+        public static void ReadFromReaderCheckLength(this BinaryReader reader, ref byte[] item)
         {
             if (reader.BaseStream.Position < reader.BaseStream.Length - (item.Length - 1))
                 item = reader.ReadBytes(item.Length);
@@ -664,7 +664,7 @@ namespace TalsaTix.Communications
         /// <summary>
         /// Returns false and leaves the stream where it was when fewer than GetSize() bytes remain.
         /// </summary>
-        public static bool ReadFromReaderCheckLength(BinaryReader reader, IPacket item)
+        public static bool ReadFromReaderCheckLength(this BinaryReader reader, IPacket item)
         {
             if (reader.BaseStream.Position < reader.BaseStream.Length - (item.GetSize() - 1))
             {
@@ -675,7 +675,7 @@ namespace TalsaTix.Communications
                 return false;
         }
 
-        public static void ReadFromReaderCheckLength(BinaryReader reader, ref float item)
+        public static void ReadFromReaderCheckLength(this BinaryReader reader, ref float item)
         {
             if (reader.BaseStream.Position < reader.BaseStream.Length - 3)
                 item = reader.ReadSingle();

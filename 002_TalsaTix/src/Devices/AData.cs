@@ -17,7 +17,7 @@ namespace TalsaTix.Devices
     {
         #region fields
         /// <summary>
-        /// Multiplier from knots to km/h, used by the CsomoKnot conversion. For example, a reading
+        /// Multiplier from knots to km/h, used by the GPSSebesseg conversion. For example, a reading
         /// of 10 becomes 18 after truncation to Int16.
         /// </summary>
         public const double KNOT_TO_KMH = 1.852;
@@ -497,7 +497,7 @@ namespace TalsaTix.Devices
         {
             switch (DataDatabaseType)
             {
-                case (int)DataDatabaseTypes.Int16:
+                case (int)DataDatabaseTypes.Smallint:
                     // The offset is subtracted. For example, a raw 100 with an offset of -5 gives
                     // 105.
                     if (Offset != 0)
@@ -515,7 +515,7 @@ namespace TalsaTix.Devices
                         _value = (Int16)(shortValue * Divider);
                     }
                     break;
-                case (int)DataDatabaseTypes.Int32:
+                case (int)DataDatabaseTypes.Integer:
                     if (Offset != 0)
                     {
                         Int32 shortValue = Int32.MaxValue;
@@ -537,14 +537,14 @@ namespace TalsaTix.Devices
             {
                 // These conversions always store an Int16, whatever the database type. Non-integer
                 // text therefore parses as 0.
-                case (int)DataConversionTypes.CsomoKnot:
+                case (int)DataConversionTypes.GPSSebesseg:
                     {
                         Int16 shortValue = 0;
                         Int16.TryParse(_value.ToString(), out shortValue);
                         _value = (Int16)(shortValue * KNOT_TO_KMH);
                         break;
                     }
-                case (int)DataConversionTypes.Tartaly:
+                case (int)DataConversionTypes.GSMTerero:
                     {
                         Int16 shortValue = 0;
                         Int16.TryParse(_value.ToString(), out shortValue);
@@ -569,17 +569,17 @@ namespace TalsaTix.Devices
                         // product saturates instead of wrapping.
                         switch (DataDatabaseType)
                         {
-                            case (int)DataDatabaseTypes.Int16:
+                            case (int)DataDatabaseTypes.Smallint:
                                 if (shortValue > Int16.MaxValue) _value = Int16.MaxValue;
                                 else if (shortValue < Int16.MinValue) _value = Int16.MinValue;
                                 else _value = (Int16)shortValue;
                                 break;
-                            case (int)DataDatabaseTypes.Int32:
+                            case (int)DataDatabaseTypes.Integer:
                                 if (shortValue > Int32.MaxValue) _value = Int32.MaxValue;
                                 else if (shortValue < Int32.MinValue) _value = Int32.MinValue;
                                 else _value = (Int32)shortValue;
                                 break;
-                            case (int)DataDatabaseTypes.Int64:
+                            case (int)DataDatabaseTypes.Bigint:
                                 if (shortValue > Int64.MaxValue) _value = Int64.MaxValue;
                                 else if (shortValue < Int64.MinValue) _value = Int64.MinValue;
                                 else _value = (Int64)shortValue;
@@ -603,13 +603,13 @@ namespace TalsaTix.Devices
                             shortValue = shortValue / DataConversionValue;
                         switch (DataDatabaseType)
                         {
-                            case (int)DataDatabaseTypes.Int16:
+                            case (int)DataDatabaseTypes.Smallint:
                                 _value = (Int16)shortValue;
                                 break;
-                            case (int)DataDatabaseTypes.Int32:
+                            case (int)DataDatabaseTypes.Integer:
                                 _value = (Int32)shortValue;
                                 break;
-                            case (int)DataDatabaseTypes.Int64:
+                            case (int)DataDatabaseTypes.Bigint:
                                 _value = (Int64)shortValue;
                                 break;
                             case (int)DataDatabaseTypes.Double:
@@ -621,7 +621,7 @@ namespace TalsaTix.Devices
                         }
                         break;
                     }
-                case (int)DataConversionTypes.PiIksz:
+                case (int)DataConversionTypes.Osztas16Szorzas10:
                     {
                         double shortValue = 0;
                         double.TryParse(_value.ToString(), out shortValue);
@@ -629,13 +629,13 @@ namespace TalsaTix.Devices
                         shortValue = (shortValue / 16 * 10);                        
                         switch (DataDatabaseType)
                         {
-                            case (int)DataDatabaseTypes.Int16:
+                            case (int)DataDatabaseTypes.Smallint:
                                 _value = (Int16)shortValue;
                                 break;
-                            case (int)DataDatabaseTypes.Int32:
+                            case (int)DataDatabaseTypes.Integer:
                                 _value = (Int32)shortValue;
                                 break;
-                            case (int)DataDatabaseTypes.Int64:
+                            case (int)DataDatabaseTypes.Bigint:
                                 _value = (Int64)shortValue;
                                 break;
                             case (int)DataDatabaseTypes.Double:
@@ -835,17 +835,17 @@ namespace TalsaTix.Devices
         {
             switch (data.DataDatabaseType)
             {
-                case (int)DataDatabaseTypes.Int16:
+                case (int)DataDatabaseTypes.Smallint:
                     return "SMALLINT";
-                case (int)DataDatabaseTypes.Int32:
+                case (int)DataDatabaseTypes.Integer:
                     return "INTEGER";
-                case (int)DataDatabaseTypes.Int64:
+                case (int)DataDatabaseTypes.Bigint:
                     return "BIGINT";
                 case (int)DataDatabaseTypes.Double:
                     return "DOUBLE PRECISION";
-                case (int)DataDatabaseTypes.String32:
+                case (int)DataDatabaseTypes.String_32:
                     return "VARCHAR(32)";
-                case (int)DataDatabaseTypes.String250:
+                case (int)DataDatabaseTypes.String_250:
                     return "VARCHAR(250)";
                 default:
                     return "";
@@ -933,7 +933,7 @@ namespace TalsaTix.Devices
         {
             switch (DataDatabaseType)
             {
-                case (int)DataDatabaseTypes.Int16:
+                case (int)DataDatabaseTypes.Smallint:
                     switch (DataCommunicationType)
                     {
                         case (int)DataCommunicationTypes.UInt16:                            
@@ -946,7 +946,7 @@ namespace TalsaTix.Devices
                             return false;
                     }
                         break;
-                case (int)DataDatabaseTypes.Int32:
+                case (int)DataDatabaseTypes.Integer:
                     switch (DataCommunicationType)
                     {
                         case (int)DataCommunicationTypes.UInt32:
@@ -955,7 +955,7 @@ namespace TalsaTix.Devices
                             return false;
                     }
                     break;
-                case (int)DataDatabaseTypes.Int64:
+                case (int)DataDatabaseTypes.Bigint:
                     switch (DataCommunicationType)
                     {
                         case (int)DataCommunicationTypes.GPSKoordinata:
@@ -975,6 +975,56 @@ namespace TalsaTix.Devices
         public int GetSizeFromBytes()
         {
             return GetDataCommunicationTypeLength();
+        }
+
+        /// <summary>
+        /// Writes the value in the layout FromBytes reads.
+        /// </summary>
+        public byte[] ToBytes()
+        {
+            using (MemoryStream s = new MemoryStream(GetSize()))
+            {
+                BinaryWriter writer = new BinaryWriter(s);
+                switch ((DataCommunicationTypes)DataCommunicationType)
+                {
+                    case DataCommunicationTypes.SByte:
+                        writer.Write(Convert.ToSByte(_value));
+                        break;
+                    case DataCommunicationTypes.UInt16:
+                    case DataCommunicationTypes.Analog2Byte:
+                    case DataCommunicationTypes.Frekvencia2Byte:
+                        writer.Write(Convert.ToUInt16(_value));
+                        break;
+                    case DataCommunicationTypes.Int16:
+                        writer.Write(Convert.ToInt16(_value));
+                        break;
+                    case DataCommunicationTypes.UInt32:
+                        writer.Write(Convert.ToUInt32(_value));
+                        break;
+                    case DataCommunicationTypes.Int32:
+                        writer.Write(Convert.ToInt32(_value));
+                        break;
+                    case DataCommunicationTypes.Int64:
+                        writer.Write(Convert.ToInt64(_value));
+                        break;
+                    case DataCommunicationTypes.GPSKoordinata:
+                        double ertek = Convert.ToDouble(_value);
+                        double abs = Math.Abs(ertek);
+                        byte fok = (byte)abs;
+                        uint fokperc = (uint)Math.Round((abs - fok) * 600000);
+                        byte[] gps_ker = BitConverter.GetBytes(fokperc);
+                        if (ertek >= 0)
+                            gps_ker[2] |= 0x80;
+                        gps_ker[3] = fok;
+                        writer.Write(gps_ker);
+                        break;
+                    default:
+                        writer.Write(Convert.ToByte(_value));
+                        break;
+                }
+                writer.Flush();
+                return s.ToArray();
+            }
         }
 
         /// <summary>

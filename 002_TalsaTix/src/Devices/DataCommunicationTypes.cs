@@ -22,6 +22,8 @@ namespace TalsaTix.Devices
         Analog2Byte = 11,
         Frekvencia2Byte = 12,
         Frekvencia1Byte = 13,
+        Time = 14,
+        Bool = 15,
     }
     /// <summary>
     /// Column type a decoded field is stored as; the String_ suffix gives the maximum text length.

@@ -261,6 +261,29 @@ namespace TalsaTix.Devices
         #endregion ICloneable
         #endregion Metódusok
 
+        #region IPacket
+        // The raw payload is kept as received; the values are read out by the structure's data types.
+        public int GetSize()
+        {
+            return Adat.Length;
+        }
+
+        public int GetSizeFromBytes()
+        {
+            return Adat.Length;
+        }
+
+        public byte[] ToBytes()
+        {
+            return Adat;
+        }
+
+        public void FromBytes(byte[] data)
+        {
+            Adat = data;
+        }
+        #endregion
+
         public AData this[int s]
         {
             get { return DictDatas[s]; }

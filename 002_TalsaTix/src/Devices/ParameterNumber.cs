@@ -69,7 +69,7 @@ namespace TalsaTix.Devices
         /// <summary>
         /// Without explicit limits, MinValue and MaxValue take the full range of the wire type.
         /// </summary>
-        public ParameterNumber(string name, byte index, string value, ParameterType pt, string labelName, string tooltip, VisualType dt, bool isVisible)
+        public ParameterNumber(string name, byte index, string value, ParameterType pt, string labelName, string tooltip, VisualType dt, bool isVisible = true)
             : base(name, index, value, labelName, tooltip, dt, isVisible)
         {
             this.ParameterType = pt;

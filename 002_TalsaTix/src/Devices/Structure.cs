@@ -285,5 +285,35 @@ namespace TalsaTix.Devices
                 return stream.GetBuffer();
             }
         }
+
+        /// <summary>
+        /// Reads the layout ToBytes writes into the existing ModeList and DataList.
+        /// </summary>
+        public void FromBytes(byte[] data)
+        {
+            if (data == null)
+                throw new ArgumentNullException("A 'data' értéke null.");
+            if (data.Length < GetSizeFromBytes())
+                throw new PacketException("A 'data' mérete túl kicsi.");
+
+            using (MemoryStream stream = new MemoryStream(data))
+            {
+                BinaryReader reader = new BinaryReader(stream);
+                UInt16 modes = reader.ReadUInt16();
+                int max = Math.Min(16, ModeList.DataCount);
+                for (int i = 0; i < max; i++)
+                    ModeList.DictModes[i].IsMeasured = (modes & (1 << i)) != 0;
+
+                TimePeriod = reader.ReadUInt16();
+
+                byte by = 0;
+                for (int i = 0; i < DataList.DataCount; i++)
+                {
+                    if (i % 8 == 0)
+                        by = reader.ReadByte();
+                    DataList[i].IsMeasured = (by & (1 << (i % 8))) != 0;
+                }
+            }
+        }
     }
 }

@@ -30,8 +30,8 @@ namespace TalsaTix.Devices.Kullancs
 				"Szerver IP Cím",
 				"Erre az IP címre csatlakozik az eszköz (Max 16 karakter)",
 				VisualType.TextBox,
-				raw: true,
-				maxLength: 16 + 1);
+				isVisible: true,
+				size: 16 + 1);
 			// maxLength is one more than the character limit given in the description.
 			this.DictParameters.Add(p.DBName, p);
 
@@ -44,7 +44,7 @@ namespace TalsaTix.Devices.Kullancs
 				"Szerver Port",
 				"Ezen a porton csatlakozik az eszköz",
 				VisualType.NumBox,
-				raw: true);
+				isVisible: true);
 			this.DictParameters.Add(p.DBName, p);
 
 			// TCP vagy UDP
@@ -56,8 +56,8 @@ namespace TalsaTix.Devices.Kullancs
 				"GSM TCP vagy UDP",
 				"Gprs kapcsolat Tcp vagy Udp",
 				VisualType.ComboBox,
-				raw: false,
-				listPartialValues: new List<string>() { "TCP", "UDP" });
+				isVisible: false,
+				comboboxItems: new List<string>() { "TCP", "UDP" });
 			this.DictParameters.Add(p.DBName, p);
 
 			// APN
@@ -67,8 +67,8 @@ namespace TalsaTix.Devices.Kullancs
 				"GSM APN",
 				"Gprs Apn neve (Max 32 karakter)",
 				VisualType.TextBox,
-				raw: true,
-				maxLength: 32 + 1);
+				isVisible: true,
+				size: 32 + 1);
 			this.DictParameters.Add(p.DBName, p);
 
 			// GSM PPP felhasznalo
@@ -78,8 +78,8 @@ namespace TalsaTix.Devices.Kullancs
 				"GSM PPP Felhasználó",
 				"Gprs PPP felhasználói név (Max 16 karakter)",
 				VisualType.TextBox,
-				raw: true,
-				maxLength: 16 + 1);
+				isVisible: true,
+				size: 16 + 1);
 			this.DictParameters.Add(p.DBName, p);
 
 			// GSM PPP jelszo
@@ -89,8 +89,8 @@ namespace TalsaTix.Devices.Kullancs
 				"GSM PPP Jelszó",
 				" Gprs PPP jelszó (Max 16 karakter)",
 				VisualType.TextBox,
-				raw: true,
-				maxLength: 16 + 1);
+				isVisible: true,
+				size: 16 + 1);
 			this.DictParameters.Add(p.DBName, p);
 
 			// GSM MAX hiba szam
@@ -101,7 +101,7 @@ namespace TalsaTix.Devices.Kullancs
 				"GSM Max hiba szám [darab]",
 				"Gsm AT parancs hibaszámláló (Feladatra vonatkozó)",
 				VisualType.NumBox,
-				raw: true,
+				isVisible: true,
 				minValue: 10,
 				maxValue: Byte.MaxValue);
 			this.DictParameters.Add(p.DBName, p);
@@ -115,7 +115,7 @@ namespace TalsaTix.Devices.Kullancs
 				"GSM Total hiba szám [darab]",
 				"Gsm AT parancs hibaszámláló (Globális)",
 				VisualType.NumBox,
-				raw: true,
+				isVisible: true,
 				minValue: 20,
 				maxValue: Byte.MaxValue);
 			this.DictParameters.Add(p.DBName, p);
@@ -127,8 +127,8 @@ namespace TalsaTix.Devices.Kullancs
 				"Admin Telefonszám",
 				"Telefonszám SMS-hez, csörgetéshez (Max 19 karakter)",
 				VisualType.TextBox,
-				raw: true,
-				maxLength: 19 + 1);
+				isVisible: true,
+				size: 19 + 1);
 			this.DictParameters.Add(p.DBName, p);
 
 			// ACTIVE PERIOD TIME 
@@ -140,7 +140,7 @@ namespace TalsaTix.Devices.Kullancs
 				"Aktív állapotba lépési időköz [perc]",
 				"Ennyi időnként biztosan aktív állapotba lép ",
 				VisualType.NumBox,
-				raw: true,
+				isVisible: true,
 				minValue: 1,
 				maxValue: UInt16.MaxValue);
 			this.DictParameters.Add(p.DBName, p);
@@ -154,7 +154,7 @@ namespace TalsaTix.Devices.Kullancs
 				"Aktív állapotban töltött idő [perc]",
 				" Aktív állapotban ennyi ideig van, ha nem jön alert ",
 				VisualType.NumBox,
-				raw: true,
+				isVisible: true,
 				minValue: 1,
 				maxValue: byte.MaxValue);
 			this.DictParameters.Add(p.DBName, p);
@@ -168,7 +168,7 @@ namespace TalsaTix.Devices.Kullancs
 				"Alvás maximális ideje [perc]",
 				"A Sleep ideje",
 				VisualType.NumBox,
-				raw: true,
+				isVisible: true,
 				minValue: 1,
 				maxValue: UInt16.MaxValue);
 			this.DictParameters.Add(p.DBName, p);
@@ -182,7 +182,7 @@ namespace TalsaTix.Devices.Kullancs
 				"Készenlét maximális ideje [ms]",
 				"A Standby ideje",
 				VisualType.NumBox,
-				raw: true,
+				isVisible: true,
 				minValue: 2,
 				maxValue: UInt16.MaxValue);
 			this.DictParameters.Add(p.DBName, p);
@@ -196,7 +196,7 @@ namespace TalsaTix.Devices.Kullancs
 				"GPS újraindítás időköz [másodperc]",
 				" GPS resetelési időköze, ha nincsmegfelelő adat",
 				VisualType.NumBox,
-				raw: true,
+				isVisible: true,
 				minValue: 10,
 				maxValue: Byte.MaxValue);
 			this.DictParameters.Add(p.DBName, p);
@@ -209,7 +209,7 @@ namespace TalsaTix.Devices.Kullancs
 				"Státusz mentési időköz  [másodperc]",
 				"Státusz rekord mentésének periódus ideje",
 				VisualType.NumBox,
-				raw: true,
+				isVisible: true,
 				minValue: 1,
 				maxValue: Byte.MaxValue);
 			this.DictParameters.Add(p.DBName, p);
@@ -223,7 +223,7 @@ namespace TalsaTix.Devices.Kullancs
 				"Log file lezárásának időlimitje [másodperc]",
 				"Log fájl lezárásának kötelező időlimitje",
 				VisualType.NumBox,
-				raw: true,
+				isVisible: true,
 				minValue: 1,
 				maxValue: Byte.MaxValue);
 			this.DictParameters.Add(p.DBName, p);
@@ -237,7 +237,7 @@ namespace TalsaTix.Devices.Kullancs
 				"Led villogás",
 				"Led villogtatás bekapcsolás, kikapcsolása",
 				VisualType.ComboBox,
-				raw: true);
+				isVisible: true);
 			this.DictParameters.Add(p.DBName, p);
 
 			// ONLINE MOD
@@ -249,7 +249,7 @@ namespace TalsaTix.Devices.Kullancs
 				"Online mód",
 				"Az eszköz online módba állítása. Online módban folyamatosan küldi a státusz adatokat.",
 				 VisualType.ComboBox,
-				raw: true);
+				isVisible: true);
 			this.DictParameters.Add(p.DBName, p);
 
 			// hibernalt mod
@@ -261,7 +261,7 @@ namespace TalsaTix.Devices.Kullancs
 				"Hibernált mód",
 				"Hibernált mód bekapcsolása, kikapcsolása",
 				VisualType.ComboBox,
-				raw: true);
+				isVisible: true);
 			this.DictParameters.Add(p.DBName, p);
 
 			// gsensor threshold value
@@ -273,7 +273,7 @@ namespace TalsaTix.Devices.Kullancs
 				"G szenzor küszöbérték [0,063 g]",
 				" G szenzor érzékenységi küszöbszint",
 				VisualType.NumBox,
-				raw: true,
+				isVisible: true,
 				minValue: 1,
 				maxValue: 127);
 			// Going by the label, the value is in steps of 0,063 g, so the default of 1 is about
@@ -289,7 +289,7 @@ namespace TalsaTix.Devices.Kullancs
 				"G szenzor pergésmentesítés [darab]",
 				"G szenzor pergésmentesítés",
 				VisualType.NumBox,
-				raw: true);
+				isVisible: true);
 			this.DictParameters.Add(p.DBName, p);
 
 			// gsensit period
@@ -301,7 +301,7 @@ namespace TalsaTix.Devices.Kullancs
 				"G szenzor üzemmód [speciális]",
 				"Gsensor mérési időköz 0-7 [speciális] 0 = 1,25 ms , 1 = 2,5 ms , 2 = 5 ms , 3 = 10 ms , 4 = 20 ms , 5 = 80 ms , 6 = 160 ms , 7 = 640 ms",
 				VisualType.NumBox,
-				raw: true,
+				isVisible: true,
 				minValue: 0, // 0 = 1,25 ms
 				maxValue: 7); // 7 = 640 ms
 			// The allowed range 0 to 7 matches the eight modes listed in the description.
@@ -316,7 +316,7 @@ namespace TalsaTix.Devices.Kullancs
 				"Kerékátmérő [mm]",
 				"A kerék átmérője",
 				VisualType.NumBox,
-				raw: true,
+				isVisible: true,
 				minValue: 1,
 				maxValue: UInt16.MaxValue);
 			this.DictParameters.Add(p.DBName, p);
@@ -330,7 +330,7 @@ namespace TalsaTix.Devices.Kullancs
 				"Mozgás jelzés küszöbszint [darab]",
 				"4 másodperc alatt mért megszakítások száma",
 				VisualType.NumBox,
-				raw: true);
+				isVisible: true);
 			this.DictParameters.Add(p.DBName, p);
 
 			//  kommunikacio fentartasi ido 
@@ -341,7 +341,7 @@ namespace TalsaTix.Devices.Kullancs
 				"Kommunikáció fentartási idő [ms]",
 				"Kommunikáció fentartási idő ha nem jön újabb csomag [ms]", 
 				VisualType.NumBox,
-				raw: true);
+				isVisible: true);
 			this.DictParameters.Add(p.DBName, p);
 
 
@@ -367,7 +367,7 @@ namespace TalsaTix.Devices.Kullancs
 				"Hőmérő figyelése", 
 				"Az eszköz figyelje-e a hőmérőt", 
 				VisualType.ComboBox, 
-				raw: true);
+				isVisible: true);
 			this.DictParameters.Add(p.DBName, p);
 
 
@@ -380,7 +380,7 @@ namespace TalsaTix.Devices.Kullancs
 				"Fix táp", 
 				"Fix tápon van-e az eszköz",
 				VisualType.ComboBox, 
-				raw: true);
+				isVisible: true);
 			this.DictParameters.Add(p.DBName, p);
 		}
 

@@ -61,6 +61,24 @@ namespace TalsaTix.Devices.Kullancs2
         public int GetSize() { return SIZE; }
 
         public int GetSizeFromBytes() { return SIZE; }
+
+        public void FromBytes(byte[] data)
+        {
+            if (data == null)
+                throw new ArgumentNullException("A 'data' értéke null.");
+            if (data.Length < GetSizeFromBytes())
+                throw new PacketException("A 'data' mérete túl kicsi.");
+
+            using (MemoryStream ms = new MemoryStream(data))
+            {
+                BinaryReader reader = new BinaryReader(ms);
+
+                _default = reader.ReadBytes(8);
+                _recordId = reader.ReadUInt32();
+                _recordIndex = reader.ReadUInt32();
+                _fileIndex = reader.ReadUInt32();
+            }
+        }
         #endregion
 
         #region IPacket belső implementáció

@@ -61,6 +61,22 @@ namespace TalsaTix.Devices.Kullancs2
 
         public int GetSizeFromBytes() { return SIZE; }
 
+        public void FromBytes(byte[] data)
+        {
+            if (data == null)
+                throw new ArgumentNullException("A 'data' értéke null.");
+            if (data.Length < GetSizeFromBytes())
+                throw new PacketException("A 'data' mérete túl kicsi.");
+
+            using (MemoryStream ms = new MemoryStream(data))
+            {
+                BinaryReader reader = new BinaryReader(ms);
+
+                _inic = reader.ReadBytes(5);
+                _recordIndex = reader.ReadUInt32();
+            }
+        }
+
         #region To-From Bytes
 
         public byte[] ToBytes()

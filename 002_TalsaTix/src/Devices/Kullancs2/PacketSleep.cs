@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using TalsaTix.Communications;
 
@@ -40,6 +41,21 @@ namespace TalsaTix.Devices.Kullancs2
         public int GetSize() { return 6; }
 
         public int GetSizeFromBytes() { return 6; }
+
+        public void FromBytes(byte[] data)
+        {
+            if (data == null)
+                throw new ArgumentNullException("A 'data' értéke null.");
+            if (data.Length < GetSizeFromBytes())
+                throw new PacketException("A 'data' mérete túl kicsi.");
+
+            using (MemoryStream ms = new MemoryStream(data))
+            {
+                BinaryReader reader = new BinaryReader(ms);
+
+                _sleep = reader.ReadBytes(6);
+            }
+        }
 
         #region To-From Bytes
 

@@ -1,6 +1,6 @@
 namespace TalsaTix.Devices.Kullancs3NS {
   using Communications;
-  using Communications.Packets;
+  using static Communications.Packets;
   using System;
   using System.IO;
   using System.Text;

@@ -19,214 +19,214 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan {
             this.DictParameters = new Dictionary<string, AParameter>();
 
             AParameter GSM_IP_CIM_Param = new ParameterString(
-                dbName: RTKSentinelRemoteCanParameterName.GSM_IP_CIM.ToString(),
-                order: 001,
-                defaultValue: "203.0.113.10",
-                displayName: "Szerver IP Cím:",
-                toolTip: "Erre az IP címre csatlakozik az eszköz (Max 16 karakter)",
-                visualType: VisualType.TextBox,
-                isReadOnly: true,
-                maxLength: 17);
+                name: RTKSentinelRemoteCanParameterName.GSM_IP_CIM.ToString(),
+                index: 001,
+                value: "203.0.113.10",
+                labelName: "Szerver IP Cím:",
+                tooltip: "Erre az IP címre csatlakozik az eszköz (Max 16 karakter)",
+                dt: VisualType.TextBox,
+                isVisible: true,
+                size: 17);
             // ParameterGroup sorts parameters into groups. Connection and admin settings use group
             // 4, logging uses 6, and alarm settings use 8.
             GSM_IP_CIM_Param.ParameterGroup = 4;
             this.DictParameters.Add(GSM_IP_CIM_Param.DBName, GSM_IP_CIM_Param);
 
             AParameter GSM_PORT_Param = new ParameterNumber(
-                dbName: RTKSentinelRemoteCanParameterName.GSM_PORT.ToString(),
-                order: 002,
-                defaultValue: "30100",
-                type: ParameterType.UInt16,
-                displayName: "Szerver Port:",
-                toolTip: "Ezen a porton csatlakozik az eszköz",
-                visualType: VisualType.NumBox,
-                isReadOnly: true
+                name: RTKSentinelRemoteCanParameterName.GSM_PORT.ToString(),
+                index: 002,
+                value: "30100",
+                pt: ParameterType.UInt16,
+                labelName: "Szerver Port:",
+                tooltip: "Ezen a porton csatlakozik az eszköz",
+                dt: VisualType.NumBox,
+                isVisible: true
                 );
             GSM_PORT_Param.ParameterGroup = 4;
             this.DictParameters.Add(GSM_PORT_Param.DBName, GSM_PORT_Param);
 
             AParameter GSM_TCP_UDP_Param = new ParameterNumber(
-                dbName: RTKSentinelRemoteCanParameterName.GSM_TCP_UDP.ToString(),
-                order: 003,
-                defaultValue: "0",
-                type: ParameterType.Byte,
-                displayName: "GSM TCP vagy UDP:",
-                toolTip: "Gprs kapcsolat Tcp vagy Udp",
-                visualType: VisualType.ComboBox,
-                isReadOnly: false,
-                enumValues: new List<string>() { "TCP", "UDP" });
+                name: RTKSentinelRemoteCanParameterName.GSM_TCP_UDP.ToString(),
+                index: 003,
+                value: "0",
+                pt: ParameterType.Byte,
+                labelName: "GSM TCP vagy UDP:",
+                tooltip: "Gprs kapcsolat Tcp vagy Udp",
+                dt: VisualType.ComboBox,
+                isVisible: false,
+                comboboxItems: new List<string>() { "TCP", "UDP" });
             GSM_TCP_UDP_Param.ParameterGroup = 4;
             this.DictParameters.Add(GSM_TCP_UDP_Param.DBName, GSM_TCP_UDP_Param);
 
             AParameter GSM_APN_Param = new ParameterString(
-                dbName: RTKSentinelRemoteCanParameterName.GSM_APN.ToString(),
-                order: 004,
-                defaultValue: "kite.internet.gr.hu",
-                displayName: "GSM APN:",
-                toolTip: "Gprs Apn neve (Max 32 karakter)",
-                visualType: VisualType.TextBox,
-                isReadOnly: true,
-                maxLength: 33);
+                name: RTKSentinelRemoteCanParameterName.GSM_APN.ToString(),
+                index: 004,
+                value: "kite.internet.gr.hu",
+                labelName: "GSM APN:",
+                tooltip: "Gprs Apn neve (Max 32 karakter)",
+                dt: VisualType.TextBox,
+                isVisible: true,
+                size: 33);
             GSM_APN_Param.ParameterGroup = 4;
             this.DictParameters.Add(GSM_APN_Param.DBName, GSM_APN_Param);
 
             AParameter GSM_PPP_FELHASZNALO_Param = new ParameterString(
-                dbName: RTKSentinelRemoteCanParameterName.GSM_PPP_FELHASZNALO.ToString(),
-                order: 005,
-                defaultValue: "",
-                displayName: "GSM PPP Felhasználó:",
-                toolTip: "Gprs PPP felhasználói név (Max 16 karakter)",
-                visualType: VisualType.TextBox,
-                isReadOnly: true,
-                maxLength: 17);
+                name: RTKSentinelRemoteCanParameterName.GSM_PPP_FELHASZNALO.ToString(),
+                index: 005,
+                value: "",
+                labelName: "GSM PPP Felhasználó:",
+                tooltip: "Gprs PPP felhasználói név (Max 16 karakter)",
+                dt: VisualType.TextBox,
+                isVisible: true,
+                size: 17);
             GSM_PPP_FELHASZNALO_Param.ParameterGroup = 4;
             this.DictParameters.Add(GSM_PPP_FELHASZNALO_Param.DBName, GSM_PPP_FELHASZNALO_Param);
 
             AParameter GSM_PPP_JELSZO_Param = new ParameterString(
-                dbName: RTKSentinelRemoteCanParameterName.GSM_PPP_JELSZO.ToString(),
-                order: 006,
-                defaultValue: "",
-                displayName: "GSM PPP Jelszó:",
-                toolTip: " Gprs PPP jelszó (Max 16 karakter)",
-                visualType: VisualType.TextBox,
-                isReadOnly: true,
-                maxLength: 17);
+                name: RTKSentinelRemoteCanParameterName.GSM_PPP_JELSZO.ToString(),
+                index: 006,
+                value: "",
+                labelName: "GSM PPP Jelszó:",
+                tooltip: " Gprs PPP jelszó (Max 16 karakter)",
+                dt: VisualType.TextBox,
+                isVisible: true,
+                size: 17);
             GSM_PPP_JELSZO_Param.ParameterGroup = 4;
             this.DictParameters.Add(GSM_PPP_JELSZO_Param.DBName, GSM_PPP_JELSZO_Param);
 
             AParameter GSM_MAX_HIBA_SZAM_Param = new ParameterNumber(
-                dbName: RTKSentinelRemoteCanParameterName.GSM_MAX_HIBA_SZAM.ToString(),
-                order: 007,
-                defaultValue: "20",
-                type: ParameterType.Byte,
-                displayName: "GSM Max hiba szám [darab]:",
-                toolTip: "Gsm AT parancs hibaszámláló (Feladatra vonatkozó)",
-                visualType: VisualType.NumBox,
-                isReadOnly: true,
-                min: 10,
-                max: 255);
+                name: RTKSentinelRemoteCanParameterName.GSM_MAX_HIBA_SZAM.ToString(),
+                index: 007,
+                value: "20",
+                pt: ParameterType.Byte,
+                labelName: "GSM Max hiba szám [darab]:",
+                tooltip: "Gsm AT parancs hibaszámláló (Feladatra vonatkozó)",
+                dt: VisualType.NumBox,
+                isVisible: true,
+                minValue: 10,
+                maxValue: 255);
             GSM_MAX_HIBA_SZAM_Param.ParameterGroup = 4;
             this.DictParameters.Add(GSM_MAX_HIBA_SZAM_Param.DBName, GSM_MAX_HIBA_SZAM_Param);
 
             AParameter GSM_TOTAL_HIBA_SZAM_Param = new ParameterNumber(
-                dbName: RTKSentinelRemoteCanParameterName.GSM_TOTAL_HIBA_SZAM.ToString(),
-                order: 008,
-                defaultValue: "40",
-                type: ParameterType.Byte,
-                displayName: "GSM Total hiba szám [darab]:",
-                toolTip: "Gsm AT parancs hibaszámláló (Globális)",
-                visualType: VisualType.NumBox,
-                isReadOnly: true,
-                min: 20,
-                max: 255);
+                name: RTKSentinelRemoteCanParameterName.GSM_TOTAL_HIBA_SZAM.ToString(),
+                index: 008,
+                value: "40",
+                pt: ParameterType.Byte,
+                labelName: "GSM Total hiba szám [darab]:",
+                tooltip: "Gsm AT parancs hibaszámláló (Globális)",
+                dt: VisualType.NumBox,
+                isVisible: true,
+                minValue: 20,
+                maxValue: 255);
             GSM_TOTAL_HIBA_SZAM_Param.ParameterGroup = 4;
             this.DictParameters.Add(GSM_TOTAL_HIBA_SZAM_Param.DBName, GSM_TOTAL_HIBA_SZAM_Param);
 
             AParameter MNG_TEL_Param = new ParameterString(
-                dbName: RTKSentinelRemoteCanParameterName.MNG_TEL.ToString(),
-                order: 009,
-                defaultValue: "+36700000000",
-                displayName: "Admin Telefonszám:",
-                toolTip: "Telefonszám SMS-hez, csörgetéshez (Max 19 karakter)",
-                visualType: VisualType.TextBox,
-                isReadOnly: true,
-                maxLength: 20);
+                name: RTKSentinelRemoteCanParameterName.MNG_TEL.ToString(),
+                index: 009,
+                value: "+36700000000",
+                labelName: "Admin Telefonszám:",
+                tooltip: "Telefonszám SMS-hez, csörgetéshez (Max 19 karakter)",
+                dt: VisualType.TextBox,
+                isVisible: true,
+                size: 20);
             MNG_TEL_Param.ParameterGroup = 4;
             this.DictParameters.Add(MNG_TEL_Param.DBName, MNG_TEL_Param);
 
             AParameter LOG_MAX_COUNT_Param = new ParameterNumber(
-                dbName: RTKSentinelRemoteCanParameterName.LOG_MAX_COUNT.ToString(),
-                order: 010,
-                defaultValue: "10",
-                type: ParameterType.Byte,
-                displayName: "Log file eseményeinek maximális száma [db]:",
-                toolTip: "Log fájl események maximális száma 1 fájlon belül",
-                visualType: VisualType.NumBox,
-                isReadOnly: true,
-                min: 1,
-                max: 250);
+                name: RTKSentinelRemoteCanParameterName.LOG_MAX_COUNT.ToString(),
+                index: 010,
+                value: "10",
+                pt: ParameterType.Byte,
+                labelName: "Log file eseményeinek maximális száma [db]:",
+                tooltip: "Log fájl események maximális száma 1 fájlon belül",
+                dt: VisualType.NumBox,
+                isVisible: true,
+                minValue: 1,
+                maxValue: 250);
             LOG_MAX_COUNT_Param.ParameterGroup = 6;
             this.DictParameters.Add(LOG_MAX_COUNT_Param.DBName, LOG_MAX_COUNT_Param);
 
             AParameter LOG_CLOSE_PERIOD_TIME_Param = new ParameterNumber(
-                dbName: RTKSentinelRemoteCanParameterName.LOG_CLOSE_PERIOD_TIME.ToString(),
-                order: 011,
-                defaultValue: "120",
-                type: ParameterType.UInt16,
-                displayName: "Log file lezárásának időlimitje [másodperc]:",
-                toolTip: "Ennyi másodpercen belül lezárásra kerül az aktuális file",
-                visualType: VisualType.NumBox,
-                isReadOnly: true,
-                min: 10,
-                max: 65535
+                name: RTKSentinelRemoteCanParameterName.LOG_CLOSE_PERIOD_TIME.ToString(),
+                index: 011,
+                value: "120",
+                pt: ParameterType.UInt16,
+                labelName: "Log file lezárásának időlimitje [másodperc]:",
+                tooltip: "Ennyi másodpercen belül lezárásra kerül az aktuális file",
+                dt: VisualType.NumBox,
+                isVisible: true,
+                minValue: 10,
+                maxValue: 65535
                 );
             LOG_CLOSE_PERIOD_TIME_Param.ParameterGroup = 6;
             this.DictParameters.Add(LOG_CLOSE_PERIOD_TIME_Param.DBName, LOG_CLOSE_PERIOD_TIME_Param);
 
             AParameter LOG_STATUSZ_PERIOD_TIME_Param = new ParameterNumber(
-                dbName: RTKSentinelRemoteCanParameterName.LOG_STATUSZ_PERIOD_TIME.ToString(), 
-                order: 012,
-                defaultValue: "15",
-                type: ParameterType.UInt16,
-                displayName: "Státusz mentésének periódusideje [másodperc]:",
-                toolTip: "Ennyi másodpercenként ment állapot adatot az eszköz",
-                visualType: VisualType.NumBox,
-                isReadOnly: true,
-                min: 0,
-                max: 65535);
+                name: RTKSentinelRemoteCanParameterName.LOG_STATUSZ_PERIOD_TIME.ToString(), 
+                index: 012,
+                value: "15",
+                pt: ParameterType.UInt16,
+                labelName: "Státusz mentésének periódusideje [másodperc]:",
+                tooltip: "Ennyi másodpercenként ment állapot adatot az eszköz",
+                dt: VisualType.NumBox,
+                isVisible: true,
+                minValue: 0,
+                maxValue: 65535);
             LOG_STATUSZ_PERIOD_TIME_Param.ParameterGroup = 6;
             this.DictParameters.Add(LOG_STATUSZ_PERIOD_TIME_Param.DBName, LOG_STATUSZ_PERIOD_TIME_Param);
 
             AParameter RIASZTAS_SMS_Param = new ParameterNumber(
-                dbName: RTKSentinelRemoteCanParameterName.RIASZTAS_SMS.ToString(),
-                order: 013,
-                defaultValue: "0",
-                type: ParameterType.Byte,
-                displayName: "Értesítés SMS-ben eszközről:",
-                toolTip: "Ha riasztást érzékel az eszköz, akkor SMS-t küld az admin telefonszámra (pl: mozgás riasztás)",
-                visualType: VisualType.ComboBox,
-                isReadOnly: true,
-                enumValues: new List<string>() { "Nincs", "Riasztáskor", "Riasztás megszűnésekor", "Mindkét esetben" });
+                name: RTKSentinelRemoteCanParameterName.RIASZTAS_SMS.ToString(),
+                index: 013,
+                value: "0",
+                pt: ParameterType.Byte,
+                labelName: "Értesítés SMS-ben eszközről:",
+                tooltip: "Ha riasztást érzékel az eszköz, akkor SMS-t küld az admin telefonszámra (pl: mozgás riasztás)",
+                dt: VisualType.ComboBox,
+                isVisible: true,
+                comboboxItems: new List<string>() { "Nincs", "Riasztáskor", "Riasztás megszűnésekor", "Mindkét esetben" });
             RIASZTAS_SMS_Param.ParameterGroup = 8;
             this.DictParameters.Add(RIASZTAS_SMS_Param.DBName, RIASZTAS_SMS_Param);
 
             AParameter TEMPLATE_Param = new ParameterByteArray(
-                dbName: RTKSentinelRemoteCanParameterName.TEMPLATE.ToString(),
-                order: 014,
-                defaultValue: "FFFFFFFFFFFFFFFF",
-                displayName: "Template HEX:",
-                toolTip: "",
-                visualType: VisualType.TextBox,
-                isReadOnly: true,
-                maxLength: 8
+                name: RTKSentinelRemoteCanParameterName.TEMPLATE.ToString(),
+                index: 014,
+                value: "FFFFFFFFFFFFFFFF",
+                labelName: "Template HEX:",
+                tooltip: "",
+                dt: VisualType.TextBox,
+                isVisible: true,
+                size: 8
                 );
             TEMPLATE_Param.ParameterGroup = 8;
             this.DictParameters.Add(TEMPLATE_Param.DBName, TEMPLATE_Param);
 
             AParameter RIASZTAS_Param = new ParameterByteArray(
-                dbName: RTKSentinelRemoteCanParameterName.RIASZTAS.ToString(),
-                order: 015,
-                defaultValue: "0000000000000000",
-                displayName: "Riasztás HEX:",
-                toolTip: "",
-                visualType: VisualType.TextBox,
-                isReadOnly: true,
-                maxLength: 8
+                name: RTKSentinelRemoteCanParameterName.RIASZTAS.ToString(),
+                index: 015,
+                value: "0000000000000000",
+                labelName: "Riasztás HEX:",
+                tooltip: "",
+                dt: VisualType.TextBox,
+                isVisible: true,
+                size: 8
                 );
             RIASZTAS_Param.ParameterGroup = 8;
             this.DictParameters.Add(RIASZTAS_Param.DBName, RIASZTAS_Param);
 
             AParameter UZEMMOD_TIMEOUT_Param = new ParameterNumber(
-                dbName: RTKSentinelRemoteCanParameterName.UZEMMOD_TIMEOUT.ToString(),
-                order: 016,
-                defaultValue: "2",
-                type: ParameterType.Byte,
-                displayName: "Üzemmód timeout [min]:",
-                toolTip: "Ennyi percig marad az aktuális üzemmódban, ha nem érkezik trigger jel",
-                visualType: VisualType.NumBox,
-                isReadOnly: true,
-                min: 1,
-                max: 255
+                name: RTKSentinelRemoteCanParameterName.UZEMMOD_TIMEOUT.ToString(),
+                index: 016,
+                value: "2",
+                pt: ParameterType.Byte,
+                labelName: "Üzemmód timeout [min]:",
+                tooltip: "Ennyi percig marad az aktuális üzemmódban, ha nem érkezik trigger jel",
+                dt: VisualType.NumBox,
+                isVisible: true,
+                minValue: 1,
+                maxValue: 255
                 );
             UZEMMOD_TIMEOUT_Param.ParameterGroup = 8;
             this.DictParameters.Add(UZEMMOD_TIMEOUT_Param.DBName, UZEMMOD_TIMEOUT_Param);

@@ -39,7 +39,7 @@ namespace TalsaTix.Devices.WeatherStation
                   "203.0.113.62",
                   "Szerver IP Cím:",
                   "Erre az IP címre csatlakozik az eszköz (Max 16 karakter)",
-                  VisualType.TextBox, IsAfterInit: true, maxSize: 17);
+                  VisualType.TextBox, isVisible: true, size: 17);
             // Insertion order matters. GetSizeFromBytes sums the first MIN_PARAMETER_COUNT
             // dictionary entries in enumeration order, so the first 21 added must be ids 1 to 21.
             param.ParameterGroup = ParamGroup.Kommunikacio; this.DictParameters.Add(param.DBName, param);
@@ -52,7 +52,7 @@ namespace TalsaTix.Devices.WeatherStation
                   "Szerver Port:",
                   "Ezen a porton csatlakozik az eszköz",
                   VisualType.NumBox,
-                  IsAfterInit: true);
+                  isVisible: true);
             param.ParameterGroup = ParamGroup.Kommunikacio; this.DictParameters.Add(param.DBName, param);
 
             param = new ParameterNumber(
@@ -63,8 +63,8 @@ namespace TalsaTix.Devices.WeatherStation
                 "GSM TCP vagy UDP:",
                 "Gprs kapcsolat Tcp vagy Udp",
                 VisualType.ComboBox,
-                IsAfterInit: false,                 // Nem újrainicilizálja,
-                listLovValues: new List<string> { "TCP", "UDP" });
+                isVisible: false,                 // Nem újrainicilizálja,
+                comboboxItems: new List<string> { "TCP", "UDP" });
             param.ParameterGroup = ParamGroup.Kommunikacio; this.DictParameters.Add(param.DBName, param);
 
             param = new ParameterString(
@@ -74,8 +74,8 @@ namespace TalsaTix.Devices.WeatherStation
                 "GSM APN",
                 "Gprs Apn neve (Max 32 karakter):",
                 VisualType.TextBox,
-                IsAfterInit: true,
-                maxSize: 33);
+                isVisible: true,
+                size: 33);
             param.ParameterGroup = ParamGroup.Kommunikacio; this.DictParameters.Add(param.DBName, param);
 
             param = new ParameterString(
@@ -85,8 +85,8 @@ namespace TalsaTix.Devices.WeatherStation
                 "GSM PPP Felhasználó:",
                 "Gprs PPP felhasználói név (Max 16 karakter)",
                 VisualType.TextBox,
-                IsAfterInit: true,
-                maxSize: 17);
+                isVisible: true,
+                size: 17);
             param.ParameterGroup = ParamGroup.Kommunikacio; this.DictParameters.Add(param.DBName, param);
 
             param = new ParameterString(
@@ -96,8 +96,8 @@ namespace TalsaTix.Devices.WeatherStation
                 "GSM PPP Jelszó:",
                 " Gprs PPP jelszó (Max 16 karakter)",
                 VisualType.TextBox,
-                IsAfterInit: true,
-                maxSize: 17);
+                isVisible: true,
+                size: 17);
             param.ParameterGroup = ParamGroup.Kommunikacio; this.DictParameters.Add(param.DBName, param);
 
             param = new ParameterNumber(
@@ -108,7 +108,7 @@ namespace TalsaTix.Devices.WeatherStation
                 "GSM Max hiba szám [darab]:",
                 "Gsm AT parancs hibaszámláló (Feladatra vonatkozó)",
                 VisualType.NumBox,
-                IsAfterInit: true,
+                isVisible: true,
                 minValue: 10, maxValue: 255);
             param.ParameterGroup = ParamGroup.Kommunikacio; this.DictParameters.Add(param.DBName, param);
 
@@ -120,7 +120,7 @@ namespace TalsaTix.Devices.WeatherStation
                 "GSM Total hiba szám [darab]:",
                 "Gsm AT parancs hibaszámláló (Globális)",
                 VisualType.NumBox,
-                IsAfterInit: true,
+                isVisible: true,
                 minValue: 20, maxValue: 255);
             param.ParameterGroup = ParamGroup.Kommunikacio; this.DictParameters.Add(param.DBName, param);
 
@@ -131,8 +131,8 @@ namespace TalsaTix.Devices.WeatherStation
                 "Admin Telefonszám:",
                 "Telefonszám SMS-hez, csörgetéshez (Max 19 karakter)",
                 VisualType.TextBox,
-                IsAfterInit: true,
-                maxSize: 20);
+                isVisible: true,
+                size: 20);
             param.ParameterGroup = ParamGroup.Kommunikacio; this.DictParameters.Add(param.DBName, param);
 
             param = new ParameterNumber(
@@ -143,7 +143,7 @@ namespace TalsaTix.Devices.WeatherStation
                 "Log file eseményeinek maximális száma [db]:",
                 "Log fájl események maximális száma 1 fájlon belül",
                 VisualType.NumBox,
-                IsAfterInit: true,
+                isVisible: true,
                 minValue: 1, maxValue: 250);
             param.ParameterGroup = ParamGroup.Log; this.DictParameters.Add(param.DBName, param);
 
@@ -155,7 +155,7 @@ namespace TalsaTix.Devices.WeatherStation
                 "Log file lezárásának időlimitje [másodperc]:",
                 "Ennyi másodpercen belül lezárásra kerül az aktuális file",
                 VisualType.NumBox,
-                IsAfterInit: true,
+                isVisible: true,
                 minValue: 10, maxValue: 65535);
             param.ParameterGroup = ParamGroup.Log; this.DictParameters.Add(param.DBName, param);
 
@@ -167,7 +167,7 @@ namespace TalsaTix.Devices.WeatherStation
                 "Státusz mentésének periódusideje [másodperc]:",
                 "Ennyi másodpercenként ment állapot adatot az eszköz",
                 VisualType.NumBox,
-                IsAfterInit: true,
+                isVisible: true,
                 minValue: 0, maxValue: 65535);
             param.ParameterGroup = ParamGroup.Log; this.DictParameters.Add(param.DBName, param);
 
@@ -179,7 +179,7 @@ namespace TalsaTix.Devices.WeatherStation
                 "Mérési adatok mentésének periódusideje [másodperc]:",
                 "Ennyi másodpercenként ment mérési adatot az eszköz",
                 VisualType.NumBox,
-                IsAfterInit: true,
+                isVisible: true,
                 minValue: 0, maxValue: 65535);
             param.ParameterGroup = ParamGroup.Log; this.DictParameters.Add(param.DBName, param);
 
@@ -191,7 +191,7 @@ namespace TalsaTix.Devices.WeatherStation
                 "Aktív állapotba lépési időköz [perc]:",
                 "Ennyi időnként biztosan aktív állapotba lép ",
                 VisualType.NumBox,
-                IsAfterInit: true,
+                isVisible: true,
                 minValue: 1, maxValue: 14400);
             param.ParameterGroup = ParamGroup.Menezsment; this.DictParameters.Add(param.DBName, param);
 
@@ -203,7 +203,7 @@ namespace TalsaTix.Devices.WeatherStation
                 "Aktív állapotba lépési időköz,\nha alacsony az akkumulátor feszültség [perc]:",
                 "Ennyi időnként biztosan aktív állapotba lép, ha alacsony az akkumulátor feszültség ",
                 VisualType.NumBox,
-                IsAfterInit: true,
+                isVisible: true,
                 minValue: 1, maxValue: 14400);
             param.ParameterGroup = ParamGroup.Menezsment; this.DictParameters.Add(param.DBName, param);
 
@@ -215,7 +215,7 @@ namespace TalsaTix.Devices.WeatherStation
                 "Aktív állapotban töltött idő [perc]:",
                 " Aktív állapotban ennyi ideig van, ha nem jön alert ",
                 VisualType.NumBox,
-                IsAfterInit: true,
+                isVisible: true,
                 minValue: 1, maxValue: 14400);
             param.ParameterGroup = ParamGroup.Menezsment; this.DictParameters.Add(param.DBName, param);
 
@@ -227,7 +227,7 @@ namespace TalsaTix.Devices.WeatherStation
                 "Alvás maximális ideje [perc]:",
                 "Ennyi időközönként felébred az eszköz és önellenőrzést végez",
                 VisualType.NumBox,
-                IsAfterInit: true,
+                isVisible: true,
                 minValue: 1, maxValue: 14400);
             param.ParameterGroup = ParamGroup.Menezsment; this.DictParameters.Add(param.DBName, param);
 
@@ -239,7 +239,7 @@ namespace TalsaTix.Devices.WeatherStation
                 "Készenlét maximális ideje [ms]:",
                 "Legfeljebb ennyi ideig végzi az önellenőrzést",
                 VisualType.NumBox,
-                IsAfterInit: true,
+                isVisible: true,
                 minValue: 250, maxValue: 5000);
             param.ParameterGroup = ParamGroup.Menezsment; this.DictParameters.Add(param.DBName, param);
 
@@ -251,7 +251,7 @@ namespace TalsaTix.Devices.WeatherStation
                 "Készenlét ideje mérés esetén ennyivel tolódhat ki [ms]:",
                 "",
                 VisualType.NumBox,
-                IsAfterInit: true,
+                isVisible: true,
                 minValue: 2000, maxValue: 50000);
             param.ParameterGroup = ParamGroup.Menezsment; this.DictParameters.Add(param.DBName, param);
 
@@ -263,7 +263,7 @@ namespace TalsaTix.Devices.WeatherStation
                 "Online mód:",
                 "Az eszköz online módba állítása. Online módban nem alszik el az eszköz.",
                 VisualType.CheckBox,
-                IsAfterInit: true);
+                isVisible: true);
             param.ParameterGroup = ParamGroup.Menezsment; this.DictParameters.Add(param.DBName, param);
 
             // The id of this entry doubles as the count of the fixed leading block. It is the last
@@ -276,7 +276,7 @@ namespace TalsaTix.Devices.WeatherStation
                 "Minimális akkumulátor feszültség,\nhogy még a GSM felcsatlakozzon:",
                 "",
                 VisualType.NumBox,
-                IsAfterInit: true,
+                isVisible: true,
                 minValue: 10000, maxValue: 16000);
             param.ParameterGroup = ParamGroup.Menezsment; this.DictParameters.Add(param.DBName, param);
 
@@ -289,8 +289,8 @@ namespace TalsaTix.Devices.WeatherStation
                   "CR1000 tábla definíciós aláírás:",
                   "",
                   VisualType.TextBox,
-                  IsAfterInit: true,
-                  maxSize: 2);
+                  isVisible: true,
+                  size: 2);
             param.ParameterGroup = ParamGroup.CR1000; this.DictParameters.Add(param.DBName, param);
 
             // This must stay the highest id, because ToBytes writes from 1 up to this enum value.
@@ -303,7 +303,7 @@ namespace TalsaTix.Devices.WeatherStation
                 "GSM modul újraindítási időköz [óra]:",
                 "Ha ennyi ideig nem kap a Gprs csatornán üzenetet, akkor újraindítja a gsm modult (0 = letiltva)",
                 VisualType.NumBox,
-                IsAfterInit: true,
+                isVisible: true,
                 minValue: 0, maxValue: 100);
             param.ParameterGroup = ParamGroup.CR1000; this.DictParameters.Add(param.DBName, param);
         }
