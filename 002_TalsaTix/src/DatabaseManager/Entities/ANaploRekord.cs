@@ -181,6 +181,27 @@ namespace TalsaTix.DatabaseManager.Entities
             LogTipus = DataRowValue.GetRowValue(dr, column, 0);
         }
 
+        // Single-argument forms that the device records override with their own column reading.
+        public virtual void SetIdFromRow(DataRow dr)
+        {
+            SetIdFromRow(dr, "ID");
+        }
+
+        public virtual void SetDatumIdoFromRow(DataRow dr)
+        {
+            SetDatumIdoFromRow(dr, "DATUM_IDO");
+        }
+
+        public virtual void SetLogTipusFromRow(DataRow dr)
+        {
+            SetLogTipusFromRow(dr, "LOG_TIPUS");
+        }
+
+        // The base record has no ADAT_STRING column of its own.
+        public virtual void SetAdatStringFromRow(DataRow dr)
+        {
+        }
+
         public string ToStringAll()
         {
             return JsonConvert.SerializeObject(this);
