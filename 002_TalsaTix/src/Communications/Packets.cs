@@ -278,7 +278,7 @@ namespace TalsaTix.Communications
         /// Writes all bytes on one line and appends lineEnd once. An empty array returns "" without
         /// lineEnd.
         /// </summary>
-        public static string ByteDumpWithoutAppendLine(byte[] data, string lineEnd = " ")
+        public static string ByteDumpWithoutAppendLine(this byte[] data, string lineEnd = " ")
         {
             if (data.Length == 0)
                 return "";
@@ -295,7 +295,7 @@ namespace TalsaTix.Communications
             return sBuilder.Append(lineEnd).ToString();
         }
 
-        public static string GetHexStringFromByteArray(byte[] data)
+        public static string GetHexStringFromByteArray(this byte[] data)
         {
             if (data.Length == 0)
                 return "";
@@ -307,7 +307,7 @@ namespace TalsaTix.Communications
             return sBuilder.ToString();
         }
 
-        public static string GetHexStringFromByteArray(byte[] data, Boolean isSpaces)
+        public static string GetHexStringFromByteArray(this byte[] data, Boolean isSpaces)
         {
             if (data.Length == 0)
                 return "";
@@ -377,7 +377,7 @@ namespace TalsaTix.Communications
         /// Reads hex digit pairs in either case. Any other character ends the current group, so "A
         /// 1" gives 0A 01 and "A1B" gives A1 0B. A lone digit becomes a single byte.
         /// </summary>
-        public static byte[] GetByteArrayFromHexText(string text)
+        public static byte[] GetByteArrayFromHexText(this string text)
         {
             byte[] result = new byte[] { };
             char[] chars = new char[2];

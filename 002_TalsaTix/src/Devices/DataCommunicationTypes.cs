@@ -61,6 +61,10 @@ namespace TalsaTix.Devices
         VanNincs = 1,
         MagasAlacsony = 2,
         ErvenyesErvenytelen = 3,
+        // Kullancs
+        Bool = IgenNem,
+        Normal = 4,
+        Place6 = 5,
     }
 
 }

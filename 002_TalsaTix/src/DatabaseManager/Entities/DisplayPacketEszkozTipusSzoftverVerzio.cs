@@ -86,8 +86,8 @@ namespace TalsaTix.DatabaseManager.Entities
             {
                 BinaryReader reader = new BinaryReader(stream);
 
-                Packets.ReadFromReader(reader, out _eszkozTipus);
-                Packets.ReadFromReader(reader, out _szoftverVerzio);
+                Packets.ReadFromReader(reader, ref _eszkozTipus);
+                Packets.ReadFromReader(reader, ref _szoftverVerzio);
             }
         }
     }

@@ -166,8 +166,8 @@ namespace TalsaTix.Devices.Kullancs
             {
                 BinaryReader br = new BinaryReader(buffer);
 
-                Packets.ReadFromReader(br, out LogTipus);
-                Packets.ReadFromReader(br, out SecOffset);
+                Packets.ReadFromReader(br, ref LogTipus);
+                Packets.ReadFromReader(br, ref SecOffset);
                 // Example: base 12:00:00 with SecOffset 7 gives 12:00:07; every call adds again,
                 // so decoding twice shifts the time twice.
                 DTDatumIdo = DTDatumIdo.AddSeconds(SecOffset);
@@ -227,8 +227,8 @@ namespace TalsaTix.Devices.Kullancs
             {
                 BinaryReader br = new BinaryReader(buffer);
 
-                Packets.ReadFromReader(br, out LogTipus);
-                Packets.ReadFromReader(br, out _sorszam);
+                Packets.ReadFromReader(br, ref LogTipus);
+                Packets.ReadFromReader(br, ref _sorszam);
                 Packets.ReadFromReader(br, UDatumIdo);
                 // Only types 1, 5 and 6 get a payload here; for any other type ILog keeps its
                 // previous value and is not read.

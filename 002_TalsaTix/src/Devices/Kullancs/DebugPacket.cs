@@ -103,7 +103,7 @@ namespace TalsaTix.Devices.Kullancs
             {
                 BinaryReader br = new BinaryReader(buffer);
 
-                Packets.ReadFromReader(br, out _uzenet);
+                Packets.ReadFromReader(br, ref _uzenet);
 
                 // The text form is a space-separated byte dump, used by ToString.
                 UzenetString = Packets.ByteDumpWithoutAppendLine(_uzenet, " ");

@@ -410,7 +410,7 @@ namespace TalsaTix.Devices.Kullancs
             {
                 BinaryReader br = new BinaryReader(buffer);
 
-                Packets.ReadFromReader(br, out StatuszLatitudeTurnLongitudeTurnMuholdakSzama);
+                Packets.ReadFromReader(br, ref StatuszLatitudeTurnLongitudeTurnMuholdakSzama);
                 // Statusz, the turn bytes and IsValos are normalised to 0 or 1 from the flag bits.
                 Statusz = ((StatuszLatitudeTurnLongitudeTurnMuholdakSzama & 0x80) > 0) ? (byte)1 : (byte)0;
                 Valos = (Statusz > 0) ? "Érvényes" : "Érvénytelen";
@@ -422,7 +422,7 @@ namespace TalsaTix.Devices.Kullancs
                 // The mask keeps only 4 bits, so at most 15 satellites can be reported.
                 MuholdakSzama = (byte)(StatuszLatitudeTurnLongitudeTurnMuholdakSzama & 0x0F);
 
-                Packets.ReadFromReader(br, out Latitude);
+                Packets.ReadFromReader(br, ref Latitude);
                 SzelessegiFok = Latitude[3];
                 byte[] tmp = new byte[4];
                 // Only the low three bytes form the fraction; the fourth byte, the degrees, is
@@ -438,7 +438,7 @@ namespace TalsaTix.Devices.Kullancs
                 if (LatitudeTurn == 0)
                     SzelessegDouble *= -1;
 
-                Packets.ReadFromReader(br, out Longitude);
+                Packets.ReadFromReader(br, ref Longitude);
                 HosszusagiFok = Longitude[3];
                 tmp = new byte[4];
                 Buffer.BlockCopy(Longitude, 0, tmp, 0, 3);
@@ -448,7 +448,7 @@ namespace TalsaTix.Devices.Kullancs
                 if (LongitudeTurn == 0)
                     HosszusagDouble *= -1;
 
-                Packets.ReadFromReader(br, out _sebessegRaw);
+                Packets.ReadFromReader(br, ref _sebessegRaw);
                 // Example: 20 knots × 1.852 = 37.04, truncated to 37 km/h; anything above 137
                 // knots overflows the byte.
                 _sebesseg = (byte)((double)_sebessegRaw * KNOT_TO_KMH);

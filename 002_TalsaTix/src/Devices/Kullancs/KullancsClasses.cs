@@ -6,7 +6,6 @@ using System.IO;
 using System.Text;
 using System.Windows.Controls;
 using System.Xml.Linq;
-using Babilon.Szerver;
 using Newtonsoft.Json;
 using TalsaTix;
 using TalsaTix.Classes;

@@ -345,7 +345,7 @@ namespace TalsaTix.Devices.Kullancs
 			this.DictParameters.Add(p.DBName, p);
 
 
-			// This is the first field beyond the older layout. It is not raw, unlike most of the
+			// This is the first field beyond the older layout. It is not visible, unlike most of the
 			// others.
 			p = new ParameterGPSAlertDistance(
 				KullancsParameterName.GPS_ALERT_DISTANCE.ToString(),
@@ -355,7 +355,7 @@ namespace TalsaTix.Devices.Kullancs
 				"Területriasztás határértéke [méter]",
 				"Ha az eszköz ennyi méterrel eltávolodik attól a helytől, ahol aktiválva lett a területriasztás, akkor hibát fog jelezni",
 				VisualType.NumBox,
-				raw: false);
+				false);
 			this.DictParameters.Add(p.DBName, p);
 
 			// This is the second optional field. It is read only when the data extends past

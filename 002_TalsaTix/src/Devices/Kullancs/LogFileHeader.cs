@@ -139,13 +139,13 @@ namespace TalsaTix.Devices.Kullancs
             {
                 BinaryReader br = new BinaryReader(buffer);
 
-                Packets.ReadFromReader(br, out _writeIndex);
-                Packets.ReadFromReader(br, out _readIndex);
+                Packets.ReadFromReader(br, ref _writeIndex);
+                Packets.ReadFromReader(br, ref _readIndex);
                 // Reads into the existing timestamp object in place, which is why it must be
                 // created in the constructor.
                 Packets.ReadFromReader(br, _dateTime);
-                Packets.ReadFromReader(br, out _logFileCount);
-                Packets.ReadFromReader(br, out _logFileLength);
+                Packets.ReadFromReader(br, ref _logFileCount);
+                Packets.ReadFromReader(br, ref _logFileLength);
 
                 // The device time is taken as UTC and converted to local time for DTDatumIdo.
                 DTDatumIdo = DateTime.ToDateTime().ToLocalTime();

@@ -70,7 +70,7 @@ namespace TalsaTix.Devices.Kullancs
             {
                 BinaryReader br = new BinaryReader(buffer);
 
-                Packets.ReadFromReader(br, out _off);
+                Packets.ReadFromReader(br, ref _off);
             }
         }
     }

@@ -99,7 +99,7 @@ namespace TalsaTix.Devices.Kullancs
             {
                 BinaryReader br = new BinaryReader(buffer);
 
-                Packets.ReadFromReader(br, out _rekordId);
+                Packets.ReadFromReader(br, ref _rekordId);
             }
         }
 

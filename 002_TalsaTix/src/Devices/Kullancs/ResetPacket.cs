@@ -106,8 +106,8 @@ namespace TalsaTix.Devices.Kullancs
 
                 // Fields are read back in the same order they were written: command word first,
                 // then record id.
-                Packets.ReadFromReader(br, out _reset);
-                Packets.ReadFromReader(br, out _recordId);
+                Packets.ReadFromReader(br, ref _reset);
+                Packets.ReadFromReader(br, ref _recordId);
             }
         }
 

@@ -62,7 +62,7 @@ namespace TalsaTix.Devices.Patrol
             // Only the fields for the matched log type are filled in; every other property keeps
             // its default value, so consumers must check LogTipus before trusting a field.
             DatumIdo = blp.DTDatumIdo;
-            LogTipus = LogType.GetEszkozLogTipus((int)DeviceType.Patrol, blp.LogTipus);
+            LogTipus = LogType.GetEszkozLogTipus((int)EszkozTipus.Patrol, blp.LogTipus);
             // The cases compare against the value mapped by LogType.GetEszkozLogTipus, not the raw
             // device code in blp.LogTipus.
             switch (LogTipus)
