@@ -18,4 +18,12 @@ namespace TalsaTix.Devices.Kullancs2
     {
         FloatDigit = 0,
     }
+
+    /// <summary>
+    /// PARANCS.ALLAPOT the Kullancs2 server logic sets once a command is carried out.
+    /// </summary>
+    public enum DBParancsAllapotTipus
+    {
+        VegrehajtvaParameterekElter = TalsaTix.DatabaseManager.Entities.DBParancsAllapot.Elvegezve,
+    }
 }

@@ -1,0 +1,15 @@
+namespace TalsaTix.Devices.Kullancs3
+{
+    /// <summary>
+    /// PARANCS.KOD values of the Kullancs3 output commands. Command.GetCommand turns each into the
+    /// device's output command (80); the first payload byte the device then gets selects the
+    /// output and the state.
+    /// </summary>
+    public enum CustomCommand : uint
+    {
+        BoostOn = Command.RELE_BE,
+        BoostOff = Command.RELE_KI,
+        ErtesitesekTiltasa = Command.OC_BE,
+        ErtesitesekViszaallitsa = Command.OC_KI,
+    }
+}
