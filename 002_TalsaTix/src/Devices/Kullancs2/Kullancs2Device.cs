@@ -14,9 +14,6 @@ using TalsaTix.Classes;
 using TalsaTix.Communications;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.Drawing;
-using TalsaTix.Multithread;
-using TalsaTix.MessageAdmin;
 using TalsaTix.Xml;
 
 namespace TalsaTix.Devices.Kullancs2
