@@ -1,0 +1,53 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using TalsaTix.Communications;
+using TalsaTix.Devices.Kullancs3NS;
+using Xunit;
+
+namespace Babilon.Tests.Devices
+{
+    // The extended status answer of a Kullancs3NS: settings version and log file indexes, then
+    // the full status block. The coordinates are decoded with the Hungarian number format the
+    // program runs under.
+    public class Kullancs3NSStatusTests
+    {
+        [Fact]
+        public void StatusAnswer_IndexesAndStatusRead()
+        {
+            MemoryStream ms = new MemoryStream();
+            BinaryWriter w = new BinaryWriter(ms);
+            w.Write((ushort)9);
+            w.Write((uint)120);
+            w.Write((uint)118);
+            w.Write((byte)0);
+            w.Write((byte)4);
+            w.Write(new byte[Kullancs3NSFullStatusPacket.Size - 2]);
+            w.Flush();
+
+            CultureInfo eredeti = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("hu-HU");
+            StatusExtendedPacket sep = new StatusExtendedPacket();
+            try
+            {
+                sep.FromBytes(ms.ToArray());
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = eredeti;
+            }
+
+            Assert.Equal(9, sep.StatusPacket.ParamsVersion);
+            Assert.Equal(120u, sep.StatusPacket.WriteFileIndex);
+            Assert.Equal(118u, sep.StatusPacket.ReadFileIndex);
+            Assert.Equal(4, sep.Kullancs3NSFullStatusPacket.Error);
+        }
+
+        [Fact]
+        public void StatusAnswer_Short_Refused()
+        {
+            Assert.Throws<PacketException>(() => new StatusExtendedPacket().FromBytes(new byte[StatusExtendedPacket.Size - 1]));
+        }
+    }
+}
