@@ -7,9 +7,9 @@ namespace TalsaTix.Devices.Kullancs3
     /// </summary>
     public enum CustomCommand : uint
     {
-        BoostOn = Command.RELE_BE,
-        BoostOff = Command.RELE_KI,
-        ErtesitesekTiltasa = Command.OC_BE,
-        ErtesitesekViszaallitsa = Command.OC_KI,
+        BoostOn = 100010, // Command.RELE_BE
+        BoostOff = 100012, // Command.RELE_KI
+        ErtesitesekTiltasa = 100014, // Command.OC_BE
+        ErtesitesekViszaallitsa = 100016, // Command.OC_KI
     }
 }

@@ -9,21 +9,21 @@ namespace TalsaTix.Devices.Kullancs3NS
     {
         public enum ENUM : byte
         {
-            SEND_UDS_LOCAL = Command.UJRAINDULASOK_SZAMANAK_NULLAZASA,
-            RESET_KFB_LOCAL = Command.KULDOTT_FOGADOTT_CSOMAGOK_NULLAZASA,
-            READ_LOG = Command.NAPLO,
-            RESET_NEXT_BOOT = Command.RESET,
-            RESTORE_FACTORY_STATE = Command.GYARI_ALLAPOT,
-            INIC = Command.INICIALIZALAS,
-            OFF = Command.OFF,
-            SLEEP = Command.SLEEP,
-            KEEP = Command.KEEP,
-            SET_PARAMETERS_VERSION = Command.SET_SETTING,
-            SET_PARAMETERS = Command.SET_SETTINGS_ALL,
-            GET_PARAMETERS = Command.GET_SETTINGS_ALL,
-            TIME = Command.SET_DATETIME,
-            ASZYNC_PARAMS_VERSION = Command.PARAMETER_VALASZ,
-            PING = Command.PING,
+            SEND_UDS_LOCAL = 1, // Command.UJRAINDULASOK_SZAMANAK_NULLAZASA
+            RESET_KFB_LOCAL = 5, // Command.KULDOTT_FOGADOTT_CSOMAGOK_NULLAZASA
+            READ_LOG = 48, // Command.NAPLO
+            RESET_NEXT_BOOT = 32, // Command.RESET
+            RESTORE_FACTORY_STATE = 34, // Command.GYARI_ALLAPOT
+            INIC = 36, // Command.INICIALIZALAS
+            OFF = 38, // Command.OFF
+            SLEEP = 40, // Command.SLEEP
+            KEEP = 42, // Command.KEEP
+            SET_PARAMETERS_VERSION = 64, // Command.SET_SETTING
+            SET_PARAMETERS = 68, // Command.SET_SETTINGS_ALL
+            GET_PARAMETERS = 70, // Command.GET_SETTINGS_ALL
+            TIME = 72, // Command.SET_DATETIME
+            ASZYNC_PARAMS_VERSION = 90, // Command.PARAMETER_VALASZ
+            PING = 240, // Command.PING
         }
     }
 
