@@ -3574,5 +3574,44 @@ namespace TalsaTix.Devices
 
             return ret;
         }
+
+        // MultiRFIDReader, RFIDReader4Pin
+        /// <summary>
+        /// Log types of the multi RFID reader records (device type 9), by the codes its
+        /// BaseLogPacket reads: resets 1 and 2, debug 6, status records 9, 12, 15, 16 and 19,
+        /// card records 100 and 101.
+        /// </summary>
+        public enum MultiRFIDReader
+        {
+            HardReset = 1,
+            SoftReset = 2,
+            Debug = 6,
+            BelepesMegengedve = 9,
+            VendegBelepesKartyanyelvvel = 12,
+            KartyaBeolvasva = 15,
+            VendegKilepes = 16,
+            VendegBelepesModulkodKule = 19,
+            BTNBelepesMegtagadva = 100,
+            KartyaTiltva = 101
+        }
+
+        /// <summary>
+        /// Log types of the RFID Reader4 PIN records, the codes its BaseLogPacket reads.
+        /// </summary>
+        public static class GenericLogType
+        {
+            public const byte ParamReset = RESET;
+            public const byte ParamWriteAndReset = FACTORY;
+            public const byte NaploTorles = INIC;
+            public const byte ISORTC = TIME_CHANGED;
+            public const byte Debug = DEBUG;
+            public const byte FullStatus = STATUS;
+            public const byte ISORAZON = KARTYA_ERVENYTELEN;
+            public const byte ISOUZENET = KARTYA_TILTVA_JOG;
+            public const byte ISOHBT = KARTYA_ERKEZETT;
+            public const byte ISONA = BELEPES;
+            public const byte ISONAV = KILEPES;
+            public const byte ISONAVK = ATHALADAS;
+        }
     }
 }

@@ -15,6 +15,9 @@ namespace TalsaTix.Devices
         public const int Adatgyujtes= 6;
         public const int Periferiak = 7;
         public const int Specialis = 8;
+        // RFIDTerminal
+        public const int Log = 9;
+        public const int Biometria = 10;
 
         /// <summary>
         /// Public and mutable; every group constant must have an entry here or a lookup by group
@@ -34,6 +37,9 @@ namespace TalsaTix.Devices
             DictParameterGroup.Add(Adatgyujtes, "Adatgyűjtás");
             DictParameterGroup.Add(Periferiak, "Perifériák");
             DictParameterGroup.Add(Specialis, "Speciális");
+            // RFIDTerminal
+            DictParameterGroup.Add(Log, "Log");
+            DictParameterGroup.Add(Biometria, "Biometria");
         }
 
     }

@@ -31,7 +31,7 @@ namespace TalsaTix.Devices.Infopult
         public LogFileHeaderWithFileId()
         {
             // Starts at DateTime.MinValue until FromBytes fills it.
-            DateTime = new MicroDateTime(DateTime.MinValue);
+            DateTime = new MicroDateTime(System.DateTime.MinValue);
             _fileIndex = 0;
             _readFileIndex = 0;
             _logFileCount = 0;

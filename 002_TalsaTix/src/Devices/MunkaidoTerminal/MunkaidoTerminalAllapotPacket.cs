@@ -210,14 +210,14 @@ namespace TalsaTix.Devices.MunkaidoTerminal
             using (var mreader = new MemoryStream(data))
             {
                 var br = new BinaryReader(mreader);
-                br.ReadFromReader(ref _length);
-                br.ReadFromReader(ref _readIndex);
-                br.ReadFromReader(ref _writeIndex);
-                br.ReadFromReader(ref _szinkronizalatlanNaplokSzama);
-                br.ReadFromReader(ref _ciklusIdo);
+                Packets.ReadFromReader(br, ref _length);
+                Packets.ReadFromReader(br, ref _readIndex);
+                Packets.ReadFromReader(br, ref _writeIndex);
+                Packets.ReadFromReader(br, ref _szinkronizalatlanNaplokSzama);
+                Packets.ReadFromReader(br, ref _ciklusIdo);
                 // Fills the existing MicroDateTime instance, so DatumIdo raises no change event
                 // here.
-                br.ReadFromReader(_datumIdo);
+                Packets.ReadFromReader(br, _datumIdo);
                 // Everything after the 24-byte header goes to the status block, including any
                 // extra trailing bytes.
                 StatusBasePacket.FromBytes(br.ReadBytes(data.Length - BaseSize));

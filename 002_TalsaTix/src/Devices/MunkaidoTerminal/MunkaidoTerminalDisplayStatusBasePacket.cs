@@ -354,13 +354,13 @@ namespace TalsaTix.Devices.MunkaidoTerminal
             using (var ms = new MemoryStream(data))
             {
                 var br = new BinaryReader(ms);
-                br.ReadFromReader(ref _allapot);
+                Packets.ReadFromReader(br, ref _allapot);
                 // Writes the base class field directly, bypassing the Error setter.
-                br.ReadFromReader(ref _error);
-                br.ReadFromReader(ref _riasztas);
+                Packets.ReadFromReader(br, ref _error);
+                Packets.ReadFromReader(br, ref _riasztas);
                 // Uses the length-checking read for the last field, which reaches the end of the
                 // minimum 14-byte block.
-                br.ReadFromReaderCheckLength(ref _maxFileSzam);
+                Packets.ReadFromReaderCheckLength(br, ref _maxFileSzam);
 
                 _refreshAllapot();
                 _refreshRiasztas();

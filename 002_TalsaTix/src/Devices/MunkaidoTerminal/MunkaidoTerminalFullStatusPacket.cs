@@ -122,9 +122,9 @@ namespace TalsaTix.Devices.MunkaidoTerminal
             using (var ms = new MemoryStream(data))
             {
                 var br = new BinaryReader(ms);
-                br.ReadFromReader(ref Riasztas);
-                br.ReadFromReader(ref Error);
-                br.ReadFromReader(ref Allapot);
+                Packets.ReadFromReader(br, ref Riasztas);
+                Packets.ReadFromReader(br, ref Error);
+                Packets.ReadFromReader(br, ref Allapot);
 
                 // The flags are derived right after the three source bytes are read, so they never
                 // reflect stale values from an earlier packet.
@@ -132,8 +132,8 @@ namespace TalsaTix.Devices.MunkaidoTerminal
                 _refreshError();
                 _refreshAllapot();
 
-                br.ReadFromReader(ref Kepernyo);
-                br.ReadFromReader(ref Gomb);
+                Packets.ReadFromReader(br, ref Kepernyo);
+                Packets.ReadFromReader(br, ref Gomb);
             }
 
             // The caller's array is stored as it is, not copied.

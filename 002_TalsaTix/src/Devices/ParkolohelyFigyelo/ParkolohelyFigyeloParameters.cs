@@ -21,49 +21,49 @@ namespace TalsaTix.Devices.ParkolohelyFigyelo
 
             // The second argument runs 1 to 15 in declaration order; keep it consecutive when
             // adding or reordering entries.
-            AParameter param = new ParameterNumber(ParkolohelyFigyeloParameterName.TOTEM_OSZLOP_ID.ToString(), 1, "0", ParameterType.UInt32, "Totem oszlop id", "", VisualType.NumBox);
+            AParameter param = new ParameterNumber(ParkolohelyFigyeloParameterName.TOTEM_OSZLOP_ID.ToString(), 1, "0", ParameterType.UInt32, "Totem oszlop id", "", VisualType.NumBox, true);
             DictParameters.Add(param.DBName, param);
 
-            param = new ParameterNumber(ParkolohelyFigyeloParameterName.ZONA_VEZERLO_1.ToString(), 2, "0", ParameterType.UInt32, "Zóna vezérlő 1 id", "", VisualType.NumBox);
+            param = new ParameterNumber(ParkolohelyFigyeloParameterName.ZONA_VEZERLO_1.ToString(), 2, "0", ParameterType.UInt32, "Zóna vezérlő 1 id", "", VisualType.NumBox, true);
             DictParameters.Add(param.DBName, param);
 
-            param = new ParameterNumber(ParkolohelyFigyeloParameterName.ZONA_VEZERLO_2.ToString(), 3, "0", ParameterType.UInt32, "Zóna vezérlő 2 id", "", VisualType.NumBox);
+            param = new ParameterNumber(ParkolohelyFigyeloParameterName.ZONA_VEZERLO_2.ToString(), 3, "0", ParameterType.UInt32, "Zóna vezérlő 2 id", "", VisualType.NumBox, true);
             DictParameters.Add(param.DBName, param);
 
-            param = new ParameterNumber(ParkolohelyFigyeloParameterName.ZONA_VEZERLO_3.ToString(), 4, "0", ParameterType.UInt32, "Zóna vezérlő 3 id", "", VisualType.NumBox);
+            param = new ParameterNumber(ParkolohelyFigyeloParameterName.ZONA_VEZERLO_3.ToString(), 4, "0", ParameterType.UInt32, "Zóna vezérlő 3 id", "", VisualType.NumBox, true);
             DictParameters.Add(param.DBName, param);
 
-            param = new ParameterNumber(ParkolohelyFigyeloParameterName.ZONA_VEZERLO_4.ToString(), 5, "0", ParameterType.UInt32, "Zóna vezérlő 4 id", "", VisualType.NumBox);
+            param = new ParameterNumber(ParkolohelyFigyeloParameterName.ZONA_VEZERLO_4.ToString(), 5, "0", ParameterType.UInt32, "Zóna vezérlő 4 id", "", VisualType.NumBox, true);
             DictParameters.Add(param.DBName, param);
 
-            param = new ParameterNumber(ParkolohelyFigyeloParameterName.ZONA_VEZERLO_5.ToString(), 6, "0", ParameterType.UInt32, "Zóna vezérlő 5 id", "", VisualType.NumBox);
+            param = new ParameterNumber(ParkolohelyFigyeloParameterName.ZONA_VEZERLO_5.ToString(), 6, "0", ParameterType.UInt32, "Zóna vezérlő 5 id", "", VisualType.NumBox, true);
             DictParameters.Add(param.DBName, param);
 
-            param = new ParameterNumber(ParkolohelyFigyeloParameterName.ZONA_VEZERLO_6.ToString(), 7, "0", ParameterType.UInt32, "Zóna vezérlő 6 id", "", VisualType.NumBox);
+            param = new ParameterNumber(ParkolohelyFigyeloParameterName.ZONA_VEZERLO_6.ToString(), 7, "0", ParameterType.UInt32, "Zóna vezérlő 6 id", "", VisualType.NumBox, true);
             DictParameters.Add(param.DBName, param);
 
-            param = new ParameterNumber(ParkolohelyFigyeloParameterName.ZONA_VEZERLO_7.ToString(), 8, "0", ParameterType.UInt32, "Zóna vezérlő 7 id", "", VisualType.NumBox);
+            param = new ParameterNumber(ParkolohelyFigyeloParameterName.ZONA_VEZERLO_7.ToString(), 8, "0", ParameterType.UInt32, "Zóna vezérlő 7 id", "", VisualType.NumBox, true);
             DictParameters.Add(param.DBName, param);
 
-            param = new ParameterNumber(ParkolohelyFigyeloParameterName.ZONA_VEZERLO_8.ToString(), 9, "0", ParameterType.UInt32, "Zóna vezérlő 8 id", "", VisualType.NumBox);
+            param = new ParameterNumber(ParkolohelyFigyeloParameterName.ZONA_VEZERLO_8.ToString(), 9, "0", ParameterType.UInt32, "Zóna vezérlő 8 id", "", VisualType.NumBox, true);
             DictParameters.Add(param.DBName, param);
 
-            param = new ParameterNumber(ParkolohelyFigyeloParameterName.ZONA_VEZERLO_9.ToString(), 10, "0", ParameterType.UInt32, "Zóna vezérlő 9 id", "", VisualType.NumBox);
+            param = new ParameterNumber(ParkolohelyFigyeloParameterName.ZONA_VEZERLO_9.ToString(), 10, "0", ParameterType.UInt32, "Zóna vezérlő 9 id", "", VisualType.NumBox, true);
             DictParameters.Add(param.DBName, param);
 
-            param = new ParameterNumber(ParkolohelyFigyeloParameterName.ZONA_VEZERLO_10.ToString(), 11, "0", ParameterType.UInt32, "Zóna vezérlő 10 id", "", VisualType.NumBox);
+            param = new ParameterNumber(ParkolohelyFigyeloParameterName.ZONA_VEZERLO_10.ToString(), 11, "0", ParameterType.UInt32, "Zóna vezérlő 10 id", "", VisualType.NumBox, true);
             DictParameters.Add(param.DBName, param);
 
-            param = new ParameterNumber(ParkolohelyFigyeloParameterName.ZONA_VEZERLO_11.ToString(), 12, "0", ParameterType.UInt32, "Zóna vezérlő 11 id", "", VisualType.NumBox);
+            param = new ParameterNumber(ParkolohelyFigyeloParameterName.ZONA_VEZERLO_11.ToString(), 12, "0", ParameterType.UInt32, "Zóna vezérlő 11 id", "", VisualType.NumBox, true);
             DictParameters.Add(param.DBName, param);
 
-            param = new ParameterNumber(ParkolohelyFigyeloParameterName.ZONA_VEZERLO_12.ToString(), 13, "0", ParameterType.UInt32, "Zóna vezérlő 12 id", "", VisualType.NumBox);
+            param = new ParameterNumber(ParkolohelyFigyeloParameterName.ZONA_VEZERLO_12.ToString(), 13, "0", ParameterType.UInt32, "Zóna vezérlő 12 id", "", VisualType.NumBox, true);
             DictParameters.Add(param.DBName, param);
 
-            param = new ParameterNumber(ParkolohelyFigyeloParameterName.TERULET_ID.ToString(), 14, "0", ParameterType.UInt32, "Terület", "", VisualType.NumBox);
+            param = new ParameterNumber(ParkolohelyFigyeloParameterName.TERULET_ID.ToString(), 14, "0", ParameterType.UInt32, "Terület", "", VisualType.NumBox, true);
             DictParameters.Add(param.DBName, param);
 
-            param = new ParameterNumber(ParkolohelyFigyeloParameterName.UZEMEN_KIVUL.ToString(), 15, "0", ParameterType.UInt32, "Üzemen kívül", "", VisualType.CheckBox);
+            param = new ParameterNumber(ParkolohelyFigyeloParameterName.UZEMEN_KIVUL.ToString(), 15, "0", ParameterType.UInt32, "Üzemen kívül", "", VisualType.CheckBox, true);
             DictParameters.Add(param.DBName, param);
         }
 

@@ -7,7 +7,6 @@ using System.Collections.ObjectModel;
 using System.Data;
 using System.IO;
 using System.Linq;
-using Parser = TalsaTix.Devices.ParkolohelyFigyeloParser;
 
 
 namespace TalsaTix.Devices.ParkolohelyFigyelo
@@ -16,7 +15,7 @@ namespace TalsaTix.Devices.ParkolohelyFigyelo
     /// Merged sensor states and the out-of-service flag; the layout is error code, sensor count,
     /// the sensors, then the flag.
     /// </summary>
-    public class ParkolohelyFigyeloStatusBasePacket : DatabaseManager.Entities.AStatusBasePacket
+    public class ParkolohelyFigyeloStatusBasePacket : AStatusBasePacket
     {
         #region Constructors & Finalizer...
 

@@ -56,7 +56,7 @@ namespace TalsaTix.Devices.RFIDReader4
         {
             DatumIdo = blp.DTDatumIdo;
             // 34 is passed as the device type to map the device-level code to a log type.
-            LogTipus = LogType.GetEszkozLogTipus(34, (int)blp.LogTipus);
+            LogTipus = LogType.GetEszkozLogTipus(34, blp.LogTipus);
             switch (blp.LogTipus)
             {
                 // Debug packet

@@ -274,7 +274,7 @@ namespace TalsaTix.Devices.RFIDReader4
         /// The argument must be this same type, or the cast throws InvalidCastException. Each raw
         /// value is assigned before the flags derived from it are rebuilt.
         /// </summary>
-        public override void Refresh(Communications.AStatusBasePacket s)
+        public override void Refresh(AStatusBasePacket s)
         {
             RFIDReader4DisplayStatusBasePacket n = (RFIDReader4DisplayStatusBasePacket)s;
             Allapot = n.Allapot;

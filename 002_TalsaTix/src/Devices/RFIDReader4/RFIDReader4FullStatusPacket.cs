@@ -78,6 +78,19 @@ namespace TalsaTix.Devices.RFIDReader4
 
         }
 
+        public virtual byte[] ToBytes()
+        {
+            using (var ms = new MemoryStream(GetSize()))
+            {
+                var bw = new BinaryWriter(ms);
+                bw.Write(Riasztas);
+                bw.Write(Error);
+                bw.Write(Allapot);
+                bw.Flush();
+                return ms.GetBuffer();
+            }
+        }
+
         public virtual int GetSize()
         {
             return Size;

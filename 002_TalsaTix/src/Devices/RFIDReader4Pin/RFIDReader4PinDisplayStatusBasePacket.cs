@@ -380,11 +380,11 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                 BinaryReader reader = new BinaryReader(memStream);
                 // The field order here must mirror ToBytes. Backing fields are written directly,
                 // so no PropertyChanged is raised for these values.
-                Packets.ReadFromReader(reader, out _allapot);
-                Packets.ReadFromReader(reader, out _error);
-                Packets.ReadFromReader(reader, out _riasztas);
+                Packets.ReadFromReader(reader, ref _allapot);
+                Packets.ReadFromReader(reader, ref _error);
+                Packets.ReadFromReader(reader, ref _riasztas);
                 // Only the last field is read through the length-checked variant.
-                Packets.ReadFromReaderCheckLength(reader, out _maxFileSzam);
+                Packets.ReadFromReaderCheckLength(reader, ref _maxFileSzam);
                 // Bitmezők számolása
                 _refreshAllapot();
                 _refreshRiasztas();

@@ -91,6 +91,19 @@ namespace TalsaTix.Devices.RFIDReader4Pin
         }
 
         // Teljes méret, ami lefoglalódik
+        public virtual byte[] ToBytes()
+        {
+            using (var ms = new MemoryStream(GetSize()))
+            {
+                var bw = new BinaryWriter(ms);
+                bw.Write(Riasztas);
+                bw.Write(Error);
+                bw.Write(Allapot);
+                bw.Flush();
+                return ms.GetBuffer();
+            }
+        }
+
         public virtual int GetSize()
         {
             return Size;
@@ -119,9 +132,9 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                 BinaryReader reader = new BinaryReader(memStream);
                 // The read order must match the byte order on the wire. Swapping two calls would
                 // swap the meaning of the fields.
-                Packets.ReadFromReader(reader, out Riasztas);
-                Packets.ReadFromReader(reader, out Error);
-                Packets.ReadFromReader(reader, out Allapot);
+                Packets.ReadFromReader(reader, ref Riasztas);
+                Packets.ReadFromReader(reader, ref Error);
+                Packets.ReadFromReader(reader, ref Allapot);
 
                 // bitmezők számolása
                 _refreshRiasztas();

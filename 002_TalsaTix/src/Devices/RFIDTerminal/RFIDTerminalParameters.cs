@@ -28,77 +28,77 @@ namespace TalsaTix.Devices.RFIDTerminal
             DictParameters = new Dictionary<String, AParameter>();
             AParameter p;
             p = new ParameterNumber(RFIDTerminalParameterName.LOG_MAX_COUNT.ToString(), (byte)RFIDTerminalParameterName.LOG_MAX_COUNT, "10", ParameterType.Byte, "Log file eseményeinek maximális száma [db]", "Log fájl események maximális száma 1 fájlon belül", VisualType.NumBox, true, 1, 250);
-            p.ParameterGroup = (byte)ParameterGroup.Log;
+            p.ParameterGroup = (byte)ParameterGroups.Log;
             DictParameters.Add(p.DBName, p);
             p = new ParameterNumber(RFIDTerminalParameterName.LOG_CLOSE_PERIOD_TIME.ToString(), (byte)RFIDTerminalParameterName.LOG_CLOSE_PERIOD_TIME, "600", ParameterType.UInt16, "Log file lezárásának időlimitje [másodperc]", "Ennyi másodpercen belül lezárásra kerül az aktuális file", VisualType.NumBox, true, 10, 65535);
-            p.ParameterGroup = (byte)ParameterGroup.Log;
+            p.ParameterGroup = (byte)ParameterGroups.Log;
             DictParameters.Add(p.DBName, p);
             p = new ParameterNumber(RFIDTerminalParameterName.LOG_STATUSZ_PERIOD_TIME.ToString(), (byte)RFIDTerminalParameterName.LOG_STATUSZ_PERIOD_TIME, "0", ParameterType.UInt16, "Státusz mentésének periódusideje [másodperc]", "Ennyi másodpercenként ment állapot adatot az eszköz", VisualType.NumBox, true, 0, 65535);
-            p.ParameterGroup = (byte)ParameterGroup.Log;
+            p.ParameterGroup = (byte)ParameterGroups.Log;
             DictParameters.Add(p.DBName, p);
 
             // Times marked as tenths of a second scale by 0.1, so the default 5 gives a 0.5 s
             // blink period.
             p = new ParameterNumber(RFIDTerminalParameterName.LED_VILLOGAS.ToString(), (byte)RFIDTerminalParameterName.LED_VILLOGAS, "5", ParameterType.UInt16, "Led villogás periódus ideje [tizedmásodperc]", "", VisualType.NumBox, true, 1, 10);
-            p.ParameterGroup = (byte)ParameterGroup.Altalanos;
+            p.ParameterGroup = (byte)ParameterGroups.Altalanos;
             DictParameters.Add(p.DBName, p);
             p = new ParameterNumber(RFIDTerminalParameterName.KARTYA_MEGTARTAS_IDEJE.ToString(), (byte)RFIDTerminalParameterName.KARTYA_MEGTARTAS_IDEJE, "10", ParameterType.UInt16, "Ennyi ideig tartja meg a beolvasott kártya számát [tizedmásodperc]", "", VisualType.NumBox, true, 10, 100);
-            p.ParameterGroup = (byte)ParameterGroup.Altalanos;
+            p.ParameterGroup = (byte)ParameterGroups.Altalanos;
             DictParameters.Add(p.DBName, p);
             // The stored value is an index into the list, so "0" selects "Ismeretlen".
             p = new ParameterRFIDTerminalFunkcio(RFIDTerminalParameterName.FUNKCIO.ToString(), (byte)RFIDTerminalParameterName.FUNKCIO, "0", ParameterType.UInt16, "Eszköz funkció", "Az eszköz funkciója. Az eszköz lehet beléptető, kiléptető, átjáró vagy fizető", VisualType.ComboBox, false,
                                                 new List<string>() { "Ismeretlen", "Beléptető", "Kiléptető", "Átjáró", "Fizető" });
-            p.ParameterGroup = (byte)ParameterGroup.Altalanos;
+            p.ParameterGroup = (byte)ParameterGroups.Altalanos;
             DictParameters.Add(p.DBName, p);
 
             p = new ParameterNumber(RFIDTerminalParameterName.RELE_IDO.ToString(), (byte)RFIDTerminalParameterName.RELE_IDO, "10", ParameterType.UInt16, "Relé meghúzás ideje [tizedmásodperc]", "Relé meghúzás ideje", VisualType.NumBox, true, 0, 100);
-            p.ParameterGroup = (byte)ParameterGroup.Altalanos;
+            p.ParameterGroup = (byte)ParameterGroups.Altalanos;
             DictParameters.Add(p.DBName, p);
             p = new ParameterNumber(RFIDTerminalParameterName.ZUMMER_IDO_OK.ToString(), (byte)RFIDTerminalParameterName.ZUMMER_IDO_OK, "2", ParameterType.UInt16, "Hangjelzés időtartama elfogadás esetén [tizedmásodperc]", "", VisualType.NumBox, true, 0, 10);
-            p.ParameterGroup = (byte)ParameterGroup.Altalanos;
+            p.ParameterGroup = (byte)ParameterGroups.Altalanos;
             DictParameters.Add(p.DBName, p);
             p = new ParameterNumber(RFIDTerminalParameterName.ZUMMER_IDO_HIBA.ToString(), (byte)RFIDTerminalParameterName.ZUMMER_IDO_HIBA, "5", ParameterType.UInt16, "Hangjelzés időtartama elutasítás esetén [tizedmásodperc]", "", VisualType.NumBox, true, 0, 10);
-            p.ParameterGroup = (byte)ParameterGroup.Altalanos;
+            p.ParameterGroup = (byte)ParameterGroups.Altalanos;
             DictParameters.Add(p.DBName, p);
             p = new ParameterNumber(RFIDTerminalParameterName.KEPERNYO_IDO_OK.ToString(), (byte)RFIDTerminalParameterName.KEPERNYO_IDO_OK, "15", ParameterType.UInt16, " Érvényes képernyő jelzés ideje [tizedmásodperc]", "", VisualType.NumBox, true, 0, 100);
-            p.ParameterGroup = (byte)ParameterGroup.Altalanos;
+            p.ParameterGroup = (byte)ParameterGroups.Altalanos;
             DictParameters.Add(p.DBName, p);
             p = new ParameterNumber(RFIDTerminalParameterName.KEPERNYO_IDO_HIBA.ToString(), (byte)RFIDTerminalParameterName.KEPERNYO_IDO_HIBA, "20", ParameterType.UInt16, " Érvénytelen képernyő jelzés ideje [tizedmásodperc]", "", VisualType.NumBox, true, 0, 100);
-            p.ParameterGroup = (byte)ParameterGroup.Altalanos;
+            p.ParameterGroup = (byte)ParameterGroups.Altalanos;
             DictParameters.Add(p.DBName, p);
             // The value is an index into the speed list rather than the baud rate itself, so the
             // default 7 selects 115200.
             p = new ParameterNumber(RFIDTerminalParameterName.SOROS_PORT_SEBESSEG.ToString(), (byte)RFIDTerminalParameterName.SOROS_PORT_SEBESSEG, "7", ParameterType.Byte, "Soros porti sebesség", "Soros porti sebesség", VisualType.ComboBox, true, new List<String>() { "1200", "2400", "4800", "9600", "19200", "38400", "57600", "115200" });
-            p.ParameterGroup = (byte)ParameterGroup.Altalanos;
+            p.ParameterGroup = (byte)ParameterGroups.Altalanos;
             DictParameters.Add(p.DBName, p);
             // Index into the mode list; the default 4 selects "Kötelező jogcím választás".
             p = new ParameterNumber(RFIDTerminalParameterName.UZEMMOD.ToString(), (byte)RFIDTerminalParameterName.UZEMMOD, "4", ParameterType.Byte, "Üzemmód", "Normál üzemmód: Nincs hang és fényjelzés; Automatikus küldés: automatikusan küldi a kártyaszámot, illetve a piros led zöldre vált kártya beolvasásakor; Autonóm üzemmód: Van fény és hangjelzés", VisualType.ComboBox, true, new List<String>() { "Normál üzemmód", "Automatikus küldés", "Autonóm", "KeyPad", "Kötelező jogcím választás"});
-            p.ParameterGroup = (byte)ParameterGroup.Altalanos;
+            p.ParameterGroup = (byte)ParameterGroups.Altalanos;
             DictParameters.Add(p.DBName, p);
             // The two devices of a gate pair need different values here, and only one Master may
             // sit on an RS485 line.
             p = new ParameterRFIDTerminalSzinkronizalas(RFIDTerminalParameterName.SZINKRONIZALAS.ToString(), (byte)RFIDTerminalParameterName.SZINKRONIZALAS, "0", ParameterType.Byte, "Szinkronizálás", "Kapunként 2 darab eszköz egy pár. Eltérő értékeket kell beállítani egy eszközpárnak. 1 RS485-ös vonalon 1 darab Master lehet mindig 1 az azonosítója, a többi Slave", VisualType.ComboBox, true,
                                                 new List<String>() { "Kikapcsolva", "Master eszköz 1", "Slave eszköz 1", "Slave eszköz 2" });
-            p.ParameterGroup = (byte)ParameterGroup.Altalanos;
+            p.ParameterGroup = (byte)ParameterGroups.Altalanos;
             DictParameters.Add(p.DBName, p);
             p = new ParameterNumber(RFIDTerminalParameterName.RELE_INVERTALAS.ToString(), (byte)RFIDTerminalParameterName.RELE_INVERTALAS, "0", ParameterType.Byte, "Relé invertálás", "", VisualType.ComboBox, true, new List<String>() { "Nem", "Igen", "" });
-            p.ParameterGroup = (byte)ParameterGroup.Altalanos;
+            p.ParameterGroup = (byte)ParameterGroups.Altalanos;
             DictParameters.Add(p.DBName, p);
             // A one-byte template whose default hex "7F" fills it. It is shown disabled but is
             // still sent in the packet.
             p = new ParameterByteArray(RFIDTerminalParameterName.TEMPLATE.ToString(), (byte)RFIDTerminalParameterName.TEMPLATE, "7F", "Template HEX", "", VisualType.TextBox, true, 1);
             p.IsEnabled=false;
-            p.ParameterGroup = (byte)ParameterGroup.Biometria;
+            p.ParameterGroup = (byte)ParameterGroups.Biometria;
             DictParameters.Add(p.DBName, p);
             // Default 200 tenths keeps the backlight on for 20 s after a read, and 0 keeps it on
             // permanently.
             p = new ParameterNumber(RFIDTerminalParameterName.VILAGITAS_IDO.ToString(), (byte)RFIDTerminalParameterName.VILAGITAS_IDO, "200", ParameterType.UInt16, "Képernyő háttérfény bekapcsolási határidő [tizedmásodperc]", "Kártya beolvasás után ennyi ideig lesz a háttérfény bekapcsolva. 0 = Mindig bekapcsolva", VisualType.TextBox, true, 0, 10000);
             p.IsEnabled = false;
-            p.ParameterGroup = (byte)ParameterGroup.Altalanos;
+            p.ParameterGroup = (byte)ParameterGroups.Altalanos;
             DictParameters.Add(p.DBName, p);
             p = new ParameterNumber(RFIDTerminalParameterName.MENU_IDO.ToString(), (byte)RFIDTerminalParameterName.MENU_IDO, "400", ParameterType.UInt16, "Menü megjelenés határidő [tizedmásodperc]", "Autonóm jogcím választós üzemmódban Kártya beolvasás után a menü ennyi ideig jelenik meg", VisualType.TextBox, true, 10, 10000);
             p.IsEnabled = false;
-            p.ParameterGroup = (byte)ParameterGroup.Altalanos;
+            p.ParameterGroup = (byte)ParameterGroups.Altalanos;
             DictParameters.Add(p.DBName, p);            
         }
 
