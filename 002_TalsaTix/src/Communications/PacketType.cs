@@ -121,5 +121,26 @@ namespace TalsaTix.Communications
         , ServerResponse
         , BeallitasDinamikusFrissitesRequesPacket
         , BeallitasDinamikusFrissitesResponsePacket
+
+        // RFIDTerminal: device command bytes (Command) and PARANCS codes the terminal is driven with
+        , PT_FLASH_CLEAR = 6
+        , PT_FLASH_WRITE = 10
+        , PT_BootLoader = 12
+        , PT_STATUS_EX = 16
+        , PT_ID_EX = 22
+        , PT_RESET = 32
+        , PT_PARAMETEREI_SETVERSION = 64
+        , PT_PARAMETEREI_SETALL = 68
+        , PT_PARAMETEREI_GETALL = 70
+        , PT_ORA = 72
+        , PT_PARAMETEREI_ASYNCROST_VALASZ = 90
+        , PT_KARTYA_TABLA = 98
+        , PT_KARTYA_CSOPORT_TABLA = 100
+        , PT_INDEX_TABLA = 102
+        , PT_PING = 240
+        , PT_ONLINE_REGIT = 100010
+        , PT_ONLINE_LEIRAS = 100012
+        // the display packet that carries the device information
+        , DEVICE_INFORMATION_PACKET = 2
     }
 }

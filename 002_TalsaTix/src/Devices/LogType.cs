@@ -3613,5 +3613,16 @@ namespace TalsaTix.Devices
             public const byte ISONAV = KILEPES;
             public const byte ISONAVK = ATHALADAS;
         }
+
+        // RFIDReader
+        /// <summary>
+        /// Log types RFIDReaderDevice acts on, the codes of RFIDReaderLogType.
+        /// </summary>
+        public const byte Ujraindulas = RESET;
+        public const byte GyariAllapot = FACTORY;
+        public const byte Idszinkronizalas = TIME_CHANGED;
+        public const byte BelepesHiba = BELEPES;
+        public const byte KilepesHiba = KILEPES;
+        public const byte SebessegHiba = 0x82;
     }
 }

@@ -18,6 +18,7 @@ using FirebirdSql.Data.FirebirdClient;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using TalsaTix.Devices;
+using TalsaTix.Devices.MultiRFIDReader.Enums;
 using System.Data;
 
 
@@ -971,12 +972,12 @@ namespace TalsaTix.Devices.MultiRFIDReader
                     lfwf = response.LogFile;
 
                     if (response.LogFile.Serult == 1)
-                        throw new LogException((byte)LogError.CRCCHECKFAIL, LogError.GetLogErrorString((byte)LogError.CRCCHECKFAIL));
+                        throw new LogException((byte)LogError.CRCError, LogError.GetLogErrorString((byte)LogError.CRCError));
 
                     // The device must answer with the slot that was requested. A mismatched slot
                     // is treated as a damaged entry rather than processed under the wrong index.
                     if (response.LogFile.LogFileHeader.WriteIndex != readIndex)
-                        throw new LogException((byte)LogError.WRITEINDEXCHECK, LogError.GetLogErrorString((byte)LogError.WRITEINDEXCHECK));
+                        throw new LogException((byte)LogError.WriteIndexNotEqualReadIndex, LogError.GetLogErrorString((byte)LogError.WriteIndexNotEqualReadIndex));
                     
                     _naploAction(response.LogFile);
 
@@ -1322,7 +1323,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
                                 dbtem_9.Kartya.Vendeg.Id = _repoVendeg.VendegIdLekerdezesKartyahoz(dbtem_9.Kartya);
                                 dbtem_9.Eszkoz.Id = DBDevice.Id;
                                 dbtem_9.Zona.Id = DBDevice.Zona.Id;
-                                dbtem_9.Tipus = (byte)TranzakcioEsemenyek.VendegBelepes;
+                                dbtem_9.Tipus = (byte)TranzakcioEsemenyTipusEnum.Belepes;
                                 dbtem_9.NaploRekordId = log.NaploLogFileRekordId;
                                 dbtem_9.DatumIdo = log.DTDatumIdo;
 
@@ -1349,7 +1350,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
                                 dbtem_12.Kartya.Vendeg.Id = _repoVendeg.VendegIdLekerdezesKartyahoz(dbtem_12.Kartya);
                                 dbtem_12.Eszkoz.Id = DBDevice.Id;
                                 dbtem_12.Zona.Id = DBDevice.Zona.Id;
-                                dbtem_12.Tipus = (byte)TranzakcioEsemenyek.VendegKilepes;
+                                dbtem_12.Tipus = (byte)TranzakcioEsemenyTipusEnum.Kilepes;
                                 dbtem_12.NaploRekordId = log.NaploLogFileRekordId;
                                 dbtem_12.DatumIdo = log.DTDatumIdo;
 
@@ -1373,7 +1374,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
                                 dbtem_19.Kartya.Vendeg.Id = _repoVendeg.VendegIdLekerdezesKartyahoz(dbtem_19.Kartya);
                                 dbtem_19.Eszkoz.Id = DBDevice.Id;
                                 dbtem_19.Zona.Id = DBDevice.Zona.Id;
-                                dbtem_19.Tipus = (byte)TranzakcioEsemenyek.Ellenorzes;
+                                dbtem_19.Tipus = (byte)TranzakcioEsemenyTipusEnum.Athaladas;
                                 dbtem_19.NaploRekordId = log.NaploLogFileRekordId;
                                 dbtem_19.DatumIdo = log.DTDatumIdo;
 

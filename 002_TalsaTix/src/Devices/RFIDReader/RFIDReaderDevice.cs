@@ -1238,7 +1238,7 @@ namespace TalsaTix.Devices.RFIDReader
                             te.Kartya.Vendeg.Id = _repoVendeg.VendegIdLekerdezesKartyahoz(te.Kartya);
                             te.Eszkoz.Id = DBDevice.Id;
                             te.Zona.Id = DBDevice.Zona.Id;
-                            te.Tipus = (int)TranzakcioEsemenyTipus.Belepes;
+                            te.Tipus = (int)TranzakcioEsemenyTipusEnum.Belepes;
                             te.NaploRekordId = b.NaploLogFileRekordId;
                             te.DatumIdo = b.DTDatumIdo;
 
@@ -1266,7 +1266,7 @@ namespace TalsaTix.Devices.RFIDReader
                             te.Kartya.Vendeg.Id = _repoVendeg.VendegIdLekerdezesKartyahoz(te.Kartya);
                             te.Eszkoz.Id = DBDevice.Id;
                             te.Zona.Id = DBDevice.Zona.Id;
-                            te.Tipus = (int)TranzakcioEsemenyTipus.Kilepes;
+                            te.Tipus = (int)TranzakcioEsemenyTipusEnum.Kilepes;
                             te.NaploRekordId = b.NaploLogFileRekordId;
                             te.DatumIdo = b.DTDatumIdo;
 
@@ -1293,7 +1293,7 @@ namespace TalsaTix.Devices.RFIDReader
                             te.Kartya.Vendeg.Id = _repoVendeg.VendegIdLekerdezesKartyahoz(te.Kartya);
                             te.Eszkoz.Id = DBDevice.Id;
                             te.Zona.Id = DBDevice.Zona.Id;
-                            te.Tipus = (int)TranzakcioEsemenyTipus.AtHaladas;
+                            te.Tipus = (int)TranzakcioEsemenyTipusEnum.Athaladas;
                             te.NaploRekordId = b.NaploLogFileRekordId;
                             te.DatumIdo = b.DTDatumIdo;
 

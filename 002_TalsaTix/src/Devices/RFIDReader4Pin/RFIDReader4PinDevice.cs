@@ -568,7 +568,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                 {
                     if (BootLoader(parancs.Parameterek[0]))
                     {
-                        _repoParancs.ParancsAllapot(parancs, (short)DBParancs.FutasAllapot.Vegrehajtva);
+                        _repoParancs.ParancsAllapot(parancs, (short)DBParancsAllapot.Elvegezve);
                         IsConnected = false;
                         return;
                     }
@@ -591,9 +591,9 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                 _idExtendedPacket.ParancsTablaRekordId != uint.MaxValue)
             {
                 DBParancs dparancs = _repoParancs.ParancsLekerdezes(_idExtendedPacket.ParancsTablaRekordId);
-                if (dparancs.Kod > 0 && dparancs.Allapot < ((short)DBParancs.FutasAllapot.Vegrehajtva))
+                if (dparancs.Kod > 0 && dparancs.Allapot < ((short)DBParancsAllapot.Elvegezve))
                 {
-                        _repoParancs.ParancsAllapot(dparancs, ((short)DBParancs.FutasAllapot.Vegrehajtva));
+                        _repoParancs.ParancsAllapot(dparancs, ((short)DBParancsAllapot.Elvegezve));
                 }
             }
             _listCommands = _repoParancs.EszkozParancsLekerdezes(EszkozRekordId);
@@ -948,7 +948,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                         }
                     }
 
-                    _repoParancs.ParancsAllapot(parancs, ((short)DBParancs.FutasAllapot.Vegrehajtva));
+                    _repoParancs.ParancsAllapot(parancs, ((short)DBParancsAllapot.Elvegezve));
                     if (!String.IsNullOrEmpty(parancs.Valasz)) _repoParancs.ParancsValasz(parancs);
                 }
                 catch (Exception ex)

@@ -459,7 +459,7 @@ namespace TalsaTix.Devices.RFIDTerminal
                 // Verzio starts at 2 and is incremented whenever the UI should redraw this
                 // device's information.
                 _deviceInformation = new DeviceInformation(DBDevice) { Verzio = 2 };
-                _dbpwd = new DisplayBasePacketWithData(PacketType.DEVICE_INFORMATION_PACKET, EszkozRekordId, _deviceInformation);
+                _dbpwd = new DisplayBasePacketWithData((byte)PacketType.DEVICE_INFORMATION_PACKET, EszkozRekordId, _deviceInformation);
 
                 DBEszkozSeged eszkozSeged = _repoNaplo.EszkozSegedLekerdezes(EszkozRekordId);
                 // Reading starts at the file after the last one stored in the database. For

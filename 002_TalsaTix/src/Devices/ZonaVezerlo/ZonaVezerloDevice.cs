@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Drawing;
 using TalsaTix.Communications;
-using TalsaTix.Devices.Device;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Classes;
@@ -1639,7 +1638,7 @@ namespace TalsaTix.Devices.ZonaVezerlo
             jeloloFile.LogFileHeader.DateTime = new MicroDateTime(DateTimeServer.Instance.DTNow);
             jeloloFile.LogFileHeader.DTDatumIdo = jeloloFile.LogFileHeader.DateTime.ToDateTime();
 
-            this._repoZonaVezerloNaplo.ZonaVezerloInsertJeloloNaploFile(EszkozRekordId, jeloloFile);
+            this._repoZonaVezerloNaplo.ZonaVezerloInsertJeloloNaploFile(EszkozRekordId, jeloloFile, -1);
             this._repoNaplo.EszkozUtolsoFileSorszamFrissites(EszkozRekordId, jeloloFile.LogFileHeader.FileIndex);
 
             this._repoNaplo.EszkozUtolsoOlvasasiIndexFrissites(EszkozRekordId, -1);
