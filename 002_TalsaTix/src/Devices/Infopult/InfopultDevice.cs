@@ -5,7 +5,6 @@ using System.Data;
 using System.Linq;
 using System.Threading;
 using TalsaTix.Communications;
-using TalsaTix.Device;
 using TalsaTix.Log;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;

@@ -141,7 +141,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 				bool flag2 = false;
 				while (num2 < 5)
 				{
-					if (this._pd._AddrSyncLogic(this.DeviceAddress, (ushort)base.DBDevice.EszkozTipus.Id, new uint?(this.DBDevice.GyariSzam)))
+					if (this._pd._AddrSyncLogic(this.DeviceAddress, (ushort)base.DBDevice.EszkozTipus.Id, this.DBDevice.GyariSzam))
 					{
 						flag2 = true;
 						break;
@@ -260,7 +260,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 								this.LogException(ex, "BootLoader", "Hiba a boot loader állapotának file-ba mentésekor!");
 							}
 
-							this._deviceInformation.DBDevice.FirmwareDownloadingProgress = (int)b;
+							this._deviceInformation.DBDevice.FirmwareDownloadingProgress = (byte)b;
 							this._deviceInformation.Verzio += 1u;
 							this._form.AddDeviceInformation(this._dbpwd);
 						}
@@ -710,7 +710,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 
 		public override void DeviceReceivedPacketListProcess(ReceivedPacket rp)
 		{
-			base.DBDevice.FogadottCsomagok += 1L;
+			base.DBDevice.FogadottCsomagok += 1u;
 		}
 
 		private void _kuldottFogadottCsomagokSzamaFrissitoLogic()
@@ -810,8 +810,8 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 					else if (dbparancs.Kod == 5u)
 					{
 						this._repoEszkoz.EszkozKuldottFogadottCsomagokNullazasa(this.EszkozRekordId);
-						this._deviceInformation.DBDevice.KuldottCsomagok = 0L;
-						this._deviceInformation.DBDevice.FogadottCsomagok = 0L;
+						this._deviceInformation.DBDevice.KuldottCsomagok = 0u;
+						this._deviceInformation.DBDevice.FogadottCsomagok = 0u;
 						this._isDeviceInformationChanged = true;
 					}
 					else if (dbparancs.Kod == 72u)
@@ -981,7 +981,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 			this._repoBeallitasok.BeallitasokSetAll(this.EszkozRekordId, this._settingsPacket);
 			this._beallitasVerzio = this._repoBeallitasok.BeallitasokVerzioLekerdezes(this.EszkozRekordId);
 			this._setSettingsVersion(this._beallitasVerzio);
-			this._statusExtendedPacket.StatusPacket.ParamsVersion = (uint)this._beallitasVerzio;
+			this._statusExtendedPacket.StatusPacket.ParamsVersion = (ushort)this._beallitasVerzio;
 		}
 
 		private void _setSettingsAll(MunkaidoTerminalParameters p, DBParancs parancs = null)
@@ -989,7 +989,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 			this._settingsPacket = p;
 			this._settingsPacket.Verzio = this._beallitasVerzio;
 			this._setSettings(this._settingsPacket, parancs);
-			this._statusExtendedPacket.StatusPacket.ParamsVersion = (uint)this._beallitasVerzio;
+			this._statusExtendedPacket.StatusPacket.ParamsVersion = (ushort)this._beallitasVerzio;
 		}
 
 		private void _eszkozFrisstioLogic()
@@ -1263,14 +1263,14 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 								{
 									DBTranzakcioEsemeny dbtranzakcioEsemeny = new DBTranzakcioEsemeny();
 									dbtranzakcioEsemeny.BelepesiAzonosito = (uint)dbkartyaIdVendegId.KartyaId;
-									dbtranzakcioEsemeny.Kartya.Id = (long)dbkartyaIdVendegId.KartyaId;
-									dbtranzakcioEsemeny.Kartya.Vendeg.Id = (long)dbkartyaIdVendegId.VendegId;
+									dbtranzakcioEsemeny.Kartya.Id = (int)dbkartyaIdVendegId.KartyaId;
+									dbtranzakcioEsemeny.Kartya.Vendeg.Id = (int)dbkartyaIdVendegId.VendegId;
 									dbtranzakcioEsemeny.Eszkoz.Id = this.DBDevice.Id;
 									dbtranzakcioEsemeny.Zona.Id = this.DBDevice.Zona.Id;
 									dbtranzakcioEsemeny.Tipus = 1;
 									dbtranzakcioEsemeny.NaploRekordId = baseLogPacket.NaploLogFileRekordId;
 									dbtranzakcioEsemeny.DatumIdo = baseLogPacket.DTDatumIdo;
-									dbtranzakcioEsemeny.MozgasJogcimId = (int)packetKartyaSzam.MozgasJogcim;
+									dbtranzakcioEsemeny.MozgasJogcimId = (short)packetKartyaSzam.MozgasJogcim;
 									this._repoTranzakcioEsemeny.TranzakcioEsemenyRegisztracioMozgasJogcimmel(dbtranzakcioEsemeny);
 									this._repoBentlevo.VendegBelepes(dbkartyaIdVendegId.KartyaId, (uint)dbkartyaIdVendegId.KartyaId, this.DBDevice.Zona, baseLogPacket.DTDatumIdo);
 								}
@@ -1288,14 +1288,14 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 								{
 									DBTranzakcioEsemeny dbtranzakcioEsemeny2 = new DBTranzakcioEsemeny();
 									dbtranzakcioEsemeny2.BelepesiAzonosito = (uint)dbkartyaIdVendegId2.KartyaId;
-									dbtranzakcioEsemeny2.Kartya.Id = (long)dbkartyaIdVendegId2.KartyaId;
-									dbtranzakcioEsemeny2.Kartya.Vendeg.Id = (long)dbkartyaIdVendegId2.VendegId;
+									dbtranzakcioEsemeny2.Kartya.Id = (int)dbkartyaIdVendegId2.KartyaId;
+									dbtranzakcioEsemeny2.Kartya.Vendeg.Id = (int)dbkartyaIdVendegId2.VendegId;
 									dbtranzakcioEsemeny2.Eszkoz.Id = this.DBDevice.Id;
 									dbtranzakcioEsemeny2.Zona.Id = this.DBDevice.Zona.Id;
 									dbtranzakcioEsemeny2.Tipus = 4;
 									dbtranzakcioEsemeny2.NaploRekordId = baseLogPacket.NaploLogFileRekordId;
 									dbtranzakcioEsemeny2.DatumIdo = baseLogPacket.DTDatumIdo;
-									dbtranzakcioEsemeny2.MozgasJogcimId = (int)packetKartyaSzam2.MozgasJogcim;
+									dbtranzakcioEsemeny2.MozgasJogcimId = (short)packetKartyaSzam2.MozgasJogcim;
 									this._repoTranzakcioEsemeny.TranzakcioEsemenyRegisztracioMozgasJogcimmel(dbtranzakcioEsemeny2);
 									this._repoBentlevo.VendegKilepes(dbkartyaIdVendegId2.KartyaId, (uint)dbkartyaIdVendegId2.KartyaId, this.DBDevice.Zona, baseLogPacket.DTDatumIdo);
 								}
@@ -1313,14 +1313,14 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 								{
 									DBTranzakcioEsemeny dbtranzakcioEsemeny3 = new DBTranzakcioEsemeny();
 									dbtranzakcioEsemeny3.BelepesiAzonosito = (uint)dbkartyaIdVendegId3.KartyaId;
-									dbtranzakcioEsemeny3.Kartya.Id = (long)dbkartyaIdVendegId3.KartyaId;
-									dbtranzakcioEsemeny3.Kartya.Vendeg.Id = (long)dbkartyaIdVendegId3.VendegId;
+									dbtranzakcioEsemeny3.Kartya.Id = (int)dbkartyaIdVendegId3.KartyaId;
+									dbtranzakcioEsemeny3.Kartya.Vendeg.Id = (int)dbkartyaIdVendegId3.VendegId;
 									dbtranzakcioEsemeny3.Eszkoz.Id = this.DBDevice.Id;
 									dbtranzakcioEsemeny3.Zona.Id = this.DBDevice.Zona.Id;
 									dbtranzakcioEsemeny3.Tipus = 3;
 									dbtranzakcioEsemeny3.NaploRekordId = baseLogPacket.NaploLogFileRekordId;
 									dbtranzakcioEsemeny3.DatumIdo = baseLogPacket.DTDatumIdo;
-									dbtranzakcioEsemeny3.MozgasJogcimId = (int)packetKartyaSzam3.MozgasJogcim;
+									dbtranzakcioEsemeny3.MozgasJogcimId = (short)packetKartyaSzam3.MozgasJogcim;
 									this._repoTranzakcioEsemeny.TranzakcioEsemenyRegisztracioMozgasJogcimmel(dbtranzakcioEsemeny3);
 									this._repoBentlevo.VendegAthaladas(dbkartyaIdVendegId3.KartyaId, (uint)dbkartyaIdVendegId3.KartyaId, this.DBDevice.Zona, baseLogPacket.DTDatumIdo);
 								}

@@ -1,30 +1,18 @@
 using TalsaTix.Classes;
 using TalsaTix.Communications;
-using TalsaTix.Communications.Commands;
 using TalsaTix.Database;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.Devices.Model;
 using TalsaTix.Devices.ZonaVezerlo;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using Parser = TalsaTix.Devices.ParkolohelyFigyeloParser;
 using System.Collections.ObjectModel;
-using TalsaTix.Communications.PacketDispatcher;
 using TalsaTix.Devices;
-using TalsaTix.Devices.Commands;
-using TalsaTix.BaseApplication;
-using TalsaTix.DatabaseManager.Repositories;
-using TalsaTix.Bvte;
 using System.Data.Common;
 using FirebirdSql.Data.FirebirdClient;
 using TalsaTix.Log;
-using TalsaTix.Database.Repositories;
 using TalsaTix.Xml;
-using TalsaTix.DatabaseManager.Enums;
-using Objects = TalsaTix.Communications.Objects;
-using TalsaTix.CommunicationLib;
 using Babilon.Szerver;
 
 namespace TalsaTix.Devices.ParkolohelyFigyelo

@@ -8,8 +8,6 @@ using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices;
 using TalsaTix.Communications;
 using System.Data;
-using TalsaTix.DAP;
-using TalsaTix.Communications.Config;
 using Babilon.Szerver;
 using TalsaTix.Classes;
 using TalsaTix.Log;
