@@ -3577,22 +3577,21 @@ namespace TalsaTix.Devices
 
         // MultiRFIDReader, RFIDReader4Pin
         /// <summary>
-        /// Log types of the multi RFID reader records (device type 9), by the codes its
-        /// BaseLogPacket reads: resets 1 and 2, debug 6, status records 9, 12, 15, 16 and 19,
-        /// card records 100 and 101.
+        /// Log types of the multi RFID reader records (device type 9), the codes its
+        /// BaseLogPacket reads (MultiRFIDReader.LogTypes).
         /// </summary>
         public enum MultiRFIDReader
         {
-            HardReset = 1,
-            SoftReset = 2,
-            Debug = 6,
-            BelepesMegengedve = 9,
-            VendegBelepesKartyanyelvvel = 12,
-            KartyaBeolvasva = 15,
-            VendegKilepes = 16,
-            VendegBelepesModulkodKule = 19,
-            BTNBelepesMegtagadva = 100,
-            KartyaTiltva = 101
+            HardReset = RESET,
+            SoftReset = FACTORY,
+            Debug = DEBUG,
+            BTNBelepesMegtagadva = KARTYA_ERVENYTELEN,
+            KartyaTiltva = KARTYA_TILTVA_JOG,
+            KartyaBeolvasva = KARTYA_ERKEZETT,
+            BelepesMegengedve = BELEPES,
+            VendegBelepesModulkodKule = 111,
+            VendegKilepes = KILEPES,
+            VendegBelepesKartyanyelvvel = ATHALADAS
         }
 
         /// <summary>

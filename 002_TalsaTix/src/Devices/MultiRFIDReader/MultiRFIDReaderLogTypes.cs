@@ -1,23 +1,24 @@
 namespace TalsaTix.Devices.MultiRFIDReader
 {
     /// <summary>
-    /// Raw log type codes read by BaseLogPacket. 9, 12 and 19 are the status records that
-    /// MultiRFIDReaderDevice books as entry, exit and check; 10 moves the time base of the records
-    /// after it (SEC_OFFSET_EXT in LogType).
+    /// Raw log type codes read by BaseLogPacket, in the code space of the device type 9 map of
+    /// LogType: 1 and 2 reset, 9 debug, 10 moves the time base of the records after it
+    /// (SEC_OFFSET_EXT); the status records 110, 120 and 125 are the entry, exit and passage that
+    /// MultiRFIDReaderDevice books; 100 and 101 carry a card number.
     /// </summary>
     public static class LogTypes
     {
-        public const byte RESET = 1;
-        public const byte RESET2 = 2;
-        public const byte DEBUG = 6;
-        public const byte RESP_LE_H = 9;
-        public const byte MULTIIDO = 10;
-        public const byte RESP_BE_H = 12;
-        public const byte KORDON_ERROR = 15;
-        public const byte RESP_KORDON_ERROR = 16;
-        public const byte RESP_ALRAM_N = 19;
-        public const byte ALTALANOS_LOG = 100;
-        public const byte KORDON_OPEN = 101;
+        public const byte RESET = LogType.RESET;
+        public const byte RESET2 = LogType.FACTORY;
+        public const byte DEBUG = LogType.DEBUG;
+        public const byte MULTIIDO = LogType.SEC_OFFSET_EXT;
+        public const byte ALTALANOS_LOG = LogType.KARTYA_ERVENYTELEN;
+        public const byte KORDON_OPEN = LogType.KARTYA_TILTVA_JOG;
+        public const byte KORDON_ERROR = LogType.KARTYA_ERKEZETT;
+        public const byte RESP_LE_H = LogType.BELEPES;
+        public const byte RESP_KORDON_ERROR = 111;
+        public const byte RESP_BE_H = LogType.KILEPES;
+        public const byte RESP_ALRAM_N = LogType.ATHALADAS;
     }
 
     /// <summary>
