@@ -17,8 +17,8 @@ namespace TalsaTix.Devices.RFIDReader4
         GombLenyomva = 80,
         NemEnged = 100,
         Tiltott = 101,
-        Engedelyezett = 102,
-        Azonosítatlan = 110,
+        Azonosítatlan = 102,
+        Engedelyezett = 110,
         NemRegisztraltKartyaCsoport = 120,
         NyitvatartasonKivul = 125
     }
