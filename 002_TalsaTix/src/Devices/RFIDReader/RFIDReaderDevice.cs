@@ -8,8 +8,6 @@ using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices;
 using TalsaTix.Communications;
 using System.Data;
-using TalsaTix.DAP;
-using TalsaTix.Communications.Config;
 using Babilon.Szerver;
 using TalsaTix.Classes;
 using TalsaTix.Log;
@@ -1238,7 +1236,7 @@ namespace TalsaTix.Devices.RFIDReader
                             te.Kartya.Vendeg.Id = _repoVendeg.VendegIdLekerdezesKartyahoz(te.Kartya);
                             te.Eszkoz.Id = DBDevice.Id;
                             te.Zona.Id = DBDevice.Zona.Id;
-                            te.Tipus = (int)TranzakcioEsemenyTipus.Belepes;
+                            te.Tipus = (int)TranzakcioEsemenyTipusEnum.Belepes;
                             te.NaploRekordId = b.NaploLogFileRekordId;
                             te.DatumIdo = b.DTDatumIdo;
 
@@ -1266,7 +1264,7 @@ namespace TalsaTix.Devices.RFIDReader
                             te.Kartya.Vendeg.Id = _repoVendeg.VendegIdLekerdezesKartyahoz(te.Kartya);
                             te.Eszkoz.Id = DBDevice.Id;
                             te.Zona.Id = DBDevice.Zona.Id;
-                            te.Tipus = (int)TranzakcioEsemenyTipus.Kilepes;
+                            te.Tipus = (int)TranzakcioEsemenyTipusEnum.Kilepes;
                             te.NaploRekordId = b.NaploLogFileRekordId;
                             te.DatumIdo = b.DTDatumIdo;
 
@@ -1293,7 +1291,7 @@ namespace TalsaTix.Devices.RFIDReader
                             te.Kartya.Vendeg.Id = _repoVendeg.VendegIdLekerdezesKartyahoz(te.Kartya);
                             te.Eszkoz.Id = DBDevice.Id;
                             te.Zona.Id = DBDevice.Zona.Id;
-                            te.Tipus = (int)TranzakcioEsemenyTipus.AtHaladas;
+                            te.Tipus = (int)TranzakcioEsemenyTipusEnum.Athaladas;
                             te.NaploRekordId = b.NaploLogFileRekordId;
                             te.DatumIdo = b.DTDatumIdo;
 

@@ -91,6 +91,19 @@ namespace TalsaTix.Devices.RFIDReader4Pin
         }
 
         // Teljes méret, ami lefoglalódik
+        public virtual byte[] ToBytes()
+        {
+            using (var ms = new MemoryStream(GetSize()))
+            {
+                var bw = new BinaryWriter(ms);
+                bw.Write(Riasztas);
+                bw.Write(Error);
+                bw.Write(Allapot);
+                bw.Flush();
+                return ms.GetBuffer();
+            }
+        }
+
         public virtual int GetSize()
         {
             return Size;
