@@ -6,7 +6,6 @@ using System.Threading;
 using Babilon.Szerver.Properties;
 using TalsaTix.Communications;
 using TalsaTix.DatabaseManager;
-using TalsaTix.DatabaseManager.DBException;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices;
 using TalsaTix.Log;

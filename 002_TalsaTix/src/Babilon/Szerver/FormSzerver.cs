@@ -1963,6 +1963,7 @@ namespace Babilon.Szerver
                         _tablaVerzio.ErtesitesVerzio = tv.ErtesitesVerzio;
                         _tablaVerzio.JarmuVerzio = tv.JarmuVerzio;
                         _tablaVerzio.CegVerzio = tv.CegVerzio;
+                        _tablaVerzio.UtvonalVerzio = tv.UtvonalVerzio;
                     }
                     catch (Exception ex)
                     {
@@ -2503,6 +2504,8 @@ namespace Babilon.Szerver
                                     }
                                     tmpDI.Verzio = 1;
                                     DictDeviceInformation.Add(device.Id, new DisplayBasePacketWithData((byte)2, device.Id, tmpDI));
+                                    if (!DictIsHibaGenerated.ContainsKey(device.Id))
+                                        DictIsHibaGenerated.Add(device.Id, false);
                                     Program.Logger.AddLog(LogLevel.Debug, string.Format("Eszköz információs lista mérete: {0}", DictDeviceInformation.Count));
                                 }
 
@@ -2572,8 +2575,8 @@ namespace Babilon.Szerver
                         if (!csatorna.IsSystem && !csatorna.IsDeleted)
                             StartSerial(csatorna);
                         break;
-                    case CsatornaTipus.IPv4:
-                    case CsatornaTipus.IPv6:
+                    case CsatornaTipus.TCP_IP:
+                    case CsatornaTipus.FIX_TCP_IP:
                         if (!csatorna.IsSystem && !csatorna.IsDeleted)
                             StartSocket(csatorna);
                         break;

@@ -351,7 +351,7 @@ namespace TalsaTix.DatabaseManager.Entities
 
         /// <summary>
         /// Sets the type and rebuilds Nev from the current port settings, e.g. a serial port "COM3"
-        /// at 9600 gives "COM3, Sebesség: 9600". Any type other than serial, TCP or UDP shows only
+        /// at 9600 gives "COM3, Sebesség: 9600". Any type other than serial or IP shows only
         /// SorosPortNev, which is why the system channels store their name there too.
         /// </summary>
         public void SetTipus(int i)
@@ -366,8 +366,8 @@ namespace TalsaTix.DatabaseManager.Entities
                     this.Nev = String.Format("{0}, Sebesség: {1}", this.SorosPortNev, this.SorosPortSebesseg);
                     break;
 
-                case CsatornaTipus.TCP:
-                case CsatornaTipus.UDP:
+                case CsatornaTipus.TCP_IP:
+                case CsatornaTipus.FIX_TCP_IP:
                     this.Nev = String.Format("IP: {0}, Port: {1}, Külső Port: {2}", this.IPCim, this.IPPort, this.KulsoPort);
                     break;
 
@@ -384,8 +384,8 @@ namespace TalsaTix.DatabaseManager.Entities
                 case CsatornaTipus.SorosPort:
                     return String.Format("{0}_Sebesseg_{1}_", this.SorosPortNev, this.SorosPortSebesseg);
 
-                case CsatornaTipus.TCP:
-                case CsatornaTipus.UDP:
+                case CsatornaTipus.TCP_IP:
+                case CsatornaTipus.FIX_TCP_IP:
                     return String.Format("IP_{0}_Port_{1}_", this.IPCim, this.IPPort);
 
                 default:
