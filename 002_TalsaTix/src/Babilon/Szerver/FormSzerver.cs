@@ -837,6 +837,7 @@ namespace Babilon.Szerver
                 _isFileSystemWatcherRunning = true;
 
                 StartDisplaySocket();
+                StartSerialSMSSender();
                 _timer.Start();
                 _emailSender.Start();
                 Start();
@@ -1915,6 +1916,7 @@ namespace Babilon.Szerver
                 if (_tablaVerzio.FelhasznaloErtesitesVerzio < tv.FelhasznaloErtesitesVerzio)
                 {
                     _hibalistaNincsEmailKuldveFrissites();
+                    _hibalistaNincsSMSKuldveFrissites();
                     _tablaVerzio.FelhasznaloErtesitesVerzio = tv.FelhasznaloErtesitesVerzio;
                 }
 
@@ -2188,6 +2190,43 @@ namespace Babilon.Szerver
             catch (Exception ex)
             {
                 Program.LogException(ex, "_hibalistaNincsEmailKuldveLogic", ex.ToString());
+            }
+        }
+
+        /// <summary>
+        /// Notifications without a sent SMS go to the SMS sender modem, as the e-mails above go to
+        /// the e-mail sender, when the modem is connected and the user has a phone number.
+        /// </summary>
+        private void _hibalistaNincsSMSKuldveFrissites()
+        {
+            try
+            {
+                List<DBErtesites> tmpErtesitesList = _repoThreadErtesites.ErtesitesNincsSMSKuldveLekerdezes();
+                SendOrPostCallback sopc = new SendOrPostCallback(delegate(object o)
+                {
+                    try
+                    {
+                        if (_deviceSMSSender == null)
+                            return;
+                        foreach (DBErtesites ertesites in o as List<DBErtesites>)
+                        {
+                            if (!string.IsNullOrEmpty(ertesites.Felhasznalo.Telefonszam))
+                            {
+                                _repoThreadErtesites.ErtesitesSMSAllapot(ertesites, DBErtesitesSMSAllapot.Folyamatban);
+                                _deviceSMSSender.SendSMS(this, ertesites);
+                            }
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        Program.LogException(ex, "_hibalistaNincsSMSKuldveFrissites", "Hiba a _hibalistaNincsSMSKuldveFrissites logikában");
+                    }
+                });
+                _context.Send(sopc, tmpErtesitesList);
+            }
+            catch (Exception ex)
+            {
+                Program.LogException(ex, "_hibalistaNincsSMSKuldveFrissites", ex.ToString());
             }
         }
 

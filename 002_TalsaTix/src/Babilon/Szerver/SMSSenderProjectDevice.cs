@@ -217,9 +217,7 @@ namespace Babilon.Szerver
                         break;
                     case PacketType.SendSMSRequestPacket:
                         {
-                            // The response type set here differs from the request type and is left
-                            // as it stands.
-                            cp.ResponsePacketType = PacketType.SensitivitySettingsResponsePacket;
+                            cp.ResponsePacketType = PacketType.SendSMSResponsePacket;
                             DBErtesites ertesites = cp.RequestPacket as DBErtesites;
                             SMSSender.PacketSendSMS psms = new SMSSender.PacketSendSMS(ertesites);
                             BasePacketWithData sendPacket = new BasePacketWithData(0x50,psms);
