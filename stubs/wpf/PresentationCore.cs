@@ -1,0 +1,33 @@
+// Stand-in for WPF's PresentationCore (System.Windows.Media) under Mono: only the members the
+// server's running path loads (MeroModulStatusPacket keeps a Brush and picks one of Brushes).
+namespace System.Windows.Media
+{
+    public abstract class Brush
+    {
+    }
+
+    public sealed class SolidColorBrush : Brush
+    {
+        public SolidColorBrush(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; private set; }
+
+        public override string ToString()
+        {
+            return Name;
+        }
+    }
+
+    public static class Brushes
+    {
+        public static SolidColorBrush Gray { get; } = new SolidColorBrush("Gray");
+        public static SolidColorBrush Orange { get; } = new SolidColorBrush("Orange");
+        public static SolidColorBrush DarkOrange { get; } = new SolidColorBrush("DarkOrange");
+        public static SolidColorBrush Green { get; } = new SolidColorBrush("Green");
+        public static SolidColorBrush DarkGreen { get; } = new SolidColorBrush("DarkGreen");
+        public static SolidColorBrush Red { get; } = new SolidColorBrush("Red");
+    }
+}
