@@ -8,7 +8,6 @@ using TalsaTix.Log;
 using System.IO;
 using TalsaTix.Communications;
 using System.Threading;
-using TalsaTix.Comparator;
 using System.Globalization;
 using System.IO.Ports;
 using System.Net;
