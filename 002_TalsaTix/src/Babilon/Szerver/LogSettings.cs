@@ -44,7 +44,8 @@ namespace Babilon.Szerver
 
         public void SaveToXml(XmlExtendedElement parent)
         {
-            XmlExtendedElement newNode = parent.AddNodeWithPath(XML_NODE_NAME) as XmlExtendedElement;
+            // [new()]: the program and the device settings are two LOG_SETTINGS nodes side by side.
+            XmlExtendedElement newNode = parent.AddNodeWithPath(XML_NODE_NAME + "[new()]") as XmlExtendedElement;
             newNode.AddNodeWithPath("@NAME", Name);
             newNode.AddNodeWithPath("@IS_ENABLED", IsEnabled);
             newNode.AddNodeWithPath("@IS_INFORMATION", IsInformation);
