@@ -659,10 +659,12 @@ namespace Babilon.Display
                 }
                 if (DataSources.Instance.TablaVerzio.ZonaVerzio < tv.ZonaVerzio)
                 {
+                    _zonaFrissites(DataSources.Instance.TablaVerzio.ZonaVerzio);
                     DataSources.Instance.TablaVerzio.ZonaVerzio = tv.ZonaVerzio;
                 }
                 if (DataSources.Instance.TablaVerzio.VendegCsoportVerzio < tv.VendegCsoportVerzio)
                 {
+                    _vendegCsoportFrissites(DataSources.Instance.TablaVerzio.VendegCsoportVerzio);
                     DataSources.Instance.TablaVerzio.VendegCsoportVerzio = tv.VendegCsoportVerzio;
                 }
                 if (DataSources.Instance.TablaVerzio.TulajdonsagVerzio < tv.TulajdonsagVerzio)
@@ -688,10 +690,12 @@ namespace Babilon.Display
                 }
                 if (DataSources.Instance.TablaVerzio.VendegVerzio < tv.VendegVerzio)
                 {
+                    _vendegFrissites(DataSources.Instance.TablaVerzio.VendegVerzio);
                     DataSources.Instance.TablaVerzio.VendegVerzio = tv.VendegVerzio;
                 }
                 if (DataSources.Instance.TablaVerzio.KartyaVerzio < tv.KartyaVerzio)
                 {
+                    _kartyaFrissites(DataSources.Instance.TablaVerzio.KartyaVerzio);
                     DataSources.Instance.TablaVerzio.KartyaVerzio = tv.KartyaVerzio;
                 }
                 if (DataSources.Instance.TablaVerzio.BentlevoVerzio < tv.BentlevoVerzio)
@@ -709,6 +713,11 @@ namespace Babilon.Display
                     _felhasznaloErtesitesFrissites(DataSources.Instance.TablaVerzio.FelhasznaloErtesitesVerzio);
                     DataSources.Instance.TablaVerzio.FelhasznaloErtesitesVerzio = tv.FelhasznaloErtesitesVerzio;
                 }
+                if (DataSources.Instance.TablaVerzio.ErtesitesVerzio < tv.ErtesitesVerzio)
+                {
+                    _ertesitesFrissites(DataSources.Instance.TablaVerzio.ErtesitesVerzio);
+                    DataSources.Instance.TablaVerzio.ErtesitesVerzio = tv.ErtesitesVerzio;
+                }
                 if (DataSources.Instance.TablaVerzio.MeroModulVerzio < tv.MeroModulVerzio)
                 {
                     _meroModulFrissites(DataSources.Instance.TablaVerzio.MeroModulVerzio);
@@ -716,6 +725,7 @@ namespace Babilon.Display
                 }
                 if (DataSources.Instance.TablaVerzio.JarmuVerzio < tv.JarmuVerzio)
                 {
+                    _jarmuFrissites(DataSources.Instance.TablaVerzio.JarmuVerzio);
                     DataSources.Instance.TablaVerzio.JarmuVerzio = tv.JarmuVerzio;
                 }
                 if (DataSources.Instance.TablaVerzio.CegVerzio < tv.CegVerzio)

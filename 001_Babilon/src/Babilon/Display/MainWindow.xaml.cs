@@ -434,18 +434,18 @@ namespace Babilon.Display
         /// </summary>
         private void _timerEszkozAllapotFrissito_Tick(object sender, EventArgs e)
         {
-            try
-            {                
-                foreach (var kvp in DataSources.Instance.ListAllDeviceInformation)
-                {
-                    // A device whose AllapotPacket is null makes this line throw. The catch then
-                    // stops the update for all remaining devices in that tick.
-                    kvp.Value.DBCsatlakozas.TSUtolsoNaplotolElteltIdo = TalsaTix.Classes.DateTimeServer.Instance.DTNow - kvp.Value.AllapotPacket.DTDatumIdo;
-                }     
-            }
-            catch (Exception exp)
+            foreach (var kvp in DataSources.Instance.ListAllDeviceInformation)
             {
-                Program.LogException(exp, "_timerEszkozAllapotFrissito_Tick", "Hiba a Timerben!");
+                try
+                {
+                    // A device whose AllapotPacket is null makes this line throw. The catch logs it
+                    // and the update goes on with the next device.
+                    kvp.Value.DBCsatlakozas.TSUtolsoNaplotolElteltIdo = TalsaTix.Classes.DateTimeServer.Instance.DTNow - kvp.Value.AllapotPacket.DTDatumIdo;
+                }
+                catch (Exception exp)
+                {
+                    Program.LogException(exp, "_timerEszkozAllapotFrissito_Tick", "Hiba a Timerben!");
+                }
             }
         }
 

@@ -49,6 +49,7 @@ namespace Babilon.Display
 
                 WindowSettings.SaveToXml(xectl);
 
+                Program.CheckAndCreateDirecory(Program.SettingsFolderPath);
                 xmlSettings.Save(Program.SettingsFilePath);
             }
             catch (Exception ex)
