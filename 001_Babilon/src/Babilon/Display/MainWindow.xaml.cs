@@ -39,6 +39,8 @@ using Image = System.Drawing.Image;
 using MenuItem = System.Windows.Controls.MenuItem;
 using Orientation = System.Windows.Controls.Orientation;
 using TextBox = System.Windows.Controls.TextBox;
+using Elvelor.Display;
+using Elvelor.Display.Regisztracio;
 
 namespace Babilon.Display
 {

@@ -1,5 +1,6 @@
 using TalsaTix.Communications;
 using System.Threading;
+using Babilon.Display;
 namespace Elvelor.Display
 {
     public class DisplayDeviceImplementation : ILowLevelDeviceImplementation

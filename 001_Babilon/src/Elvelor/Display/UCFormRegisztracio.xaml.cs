@@ -7,6 +7,10 @@ using System.Windows.Input;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
 using Elvelor.Display.Regisztracio;
+using Babilon.Display;
+using Babilon.Display.Regisztracio;
+using static Babilon.Display.Regisztracio.UCKezelesKartya;
+using static Babilon.Display.Regisztracio.UCKezelesVendeg;
 
 namespace Elvelor.Display
 {

@@ -5,6 +5,7 @@ using System.Windows.Input;
 using System.Windows.Controls.Primitives;
 using TalsaTix.Devices;
 using TalsaTix.WPF.Controls;
+using Babilon.Display;
 
 namespace Elvelor.Display
 {

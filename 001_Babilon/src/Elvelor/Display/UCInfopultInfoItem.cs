@@ -7,6 +7,7 @@ using TalsaTix.WPF.Controls;
 using TalsaTix.Devices;
 using TalsaTix.DatabaseManager;
 using TalsaTix.Parancs;
+using Babilon.Display;
 
 namespace Elvelor.Display
 {

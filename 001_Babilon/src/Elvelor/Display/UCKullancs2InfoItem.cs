@@ -10,6 +10,7 @@ using TalsaTix.Devices;
 using TalsaTix.WPF.Controls;
 using TalsaTix.WPF.Windows;
 using TalsaTix.DatabaseManager;
+using Babilon.Display;
 
 namespace Elvelor.Display
 {

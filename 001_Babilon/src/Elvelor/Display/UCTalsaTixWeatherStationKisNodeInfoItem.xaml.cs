@@ -6,6 +6,8 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using Babilon.Display.Windows;
+using Babilon.Display;
 
 namespace Elvelor.Display
 {

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Threading;
 using System.Windows.Controls;
+using Elvelor.Display.Controls;
 
 namespace Babilon.Display.Controls
 {

@@ -27,6 +27,7 @@ using TalsaTix.Devices.RFIDReader4;
 using TalsaTix.Devices.RFIDReader4Pin;
 using TalsaTix.Devices.Kullancs3NS;
 using TalsaTix.Devices.TalsaTixBSSD;
+using Elvelor.Display.Kimutatas;
 
 namespace Babilon.Display.Windows
 {

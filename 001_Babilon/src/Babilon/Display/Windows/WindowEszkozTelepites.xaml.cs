@@ -8,6 +8,7 @@ using System.Windows.Media;
 using System.Collections.ObjectModel;
 
 using TalsaTix.DatabaseManager.Entities;
+using Elvelor.Display;
 
 namespace Babilon.Display.Windows
 {

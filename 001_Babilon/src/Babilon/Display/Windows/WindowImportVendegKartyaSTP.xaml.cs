@@ -14,6 +14,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using TalsaTix.Interfaces;
 using System.Windows;
+using Elvelor.Display.Regisztracio;
 
 namespace Babilon.Display.Windows
 {

@@ -16,6 +16,7 @@ using Newtonsoft.Json;
 using TalsaTix.WPF.Controls;
 using TalsaTix.WPF.Windows;
 using TalsaTix.Communications;
+using Babilon.Display.Controls;
 
 namespace Elvelor.Display.Windows
 {
