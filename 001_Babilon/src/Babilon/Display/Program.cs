@@ -14,9 +14,6 @@ using Babilon.Display.Windows;
 using System.IO;
 using System.Reflection;
 using System.Diagnostics;
-using Babilon.DatabaseModell.Model.Entities;
-using Babilon.CommunicationControl;
-using TalsaTix.Database.Helpers;
 using TalsaTix.Database;
 using System.Threading;
 
