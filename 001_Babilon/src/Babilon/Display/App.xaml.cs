@@ -1,3 +1,5 @@
+using System;
+using System.Reflection;
 using System.Threading;
 using System.Windows;
 
@@ -5,7 +7,8 @@ namespace Babilon.Display
 {
     /// <summary>
     /// The display application. Only one display may run on a machine: the first instance owns the
-    /// named mutex and sets CreatedNew; a second instance shuts down without opening a window.
+    /// named mutex and sets CreatedNew, and opens MainWindow (MainWindowLAN.xaml); a second
+    /// instance shuts down without opening a window.
     /// </summary>
     public partial class App : Application
     {
@@ -22,18 +25,19 @@ namespace Babilon.Display
 
         private void Application_Startup(object sender, StartupEventArgs e)
         {
-            _mutex = new Mutex(true, Program.ProgramName, out _createdNew);
+            // The mutex is named after the program (Program.ProgramName, the assembly name).
+            string programName = Assembly.GetExecutingAssembly().GetName().Name;
+            _mutex = new Mutex(true, programName, out _createdNew);
 
             if (!_createdNew)
             {
-                MessageBox.Show("A program már fut!", Program.ProgramName, MessageBoxButton.OK, MessageBoxImage.Information);
+                MessageBox.Show("A program már fut!", programName, MessageBoxButton.OK, MessageBoxImage.Information);
                 Shutdown();
                 return;
             }
 
             // The first window created becomes Application.MainWindow (MyWindow reads it for the icon).
-            MainWindow mainWindow = new MainWindow();
-            mainWindow.Show();
+            StartupUri = new Uri("MainWindowLAN.xaml", UriKind.Relative);
         }
     }
 }
