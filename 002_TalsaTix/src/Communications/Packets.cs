@@ -307,7 +307,7 @@ namespace TalsaTix.Communications
             return sBuilder.ToString();
         }
 
-        public static string GetHexStringFromByteArray(byte[] data, Boolean isSpaces)
+        public static string GetHexStringFromByteArray(this byte[] data, Boolean isSpaces)
         {
             if (data.Length == 0)
                 return "";
@@ -590,7 +590,7 @@ namespace TalsaTix.Communications
 
         #endregion ReadFromReader
 
-        public static byte[] ReadFromReaderReturnValue(BinaryReader reader, IPacket item)
+        public static byte[] ReadFromReaderReturnValue(this BinaryReader reader, IPacket item)
         {
             byte[] bData = reader.ReadBytes(item.GetSize());
             item.FromBytes(bData);

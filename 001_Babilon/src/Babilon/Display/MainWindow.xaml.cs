@@ -39,6 +39,8 @@ using Image = System.Drawing.Image;
 using MenuItem = System.Windows.Controls.MenuItem;
 using Orientation = System.Windows.Controls.Orientation;
 using TextBox = System.Windows.Controls.TextBox;
+using Elvelor.Display;
+using Elvelor.Display.Regisztracio;
 
 namespace Babilon.Display
 {
@@ -434,18 +436,18 @@ namespace Babilon.Display
         /// </summary>
         private void _timerEszkozAllapotFrissito_Tick(object sender, EventArgs e)
         {
-            try
-            {                
-                foreach (var kvp in DataSources.Instance.ListAllDeviceInformation)
-                {
-                    // A device whose AllapotPacket is null makes this line throw. The catch then
-                    // stops the update for all remaining devices in that tick.
-                    kvp.Value.DBCsatlakozas.TSUtolsoNaplotolElteltIdo = TalsaTix.Classes.DateTimeServer.Instance.DTNow - kvp.Value.AllapotPacket.DTDatumIdo;
-                }     
-            }
-            catch (Exception exp)
+            foreach (var kvp in DataSources.Instance.ListAllDeviceInformation)
             {
-                Program.LogException(exp, "_timerEszkozAllapotFrissito_Tick", "Hiba a Timerben!");
+                try
+                {
+                    // A device whose AllapotPacket is null makes this line throw. The catch logs it
+                    // and the update goes on with the next device.
+                    kvp.Value.DBCsatlakozas.TSUtolsoNaplotolElteltIdo = TalsaTix.Classes.DateTimeServer.Instance.DTNow - kvp.Value.AllapotPacket.DTDatumIdo;
+                }
+                catch (Exception exp)
+                {
+                    Program.LogException(exp, "_timerEszkozAllapotFrissito_Tick", "Hiba a Timerben!");
+                }
             }
         }
 
