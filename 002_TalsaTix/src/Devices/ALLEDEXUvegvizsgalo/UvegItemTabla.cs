@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using TalsaTix.Communications;
-using TalsaTix.Communications.Packets;
+using static TalsaTix.Communications.Packets;
 
 namespace TalsaTix.Devices.ALLEDEXUvegvizsgalo
 {

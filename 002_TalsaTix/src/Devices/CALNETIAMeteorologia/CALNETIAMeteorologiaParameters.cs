@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.IO;
 
-using TalsaTix.Encoding;
 using TalsaTix.Communications;
-using TalsaTix.Parameters;
 
 namespace TalsaTix.Devices.CALNETIAMeteorologia
 {

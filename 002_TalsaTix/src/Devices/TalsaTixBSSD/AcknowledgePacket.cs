@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using TalsaTix.Communications;
+using TalsaTix.Devices.TalsaTixWeatherStationCommon;
 
 namespace TalsaTix.Devices.TalsaTixBSSD
 {

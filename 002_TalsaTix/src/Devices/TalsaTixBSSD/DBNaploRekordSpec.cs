@@ -4,6 +4,7 @@ using TalsaTix.DatabaseManager.Entities;
 using System.Data;
 using TalsaTix.Database;
 using TalsaTix.Communications;
+using TalsaTix.Devices.TalsaTixWeatherStationCommon;
 
 namespace TalsaTix.Devices.TalsaTixBSSD
 {

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using TalsaTix.Communications;
+using TalsaTix.Devices.TalsaTixWeatherStationCommon;
 
 namespace TalsaTix.Devices.TalsaTixBSSD
 {

@@ -9,6 +9,7 @@ using TalsaTix.DatabaseManager.Entities;
 
 using System.IO;
 using Newtonsoft.Json;
+using TalsaTix.Devices.TalsaTixWeatherStationCommon;
 
 namespace TalsaTix.Devices.TalsaTixBSSD
 {

@@ -5,7 +5,7 @@ using TalsaTix.Devices.TalsaTixWeatherStationCommon;
 using TalsaTix.Communications;
 using System.IO;
 using TalsaTix.Database;
-using TalsaTix.Communications.Packets;
+using static TalsaTix.Communications.Packets;
 using TalsaTix.Classes;
 
 namespace TalsaTix.Devices.TalsaTixWeatherStationBazis

@@ -599,6 +599,10 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
 		{
 			return MinSize;
 		}
+		public virtual byte[] ToBytes()
+		{
+			throw new NotSupportedException();
+		}
 
 		/// <summary>
 		/// Fields are read in the order the station writes them, so reordering or retyping any read

@@ -339,6 +339,10 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
 		{
 			return MinSize;
 		}
+		public virtual byte[] ToBytes()
+		{
+			throw new NotSupportedException();
+		}
 
 		/// <summary>
 		/// The seven values are read in wire order. Reordering them changes which sensor each value

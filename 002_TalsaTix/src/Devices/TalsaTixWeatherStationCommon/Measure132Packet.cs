@@ -360,6 +360,10 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
 		{
 			return MinSize;
 		}
+		public virtual byte[] ToBytes()
+		{
+			throw new NotSupportedException();
+		}
 
 		/// <summary>
 		/// The first seven reads match Measure131Packet's layout, and the eight after them make up

@@ -292,6 +292,10 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
         /// <returns>Inform the caller of the number of bytes extracted from the array.</returns>
         /// <seealso cref="MinSize"/>
         public virtual int GetSizeFromBytes() { return MinSize; }
+        public virtual byte[] ToBytes()
+        {
+            throw new NotSupportedException();
+        }
 
         /// <summary>
         /// Resets the <see cref="Measure141Packet"/> from bytes.

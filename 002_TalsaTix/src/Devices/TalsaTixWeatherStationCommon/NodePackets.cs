@@ -118,6 +118,11 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
                 return ret.GetBuffer();
             }
         }
+
+        public void FromBytes(byte[] data)
+        {
+            throw new NotSupportedException();
+        }
     }
 
     /// <summary>
@@ -222,6 +227,11 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
                 writer.Flush();
                 return ret.GetBuffer();
             }
+        }
+
+        public void FromBytes(byte[] data)
+        {
+            throw new NotSupportedException();
         }
     }
 

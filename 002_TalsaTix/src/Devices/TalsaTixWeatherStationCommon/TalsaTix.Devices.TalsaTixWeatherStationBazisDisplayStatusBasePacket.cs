@@ -4,7 +4,7 @@ using System.Text;
 using System.Windows.Forms;
 
 using TalsaTix.Communications;
-using TalsaTix.Communications.Packets;
+using static TalsaTix.Communications.Packets;
 using TalsaTix.Classes;
 using System.Xml.Serialization;
 

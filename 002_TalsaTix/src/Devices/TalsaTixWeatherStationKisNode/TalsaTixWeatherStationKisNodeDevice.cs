@@ -8,7 +8,6 @@ using TalsaTix.Communications;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices.TalsaTixWeatherStationCommon;
-using TalsaTix.Enums;
 
 namespace TalsaTix.Devices.TalsaTixWeatherStationKisNode
 {

@@ -5,7 +5,6 @@ using TalsaTix.Classes;
 using TalsaTix.DatabaseManager; 
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Communications; 
-using TalsaTix.Utility;
 using TalsaTix.Interfaces;
 
 using TalsaTix.Devices.TalsaTixWeatherStationCommon;

@@ -191,6 +191,10 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationRTKBazis
         {
             return FullStatusPacket.MinSize;
         }
+        public virtual byte[] ToBytes()
+        {
+            throw new NotSupportedException();
+        }
 
         /// <summary>
         /// The field order here is the wire layout; moving a line shifts every field after it.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
-using TalsaTix.Utility;
 using TalsaTix.Interfaces;
 using TalsaTix.Communications;
 using TalsaTix.Devices.TalsaTixWeatherStationCommon;

@@ -312,6 +312,10 @@ namespace TalsaTix.Devices.WeatherStation
         {
             return MinSize;
         }
+        public virtual byte[] ToBytes()
+        {
+            throw new NotSupportedException();
+        }
 
         /// <summary>
         /// Parses the compact device status; only MinSize bytes are checked, so data shorter than

@@ -279,6 +279,10 @@ namespace TalsaTix.Devices.WeatherStation
             // appends fields can override it, and longer buffers are still accepted.
             return MinSize;
         }
+        public virtual byte[] ToBytes()
+        {
+            throw new NotSupportedException();
+        }
 
         /// <summary>
         /// A csomag visszaalakítása.

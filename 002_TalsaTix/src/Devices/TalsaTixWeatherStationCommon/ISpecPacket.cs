@@ -1,0 +1,10 @@
+namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
+{
+    /// <summary>
+    /// A log entry with no fields of its own: DBNaploRekordSpec stores its raw payload as hex.
+    /// </summary>
+    public interface ISpecPacket
+    {
+        byte[] Adat { get; }
+    }
+}
