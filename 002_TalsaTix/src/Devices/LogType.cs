@@ -3574,5 +3574,68 @@ namespace TalsaTix.Devices
 
             return ret;
         }
+
+        // Raw device log types of the weather-station families (TalsaTixWeatherStationCommon, KisNode, NagyNode, WeatherStation)
+        public const byte SystemReset = RESET;
+        public const byte SystemWarmStart = FACTORY;
+        public const byte SystemColdStart = INIC;
+        public const byte TimeSetting = TIME_CHANGED;
+        public const byte TestModeDebug = DEBUG;
+        public const byte SecOffsetPacket = SEC_OFFSET_EXT;
+        public const byte NodeFile = FILEBAN_FILE;
+        /// <summary>
+        /// The records that carry a full status: STATUS and the common event pairs 60 to 73, the
+        /// same set the TalsaTixWeatherStation log reads as full status (20 and 60 upwards).
+        /// </summary>
+        public const byte BatteryChangeBegin = STATUS;
+        public const byte BatteryChangeEnd = TALSATIX_WEATHER_STATION_COMMON_GOMB_BE;
+        public const byte MeasureResetBatteryError = TALSATIX_WEATHER_STATION_COMMON_GOMB_KI;
+        public const byte MeasureResetMallInit = TALSATIX_WEATHER_STATION_COMMON_TAPFESZULTSEG_VALTOZAS_BE;
+        public const byte MeasureResetMallOverload = TALSATIX_WEATHER_STATION_COMMON_TAPFESZULTSEG_VALTOZAS_KI;
+        public const byte MeasureResetCommandNotFound = TALSATIX_WEATHER_STATION_COMMON_HIVAS_RIASZTAS_BE;
+        public const byte MeasureResetFromPC = TALSATIX_WEATHER_STATION_COMMON_HIVAS_RIASZTAS_KI;
+        public const byte MeasureResetCommandTimeout_BACKWARD = TALSATIX_WEATHER_STATION_COMMON_FENYERZEKELO_BE;
+        public const byte MeasureResetWatchdogIsCleaned = TALSATIX_WEATHER_STATION_COMMON_FENYERZEKELO_KI;
+        public const byte MeasureResetUnknonwLog = TALSATIX_WEATHER_STATION_COMMON_ALLOMAS_DOLES_BE;
+        public const byte MeasureResetNodeFileVersion = TALSATIX_WEATHER_STATION_COMMON_ALLOMAS_DOLES_KI;
+        public const byte MeasureResetUnknown = TALSATIX_WEATHER_STATION_COMMON_SZENZOR_HIBA_BE;
+        public const byte MeasurePowerReferenceNotFound = TALSATIX_WEATHER_STATION_COMMON_SZENZOR_HIBA_KI;
+        public const byte MeasurePowerReferenceTimeout = TALSATIX_WEATHER_STATION_COMMON_FAGYAS_BE;
+        public const byte MeasureResetOther = TALSATIX_WEATHER_STATION_COMMON_FAGYAS_KI;
+        public const byte MeasureWriteFlashTimeout = TALSATIX_WEATHER_STATION_COMMON_MERES_130;
+        public const byte MeasureCommandTimeout = TALSATIX_WEATHER_STATION_COMMON_MERES_131;
+        public const byte MeasureMessageTimeout = TALSATIX_WEATHER_STATION_COMMON_MERES_132;
+        public const byte MeasureWaitQueueTimeout = TALSATIX_WEATHER_STATION_COMMON_MERES_133;
+        public const byte TestModePowerOn = TALSATIX_WEATHER_STATION_COMMON_MERES_141;
+        public const byte TestModePowerOff = TALSATIX_WEATHER_STATION_COMMON_MERES_142;
+        public const byte ResistorMeasureStationPowerOn = TALSATIX_WEATHER_STATION_COMMON_MERES_143;
+        public const byte ResistorMeasureStationPowerOff = TALSATIX_WEATHER_STATION_COMMON_MERES_144;
+        public const byte BeginLoadBalance = TALSATIX_WEATHER_STATION_COMMON_MERES_145;
+        public const byte EndLoadBalance = TALSATIX_WEATHER_STATION_COMMON_MERES_146;
+        public const byte FullStatus = TALSATIX_WEATHER_STATION_COMMON_MERES_147;
+        public const byte TestModeDebugNode = TALSATIX_WEATHER_STATION_COMMON_NODE_ALLAPOT;
+        public const byte Frost = TALSATIX_WEATHER_STATION_COMMON_NODE_FROST;
+        public const byte LIGHT1_START = TALSATIX_WEATHER_STATION_COMMON_FENYERZEKELO_BE;
+        public const byte LIGHT1_STOP = TALSATIX_WEATHER_STATION_COMMON_FENYERZEKELO_KI;
+        public const byte ALARM_STATION_START = TALSATIX_WEATHER_STATION_COMMON_ALLOMAS_DOLES_BE;
+        public const byte ALARM_STATION_STOP = TALSATIX_WEATHER_STATION_COMMON_ALLOMAS_DOLES_KI;
+
+        public static class Naplo
+        {
+            public const byte DEBUG_MSG = DEBUG;
+            public const byte INFO_ALLOMASRAJOTT = TALSATIX_WEATHER_STATION_COMMON_ALLOMAS_DOLES_BE;
+            public const byte INFO_ALLOMASRAJONNAN = TALSATIX_WEATHER_STATION_COMMON_ALLOMAS_DOLES_KI;
+            public const byte INFO_SZENZORHIBA = TALSATIX_WEATHER_STATION_COMMON_SZENZOR_HIBA_BE;
+            public const byte INFO_SZENZORHIBA_VEGE = TALSATIX_WEATHER_STATION_COMMON_SZENZOR_HIBA_KI;
+        }
+
+        public enum WEATHERSTATIONLOGTIPUS
+        {
+            ELSO_BEKAPCSOLAS = RESET,
+            PARAMETER = FACTORY,
+            INICIALIZALAS = INIC,
+            DATUM_IDO = TIME_CHANGED,
+            DEBUG = LogType.DEBUG
+        }
     }
 }

@@ -181,12 +181,6 @@ namespace TalsaTix.DatabaseManager.Entities
             LogTipus = DataRowValue.GetRowValue(dr, column, 0);
         }
 
-        // One-argument forms that TalsaTixBSSDDBNaploRekord and its DBNaploRekordSpec override.
-        public virtual void SetIdFromRow(DataRow dr) { SetIdFromRow(dr, "ID"); }
-        public virtual void SetDatumIdoFromRow(DataRow dr) { SetDatumIdoFromRow(dr, "DATUM_IDO"); }
-        public virtual void SetLogTipusFromRow(DataRow dr) { SetLogTipusFromRow(dr, "LOG_TIPUS"); }
-        public virtual void SetAdatStringFromRow(DataRow dr) { }
-
         public string ToStringAll()
         {
             return JsonConvert.SerializeObject(this);

@@ -132,12 +132,12 @@ namespace TalsaTix.Devices.TalsaTixBSSD
 			using (BinaryReader reader = new BinaryReader(ms))
 			{
 				Packets.ReadFromReader(reader, this._idPacket);
-				Packets.ReadFromReader(reader, out _recipeId);
-				Packets.ReadFromReader(reader, out _externalDeviceId);
-				Packets.ReadFromReader(reader, out _externalRecipeId);
-				Packets.ReadFromReader(reader, out _maxNaploIndex);
-				Packets.ReadFromReader(reader, out _parancsTablaRekordId);
-				Packets.ReadFromReader(reader, out _inicFileIndex);
+				Packets.ReadFromReader(reader, ref _recipeId);
+				Packets.ReadFromReader(reader, ref _externalDeviceId);
+				Packets.ReadFromReader(reader, ref _externalRecipeId);
+				Packets.ReadFromReader(reader, ref _maxNaploIndex);
+				Packets.ReadFromReader(reader, ref _parancsTablaRekordId);
+				Packets.ReadFromReader(reader, ref _inicFileIndex);
 			}
 		}
 

@@ -82,7 +82,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
 			using (MemoryStream ms = new MemoryStream(data))
 			using (BinaryReader reader = new BinaryReader(ms))
 			{
-				Packets.ReadFromReader(reader, out _writeIndex);
+				Packets.ReadFromReader(reader, ref _writeIndex);
 			}
 		}
 	}

@@ -98,8 +98,8 @@ namespace TalsaTix.Devices.TalsaTixBSSD
 			using (BinaryReader reader = new BinaryReader(ms))
 			{
 				// Only the bytes and the id are read back. ResetString is not updated from data.
-				Packets.ReadFromReader(reader, out _reset);
-				Packets.ReadFromReader(reader, out _recordId);
+				Packets.ReadFromReader(reader, ref _reset);
+				Packets.ReadFromReader(reader, ref _recordId);
 			}
 		}
 	}

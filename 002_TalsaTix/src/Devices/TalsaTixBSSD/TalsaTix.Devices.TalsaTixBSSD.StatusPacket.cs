@@ -116,12 +116,12 @@ namespace TalsaTix.Devices.TalsaTixBSSD
 			using (MemoryStream ms = new MemoryStream(data))
 			using (BinaryReader reader = new BinaryReader(ms))
 			{
-				Packets.ReadFromReader(reader, out _paramsVersion);
-				Packets.ReadFromReader(reader, out _dyndataVer);
-				Packets.ReadFromReader(reader, out _writeFileIndex);
-				Packets.ReadFromReader(reader, out _readFileIndex);
-				Packets.ReadFromReader(reader, out _resetCount);
-				Packets.ReadFromReader(reader, out _zummerState);
+				Packets.ReadFromReader(reader, ref _paramsVersion);
+				Packets.ReadFromReader(reader, ref _dyndataVer);
+				Packets.ReadFromReader(reader, ref _writeFileIndex);
+				Packets.ReadFromReader(reader, ref _readFileIndex);
+				Packets.ReadFromReader(reader, ref _resetCount);
+				Packets.ReadFromReader(reader, ref _zummerState);
 			}
 		}
 	}

@@ -623,38 +623,38 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
 			{
 				BinaryReader reader = new BinaryReader(mem);
 				
-				Packets.ReadFromReader(reader, out _analogVin);
-				Packets.ReadFromReader(reader, out _at30Temp);
-				Packets.ReadFromReader(reader, out _sht21Temp);
-				Packets.ReadFromReader(reader, out _sht21RH);
+				Packets.ReadFromReader(reader, ref _analogVin);
+				Packets.ReadFromReader(reader, ref _at30Temp);
+				Packets.ReadFromReader(reader, ref _sht21Temp);
+				Packets.ReadFromReader(reader, ref _sht21RH);
 
-				Packets.ReadFromReader(reader, out _bme280_Pressure);
-				Packets.ReadFromReader(reader, out _bme280_Temp);
-				Packets.ReadFromReader(reader, out _bme280_RH);
+				Packets.ReadFromReader(reader, ref _bme280_Pressure);
+				Packets.ReadFromReader(reader, ref _bme280_Temp);
+				Packets.ReadFromReader(reader, ref _bme280_RH);
 
-				Packets.ReadFromReader(reader, out _analogSP110_Sum);
-				Packets.ReadFromReader(reader, out _analogSP110_Sec);
-				Packets.ReadFromReader(reader, out _ds1820Temp);
-				Packets.ReadFromReader(reader, out _analogLWS_Sum);
+				Packets.ReadFromReader(reader, ref _analogSP110_Sum);
+				Packets.ReadFromReader(reader, ref _analogSP110_Sec);
+				Packets.ReadFromReader(reader, ref _ds1820Temp);
+				Packets.ReadFromReader(reader, ref _analogLWS_Sum);
 
 				// The seconds count comes before the three counters on the wire, even though it is
 				// declared after them.
-				Packets.ReadFromReader(reader, out _analogLWS_Sec);
-				Packets.ReadFromReader(reader, out _analogLWS_Dry_Cnt);
-				Packets.ReadFromReader(reader, out _analogLWS_Con_Cnt);
-				Packets.ReadFromReader(reader, out _analogLWS_Wet_Cnt);
+				Packets.ReadFromReader(reader, ref _analogLWS_Sec);
+				Packets.ReadFromReader(reader, ref _analogLWS_Dry_Cnt);
+				Packets.ReadFromReader(reader, ref _analogLWS_Con_Cnt);
+				Packets.ReadFromReader(reader, ref _analogLWS_Wet_Cnt);
 
-				Packets.ReadFromReader(reader, out _te5Wet);
-				Packets.ReadFromReader(reader, out _ec5_1_Wet);
-				Packets.ReadFromReader(reader, out _ec5_2_Wet);
+				Packets.ReadFromReader(reader, ref _te5Wet);
+				Packets.ReadFromReader(reader, ref _ec5_1_Wet);
+				Packets.ReadFromReader(reader, ref _ec5_2_Wet);
 
-				Packets.ReadFromReader(reader, out _impWind);
-				Packets.ReadFromReader(reader, out _secWind);
+				Packets.ReadFromReader(reader, ref _impWind);
+				Packets.ReadFromReader(reader, ref _secWind);
 
-				Packets.ReadFromReader(reader, out _analogWindDir);
+				Packets.ReadFromReader(reader, ref _analogWindDir);
 
-				Packets.ReadFromReader(reader, out _impRain);
-				Packets.ReadFromReader(reader, out _secRain);
+				Packets.ReadFromReader(reader, ref _impRain);
+				Packets.ReadFromReader(reader, ref _secRain);
 
 				// The time part is read last, and its length comes from MicroDateTime itself.
 				_dt.FromBytes(reader.ReadBytes(_dt.GetSizeFromBytes()));				

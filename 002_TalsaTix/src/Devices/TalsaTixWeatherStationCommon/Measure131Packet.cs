@@ -362,13 +362,13 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
 			{
 				BinaryReader reader = new BinaryReader(mem);
 				
-				Packets.ReadFromReader(reader, out _szenzorAllapot);
-				Packets.ReadFromReader(reader, out _szenzorHiba);
-				Packets.ReadFromReader(reader, out _ec5_1_Wet);
-				Packets.ReadFromReader(reader, out _ec5_2_Wet);
-				Packets.ReadFromReader(reader, out _ec5_3_Wet);
-				Packets.ReadFromReader(reader, out _analogLWS);
-				Packets.ReadFromReader(reader, out _ds1820_Temp);				
+				Packets.ReadFromReader(reader, ref _szenzorAllapot);
+				Packets.ReadFromReader(reader, ref _szenzorHiba);
+				Packets.ReadFromReader(reader, ref _ec5_1_Wet);
+				Packets.ReadFromReader(reader, ref _ec5_2_Wet);
+				Packets.ReadFromReader(reader, ref _ec5_3_Wet);
+				Packets.ReadFromReader(reader, ref _analogLWS);
+				Packets.ReadFromReader(reader, ref _ds1820_Temp);				
 			}
 
 			// Adat is stored only after all seven reads succeed.

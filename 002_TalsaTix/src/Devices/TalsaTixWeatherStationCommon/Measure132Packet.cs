@@ -383,22 +383,22 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
 			{
 				BinaryReader reader = new BinaryReader(mem);
 				
-				Packets.ReadFromReader(reader, out _szenzorAllapot);
-				Packets.ReadFromReader(reader, out _szenzorHiba);
-				Packets.ReadFromReader(reader, out _ec5_1_Wet);
-				Packets.ReadFromReader(reader, out _ec5_2_Wet);
-				Packets.ReadFromReader(reader, out _ec5_3_Wet);
-				Packets.ReadFromReader(reader, out _analogLWS);
-				Packets.ReadFromReader(reader, out _ds1820_Temp);
+				Packets.ReadFromReader(reader, ref _szenzorAllapot);
+				Packets.ReadFromReader(reader, ref _szenzorHiba);
+				Packets.ReadFromReader(reader, ref _ec5_1_Wet);
+				Packets.ReadFromReader(reader, ref _ec5_2_Wet);
+				Packets.ReadFromReader(reader, ref _ec5_3_Wet);
+				Packets.ReadFromReader(reader, ref _analogLWS);
+				Packets.ReadFromReader(reader, ref _ds1820_Temp);
 
-				Packets.ReadFromReader(reader, out _analog_Pirano);
-				Packets.ReadFromReader(reader, out _analog_Vin);
-				Packets.ReadFromReader(reader, out _analog_Winddir);
-				Packets.ReadFromReader(reader, out _imp_Rain);
-				Packets.ReadFromReader(reader, out _imp_Wind);
-				Packets.ReadFromReader(reader, out _bme_Pressure);
-				Packets.ReadFromReader(reader, out _bme_Temp);
-				Packets.ReadFromReader(reader, out _bme_RH);
+				Packets.ReadFromReader(reader, ref _analog_Pirano);
+				Packets.ReadFromReader(reader, ref _analog_Vin);
+				Packets.ReadFromReader(reader, ref _analog_Winddir);
+				Packets.ReadFromReader(reader, ref _imp_Rain);
+				Packets.ReadFromReader(reader, ref _imp_Wind);
+				Packets.ReadFromReader(reader, ref _bme_Pressure);
+				Packets.ReadFromReader(reader, ref _bme_Temp);
+				Packets.ReadFromReader(reader, ref _bme_RH);
 			}
 
 			// Adat is stored only after the full parse succeeds.
