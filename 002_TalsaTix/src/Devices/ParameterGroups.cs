@@ -27,6 +27,11 @@ namespace TalsaTix.Devices
         public const int Radio = 17;
         public const int Logger = 18;
         public const int Base = 19;
+        public const int MeroEgysegMukodes = 20;
+        public const int KommunikacioParameters = Kommunikacio;
+        public const int MenedzserParameters = Menedzsment;
+        public const int SzenzorokParameters = Meroszenzorok;
+        public const int MeroEgysegMukodesParameters = MeroEgysegMukodes;
 
         /// <summary>
         /// Public and mutable; every group constant must have an entry here or a lookup by group
@@ -58,6 +63,7 @@ namespace TalsaTix.Devices
             DictParameterGroup.Add(Radio, "Rádió");
             DictParameterGroup.Add(Logger, "Adatgyűjtő");
             DictParameterGroup.Add(Base, "Bázis");
+            DictParameterGroup.Add(MeroEgysegMukodes, "Mérőegység működés");
         }
 
     }

@@ -22,7 +22,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
 
         public LogFileHeaderWithFileId()
         {
-            DateTime = new MicroDateTime(DateTime.MinValue);
+            DateTime = new MicroDateTime(System.DateTime.MinValue);
             _fileIndex = 0;
             _readFileIndex = 0;
             _logFileCount = 0;

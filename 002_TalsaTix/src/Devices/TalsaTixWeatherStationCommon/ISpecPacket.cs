@@ -1,10 +1,9 @@
 namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
 {
     /// <summary>
-    /// A log entry with no fields of its own: DBNaploRekordSpec stores its raw payload as hex.
+    /// A log entry with no fields of its own: DBNaploRekordSpec stores its raw payload (Adat) as hex.
     /// </summary>
-    public interface ISpecPacket
+    public interface ISpecPacket : ILog
     {
-        byte[] Adat { get; }
     }
 }

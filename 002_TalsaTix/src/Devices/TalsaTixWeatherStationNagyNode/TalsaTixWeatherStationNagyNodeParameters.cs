@@ -71,7 +71,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationNagyNode
             p.ParameterGroup = (byte)(ParameterGroups.KommunikacioParameters);
             this.DictParameters.Add(p.DBName, p);
 
-            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.LORA_POWER).ToString(), 2, "20", ParameterType.Byte, "Rádió kimenő adóteljesítmény [dBm]:", "", TalsaTix.Communications.VisualType.NumBox, true, 0, 20) { IsEnabled = false };
+            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.LORA_POWER).ToString(), 2, "20", ParameterType.Byte, "Rádió kimenő adóteljesítmény [dBm]:", "", VisualType.NumBox, true, 0, 20) { IsEnabled = false };
             p.ParameterGroup = (byte)(ParameterGroups.KommunikacioParameters);
             this.DictParameters.Add(p.DBName, p);
 
@@ -83,7 +83,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationNagyNode
             p.ParameterGroup = (byte)(ParameterGroups.KommunikacioParameters);
             this.DictParameters.Add(p.DBName, p);
 
-            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.LORA_LNABOOST).ToString(), 5, "1", ParameterType.Byte, "Rádió LnaBoost", "", TalsaTix.Communications.VisualType.ComboBox, true, new List<string>() { "Off", "On" })  { IsEnabled = false };
+            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.LORA_LNABOOST).ToString(), 5, "1", ParameterType.Byte, "Rádió LnaBoost", "", VisualType.ComboBox, true, new List<string>() { "Off", "On" })  { IsEnabled = false };
             p.ParameterGroup = (byte)(ParameterGroups.KommunikacioParameters);
             this.DictParameters.Add(p.DBName, p);
 
@@ -91,67 +91,67 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationNagyNode
             p.ParameterGroup = (byte)(ParameterGroups.KommunikacioParameters);
             this.DictParameters.Add(p.DBName, p);
 
-            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.LORA_TIMEOUT).ToString(), 7, "3000", ParameterType.UInt16, "Rádió buffer várakozási idő [ms]:", "Max ennyi ms várakozás a buffer-ra ha tele van.", TalsaTix.Communications.VisualType.NumBox, true, 0, (int)UInt16.MaxValue) { IsEnabled = false };
+            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.LORA_TIMEOUT).ToString(), 7, "3000", ParameterType.UInt16, "Rádió buffer várakozási idő [ms]:", "Max ennyi ms várakozás a buffer-ra ha tele van.", VisualType.NumBox, true, 0, (int)UInt16.MaxValue) { IsEnabled = false };
             p.ParameterGroup = (byte)(ParameterGroups.KommunikacioParameters);
             this.DictParameters.Add(p.DBName, p);
 
-            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.LOG_MAX_COUNT).ToString(), 8, "20", ParameterType.Byte, "Log file eseményeinek maximális száma [db]", "Log fájl események maximális száma 1 fájlon belül", TalsaTix.Communications.VisualType.NumBox, true, 1, 250)  { IsEnabled = false };
+            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.LOG_MAX_COUNT).ToString(), 8, "20", ParameterType.Byte, "Log file eseményeinek maximális száma [db]", "Log fájl események maximális száma 1 fájlon belül", VisualType.NumBox, true, 1, 250)  { IsEnabled = false };
             p.ParameterGroup = (byte)(ParameterGroups.MeroEgysegMukodesParameters);
             this.DictParameters.Add(p.DBName, p);
 
-            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.LOG_CLOSE_PERIOD_TIME).ToString(), 9, "600", ParameterType.UInt16, "Log file lezárásának időlimitje [másodperc]", "Ennyi másodpercen belül lezárásra kerül az aktuális file", TalsaTix.Communications.VisualType.NumBox, true, 10, (int)UInt16.MaxValue) { IsEnabled = false };
+            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.LOG_CLOSE_PERIOD_TIME).ToString(), 9, "600", ParameterType.UInt16, "Log file lezárásának időlimitje [másodperc]", "Ennyi másodpercen belül lezárásra kerül az aktuális file", VisualType.NumBox, true, 10, (int)UInt16.MaxValue) { IsEnabled = false };
             p.ParameterGroup = (byte)(ParameterGroups.MeroEgysegMukodesParameters);
             this.DictParameters.Add(p.DBName, p);
 
-            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.LOG_STATUSZ_PERIOD_TIME).ToString(), 10, "300", ParameterType.UInt16, "Státusz mentésének periódusideje [másodperc]", "Ennyi másodpercenként ment állapot adatot az eszköz", TalsaTix.Communications.VisualType.NumBox, true, 0, (int)UInt16.MaxValue) { IsEnabled = false };
+            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.LOG_STATUSZ_PERIOD_TIME).ToString(), 10, "300", ParameterType.UInt16, "Státusz mentésének periódusideje [másodperc]", "Ennyi másodpercenként ment állapot adatot az eszköz", VisualType.NumBox, true, 0, (int)UInt16.MaxValue) { IsEnabled = false };
             p.ParameterGroup = (byte)(ParameterGroups.MeroEgysegMukodesParameters);
             this.DictParameters.Add(p.DBName, p);
 
-            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.GSZENZOR_ELDOLES_KUSZOB).ToString(), 11, "20", ParameterType.Byte, "G szenzor eldőlés küszöbérték [0,063 g]", "0 = Kikapcsolva", TalsaTix.Communications.VisualType.NumBox, true, 0, (int)byte.MaxValue) { IsEnabled = false };
+            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.GSZENZOR_ELDOLES_KUSZOB).ToString(), 11, "20", ParameterType.Byte, "G szenzor eldőlés küszöbérték [0,063 g]", "0 = Kikapcsolva", VisualType.NumBox, true, 0, (int)byte.MaxValue) { IsEnabled = false };
             p.ParameterGroup = (byte)(ParameterGroups.SzenzorokParameters);
             this.DictParameters.Add(p.DBName, p);
 
-            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.SZENZOR_AKTIV).ToString(), 12, "65535", ParameterType.UInt16, "Szenzor aktív", "", TalsaTix.Communications.VisualType.NumBox, true);
+            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.SZENZOR_AKTIV).ToString(), 12, "65535", ParameterType.UInt16, "Szenzor aktív", "", VisualType.NumBox, true);
             p.ParameterGroup = (byte)(ParameterGroups.SzenzorokParameters);
             this.DictParameters.Add(p.DBName, p);
 
-            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.LEVELNEDVESSEG_KALIBRALAS).ToString(), 13, "350", ParameterType.UInt16, "Levélnedvesség szenzornál melyik AD értéktől nedves", "", TalsaTix.Communications.VisualType.NumBox, true, 0, (int)UInt16.MaxValue) { IsEnabled = false };
+            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.LEVELNEDVESSEG_KALIBRALAS).ToString(), 13, "350", ParameterType.UInt16, "Levélnedvesség szenzornál melyik AD értéktől nedves", "", VisualType.NumBox, true, 0, (int)UInt16.MaxValue) { IsEnabled = false };
             p.ParameterGroup = (byte)(ParameterGroups.SzenzorokParameters);
             this.DictParameters.Add(p.DBName, p);
 
-            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.ESOSZENZOR_KALIBRALAS).ToString(), 14, "25", ParameterType.Byte, "Esőszenzornál 107 ml folyadék hány impulzus", "", TalsaTix.Communications.VisualType.NumBox, true, 0, 255) { IsEnabled = false };
+            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.ESOSZENZOR_KALIBRALAS).ToString(), 14, "25", ParameterType.Byte, "Esőszenzornál 107 ml folyadék hány impulzus", "", VisualType.NumBox, true, 0, 255) { IsEnabled = false };
             p.ParameterGroup = (byte)(ParameterGroups.SzenzorokParameters);
             this.DictParameters.Add(p.DBName, p);
 
-            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.MNG_RADIO_STATE_TIME).ToString(), 15, "10", ParameterType.UInt16, "Rádió kommunikáció állapot ideje [másodperc]", "", TalsaTix.Communications.VisualType.NumBox, true, 0, (int)UInt16.MaxValue) { IsEnabled = false };
+            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.MNG_RADIO_STATE_TIME).ToString(), 15, "10", ParameterType.UInt16, "Rádió kommunikáció állapot ideje [másodperc]", "", VisualType.NumBox, true, 0, (int)UInt16.MaxValue) { IsEnabled = false };
             p.ParameterGroup = (byte)(ParameterGroups.MenedzserParameters);
             this.DictParameters.Add(p.DBName, p);
 
-            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.MNG_RADIO_PERIOD_TIME).ToString(), 16, "600", ParameterType.UInt16, "Rádió kommunikáció periódus ideje [másodperc]", "", TalsaTix.Communications.VisualType.NumBox, true, 0, (int)UInt16.MaxValue) { IsEnabled = false };
+            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.MNG_RADIO_PERIOD_TIME).ToString(), 16, "600", ParameterType.UInt16, "Rádió kommunikáció periódus ideje [másodperc]", "", VisualType.NumBox, true, 0, (int)UInt16.MaxValue) { IsEnabled = false };
             p.ParameterGroup = (byte)(ParameterGroups.MenedzserParameters);
             this.DictParameters.Add(p.DBName, p);
 
-            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.MNG_MERES_STATE_TIME).ToString(), 17, "1", ParameterType.UInt16, "Mérés állapot ideje [másodperc]", "", TalsaTix.Communications.VisualType.NumBox, true, 0, (int)UInt16.MaxValue) { IsEnabled = false };
+            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.MNG_MERES_STATE_TIME).ToString(), 17, "1", ParameterType.UInt16, "Mérés állapot ideje [másodperc]", "", VisualType.NumBox, true, 0, (int)UInt16.MaxValue) { IsEnabled = false };
             p.ParameterGroup = (byte)(ParameterGroups.MenedzserParameters);
             this.DictParameters.Add(p.DBName, p);
 
-            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.MNG_MERES_PERIOD_TIME).ToString(), 18, "60", ParameterType.UInt16, "Mérés periódus ideje [másodperc]", "", TalsaTix.Communications.VisualType.NumBox, true, 0, (int)UInt16.MaxValue) { IsEnabled = false };
+            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.MNG_MERES_PERIOD_TIME).ToString(), 18, "60", ParameterType.UInt16, "Mérés periódus ideje [másodperc]", "", VisualType.NumBox, true, 0, (int)UInt16.MaxValue) { IsEnabled = false };
             p.ParameterGroup = (byte)(ParameterGroups.MenedzserParameters);
             this.DictParameters.Add(p.DBName, p);
 
-            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.MNG_GPS_STATE_TIME).ToString(), 19, "60", ParameterType.UInt16, "GPS állapot ideje [másodperc]", "", TalsaTix.Communications.VisualType.NumBox, true, 0, (int)UInt16.MaxValue) { IsEnabled = false };
+            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.MNG_GPS_STATE_TIME).ToString(), 19, "60", ParameterType.UInt16, "GPS állapot ideje [másodperc]", "", VisualType.NumBox, true, 0, (int)UInt16.MaxValue) { IsEnabled = false };
             p.ParameterGroup = (byte)(ParameterGroups.MenedzserParameters);
             this.DictParameters.Add(p.DBName, p);
 
             // The 20th parameter closes the older layout, so its number is tied to
             // MIN_PARAMETER_COUNT.
-            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.MNG_GPS_RESET_PERIOD_TIME).ToString(), (byte)MIN_PARAMETER_COUNT , "90", ParameterType.UInt16, "GPS resetelési idő ha nem jön adat [másodperc]", "", TalsaTix.Communications.VisualType.NumBox, true, 0, (int)UInt16.MaxValue) { IsEnabled = false };
+            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.MNG_GPS_RESET_PERIOD_TIME).ToString(), (byte)MIN_PARAMETER_COUNT , "90", ParameterType.UInt16, "GPS resetelési idő ha nem jön adat [másodperc]", "", VisualType.NumBox, true, 0, (int)UInt16.MaxValue) { IsEnabled = false };
             p.ParameterGroup = (byte)(ParameterGroups.MenedzserParameters);
             this.DictParameters.Add(p.DBName, p);
 
             // Added after the older layout as number 21, so that older 20-parameter data still
             // decodes.
-            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.SZENZOR_AKTIV_2).ToString(), 21, "65535", ParameterType.UInt16, "Szenzor aktív 2", "", TalsaTix.Communications.VisualType.NumBox, true);
+            p = new ParameterNumber((TalsaTixWeatherStationNagyNodeParameterName.SZENZOR_AKTIV_2).ToString(), 21, "65535", ParameterType.UInt16, "Szenzor aktív 2", "", VisualType.NumBox, true);
             p.ParameterGroup = (byte)(ParameterGroups.SzenzorokParameters);
             this.DictParameters.Add(p.DBName, p);
         }
