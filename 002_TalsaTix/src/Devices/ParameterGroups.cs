@@ -15,14 +15,15 @@ namespace TalsaTix.Devices
         public const int Adatgyujtes= 6;
         public const int Periferiak = 7;
         public const int Specialis = 8;
-        // weather-station families (Bazis, RTKBazis, WeatherStation) and TalsaTixBSSD
-        public const int Menedzsment = 9;
-        public const int Log = 10;
-        public const int Meroszenzorok = 11;
-        public const int EMC = 12;
-        public const int IdleStateGroup = 13;
-        public const int NetGroup = 14;
-        public const int Biometria = 15;
+        // RFIDTerminal
+        public const int Log = 9;
+        public const int Biometria = 10;
+        // weather-station families (Bazis, RTKBazis, NagyNode, WeatherStation) and TalsaTixBSSD
+        public const int Menedzsment = 11;
+        public const int Meroszenzorok = 12;
+        public const int EMC = 13;
+        public const int IdleStateGroup = 14;
+        public const int NetGroup = 15;
         public const int CR1000 = 16;
         public const int Radio = 17;
         public const int Logger = 18;
@@ -51,14 +52,15 @@ namespace TalsaTix.Devices
             DictParameterGroup.Add(Adatgyujtes, "Adatgyűjtás");
             DictParameterGroup.Add(Periferiak, "Perifériák");
             DictParameterGroup.Add(Specialis, "Speciális");
-            // weather-station families (Bazis, RTKBazis, WeatherStation) and TalsaTixBSSD
+            // RFIDTerminal
+            DictParameterGroup.Add(Log, "Log");
+            DictParameterGroup.Add(Biometria, "Biometria");
+            // weather-station families (Bazis, RTKBazis, NagyNode, WeatherStation) and TalsaTixBSSD
             DictParameterGroup.Add(Menedzsment, "Menedzsment");
-            DictParameterGroup.Add(Log, "Napló");
             DictParameterGroup.Add(Meroszenzorok, "Mérőszenzorok");
             DictParameterGroup.Add(EMC, "EMC");
             DictParameterGroup.Add(IdleStateGroup, "Alapállapot");
             DictParameterGroup.Add(NetGroup, "Hálózat");
-            DictParameterGroup.Add(Biometria, "Biometria");
             DictParameterGroup.Add(CR1000, "CR1000");
             DictParameterGroup.Add(Radio, "Rádió");
             DictParameterGroup.Add(Logger, "Adatgyűjtő");
