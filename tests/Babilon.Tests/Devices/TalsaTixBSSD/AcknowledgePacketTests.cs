@@ -24,6 +24,5 @@ namespace Babilon.Tests.Devices.TalsaTixBSSD
             Assert.Equal(0x8000, back.DsTemp);
             Assert.Equal(0x08, back.Other);
         }
-
     }
 }
