@@ -206,25 +206,25 @@ namespace Babilon.Display.Kimutatas
                         {
                             if (i0 == 0)
                             {
-                                // Marker names join the trip index and point index, so each trip's
-                                // markers get their own variable.
-                                sbAdditionalScripts.AppendLine(string.Format("var marker{0}{1} = new google.maps.Marker({2}position: new google.maps.LatLng({3},{4}), map: map{5});",
+                                // Marker names join the trip index and point index with '_', so each
+                                // trip's markers get their own variable (trip 1 point 10 != trip 11 point 0).
+                                sbAdditionalScripts.AppendLine(string.Format("var marker{0}_{1} = new google.maps.Marker({2}position: new google.maps.LatLng({3},{4}), map: map{5});",
                               i2, i0, '{', item.GPSSzelesseg.ToString().Replace(",", "."), item.GPSHosszusag.ToString().Replace(",", "."), '}'));
                             }
                             else
                             {
-                                sbAdditionalScripts.AppendLine(string.Format("var marker{0}{1} = new google.maps.Marker({2}position:  new google.maps.LatLng({3},{4}), animation: google.maps.Animation.BOUNCE, map: map{5});",
+                                sbAdditionalScripts.AppendLine(string.Format("var marker{0}_{1} = new google.maps.Marker({2}position:  new google.maps.LatLng({3},{4}), animation: google.maps.Animation.BOUNCE, map: map{5});",
                                     i2, i0, '{', item.GPSSzelesseg.ToString().Replace(",", "."), item.GPSHosszusag.ToString().Replace(",", "."), '}'));
                                 sbAdditionalScripts.AppendLine(string.Format("map.setCenter(new google.maps.LatLng({0},{1}));", item.GPSSzelesseg.ToString().Replace(",", "."), item.GPSHosszusag.ToString().Replace(",", ".")));
                             }
 
-                            sbAdditionalScripts.AppendLine(string.Format("var infowindow{0}{1} = new google.maps.InfoWindow({2}content: '<div>{3}</div><div>{4}</div><div>{5}</div>'{6});",
+                            sbAdditionalScripts.AppendLine(string.Format("var infowindow{0}_{1} = new google.maps.InfoWindow({2}content: '<div>{3}</div><div>{4}</div><div>{5}</div>'{6});",
                                           i2, i0, '{', string.Format("{0}. szakasz", i2 + 1), item.DatumIdoString, string.Format("({0};{1})", item.GPSSzelesseg.ToString().Replace(",", "."), item.GPSHosszusag.ToString().Replace(",", ".")), '}'));
-                            sbAdditionalScripts.AppendLine(string.Format("infowindow{0}{1}.open(map,marker{0}{1});",
+                            sbAdditionalScripts.AppendLine(string.Format("infowindow{0}_{1}.open(map,marker{0}_{1});",
                                 i2, i0));
 
                             //click listener hozzáadása a markerhez
-                            sbAdditionalScripts.AppendLine(string.Format("google.maps.event.addListener(marker{0}{1}, 'click', function() {2}infowindow{0}{1}.open(map,marker{0}{1});{3});",
+                            sbAdditionalScripts.AppendLine(string.Format("google.maps.event.addListener(marker{0}_{1}, 'click', function() {2}infowindow{0}_{1}.open(map,marker{0}_{1});{3});",
                                        i2, i0, '{', '}'));
                         }
                         i0++;
