@@ -55,8 +55,8 @@ namespace Babilon.Display.Kimutatas
             _ce = new ChartElement(ChartViewType.Vonal, "Akku szint [mV]", System.Windows.Media.Brushes.Black);
 
             ucChart.AddChartElement(_ce);
-            ucChart.tbChartList.IsChecked = false;
-            ucChart.tbChartList.Visibility = Visibility.Collapsed;
+            ucChart.TBChartList.IsChecked = false;
+            ucChart.TBChartList.Visibility = Visibility.Collapsed;
         }
 
         /// <summary>

@@ -42,8 +42,8 @@ namespace Babilon.Display.Kimutatas
             ucChart.AddChartElement(_ce);
             // The chart holds a single series, so its series-list toggle is switched off and
             // hidden.
-            ucChart.tbChartList.IsChecked = false;
-            ucChart.tbChartList.Visibility = Visibility.Collapsed;
+            ucChart.TBChartList.IsChecked = false;
+            ucChart.TBChartList.Visibility = Visibility.Collapsed;
         }
 
         /// <summary>

@@ -58,8 +58,8 @@ namespace Babilon.Display.Kimutatas
             ucChart.AddChartElement(_ce);
 
             //ucChart
-            ucChart.tbChartList.IsChecked = false;
-            ucChart.tbChartList.Visibility = System.Windows.Visibility.Collapsed;
+            ucChart.TBChartList.IsChecked = false;
+            ucChart.TBChartList.Visibility = System.Windows.Visibility.Collapsed;
         }
 
         public UCKimutatasAkku(DeviceInformation di): this()

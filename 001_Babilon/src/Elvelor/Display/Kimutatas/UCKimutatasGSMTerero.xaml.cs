@@ -49,8 +49,8 @@ namespace Elvelor.Display.Kimutatas
             _ce.ChartView.MinYValue = 0;
             _ce.ChartView.MaxYValue = 100;
             ucChart.AddChartElement(_ce);
-            ucChart.tbChartList.IsChecked = false;
-            ucChart.tbChartList.Visibility = Visibility.Collapsed;
+            ucChart.TBChartList.IsChecked = false;
+            ucChart.TBChartList.Visibility = Visibility.Collapsed;
         }
 
         public UCKimutatasGSMTerero(DeviceInformation di)

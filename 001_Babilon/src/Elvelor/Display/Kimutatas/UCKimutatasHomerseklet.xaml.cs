@@ -45,8 +45,8 @@ namespace Elvelor.Display.Kimutatas
             // temperatures returned.
             _ce = new ChartElement(ChartViewType.Vonal, "Hőmérséklet [°C]", Brushes.Black);
             ucChart.AddChartElement(_ce);
-            ucChart.tbChartList.IsChecked = false;
-            ucChart.tbChartList.Visibility = Visibility.Collapsed;
+            ucChart.TBChartList.IsChecked = false;
+            ucChart.TBChartList.Visibility = Visibility.Collapsed;
         }
 
         public UCKimutatasHomerseklet(DeviceInformation di)
