@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.DBLogic;
+using Elvelor.Display.Kimutatas;
 using TalsaTix.WPF.Controls;
 using Application = System.Windows.Application;
 
