@@ -95,8 +95,9 @@ namespace Babilon.Display.Kimutatas
                 DBEszkozNaploAdat.KARTYA_SZAM.OszlopNev, DBEszkozNaploAdat.KARTYA_SZABVANY.OszlopNev));
             sb.Append(string.Format(" LEFT JOIN vendeg t3 on (t2.vendeg_id = t3.id)"));
 
-            // Only card removal and card insertion log types are selected, ordered by time.
-            sb.Append(string.Format(" WHERE {0} order by t1.datum_ido", string.Format(" t1.datum_ido >= '{0}' and t1.datum_ido <= '{1}' and t1.log_tipus in ({2}, {3})", fdt.MettolDatumIdo, fdt.MeddigDatumIdo, (byte)Babilon.Common.Enums.LogTipus.KartyaKiVett, (int)Babilon.Common.Enums.LogTipus.KartyaBeHelyez)));
+            // Only card removal (KARTYA_MEGSZUNT) and card insertion (KARTYA_ERKEZETT) log types are
+            // selected, ordered by time.
+            sb.Append(string.Format(" WHERE {0} order by t1.datum_ido", string.Format(" t1.datum_ido >= '{0}' and t1.datum_ido <= '{1}' and t1.log_tipus in ({2}, {3})", fdt.MettolDatumIdo, fdt.MeddigDatumIdo, (byte)TalsaTix.Devices.LogType.KARTYA_MEGSZUNT, (int)TalsaTix.Devices.LogType.KARTYA_ERKEZETT)));
             return sb.ToString();
         }
 

@@ -11,6 +11,7 @@ using Babilon.Display.Windows;
 using System.Linq;
 using System.Text;
 using Babilon.Display.Controls;
+using Elvelor.Display.Controls;
 namespace Babilon.Display.Kimutatas
 {
     public class UCKimutatasEszkozNaplo : UCGridViewInterface
@@ -239,7 +240,7 @@ namespace Babilon.Display.Kimutatas
                     {
                         if (cp.HeaderNev == chart.Name)
                         {
-                            cp.ChartViewType = chart.ChartViewType;
+                            cp.ChartViewType = (ChartViewType)chart.ChartViewType;
                             cp.ChartColor = chart.ChartViewColor;
                             cp.IsShowOnChart = chart.IsShowOnChart;
                             break;
