@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using TalsaTix.DatabaseManager;
-using TalsaTix.Helpers;
 using TalsaTix.DatabaseManager.Entities;
 
 namespace TalsaTix.DatabaseManager

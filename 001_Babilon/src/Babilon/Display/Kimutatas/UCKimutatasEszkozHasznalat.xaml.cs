@@ -177,7 +177,7 @@ namespace Babilon.Display.Kimutatas
 
         private void _changeTabItemIcon(TabItem ti)
         {
-            ((ti as MyImageTabItem).ChangeImage());
+            (ti as MyImageTabItem).ChangeImage();
         }
 
         #region Lekerdezes

@@ -11,7 +11,6 @@ using TalsaTix.WPF;
 using Babilon.Display.Controls;
 using Babilon.Display.Utils;
 using System.Threading;
-using Babilon.Display.Class;
 
 
 namespace Babilon.Display.Kimutatas
@@ -119,7 +118,7 @@ namespace Babilon.Display.Kimutatas
                         new_DBFelhasznaloBejelentkezes.Felhasznalo = entitiy.Felhasznalo;
                         // The user's first event decides the row. A login opens a row in dict. A
                         // logout becomes a logout-only row at once and is not kept open.
-                        if (entitiy.EsemenyTipus == (int)DBEsemenyTipus.BEJELENTKEZES)
+                        if (entitiy.EsemenyTipus == (int)EsemenyTipusok.FELHASZNALO_BEJELENTKEZES)
                         {
                             new_DBFelhasznaloBejelentkezes.DTBejelentkezes = entitiy.DatumIdo;
                             dict.Add(new_DBFelhasznaloBejelentkezes.Felhasznalo.Id, new_DBFelhasznaloBejelentkezes);
@@ -134,7 +133,7 @@ namespace Babilon.Display.Kimutatas
                     else
                     {
                         DBFelhasznaloBejelentkezes old_DBFelhasznaloBejelentkezes = dict[entitiy.Felhasznalo.Id];
-                        if (entitiy.EsemenyTipus == (int)DBEsemenyTipus.BEJELENTKEZES)
+                        if (entitiy.EsemenyTipus == (int)EsemenyTipusok.FELHASZNALO_BEJELENTKEZES)
                         {
                             // Always true for rows in dict, since every row is put there with a
                             // login time. A second login closes the current row and starts a new

@@ -1,10 +1,7 @@
-using Babilon.Display.Dialogs;
-using Babilon.Display.Dialogs.Kartya;
 using Babilon.Display.Utils;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
-using TalsaTix.WPF.Utils;
 using Microsoft.Reporting.WinForms;
 using System;
 using System.Collections.Generic;
@@ -15,7 +12,6 @@ using System.Windows.Data;
 using System.Threading;
 using System.ComponentModel;
 using TalsaTix.Classes;
-using TalsaTix.WPF.Controls.Interfaces;
 
 namespace Babilon.Display.Kimutatas
 {

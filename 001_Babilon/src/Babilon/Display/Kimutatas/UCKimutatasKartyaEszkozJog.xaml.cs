@@ -94,7 +94,7 @@ namespace Babilon.Display.Kimutatas
 
         private void _changeTabItemIcon(TabItem ti)
         {
-            ((ti as MyImageTabItem).ChangeImage());
+            (ti as MyImageTabItem).ChangeImage();
         }
 
         #region Lekerdezes

@@ -11,13 +11,15 @@ using Babilon.Display.Utils;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
-using TalsaTix.WPF.Extensions;
 using TalsaTix.WPF.Windows;
 using Microsoft.Reporting.WinForms;
 namespace Babilon.Display.Kimutatas
 {
     public partial class UCKimutatasVendegMunkaido
     {
+        private SynchronizationContext _context;
+        protected string _ucName = "";
+
         public UCKimutatasVendegMunkaido()
 		{
             InitializeComponent();

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Windows.Controls;
 using Babilon.Display.Controls;
 using Babilon.Display.Kimutatas;
+using Elvelor.Display.Kimutatas;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
 using System.Threading;

@@ -9,6 +9,7 @@ using System.Windows.Threading;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
+using Babilon.Display;
 using Elvelor.Display;
 using Elvelor.Display.Utils;
 

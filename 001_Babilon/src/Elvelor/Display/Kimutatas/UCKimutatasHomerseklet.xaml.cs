@@ -8,6 +8,7 @@ using System.Windows.Media;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
+using Babilon.Display;
 using Elvelor.Display;
 using Elvelor.Display.Utils;
 
