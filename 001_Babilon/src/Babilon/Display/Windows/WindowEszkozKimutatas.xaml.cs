@@ -273,7 +273,7 @@ namespace Babilon.Display.Windows
 							_tvMeres = _createTalsaTixWeatherStationCommonMeresKimutatas();
 							break;
 						case EszkozTipusAzonosito.FireControlStationCommon_Id:
-							_tvNaplo = _createTalsaTixWeatherStationCommonNaploKimutatas<DBNaploRekord>();
+							_tvNaplo = _createTalsaTixWeatherStationCommonNaploKimutatas<TalsaTix.Devices.TalsaTixWeatherStationCommon.DBNaploRekord>();
 							break;
 						case EszkozTipusAzonosito.GsmAtjelzo_Id:
 							_tvNaplo = _createGsmAtjelzoNaploKimutatas();
@@ -999,7 +999,7 @@ namespace Babilon.Display.Windows
 		#endregion
 
 		#region WeatherStationCommon
-		private TreeViewItem _createTalsaTixWeatherStationCommonNaploKimutatas<T>() where T : DBNaploRekord
+		private TreeViewItem _createTalsaTixWeatherStationCommonNaploKimutatas<T>() where T : TalsaTix.Devices.TalsaTixWeatherStationCommon.DBNaploRekord
 		{
 			UCKimutatasNaplo uc = new UCKimutatasNaplo<T>(_deviceInformation);
 			uc.LoadSettings(Settings.SettingsKimutatasTalsaTixWeatherStationBazisNaplo);
