@@ -1,5 +1,6 @@
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices;
+using Babilon.Display;
 using System;
 using System.Windows;
 using System.Windows.Controls;

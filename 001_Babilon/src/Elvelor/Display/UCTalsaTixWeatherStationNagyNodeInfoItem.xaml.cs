@@ -1,6 +1,7 @@
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices;
 using TalsaTix.Devices.TalsaTixWeatherStationNagyNode;
+using Babilon.Display;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -54,7 +55,7 @@ namespace Elvelor.Display
         {
             try
             {
-                var w = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.Naplo);
+                var w = new Babilon.Display.Windows.WindowEszkozKimutatas(_deviceInforamtion, Babilon.Display.Windows.EszkozKimutatasTipus.Naplo);
                 w.Owner = System.Windows.Application.Current.MainWindow;
                 w.ShowInTaskbar = false;
                 w.Show();
