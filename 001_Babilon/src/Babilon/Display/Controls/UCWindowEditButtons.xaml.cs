@@ -18,16 +18,22 @@ namespace Babilon.Display.Controls
             InitializeComponent();
         }
 
+        public static readonly DependencyProperty IsSaveVisibleProperty = DependencyProperty.Register("IsSaveVisible",
+            typeof(bool), typeof(UCWindowEditButtons), new PropertyMetadata(true, (d, e) => ((UCWindowEditButtons)d).bSave.Visibility = (bool)e.NewValue ? Visibility.Visible : Visibility.Collapsed));
+
+        public static readonly DependencyProperty IsDeleteVisibleProperty = DependencyProperty.Register("IsDeleteVisible",
+            typeof(bool), typeof(UCWindowEditButtons), new PropertyMetadata(true, (d, e) => ((UCWindowEditButtons)d).bDelete.Visibility = (bool)e.NewValue ? Visibility.Visible : Visibility.Collapsed));
+
         public bool IsSaveVisible
         {
-            get { return bSave.Visibility == Visibility.Visible; }
-            set { bSave.Visibility = value ? Visibility.Visible : Visibility.Collapsed; }
+            get { return (bool)GetValue(IsSaveVisibleProperty); }
+            set { SetValue(IsSaveVisibleProperty, value); }
         }
 
         public bool IsDeleteVisible
         {
-            get { return bDelete.Visibility == Visibility.Visible; }
-            set { bDelete.Visibility = value ? Visibility.Visible : Visibility.Collapsed; }
+            get { return (bool)GetValue(IsDeleteVisibleProperty); }
+            set { SetValue(IsDeleteVisibleProperty, value); }
         }
 
         private void bSave_Click(object sender, RoutedEventArgs e)

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Babilon.Display.Szerverek;
 using TalsaTix.Classes;
 using TalsaTix.DatabaseManager;
 using System;
