@@ -3,36 +3,9 @@ using System.Windows;
 using System.Windows.Controls;
 using TalsaTix.DatabaseManager.Entities;
 
-using MainGUIKullancs						    = TalsaTix.Devices.Kullancs.UCKullancsMain;
-using MainGUIRFIDReader						    = TalsaTix.Devices.RFIDReader.UCRFIDReaderMain;
-using MultiGUIRFIDReader					    = TalsaTix.Devices.MultiRFIDReader.UCMultiRFIDReaderMain;
-using MainGUIPatrol							    = TalsaTix.Devices.Patrol.UCPatrolMain;
-using MainGUIKullancs3						    = TalsaTix.Devices.Kullancs3.UCKullancs3Main;
-using MainGUIKullancs3NS					    = TalsaTix.Devices.Kullancs3NS.UCKullancs3NSMain;
-using MainGUIInfopult						    = TalsaTix.Devices.Infopult.UCInfopultMain;
-using MainGUIRTKSentinelRemoteCan			    = TalsaTix.Devices.RTKSentinelRemoteCan.UCRTKSentinelRemoteCanMain;
-using MainGUIRFIDTerminal					    = TalsaTix.Devices.RFIDTerminal.UCRFIDTerminalMain;
-using MainGUIRFIDReader4                        = TalsaTix.Devices.RFIDReader4.UCRFIDReader4Main;
-using MainGUIAtfolyasmero                       = TalsaTix.Devices.AtfolyasMero.UCAtfolyasMero;
-using MainGUIWeatherStation                    = TalsaTix.Devices.WeatherStation.UCWeatherStationMain;
-using MainGUIMunkaidoTerminal					= TalsaTix.Devices.MunkaidoTerminal.UCMunkaidoTerminalMain;
-using MainGUITalsaTixWeatherStation				= TalsaTix.Devices.TalsaTixWeatherStation.UCTalsaTixWeatherStationMain;
-using MainGUITalsaTixWeatherStationRTKBazis		= TalsaTix.Devices.TalsaTixWeatherStationRTKBazis.UCTalsaTixWeatherStationRTKBazisMain;
-using MainGUITalsaTixWeatherStationKisNode		= TalsaTix.Devices.TalsaTixWeatherStationKisNode.UCTalsaTixWeatherStationKisNodeMain;
-using MainGUITalsaTixWeatherStationNagyNode		= TalsaTix.Devices.TalsaTixWeatherStationNagyNode.UCTalsaTixWeatherStationNagyNodeMain;
-using MainGUITalsaTixWeatherStationBazis		= TalsaTix.Devices.TalsaTixWeatherStationBazis.UCTalsaTixWeatherStationBazisMain;
-using MainGUIGsmAtjelzo                         = TalsaTix.Devices.GsmAtjelzo.UCGSMAtjelzoMain;
-using MainGUIAdagolo                         = TalsaTix.Devices.Adagolo.UCAdagoloMain;
-using MainGUIOVFMeteorologia = TalsaTix.Devices.CALNETIAMeteorologia.UCOVFMeteorologiaMain;
-using WindowEszkozBeallitasKullancs			= TalsaTix.Devices.Kullancs.WindowKullancsBeallitas;
-using WindowEszkozBeallitasRFIDReader		= TalsaTix.Devices.RFIDReader.WindowRFIDReaderBeallitas;
-using WindowEszkozBeallitasMultiRFIDReader	= TalsaTix.Devices.MultiRFIDReader.WindowMultiRFIDReaderBeallitas;
 using WindowEszkozBeallitasPatrol			= TalsaTix.Devices.Patrol.WindowPatrolBeallitas;
-using WindowEszkozBeallitasKullancs3		= TalsaTix.Devices.Kullancs3.WindowKullancs3Beallitas;
-using WindowEszkozBeallitasKullancs3NS		= TalsaTix.Devices.Kullancs3NS.WindowKullancs3NSBeallitas;
 using WindowEszkozBeallitasInfopult			= TalsaTix.Devices.Infopult.WindowInfopultBeallitas;
 using WindowEszkozBeallitasRTKSentinelRemoteCan= TalsaTix.Devices.RTKSentinelRemoteCan.WindowRTKSentinelRemoteCanBeallitas;
-using WindowEszkozBeallitasAtfolyasmero		= TalsaTix.Devices.AtfolyasMero.WindowAtfolyasMeroBeallitas;
 using WindowEszkozBeallitasRFIDReader4		= TalsaTix.Devices.RFIDReader4.WindowRFIDReader4Beallitas;
 using WindowEszkozBeallitasWeatherStation			= TalsaTix.Devices.WeatherStation.WindowWeatherStationBeallitas;
 using WindowEszkozBeallitasTalsaTixWeatherStation	= TalsaTix.Devices.TalsaTixWeatherStation.WindowTalsaTixWeatherStationBeallitas;
@@ -48,16 +21,13 @@ using WindowEszkozBeallitasCALNETIAMeteorologia = TalsaTix.Devices.CALNETIAMeteo
 
 using UCKullancsKimutatasEszkozNaplo        = TalsaTix.Devices.Kullancs.UCKullancsKimutatasEszkozNaplo;
 using TalsaTix.Devices.Kullancs;
-using MainGUIKullancs2						= TalsaTix.Devices.Kullancs2.UCKullancs2Main;
 using UCKullancs2KimutatasEszkozNaplo		= TalsaTix.Devices.Kullancs2.UCKullancs2KimutatasEszkozNaplo;
 using TalsaTix.Devices.Kullancs2;
 using TalsaTix.Devices.TalsaTixWeatherStationCommon;
 using Babilon.Display.Kimutatas;
 using TalsaTix.DatabaseManager;
-using TalsaTix.Database.Query;
 using System.ServiceModel;
 using TalsaTix.Devices.TalsaTixBSSD;
-using MainGUITalsaTixBSSD = TalsaTix.Devices.TalsaTixBSSD.UCTalsaTixBSSDMain;
 using WindowEszkozBeallitasTalsaTixBSSD = TalsaTix.Devices.TalsaTixBSSD.WindowTalsaTixBSSDBeallitas;
 
 namespace TalsaTix.Devices
