@@ -5,14 +5,9 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Xml.Serialization;
 
-using TalsaTix.ColorExtensions;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
-using TalsaTix.ExtensionMethods;
-using TalsaTix.Extensions;
-using TalsaTix.WeatherStation.Extensions;
-using TalsaTix.WeatherStation;
 
 using TalsaTix.Devices.WeatherStation;
 

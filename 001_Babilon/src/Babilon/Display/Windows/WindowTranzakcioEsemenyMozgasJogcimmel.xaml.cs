@@ -11,7 +11,6 @@ using TalsaTix.Classes;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
-using UserControl = TalsaTix.WPF.Controls.UserControl;
 
 namespace Babilon.Display.Windows
 {
