@@ -6,6 +6,8 @@ using System.Windows.Input;
 
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
+using Babilon.Display;
+using Babilon.Display.Regisztracio;
 using Elvelor.Display.Regisztracio;
 
 namespace Elvelor.Display

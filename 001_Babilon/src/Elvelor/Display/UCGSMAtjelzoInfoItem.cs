@@ -1,3 +1,4 @@
+using Babilon.Display;
 using System;
 using System.Windows;
 using System.Windows.Controls;

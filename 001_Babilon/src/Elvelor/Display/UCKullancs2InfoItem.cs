@@ -1,3 +1,4 @@
+using Babilon.Display;
 using System;
 using System.Linq;
 using System.Windows;

@@ -65,7 +65,7 @@ namespace Babilon.Display.Regisztracio
 		{
 			try
 			{
-				var win = new WindowEditTerulet(IsEditing: false);
+				var win = new WindowEditTerulet(isEditing: false);
 				win.Entity = new DBTerulet();
 				win.Owner = System.Windows.Application.Current.MainWindow;
 				var r = win.ShowDialog();
@@ -127,7 +127,7 @@ namespace Babilon.Display.Regisztracio
 					return;
 				// The window gets copies, so cancelling leaves the grid item untouched. The
 				// provider refreshes the entity only after OK.
-				var win = new WindowEditTerulet(IsEditing: true)
+				var win = new WindowEditTerulet(isEditing: true)
 					{
 						OriginalEntity = originalEntity.Copy(),
 						Entity = originalEntity.Copy(),

@@ -9,7 +9,6 @@ using TalsaTix.WPF.Controls;
 using TalsaTix.DatabaseManager;
 using TalsaTix.Log;
 using TalsaTix.WPF;
-using DataSources = Babilon.Display.Data.DataSources;
 
 namespace Babilon.Display.Regisztracio
 {

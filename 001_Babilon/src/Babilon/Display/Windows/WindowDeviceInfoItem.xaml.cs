@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
+using Elvelor.Display;
 
 namespace Babilon.Display.Windows
 {

@@ -12,6 +12,7 @@ using TalsaTix.Devices;
 using TalsaTix.Devices.RFIDReader4;
 using TalsaTix.Devices.RFIDReader4Pin;
 using Babilon.Display.Regisztracio;
+using Elvelor.Display.Regisztracio;
 
 namespace Babilon.Display.Windows {
 	public partial class WindowEszkozTipusValasztas : MyMemoryWindow, INotifyPropertyChanged {
