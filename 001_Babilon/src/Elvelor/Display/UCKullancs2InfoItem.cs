@@ -163,8 +163,8 @@ namespace Elvelor.Display
                 if (scol.LogTypeStructureList.Count < Kullancs2LogType.DictDynamicLogType.Count)
                     scol.SetLogTypeStructureCount(Kullancs2LogType.DictDynamicLogType);
 
-                Elvelor.Display.Windows.WindowStructure win =
-                    new Elvelor.Display.Windows.WindowStructure(_deviceInforamtion, scol.Copy(), DBFelhasznaloBeallitasok.SettingsWindowKullancs2Struktura);
+                Babilon.Display.Windows.WindowStructure win =
+                    new Babilon.Display.Windows.WindowStructure(_deviceInforamtion, scol.Copy(), DBFelhasznaloBeallitasok.SettingsWindowKullancs2Struktura);
                 win.Owner = Application.Current.MainWindow;
                 win.ShowInTaskbar = false;
                 if (win.ShowDialog() == true)

@@ -594,15 +594,13 @@ namespace Babilon.Display.Windows
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // The cast throws if the bound value is null or not a DataConversionTypes. Only the
-            // divide conversions show the value boxes.
+            // divide conversion (Osztas) shows the value boxes.
             DataConversionTypes t = (DataConversionTypes)value;
             switch (t)
             {
-                case DataConversionTypes.DivideAndAdd:
-                case DataConversionTypes.Divide:
+                case DataConversionTypes.Osztas:
                     return Visibility.Visible;
-                case DataConversionTypes.NoConversion:
-                case DataConversionTypes.Add:
+                case DataConversionTypes.Nincs:
                 default:
                     // Hidden rather than Collapsed keeps the boxes' space, so the layout does not
                     // shift when the conversion type changes.
