@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Windows;
 using Babilon.Display.Windows;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.Devices.Command;
+using static TalsaTix.Devices.Command;
 using TalsaTix.WPF.Controls;
 
 namespace TalsaTix.Devices.GsmAtjelzo

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Babilon.Display.Utils;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.Utils;
 using TalsaTix.WPF.Controls;
 using TalsaTix.Classes;
 
@@ -59,7 +58,7 @@ namespace TalsaTix.Devices.Patrol
             this.Loaded += new RoutedEventHandler(UCKimutatasPatrolNaplo_Loaded);
 
             // Log típusok betöltése a listába
-            mddcbLogTipus.ItemsSource = LogType.GetEszkozOsszesLogTipusEnum((int)EszkozTipus.Etip_Patrol);
+            mddcbLogTipus.ItemsSource = LogType.GetEszkozOsszesLogTipusEnum((int)EszkozTipus.Patrol);
             mddcbLogTipus.Sort("Nev", System.ComponentModel.ListSortDirection.Ascending); 
         }
 

@@ -139,7 +139,7 @@ namespace TalsaTix.Devices.RFIDReader
                 int index = 1;
                 LogFile logFile = new LogFile();
                 logFile.FromBytes(file.Adat);
-                foreach (Patrol.Log.BaseLogPacket logPacket in logFile.BaseLogArray)
+                foreach (BaseLogPacket logPacket in logFile.BaseLogArray)
                 {
                     RFIDReaderDBNaploRekord entity = new RFIDReaderDBNaploRekord(logPacket);
                     entity.FileSorszam = file.Sorszam;

@@ -8,9 +8,7 @@ using TalsaTix.Classes;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
-using TalsaTix.WPF.Window;
 using Babilon.Display;
-using Babilon.Display.Settings;
 using Babilon.Display.Utils;
 
 namespace TalsaTix.Devices.RFIDReader4
@@ -31,7 +29,7 @@ namespace TalsaTix.Devices.RFIDReader4
             this.Loaded += UCKimutatas_Loaded;
 
             // Fejlesztői log tipusok beállítása
-            mddcbLogTipus.ItemsSource = LogType.GetEszkozOsszesLogTipusEnum(EszkozTipusok.RFIDReader4);
+            mddcbLogTipus.ItemsSource = LogType.GetEszkozOsszesLogTipusEnum((int)EszkozTipus.RFIDReader4);
             mddcbLogTipus.Sort("Nev", System.ComponentModel.ListSortDirection.Ascending);
         }
 

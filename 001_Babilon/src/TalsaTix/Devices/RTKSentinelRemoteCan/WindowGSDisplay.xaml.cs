@@ -104,8 +104,8 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
 
         #region Properties
 
-        public TalsaTix.DatabaseManager.Entities.IParameters OriginalParameters { get; private set; }
-        public TalsaTix.DatabaseManager.Entities.ParametersPC OriginalParametersPC { get; private set; }
+        public TalsaTix.Devices.IParameters OriginalParameters { get; private set; }
+        public TalsaTix.Devices.ParametersPC OriginalParametersPC { get; private set; }
 
         string _deviceName;
         public string DeviceName

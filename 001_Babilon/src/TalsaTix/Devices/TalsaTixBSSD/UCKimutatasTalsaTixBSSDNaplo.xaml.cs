@@ -7,8 +7,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
-using TalsaTix.Device.TalsaTixBSSD_150;
-using TalsaTix.DatabaseManager.TalsaTixBSSD_150;
 using System.Threading;
 using Babilon.Display;
 
@@ -294,7 +292,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
 		{
 			try
 			{
-				Utils.Utils.ExportCSV8(dataGrid);
+				Babilon.Display.Utils.Utils.ExportCSV8(dataGrid);
 			}
 			catch (Exception exp)
 			{

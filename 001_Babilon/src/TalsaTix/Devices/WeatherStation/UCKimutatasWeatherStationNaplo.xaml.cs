@@ -367,7 +367,7 @@ namespace TalsaTix.Devices.WeatherStation
         {
             try
             {
-                Utils.Utils.ExportCSV8(dataGrid);
+                Babilon.Display.Utils.Utils.ExportCSV8(dataGrid);
             }
             catch (Exception ex)
             {
