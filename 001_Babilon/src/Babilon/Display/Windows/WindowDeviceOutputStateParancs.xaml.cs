@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using TalsaTix;
 using TalsaTix.WPF.Controls;
-using TalsaTix.WPF.Values;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices.TalsaTixBSSD;
@@ -70,7 +69,7 @@ namespace Babilon.Display.Windows
         var repository = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo());
         var cmd = new OutputStateSetPacket(_index, timing);
         var bytes = cmd.ToBytes();
-        var commandHex = Communications.Packets.GetHexStringFromByteArray(bytes);
+        var commandHex = TalsaTix.Communications.Packets.GetHexStringFromByteArray(bytes);
         // The returned command replaces the one passed to the constructor.
         _parancs = repository.InsertParancs(_device, 100076u, commandHex, 0);
         _raiseParancsFeladvaEvent(this, _parancs.Id);

@@ -8,6 +8,7 @@ using System.Windows.Media;
 using System.Collections.ObjectModel;
 
 using TalsaTix.DatabaseManager.Entities;
+using Elvelor.Display;
 
 namespace Babilon.Display.Windows
 {
@@ -80,7 +81,7 @@ namespace Babilon.Display.Windows
         /// </summary>
         public void RefreshUCCsatornaTelepites(CsatornaTelepites cst)
         {
-            if (!ODCsatornaTelepites.ContainsKey(cst.Csatorna.Id))
+            if (!ODCsatornaTelepites.ContainsKey(cst.CsatornaId))
             {
                 // tabitem létrehozása
                 TabItem tabitem = new TabItem();
@@ -111,7 +112,7 @@ namespace Babilon.Display.Windows
                 // The first tile added is selected at once, so the first tab shows without a
                 // click. The event args are null, which the handler never reads.
                 if (this._dictSajatBorder.Count == 1)
-                    b_PreviewMouseLeftButtonDown(this._dictSajatBorder[cst.Csatorna.Id], null);
+                    b_PreviewMouseLeftButtonDown(this._dictSajatBorder[cst.CsatornaId], null);
             }
             else
             {
