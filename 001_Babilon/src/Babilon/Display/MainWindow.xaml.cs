@@ -2221,14 +2221,14 @@ namespace Babilon.Display
 
                                 if (String.IsNullOrEmpty(arrLine[0]))
                                 {
-                                    Program.LogExceptionAndMessageBox(null, "Személy és Kártya adatok importálása", String.Format("A {0}. sor {1}. cellája ({2}) üres!", row, 0, arrLine[0]));
+                                    Program.LogExceptionAndMessageBox(null, "Személy és Kártya adatok importálása", String.Format("A {0}. sor {1}. cellája ({2}) üres!", row, 1, arrLine[0]));
                                     return;
                                 }
                                 else importVendegKartya.VendegNev = arrLine[0];
 
                                 if (String.IsNullOrEmpty(arrLine[1]))
                                 {
-                                    Program.LogExceptionAndMessageBox(null, "Személy és Kártya adatok importálása", String.Format("A {0}. sor {1}. cellája ({2}) üres!", row, 0, arrLine[1]));
+                                    Program.LogExceptionAndMessageBox(null, "Személy és Kártya adatok importálása", String.Format("A {0}. sor {1}. cellája ({2}) üres!", row, 2, arrLine[1]));
                                     return;
                                 }
                                 else importVendegKartya.VendegCsoportNev = arrLine[1];
@@ -2262,8 +2262,8 @@ namespace Babilon.Display
                                 }
                                 else importVendegKartya.Szabvany = iSzabvany;
 
-                                // The row number goes up only for accepted rows. Error messages
-                                // after this point show the number already increased.
+                                // The row number goes up only for accepted rows; messages after this
+                                // point name the row by its Sorszam. Cells are counted from 1.
                                 importVendegKartya.Sorszam = row++;
 
                                 for (int i = 4; i < arrLine.Length; i++)
@@ -2272,7 +2272,7 @@ namespace Babilon.Display
 
                                     if (sParameterErtek.Length > 248)
                                     {
-                                        Program.LogExceptionAndMessageBox(null, "Személy és Kártya adatok importálása", String.Format("A {0}. sor {1}. cellájában található érték ({2}) túl hosszú!\nLegfeljebb 248 karakter engedélyezett!", row, i, sParameterErtek));
+                                        Program.LogExceptionAndMessageBox(null, "Személy és Kártya adatok importálása", String.Format("A {0}. sor {1}. cellájában található érték ({2}) túl hosszú!\nLegfeljebb 248 karakter engedélyezett!", importVendegKartya.Sorszam, i + 1, sParameterErtek));
                                         return;
                                     }
 
