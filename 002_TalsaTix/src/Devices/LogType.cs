@@ -3574,5 +3574,54 @@ namespace TalsaTix.Devices
 
             return ret;
         }
+
+        // MultiRFIDReader, RFIDReader4Pin
+        /// <summary>
+        /// Log types of the multi RFID reader records (device type 9), the codes its
+        /// BaseLogPacket reads (MultiRFIDReader.LogTypes).
+        /// </summary>
+        public enum MultiRFIDReader
+        {
+            HardReset = RESET,
+            SoftReset = FACTORY,
+            Debug = DEBUG,
+            BTNBelepesMegtagadva = KARTYA_ERVENYTELEN,
+            KartyaTiltva = KARTYA_TILTVA_JOG,
+            KartyaBeolvasva = KARTYA_ERKEZETT,
+            BelepesMegengedve = BELEPES,
+            VendegBelepesModulkodKule = 111,
+            VendegKilepes = KILEPES,
+            VendegBelepesKartyanyelvvel = ATHALADAS
+        }
+
+        /// <summary>
+        /// Log types of the RFID Reader4 PIN records, the codes its BaseLogPacket reads.
+        /// </summary>
+        public static class GenericLogType
+        {
+            public const byte ParamReset = RESET;
+            public const byte ParamWriteAndReset = FACTORY;
+            public const byte NaploTorles = INIC;
+            public const byte ISORTC = TIME_CHANGED;
+            public const byte Debug = DEBUG;
+            public const byte FullStatus = STATUS;
+            public const byte ISORAZON = KARTYA_ERVENYTELEN;
+            public const byte ISOUZENET = KARTYA_TILTVA_JOG;
+            public const byte ISOHBT = KARTYA_ERKEZETT;
+            public const byte ISONA = BELEPES;
+            public const byte ISONAV = KILEPES;
+            public const byte ISONAVK = ATHALADAS;
+        }
+
+        // RFIDReader
+        /// <summary>
+        /// Log types RFIDReaderDevice acts on, the codes of RFIDReaderLogType.
+        /// </summary>
+        public const byte Ujraindulas = RESET;
+        public const byte GyariAllapot = FACTORY;
+        public const byte Idszinkronizalas = TIME_CHANGED;
+        public const byte BelepesHiba = BELEPES;
+        public const byte KilepesHiba = KILEPES;
+        public const byte SebessegHiba = 0x82;
     }
 }

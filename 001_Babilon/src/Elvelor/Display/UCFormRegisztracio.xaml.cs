@@ -9,6 +9,10 @@ using TalsaTix.WPF.Controls;
 using Babilon.Display;
 using Babilon.Display.Regisztracio;
 using Elvelor.Display.Regisztracio;
+using Babilon.Display;
+using Babilon.Display.Regisztracio;
+using static Babilon.Display.Regisztracio.UCKezelesKartya;
+using static Babilon.Display.Regisztracio.UCKezelesVendeg;
 
 namespace Elvelor.Display
 {

@@ -11,6 +11,7 @@ using TalsaTix.Devices;
 using TalsaTix.WPF.Controls;
 using TalsaTix.WPF.Windows;
 using TalsaTix.DatabaseManager;
+using Babilon.Display;
 
 namespace Elvelor.Display
 {

@@ -8,7 +8,6 @@ using TalsaTix.Log;
 using System.IO;
 using TalsaTix.Communications;
 using System.Threading;
-using TalsaTix.Comparator;
 using System.Globalization;
 using System.IO.Ports;
 using System.Net;
@@ -837,6 +836,7 @@ namespace Babilon.Szerver
                 _isFileSystemWatcherRunning = true;
 
                 StartDisplaySocket();
+                StartSerialSMSSender();
                 _timer.Start();
                 _emailSender.Start();
                 Start();
@@ -1915,6 +1915,7 @@ namespace Babilon.Szerver
                 if (_tablaVerzio.FelhasznaloErtesitesVerzio < tv.FelhasznaloErtesitesVerzio)
                 {
                     _hibalistaNincsEmailKuldveFrissites();
+                    _hibalistaNincsSMSKuldveFrissites();
                     _tablaVerzio.FelhasznaloErtesitesVerzio = tv.FelhasznaloErtesitesVerzio;
                 }
 
@@ -1963,6 +1964,7 @@ namespace Babilon.Szerver
                         _tablaVerzio.ErtesitesVerzio = tv.ErtesitesVerzio;
                         _tablaVerzio.JarmuVerzio = tv.JarmuVerzio;
                         _tablaVerzio.CegVerzio = tv.CegVerzio;
+                        _tablaVerzio.UtvonalVerzio = tv.UtvonalVerzio;
                     }
                     catch (Exception ex)
                     {
@@ -2187,6 +2189,43 @@ namespace Babilon.Szerver
             catch (Exception ex)
             {
                 Program.LogException(ex, "_hibalistaNincsEmailKuldveLogic", ex.ToString());
+            }
+        }
+
+        /// <summary>
+        /// Notifications without a sent SMS go to the SMS sender modem, as the e-mails above go to
+        /// the e-mail sender, when the modem is connected and the user has a phone number.
+        /// </summary>
+        private void _hibalistaNincsSMSKuldveFrissites()
+        {
+            try
+            {
+                List<DBErtesites> tmpErtesitesList = _repoThreadErtesites.ErtesitesNincsSMSKuldveLekerdezes();
+                SendOrPostCallback sopc = new SendOrPostCallback(delegate(object o)
+                {
+                    try
+                    {
+                        if (_deviceSMSSender == null)
+                            return;
+                        foreach (DBErtesites ertesites in o as List<DBErtesites>)
+                        {
+                            if (!string.IsNullOrEmpty(ertesites.Felhasznalo.Telefonszam))
+                            {
+                                _repoThreadErtesites.ErtesitesSMSAllapot(ertesites, DBErtesitesSMSAllapot.Folyamatban);
+                                _deviceSMSSender.SendSMS(this, ertesites);
+                            }
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        Program.LogException(ex, "_hibalistaNincsSMSKuldveFrissites", "Hiba a _hibalistaNincsSMSKuldveFrissites logikában");
+                    }
+                });
+                _context.Send(sopc, tmpErtesitesList);
+            }
+            catch (Exception ex)
+            {
+                Program.LogException(ex, "_hibalistaNincsSMSKuldveFrissites", ex.ToString());
             }
         }
 
@@ -2503,6 +2542,8 @@ namespace Babilon.Szerver
                                     }
                                     tmpDI.Verzio = 1;
                                     DictDeviceInformation.Add(device.Id, new DisplayBasePacketWithData((byte)2, device.Id, tmpDI));
+                                    if (!DictIsHibaGenerated.ContainsKey(device.Id))
+                                        DictIsHibaGenerated.Add(device.Id, false);
                                     Program.Logger.AddLog(LogLevel.Debug, string.Format("Eszköz információs lista mérete: {0}", DictDeviceInformation.Count));
                                 }
 
@@ -2572,8 +2613,8 @@ namespace Babilon.Szerver
                         if (!csatorna.IsSystem && !csatorna.IsDeleted)
                             StartSerial(csatorna);
                         break;
-                    case CsatornaTipus.IPv4:
-                    case CsatornaTipus.IPv6:
+                    case CsatornaTipus.TCP_IP:
+                    case CsatornaTipus.FIX_TCP_IP:
                         if (!csatorna.IsSystem && !csatorna.IsDeleted)
                             StartSocket(csatorna);
                         break;
