@@ -2,14 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using TalsaTix.Cryptography;
 using TalsaTix.Database;
-using TalsaTix.Database.Queries;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices.RFIDReader;
-using TalsaTix.Extensions;
-using TalsaTix.ExternalDevice;
-using TalsaTix.Localization;
 using TalsaTix.Log;
 
 namespace TalsaTix.DatabaseManager
@@ -628,8 +623,8 @@ END");
                    SZIN                    INT32 NOT NULL,                  
                    VERZIO                  INT32 NOT NULL,               
                    DATUM_IDO               DATETIME NOT NULL,
-                   D                       BOOLEAN NOT NULL, 
-                   S                       BOOLEAN NOT NULL                 
+                   D                       SMALLINT NOT NULL, 
+                   S                       SMALLINT NOT NULL                 
                    );");
 
                 qList.Add("ALTER TABLE MOZGAS_JOGCIM ADD CONSTRAINT PK_MOZGAS_JOGCIM PRIMARY KEY (ID)");
