@@ -2223,14 +2223,14 @@ namespace Babilon.Display
 
                                 if (String.IsNullOrEmpty(arrLine[0]))
                                 {
-                                    Program.LogExceptionAndMessageBox(null, "Személy és Kártya adatok importálása", String.Format("A {0}. sor {1}. cellája ({2}) üres!", row, 0, arrLine[0]));
+                                    Program.LogExceptionAndMessageBox(null, "Személy és Kártya adatok importálása", String.Format("A {0}. sor {1}. cellája ({2}) üres!", row, 1, arrLine[0]));
                                     return;
                                 }
                                 else importVendegKartya.VendegNev = arrLine[0];
 
                                 if (String.IsNullOrEmpty(arrLine[1]))
                                 {
-                                    Program.LogExceptionAndMessageBox(null, "Személy és Kártya adatok importálása", String.Format("A {0}. sor {1}. cellája ({2}) üres!", row, 0, arrLine[1]));
+                                    Program.LogExceptionAndMessageBox(null, "Személy és Kártya adatok importálása", String.Format("A {0}. sor {1}. cellája ({2}) üres!", row, 2, arrLine[1]));
                                     return;
                                 }
                                 else importVendegKartya.VendegCsoportNev = arrLine[1];
@@ -2264,8 +2264,6 @@ namespace Babilon.Display
                                 }
                                 else importVendegKartya.Szabvany = iSzabvany;
 
-                                // The row number goes up only for accepted rows. Error messages
-                                // after this point show the number already increased.
                                 importVendegKartya.Sorszam = row++;
 
                                 for (int i = 4; i < arrLine.Length; i++)
@@ -2274,7 +2272,7 @@ namespace Babilon.Display
 
                                     if (sParameterErtek.Length > 248)
                                     {
-                                        Program.LogExceptionAndMessageBox(null, "Személy és Kártya adatok importálása", String.Format("A {0}. sor {1}. cellájában található érték ({2}) túl hosszú!\nLegfeljebb 248 karakter engedélyezett!", row, i, sParameterErtek));
+                                        Program.LogExceptionAndMessageBox(null, "Személy és Kártya adatok importálása", String.Format("A {0}. sor {1}. cellájában található érték ({2}) túl hosszú!\nLegfeljebb 248 karakter engedélyezett!", importVendegKartya.Sorszam, i + 1, sParameterErtek));
                                         return;
                                     }
 
