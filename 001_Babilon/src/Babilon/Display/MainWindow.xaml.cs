@@ -2562,7 +2562,7 @@ namespace Babilon.Display
         {
             try
             {
-                Windows.WindowExportVendegKartya windowTemplate = new Windows.WindowExportVendegKartya();
+                Elvelor.Display.Windows.WindowExportVendegKartya windowTemplate = new Elvelor.Display.Windows.WindowExportVendegKartya();
                 windowTemplate.Owner = Application.Current.MainWindow;
                 windowTemplate.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 

@@ -9,6 +9,7 @@ using System.Windows.Input;
 using TalsaTix.WPF.Windows;
 using TalsaTix.Classes;
 using Babilon.Display.Utils;
+using Elvelor.Display.Regisztracio;
 
 namespace Babilon.Display.Regisztracio
 {

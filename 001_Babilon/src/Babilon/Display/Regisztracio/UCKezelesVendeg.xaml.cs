@@ -10,6 +10,7 @@ using TalsaTix.Classes;
 using System.Windows.Data;
 using TalsaTix.WPF.Windows;
 using Babilon.Display.Utils;
+using Elvelor.Display.Regisztracio;
 
 namespace Babilon.Display.Regisztracio
 {

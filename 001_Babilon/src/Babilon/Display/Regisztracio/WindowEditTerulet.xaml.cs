@@ -9,7 +9,7 @@ using TalsaTix.WPF.Controls;
 using TalsaTix.DatabaseManager;
 using TalsaTix.Log;
 using TalsaTix.WPF;
-using DataSources = Babilon.Display.Data.DataSources;
+using DataSources = Babilon.Display.DataSources;
 
 namespace Babilon.Display.Regisztracio
 {
