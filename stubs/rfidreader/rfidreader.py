@@ -7,6 +7,8 @@
 # endian) and whose last byte is the XOR of the 10 before it. The request frame
 # (AA BB 06 00 00 00 01 02 26 25) gets no answer. Runs until killed, or for SECONDS if given.
 # usage: rfidreader.py CARDNUMBER [LINK] [SECONDS]
+# Under Mono, SerialPort.Open also sets RTS, which a pty refuses: run mono with
+# LD_PRELOAD=ptymodem.so (ptymodem.c beside this file) so the watcher can open LINK.
 import os, pty, select, struct, sys, time, tty
 
 REQ2 = bytes([0xAA, 0xBB, 0x06, 0x00, 0x00, 0x00, 0x02, 0x02, 0x04, 0x04])
