@@ -65,7 +65,7 @@ namespace Babilon.Display.Regisztracio
 		{
 			try
 			{
-				var win = new WindowEditTerulet(IsEditing: false);
+				var win = new WindowEditTerulet(isEditing: false);
 				win.Entity = new DBTerulet();
 				win.Owner = System.Windows.Application.Current.MainWindow;
 				var r = win.ShowDialog();

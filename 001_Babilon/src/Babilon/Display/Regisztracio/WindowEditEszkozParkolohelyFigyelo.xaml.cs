@@ -19,8 +19,8 @@ namespace Babilon.Display.Regisztracio
     {
         private const string WINDOW_NAME = "Eszköz";
         /// <summary>
-        /// The number of zone controller slots on the device, matching ZONA_VEZERLO_1_ID to
-        /// ZONA_VEZERLO_12_ID.
+        /// The number of zone controller slots on the device, matching ZONA_VEZERLO_1 to
+        /// ZONA_VEZERLO_12.
         /// </summary>
         private const int ZonaVezerloCount = 12;
 
@@ -127,9 +127,9 @@ namespace Babilon.Display.Regisztracio
                     //Tömb képzése a beállított zóna vezérlő id-kból
                     List<UInt32> list_rlId = new List<UInt32>();
                     // Reads the twelve consecutive zone controller slots. The loop relies on
-                    // ZONA_VEZERLO_1_ID to ZONA_VEZERLO_12_ID being contiguous numbers that fit in
+                    // ZONA_VEZERLO_1 to ZONA_VEZERLO_12 being contiguous numbers that fit in
                     // a byte.
-                    for (int i = (int)ParkolohelyFigyeloParameterName.ZONA_VEZERLO_1_ID; i <= (int)ParkolohelyFigyeloParameterName.ZONA_VEZERLO_12_ID; i++)
+                    for (int i = (int)ParkolohelyFigyeloParameterName.ZONA_VEZERLO_1; i <= (int)ParkolohelyFigyeloParameterName.ZONA_VEZERLO_12; i++)
                     {
                         list_rlId.Add((UInt32)((ParameterNumber)param[(ParkolohelyFigyeloParameterName)((Byte)i)]).GetValue());
                     }
@@ -223,7 +223,7 @@ namespace Babilon.Display.Regisztracio
                 // Every one of the twelve slots is written. A slot with no matching selected
                 // controller gets "0", which loading treats as empty. For example, with 3
                 // selected, three slots get device ids and the other nine get "0".
-                for (int i = (int)ParkolohelyFigyeloParameterName.ZONA_VEZERLO_1_ID; i <= (int)ParkolohelyFigyeloParameterName.ZONA_VEZERLO_12_ID; i++)
+                for (int i = (int)ParkolohelyFigyeloParameterName.ZONA_VEZERLO_1; i <= (int)ParkolohelyFigyeloParameterName.ZONA_VEZERLO_12; i++)
                 {
                     AParameter p = param[(ParkolohelyFigyeloParameterName)((Byte)i)];
                     p.Value = "0";
