@@ -293,6 +293,42 @@ namespace TalsaTix.DatabaseManager.Entities
         CALNETIAMeteorologia = 96,
         EKullancs = 145,
         TalsaTixBSSD = 150,
+        // database manager: the names EszkozRepository and the device windows use for the codes above
+        RFID_READER = 1,
+        EQBALL_KULLANCS_20 = 2,
+        EQBALL_KULLANCS20_RS_UTAN = 4,
+        MULTI_RFID_READER = 9,
+        GSM_ATJELZO = 12,
+        KULLANC_PATROL = 13,
+        KULLANCS3NS = 17,
+        INFOPULT = 24,
+        RTK_SENTINTEL_REMOTE_CAN = 26,
+        RFID_TERMINAL_4125 = 30,
+        RFID_READER4 = 34,
+        RFID_READER4125KHZ = 34,
+        RFID_READER4MIFARE = 35,
+        RFID_READER4125KHZ_MIFARE = 36,
+        RFID_READER4TIRIS = 37,
+        RFID_READER4125KHZTIRIS = 38,
+        RFID_READER4125KHZ_MIFARE_TIRIS = 39,
+        WEATHERSTATION = 46,
+        TALSATIX_WEATHER_STATION = 54,
+        RFID_TERMINAL_MUNKAIDO = 63,
+        TALSATIX_WEATHER_STATION_RTK_BAZIS = 70,
+        TALSATIX_WEATHER_STATION_KIS_NODE = 71,
+        TALSATIX_WEATHER_STATION_NAGY_NODE = 72,
+        TALSATIX_WEATHER_STATION_BAZIS = 73,
+        ADAGOLO = 77,
+        // the six PIN reader names over the six RFIDReader4Pin codes; EszkozRepository handles them alike
+        RFID_READER4PIN_125KHZ = 88,
+        RFID_READER4PIN_13MHZ_8PIN = 89,
+        RFID_READER4PIN_125KHZMIFARE_8PIN = 90,
+        RFID_READER4PIN_125KHZ_8PIN = 91,
+        RFID_READER4PIN_125KHZ_16PIN = 92,
+        RFID_READER4PIN_125KHZMIFARE_16PIN = 93,
+        CALNETIA_METEOROLOGIA = 96,
+        KULLANC_ECHO = 145,
+        BSSD_CHS = 150,
     }
 
     // A KARTYA_SZABVANY tábla ezen enum értékeket tárolja
@@ -302,6 +338,9 @@ namespace TalsaTix.DatabaseManager.Entities
         Mifare = 2,
         Tiris = 3,
         PIN = 254,
+        // database manager: the standard step V164 gives the card numbers it fills into old reader log rows;
+        // no reader of this code base writes it
+        OldPSTA = 0,
     }
 
     /// <summary>
