@@ -2264,8 +2264,6 @@ namespace Babilon.Display
                                 }
                                 else importVendegKartya.Szabvany = iSzabvany;
 
-                                // The row number goes up only for accepted rows; messages after this
-                                // point name the row by its Sorszam. Cells are counted from 1.
                                 importVendegKartya.Sorszam = row++;
 
                                 for (int i = 4; i < arrLine.Length; i++)
@@ -2564,7 +2562,7 @@ namespace Babilon.Display
         {
             try
             {
-                Windows.WindowExportVendegKartya windowTemplate = new Windows.WindowExportVendegKartya();
+                Elvelor.Display.Windows.WindowExportVendegKartya windowTemplate = new Elvelor.Display.Windows.WindowExportVendegKartya();
                 windowTemplate.Owner = Application.Current.MainWindow;
                 windowTemplate.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 
