@@ -1838,3 +1838,9 @@ BEGIN
 END^
 SET TERM ; ^
 COMMIT;
+
+/* System rows the upgrade steps and the program expect (ID 0 is the "none"/system row the step
+   foreign keys default to) */
+INSERT INTO VENDEG_CSOPORT (ID, NEV, MEGJEGYZES, DATUM_IDO, D, S) VALUES (0, 'RENDSZER', '', CURRENT_TIMESTAMP, 0, 1);
+INSERT INTO VENDEG (ID, VENDEG_CSOPORT_ID, NEV, MEGJEGYZES, DATUM_IDO, D, S) VALUES (0, 0, 'RENDSZER', '', CURRENT_TIMESTAMP, 0, 1);
+COMMIT;
