@@ -9,6 +9,7 @@ using System.Windows.Threading;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
+using Babilon.Display;
 using Elvelor.Display;
 using Elvelor.Display.Utils;
 
@@ -49,8 +50,8 @@ namespace Elvelor.Display.Kimutatas
             _ce.ChartView.MinYValue = 0;
             _ce.ChartView.MaxYValue = 100;
             ucChart.AddChartElement(_ce);
-            ucChart.tbChartList.IsChecked = false;
-            ucChart.tbChartList.Visibility = Visibility.Collapsed;
+            ucChart.TBChartList.IsChecked = false;
+            ucChart.TBChartList.Visibility = Visibility.Collapsed;
         }
 
         public UCKimutatasGSMTerero(DeviceInformation di)

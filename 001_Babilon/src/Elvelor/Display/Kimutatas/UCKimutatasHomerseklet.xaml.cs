@@ -8,6 +8,7 @@ using System.Windows.Media;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
+using Babilon.Display;
 using Elvelor.Display;
 using Elvelor.Display.Utils;
 
@@ -45,8 +46,8 @@ namespace Elvelor.Display.Kimutatas
             // temperatures returned.
             _ce = new ChartElement(ChartViewType.Vonal, "Hőmérséklet [°C]", Brushes.Black);
             ucChart.AddChartElement(_ce);
-            ucChart.tbChartList.IsChecked = false;
-            ucChart.tbChartList.Visibility = Visibility.Collapsed;
+            ucChart.TBChartList.IsChecked = false;
+            ucChart.TBChartList.Visibility = Visibility.Collapsed;
         }
 
         public UCKimutatasHomerseklet(DeviceInformation di)
