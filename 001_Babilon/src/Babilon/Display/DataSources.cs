@@ -10,6 +10,7 @@ using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
 using Babilon.Display.Windows;
+using DisplayPacketServerInfo = TalsaTix.DatabaseManager.Entities.DisplayPacketServerInfo;
 
 namespace Babilon.Display
 {

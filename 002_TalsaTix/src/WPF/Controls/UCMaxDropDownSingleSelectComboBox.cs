@@ -8,10 +8,12 @@ using System.Windows.Data;
 namespace TalsaTix.WPF.Controls
 {
     public delegate void MaxDropDownEventHandler(object sender);
+    public delegate void MaxDropDownSelectionChangedEventHandler(object sender, object item);
 
     /// <summary>
     /// Single-select drop-down list. DropDownEvent is raised each time the list opens, so the owner
-    /// can fill ItemsSource just before it is shown.
+    /// can fill ItemsSource just before it is shown. A list longer than MaxDropDownCount does not open
+    /// (CanNotOpen is raised) until some text is typed; then it shows the items that contain the text.
     /// </summary>
     public class UCMaxDropDownSingleSelectComboBox : UserControl
     {
@@ -19,18 +21,39 @@ namespace TalsaTix.WPF.Controls
 
         public event MaxDropDownEventHandler DropDownEvent;
         public event SelectionChangedEventHandler SelectionChanged;
+        public event MaxDropDownSelectionChangedEventHandler SelectionChangedEvent;
+        public event MaxDropDownEventHandler CanNotOpen;
+
+        public int MaxDropDownCount { get; set; } = 1000;
 
         public UCMaxDropDownSingleSelectComboBox()
         {
-            _comboBox = new ComboBox() { MinWidth = 200 };
+            _comboBox = new ComboBox() { MinWidth = 200, IsEditable = true, StaysOpenOnEdit = true };
             _comboBox.DropDownOpened += delegate (object sender, EventArgs e)
             {
                 if (DropDownEvent != null) DropDownEvent(this);
+                if (_comboBox.Items.Count > MaxDropDownCount && String.IsNullOrEmpty(_comboBox.Text))
+                {
+                    _comboBox.IsDropDownOpen = false;
+                    if (CanNotOpen != null) CanNotOpen(this);
+                }
             };
             _comboBox.SelectionChanged += delegate (object sender, SelectionChangedEventArgs e)
             {
                 if (SelectionChanged != null) SelectionChanged(this, e);
+                if (SelectionChangedEvent != null) SelectionChangedEvent(this, _comboBox.SelectedItem);
             };
+            _comboBox.AddHandler(System.Windows.Controls.Primitives.TextBoxBase.TextChangedEvent, new TextChangedEventHandler(delegate (object sender, TextChangedEventArgs e)
+            {
+                if (_comboBox.SelectedItem != null) return;
+                string text = _comboBox.Text;
+                _comboBox.Items.Filter = String.IsNullOrEmpty(text) ? null : new Predicate<object>(delegate (object o)
+                {
+                    object v = String.IsNullOrEmpty(DisplayMemberPath) ? o : o.GetType().GetProperty(DisplayMemberPath)?.GetValue(o);
+                    return v != null && v.ToString().IndexOf(text, StringComparison.CurrentCultureIgnoreCase) >= 0;
+                });
+                if (!String.IsNullOrEmpty(text)) _comboBox.IsDropDownOpen = true;
+            }));
             Content = _comboBox;
         }
 
