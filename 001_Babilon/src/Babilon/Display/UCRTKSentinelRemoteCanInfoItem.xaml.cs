@@ -4,11 +4,9 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 
-using TalsaTix.ColorExtensions;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
-using TalsaTix.Extensions;
 
 using TalsaTix.Devices;
 using TalsaTix.Devices.RTKSentinelRemoteCan;

@@ -6,7 +6,6 @@ using TalsaTix.WPF.Controls;
 using TalsaTix.DatabaseManager;
 using TalsaTix.WPF.Windows;
 using Microsoft.Win32;
-using TalsaTix.WPF.Utils;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices;
 using TalsaTix.Devices.TalsaTixBSSD;

@@ -7,7 +7,6 @@ using System.Windows.Controls.Primitives;
 using TalsaTix.WPF.Controls;
 using TalsaTix.Devices;
 using TalsaTix.DatabaseManager;
-using TalsaTix.Parancs;
 using Babilon.Display;
 
 namespace Elvelor.Display

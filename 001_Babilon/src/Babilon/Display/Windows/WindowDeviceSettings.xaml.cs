@@ -11,11 +11,9 @@ using TalsaTix.Classes;
 using TalsaTix.Communications;
 using TalsaTix.Devices;
 using TalsaTix.Devices.ZonaVezerlo;
-using TalsaTix.Devices.TAJ7024;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
-using TalsaTix.WPF.Converters;
 using TalsaTix.WPF.Windows;
 using TalsaTix.Xml;
 

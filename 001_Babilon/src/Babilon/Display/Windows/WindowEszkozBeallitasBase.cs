@@ -8,11 +8,9 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using TalsaTix.Classes;
 using TalsaTix.WPF.Controls;
-using TalsaTix.WPF.WindowResizer;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices;
-using TalsaTix.log4net;
 using TalsaTix.Xml;
 
 namespace Babilon.Display.Windows

@@ -14,7 +14,7 @@ using DataTable = System.Data.DataTable;
 using MessageBoxImage = System.Windows.MessageBoxImage;
 using MessageBoxButton = System.Windows.MessageBoxButton;
 using MessageBoxWindow = TalsaTix.WPF.Windows.MessageBoxWindow;
-using MessageBoxResult = TalsaTix.WPF.Windows.MessageBoxResult;
+using MessageBoxResult = System.Windows.MessageBoxResult;
 using System.Windows.Forms;
 
 namespace Babilon.Display.Windows

@@ -8,7 +8,6 @@ using TalsaTix.WPF.Controls;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Windows;
-using DataSources = TalsaTix.DatabaseManager.DataSources;
 using TalsaTix;
 
 namespace Babilon.Display.Windows

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
-using TalsaTix.WPF.Extensions;
 using Newtonsoft.Json;
 using System.Threading;
 using TalsaTix.DatabaseManager;

@@ -11,7 +11,6 @@ using TalsaTix.DatabaseManager.Entities;
 using Babilon.Display.Utils;
 using TalsaTix.Classes;
 using TalsaTix.DatabaseManager;
-using TalsaTix.WPF.Utils;
 
 namespace TalsaTix.Devices.WeatherStation
 {

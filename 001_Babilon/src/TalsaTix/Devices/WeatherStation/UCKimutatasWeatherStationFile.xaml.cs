@@ -12,7 +12,6 @@ using Babilon.Display.Utils;
 using TalsaTix.Classes;
 using TalsaTix.Interfaces;
 using TalsaTix.DatabaseManager;
-using TalsaTix.WPF.Utils;
 
 namespace TalsaTix.Devices.WeatherStation
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Babilon.Display.DataSources;
+using Babilon.Display;
 using TalsaTix.Classes;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;

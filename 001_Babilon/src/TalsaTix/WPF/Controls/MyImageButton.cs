@@ -44,5 +44,17 @@ namespace TalsaTix.WPF.Controls
                 this._image.Source = value;
             }
         }
+
+        public double ButtonImageHeight
+        {
+            get { return this._image.Height; }
+            set { this._image.Height = value; }
+        }
+
+        public double ButtonImageWidth
+        {
+            get { return this._image.Width; }
+            set { this._image.Width = value; }
+        }
     };
 }

@@ -11,5 +11,8 @@ namespace TalsaTix.WPF.Controls
             : base()
         {
         }
+
+        // Name of the field as the page's XAML calls it (e.g. "minimum vezetett nap").
+        public string UcName { get; set; }
     }
 }
