@@ -311,7 +311,7 @@ namespace Babilon.Display
                 {
                     switch (rp.Packet[0])
                     {
-                        case (byte)DisplayCommand.VirtualDeviceSwThPair://-->2
+                        case (byte)DisplayCommand.DeviceInformation://-->2
                             _dbpwd = new DisplayBasePacketWithData(new DeviceInformation());
                             _dbpwd.FromBytes(rp.Packet);
                             DeviceInformation diVirtual = (_dbpwd.Data as DeviceInformation);
@@ -321,7 +321,7 @@ namespace Babilon.Display
                                     _refreshDeviceInformation(diVirtual);
                             }
                             break;
-                        case (byte)DisplayCommand.SlaveDeviceSwThPair://-->52
+                        case (byte)DisplayCommand.VirtualDeviceInformation://-->52
                             _dbpwd = new DisplayBasePacketWithData(new DeviceInformation());
                             _dbpwd.FromBytes(rp.Packet);
                             DeviceInformation diSlave = (_dbpwd.Data as DeviceInformation);
@@ -331,51 +331,51 @@ namespace Babilon.Display
                                     _refreshVirtualDeviceInformation(diSlave);
                             }
                             break;
-                        case (byte)DisplayCommand.EszkozTelepites://--> 70
+                        case (byte)DisplayCommand.EszkozTelepitesAszinkronAdat://--> 70
                             DisplayBasePacketWithData eszkozDataET = new DisplayBasePacketWithData(new EszkozTelepites());
                             eszkozDataET.FromBytes(rp.Packet);
                             EszkozTelepites et = (eszkozDataET.Data as EszkozTelepites);
                             _refreshEszkozTelepites(et);
                             break;
-                        case (byte)DisplayCommand.CsatornaTelepites://--> 71
+                        case (byte)DisplayCommand.CsatornaTelepitesAszinkronAdat://--> 71
                             DisplayBasePacketWithData csatornaDataET = new DisplayBasePacketWithData(new CsatornaTelepites());
                             csatornaDataET.FromBytes(rp.Packet);
                             CsatornaTelepites cset = (csatornaDataET.Data as CsatornaTelepites);
                             _refreshCsatornaTelepites(cset);
                             break;
-                        case (byte)DisplayCommand.DisplayIdotPontositas://--> 20
+                        case (byte)DisplayCommand.OraPontositas://--> 20
                             DisplayBasePacketWithData oraPontositasData = new DisplayBasePacketWithData(new DisplayPacketOraPontositas());
                             oraPontositasData.FromBytes(rp.Packet);
                             _refreshServerDateTime(oraPontositasData.Data as DisplayPacketOraPontositas);
                             break;
-                        case (byte)DisplayCommand.DatabaseTablaVerzio://--> 50
+                        case (byte)DisplayCommand.TablaVerzio://--> 50
                             DisplayBasePacketWithData tablaVerzioData = new DisplayBasePacketWithData(new DBTablaVerzio());
                             tablaVerzioData.FromBytes(rp.Packet);
                             _refreshTablaVerzio(tablaVerzioData.Data as DBTablaVerzio);
                             break;
-                        case (byte)DisplayCommand.FirmwareVerzioLekerdezes:// --> 22
+                        case (byte)DisplayCommand.ListFirmwareVersion:// --> 22
                             DisplayBasePacketWithData firmwareVersionData = new DisplayBasePacketWithData(new DisplayPacketListFirmwareVersion());
                             firmwareVersionData.FromBytes(rp.Packet);
                             _refreshFirmwareVersions(firmwareVersionData.Data as DisplayPacketListFirmwareVersion);
                             break;
-                        case (byte)DisplayCommand.EszkozTipusSzoftverVerzio:// --> 54
+                        case (byte)DisplayCommand.ListEszkozTipusSzoftverVerzio:// --> 54
                             DisplayBasePacketWithData eszkozTipusSzoftverVersionData = new DisplayBasePacketWithData(new DisplayPacketListEszkozTipusSzoftverVerzio());
                             eszkozTipusSzoftverVersionData.FromBytes(rp.Packet);
                             _refreshEszkozTipusSzoftverVerzio(eszkozTipusSzoftverVersionData.Data as DisplayPacketListEszkozTipusSzoftverVerzio);
                             break;
-                        case (byte)DisplayCommand.SerialPortNevekLekerdezes://--> 48
+                        case (byte)DisplayCommand.SerialPortNames://--> 48
                             DisplayBasePacketWithData serialPortNamesData = new DisplayBasePacketWithData(new DisplayPacketListSerialPorts());
                             serialPortNamesData.FromBytes(rp.Packet);
                             _refreshSerialPortNames(serialPortNamesData.Data as DisplayPacketListSerialPorts);
                             break;
-                        case (byte)DisplayCommand.DisplayVersionAdat://--> 25
+                        case (byte)DisplayCommand.DisplayVersionResponse://--> 25
                             _dbpwd = new DisplayBasePacketWithData(new DisplayPacketDisplayVersion());
                             _dbpwd.FromBytes(rp.Packet);
                             DisplayPacketDisplayVersion displayVersion = (_dbpwd.Data as DisplayPacketDisplayVersion);
                             if (!_isNewSoftware)
                                 _displayVersionResponse(displayVersion);
                             break;
-                        case (byte)DisplayCommand.DisplaySoftwareFogadas://--> 33
+                        case (byte)DisplayCommand.NewDisplayResponse://--> 33
                             DisplayPacketSoftwareReceive displayPacketSoftware = new DisplayPacketSoftwareReceive();
                             _dbpwd = new DisplayBasePacketWithData(displayPacketSoftware);
                             _dbpwd.FromBytes(rp.Packet);
@@ -398,7 +398,7 @@ namespace Babilon.Display
 
 
                             Send(PacketInterpreter.Encode(new DisplayBasePacketWithData(
-                                TalsaTix.DatabaseManager.Entities.DisplayCommand.DisplaySoftwareFogadasVissza,
+                                TalsaTix.DatabaseManager.Entities.DisplayCommand.NewDisplayResponseAck,
                                 new DisplayPacketSoftwareIndex(displayPacketSoftware.Index)).ToBytes()));
 
                             if (displayPacketSoftware.Index + 1 == displayPacketSoftware.Count)
@@ -1636,7 +1636,7 @@ namespace Babilon.Display
                     index = 0;
 
                 DisplayPacketSoftwareIndex displayPacketIndex = new DisplayPacketSoftwareIndex(index);
-                DisplayBasePacketWithData dbpw = new DisplayBasePacketWithData(DisplayCommand.DisplaySoftwareIgenykeres, displayPacketIndex);
+                DisplayBasePacketWithData dbpw = new DisplayBasePacketWithData(DisplayCommand.NewDisplayRequest, displayPacketIndex);
                 Send(PacketInterpreter.Encode(dbpw.ToBytes()));
             }
         }
@@ -1653,11 +1653,11 @@ namespace Babilon.Display
         }
         public void StartEszkozTelepites()
         {
-            _putPacketIntoQueue(new CommunicationPacket(null, new DisplayBasePacket(DisplayCommand.EszkozTelepitesStart).ToBytes(), PacketType.SendCustomDataRequestPacket));
+            _putPacketIntoQueue(new CommunicationPacket(null, new DisplayBasePacket(DisplayCommand.EszkozTelepitesStartRequest).ToBytes(), PacketType.SendCustomDataRequestPacket));
         }
         public void StopEszkozTelepites()
         {
-            _putPacketIntoQueue(new CommunicationPacket(null, new DisplayBasePacket(DisplayCommand.EszkozTelepitesStop).ToBytes(), PacketType.SendCustomDataRequestPacket));
+            _putPacketIntoQueue(new CommunicationPacket(null, new DisplayBasePacket(DisplayCommand.EszkozTelepitesStopRequest).ToBytes(), PacketType.SendCustomDataRequestPacket));
         }
         #endregion
         private bool _putPacketIntoQueueLimited(CommunicationPacket cp)
@@ -1710,7 +1710,7 @@ namespace Babilon.Display
 
             DeviceLogger.AddLog(LogLevel.Information, string.Format("Adatbázis információk lekérdezése"));
 
-            DisplayBasePacket db = new DisplayBasePacket(DisplayCommand.DatabaseInfo);
+            DisplayBasePacket db = new DisplayBasePacket(DisplayCommand.DatabaseInfoRequest);
             DisplayPacketDatabaseInfoFull dpdi = new DisplayPacketDatabaseInfoFull();
             
             DisplayBasePacketWithData dbpw = new DisplayBasePacketWithData(dpdi);

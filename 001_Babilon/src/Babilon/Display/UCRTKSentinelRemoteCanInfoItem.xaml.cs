@@ -120,7 +120,7 @@ namespace Babilon.Display
                 ParancsRepository pRepo = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo());
                 // Command.DictParancs must hold an entry for this ID, or the lookup throws and the
                 // error box is shown instead of the confirmation.
-                Parancs parancs = pRepo.InsertParancs(_deviceInforamtion.DBDevice, (uint)RTKSentinelRemoteCanCommandIDs.eRC_RT_RELE, Command.DictParancs[(uint)RTKSentinelRemoteCanCommandIDs.eRC_RT_RELE].ParameterekString);
+                DBParancs parancs = pRepo.InsertParancs(_deviceInforamtion.DBDevice, Command.RELE_BE, Command.DictParancs[Command.RELE_BE].ParameterekString);
                 // Stores the new command as the current one in the shared data source, so the
                 // latest issued command replaces the previous one.
                 DataSources.Instance.DBParancsAct = parancs;
@@ -140,7 +140,7 @@ namespace Babilon.Display
             {
                 ParancsRepository pRepo = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo());
                 // Same flow as the relay-on command, with the relay-off command ID.
-                Parancs parancs = pRepo.InsertParancs(_deviceInforamtion.DBDevice, (uint)RTKSentinelRemoteCanCommandIDs.eRC_S_RELE, Command.DictParancs[(uint)RTKSentinelRemoteCanCommandIDs.eRC_S_RELE].ParameterekString);
+                DBParancs parancs = pRepo.InsertParancs(_deviceInforamtion.DBDevice, Command.RELE_KI, Command.DictParancs[Command.RELE_KI].ParameterekString);
                 DataSources.Instance.DBParancsAct = parancs;
                 Program.ShowInformationMessageBox("Relé ki parancs kiadva!");
             }
@@ -156,7 +156,7 @@ namespace Babilon.Display
             {
                 ParancsRepository pRepo = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo());
                 // Same flow as the relay-on command, with the output-on command ID.
-                Parancs parancs = pRepo.InsertParancs(_deviceInforamtion.DBDevice, (uint)RTKSentinelRemoteCanCommandIDs.eRC_RT_OC, Command.DictParancs[(uint)RTKSentinelRemoteCanCommandIDs.eRC_RT_OC].ParameterekString);
+                DBParancs parancs = pRepo.InsertParancs(_deviceInforamtion.DBDevice, Command.OC_BE, Command.DictParancs[Command.OC_BE].ParameterekString);
                 DataSources.Instance.DBParancsAct = parancs;
                 Program.ShowInformationMessageBox("OC be parancs kiadva!");
             }
@@ -172,7 +172,7 @@ namespace Babilon.Display
             {
                 ParancsRepository pRepo = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo());
                 // Same flow as the relay-on command, with the output-off command ID.
-                Parancs parancs = pRepo.InsertParancs(_deviceInforamtion.DBDevice, (uint)RTKSentinelRemoteCanCommandIDs.eRC_S_OC, Command.DictParancs[(uint)RTKSentinelRemoteCanCommandIDs.eRC_S_OC].ParameterekString);
+                DBParancs parancs = pRepo.InsertParancs(_deviceInforamtion.DBDevice, Command.OC_KI, Command.DictParancs[Command.OC_KI].ParameterekString);
                 DataSources.Instance.DBParancsAct = parancs;
                 Program.ShowInformationMessageBox("OC ki parancs kiadva!");
             }

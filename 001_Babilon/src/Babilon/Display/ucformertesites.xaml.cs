@@ -9,6 +9,7 @@ using Microsoft.Win32;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices;
 using TalsaTix.Devices.TalsaTixBSSD;
+using TalsaTixBSSD = TalsaTix.Devices.TalsaTixBSSD;
 
 
 namespace Babilon.Display

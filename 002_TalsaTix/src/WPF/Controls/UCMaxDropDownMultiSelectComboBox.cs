@@ -74,7 +74,7 @@ namespace TalsaTix.WPF.Controls
             _listBox.UnselectAll();
         }
 
-        public void Sort(string propertyName, ListSortDirection direction)
+        public void Sort(string propertyName, ListSortDirection direction = ListSortDirection.Ascending)
         {
             ICollectionView view = CollectionViewSource.GetDefaultView(_listBox.ItemsSource ?? _listBox.Items);
             view.SortDescriptions.Clear();

@@ -3,6 +3,7 @@ using TalsaTix.Classes;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices.Kullancs3NS;
+using TalsaTix.Devices;
 using TalsaTix.WPF.Controls;
 using Newtonsoft.Json;
 using System;

@@ -11,6 +11,7 @@ using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Classes;
 using System.Threading;
 using Babilon.Display.Utils;
+using TalsaTix;
 
 namespace Babilon.Display.Kimutatas
 {

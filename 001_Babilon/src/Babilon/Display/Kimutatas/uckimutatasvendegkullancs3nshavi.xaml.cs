@@ -13,6 +13,7 @@ using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
 using Microsoft.Reporting.WinForms;
+using TalsaTix;
 namespace Babilon.Display.Kimutatas
 {
     public partial class UCKimutatasVendegKullancs3NSHavi

@@ -188,7 +188,7 @@ namespace Babilon.Display.Windows
                 UCCsatornaTelepitesInfoItem uccin = new UCCsatornaTelepitesInfoItem(cst) { Margin = new Thickness(2) };
 
                 // tag bind binding
-                uccin.SetBinding(TalsaTix.WPF.Controls.MyScaleUserControl.DataContextProperty, bind);
+                uccin.SetBinding(UserControl.DataContextProperty, bind);
 
                 border.Child = uccin;
 

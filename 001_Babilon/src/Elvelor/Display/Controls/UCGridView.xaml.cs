@@ -18,6 +18,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Navigation;
 using Timer = System.Windows.Forms.Timer;
+using Babilon.Display;
 
 namespace Elvelor.Display.Controls {
 	public partial class UCGridView {

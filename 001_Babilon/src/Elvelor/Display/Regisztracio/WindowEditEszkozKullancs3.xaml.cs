@@ -12,6 +12,7 @@ using TalsaTix.Classes;
 using TalsaTix.Log;
 using TalsaTix.WPF.Controls;
 using TalsaTix.WPF.Windows;
+using Babilon.Display;
 
 namespace Elvelor.Display.Regisztracio
 {

@@ -11,6 +11,7 @@ using MessageBox = TalsaTix.WPF.Windows.MessageBoxWindow;
 using MessageBoxButton = System.Windows.MessageBoxButton;
 using MessageBoxImage = System.Windows.MessageBoxImage;
 using MessageBoxResult = System.Windows.MessageBoxResult;
+using Babilon.Display;
 
 namespace Elvelor.Display.Regisztracio
 {

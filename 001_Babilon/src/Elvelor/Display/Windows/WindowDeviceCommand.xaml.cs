@@ -18,7 +18,7 @@ using TalsaTix.WPF.Windows;
 using TalsaTix.Communications;
 using Babilon.Display.Controls;
 
-namespace Elvelor.Display.Windows
+namespace Babilon.Display.Windows
 {
     public partial class WindowDeviceCommand : MyToolScaleWindow, INotifyPropertyChanged
     {
@@ -151,7 +151,7 @@ namespace Elvelor.Display.Windows
                 // must match the device being commanded.
                 item.Eszkoz.EszkozTipus.Id = _deviceInformation.DBDevice.EszkozTipus.Id;
 
-                if (item.Kod == (int)CommandCode.SET_SOFTWARE_VERSION)
+                if (item.Kod == Command.BOOT_LOADER)
                 {
                     //# stack panel
                     StackPanel stackPanel = new StackPanel();
@@ -179,7 +179,7 @@ namespace Elvelor.Display.Windows
                 }
                 #region zona megjelenító
 
-                else if (_deviceInformation.DBDevice.EszkozTipus.Id == (int)DeviceType.ZONA_KIJELZO && item.Kod == (int)CommandCode.SET_ANTENNA_UNIT)
+                else if (_deviceInformation.DBDevice.EszkozTipus.Id == ZonaVezerloDeviceType.ID && item.Kod == Command.SET_MERO_MODUL)
                 {
                     MeroModulRepository repoMeroModul = new MeroModulRepository(DataSources.Instance.CreateRepositoryInfo());
                     List<DBMeroModul> listMeroModul = repoMeroModul.MeroModulLekerdezesEszkozhoz(_deviceInformation.DBDevice.Id);
@@ -333,7 +333,7 @@ namespace Elvelor.Display.Windows
                 if (_isSingle)
                 {
                     #region set software version
-                    if (dbP.Kod == (int)CommandCode.SET_SOFTWARE_VERSION)
+                    if (dbP.Kod == Command.BOOT_LOADER)
                     {
                         if (_cbFirmwareVersion.SelectedItem == null)
                         {
@@ -351,7 +351,7 @@ namespace Elvelor.Display.Windows
                     #endregion
 
                     #region zona megjelenító
-                    else if (dbP.Eszkoz.EszkozTipus.Id == (int)DeviceType.ZONA_KIJELZO && dbP.Kod == (int)CommandCode.SET_ANTENNA_UNIT)
+                    else if (dbP.Eszkoz.EszkozTipus.Id == ZonaVezerloDeviceType.ID && dbP.Kod == Command.SET_MERO_MODUL)
                     {
                         if (_cbMeroModul.SelectedItem == null)
                         {
@@ -388,7 +388,7 @@ namespace Elvelor.Display.Windows
                 else
                 {
                     #region set software version
-                    if (dbP.Kod == (int)CommandCode.SET_SOFTWARE_VERSION)
+                    if (dbP.Kod == Command.BOOT_LOADER)
                     {
                         if (_cbFirmwareVersion.SelectedItem == null)
                         {
@@ -405,7 +405,7 @@ namespace Elvelor.Display.Windows
 
 
                     #region zona megjelenító
-                    else if (dbP.Eszkoz.EszkozTipus.Id == (int)DeviceType.ZONA_KIJELZO && dbP.Kod == (int)CommandCode.SET_ANTENNA_UNIT)
+                    else if (dbP.Eszkoz.EszkozTipus.Id == ZonaVezerloDeviceType.ID && dbP.Kod == Command.SET_MERO_MODUL)
                     {
                         if (_cbMeroModul.SelectedItem == null)
                         {
@@ -583,14 +583,14 @@ namespace Elvelor.Display.Windows
                 if (_isSingle)
                 {
                     // The next-device packet is always sent to address 0.
-                    DataSources.Instance.DBParancsAct = _repoParancs.InsertParancs(_deviceInformation.DBDevice, (uint)CommandCode.SET_NEXT_DEVICE, para, cim);
+                    DataSources.Instance.DBParancsAct = _repoParancs.InsertParancs(_deviceInformation.DBDevice, Command.ROUTER_UTANI_SZOFTVERFRISSITES, para, cim);
                     _startCommandStatus("Tetszőleges parancs", true);
 
                 }
                 // multi
                 else
                 {
-                    _repoParancs.InsertParancsEszkozLista(_getListDBDevice(), (uint)CommandCode.SET_NEXT_DEVICE, para, cim);
+                    _repoParancs.InsertParancsEszkozLista(_getListDBDevice(), Command.ROUTER_UTANI_SZOFTVERFRISSITES, para, cim);
                     MessageBoxWindow.Show("Parancs kiadva!", Program.ProgramName + " - Információ",
                         MessageBoxButton.OK, MessageBoxImage.Information);
 
@@ -785,7 +785,7 @@ namespace Elvelor.Display.Windows
                 }
                 port = portDB;
 
-                dbP.Kod = (uint)CommandCode.FORWARD_DATA;
+                dbP.Kod = Command.ATKULDES_MASIK_SZERVERRE;
                 dbP.Nev = Command.GetName(dbP.Kod);
                 // The port is widened to Int32 so BitConverter yields four bytes in machine order.
                 // For example, 5000 gives 88 13 00 00 on x86.

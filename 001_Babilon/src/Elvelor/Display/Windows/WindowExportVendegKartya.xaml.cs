@@ -11,6 +11,7 @@ using System.ComponentModel;
 using System.Collections.ObjectModel;
 using TalsaTix.DatabaseManager;
 using TalsaTix.Interfaces;
+using Babilon.Display;
 
 namespace Elvelor.Display.Windows
 {
