@@ -31,3 +31,18 @@ namespace System.Windows.Media
         public static SolidColorBrush Red { get; } = new SolidColorBrush("Red");
     }
 }
+
+// DBVendeg keeps the guest's attachment as a BitmapSource field; the type only has to load.
+namespace System.Windows.Media
+{
+    public abstract class ImageSource
+    {
+    }
+}
+
+namespace System.Windows.Media.Imaging
+{
+    public abstract class BitmapSource : System.Windows.Media.ImageSource
+    {
+    }
+}
