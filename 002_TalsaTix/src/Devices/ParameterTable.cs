@@ -234,6 +234,7 @@ namespace TalsaTix.Devices
         IS_PING_ALERT	=	0xA7,
         IS_CHARGE_ERROR_ALERT	=	0xA8,
         IS_POWER_ERROR_ALERT	=	0xA9,
+        ESZKOZ_HIBA	=	0xAA,
     };
   
 }

@@ -222,7 +222,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationKisNode
                         if (!hibaItemList[(int)EarszolEvent.FenyerzekeloValtozas].IsGenerated)
                         {
                             string msg = LogType.GetErtesitesUzenet((int)EarszolEvent.FenyerzekeloValtozas, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                            repository.ErtesitesRegisztracio(DBDevice.Id, (uint)EarszolEvent.FenyerzekeloValtozas, blp.DTDatumIdo, "", "");
+                            repository.ErtesitesRegisztracio(DBDevice.Id, (int)EarszolEvent.FenyerzekeloValtozas, blp.DTDatumIdo, "", "");
                             hibaItemList[(int)EarszolEvent.FenyerzekeloValtozas].IsGenerated = true;
                             dm.LogInformation(msg);
                         }
@@ -234,7 +234,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationKisNode
                         if (hibaItemList[(int)EarszolEvent.FenyerzekeloValtozas].IsGenerated)
                         {
                             string msg = LogType.GetErtesitesUzenet((int)EarszolEvent.FenyerzekeloNormal, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                            repository.ErtesitesRegisztracio(DBDevice.Id, (uint)EarszolEvent.FenyerzekeloNormal, blp.DTDatumIdo, "", "");
+                            repository.ErtesitesRegisztracio(DBDevice.Id, (int)EarszolEvent.FenyerzekeloNormal, blp.DTDatumIdo, "", "");
                             hibaItemList[(int)EarszolEvent.FenyerzekeloValtozas].IsGenerated = false;
                             dm.LogInformation(msg);
                         }
@@ -246,7 +246,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationKisNode
                         if (!hibaItemList[(int)EarszolEvent.AllomasDold].IsGenerated)
                         {
                             string msg = LogType.GetErtesitesUzenet((int)EarszolEvent.AllomasDold, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                            repository.ErtesitesRegisztracio(DBDevice.Id, (uint)EarszolEvent.AllomasDold, blp.DTDatumIdo, "", "");
+                            repository.ErtesitesRegisztracio(DBDevice.Id, (int)EarszolEvent.AllomasDold, blp.DTDatumIdo, "", "");
                             hibaItemList[(int)EarszolEvent.AllomasDold].IsGenerated = true;
                             dm.LogInformation(msg);
                         }
@@ -271,7 +271,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationKisNode
                         if (!hibaItemList[(int)EarszolEvent.SenzorHiba].IsGenerated)
                         {
                             string msg = LogType.GetErtesitesUzenet((int)EarszolEvent.SenzorHiba, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                            repository.ErtesitesRegisztracio(DBDevice.Id, (uint)EarszolEvent.SenzorHiba, blp.DTDatumIdo, "", "");
+                            repository.ErtesitesRegisztracio(DBDevice.Id, (int)EarszolEvent.SenzorHiba, blp.DTDatumIdo, "", "");
                             hibaItemList[(int)EarszolEvent.SenzorHiba].IsGenerated = true;
                             dm.LogInformation(msg);
                         }
@@ -285,7 +285,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationKisNode
                         if (hibaItemList[(int)EarszolEvent.SenzorHiba].IsGenerated)
                         {
                             string msg = LogType.GetErtesitesUzenet((int)EarszolEvent.SenzorJohet, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                            repository.ErtesitesRegisztracio(DBDevice.Id, (uint)EarszolEvent.SenzorJohet, blp.DTDatumIdo, "", "");
+                            repository.ErtesitesRegisztracio(DBDevice.Id, (int)EarszolEvent.SenzorJohet, blp.DTDatumIdo, "", "");
                             hibaItemList[(int)EarszolEvent.SenzorHiba].IsGenerated = false;
                             dm.LogInformation(msg);
                         }
