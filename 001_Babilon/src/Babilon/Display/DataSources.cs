@@ -78,7 +78,7 @@ namespace Babilon.Display
         /// <summary>
         /// The servers that answered over UDP, by computer name.
         /// </summary>
-        public ObservableDictionary<string, DisplayPacketServerInfo> ODServer { get; private set; }
+        public ObservableDictionary<string, TalsaTix.Classes.DisplayPacketServerInfo> ODServer { get; private set; }
 
         public string ServerName
         {

@@ -70,7 +70,7 @@ namespace Babilon.Display
         VendegRepository _repoVendeg;
         VendegCsoportRepository _repoVendegCsoport;
         TulajdonsagRepository _repoTulajdonsag;
-        EszkozRepository _repoEszkoz;
+        dynamic _repoEszkoz;
         KartyaRepository _repoKartya;
         KartyaCsoportRepository _repoKartyaCsoport;
         FelhasznaloRepository _repoFelhasznalo;

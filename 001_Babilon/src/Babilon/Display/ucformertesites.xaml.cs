@@ -70,7 +70,7 @@ namespace Babilon.Display
                             // hex-encoded and queued for the item's device with the fixed value
                             // 100084. Only devices whose type id is 150 get one.
                             ParancsRepository pr = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo());
-                            TalsaTixBSSD.AcknowledgePacket ap = new AcknowledgePacket();
+                            TalsaTix.Devices.TalsaTixBSSD.AcknowledgePacket ap = new AcknowledgePacket();
                             ap.SetParameterFromAlert(item.Tipus);
                             var packetStream = ap.ToBytes();
                             var paramData = TalsaTix.Communications.Packets.GetHexStringFromByteArray(packetStream);

@@ -6,6 +6,7 @@ using System.Collections.Concurrent;
 using System.Net.Http;
 using System.Windows;
 using System.Windows.Controls;
+using Elvelor.Display.Windows;
 
 namespace Babilon.Display.Controls
 {

@@ -12,6 +12,7 @@ using TalsaTix.WPF.Controls;
 using Babilon.Display.Utils;
 using Microsoft.Win32;
 using Babilon.Display.Windows;
+using Elvelor.Display.Windows;
 using System.Threading;
 
 namespace Babilon.Display.Controls

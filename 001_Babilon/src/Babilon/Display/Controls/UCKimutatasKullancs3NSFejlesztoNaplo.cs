@@ -2,6 +2,7 @@ using Babilon.Display.Controls;
 using TalsaTix.Classes;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
+using TalsaTix.Devices;
 using TalsaTix.Devices.Kullancs3NS;
 using TalsaTix.WPF.Controls;
 using Newtonsoft.Json;

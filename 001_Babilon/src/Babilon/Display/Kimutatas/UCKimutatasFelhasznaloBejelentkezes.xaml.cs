@@ -118,7 +118,7 @@ namespace Babilon.Display.Kimutatas
                         new_DBFelhasznaloBejelentkezes.Felhasznalo = entitiy.Felhasznalo;
                         // The user's first event decides the row. A login opens a row in dict. A
                         // logout becomes a logout-only row at once and is not kept open.
-                        if (entitiy.EsemenyTipus == (int)EsemenyTipusok.FELHASZNALO_BEJELENTKEZES)
+                        if (entitiy.EsemenyTipus == (int)EsemenyTipus.Bejelentkezes)
                         {
                             new_DBFelhasznaloBejelentkezes.DTBejelentkezes = entitiy.DatumIdo;
                             dict.Add(new_DBFelhasznaloBejelentkezes.Felhasznalo.Id, new_DBFelhasznaloBejelentkezes);
@@ -133,7 +133,7 @@ namespace Babilon.Display.Kimutatas
                     else
                     {
                         DBFelhasznaloBejelentkezes old_DBFelhasznaloBejelentkezes = dict[entitiy.Felhasznalo.Id];
-                        if (entitiy.EsemenyTipus == (int)EsemenyTipusok.FELHASZNALO_BEJELENTKEZES)
+                        if (entitiy.EsemenyTipus == (int)EsemenyTipus.Bejelentkezes)
                         {
                             // Always true for rows in dict, since every row is put there with a
                             // login time. A second login closes the current row and starts a new

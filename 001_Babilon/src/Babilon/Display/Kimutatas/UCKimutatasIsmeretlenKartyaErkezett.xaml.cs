@@ -118,7 +118,7 @@ namespace Babilon.Display.Kimutatas
         private void MaxDropDownComboBoxEszkoz_DropDownEvent(object sender)
         {
             mddcbEszkoz.ItemsSource = DataSources.Instance.GetIIsmeretlenKartyaErkezettSajatEszkozok();
-            mddcbEszkoz.Sort("Nev");
+            mddcbEszkoz.Sort("Nev", System.ComponentModel.ListSortDirection.Ascending);
         }
 
         private void refresh_OnClick(object sender, RoutedEventArgs e)

@@ -1,5 +1,6 @@
 using Elvelor.Display.Utils;
 using TalsaTix.Classes;
+using Babilon.Display;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Interfaces;

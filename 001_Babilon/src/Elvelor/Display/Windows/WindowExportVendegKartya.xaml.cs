@@ -9,6 +9,7 @@ using Elvelor.Display.Regisztracio;
 using TalsaTix.DatabaseManager.Entities;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
+using Babilon.Display;
 using TalsaTix.DatabaseManager;
 using TalsaTix.Interfaces;
 
