@@ -14,6 +14,7 @@ using TalsaTix.Devices.ZonaVezerlo;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
+using TalsaTix.WPF.Converters;
 using TalsaTix.WPF.Windows;
 using TalsaTix.Xml;
 

@@ -9,6 +9,7 @@ namespace Babilon.Display.Windows
   using System.Windows.Data;
   using TalsaTix.Devices;
   using TalsaTix.WPF.Controls;
+  using TalsaTix.WPF.Converters;
   using TalsaTix.WPF.Windows;
   using TalsaTix.DatabaseManager.Entities;
   using TalsaTix.DatabaseManager;

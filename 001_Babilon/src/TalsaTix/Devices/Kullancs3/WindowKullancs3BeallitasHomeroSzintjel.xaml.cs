@@ -5,6 +5,7 @@ using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices.Kullancs2;
 using TalsaTix.WPF.Controls;
+using TalsaTix.WPF.Converters;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
