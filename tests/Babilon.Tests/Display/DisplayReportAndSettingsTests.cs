@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using TalsaTix.DatabaseManager;
+using TalsaTix.DatabaseManager.Entities;
+using TalsaTix.Devices;
+using TalsaTix.Devices.RFIDTerminal;
+using Xunit;
+
+namespace Babilon.Tests.Display
+{
+    /// <summary>
+    /// What the display's pages do through the library's repositories: the user-login report
+    /// (UCKimutatasFelhasznaloBejelentkezes) and a device's settings window (WindowRFIDTerminalBeallitas).
+    /// </summary>
+    public class DisplayReportAndSettingsTests
+    {
+        [Fact]
+        public void Login_report_lists_the_logins_of_the_chosen_users_and_no_other_event()
+        {
+            using (var db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                db.DM.DBPort.ExecuteCommand("insert into felhasznalo (id, nev) values (41, 'Anna')");
+                db.DM.DBPort.ExecuteCommand("insert into felhasznalo (id, nev) values (42, 'Béla')");
+                db.DM.DBPort.ExecuteCommand("insert into eszkoz (id, nev) values (0, 'nincs')");
+                var repo = new EsemenyRepository(new RepositoryInfo(db.DM));
+                int regiId = DM.Felhasznalo.Id;
+                try
+                {
+                    // Each user logs in as MainWindow writes it; Anna's other event is not a login.
+                    DM.Felhasznalo.Id = 41;
+                    repo.EsemenyRegisztracio(new DBEsemeny(EsemenyTipus.Bejelentkezes, "Bejelentkezés", 0, "Anna", "", 0));
+                    repo.EsemenyRegisztracio(new DBEsemeny(EsemenyTipus.FelhasznaloFelvetel, "Felvétel", 0, "", "", 0));
+                    DM.Felhasznalo.Id = 42;
+                    repo.EsemenyRegisztracio(new DBEsemeny(EsemenyTipus.Bejelentkezes, "Bejelentkezés", 0, "Béla", "", 0));
+                }
+                finally
+                {
+                    DM.Felhasznalo.Id = regiId;
+                }
+
+                var fdt = new FilterDateTime(DateTime.Now.AddHours(-1), DateTime.Now.AddHours(1));
+                List<DBEsemeny> anna = repo.FelhasznaloBejelentkezesLekerdezes(fdt, new List<int> { 41 });
+                Assert.Single(anna);
+                Assert.Equal(41, anna[0].Felhasznalo.Id);
+                Assert.Equal((int)EsemenyTipus.Bejelentkezes, anna[0].EsemenyTipus);
+
+                Assert.Equal(2, repo.FelhasznaloBejelentkezesLekerdezes(fdt, new List<int> { 41, 42 }).Count);
+            }
+        }
+
+        [Fact]
+        public void Device_settings_saved_as_the_settings_window_saves_them_are_read_back_for_that_device_only()
+        {
+            using (var db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                var repo = new BeallitasokRepository(new RepositoryInfo(db.DM));
+                var terminal = new DBDevice { Id = 5, EszkozTipus = new DBEszkozTipus { Id = RFIDTerminalDeviceType.ID } };
+                var masik = new DBDevice { Id = 6, EszkozTipus = new DBEszkozTipus { Id = RFIDTerminalDeviceType.ID } };
+
+                // WindowRFIDTerminalBeallitas: a copy of the stored settings, the edited values, one save.
+                var parameters = (repo.BeallitasokLekerdezes(terminal) as RFIDTerminalParameters).Copy() as RFIDTerminalParameters;
+                parameters[RFIDTerminalParameterName.RELE_IDO].Value = "7";
+                parameters[RFIDTerminalParameterName.MENU_IDO].Value = "25";
+                repo.BeallitasokSet(terminal.Id, new List<AParameter> { parameters[RFIDTerminalParameterName.RELE_IDO], parameters[RFIDTerminalParameterName.MENU_IDO] });
+
+                var vissza = repo.BeallitasokLekerdezes(terminal) as RFIDTerminalParameters;
+                Assert.Equal("7", vissza[RFIDTerminalParameterName.RELE_IDO].Value);
+                Assert.Equal("25", vissza[RFIDTerminalParameterName.MENU_IDO].Value);
+
+                var alap = repo.BeallitasokLekerdezes(masik) as RFIDTerminalParameters;
+                Assert.Equal(new RFIDTerminalParameters()[RFIDTerminalParameterName.RELE_IDO].Value, alap[RFIDTerminalParameterName.RELE_IDO].Value);
+            }
+        }
+    }
+}
