@@ -196,7 +196,7 @@ namespace Babilon.Display.Windows
                 this.spEszkozCsoportok.Items.Add(border);
                 // Added to the strip and to the dictionary in the same order as the tabs, so a
                 // tile's index in the strip equals its tab's index.
-                this._dictSajatBorder.Add(cst.Csatorna.Id, border);
+                this._dictSajatBorder.Add(cst.CsatornaId, border);
             }
             catch (Exception ex)
             {
@@ -240,9 +240,9 @@ namespace Babilon.Display.Windows
             {
                 // A new delegate over the same method compares equal, so this still detaches the
                 // handler attached in AddDeviceBorder.
-                this._dictSajatBorder[cst.Csatorna.Id].PreviewMouseLeftButtonDown -= new MouseButtonEventHandler(b_PreviewMouseLeftButtonDown);
-                this.spEszkozCsoportok.Items.Remove(this._dictSajatBorder[cst.Csatorna.Id]);
-                this._dictSajatBorder.Remove(cst.Csatorna.Id);
+                this._dictSajatBorder[cst.CsatornaId].PreviewMouseLeftButtonDown -= new MouseButtonEventHandler(b_PreviewMouseLeftButtonDown);
+                this.spEszkozCsoportok.Items.Remove(this._dictSajatBorder[cst.CsatornaId]);
+                this._dictSajatBorder.Remove(cst.CsatornaId);
             }
             catch (Exception ex)
             {
