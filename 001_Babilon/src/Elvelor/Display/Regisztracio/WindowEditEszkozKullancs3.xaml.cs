@@ -6,6 +6,7 @@ using System.Threading;
 using System.Windows.Controls;
 using TalsaTix.Devices;
 using TalsaTix.Devices.Kullancs3;
+using Babilon.Display;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Classes;
