@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices;
+using TalsaTix.Devices.ParkolohelyFigyelo;
 using TalsaTix.Devices.RFIDTerminal;
 using Xunit;
 
@@ -71,6 +72,24 @@ namespace Babilon.Tests.Display
 
                 var alap = repo.BeallitasokLekerdezes(masik) as RFIDTerminalParameters;
                 Assert.Equal(new RFIDTerminalParameters()[RFIDTerminalParameterName.RELE_IDO].Value, alap[RFIDTerminalParameterName.RELE_IDO].Value);
+            }
+        }
+
+        [Fact]
+        public void Out_of_service_switch_stored_as_the_main_window_stores_it_is_read_back_by_the_device_settings()
+        {
+            using (var db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                var repo = new BeallitasokRepository(new RepositoryInfo(db.DM));
+                var figyelo = new DBDevice { Id = 8, EszkozTipus = new DBEszkozTipus { Id = ParkolohelyFigyeloDeviceType.ID } };
+
+                // MainWindow._parkoloheylFigyeloUzemenKivulParameterAllitas: 1 takes it out of service, 0 puts it back.
+                repo.BeallitasSet(figyelo.Id, ParkolohelyFigyeloParameterName.UZEMEN_KIVUL.ToString(), (byte)1, "15", true);
+                Assert.True((repo.BeallitasokLekerdezes(figyelo) as ParkolohelyFigyeloParameters).IsUzemenKivul);
+
+                repo.BeallitasSet(figyelo.Id, ParkolohelyFigyeloParameterName.UZEMEN_KIVUL.ToString(), (byte)0, "15", true);
+                Assert.False((repo.BeallitasokLekerdezes(figyelo) as ParkolohelyFigyeloParameters).IsUzemenKivul);
             }
         }
     }
