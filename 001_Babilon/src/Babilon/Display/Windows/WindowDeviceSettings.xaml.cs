@@ -11,7 +11,6 @@ using TalsaTix.Classes;
 using TalsaTix.Communications;
 using TalsaTix.Devices;
 using TalsaTix.Devices.ZonaVezerlo;
-using TalsaTix.Devices.TAJ7024;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.WPF.Controls;
