@@ -1,5 +1,6 @@
 using Elvelor.Display.Utils;
 using TalsaTix.Classes;
+using Babilon.Display;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Interfaces;
@@ -18,7 +19,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Navigation;
 using Timer = System.Windows.Forms.Timer;
-using Babilon.Display;
 
 namespace Elvelor.Display.Controls {
 	public partial class UCGridView {

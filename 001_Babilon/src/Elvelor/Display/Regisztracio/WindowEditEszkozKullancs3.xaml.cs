@@ -6,13 +6,13 @@ using System.Threading;
 using System.Windows.Controls;
 using TalsaTix.Devices;
 using TalsaTix.Devices.Kullancs3;
+using Babilon.Display;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Classes;
 using TalsaTix.Log;
 using TalsaTix.WPF.Controls;
 using TalsaTix.WPF.Windows;
-using Babilon.Display;
 
 namespace Elvelor.Display.Regisztracio
 {

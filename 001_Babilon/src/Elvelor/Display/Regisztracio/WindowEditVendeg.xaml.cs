@@ -3,6 +3,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Babilon.Display;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Log;
@@ -11,7 +12,6 @@ using MessageBox = TalsaTix.WPF.Windows.MessageBoxWindow;
 using MessageBoxButton = System.Windows.MessageBoxButton;
 using MessageBoxImage = System.Windows.MessageBoxImage;
 using MessageBoxResult = System.Windows.MessageBoxResult;
-using Babilon.Display;
 
 namespace Elvelor.Display.Regisztracio
 {

@@ -9,9 +9,9 @@ using Elvelor.Display.Regisztracio;
 using TalsaTix.DatabaseManager.Entities;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
+using Babilon.Display;
 using TalsaTix.DatabaseManager;
 using TalsaTix.Interfaces;
-using Babilon.Display;
 
 namespace Elvelor.Display.Windows
 {
