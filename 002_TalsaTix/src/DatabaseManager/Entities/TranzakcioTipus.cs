@@ -12,6 +12,13 @@ namespace TalsaTix.DatabaseManager.Entities
         public static TranzakcioTipus ERVENYTELEN;
         public static TranzakcioTipus MUNKAIDO;
 
+        // TRANZAKCIO_ESEMENY.TIPUS codes of a card's use of a device (UCKimutatasEszkozHasznalat). The
+        // server stores entry, passage and exit (TranzakcioEsemenyTipusEnum); it stores no failed entry.
+        public const int kiotSiker = (int)TranzakcioEsemenyTipusEnum.Kilepes;
+        public const int bpKerelem = (int)TranzakcioEsemenyTipusEnum.Athaladas;
+        public const int belepSikeres = (int)TranzakcioEsemenyTipusEnum.Belepes;
+        public const int belepSikertelen = -1;
+
         /// <summary>
         /// Declared before the static constructor runs, so the list exists when the instances are
         /// added to it.
