@@ -520,7 +520,7 @@ namespace TalsaTix.Devices.Infopult
                 // The command to send the settings is queued only after both saves have succeeded.
                 // An exception in either save skips it.
                 ParancsRepository pr = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo());
-                pr.InsertParancs(_deviceInformation.DBDevice, (uint)ParancsPacket.CommandDB.BEALLITASOK_ELKULDESE, "", 0);
+                pr.InsertParancs(_deviceInformation.DBDevice, (uint)Command.SEND_DATAS, "", 0);
                 #endregion Beállítások
             }
             catch (Exception ex)

@@ -71,7 +71,7 @@ namespace TalsaTix.Devices.Kullancs2
           // Kullancs2DBNaploRekord, item is null and the catch below logs the failure.
           Kullancs2DBNaploRekord item = ucGV.dataGrid.SelectedCells[0].Item as Kullancs2DBNaploRekord;
           if (_showGPSOnMap(item))
-            ucGV.tc.SelectedIndex = (int)TabSelector.TC_TABLAZAT_MAP;
+            ucGV.tc.SelectedItem = ucGV.tiMap;
           }
         else
           MessageBoxWindow.Show("Nincs kijelölve cella!", "Figyelmeztetés", MessageBoxButton.OK, MessageBoxImage.Warning,null, false);

@@ -198,7 +198,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
                 // Queued only after the base save has run, so the station rebuilds its node
                 // network from assignments that are already stored. The command carries an empty
                 // argument string and zero.
-                pr.InsertParancs(_deviceInformation.DBDevice, (uint)TalsaTixWeatherStationBazisResponseParser.ResponseClientParancsClass.KORUZESI_NODE_HALOZAT_LETREHOZAS, "", 0);
+                pr.InsertParancs(_deviceInformation.DBDevice, (uint)Command.WEATHER_STATION_INSTALL, "", 0);
             }
         }
     }

@@ -107,7 +107,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationNagyNode
                   {
                         var dummy_eszkoz = Babilon.Display.DataSources.Instance.Eszkozok[bid];
                         TalsaTix.DatabaseManager.ParancsRepository parancsRepo = new DatabaseManager.ParancsRepository(Babilon.Display.DataSources.Instance.CreateRepositoryInfo());
-                        parancsRepo.InsertParancs(dummy_eszkoz, (uint)TalsaTix.DatabaseManager.Parancs.ParancsType.FullStatusKerdes, "", 0);
+                        parancsRepo.InsertParancs(dummy_eszkoz, (uint)Command.STATUS, "", 0);
                   }
             }
 
@@ -136,7 +136,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationNagyNode
                   TalsaTix.DatabaseManager.ParancsRepository parancsRepo = new DatabaseManager.ParancsRepository(Babilon.Display.DataSources.Instance.CreateRepositoryInfo());
                   foreach(var dev in listKuldes )
                   {
-                        parancsRepo.InsertParancs(dev, (uint)TalsaTix.DatabaseManager.Parancs.ParancsType.FullStatusKerdes, "", 0);
+                        parancsRepo.InsertParancs(dev, (uint)Command.STATUS, "", 0);
                   }
             }
       }

@@ -60,8 +60,8 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationRTKBazis
                 ucbn = new UCBeallitasNode();
 
                 // Both node types are offered together, sorted by name.
-                List<DBDevice> list1 = Babilon.Display.DataSources.Instance.GetAzonosTipusuEszkozok((byte)TalsaTix.Devices.Eszkoztipusok.TalsaTixWeatherStationNode1).ToList();
-                list1.AddRange(Babilon.Display.DataSources.Instance.GetAzonosTipusuEszkozok((byte)TalsaTix.Devices.Eszkoztipusok.TalsaTixWeatherStationNode2).ToList());
+                List<DBDevice> list1 = Babilon.Display.DataSources.Instance.GetAzonosTipusuEszkozok((byte)TalsaTixWeatherStationKisNodeDeviceType.ID).ToList();
+                list1.AddRange(Babilon.Display.DataSources.Instance.GetAzonosTipusuEszkozok((byte)TalsaTixWeatherStationNagyNodeDeviceType.ID).ToList());
                 list1 = list1.OrderBy(a => a.Nev).ToList();
                 // The "Nincs" entry with Id 0 is inserted after sorting, so it always stays first
                 // as the no-node choice.
