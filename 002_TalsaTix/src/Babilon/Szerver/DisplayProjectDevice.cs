@@ -391,7 +391,7 @@ namespace Babilon.Szerver
 									FileInfo fi;
 									int latestDisplayVersion = _getLatestDisplayVersion(out fi);
 
-									DisplayBasePacketWithData requestPacket = new DisplayBasePacketWithData(DisplayCommand.SetDisplayVersion, new DisplayPacketDisplayVersion(latestDisplayVersion));
+									DisplayBasePacketWithData requestPacket = new DisplayBasePacketWithData(DisplayCommand.DisplayVersionResponse, new DisplayPacketDisplayVersion(latestDisplayVersion));
 
 									Send(PacketInterpreter.Encode(requestPacket.ToBytes()));
 									break;
@@ -407,7 +407,7 @@ namespace Babilon.Szerver
 							case 0x24: //Display database
 								{
 									DisplayPacketDatabaseInfoFull displayPacketDBInfo = new DisplayPacketDatabaseInfoFull(ConfigSettings.DisplayDBDatasource, ConfigSettings.DBDatabase, ConfigSettings.DisplayDBPort, "BABILON", "<display-db-password>");
-									DisplayBasePacketWithData requestPacket = new DisplayBasePacketWithData(DisplayCommand.SetDatabase, displayPacketDBInfo);
+									DisplayBasePacketWithData requestPacket = new DisplayBasePacketWithData(DisplayCommand.DatabaseInfoResponse, displayPacketDBInfo);
 									Send(PacketInterpreter.Encode(requestPacket.ToBytes()));
 									break;
 								}
@@ -417,14 +417,14 @@ namespace Babilon.Szerver
 							case 0x42: // StartConfigUpdate
                                 _isEszkozTelepitesLogic = true;
 
-								DisplayBasePacket requestPacket1 = new DisplayBasePacket(DisplayCommand.SetStartConfigUpdateAck);
+								DisplayBasePacket requestPacket1 = new DisplayBasePacket(DisplayCommand.EszkozTelepitesStartResponse);
 								Send(PacketInterpreter.Encode(requestPacket1.ToBytes()));
 							break;
 
 							case 0x44: // StopConfigUpdate
                                 _isEszkozTelepitesLogic = false;
 								
-                                DisplayBasePacket requestPacket2 = new DisplayBasePacket(DisplayCommand.SetEndConfigUpdateAck);
+                                DisplayBasePacket requestPacket2 = new DisplayBasePacket(DisplayCommand.EszkozTelepitesStopResponse);
 								Send(PacketInterpreter.Encode(requestPacket2.ToBytes()));
 							break;
 
@@ -511,7 +511,7 @@ namespace Babilon.Szerver
                     List<CsatornaTelepites> csatornaTelepitesek = _form.DictCsatornaTelepites.Values.ToList();
                     foreach (CsatornaTelepites csatornaTelepites in csatornaTelepitesek)
                     {
-						DisplayBasePacketWithData requestPacket = new DisplayBasePacketWithData(DisplayCommand.SetChannelConfig, csatornaTelepites);
+						DisplayBasePacketWithData requestPacket = new DisplayBasePacketWithData(DisplayCommand.CsatornaTelepitesAszinkronAdat, csatornaTelepites);
                         Send(PacketInterpreter, requestPacket.ToBytes());
                         Thread.Sleep(1);
                     }
@@ -531,7 +531,7 @@ namespace Babilon.Szerver
                     {
                         if (_listDeviceId.Contains(eszkozTelepites.Eszkoz.Id))
                         {
-						DisplayBasePacketWithData requestPacket = new DisplayBasePacketWithData(DisplayCommand.SetDeviceConfig, eszkozTelepites);
+						DisplayBasePacketWithData requestPacket = new DisplayBasePacketWithData(DisplayCommand.EszkozTelepitesAszinkronAdat, eszkozTelepites);
                             Send(PacketInterpreter, requestPacket.ToBytes());
                             // Ez azért kell itt, hogy csak bizonyos időközönként menjen ki egy csomag.
                             Thread.Sleep(1);
@@ -564,7 +564,7 @@ namespace Babilon.Szerver
 
 				if (latestDisplayVersion > _displayVersion)
 				{
-					DisplayBasePacketWithData requestPacket = new DisplayBasePacketWithData(DisplayCommand.SetDisplayVersion, new DisplayPacketDisplayVersion(latestDisplayVersion));
+					DisplayBasePacketWithData requestPacket = new DisplayBasePacketWithData(DisplayCommand.DisplayVersionResponse, new DisplayPacketDisplayVersion(latestDisplayVersion));
 
 					Send(PacketInterpreter.Encode(requestPacket.ToBytes()));
 				}
@@ -587,7 +587,7 @@ namespace Babilon.Szerver
 				DisplayPacketSoftware swPacket = new DisplayPacketSoftware(fajl, ConfigSettings.DisplayPacketSize);
 
 
-				DisplayBasePacketWithData requestPacket = new DisplayBasePacketWithData(DisplayCommand.SetDisplaySoftware, swPacket);
+				DisplayBasePacketWithData requestPacket = new DisplayBasePacketWithData(DisplayCommand.NewDisplayResponse, swPacket);
 				DisplayPacketSoftwareIndex indexPacket = new DisplayPacketSoftwareIndex();
 				DisplayBasePacketWithData resultPacket = new DisplayBasePacketWithData(indexPacket);
 
@@ -696,7 +696,7 @@ namespace Babilon.Szerver
 		{
 			DeviceLogger.AddLog(String.Format("DeviceID: {0}", DeviceID), LogLevel.Debug, "Ora pontosito.");
 			DisplayPacketOraPontositas dpop = new DisplayPacketOraPontositas(DateTime.Now);
-			DisplayBasePacketWithData requestPacket = new DisplayBasePacketWithData(DisplayCommand.SetTime, dpop);
+			DisplayBasePacketWithData requestPacket = new DisplayBasePacketWithData(DisplayCommand.OraPontositas, dpop);
 
 			Send(PacketInterpreter, requestPacket.ToBytes());
 		}

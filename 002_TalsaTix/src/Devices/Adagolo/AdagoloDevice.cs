@@ -1,6 +1,6 @@
 using TalsaTix.Classes;
 using TalsaTix.Communications;
-using TalsaTix.Communications.Packets;
+using static TalsaTix.Communications.Packets;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Log;

@@ -7,7 +7,7 @@ using TalsaTix.Communications;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Log;
 using TalsaTix.Classes;
-using TalsaTix.Communications.Packets;
+using static TalsaTix.Communications.Packets;
 using Babilon.Szerver;
 using TalsaTix.Devices;
 using System.Data;

@@ -630,7 +630,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
                     {
                         if (BootLoader(parancs.Parameterek[0]))
                         {
-                            _repoParancs.ParancsAllapot(parancs, (short)DBParancs.ParancsAllapotTipus.VEGREHAJTVA);
+                            _repoParancs.ParancsAllapot(parancs, (short)DBParancsAllapot.Elvegezve);
 
                             //Csak akkor ha erre vonatkozott a parancs.
                             IsConnected = false;
@@ -664,9 +664,9 @@ namespace TalsaTix.Devices.TalsaTixBSSD
                 if (_idExtendedPacket.ParancsTablaRekordId != 0 && _idExtendedPacket.ParancsTablaRekordId != uint.MaxValue)
                 {
                     DBParancs parancs = _repoParancs.ParancsLekerdezes(_idExtendedPacket.ParancsTablaRekordId);
-                    if (parancs.Kod > 0 && parancs.Allapot < (short)DBParancs.ParancsAllapotTipus.VEGREHAJTVA)
+                    if (parancs.Kod > 0 && parancs.Allapot < (short)DBParancsAllapot.Elvegezve)
                     {
-                        _repoParancs.ParancsAllapot(parancs, (short)DBParancs.ParancsAllapotTipus.VEGREHAJTVA);
+                        _repoParancs.ParancsAllapot(parancs, (short)DBParancsAllapot.Elvegezve);
                     }
                 }
 
@@ -1035,7 +1035,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
                         }
                     }
 
-                    _repoParancs.ParancsAllapot(parancs, (short)DBParancs.ParancsAllapotTipus.VEGREHAJTVA);
+                    _repoParancs.ParancsAllapot(parancs, (short)DBParancsAllapot.Elvegezve);
 
                     if (!string.IsNullOrEmpty(parancs.Valasz)) _repoParancs.ParancsValasz(parancs);
                 }
@@ -1780,7 +1780,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
             }
             else if (blp.ILog is ISpecPacket)
             {
-                DBNaploRekordSpec rekord = new DBNaploRekordSpec(blp.DTDatumIdo, TalsaTix.Xml.LogType.GetEszkozLogTipus(DBDevice.EszkozTipus.Id, blp.LogTipus), blp.ILog as ISpecPacket);
+                DBNaploRekordSpec rekord = new DBNaploRekordSpec(blp.DTDatumIdo, LogType.GetEszkozLogTipus(DBDevice.EszkozTipus.Id, blp.LogTipus), blp.ILog as ISpecPacket);
                 _repoTalsaTixBSSDNaplo.NaploSpecRegisztracio(EszkozRekordId, rekord);
                 
                 retVal = rekord.Id;

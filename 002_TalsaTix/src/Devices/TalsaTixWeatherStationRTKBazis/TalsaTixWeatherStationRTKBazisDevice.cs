@@ -3,7 +3,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationRTKBazis
     using Babilon.Szerver.Providers;
     using TalsaTix.Classes;
     using TalsaTix.Communications;
-    using TalsaTix.Communications.Packets;
+    using static TalsaTix.Communications.Packets;
     using TalsaTix.DatabaseManager;
     using TalsaTix.DatabaseManager.Entities;
     using TalsaTix.Devices.TalsaTixWeatherStationCommon;

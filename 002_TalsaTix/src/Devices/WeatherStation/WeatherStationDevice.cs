@@ -1344,7 +1344,7 @@ namespace TalsaTix.Devices.WeatherStation
 
                             if (_eszkozSzenzorHibaPC != szarmaztatottAdat.HibaPC)
                             {
-                                this._repoBeallitasokPC.BeallitasPCSet(EszkozRekordId, ESZKOZ_SZENZOR_HIBA, szarmaztatottAdat.HibaPC.ToString());
+                                this._repoBeallitasokPC.BeallitasPCSet(EszkozRekordId, ESZKOZ_SZENZOR_HIBA, szarmaztatottAdat.HibaPC.ToString(), "");
                                 _eszkozSzenzorHibaPC = szarmaztatottAdat.HibaPC;
                             }
 
@@ -1815,7 +1815,7 @@ namespace TalsaTix.Devices.WeatherStation
                 Byte eh = ((_utolsoNaploStatus.ILog as WeatherStationFullStatusPacket)).Error;
                 if (eh != _eszkozHibaPC)
                 {
-                    this._repoBeallitasokPC.BeallitasPCSet(EszkozRekordId, ESZKOZ_HIBA, eh.ToString());
+                    this._repoBeallitasokPC.BeallitasPCSet(EszkozRekordId, ESZKOZ_HIBA, eh.ToString(), "");
                     _eszkozHibaPC = eh;
                 }
                 _dm.Commit();
