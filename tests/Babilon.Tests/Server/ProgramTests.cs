@@ -14,7 +14,7 @@ namespace Babilon.Tests.Server
         /// <summary>
         /// Takes one SMTP session on 127.0.0.1 and returns everything the client wrote.
         /// </summary>
-        private static string _receiveOneMail(TcpListener listener)
+        internal static string _receiveOneMail(TcpListener listener)
         {
             StringBuilder received = new StringBuilder();
             using (TcpClient client = listener.AcceptTcpClient())
