@@ -382,7 +382,7 @@ namespace TalsaTix.Devices.ProcesszFigyelo
                         {
                             if (!_dictNotRunningIsHibaGenerated.ContainsKey(pi.Id) || !_dictNotRunningIsHibaGenerated[pi.Id])
                             {
-                                _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, (int)ErtesitesTipus.PROCESSZ_NEM_FUT, DateTimeServer.Instance.DTNow, string.Format("{0} : A {1} processz nem fut {2} masodperce!", DBDevice.Nev, pi.Nev, hibaFennallasHatarido), "");
+                                _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, LogType.HIBA_NEM_FUT, DateTimeServer.Instance.DTNow, string.Format("{0} : A {1} processz nem fut {2} masodperce!", DBDevice.Nev, pi.Nev, hibaFennallasHatarido), "");
                                 if (!_dictNotRunningIsHibaGenerated.ContainsKey(pi.Id))
                                     _dictNotRunningIsHibaGenerated.Add(pi.Id, true);
                                 else
@@ -416,7 +416,7 @@ namespace TalsaTix.Devices.ProcesszFigyelo
                         {
                             if (!_dictCPUHibaIsHibaGenerated.ContainsKey(pi.Id) || !_dictCPUHibaIsHibaGenerated[pi.Id])
                             {
-                                _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, (int)ErtesitesTipus.PROCESSZ_CPU_HATAR, DateTimeServer.Instance.DTNow, string.Format("{0} : A {1} processz tullepte a megengedett CPU hasznalatot! CPUHasznalat: {2}%", DBDevice.Nev, pi.Nev, pi.CPUHasznalat), "");
+                                _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, LogType.HIBA_CPU_HATAR, DateTimeServer.Instance.DTNow, string.Format("{0} : A {1} processz tullepte a megengedett CPU hasznalatot! CPUHasznalat: {2}%", DBDevice.Nev, pi.Nev, pi.CPUHasznalat), "");
                                 if (!_dictCPUHibaIsHibaGenerated.ContainsKey(pi.Id))
                                     _dictCPUHibaIsHibaGenerated.Add(pi.Id, true);
                                 else
@@ -448,7 +448,7 @@ namespace TalsaTix.Devices.ProcesszFigyelo
                         {
                             if (!_dictMemoriaHibaIsHibaGenerated.ContainsKey(pi.Id) || !_dictMemoriaHibaIsHibaGenerated[pi.Id])
                             {
-                                _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, (int)ErtesitesTipus.PROCESSZ_MEMORIA_HATAR, DateTimeServer.Instance.DTNow, string.Format("{0} : A {1} processz tullepte a megengedett memoria hasznalatot! MemoriaHasznalat: {2} MB", DBDevice.Nev, pi.Nev, pi.MemoriaHasznalat), "");
+                                _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, LogType.HIBA_MEMORIA_HATAR, DateTimeServer.Instance.DTNow, string.Format("{0} : A {1} processz tullepte a megengedett memoria hasznalatot! MemoriaHasznalat: {2} MB", DBDevice.Nev, pi.Nev, pi.MemoriaHasznalat), "");
                                 if (!_dictMemoriaHibaIsHibaGenerated.ContainsKey(pi.Id))
                                     _dictMemoriaHibaIsHibaGenerated.Add(pi.Id, true);
                                 else
