@@ -1939,7 +1939,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
                 lf.FileAdatKibontasWithFileId();
                 this._dm.BeginTransaction(true);
                 this._repoNaplo.NaploFileRegisztracio(nf);
-                foreach (var item in lf.BaseLogArray)
+                foreach (BaseLogPacket item in lf.BaseLogArray)
                 {
                     if (item.ILog is FullStatusPacket)
                     {
