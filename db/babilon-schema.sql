@@ -475,6 +475,8 @@ CREATE GENERATOR GEN_BEALLITAS_VERZIO;
 CREATE GENERATOR GEN_BENTLEVO_VERZIO;
 CREATE GENERATOR GEN_BENTLEVO_VERZIO_ESZKOZ;
 CREATE GENERATOR GEN_CSATORNA_ID;
+/* Channels 0-3 are the program's system rows (DBCsatorna), inserted with their own ids */
+SET GENERATOR GEN_CSATORNA_ID TO 3;
 CREATE GENERATOR GEN_CSATORNA_VERZIO;
 CREATE GENERATOR GEN_ESEMENY_ID;
 CREATE GENERATOR GEN_ESZKOZ_ID;
@@ -1628,7 +1630,8 @@ SET TERM ; ^
 COMMIT;
 
 /* Triggers whose bodies the upgrade steps give (ESZKOZ_BU V57, KARTYA_BU V143, ESZKOZ_AI V144,
-   ESZKOZ_AU V199), and the two insert triggers that steps 131 and 132 drop. */
+   ESZKOZ_AU V199), the two insert triggers that steps 131 and 132 drop, and CSATORNA_BU, which
+   the server's channel watcher (CsatornaLekerdezes by VERZIO) needs to see changes and deletions. */
 SET TERM ^ ;
 CREATE TRIGGER ESZKOZ_BU FOR ESZKOZ
 ACTIVE BEFORE UPDATE POSITION 0
@@ -1720,6 +1723,14 @@ begin
             end
         end       
     end
+END^
+CREATE TRIGGER CSATORNA_BU FOR CSATORNA
+ACTIVE BEFORE UPDATE POSITION 0
+AS
+begin
+   /* A changed or deleted channel gets a new VERZIO, so the server's watcher restarts or stops it. */
+   if (old.verzio = new.verzio) then
+        new.verzio = gen_id(gen_csatorna_verzio,1);
 END^
 CREATE TRIGGER KARTYA_BU FOR KARTYA
 ACTIVE BEFORE UPDATE POSITION 0

@@ -342,7 +342,9 @@ namespace TalsaTix.Database
             // s becomes empty only after the load succeeds; it guards the result even though an
             // exception would already leave the method.
             string s = "Empty command!";
-            DataTable Table = new DataTable();
+            // Column names are looked up without case, in the table's Locale; under Mono the hu-HU
+            // collation makes "sz" and "SZ" differ, so dr["eszkoz_id"] would miss ESZKOZ_ID.
+            DataTable Table = new DataTable() { Locale = System.Globalization.CultureInfo.InvariantCulture };
             try
             {
                 IDbCommand cmd = CreateCommand(SQL, CommandType.Text, false);
@@ -393,7 +395,7 @@ namespace TalsaTix.Database
         public DataTable ReadDataTable(string SQL, IEnumerable<IDbDataParameter> IDbDataParameterList, CommandType ct)
         {
             string s = "Empty command!";
-            DataTable Table = new DataTable();
+            DataTable Table = new DataTable() { Locale = System.Globalization.CultureInfo.InvariantCulture };
             try
             {
                 // Passing Write=true has no effect on the isolation level, because OpenTransaction
@@ -442,7 +444,7 @@ namespace TalsaTix.Database
         public DataTable ReadDataTable(string SQL, CommandType ct)
         {
             string s = "Empty command!";
-            DataTable Table = new DataTable();
+            DataTable Table = new DataTable() { Locale = System.Globalization.CultureInfo.InvariantCulture };
             try
             {
                 IDbCommand cmd = CreateCommand(SQL, ct, true);
@@ -484,7 +486,7 @@ namespace TalsaTix.Database
         public DataTable ReadSchemaTable(string SQL)
         {
             string s = "Empty command!";
-            DataTable Table = new DataTable();
+            DataTable Table = new DataTable() { Locale = System.Globalization.CultureInfo.InvariantCulture };
             try
             {
                 IDbCommand cmd = CreateCommand(SQL, CommandType.Text, false);
