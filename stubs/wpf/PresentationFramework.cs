@@ -20,3 +20,19 @@ namespace System.Windows
         public static double PrimaryScreenHeight { get { return System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height; } }
     }
 }
+
+// The display's DataSources keeps windows and controls in fields (DisplayProjectDevice reads it);
+// the types only have to load.
+namespace System.Windows
+{
+    public class Window
+    {
+    }
+}
+
+namespace System.Windows.Controls
+{
+    public class UserControl
+    {
+    }
+}
