@@ -25,7 +25,14 @@ namespace Babilon.Tests
         public TestDatabase()
         {
             // The programs run in hu-HU; the code writes dates into SQL text in the current culture.
-            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("hu-HU");
+            // Mono's hu-HU collation does not take "cs" and "CS" as equal ignoring case, so DataRow
+            // lookups such as dr["felhasznalo_csoport_id"] fail there (not on Windows): hu-HU formats
+            // over the invariant collation.
+            var hu = new System.Globalization.CultureInfo("hu-HU");
+            var culture = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+            culture.DateTimeFormat = hu.DateTimeFormat;
+            culture.NumberFormat = hu.NumberFormat;
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
             Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "babilon-test-" + Guid.NewGuid().ToString("N") + ".fdb");
             RunSetup(Path);
             DM = Connect();

@@ -139,7 +139,7 @@ namespace Babilon.Display
         public DBFelhasznalo Felhasznalo
         {
             get { return _felhasznalo; }
-            set { _felhasznalo = value; OnPropertyChanged("Felhasznalo"); }
+            set { _felhasznalo = value; DM.Felhasznalo = value; OnPropertyChanged("Felhasznalo"); }
         }
 
         public DBProgramFunkcio ProgramFunkcio { get; private set; }

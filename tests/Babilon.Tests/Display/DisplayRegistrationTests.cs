@@ -1,0 +1,85 @@
+using System;
+using System.Linq;
+using TalsaTix.DatabaseManager;
+using TalsaTix.DatabaseManager.Entities;
+using Xunit;
+
+namespace Babilon.Tests.Display
+{
+    /// <summary>
+    /// The registration pages (UCKezeles* lists, WindowEdit* editors): each editor saves through its
+    /// repository's *Regisztracio, and the page's DB*Provider lists through the repository's
+    /// *OsszesLekerdezes, both as the logged-in user (WindowLogin's FelhasznaloEllenorzes, which
+    /// DataSources.Felhasznalo hands to DM).
+    /// </summary>
+    public class DisplayRegistrationTests
+    {
+        static void Bejelentkezve(Action<TestDatabase, RepositoryInfo> teszt)
+        {
+            using (var db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                var ri = new RepositoryInfo(db.DM);
+                var regi = DM.Felhasznalo;
+                try
+                {
+                    DM.Felhasznalo = new FelhasznaloRepository(ri).FelhasznaloEllenorzes("TalsaTix", "CHANGE_ME");
+                    Assert.NotNull(DM.Felhasznalo);
+                    teszt(db, ri);
+                }
+                finally
+                {
+                    DM.Felhasznalo = regi;
+                }
+            }
+        }
+
+        [Fact]
+        public void Company_saved_with_a_new_address_is_listed_for_the_users_connector()
+        {
+            Bejelentkezve((db, ri) =>
+            {
+                var repo = new CegRepository(ri);
+                var ceg = new DBCeg { Nev = "Kft", TeljesNev = "Minta Kft", Adoszam = "123" };
+                ceg.Csatolo.Id = DM.Felhasznalo.ListCsatolo.Values.First().Id;
+                ceg.Cim.Varos = "Pécs";
+                ceg.Cim.UtcaHazszam = "Fő u. 1";
+                Assert.Equal(0, repo.CegRegisztracio(ceg).Error);
+
+                var lista = repo.CegOsszesLekerdezes();
+                Assert.Equal("Minta Kft", lista[ceg.Id].TeljesNev);
+                Assert.Equal("Pécs", lista[ceg.Id].Cim.Varos);
+            });
+        }
+
+        [Fact]
+        public void Zone_is_saved_and_listed_and_a_second_zone_of_the_same_name_is_refused()
+        {
+            Bejelentkezve((db, ri) =>
+            {
+                var repo = new ZonaRepository(ri);
+                var zona = new DBZona { Nev = "Udvar", Kapacitas = 12 };
+                Assert.Equal(0, repo.ZonaRegisztracio(zona).Error);
+                Assert.Equal(12, repo.ZonaOsszesLekerdezes()[zona.Id].Kapacitas);
+
+                Assert.Equal(1, repo.ZonaRegisztracio(new DBZona { Nev = "Udvar" }).Error);
+                Assert.Single(repo.ZonaOsszesLekerdezes().Values.Where(z => z.Nev == "Udvar"));
+            });
+        }
+
+        [Fact]
+        public void Movement_reason_is_saved_under_the_users_right_and_listed()
+        {
+            Bejelentkezve((db, ri) =>
+            {
+                var repo = new MozgasJogcimRepository(ri);
+                var jogcim = new DBMozgasJogcim { Nev = "Szabadság", NapiMunkaido = TimeSpan.FromHours(8) };
+                Assert.Equal(0, repo.MozgasJogcimRegisztracio(jogcim).Error);
+
+                var vissza = repo.MozgasJogcimOsszesLekerdezes()[jogcim.Id];
+                Assert.Equal("Szabadság", vissza.Nev);
+                Assert.Equal(TimeSpan.FromHours(8), vissza.NapiMunkaido);
+            });
+        }
+    }
+}
