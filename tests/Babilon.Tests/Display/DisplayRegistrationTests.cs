@@ -68,6 +68,44 @@ namespace Babilon.Tests.Display
         }
 
         [Fact]
+        public void Guest_group_guest_card_group_and_card_are_saved_and_listed_and_a_second_card_of_the_same_number_is_refused()
+        {
+            Bejelentkezve((db, ri) =>
+            {
+                var csoport = new DBVendegCsoport { Nev = "Dolgozók" };
+                csoport.Csatolo.Id = DM.Felhasznalo.ListCsatolo.Values.First().Id;
+                var repoCsoport = new VendegCsoportRepository(ri);
+                Assert.Equal(0, repoCsoport.VendegCsoportRegisztracio(csoport, new System.Collections.Generic.List<DBVendegCsoportTulajdonsag>(),
+                    new System.Collections.Generic.List<DBTulajdonsag>(), null, false).Error);
+
+                var vendeg = new DBVendeg { Nev = "Kiss Anna" };
+                vendeg.VendegCsoport.Id = csoport.Id;
+                var repoVendeg = new VendegRepository(ri);
+                Assert.Equal(0, repoVendeg.VendegRegisztracio(vendeg).Error);
+
+                var kartyaCsoport = new DBKartyaCsoport { Nev = "Belépő", KartyaTipus = DBKartyaTipus.NORMAL };
+                var repoKartyaCsoport = new KartyaCsoportRepository(ri);
+                Assert.Equal(0, repoKartyaCsoport.KartyaCsoportRegisztracio(kartyaCsoport).Error);
+
+                var kartya = new DBKartya { Szam = 123456 };
+                kartya.Vendeg.Id = vendeg.Id;
+                kartya.KartyaCsoport.Id = kartyaCsoport.Id;
+                var repoKartya = new KartyaRepository(ri);
+                Assert.Equal(0, repoKartya.KartyaRegisztracio(kartya).Error);
+
+                Assert.Equal("Dolgozók", repoCsoport.VendegCsoportOsszesLekerdezes()[csoport.Id].Nev);
+                Assert.Equal(csoport.Id, repoVendeg.VendegOsszesLekerdezes()[vendeg.Id].VendegCsoport.Id);
+                Assert.Equal("Belépő", repoKartyaCsoport.KartyaCsoportOsszesLekerdezes()[kartyaCsoport.Id].Nev);
+                Assert.Equal(vendeg.Id, repoKartya.KartyaOsszesSajatLekerdezes()[kartya.Id].Vendeg.Id);
+
+                var masodik = new DBKartya { Szam = 123456 };
+                masodik.Vendeg.Id = vendeg.Id;
+                masodik.KartyaCsoport.Id = kartyaCsoport.Id;
+                Assert.Equal(1, repoKartya.KartyaRegisztracio(masodik).Error);
+            });
+        }
+
+        [Fact]
         public void Movement_reason_is_saved_under_the_users_right_and_listed()
         {
             Bejelentkezve((db, ri) =>
