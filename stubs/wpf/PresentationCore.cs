@@ -45,4 +45,10 @@ namespace System.Windows.Media.Imaging
     public abstract class BitmapSource : System.Windows.Media.ImageSource
     {
     }
+
+    // The type of DBTranzakcioEsemeny.TipusImage, loaded with that entity by the display's
+    // transaction and work-time reports (the image itself is set only under WPF, by SetImage).
+    public sealed class BitmapImage : BitmapSource
+    {
+    }
 }
