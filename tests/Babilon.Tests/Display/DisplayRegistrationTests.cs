@@ -68,6 +68,32 @@ namespace Babilon.Tests.Display
         }
 
         [Fact]
+        public void User_group_saved_with_one_right_and_a_user_in_it_log_in_with_that_right_only()
+        {
+            Bejelentkezve((db, ri) =>
+            {
+                var csoport = new DBFelhasznaloCsoport { Nev = "Portás" };
+                csoport.Csatolo.Id = 1;
+                csoport.FunctionList.Add(DBProgramFunkcio.MOZGAS_JOGCIM.Id, new DBFelhasznaloCsoportProgramFunkcio { ProgramFunkcio = DBProgramFunkcio.MOZGAS_JOGCIM, Jog = true });
+                Assert.Equal(0, new FelhasznaloCsoportRepository(ri).FelhasznaloCsoportRegisztracio(csoport).Error);
+
+                var repo = new FelhasznaloRepository(ri);
+                var felhasznalo = new DBFelhasznalo { Nev = "portas", Jelszo = "titok" };
+                felhasznalo.FelhasznaloCsoport.Id = csoport.Id;
+                felhasznalo.ListCsatolo.Add(1, new DBCsatolo { Id = 1 });
+                Assert.Equal(0, repo.FelhasznaloRegisztracio(felhasznalo).Error);
+                Assert.Equal("portas", repo.FelhasznaloOsszesLekerdezes()[felhasznalo.Id].Nev);
+
+                var belepett = repo.FelhasznaloEllenorzes("PORTAS", "titok");
+                Assert.Equal(felhasznalo.Id, belepett.Id);
+                Assert.True(belepett.FelhasznaloCsoport.FunctionList[DBProgramFunkcio.MOZGAS_JOGCIM.Id].Jog);
+                Assert.False(belepett.FelhasznaloCsoport.FunctionList[DBProgramFunkcio.FEJLESZTO.Id].Jog);
+                Assert.Equal("1", belepett.GetCsatoloIdList());
+                Assert.Null(repo.FelhasznaloEllenorzes("portas", "rossz"));
+            });
+        }
+
+        [Fact]
         public void Guest_group_guest_card_group_and_card_are_saved_and_listed_and_a_second_card_of_the_same_number_is_refused()
         {
             Bejelentkezve((db, ri) =>
