@@ -132,6 +132,24 @@ namespace Babilon.Tests.Display
         }
 
         [Fact]
+        public void Device_saved_as_the_info_desk_editor_saves_it_is_listed_and_a_second_of_the_same_type_and_serial_is_refused()
+        {
+            Bejelentkezve((db, ri) =>
+            {
+                var repo = new EszkozRepository(ri);
+                // WindowEszkozTipusValasztas gives the editor the type and its hardware string.
+                var eszkoz = new DBDevice { GyariSzam = 5001, Nev = "Portál", EszkozTipus = DBEszkozTipus.INFOPULT, HardverString = DBEszkozTipus.INFOPULT.Hardver };
+                Assert.Equal(0, repo.EszkozRegisztracio(eszkoz).Error);
+
+                var vissza = repo.EszkozOsszesLekerdezes()[eszkoz.Id];
+                Assert.Equal("Portál", vissza.Nev);
+                Assert.Equal(DBEszkozTipus.INFOPULT.Id, vissza.EszkozTipus.Id);
+
+                Assert.Equal(1, repo.EszkozRegisztracio(new DBDevice { GyariSzam = 5001, Nev = "Másik", EszkozTipus = DBEszkozTipus.INFOPULT }).Error);
+            });
+        }
+
+        [Fact]
         public void Movement_reason_is_saved_under_the_users_right_and_listed()
         {
             Bejelentkezve((db, ri) =>
