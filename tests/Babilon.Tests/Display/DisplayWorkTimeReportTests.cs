@@ -72,6 +72,30 @@ namespace Babilon.Tests.Display
         }
 
         [Fact]
+        public void Movements_with_reason_give_each_visit_its_exit_reason_for_the_chosen_person_only()
+        {
+            using (var db = new TestDatabase())
+            {
+                Adatok(db);
+                db.DM.DBPort.ExecuteCommand("insert into mozgas_jogcim (id, nev, szin, datum_ido, d, s) values (5, 'Orvos', 255, current_timestamp, 0, 0)");
+                var nap = new DateTime(2026, 3, 2);
+                Esemeny(db, 1, 101, 21, 5, 1, nap.AddHours(8));
+                Esemeny(db, 2, 101, 21, 5, 4, nap.AddHours(12));
+                Esemeny(db, 3, 101, 21, 6, 1, nap.AddHours(13));
+                Esemeny(db, 4, 101, 21, 6, 4, nap.AddHours(17));
+                Esemeny(db, 5, 102, 22, 7, 1, nap.AddHours(9));
+                db.DM.DBPort.ExecuteCommand("update tranzakcio_esemeny set mozgas_jogcim_id = 5 where id = 2");
+                db.DM.DBPort.ExecuteCommand("update tranzakcio_esemeny set mozgas_jogcim_id = 0 where id = 4");
+
+                var lista = new TranzakcioRepository(new RepositoryInfo(db.DM)).TranzakcioLekerdezesVendeghezMozgasJogcimmel(new FilterDateTime(nap, nap.AddDays(1)), 21);
+                Assert.Equal(2, lista.Count);
+                Assert.Equal("Orvos", lista[0].KilepesMozgasJogcimNev);
+                Assert.Equal(TimeSpan.FromHours(4), lista[0].Idotartam);
+                Assert.Equal(DBMozgasJogcim.KILEPES.Id, lista[1].KilepesMozgasJogcimId);
+            }
+        }
+
+        [Fact]
         public void Stored_transaction_procedure_pairs_a_cards_entry_and_exit_within_the_range()
         {
             using (var db = new TestDatabase())
