@@ -150,6 +150,24 @@ namespace Babilon.Tests.Display
         }
 
         [Fact]
+        public void Work_time_template_is_saved_with_its_movement_reason_and_both_are_read_back_as_its_editor_reads_them()
+        {
+            Bejelentkezve((db, ri) =>
+            {
+                var jogcim = new DBMozgasJogcim { Nev = "Túlóra" };
+                Assert.Equal(0, new MozgasJogcimRepository(ri).MozgasJogcimRegisztracio(jogcim).Error);
+
+                var sablon = new DBMunkaidoSablon { Nev = "Nappal", Megjegyzes = "", Kezdet = TimeSpan.FromHours(6), Veg = TimeSpan.FromHours(14) };
+                sablon.ODMozgasJogcim.Add(jogcim.Id, jogcim);
+                Assert.Equal(0, new MunkaidoSablonRepository(ri).MunkaidoSablonRegisztracio(sablon).Error);
+
+                var vissza = new MunkaidoSablonRepository(ri).MunkaidoSablonOsszesLekerdezes()[sablon.Id];
+                Assert.Equal(TimeSpan.FromHours(14), vissza.Veg);
+                Assert.Equal("Túlóra", new RelMunkaidoSablonMozgasJogcimRepository(ri).MozgasJogcimLekerdezes(sablon.Id).Values.Single().Nev);
+            });
+        }
+
+        [Fact]
         public void Movement_reason_is_saved_under_the_users_right_and_listed()
         {
             Bejelentkezve((db, ri) =>
