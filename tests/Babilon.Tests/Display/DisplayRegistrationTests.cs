@@ -168,6 +168,20 @@ namespace Babilon.Tests.Display
         }
 
         [Fact]
+        public void Channel_is_saved_and_listed_and_a_second_channel_on_the_same_ip_and_port_is_refused()
+        {
+            Bejelentkezve((db, ri) =>
+            {
+                var repo = new CsatornaRepository(ri);
+                var csatorna = new DBCsatorna { Tipus = CsatornaTipus.TCP_IP, IPCim = "127.0.0.1", IPPort = 4100 };
+                Assert.Equal(0, repo.CsatornaRegisztracio(csatorna).Error);
+                Assert.Equal(4100, repo.CsatornaOsszesLekerdezes()[csatorna.Id].IPPort);
+
+                Assert.Equal(2, repo.CsatornaRegisztracio(new DBCsatorna { Tipus = CsatornaTipus.TCP_IP, IPCim = "127.0.0.1", IPPort = 4100 }).Error);
+            });
+        }
+
+        [Fact]
         public void Movement_reason_is_saved_under_the_users_right_and_listed()
         {
             Bejelentkezve((db, ri) =>
