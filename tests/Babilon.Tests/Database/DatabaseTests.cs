@@ -31,7 +31,7 @@ namespace Babilon.Tests.Database
             using (var db = new TestDatabase())
             {
                 db.DM.UpdateDatabase();
-                DM.Felhasznalo.ListCsatolo.Add(1, new DBCsatolo()); // a new group belongs to unit 1 (DBCsatolo default)
+                if (!DM.Felhasznalo.ListCsatolo.ContainsKey(1)) DM.Felhasznalo.ListCsatolo.Add(1, new DBCsatolo()); // a new group belongs to unit 1 (DBCsatolo default)
                 var repo = new VendegCsoportRepository(new RepositoryInfo(db.DM));
                 var nincs = new List<DBVendegCsoportTulajdonsag>();
                 var torolt = new List<DBTulajdonsag>();
