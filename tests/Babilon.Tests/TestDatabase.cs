@@ -66,7 +66,7 @@ namespace Babilon.Tests
             return dir.FullName;
         }
 
-        static void RunSetup(string path)
+        internal static void RunSetup(string path)
         {
             var psi = new ProcessStartInfo("bash", "\"" + System.IO.Path.Combine(RepoRoot(), "db", "setup.sh") + "\" \"" + path + "\"")
             {

@@ -15,6 +15,7 @@ namespace Babilon.Tests.Display
     /// DisplayDeviceImplementation and DisplayProjectDevice) to the server's display socket: after the
     /// version check it asks for the database info and keeps what the server sends in DataSources.
     /// </summary>
+    [Collection("ConfigSettings")]
     public class DisplayConnectionTests
     {
         private static bool _waitFor(Func<bool> condition, int timeoutMs)

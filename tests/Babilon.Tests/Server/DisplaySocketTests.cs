@@ -12,6 +12,7 @@ using Xunit;
 
 namespace Babilon.Tests.Server
 {
+    [Collection("ConfigSettings")]
     public class DisplaySocketTests
     {
         /// <summary>

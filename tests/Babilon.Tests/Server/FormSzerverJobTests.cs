@@ -28,7 +28,7 @@ namespace Babilon.Tests.Server
     {
         const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
 
-        static FormSzerver _newForm()
+        internal static FormSzerver _newForm()
         {
             FormSzerver form = (FormSzerver)FormatterServices.GetUninitializedObject(typeof(FormSzerver));
             GC.SuppressFinalize(form);
@@ -44,9 +44,9 @@ namespace Babilon.Tests.Server
             return form;
         }
 
-        static void _set(FormSzerver form, string name, object value) { typeof(FormSzerver).GetField(name, Private).SetValue(form, value); }
-        static object _get(FormSzerver form, string name) { return typeof(FormSzerver).GetField(name, Private).GetValue(form); }
-        static object _call(FormSzerver form, string name, params object[] args)
+        internal static void _set(FormSzerver form, string name, object value) { typeof(FormSzerver).GetField(name, Private).SetValue(form, value); }
+        internal static object _get(FormSzerver form, string name) { return typeof(FormSzerver).GetField(name, Private).GetValue(form); }
+        internal static object _call(FormSzerver form, string name, params object[] args)
         {
             try { return typeof(FormSzerver).GetMethod(name, Private | BindingFlags.Public).Invoke(form, args); }
             catch (TargetInvocationException ex) { throw ex.InnerException; }
@@ -58,7 +58,7 @@ namespace Babilon.Tests.Server
             catch (SocketException) { return false; }
         }
 
-        static string _tempFolder(string name)
+        internal static string _tempFolder(string name)
         {
             string path = Path.Combine(Path.GetTempPath(), name + "-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(path);

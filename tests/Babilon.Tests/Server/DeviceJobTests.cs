@@ -1,0 +1,209 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using Babilon.Szerver;
+using FirebirdSql.Data.FirebirdClient;
+using TalsaTix.Collections;
+using TalsaTix.Communications;
+using TalsaTix.DatabaseManager;
+using TalsaTix.DatabaseManager.Entities;
+using TalsaTix.Devices;
+using TalsaTix.Devices.Patrol;
+using TalsaTix.Log;
+using Xunit;
+using static Babilon.Tests.Server.FormSzerverJobTests;
+
+namespace Babilon.Tests.Server
+{
+    /// <summary>
+    /// A device family's job from the server's channel start: the channel pass starts the TCP
+    /// server, a simulated device connects, ProjectDevice identifies it and finds its ESZKOZ row,
+    /// the family's Device reads its status, and when the device goes away its state is stored and
+    /// it shows offline. The server's database settings are pointed at the test database, so the
+    /// class shares a collection with the tests that read them.
+    /// </summary>
+    [Collection("ConfigSettings")]
+    public class DeviceJobTests
+    {
+        /// <summary>
+        /// A device on the far end of a TCP channel. It takes the requests out of the channel's
+        /// frames and answers each as answer says: null is no answer, otherwise the reply
+        /// (command + 1, same address and packet id) carries the given data.
+        /// </summary>
+        sealed class SimulatedDevice : IDisposable
+        {
+            readonly TcpClient _client = new TcpClient();
+            readonly Interpreter _interpreter;
+            readonly Func<byte[], byte[]> _answer;
+            readonly Thread _thread;
+            public readonly List<byte> Commands = new List<byte>();
+
+            public SimulatedDevice(int port, Interpreter interpreter, Func<byte[], byte[]> answer)
+            {
+                _interpreter = interpreter;
+                _answer = answer;
+                _client.Connect(IPAddress.Loopback, port);
+                _thread = new Thread(_run) { IsBackground = true };
+                _thread.Start();
+            }
+
+            void _run()
+            {
+                RingByteArray buffer = new RingByteArray(4096);
+                byte[] frame = null;
+                _interpreter.DataInterpretedEvent += (s, p, pwf) => frame = pwf;
+                byte[] read = new byte[1024];
+                try
+                {
+                    NetworkStream stream = _client.GetStream();
+                    int n;
+                    while ((n = stream.Read(read, 0, read.Length)) > 0)
+                    {
+                        byte[] chunk = new byte[n];
+                        Array.Copy(read, chunk, n);
+                        buffer.AddRange(chunk);
+                        while (buffer.DataLength > 0)
+                        {
+                            bool deleteable;
+                            byte[] request = _interpreter.Decode(buffer, out deleteable);
+                            if (request == null)
+                            {
+                                if (!deleteable)
+                                    break;
+                                buffer.IncReadIndex(1);
+                                continue;
+                            }
+                            buffer.IncReadIndex(frame.Length);
+                            lock (Commands) Commands.Add(request[0]);
+                            byte[] data = _answer(request);
+                            if (data == null)
+                                continue;
+                            byte[] reply = new byte[3 + data.Length];
+                            reply[0] = (byte)(request[0] + 1);
+                            reply[1] = request[1];
+                            reply[2] = request[2];
+                            data.CopyTo(reply, 3);
+                            byte[] encoded = _interpreter.Encode(reply);
+                            stream.Write(encoded, 0, encoded.Length);
+                        }
+                    }
+                }
+                catch (Exception) { }
+            }
+
+            public void Dispose()
+            {
+                _client.Close();
+                _thread.Join(5000);
+            }
+        }
+
+        static bool _waitFor(Func<bool> condition)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(20); DateTime.Now < end; Thread.Sleep(100))
+                if (condition())
+                    return true;
+            return condition();
+        }
+
+        static void _setConfig(string name, string value)
+        {
+            typeof(ConfigSettings).GetProperty(name, BindingFlags.Public | BindingFlags.Static).SetValue(null, value);
+        }
+
+        [Fact]
+        public void PatrolOnTcpChannelIsIdentifiedReadAndGoesOffline()
+        {
+            Program.Logger = new NullLogger();
+            Program.LogFolderPath = _tempFolder("babilon-device-test");
+            using (TestDatabase db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                DBDevice eszkoz = new DBDevice { Nev = "Jaror", GyariSzam = 4242, HardverString = "1_0_0" };
+                eszkoz.EszkozTipus.Id = PatrolDeviceType.ID;
+                Assert.Equal(0, new EszkozRepository(new RepositoryInfo(db.DM)).EszkozRegisztracio(eszkoz).Error);
+                // The channel's ProjectDevice logs in as the device user, whose grants the set-up
+                // script gives on every object, so it runs again for those the upgrade and the
+                // registration made.
+                TestDatabase.RunSetup(db.Path);
+                _setConfig("DBDatasource", TestDatabase.DataSource);
+                _setConfig("DBDatabase", db.Path);
+                _setConfig("DBPort", TestDatabase.Port);
+
+                FormSzerver form = _newForm();
+                form.MultiFileLoggerThread = new MultiFileLoggerThread(System.IO.Path.Combine(Program.LogFolderPath, "LogDevice.txt"), 1024 * 1024, 2);
+                form.MultiFileLoggerThread.LevelHighLimit = ConfigSettings.ServerLogLevel;
+                _set(form, "_repoThreadCsatorna", new CsatornaRepository(new RepositoryInfo(db.Connect())));
+                Dictionary<int, ILowLevelServer> servers = (Dictionary<int, ILowLevelServer>)_get(form, "_dictServer");
+
+                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                DBCsatorna csatorna = new DBCsatorna { Tipus = CsatornaTipus.TCP_IP, IPCim = "127.0.0.1", IPPort = port, SorosPortNev = "", ErtelmezoTipus = InterpreterTypes.SL2DAXE };
+                Assert.Equal(0, new CsatornaRepository(new RepositoryInfo(db.DM)).CsatornaRegisztracio(csatorna).Error);
+
+                // The Patrol answers the new ID request (22) and, with the extended flag 0x45, the
+                // extended ID (22) and status (16) reads, echoes the ping (0xF0) and ignores the old ID
+                // request (18).
+                IDExtendedPacket id = new IDExtendedPacket();
+                id.IDPacket.EszkozTipus = PatrolDeviceType.ID;
+                id.IDPacket.GyariSzam = 4242;
+                StatusExtendedPacket status = new StatusExtendedPacket();
+                status.PatrolFullStatusPacket.GPSMuholdakSzama = 7;
+                Func<byte[], byte[]> patrol = request =>
+                {
+                    bool extended = request.Length > 3 && request[3] == 0x45;
+                    if (request[0] == 18)
+                        return null;
+                    if (request[0] == (byte)CommandCodes.ID_READ)
+                        return extended ? id.ToBytes() : id.IDPacket.ToBytes();
+                    if (request[0] == (byte)CommandCodes.STATUS_READ && extended)
+                        return status.ToBytes();
+                    if (request[0] == (byte)CommandCodes.PING)
+                        return new byte[] { request[3] };
+                    return new byte[0];
+                };
+
+                try
+                {
+                    _call(form, "_csatornaFrissites", 0u);
+                    using (SimulatedDevice device = new SimulatedDevice(port, new SL2DAXEPacketInterpreter(), patrol))
+                    {
+                        Assert.True(_waitFor(() => form.DictDeviceInformation.ContainsKey(eszkoz.Id)
+                            && form.DictEszkozTelepites[eszkoz.Id].Allapot == EszkozTelepitesAllapot.Online), "online");
+                        lock (device.Commands)
+                            Assert.Contains((byte)CommandCodes.STATUS_READ, device.Commands);
+                    }
+
+                    // The device went away: the channel ends its Patrol, which stores the read
+                    // status and closes its CSATLAKOZAS row.
+                    Assert.True(_waitFor(() => form.DictEszkozTelepites[eszkoz.Id].Allapot == EszkozTelepitesAllapot.Offline), "offline");
+                    using (FbConnection conn = new FbConnection(db.ConnectionString()))
+                    {
+                        conn.Open();
+                        using (FbCommand cmd = new FbCommand("select count(*) from csatlakozas where eszkoz_id = " + eszkoz.Id + " and lecsatlakozas_datum_ido is not null", conn))
+                            Assert.True(_waitFor(() => Convert.ToInt32(cmd.ExecuteScalar()) == 1), "lecsatlakozas");
+                    }
+                    string allapot = null;
+                    Assert.True(_waitFor(() => !String.IsNullOrEmpty(allapot = new EszkozRepository(new RepositoryInfo(db.DM)).EszkozAllapotLekerdezes(eszkoz.Id))), "allapot");
+                    PatrolAllapotPacket stored = new PatrolAllapotPacket();
+                    stored.FromBytes(Packets.GetByteArrayFromHexText(allapot));
+                    Assert.Equal(7, ((PatrolDisplayStatusBasePacket)stored.StatusBasePacket).GPSMuholdakSzama);
+                }
+                finally
+                {
+                    foreach (ILowLevelServer server in new List<ILowLevelServer>(servers.Values))
+                    {
+                        server.Stop();
+                        server.Thread.Join(10000);
+                    }
+                    form.MultiFileLoggerThread.Stop();
+                }
+            }
+        }
+    }
+}
