@@ -33,7 +33,7 @@ namespace Babilon.Tests.Server
         /// frames and answers each as answer says: null is no answer, otherwise the reply
         /// (command + 1, same address and packet id) carries the given data.
         /// </summary>
-        sealed class SimulatedDevice : IDisposable
+        internal sealed class SimulatedDevice : IDisposable
         {
             readonly TcpClient _client = new TcpClient();
             readonly Interpreter _interpreter;
@@ -101,7 +101,7 @@ namespace Babilon.Tests.Server
             }
         }
 
-        static bool _waitFor(Func<bool> condition)
+        internal static bool _waitFor(Func<bool> condition)
         {
             for (DateTime end = DateTime.Now.AddSeconds(20); DateTime.Now < end; Thread.Sleep(100))
                 if (condition())
@@ -109,16 +109,75 @@ namespace Babilon.Tests.Server
             return condition();
         }
 
-        static void _setConfig(string name, string value)
+        static string _setConfig(string name, string value)
         {
-            typeof(ConfigSettings).GetProperty(name, BindingFlags.Public | BindingFlags.Static).SetValue(null, value);
+            PropertyInfo property = typeof(ConfigSettings).GetProperty(name, BindingFlags.Public | BindingFlags.Static);
+            string old = (string)property.GetValue(null);
+            property.SetValue(null, value);
+            return old;
+        }
+
+        /// <summary>
+        /// The server's side of a device job on a test database: a FormSzerver (made as
+        /// FormSzerverJobTests makes it) whose channel pass starts a TCP channel on a free port of
+        /// 127.0.0.1, with the server's database settings pointed at the test database until
+        /// disposed (the tests after it read the set-up database). Register the devices and run
+        /// the set-up script again before Start: the device user gets its grants from it.
+        /// </summary>
+        internal sealed class TcpChannel : IDisposable
+        {
+            public readonly FormSzerver Form;
+            public readonly int Port;
+            readonly Dictionary<int, ILowLevelServer> _servers;
+            readonly string _datasource, _database, _dbPort;
+
+            public TcpChannel(TestDatabase db, InterpreterTypes interpreter)
+            {
+                Program.LogFolderPath = _tempFolder("babilon-device-test");
+                Form = _newForm();
+                Form.MultiFileLoggerThread = new MultiFileLoggerThread(System.IO.Path.Combine(Program.LogFolderPath, "LogDevice.txt"), 1024 * 1024, 2);
+                Form.MultiFileLoggerThread.LevelHighLimit = ConfigSettings.ServerLogLevel;
+                _set(Form, "_repoThreadCsatorna", new CsatornaRepository(new RepositoryInfo(db.Connect())));
+                _servers = (Dictionary<int, ILowLevelServer>)_get(Form, "_dictServer");
+
+                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                DBCsatorna csatorna = new DBCsatorna { Tipus = CsatornaTipus.TCP_IP, IPCim = "127.0.0.1", IPPort = Port, SorosPortNev = "", ErtelmezoTipus = interpreter };
+                Assert.Equal(0, new CsatornaRepository(new RepositoryInfo(db.DM)).CsatornaRegisztracio(csatorna).Error);
+                _datasource = _setConfig("DBDatasource", TestDatabase.DataSource);
+                _database = _setConfig("DBDatabase", db.Path);
+                _dbPort = _setConfig("DBPort", TestDatabase.Port);
+            }
+
+            /// <summary>The database watcher's channel pass, which starts the channel's server.</summary>
+            public void Start() { _call(Form, "_csatornaFrissites", 0u); }
+
+            public bool IsOnline(uint eszkozId)
+            {
+                return Form.DictDeviceInformation.ContainsKey(eszkozId) && Form.DictEszkozTelepites.ContainsKey(eszkozId)
+                    && Form.DictEszkozTelepites[eszkozId].Allapot == EszkozTelepitesAllapot.Online;
+            }
+
+            public void Dispose()
+            {
+                foreach (ILowLevelServer server in new List<ILowLevelServer>(_servers.Values))
+                {
+                    server.Stop();
+                    server.Thread.Join(10000);
+                }
+                Form.MultiFileLoggerThread.Stop();
+                _setConfig("DBDatasource", _datasource);
+                _setConfig("DBDatabase", _database);
+                _setConfig("DBPort", _dbPort);
+            }
         }
 
         [Fact]
         public void PatrolOnTcpChannelIsIdentifiedReadAndGoesOffline()
         {
             Program.Logger = new NullLogger();
-            Program.LogFolderPath = _tempFolder("babilon-device-test");
             using (TestDatabase db = new TestDatabase())
             {
                 db.DM.UpdateDatabase();
@@ -129,22 +188,6 @@ namespace Babilon.Tests.Server
                 // script gives on every object, so it runs again for those the upgrade and the
                 // registration made.
                 TestDatabase.RunSetup(db.Path);
-                _setConfig("DBDatasource", TestDatabase.DataSource);
-                _setConfig("DBDatabase", db.Path);
-                _setConfig("DBPort", TestDatabase.Port);
-
-                FormSzerver form = _newForm();
-                form.MultiFileLoggerThread = new MultiFileLoggerThread(System.IO.Path.Combine(Program.LogFolderPath, "LogDevice.txt"), 1024 * 1024, 2);
-                form.MultiFileLoggerThread.LevelHighLimit = ConfigSettings.ServerLogLevel;
-                _set(form, "_repoThreadCsatorna", new CsatornaRepository(new RepositoryInfo(db.Connect())));
-                Dictionary<int, ILowLevelServer> servers = (Dictionary<int, ILowLevelServer>)_get(form, "_dictServer");
-
-                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                DBCsatorna csatorna = new DBCsatorna { Tipus = CsatornaTipus.TCP_IP, IPCim = "127.0.0.1", IPPort = port, SorosPortNev = "", ErtelmezoTipus = InterpreterTypes.SL2DAXE };
-                Assert.Equal(0, new CsatornaRepository(new RepositoryInfo(db.DM)).CsatornaRegisztracio(csatorna).Error);
 
                 // The Patrol answers the new ID request (22) and, with the extended flag 0x45, the
                 // extended ID (22) and status (16) reads, echoes the ping (0xF0) and ignores the old ID
@@ -168,20 +211,19 @@ namespace Babilon.Tests.Server
                     return new byte[0];
                 };
 
-                try
+                using (TcpChannel channel = new TcpChannel(db, InterpreterTypes.SL2DAXE))
                 {
-                    _call(form, "_csatornaFrissites", 0u);
-                    using (SimulatedDevice device = new SimulatedDevice(port, new SL2DAXEPacketInterpreter(), patrol))
+                    channel.Start();
+                    using (SimulatedDevice device = new SimulatedDevice(channel.Port, new SL2DAXEPacketInterpreter(), patrol))
                     {
-                        Assert.True(_waitFor(() => form.DictDeviceInformation.ContainsKey(eszkoz.Id)
-                            && form.DictEszkozTelepites[eszkoz.Id].Allapot == EszkozTelepitesAllapot.Online), "online");
+                        Assert.True(_waitFor(() => channel.IsOnline(eszkoz.Id)), "online");
                         lock (device.Commands)
                             Assert.Contains((byte)CommandCodes.STATUS_READ, device.Commands);
                     }
 
                     // The device went away: the channel ends its Patrol, which stores the read
                     // status and closes its CSATLAKOZAS row.
-                    Assert.True(_waitFor(() => form.DictEszkozTelepites[eszkoz.Id].Allapot == EszkozTelepitesAllapot.Offline), "offline");
+                    Assert.True(_waitFor(() => channel.Form.DictEszkozTelepites[eszkoz.Id].Allapot == EszkozTelepitesAllapot.Offline), "offline");
                     using (FbConnection conn = new FbConnection(db.ConnectionString()))
                     {
                         conn.Open();
@@ -193,15 +235,6 @@ namespace Babilon.Tests.Server
                     PatrolAllapotPacket stored = new PatrolAllapotPacket();
                     stored.FromBytes(Packets.GetByteArrayFromHexText(allapot));
                     Assert.Equal(7, ((PatrolDisplayStatusBasePacket)stored.StatusBasePacket).GPSMuholdakSzama);
-                }
-                finally
-                {
-                    foreach (ILowLevelServer server in new List<ILowLevelServer>(servers.Values))
-                    {
-                        server.Stop();
-                        server.Thread.Join(10000);
-                    }
-                    form.MultiFileLoggerThread.Stop();
                 }
             }
         }
