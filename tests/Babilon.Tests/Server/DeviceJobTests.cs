@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -109,6 +110,17 @@ namespace Babilon.Tests.Server
             return condition();
         }
 
+        /// <summary>One value read beside the program's own code.</summary>
+        internal static object _scalar(TestDatabase db, string sql)
+        {
+            using (FbConnection conn = new FbConnection(db.ConnectionString()))
+            using (FbCommand cmd = new FbCommand(sql, conn))
+            {
+                conn.Open();
+                return cmd.ExecuteScalar();
+            }
+        }
+
         static string _setConfig(string name, string value)
         {
             PropertyInfo property = typeof(ConfigSettings).GetProperty(name, BindingFlags.Public | BindingFlags.Static);
@@ -189,14 +201,30 @@ namespace Babilon.Tests.Server
                 // registration made.
                 TestDatabase.RunSetup(db.Path);
 
+                DBParancs parancs = new ParancsRepository(new RepositoryInfo(db.DM)).InsertParancs(eszkoz, (uint)CommandCodes.DATE_TIME_WRITE, "", 0);
+
                 // The Patrol answers the new ID request (22) and, with the extended flag 0x45, the
                 // extended ID (22) and status (16) reads, echoes the ping (0xF0) and ignores the old ID
-                // request (18).
+                // request (18). Its status shows one log file (1) not yet read, which it gives with one
+                // status record.
                 IDExtendedPacket id = new IDExtendedPacket();
                 id.IDPacket.EszkozTipus = PatrolDeviceType.ID;
                 id.IDPacket.GyariSzam = 4242;
                 StatusExtendedPacket status = new StatusExtendedPacket();
                 status.PatrolFullStatusPacket.GPSMuholdakSzama = 7;
+                status.StatusPacket.WriteFileIndex = 2;
+                LogFileWithFileId logFile = new LogFileWithFileId();
+                logFile.LogFileHeader.FileIndex = 1;
+                logFile.LogFileHeader.DateTime = new MicroDateTime(2024, 5, 6, 7, 8, 9);
+                BaseLogPacket record = new BaseLogPacket(20, DateTime.MinValue, 0);
+                ((PatrolFullStatusPacket)record.ILog).GPSMuholdakSzama = 9;
+                logFile.BaseLogArray = new[] { record };
+                byte[] recordBytes = record.ToBytes();
+                logFile.LogFileHeader.LogFileCount = 1;
+                logFile.LogFileHeader.LogFileLength = (ushort)recordBytes.Length;
+                logFile.CRC = new byte[] { 0xc2, 0xb3 };
+                foreach (byte b in logFile.LogFileHeader.ToBytes().Concat(recordBytes)) { logFile.CRC[0] += b; logFile.CRC[1] ^= b; }
+                LogReadResponseWithFileId logRead = new LogReadResponseWithFileId { WriteIndex = 2 };
                 Func<byte[], byte[]> patrol = request =>
                 {
                     bool extended = request.Length > 3 && request[3] == 0x45;
@@ -208,6 +236,8 @@ namespace Babilon.Tests.Server
                         return status.ToBytes();
                     if (request[0] == (byte)CommandCodes.PING)
                         return new byte[] { request[3] };
+                    if (request[0] == (byte)CommandCodes.LOG_READ)
+                        return logRead.ToBytes().Concat(logFile.ToBytes()).ToArray();
                     return new byte[0];
                 };
 
@@ -217,8 +247,12 @@ namespace Babilon.Tests.Server
                     using (SimulatedDevice device = new SimulatedDevice(channel.Port, new SL2DAXEPacketInterpreter(), patrol))
                     {
                         Assert.True(_waitFor(() => channel.IsOnline(eszkoz.Id)), "online");
+                        // The queued command is sent and marked done; the log file and its record are stored.
+                        Assert.True(_waitFor(() => new ParancsRepository(new RepositoryInfo(db.DM)).ParancsLekerdezes(parancs.Id).Allapot == 2), "parancs");
+                        Assert.True(_waitFor(() => new NaploRepository(new RepositoryInfo(db.DM)).EszkozSegedLekerdezes(eszkoz.Id).FileSorszam == 1), "naplo file");
+                        Assert.Equal(9, Convert.ToInt32(_scalar(db, "select gps_muholdak_szama from eszkoz_naplo_" + eszkoz.Id)));
                         lock (device.Commands)
-                            Assert.Contains((byte)CommandCodes.STATUS_READ, device.Commands);
+                            Assert.Contains((byte)CommandCodes.DATE_TIME_WRITE, device.Commands);
                     }
 
                     // The device went away: the channel ends its Patrol, which stores the read
