@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Babilon.Szerver;
 using TalsaTix.Communications;
 using TalsaTix.DatabaseManager;
@@ -21,18 +22,20 @@ namespace Babilon.Tests.Server
     public class DeviceJobs1Tests
     {
         /// <summary>
-        /// Registers the device as the program does, lets it connect on a TCP channel, waits
-        /// until it is online and until() holds, lets it go and waits until it is offline with
-        /// its connection row closed. Returns the state the Device stored and the requests seen.
+        /// Registers the device as the program does (register: as its editor window does;
+        /// EszkozRegisztracio by default), lets it connect on a TCP channel, waits until it is
+        /// online and until() holds, lets it go and waits until it is offline with its connection
+        /// row closed. Returns the state the Device stored and the requests it was sent.
         /// </summary>
-        static string _job(TestDatabase db, DBDevice eszkoz, InterpreterTypes ertelmezo, Interpreter interpreter, Func<byte[], byte[]> answer, Func<bool> until, out byte[] commands)
+        static string _job(TestDatabase db, DBDevice eszkoz, Func<byte[], byte[]> answer, Func<bool> until, out byte[] commands, Func<EszkozRepository, EntityDBOperationResponse> register = null)
         {
-            Assert.Equal(0, new EszkozRepository(new RepositoryInfo(db.DM)).EszkozRegisztracio(eszkoz).Error);
+            EszkozRepository repo = new EszkozRepository(new RepositoryInfo(db.DM));
+            Assert.Equal(0, (register ?? (r => r.EszkozRegisztracio(eszkoz)))(repo).Error);
             TestDatabase.RunSetup(db.Path);
-            using (TcpChannel channel = new TcpChannel(db, ertelmezo))
+            using (TcpChannel channel = new TcpChannel(db, InterpreterTypes.SL2DAXE))
             {
                 channel.Start();
-                using (SimulatedDevice device = new SimulatedDevice(channel.Port, interpreter, answer))
+                using (SimulatedDevice device = new SimulatedDevice(channel.Port, new SL2DAXEPacketInterpreter(), answer))
                 {
                     Assert.True(_waitFor(() => channel.IsOnline(eszkoz.Id)), "online");
                     Assert.True(_waitFor(until), "until");
@@ -52,7 +55,7 @@ namespace Babilon.Tests.Server
         /// echo, other requests through more (null there: an empty reply), and not the old ID
         /// request (18).
         /// </summary>
-        static Func<byte[], byte[]> _extended(IPacket newId, IPacket id, IPacket status, Func<byte[], byte[]> more = null)
+        static Func<byte[], byte[]> _extended(IPacket newId, IPacket id, byte[] status, Func<byte[], byte[]> more = null)
         {
             return request =>
             {
@@ -62,7 +65,7 @@ namespace Babilon.Tests.Server
                 if (request[0] == 22)
                     return extended ? id.ToBytes() : newId.ToBytes();
                 if (request[0] == 16 && extended)
-                    return status.ToBytes();
+                    return status;
                 if (request[0] == 0xF0)
                     return new byte[] { request[3] };
                 return (more == null ? null : more(request)) ?? new byte[0];
@@ -90,13 +93,15 @@ namespace Babilon.Tests.Server
                 byte[] commands;
 
                 K3.IDExtendedPacket id3 = new K3.IDExtendedPacket();
-                id3.IDPacket.EszkozTipus = K3.Kullancs3DeviceType.ID;
+                id3.IDPacket.EszkozTipus = Kullancs3DeviceType.ID;
                 id3.IDPacket.GyariSzam = 3303;
-                K3.StatusExtendedPacket status3 = new K3.StatusExtendedPacket();
-                status3.Kullancs3FullStatusPacket.GPSMuholdakSzama = 5;
+                // The Kullancs3 full status is only decoded by its class: its 19 bytes are given
+                // raw, the satellite count at 10.
+                byte[] status3 = new K3.StatusPacket().ToBytes().Concat(new byte[19]).ToArray();
+                status3[K3.StatusPacket.Size + 10] = 5;
                 DBDevice k3 = _eszkoz(Kullancs3DeviceType.ID, 3303);
                 K3.Kullancs3AllapotPacket stored3 = new K3.Kullancs3AllapotPacket();
-                stored3.FromBytes(Packets.GetByteArrayFromHexText(_job(db, k3, InterpreterTypes.SL2DAXE, new SL2DAXEPacketInterpreter(), _extended(id3.IDPacket, id3, status3), () => true, out commands)));
+                stored3.FromBytes(Packets.GetByteArrayFromHexText(_job(db, k3, _extended(id3.IDPacket, id3, status3), () => true, out commands, r => r.EszkozKullancs3Regisztracio(k3, K3.Kullancs3Template.NYOMKOVETO.Id))));
                 Assert.Equal(5, ((K3.Kullancs3DisplayStatusBasePacket)stored3.StatusBasePacket).GPSMuholdakSzama);
 
                 K3NS.IDExtendedPacket idNS = new K3NS.IDExtendedPacket();
@@ -106,7 +111,7 @@ namespace Babilon.Tests.Server
                 statusNS.Kullancs3NSFullStatusPacket.GPSMuholdakSzama = 6;
                 DBDevice kNS = _eszkoz(Kullancs3NSDeviceType.ID, 3304);
                 K3NS.Kullancs3NSAllapotPacket storedNS = new K3NS.Kullancs3NSAllapotPacket();
-                storedNS.FromBytes(Packets.GetByteArrayFromHexText(_job(db, kNS, InterpreterTypes.SL2DAXE, new SL2DAXEPacketInterpreter(), _extended(idNS.IDPacket, idNS, statusNS), () => true, out commands)));
+                storedNS.FromBytes(Packets.GetByteArrayFromHexText(_job(db, kNS, _extended(idNS.IDPacket, idNS, statusNS.ToBytes()), () => true, out commands)));
                 Assert.Equal(6, ((K3NS.Kullancs3NSDisplayStatusBasePacket)storedNS.StatusBasePacket).GPSMuholdakSzama);
             }
         }
