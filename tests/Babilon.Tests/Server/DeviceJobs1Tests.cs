@@ -8,6 +8,7 @@ using TalsaTix.Devices;
 using TalsaTix.Log;
 using Xunit;
 using static Babilon.Tests.Server.DeviceJobTests;
+using TalsaTix.Devices.Kullancs;
 using K3 = TalsaTix.Devices.Kullancs3;
 using K3NS = TalsaTix.Devices.Kullancs3NS;
 
@@ -23,53 +24,63 @@ namespace Babilon.Tests.Server
     {
         /// <summary>
         /// Registers the device as the program does (register: as its editor window does;
-        /// EszkozRegisztracio by default), lets it connect on a TCP channel, waits until it is
-        /// online and until() holds, lets it go and waits until it is offline with its connection
-        /// row closed. Returns the state the Device stored and the requests it was sent.
+        /// EszkozRegisztracio by default) and queues a command of code kod for it, lets it connect
+        /// on a TCP channel, waits until it is online, the command is done (state 2) and until()
+        /// holds, lets it go and waits until it is offline with its connection row closed.
+        /// Returns the state the Device stored.
         /// </summary>
-        static string _job(TestDatabase db, DBDevice eszkoz, Func<byte[], byte[]> answer, Func<bool> until, out byte[] commands, Func<EszkozRepository, EntityDBOperationResponse> register = null)
+        static string _job(TestDatabase db, DBDevice eszkoz, uint kod, Func<byte[], byte[]> answer, Func<bool> until, Func<EszkozRepository, EntityDBOperationResponse> register = null)
         {
             EszkozRepository repo = new EszkozRepository(new RepositoryInfo(db.DM));
             Assert.Equal(0, (register ?? (r => r.EszkozRegisztracio(eszkoz)))(repo).Error);
+            DBParancs parancs = new ParancsRepository(new RepositoryInfo(db.DM)).InsertParancs(eszkoz, kod, "", 0);
             TestDatabase.RunSetup(db.Path);
             using (TcpChannel channel = new TcpChannel(db, InterpreterTypes.SL2DAXE))
             {
                 channel.Start();
-                using (SimulatedDevice device = new SimulatedDevice(channel.Port, new SL2DAXEPacketInterpreter(), answer))
+                using (new SimulatedDevice(channel.Port, new SL2DAXEPacketInterpreter(), answer))
                 {
                     Assert.True(_waitFor(() => channel.IsOnline(eszkoz.Id)), "online");
+                    Assert.True(_waitFor(() => new ParancsRepository(new RepositoryInfo(db.DM)).ParancsLekerdezes(parancs.Id).Allapot == 2), "parancs");
                     Assert.True(_waitFor(until), "until");
-                    lock (device.Commands) commands = device.Commands.ToArray();
                 }
                 Assert.True(_waitFor(() => channel.Form.DictEszkozTelepites[eszkoz.Id].Allapot == EszkozTelepitesAllapot.Offline), "offline");
                 Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select count(*) from csatlakozas where eszkoz_id = " + eszkoz.Id + " and lecsatlakozas_datum_ido is not null")) == 1), "lecsatlakozas");
                 string allapot = null;
-                Assert.True(_waitFor(() => !String.IsNullOrEmpty(allapot = new EszkozRepository(new RepositoryInfo(db.DM)).EszkozAllapotLekerdezes(eszkoz.Id))), "allapot");
+                Assert.True(_waitFor(() => !String.IsNullOrEmpty(allapot = repo.EszkozAllapotLekerdezes(eszkoz.Id))), "allapot");
                 return allapot;
             }
         }
 
         /// <summary>
-        /// A device of the new ID shape: it answers the new ID request (22) with newId, the
-        /// extended ID (22 + 0x45) and status (16 + 0x45) reads with id and status, the ping by
-        /// echo, other requests through more (null there: an empty reply), and not the old ID
-        /// request (18).
+        /// A device's answers: the old ID request (18) with oldId, the new one (22) with newId,
+        /// either with the extended flag 0x45 with id, the status read (16) with status, the
+        /// ping by echo; more answers first where it gives non-null; null is no answer, other
+        /// requests get an empty reply.
         /// </summary>
-        static Func<byte[], byte[]> _extended(IPacket newId, IPacket id, byte[] status, Func<byte[], byte[]> more = null)
+        static Func<byte[], byte[]> _device(byte[] oldId, byte[] newId, byte[] id, byte[] status, Func<byte[], byte[]> more = null)
         {
             return request =>
             {
+                byte[] answer = more == null ? null : more(request);
+                if (answer != null)
+                    return answer;
                 bool extended = request.Length > 3 && request[3] == 0x45;
-                if (request[0] == 18)
-                    return null;
-                if (request[0] == 22)
-                    return extended ? id.ToBytes() : newId.ToBytes();
-                if (request[0] == 16 && extended)
+                if (request[0] == 18 || request[0] == 22)
+                    return extended ? id : request[0] == 18 ? oldId : newId;
+                if (request[0] == 16)
                     return status;
                 if (request[0] == 0xF0)
                     return new byte[] { request[3] };
-                return (more == null ? null : more(request)) ?? new byte[0];
+                return new byte[0];
             };
+        }
+
+        /// <summary>The two check bytes of a log file: sum and xor over its bytes from the given starts.</summary>
+        static byte[] _crc(byte sum, byte xor, params byte[][] parts)
+        {
+            foreach (byte b in parts.SelectMany(p => p)) { sum += b; xor ^= b; }
+            return new[] { sum, xor };
         }
 
         static DBDevice _eszkoz(int tipus, uint gyariSzam, string hardver = "1_0_0")
@@ -81,7 +92,8 @@ namespace Babilon.Tests.Server
 
         /// <summary>
         /// A Kullancs3 and a Kullancs3NS (each its own Device on the extended ID and status
-        /// reads) are identified, their live status is stored when they leave.
+        /// reads) are identified, their queued command is sent and done, their live status is
+        /// stored when they leave.
         /// </summary>
         [Fact]
         public void Kullancs3AndKullancs3NSAreIdentifiedReadAndGoOffline()
@@ -90,9 +102,7 @@ namespace Babilon.Tests.Server
             using (TestDatabase db = new TestDatabase())
             {
                 db.DM.UpdateDatabase();
-                byte[] commands;
-
-                K3.IDExtendedPacket id3 = new K3.IDExtendedPacket();
+                                K3.IDExtendedPacket id3 = new K3.IDExtendedPacket();
                 id3.IDPacket.EszkozTipus = Kullancs3DeviceType.ID;
                 id3.IDPacket.GyariSzam = 3303;
                 // The Kullancs3 full status is only decoded by its class: its 19 bytes are given
@@ -101,7 +111,7 @@ namespace Babilon.Tests.Server
                 status3[K3.StatusPacket.Size + 10] = 5;
                 DBDevice k3 = _eszkoz(Kullancs3DeviceType.ID, 3303);
                 K3.Kullancs3AllapotPacket stored3 = new K3.Kullancs3AllapotPacket();
-                stored3.FromBytes(Packets.GetByteArrayFromHexText(_job(db, k3, _extended(id3.IDPacket, id3, status3), () => true, out commands, r => r.EszkozKullancs3Regisztracio(k3, K3.Kullancs3Template.NYOMKOVETO.Id))));
+                stored3.FromBytes(Packets.GetByteArrayFromHexText(_job(db, k3, 0x48, _device(null, id3.IDPacket.ToBytes(), id3.ToBytes(), status3), () => true, r => r.EszkozKullancs3Regisztracio(k3, K3.Kullancs3Template.NYOMKOVETO.Id))));
                 Assert.Equal(5, ((K3.Kullancs3DisplayStatusBasePacket)stored3.StatusBasePacket).GPSMuholdakSzama);
 
                 K3NS.IDExtendedPacket idNS = new K3NS.IDExtendedPacket();
@@ -111,8 +121,39 @@ namespace Babilon.Tests.Server
                 statusNS.Kullancs3NSFullStatusPacket.GPSMuholdakSzama = 6;
                 DBDevice kNS = _eszkoz(Kullancs3NSDeviceType.ID, 3304);
                 K3NS.Kullancs3NSAllapotPacket storedNS = new K3NS.Kullancs3NSAllapotPacket();
-                storedNS.FromBytes(Packets.GetByteArrayFromHexText(_job(db, kNS, _extended(idNS.IDPacket, idNS, statusNS.ToBytes()), () => true, out commands)));
+                storedNS.FromBytes(Packets.GetByteArrayFromHexText(_job(db, kNS, 0x48, _device(null, idNS.IDPacket.ToBytes(), idNS.ToBytes(), statusNS.ToBytes()), () => true)));
                 Assert.Equal(6, ((K3NS.Kullancs3NSDisplayStatusBasePacket)storedNS.StatusBasePacket).GPSMuholdakSzama);
+            }
+        }
+
+        /// <summary>
+        /// A Kullancs (old ID request, its hardware in the ESZKOZ row) is identified, its queued
+        /// command is sent and done, its one unread log file (index 1) is read and its status
+        /// record stored, and its live status is stored when it leaves.
+        /// </summary>
+        [Fact]
+        public void KullancsIsIdentifiedReadAndGoesOffline()
+        {
+            Program.Logger = new NullLogger();
+            using (TestDatabase db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                IDPacket id = new IDPacket { GyariSzam = 2202, HardwareVersion = new byte[] { 1, 0, 0 } };
+                StatusPacket status = new StatusPacket { ReadIndex = 1, WriteIndex = 2, MaxIndex = 100 };
+                status.StatusBasePacket.AkkumulatorSzintSzazalekTap = 85;
+                BaseLogPacket record = new BaseLogPacket(1, DateTime.MinValue);
+                ((KullancsStatusBasePacket)record.ILog).AkkumulatorSzintSzazalekTap = 64;
+                LogReadResponse log = new LogReadResponse { WriteIndex = 2 };
+                log.LogFile.BaseLogArray = new[] { record };
+                log.LogFile.LogFileHeader = new LogFileHeader { WriteIndex = 1, DateTime = new MicroDateTime(2024, 5, 6, 7, 8, 9), LogFileCount = 1, LogFileLength = (ushort)record.ToBytes().Length };
+                log.LogFile.CRC = _crc(0, 0, log.LogFile.LogFileHeader.ToBytes(), record.ToBytes());
+                DBDevice eszkoz = _eszkoz(KullancsDeviceType.ID, 2202);
+
+                KullancsAllapotPacket stored = new KullancsAllapotPacket();
+                stored.FromBytes(Packets.GetByteArrayFromHexText(_job(db, eszkoz, 0x48, _device(id.ToBytes(), null, null, status.ToBytes(), r => r[0] == 0x30 ? log.ToBytes() : null),
+                    () => new NaploRepository(new RepositoryInfo(db.DM)).EszkozSegedLekerdezes(eszkoz.Id).OlvasasiIndex == 1)));
+                Assert.Equal(85, ((DisplayKullancsStatusBasePacket)stored.StatusBasePacket).AkkumulatorSzintSzazalek);
+                Assert.Equal(64, Convert.ToInt32(_scalar(db, "select akku_szint_szazalek from naplo_rekord_kullancs where eszkoz_id = " + eszkoz.Id)));
             }
         }
     }

@@ -400,7 +400,7 @@ namespace TalsaTix.Devices.Kullancs
 					{ "sebesseg", s.Sebesseg },
 					{ "gyorsulas", s.Gyorsulas },
 					{ "gyorsulas_megszakitas", s.GyorsulasMegszakitas },
-					{ "gps_valos", s.GPSPacket.Valos },
+					{ "gps_valos", s.GPSPacket.Statusz },
 					{ "gps_szelesseg", s.GPSPacket.Szelesseg },
 					{ "gps_hosszusag", s.GPSPacket.Hosszusag },
 					{ "gps_muholdak_szama", s.GPSPacket.MuholdakSzama },
