@@ -9,6 +9,7 @@ using TalsaTix.Log;
 using Xunit;
 using static Babilon.Tests.Server.DeviceJobTests;
 using TalsaTix.Devices.Kullancs;
+using K2 = TalsaTix.Devices.Kullancs2;
 using K3 = TalsaTix.Devices.Kullancs3;
 using K3NS = TalsaTix.Devices.Kullancs3NS;
 
@@ -154,6 +155,30 @@ namespace Babilon.Tests.Server
                     () => new NaploRepository(new RepositoryInfo(db.DM)).EszkozSegedLekerdezes(eszkoz.Id).OlvasasiIndex == 1)));
                 Assert.Equal(85, ((DisplayKullancsStatusBasePacket)stored.StatusBasePacket).AkkumulatorSzintSzazalek);
                 Assert.Equal(64, Convert.ToInt32(_scalar(db, "select akku_szint_szazalek from naplo_rekord_kullancs where eszkoz_id = " + eszkoz.Id)));
+            }
+        }
+
+        /// <summary>
+        /// A Kullancs2 (old ID request, then its extended ID on 0x12) is identified, its queued
+        /// command is sent and done, and its read indexes from the status read are stored in its
+        /// state when it leaves.
+        /// </summary>
+        [Fact]
+        public void Kullancs2IsIdentifiedReadAndGoesOffline()
+        {
+            Program.Logger = new NullLogger();
+            using (TestDatabase db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                K2.IDExtendedPacket id = new K2.IDExtendedPacket { MaxNaploIndex = 100 };
+                id.IDPacket.GyariSzam = 2204;
+                id.IDPacket.HardwareVersion = new byte[] { 1, 0, 0 };
+                K2.StatusPacket status = new K2.StatusPacket { ReadIndex = 5, WriteIndex = 5 };
+                DBDevice eszkoz = _eszkoz(Kullancs2DeviceType.ID, 2204);
+
+                K2.Kullancs2AllapotPacket stored = new K2.Kullancs2AllapotPacket();
+                stored.FromBytes(Packets.GetByteArrayFromHexText(_job(db, eszkoz, 0x48, _device(id.IDPacket.ToBytes(), null, id.ToBytes(), status.ToBytes()), () => true)));
+                Assert.Equal(5, stored.WriteIndex);
             }
         }
     }
