@@ -9,6 +9,7 @@ using TalsaTix.Log;
 using Xunit;
 using static Babilon.Tests.Server.DeviceJobTests;
 using TalsaTix.Devices.Kullancs;
+using GSM = TalsaTix.Devices.GsmAtjelzo;
 using K2 = TalsaTix.Devices.Kullancs2;
 using K3 = TalsaTix.Devices.Kullancs3;
 using K3NS = TalsaTix.Devices.Kullancs3NS;
@@ -179,6 +180,31 @@ namespace Babilon.Tests.Server
                 K2.Kullancs2AllapotPacket stored = new K2.Kullancs2AllapotPacket();
                 stored.FromBytes(Packets.GetByteArrayFromHexText(_job(db, eszkoz, 0x48, _device(id.IDPacket.ToBytes(), null, id.ToBytes(), status.ToBytes()), () => true)));
                 Assert.Equal(5, stored.WriteIndex);
+            }
+        }
+
+        /// <summary>
+        /// A GSM alarm relay (new ID, extended ID and status on 0x16 and 0x10) is identified, its
+        /// queued command is sent and done, and its status is stored when it leaves.
+        /// </summary>
+        [Fact]
+        public void GsmAtjelzoIsIdentifiedReadAndGoesOffline()
+        {
+            Program.Logger = new NullLogger();
+            using (TestDatabase db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                // Its extended packets are only decoded by their classes: the ID is the new ID with
+                // the log size and command id after it, the status the read indexes (1: nothing
+                // to read) before the status record.
+                byte[] newId = new IDPacketNew { EszkozTipus = GSMAtjelzoDeviceType.ID, GyariSzam = 1212 }.ToBytes();
+                GSM.LogEventStatusGSMAtjelzo record = new GSM.LogEventStatusGSMAtjelzo { Tapfeszultseg = 1234 };
+                byte[] status = new byte[] { 0, 0, 1, 0, 0, 0, 1, 0, 0, 0 }.Concat(record.ToBytes()).ToArray();
+                DBDevice eszkoz = _eszkoz(GSMAtjelzoDeviceType.ID, 1212);
+
+                GSM.GsmAtjelzoAllapotPacket stored = new GSM.GsmAtjelzoAllapotPacket();
+                stored.FromBytes(Packets.GetByteArrayFromHexText(_job(db, eszkoz, 0x48, _device(null, newId, newId.Concat(new byte[6]).ToArray(), status), () => true)));
+                Assert.Equal(1234, ((GSM.GsmAtjelzoDisplayStatusBasePacket)stored.StatusBasePacket).Tapfeszultseg);
             }
         }
     }
