@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Babilon.Szerver;
 using TalsaTix.Communications;
 using TalsaTix.DatabaseManager;
@@ -13,6 +14,8 @@ using GSM = TalsaTix.Devices.GsmAtjelzo;
 using K2 = TalsaTix.Devices.Kullancs2;
 using K3 = TalsaTix.Devices.Kullancs3;
 using K3NS = TalsaTix.Devices.Kullancs3NS;
+using SMS = TalsaTix.Devices.SMSKuldo;
+using Totem = TalsaTix.Devices.TotemOszlop;
 
 namespace Babilon.Tests.Server
 {
@@ -83,6 +86,15 @@ namespace Babilon.Tests.Server
         {
             foreach (byte b in parts.SelectMany(p => p)) { sum += b; xor ^= b; }
             return new[] { sum, xor };
+        }
+
+        /// <summary>
+        /// The registration every family's own one starts with (EszkozRegisztracioBase), for the
+        /// types EszkozRegisztracio has no branch for.
+        /// </summary>
+        static EntityDBOperationResponse _base(EszkozRepository repo, DBDevice eszkoz)
+        {
+            return (EntityDBOperationResponse)typeof(EszkozRepository).GetMethod("EszkozRegisztracioBase", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(repo, new object[] { eszkoz });
         }
 
         static DBDevice _eszkoz(int tipus, uint gyariSzam, string hardver = "1_0_0")
@@ -205,6 +217,47 @@ namespace Babilon.Tests.Server
                 GSM.GsmAtjelzoAllapotPacket stored = new GSM.GsmAtjelzoAllapotPacket();
                 stored.FromBytes(Packets.GetByteArrayFromHexText(_job(db, eszkoz, 0x48, _device(null, newId, newId.Concat(new byte[6]).ToArray(), status), () => true)));
                 Assert.Equal(1234, ((GSM.GsmAtjelzoDisplayStatusBasePacket)stored.StatusBasePacket).Tapfeszultseg);
+            }
+        }
+
+        /// <summary>
+        /// The SMS sender (new ID and plain status reads) is identified, its queued command is
+        /// sent and done, and its GSM state from the status is stored when it leaves.
+        /// </summary>
+        [Fact]
+        public void SMSKuldoIsIdentifiedReadAndGoesOffline()
+        {
+            Program.Logger = new NullLogger();
+            using (TestDatabase db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                byte[] id = new IDPacketNew { EszkozTipus = SMSKuldoSzerverDeviceType.ID, GyariSzam = 2222 }.ToBytes();
+                DBDevice eszkoz = _eszkoz(SMSKuldoSzerverDeviceType.ID, 2222);
+
+                SMS.SMSKuldoAllapotPacket stored = new SMS.SMSKuldoAllapotPacket();
+                stored.FromBytes(Packets.GetByteArrayFromHexText(_job(db, eszkoz, 0x48, _device(null, id, id, new SMS.StatusPacket { GSMStatusz = 15 }.ToBytes()), () => true, r => _base(r, eszkoz))));
+                Assert.Equal(48, ((SMS.SMSKuldoDisplayStatusBasePacket)stored.StatusBasePacket).GSMTereroSzazalek);
+            }
+        }
+
+        /// <summary>
+        /// The totem column (old ID request, status read with the free places sent) is
+        /// identified, its queued command is sent and done, and the software byte of its status is
+        /// stored when it leaves.
+        /// </summary>
+        [Fact]
+        public void TotemOszlopIsIdentifiedReadAndGoesOffline()
+        {
+            Program.Logger = new NullLogger();
+            using (TestDatabase db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                IDPacket id = new IDPacket { GyariSzam = 808, HardwareVersion = new byte[] { 1, 0, 0 } };
+                DBDevice eszkoz = _eszkoz(TotemOszlopDeviceType.ID, 808);
+
+                Totem.TotemOszlopAllapotPacket stored = new Totem.TotemOszlopAllapotPacket();
+                stored.FromBytes(Packets.GetByteArrayFromHexText(_job(db, eszkoz, 0x48, _device(id.ToBytes(), null, null, new Totem.StatusResponsePacket { GyariSzam = 808, Szoftver = 7 }.ToBytes()), () => true, r => _base(r, eszkoz))));
+                Assert.Equal(7, ((Totem.TotemOszlopDisplayStatusBasePacket)stored.StatusBasePacket).Szoftver);
             }
         }
     }

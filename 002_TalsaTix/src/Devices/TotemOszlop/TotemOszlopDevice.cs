@@ -544,6 +544,7 @@ namespace TalsaTix.Devices.TotemOszlop
             // states.
             _listCommands = _repoParancs.EszkozParancsLekerdezes(EszkozRekordId);
             _ap = new TotemOszlopAllapotPacket();
+            _ap.StatusBasePacket = _zvsbp;
 
             string allapotBytes = _repoEszkoz.EszkozAllapotLekerdezes(EszkozRekordId);
             // The last saved state is restored from its hex form. On a parse error the fresh empty
