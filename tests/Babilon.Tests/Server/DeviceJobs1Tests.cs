@@ -97,6 +97,15 @@ namespace Babilon.Tests.Server
             return (EntityDBOperationResponse)typeof(EszkozRepository).GetMethod("EszkozRegisztracioBase", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(repo, new object[] { eszkoz });
         }
 
+        /// <summary>
+        /// The log read reply of the families with file ids (error 0, write index 2), giving
+        /// file 1 with the given header and record and the check bytes they compute.
+        /// </summary>
+        static byte[] _logFile1(IPacket header, byte[] record)
+        {
+            return new byte[] { 0, 2, 0, 0, 0 }.Concat(header.ToBytes()).Concat(_crc(0xc2, 0xb3, header.ToBytes(), record)).Concat(record).ToArray();
+        }
+
         static DBDevice _eszkoz(int tipus, uint gyariSzam, string hardver = "1_0_0")
         {
             DBDevice eszkoz = new DBDevice { Nev = "Eszkoz" + gyariSzam, GyariSzam = gyariSzam, HardverString = hardver };
@@ -106,8 +115,9 @@ namespace Babilon.Tests.Server
 
         /// <summary>
         /// A Kullancs3 and a Kullancs3NS (each its own Device on the extended ID and status
-        /// reads) are identified, their queued command is sent and done, their live status is
-        /// stored when they leave.
+        /// reads) are identified, their queued command is sent and done, their one unread log
+        /// file (1) is read and its status record stored, and their live status is stored when
+        /// they leave.
         /// </summary>
         [Fact]
         public void Kullancs3AndKullancs3NSAreIdentifiedReadAndGoOffline()
@@ -116,27 +126,40 @@ namespace Babilon.Tests.Server
             using (TestDatabase db = new TestDatabase())
             {
                 db.DM.UpdateDatabase();
-                                K3.IDExtendedPacket id3 = new K3.IDExtendedPacket();
+                MicroDateTime ido = new MicroDateTime(2024, 5, 6, 7, 8, 9);
+                K3.IDExtendedPacket id3 = new K3.IDExtendedPacket();
                 id3.IDPacket.EszkozTipus = Kullancs3DeviceType.ID;
                 id3.IDPacket.GyariSzam = 3303;
                 // The Kullancs3 full status is only decoded by its class: its 19 bytes are given
-                // raw, the satellite count at 10.
-                byte[] status3 = new K3.StatusPacket().ToBytes().Concat(new byte[19]).ToArray();
+                // raw, the satellite count at 10, in the status read and in a status record (20).
+                byte[] status3 = new K3.StatusPacket { WriteFileIndex = 2 }.ToBytes().Concat(new byte[19]).ToArray();
                 status3[K3.StatusPacket.Size + 10] = 5;
+                byte[] record3 = new byte[21];
+                record3[0] = 20;
+                record3[12] = 8;
+                byte[] log3 = _logFile1(new K3.LogFileHeaderWithFileId { FileIndex = 1, DateTime = ido, LogFileCount = 1, LogFileLength = 21 }, record3);
                 DBDevice k3 = _eszkoz(Kullancs3DeviceType.ID, 3303);
                 K3.Kullancs3AllapotPacket stored3 = new K3.Kullancs3AllapotPacket();
-                stored3.FromBytes(Packets.GetByteArrayFromHexText(_job(db, k3, 0x48, _device(null, id3.IDPacket.ToBytes(), id3.ToBytes(), status3), () => true, r => r.EszkozKullancs3Regisztracio(k3, K3.Kullancs3Template.NYOMKOVETO.Id))));
+                stored3.FromBytes(Packets.GetByteArrayFromHexText(_job(db, k3, 0x48, _device(null, id3.IDPacket.ToBytes(), id3.ToBytes(), status3, r => r[0] == 0x30 ? log3 : null),
+                    () => new NaploRepository(new RepositoryInfo(db.DM)).EszkozSegedLekerdezes(k3.Id).FileSorszam == 1, r => r.EszkozKullancs3Regisztracio(k3, K3.Kullancs3Template.NYOMKOVETO.Id))));
                 Assert.Equal(5, ((K3.Kullancs3DisplayStatusBasePacket)stored3.StatusBasePacket).GPSMuholdakSzama);
+                Assert.Equal(8, Convert.ToInt32(_scalar(db, "select gps_muholdak_szama from eszkoz_naplo_" + k3.Id)));
 
                 K3NS.IDExtendedPacket idNS = new K3NS.IDExtendedPacket();
                 idNS.IDPacket.EszkozTipus = Kullancs3NSDeviceType.ID;
                 idNS.IDPacket.GyariSzam = 3304;
                 K3NS.StatusExtendedPacket statusNS = new K3NS.StatusExtendedPacket();
+                statusNS.StatusPacket.WriteFileIndex = 2;
                 statusNS.Kullancs3NSFullStatusPacket.GPSMuholdakSzama = 6;
+                K3NS.BaseLogPacket recordNS = new K3NS.BaseLogPacket(0x14, DateTime.MinValue, 0);
+                ((K3NS.Kullancs3NSFullStatusPacket)recordNS.ILog).GPSMuholdakSzama = 9;
+                byte[] logNS = _logFile1(new K3NS.LogFileHeaderWithFileId { FileIndex = 1, DateTime = ido, LogFileCount = 1, LogFileLength = (ushort)recordNS.ToBytes().Length }, recordNS.ToBytes());
                 DBDevice kNS = _eszkoz(Kullancs3NSDeviceType.ID, 3304);
                 K3NS.Kullancs3NSAllapotPacket storedNS = new K3NS.Kullancs3NSAllapotPacket();
-                storedNS.FromBytes(Packets.GetByteArrayFromHexText(_job(db, kNS, 0x48, _device(null, idNS.IDPacket.ToBytes(), idNS.ToBytes(), statusNS.ToBytes()), () => true)));
+                storedNS.FromBytes(Packets.GetByteArrayFromHexText(_job(db, kNS, 0x48, _device(null, idNS.IDPacket.ToBytes(), idNS.ToBytes(), statusNS.ToBytes(), r => r[0] == 0x30 ? logNS : null),
+                    () => new NaploRepository(new RepositoryInfo(db.DM)).EszkozSegedLekerdezes(kNS.Id).FileSorszam == 1)));
                 Assert.Equal(6, ((K3NS.Kullancs3NSDisplayStatusBasePacket)storedNS.StatusBasePacket).GPSMuholdakSzama);
+                Assert.Equal(9, Convert.ToInt32(_scalar(db, "select gps_muholdak_szama from eszkoz_naplo_" + kNS.Id)));
             }
         }
 
