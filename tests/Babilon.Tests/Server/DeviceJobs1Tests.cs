@@ -196,8 +196,8 @@ namespace Babilon.Tests.Server
 
         /// <summary>
         /// A Kullancs2 (old ID request, then its extended ID on 0x12) is identified, its queued
-        /// command is sent and done, and its read indexes from the status read are stored in its
-        /// state when it leaves.
+        /// command is sent and done, its one unread log file (5) is read and its record stored,
+        /// and its write index from the status read is stored in its state when it leaves.
         /// </summary>
         [Fact]
         public void Kullancs2IsIdentifiedReadAndGoesOffline()
@@ -209,12 +209,18 @@ namespace Babilon.Tests.Server
                 K2.IDExtendedPacket id = new K2.IDExtendedPacket { MaxNaploIndex = 100 };
                 id.IDPacket.GyariSzam = 2204;
                 id.IDPacket.HardwareVersion = new byte[] { 1, 0, 0 };
-                K2.StatusPacket status = new K2.StatusPacket { ReadIndex = 5, WriteIndex = 5 };
+                K2.StatusPacket status = new K2.StatusPacket { ReadIndex = 5, WriteIndex = 6 };
+                K2.BaseLogPacket record = new K2.BaseLogPacket(1, DateTime.MinValue, 0);
+                K2.LogReadResponse log = new K2.LogReadResponse { WriteIndex = 6 };
+                log.LogFile.BaseLogArray = new[] { record };
+                log.LogFile.LogFileHeader = new K2.LogFileHeader { WriteIndex = 5, DateTime = new MicroDateTime(2024, 5, 6, 7, 8, 9), LogFileCount = 1, LogFileLength = (ushort)record.ToBytes().Length };
+                log.LogFile.CRC = _crc(0, 0, log.LogFile.LogFileHeader.ToBytes(), record.ToBytes());
                 DBDevice eszkoz = _eszkoz(Kullancs2DeviceType.ID, 2204);
 
                 K2.Kullancs2AllapotPacket stored = new K2.Kullancs2AllapotPacket();
-                stored.FromBytes(Packets.GetByteArrayFromHexText(_job(db, eszkoz, 0x48, _device(id.IDPacket.ToBytes(), null, id.ToBytes(), status.ToBytes()), () => true)));
-                Assert.Equal(5, stored.WriteIndex);
+                stored.FromBytes(Packets.GetByteArrayFromHexText(_job(db, eszkoz, 0x48, _device(id.IDPacket.ToBytes(), null, id.ToBytes(), status.ToBytes(), r => r[0] == 0x30 ? log.ToBytes() : null),
+                    () => Convert.ToInt32(_scalar(db, "select count(*) from naplo_rekord_kullancs2 where log_tipus = 1 and eszkoz_id = " + eszkoz.Id)) == 1)));
+                Assert.Equal(6, stored.WriteIndex);
             }
         }
 
