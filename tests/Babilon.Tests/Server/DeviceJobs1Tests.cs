@@ -226,7 +226,8 @@ namespace Babilon.Tests.Server
 
         /// <summary>
         /// A GSM alarm relay (new ID, extended ID and status on 0x16 and 0x10) is identified, its
-        /// queued command is sent and done, and its status is stored when it leaves.
+        /// queued command is sent and done, its one unread log file (1) is read and its status
+        /// record stored, and its status is stored when it leaves.
         /// </summary>
         [Fact]
         public void GsmAtjelzoIsIdentifiedReadAndGoesOffline()
@@ -236,15 +237,18 @@ namespace Babilon.Tests.Server
             {
                 db.DM.UpdateDatabase();
                 // Its extended packets are only decoded by their classes: the ID is the new ID with
-                // the log size and command id after it, the status the read indexes (1: nothing
-                // to read) before the status record.
+                // the log size and command id after it, the status the write and read file
+                // indexes (2, 1) before the status record.
                 byte[] newId = new IDPacketNew { EszkozTipus = GSMAtjelzoDeviceType.ID, GyariSzam = 1212 }.ToBytes();
-                GSM.LogEventStatusGSMAtjelzo record = new GSM.LogEventStatusGSMAtjelzo { Tapfeszultseg = 1234 };
-                byte[] status = new byte[] { 0, 0, 1, 0, 0, 0, 1, 0, 0, 0 }.Concat(record.ToBytes()).ToArray();
+                byte[] status = new byte[] { 0, 0, 2, 0, 0, 0, 1, 0, 0, 0 }.Concat(new GSM.LogEventStatusGSMAtjelzo { Tapfeszultseg = 1234 }.ToBytes()).ToArray();
+                GSM.LogEventBase record = new GSM.LogEventBase(20, DateTime.MinValue, 0);
+                ((GSM.LogEventStatusGSMAtjelzo)record.ILog).Tapfeszultseg = 4321;
+                byte[] log = _logFile1(new GSM.LogFileHeader { FileIndex = 1, DateTime = new MicroDateTime(2024, 5, 6, 7, 8, 9), LogFileCount = 1, LogFileLength = (ushort)record.ToBytes().Length }, record.ToBytes());
                 DBDevice eszkoz = _eszkoz(GSMAtjelzoDeviceType.ID, 1212);
 
                 GSM.GsmAtjelzoAllapotPacket stored = new GSM.GsmAtjelzoAllapotPacket();
-                stored.FromBytes(Packets.GetByteArrayFromHexText(_job(db, eszkoz, 0x48, _device(null, newId, newId.Concat(new byte[6]).ToArray(), status), () => true)));
+                stored.FromBytes(Packets.GetByteArrayFromHexText(_job(db, eszkoz, 0x48, _device(null, newId, newId.Concat(new byte[6]).ToArray(), status, r => r[0] == 0x30 ? log : null),
+                    () => Convert.ToInt32(_scalar(db, "select count(*) from eszkoz_naplo_" + eszkoz.Id + " where tapfeszultseg = 4321")) == 1)));
                 Assert.Equal(1234, ((GSM.GsmAtjelzoDisplayStatusBasePacket)stored.StatusBasePacket).Tapfeszultseg);
             }
         }
