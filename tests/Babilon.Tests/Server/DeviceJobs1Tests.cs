@@ -6,10 +6,10 @@ using TalsaTix.Communications;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices;
+using TalsaTix.Devices.Kullancs;
 using TalsaTix.Log;
 using Xunit;
 using static Babilon.Tests.Server.DeviceJobTests;
-using TalsaTix.Devices.Kullancs;
 using GSM = TalsaTix.Devices.GsmAtjelzo;
 using K2 = TalsaTix.Devices.Kullancs2;
 using K3 = TalsaTix.Devices.Kullancs3;
@@ -81,7 +81,7 @@ namespace Babilon.Tests.Server
             };
         }
 
-        /// <summary>The two check bytes of a log file: sum and xor over its bytes from the given starts.</summary>
+        /// <summary>The two check bytes of a log file: sum and xor over its parts, from the family's starting values.</summary>
         static byte[] _crc(byte sum, byte xor, params byte[][] parts)
         {
             foreach (byte b in parts.SelectMany(p => p)) { sum += b; xor ^= b; }
@@ -106,9 +106,10 @@ namespace Babilon.Tests.Server
             return new byte[] { 0, 2, 0, 0, 0 }.Concat(header.ToBytes()).Concat(_crc(0xc2, 0xb3, header.ToBytes(), record)).Concat(record).ToArray();
         }
 
-        static DBDevice _eszkoz(int tipus, uint gyariSzam, string hardver = "1_0_0")
+        /// <summary>A device row as its editor fills it; the old ID request finds it by hardware 1_0_0.</summary>
+        static DBDevice _eszkoz(int tipus, uint gyariSzam)
         {
-            DBDevice eszkoz = new DBDevice { Nev = "Eszkoz" + gyariSzam, GyariSzam = gyariSzam, HardverString = hardver };
+            DBDevice eszkoz = new DBDevice { Nev = "Eszkoz" + gyariSzam, GyariSzam = gyariSzam, HardverString = "1_0_0" };
             eszkoz.EszkozTipus.Id = tipus;
             return eszkoz;
         }
