@@ -1,69 +1,120 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Babilon.Display;
 using TalsaTix.Communications;
+using TalsaTix.DatabaseManager;
+using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Log;
 using Xunit;
+using static Babilon.Tests.Server.DeviceJobTests;
+using static Babilon.Tests.Server.FormSzerverJobTests;
 
 namespace Babilon.Tests.Display
 {
     /// <summary>
     /// The display's connection as MainWindow makes it (SocketClientLowLevelServer with the display's
     /// DisplayDeviceImplementation and DisplayProjectDevice) to the server's display socket: after the
-    /// version check it asks for the database info and keeps what the server sends in DataSources.
+    /// version check it asks for the database info, keeps it in DataSources and logs into the database
+    /// with it; once the user's devices are sent, the server's device information refreshes them.
     /// </summary>
     [Collection("ConfigSettings")]
     public class DisplayConnectionTests
     {
-        private static bool _waitFor(Func<bool> condition, int timeoutMs)
+        private static bool _waitFor(Func<bool> condition, int timeoutMs, Action step = null)
         {
             for (DateTime end = DateTime.Now.AddMilliseconds(timeoutMs); DateTime.Now < end; Thread.Sleep(50))
+            {
+                step?.Invoke();
                 if (condition()) return true;
+            }
             return condition();
         }
 
+        /// <summary>
+        /// Display start: database info from the server, the database login with it, the user's login
+        /// and device list, and the device information that FormSzerver keeps (_initDeviceInformation)
+        /// and its display socket sends (_deviceInformationRefreshLogic) reaching DataSources.
+        /// </summary>
         [Fact]
-        public void Display_asks_the_server_and_receives_the_database_info()
+        public void Display_logs_in_with_the_servers_database_info_and_receives_the_device_information()
         {
             Babilon.Szerver.Program.Logger = new NullLogger();
             // The display's Program is internal; its logger is set as its start sets it.
             typeof(DataSources).Assembly.GetType("Babilon.Display.Program").GetField("Logger").SetValue(null, new NullLogger());
-            string logFolder = Path.Combine(Path.GetTempPath(), "babilon-display-conn-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(logFolder);
+            string logFolder = _tempFolder("babilon-display-conn");
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
 
-            DataSources.Instance = new DataSources();
+            using (TestDatabase db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                RepositoryInfo ri = new RepositoryInfo(db.DM);
+                DBDevice eszkoz = new DBDevice { Nev = "Portál", GyariSzam = 5001, EszkozTipus = DBEszkozTipus.INFOPULT, HardverString = DBEszkozTipus.INFOPULT.Hardver };
+                Assert.Equal(0, new EszkozRepository(ri).EszkozRegisztracio(eszkoz).Error);
+                DBFelhasznalo felhasznalo = new DBFelhasznalo { Nev = "Kovács Anna", Jelszo = "titok1" };
+                felhasznalo.FelhasznaloCsoport = new FelhasznaloCsoportRepository(ri).FelhasznaloCsoportLekerdezes(2).Copy();
+                felhasznalo.ODEszkozok.Add(eszkoz.Id, eszkoz);
+                Assert.Equal(0, new FelhasznaloRepository(ri).FelhasznaloRegisztracio(felhasznalo).Error);
 
-            var server = new SocketLowLevelServer(new Babilon.Szerver.DisplayDeviceImplementation(new Babilon.Szerver.DisplayInterpreterImplementation(), null), IPAddress.Loopback, port, "ServerDisplay", logFolder, 1024 * 1024, 2);
-            server.Start();
-            SocketClientLowLevelServer client = null;
-            try
-            {
-                // The client gives up when the server is not listening yet; it is started again, as
-                // the display starts it again when it stopped.
-                for (DateTime end = DateTime.Now.AddSeconds(10); client == null || (client.Thread.Join(1000) && DateTime.Now < end); )
+                Babilon.Szerver.FormSzerver form = _newForm();
+                _set(form, "_dm", db.DM);
+                _call(form, "_initDeviceInformation");
+
+                string database = _setConfig("DBDatabase", db.Path);
+                DataSources dataSources = DataSources.Instance;
+                DBFelhasznalo dmFelhasznalo = DM.Felhasznalo;
+                DataSources.Instance = new DataSources();
+                var server = new SocketLowLevelServer(new Babilon.Szerver.DisplayDeviceImplementation(new Babilon.Szerver.DisplayInterpreterImplementation(), form), IPAddress.Loopback, port, "ServerDisplay", logFolder, 1024 * 1024, 2);
+                _set(form, "_serverDisplay", server);
+                server.Start();
+                SocketClientLowLevelServer client = null;
+                try
                 {
-                    client = new SocketClientLowLevelServer(new Elvelor.Display.DisplayDeviceImplementation(new Elvelor.Display.DisplayInterpreterImplementation(), new SynchronizationContext()), IPAddress.Loopback, port, "Server", logFolder, 1024 * 1024, 2);
-                    client.Start();
+                    // The client gives up when the server is not listening yet; it is started again, as
+                    // the display starts it again when it stopped.
+                    for (DateTime end = DateTime.Now.AddSeconds(10); client == null || (client.Thread.Join(1000) && DateTime.Now < end); )
+                    {
+                        client = new SocketClientLowLevelServer(new Elvelor.Display.DisplayDeviceImplementation(new Elvelor.Display.DisplayInterpreterImplementation(), new SynchronizationContext()), IPAddress.Loopback, port, "Server", logFolder, 1024 * 1024, 2);
+                        client.Start();
+                    }
+                    Assert.True(_waitFor(() => DataSources.Instance.DataManager != null, 20000));
+                    Assert.Equal(Babilon.Szerver.ConfigSettings.DisplayDBDatasource, DataSources.Instance.DBDatasource);
+                    Assert.Equal(db.Path, DataSources.Instance.DBDatabase);
+                    Assert.Equal(Babilon.Szerver.ConfigSettings.DisplayDBPort, DataSources.Instance.DBPort);
+                    Assert.Equal("BABILON", DataSources.Instance.DBUsername);
+
+                    // The login (WindowLogin.check, then InitDataAsync and MainWindow._loginBase, which
+                    // need WPF) on the display's connection: the devices, the user's own devices, and
+                    // the user's device list sent to the server.
+                    RepositoryInfo displayRi = DataSources.Instance.CreateRepositoryInfo();
+                    DBFelhasznalo belepett = new FelhasznaloRepository(displayRi).FelhasznaloEllenorzes("kovács anna", "titok1");
+                    foreach (DBDevice d in new EszkozRepository(displayRi).EszkozOsszesLekerdezes().Values)
+                        DataSources.Instance.AddDevice(d);
+                    DataSources.Instance.Felhasznalo = belepett;
+                    DataSources.Instance.RefreshFelhasznaloEszkozok(new DBFelhasznalo { Id = belepett.Id }, belepett);
+                    Assert.Equal(0u, DataSources.Instance.ListAllDeviceInformation[eszkoz.Id].Verzio);
+                    ((DisplayProjectDevice)client.DeviceCollection.Single()).AddFelhasznalo(belepett);
+
+                    Assert.True(_waitFor(() => DataSources.Instance.ListAllDeviceInformation[eszkoz.Id].Verzio == 1, 20000,
+                        () => _call(form, "_deviceInformationRefreshLogic")));
+                    Assert.Equal("Portál", DataSources.Instance.ListAllDeviceInformation[eszkoz.Id].DBDevice.Nev);
                 }
-                Assert.True(_waitFor(() => DataSources.Instance.DBDatabase != null, 20000));
-                Assert.Equal(Babilon.Szerver.ConfigSettings.DisplayDBDatasource, DataSources.Instance.DBDatasource);
-                Assert.Equal(Babilon.Szerver.ConfigSettings.DBDatabase, DataSources.Instance.DBDatabase);
-                Assert.Equal(Babilon.Szerver.ConfigSettings.DisplayDBPort, DataSources.Instance.DBPort);
-                Assert.Equal("BABILON", DataSources.Instance.DBUsername);
-            }
-            finally
-            {
-                client.Stop();
-                server.Stop();
-                client.Thread.Join(10000);
-                server.Thread.Join(10000);
+                finally
+                {
+                    client.Stop();
+                    server.Stop();
+                    client.Thread.Join(10000);
+                    server.Thread.Join(10000);
+                    _setConfig("DBDatabase", database);
+                    DataSources.Instance = dataSources;
+                    DM.Felhasznalo = dmFelhasznalo;
+                }
             }
         }
     }

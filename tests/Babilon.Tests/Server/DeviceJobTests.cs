@@ -109,7 +109,7 @@ namespace Babilon.Tests.Server
             return condition();
         }
 
-        static string _setConfig(string name, string value)
+        internal static string _setConfig(string name, string value)
         {
             PropertyInfo property = typeof(ConfigSettings).GetProperty(name, BindingFlags.Public | BindingFlags.Static);
             string old = (string)property.GetValue(null);

@@ -406,7 +406,7 @@ namespace Babilon.Szerver
 								}
 							case 0x24: //Display database
 								{
-									DisplayPacketDatabaseInfoFull displayPacketDBInfo = new DisplayPacketDatabaseInfoFull(ConfigSettings.DisplayDBDatasource, ConfigSettings.DBDatabase, ConfigSettings.DisplayDBPort, "BABILON", "<display-db-password>");
+									DisplayPacketDatabaseInfoFull displayPacketDBInfo = new DisplayPacketDatabaseInfoFull(ConfigSettings.DisplayDBDatasource, ConfigSettings.DBDatabase, ConfigSettings.DisplayDBPort, "BABILON", "<DB_PASSWORD>");
 									DisplayBasePacketWithData requestPacket = new DisplayBasePacketWithData(DisplayCommand.DatabaseInfoResponse, displayPacketDBInfo);
 									Send(PacketInterpreter.Encode(requestPacket.ToBytes()));
 									break;
