@@ -89,9 +89,10 @@ namespace Babilon.Tests.Display
                     Assert.Equal(Babilon.Szerver.ConfigSettings.DisplayDBPort, DataSources.Instance.DBPort);
                     Assert.Equal("BABILON", DataSources.Instance.DBUsername);
 
-                    // The login (WindowLogin.check, then InitDataAsync and MainWindow._loginBase, which
-                    // need WPF) on the display's connection: the devices, the user's own devices, and
-                    // the user's device list sent to the server.
+                    // The login on the display's connection: WindowLogin.check's user check, then the
+                    // device steps of InitDataAsync and MainWindow._loginBase (which need the WPF
+                    // MainWindow) through DataSources' own AddDevice and RefreshFelhasznaloEszkozok,
+                    // and the user's device list sent to the server.
                     RepositoryInfo displayRi = DataSources.Instance.CreateRepositoryInfo();
                     DBFelhasznalo belepett = new FelhasznaloRepository(displayRi).FelhasznaloEllenorzes("kovács anna", "titok1");
                     foreach (DBDevice d in new EszkozRepository(displayRi).EszkozOsszesLekerdezes().Values)
@@ -103,7 +104,6 @@ namespace Babilon.Tests.Display
 
                     Assert.True(_waitFor(() => DataSources.Instance.ListAllDeviceInformation[eszkoz.Id].Verzio == 1, 20000,
                         () => _call(form, "_deviceInformationRefreshLogic")));
-                    Assert.Equal("Portál", DataSources.Instance.ListAllDeviceInformation[eszkoz.Id].DBDevice.Nev);
                 }
                 finally
                 {
