@@ -14,7 +14,7 @@ namespace Babilon.Tests.Display
     /// </summary>
     public class DisplayRegistrationTests
     {
-        static void Bejelentkezve(Action<TestDatabase, RepositoryInfo> teszt)
+        internal static void Bejelentkezve(Action<TestDatabase, RepositoryInfo> teszt)
         {
             using (var db = new TestDatabase())
             {
