@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using TalsaTix.Classes;
+using TalsaTix.DatabaseManager;
+using TalsaTix.DatabaseManager.Entities;
+using TalsaTix.Devices;
+using Xunit;
+
+namespace Babilon.Tests.Display
+{
+    /// <summary>
+    /// The queries the display's report controls (UCKimutatas*) run, through the same repository
+    /// members, on rows made for them: for each report two items, of which the filter (time range,
+    /// device list or a join) keeps one.
+    /// </summary>
+    public class ReportQueryTests
+    {
+        static readonly DateTime Nap = new DateTime(2026, 3, 2);
+        static readonly FilterDateTime Fdt = new FilterDateTime(Nap, Nap.AddDays(1));
+        static readonly DateTime Be = Nap.AddHours(8), Ki = Nap.AddDays(2).AddHours(8);
+
+        static void Sql(TestDatabase db, string sql, params object[] ertekek)
+        {
+            db.DM.ExecuteCommand(sql, ertekek.Select((e, i) => db.DM.CreateDataParameter("@p" + i, e)).ToList());
+        }
+
+        /// <summary>Runs the queries as the logged-in user who sees the given devices, as the display's login sets it.</summary>
+        static void Lathato(IEnumerable<DBDevice> eszkozok, Action a)
+        {
+            var regi = DM.Felhasznalo.ODEszkozok;
+            DM.Felhasznalo.ODEszkozok = new ObservableDictionary<uint, DBDevice>(eszkozok.ToDictionary(e => e.Id));
+            try { a(); }
+            finally { DM.Felhasznalo.ODEszkozok = regi; }
+        }
+
+        static void Szemelyek(TestDatabase db)
+        {
+            foreach (var sql in new[]
+            {
+                "insert into felhasznalo (id, nev) values (41, 'Anna')",
+                "insert into zona (id, nev, megjegyzes, kapacitas, datum_ido, d, s) values (1, 'Bejárat', '', 10, current_timestamp, 0, 0)",
+                "insert into vendeg_csoport (id, nev, megjegyzes, csatolo_id, d, s) values (11, 'Iroda', '', 1, 0, 0)",
+                "insert into vendeg (id, vendeg_csoport_id, nev, megjegyzes, d, s) values (21, 11, 'Anna', '', 0, 0)",
+                "insert into vendeg (id, vendeg_csoport_id, nev, megjegyzes, d, s) values (22, 11, 'Béla', '', 0, 0)",
+                "insert into kartya_csoport (id, kartya_tipus_id, nev, megjegyzes, dij, nyitas, zaras, d, s) values (31, 1, 'K', '', 0, 0, 24, 0, 0)",
+                "insert into kartya (id, szam, szabvany, vendeg_id, kartya_csoport_id, megjegyzes, d, s) values (101, 1001, 0, 21, 31, '', 0, 0)",
+                "insert into kartya (id, szam, szabvany, vendeg_id, kartya_csoport_id, megjegyzes, d, s) values (102, 1002, 0, 22, 31, '', 0, 0)",
+            })
+                db.DM.DBPort.ExecuteCommand(sql);
+        }
+
+        [Fact]
+        public void Device_reports_list_the_rows_of_the_chosen_device_within_the_range()
+        {
+            using (var db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                Szemelyek(db);
+                var ri = new RepositoryInfo(db.DM);
+                var patrol = new DBDevice { Nev = "Patrol", GyariSzam = 4242, HardverString = "1_0_0" };
+                patrol.EszkozTipus.Id = PatrolDeviceType.ID;
+                Assert.Equal(0, new EszkozRepository(ri).EszkozRegisztracio(patrol).Error);
+                var kullancs = new DBDevice { Id = 900, EszkozTipus = new DBEszkozTipus { Id = KullancsDeviceType.ID } };
+                Sql(db, "insert into eszkoz (id, nev, eszkoz_tipus_id) values (900, 'Kullancs', @p0)", KullancsDeviceType.ID);
+                uint p = patrol.Id;
+
+                foreach (var t in new[] { Be, Ki })
+                {
+                    // Status 0x17: power, GSM on, GPS valid.
+                    Sql(db, $"insert into eszkoz_naplo_{p} (datum_ido, log_tipus, statusz_bitek, gsm_terero, akku_szint_szazalek, gps_sebesseg, gps_szelesseg, gps_hosszusag) values (@p0, 0, 23, 80, 55, 42, 47.5, 19.0)", t);
+                    Sql(db, $"insert into eszkoz_naplo_spec_{p} (datum_ido, log_tipus, kartya_szam, kartya_szabvany) values (@p0, @p1, 1001, 0)", t, (int)TalsaTix.Enums.EszkozLogTipus.KARTYA_ERKEZETT);
+                    Sql(db, $"insert into eszkoz_naplo_spec_{p} (datum_ido, log_tipus, kartya_szam, kartya_szabvany) values (@p0, @p1, 7001, 0)", t, (int)TalsaTix.Enums.EszkozLogTipus.UTVONAL_CSOMOPONT_ERINTVE);
+                    Sql(db, "insert into naplo_rekord_kullancs (id, eszkoz_id, datum_ido, log_tipus, homerseklet) values (gen_id(gen_naplo_rekord_kullancs_id, 1), 900, @p0, @p1, 21)", t, (int)TalsaTix.Enums.EszkozLogTipus.GPS_MERES);
+                    Sql(db, "insert into csatlakozas (id, eszkoz_id, csatlakozas_datum_ido, lecsatlakozas_datum_ido) values (gen_id(gen_csatlakozas_id, 1), @p0, @p1, @p2)", p, t, t.AddHours(1));
+                    Sql(db, "insert into ertesites (id, eszkoz_id, tipus, uzenet, verzio, ertesites_datum_ido, datum_ido, d) values (gen_id(gen_ertesites_id, 1), @p0, 0, 'Táp', 0, @p1, @p1, 0)", p, t);
+                    Sql(db, "insert into parancs (id, eszkoz_id, felhasznalo_id, kod, datum_ido) values (gen_id(gen_parancs_id, 1), @p0, 41, 5, @p1)", p, t);
+                    Sql(db, "insert into naplo_file (id, eszkoz_id, sorszam, datum_ido, fogadas_datum_ido, bejegyzesek_szama, adat_string, read_index, serult) values (gen_id(gen_naplo_file_id, 1), @p0, 1, @p1, @p1, 0, '', 0, 0)", p, t);
+                    Sql(db, "insert into tranzakcio_esemeny (id, eszkoz_id, kartya_id, vendeg_id, belepesi_azonosito, tipus, zona_id, datum_ido) values (gen_id(gen_tranzakcio_esemeny_id, 1), @p0, 101, 21, 1, 1, 1, @p1)", p, t);
+                }
+                // A card that no one owns and a checkpoint's card read as a card: only the first is unknown.
+                Sql(db, $"insert into eszkoz_naplo_spec_{p} (datum_ido, log_tipus, kartya_szam, kartya_szabvany) values (@p0, @p1, 5555, 0)", Be, (int)TalsaTix.Enums.EszkozLogTipus.KARTYA_ERKEZETT);
+                Sql(db, $"insert into eszkoz_naplo_spec_{p} (datum_ido, log_tipus, kartya_szam, kartya_szabvany) values (@p0, @p1, 7001, 0)", Be, (int)TalsaTix.Enums.EszkozLogTipus.KARTYA_ERKEZETT);
+                Sql(db, "insert into utvonal_csomopont_2 (id, nev, szam, szabvany, verzio, datum_ido, d) values (1, 'Kapu', 7001, 0, 0, @p0, 0)", Nap);
+                Sql(db, "insert into naplo_file_2 (id, eszkoz_id, sorszam, olvasasi_index, datum_ido, bejegyzesek_szama, bejegyzesek_hossza, szoftver_verzio, crc_add, crc_xor, serult, fogadas_datum_ido, adat) values (1, @p0, 2, 0, @p1, 0, 0, 0, 0, 0, 0, @p1, @p2)", p, Be, new byte[] { 1 });
+                Sql(db, "insert into naplo_file_lyuk (id, eszkoz_id, file_sorszam) values (1, @p0, 3)", p);
+                Sql(db, "insert into naplo_file_lyuk (id, eszkoz_id, file_sorszam) values (2, 900, 4)");
+                // The triggers gave every card a right (0) on each device: Anna's card may pass the Patrol, the Kullancs's rights are deleted.
+                Sql(db, "update jog_eszkoz_kartya set jog = 1 where eszkoz_id = @p0 and kartya_id = 101", p);
+                Sql(db, "update jog_eszkoz_kartya set d = 1 where eszkoz_id = 900");
+
+                Lathato(new[] { patrol, kullancs }, () =>
+                {
+                    var r = new EszkozKimutatasRepository(ri);
+                    int pt = PatrolDeviceType.ID;
+                    Assert.True(r.EszkozKimutatasTap(p, pt, Fdt).Single().IsTap);
+                    Assert.Equal(55, r.EszkozKimutatasAkku(p, pt, Fdt).Single().AkkuSzintSzazalek);
+                    Assert.True(r.EszkozKimutatasGSMTerero(p, pt, Fdt).Single().IsGSMBekapcsolva);
+                    Assert.Equal("42 km/h", r.EszkozKimutatasGPSSebesseg(p, pt, Fdt).Single().GPSSebessegKMH);
+                    Assert.Equal(47.5, r.EszkozKimutatasUtvonal(p, pt, Fdt).Single().GPSSzelesseg);
+                    Assert.True(r.EszkozKimutatasEgyszerusitettUtvonal(p, pt, Fdt).Single().IsGPSValos);
+                    Assert.Equal(21, r.EszkozKimutatasHomerseklet(900, KullancsDeviceType.ID, Fdt).Single().Homerseklet);
+                    Assert.Equal("Anna", r.EszkozKimutatasKartyaErkezett(p, pt, Fdt).Single().Vendeg.Nev);
+                    Assert.Single(r.EszkozKimutatasIsmeretlenKartyaErkezett(p, pt, Fdt));
+                    Assert.Single(r.EszkozKimutatasIsmeretlenUtvonalCsomopont(p, pt, Fdt));
+                    Assert.Equal("Kapu", r.EszkozKimutatasUtvonalCsomopont(p, pt, Fdt).Single().UtvonalCsomopontNev);
+                    Assert.Single(r.EszkozKimutatasCsatlakozas(p, Fdt));
+                    Assert.Single(r.EszkozKimutatasOsszesitettCsatlakozas(new List<uint> { p, 900 }, Fdt));
+                    Assert.Single(r.EszkozKimutatasErtesites(p, Fdt));
+                    Assert.Single(r.EszkozKimutatasParancs(new List<uint> { p }, new List<int> { 41 }, Fdt));
+                    Assert.Equal(2, r.EszkozKimutatasNaploFile(new List<uint> { p }, Fdt, "DATUM_IDO").Count);
+                    Assert.Single(r.EszkozKimutatasNaploFileLyuk(new List<uint> { p }));
+                    Assert.Equal(new long[] { 1001, 1002 }, new DBKimutatasKartyaEszkozJogRepository(ri).KartyaEszkozJogOsszesLekerdezes().Select(j => j.KartyaSzam));
+                    Assert.Equal("Anna", new JogEszkozKartyaRepository(ri).GetByEszkozId(p).Single().VendegNev);
+                    Assert.Single(new TranzakcioEsemenyRepository(ri).TranzakcioEsemenyLekerdezesEszkozhoz(p, Fdt));
+                });
+            }
+        }
+    }
+}
