@@ -4,6 +4,22 @@ namespace System.Windows.Media
 {
     public abstract class Brush
     {
+        // The corrected work time gives each of its items a copy (SavVendegTranzakciok).
+        public Brush Clone()
+        {
+            return (Brush)MemberwiseClone();
+        }
+    }
+
+    // A movement reason's colour (ImageProcessing.CreateBrushFromARGB).
+    public struct Color
+    {
+        public byte A, R, G, B;
+
+        public static Color FromArgb(byte a, byte r, byte g, byte b)
+        {
+            return new Color { A = a, R = r, G = g, B = b };
+        }
     }
 
     public sealed class SolidColorBrush : Brush
@@ -11,6 +27,11 @@ namespace System.Windows.Media
         public SolidColorBrush(string name)
         {
             Name = name;
+        }
+
+        public SolidColorBrush(Color color)
+            : this(string.Format("#{0:X2}{1:X2}{2:X2}{3:X2}", color.A, color.R, color.G, color.B))
+        {
         }
 
         public string Name { get; private set; }
@@ -29,6 +50,9 @@ namespace System.Windows.Media
         public static SolidColorBrush Green { get; } = new SolidColorBrush("Green");
         public static SolidColorBrush DarkGreen { get; } = new SolidColorBrush("DarkGreen");
         public static SolidColorBrush Red { get; } = new SolidColorBrush("Red");
+        // The corrected work time's items (SavItemVendegTranzakciok) colour themselves.
+        public static SolidColorBrush White { get; } = new SolidColorBrush("White");
+        public static SolidColorBrush Black { get; } = new SolidColorBrush("Black");
     }
 }
 

@@ -30,9 +30,11 @@ namespace Babilon.Tests.Display
         static void Lathato(IEnumerable<DBDevice> eszkozok, Action a)
         {
             var regi = DM.Felhasznalo.ODEszkozok;
+            var regiCsatolo = DM.Felhasznalo.ListCsatolo;
             DM.Felhasznalo.ODEszkozok = new ObservableDictionary<uint, DBDevice>(eszkozok.ToDictionary(e => e.Id));
+            DM.Felhasznalo.ListCsatolo = new ObservableDictionary<short, DBCsatolo>(new Dictionary<short, DBCsatolo> { { 1, new DBCsatolo { Id = 1 } } });
             try { a(); }
-            finally { DM.Felhasznalo.ODEszkozok = regi; }
+            finally { DM.Felhasznalo.ODEszkozok = regi; DM.Felhasznalo.ListCsatolo = regiCsatolo; }
         }
 
         static void Szemelyek(TestDatabase db)
@@ -52,7 +54,7 @@ namespace Babilon.Tests.Display
         }
 
         [Fact]
-        public void Device_reports_list_the_rows_of_the_chosen_device_within_the_range()
+        public void Device_and_developer_reports_list_the_rows_of_the_chosen_device_within_the_range()
         {
             using (var db = new TestDatabase())
             {
@@ -77,6 +79,7 @@ namespace Babilon.Tests.Display
                     Sql(db, "insert into ertesites (id, eszkoz_id, tipus, uzenet, verzio, ertesites_datum_ido, datum_ido, d) values (gen_id(gen_ertesites_id, 1), @p0, 0, 'Táp', 0, @p1, @p1, 0)", p, t);
                     Sql(db, "insert into parancs (id, eszkoz_id, felhasznalo_id, kod, datum_ido) values (gen_id(gen_parancs_id, 1), @p0, 41, 5, @p1)", p, t);
                     Sql(db, "insert into naplo_file (id, eszkoz_id, sorszam, datum_ido, fogadas_datum_ido, bejegyzesek_szama, adat_string, read_index, serult) values (gen_id(gen_naplo_file_id, 1), @p0, 1, @p1, @p1, 0, '', 0, 0)", p, t);
+                    Sql(db, "insert into esemeny (id, felhasznalo_id, eszkoz_id, tipus, uzenet, datum_ido) values (gen_id(gen_esemeny_id, 1), 41, @p0, 1, 'Parancs', @p1)", p, t);
                     Sql(db, "insert into tranzakcio_esemeny (id, eszkoz_id, kartya_id, vendeg_id, belepesi_azonosito, tipus, zona_id, datum_ido) values (gen_id(gen_tranzakcio_esemeny_id, 1), @p0, 101, 21, 1, 1, 1, @p1)", p, t);
                 }
                 // A card that no one owns and a checkpoint's card read as a card: only the first is unknown.
@@ -86,6 +89,14 @@ namespace Babilon.Tests.Display
                 Sql(db, "insert into naplo_file_2 (id, eszkoz_id, sorszam, olvasasi_index, datum_ido, bejegyzesek_szama, bejegyzesek_hossza, szoftver_verzio, crc_add, crc_xor, serult, fogadas_datum_ido, adat) values (1, @p0, 2, 0, @p1, 0, 0, 0, 0, 0, 0, @p1, @p2)", p, Be, new byte[] { 1 });
                 Sql(db, "insert into naplo_file_lyuk (id, eszkoz_id, file_sorszam) values (1, @p0, 3)", p);
                 Sql(db, "insert into naplo_file_lyuk (id, eszkoz_id, file_sorszam) values (2, 900, 4)");
+                // The walked route (Kapu, then Hátsó) the next day: Anna's card starts it, then Béla's.
+                Sql(db, "insert into utvonal_csomopont_2 (id, nev, szam, szabvany, verzio, datum_ido, d) values (2, 'Hátsó', 7002, 0, 0, @p0, 0)", Nap);
+                Sql(db, "insert into utvonal_2 (id, nev, csatolo_id, start_utvonal_csomopont_id, hatarido, verzio, datum_ido, d) values (1, 'Kör', 1, 1, '01:00:00', 0, @p0, 0)", Nap);
+                Sql(db, "insert into rel_utvonal_ucs_2 (id, utvonal_id, utvonal_csomopont_id, kezdo_datum_ido, sorszam) values (1, 1, 1, @p0, 1)", Nap);
+                Sql(db, "insert into rel_utvonal_ucs_2 (id, utvonal_id, utvonal_csomopont_id, kezdo_datum_ido, sorszam) values (2, 1, 2, @p0, 2)", Nap);
+                var masnap = Nap.AddDays(1).AddHours(10);
+                foreach (var (perc, tipus, szam) in new[] { (0, 208, 1001), (1, 209, 7001), (2, 209, 7002), (3, 208, 1002), (4, 209, 7001), (5, 209, 7002) })
+                    Sql(db, $"insert into eszkoz_naplo_spec_{p} (datum_ido, log_tipus, kartya_szam, kartya_szabvany) values (@p0, @p1, @p2, 0)", masnap.AddMinutes(perc), tipus, szam);
                 // The triggers gave every card a right (0) on each device: Anna's card may pass the Patrol, the Kullancs's rights are deleted.
                 Sql(db, "update jog_eszkoz_kartya set jog = 1 where eszkoz_id = @p0 and kartya_id = 101", p);
                 Sql(db, "update jog_eszkoz_kartya set d = 1 where eszkoz_id = 900");
@@ -114,7 +125,68 @@ namespace Babilon.Tests.Display
                     Assert.Equal(new long[] { 1001, 1002 }, new DBKimutatasKartyaEszkozJogRepository(ri).KartyaEszkozJogOsszesLekerdezes().Select(j => j.KartyaSzam));
                     Assert.Equal("Anna", new JogEszkozKartyaRepository(ri).GetByEszkozId(p).Single().VendegNev);
                     Assert.Single(new TranzakcioEsemenyRepository(ri).TranzakcioEsemenyLekerdezesEszkozhoz(p, Fdt));
+                    Assert.Single(new EsemenyRepository(ri).EsemenyLekerdezes(Fdt, new List<int> { 41 }));
+                    var bejart = r.EszkozKimutatasBejartUtvonalSzemelyhez(p, pt, new FilterDateTime(masnap, masnap.AddHours(1)), new List<int> { 21 }, new List<int> { 1 });
+                    Assert.Equal("Anna", bejart.Single().VendegNev);
+                    Assert.True(bejart[0].IsTeljesitve);
                 });
+            }
+        }
+    
+        [Fact]
+        public void Person_and_vehicle_reports_list_the_chosen_persons_and_vehicles_rows_within_the_range()
+        {
+            using (var db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                Szemelyek(db);
+                var ri = new RepositoryInfo(db.DM);
+                foreach (var sql in new[]
+                {
+                    "insert into zona (id, nev, megjegyzes, kapacitas, datum_ido, d, s) values (2, 'Raktár', '', 10, current_timestamp, 0, 0)",
+                    "insert into eszkoz (id, nev) values (0, 'nincs')",
+                    "insert into eszkoz (id, nev) values (900, 'Kullancs')",
+                    "insert into tulajdonsag (id, nev, megjegyzes, d, s) values (1, 'Beosztás', '', 0, 0)",
+                    "insert into tulajdonsag (id, nev, megjegyzes, d, s) values (2, 'Régi', '', 1, 0)",
+                    "insert into jog_vcs_tul (vendeg_csoport_id, tulajdonsag_id, jog, datum_ido, d) values (11, 1, 1, current_timestamp, 0)",
+                    "insert into jog_vcs_tul (vendeg_csoport_id, tulajdonsag_id, jog, datum_ido, d) values (11, 2, 1, current_timestamp, 0)",
+                    "execute procedure sp_u_rel_vendeg_tulajdonsag (21, 1, 'Mérnök', 0)",
+                    "execute procedure sp_u_rel_vendeg_tulajdonsag (21, 2, 'Régi', 0)",
+                    "insert into munkaido_sablon (id, nev, megjegyzes, kezdet, veg, verzio, datum_ido, d) values (1, 'Egész nap', '', '00:00', '00:00', 0, current_timestamp, 0)",
+                    "insert into rel_vend_csop_munk_sab (id, vendeg_csoport_id, munkaido_sablon_id, kezdo_datum_ido) values (1, 11, 1, '2026-01-01')",
+                    "update kalendar set munkanap = 1 where datum = '2026-03-02'",
+                    "insert into cim (id, iranyitoszam, varos, utca_hazszam) values (5, 1111, 'Budapest', 'Fő utca 1')",
+                    "insert into ceg (id, nev, teljes_nev, megjegyzes, cim_id, cegjegyzekszam, adoszam, verzio, datum_ido, d) values (5, 'Fuvar', 'Fuvar Kft', '', 5, '', '', 0, current_timestamp, 0)",
+                    "insert into jarmu (id, ossztomeg, sajat_tomeg, uzemanyag_norma, rogzitett_kilometerora, rogzitett_kilometerora_dt, rendszam, verzio, datum_ido, d, ceg_id) values (1, 0, 0, 0, 0, current_timestamp, 'ABC-123', 0, current_timestamp, 0, 5)",
+                })
+                    db.DM.DBPort.ExecuteCommand(sql);
+                // Anna: 8 hours in the range, one visit after it; Béla enters the other zone.
+                foreach (var (t, tipus, kartya, vendeg, zona) in new[] { (Be, 1, 101, 21, 1), (Be.AddHours(8), 4, 101, 21, 1), (Ki, 1, 101, 21, 1), (Ki.AddHours(1), 4, 101, 21, 1), (Be, 1, 102, 22, 2) })
+                    Sql(db, "insert into tranzakcio_esemeny (id, eszkoz_id, kartya_id, vendeg_id, belepesi_azonosito, tipus, zona_id, datum_ido) values (gen_id(gen_tranzakcio_esemeny_id, 1), 0, @p0, @p1, @p2, @p3, @p4, @p5)", kartya, vendeg, t.Day, tipus, zona, t);
+                // Anna drives vehicle 1, on which device 900 sits; the later links are outside the range.
+                foreach (var (kezd, veg) in new[] { (Be, (DateTime?)null), (Ki, Ki.AddHours(1)) })
+                {
+                    Sql(db, "insert into rel_vendeg_jarmu (id, vendeg_id, jarmu_id, kezdo_datum_ido, veg_datum_ido) values (gen_id(gen_rel_vendeg_jarmu_id, 1), 21, 1, @p0, @p1)", kezd, (object)veg ?? DBNull.Value);
+                    Sql(db, "insert into rel_eszkoz_jarmu (id, eszkoz_id, jarmu_id, kezdo_datum_ido, veg_datum_ido) values (gen_id(gen_rel_eszkoz_jarmu_id, 1), 900, 1, @p0, @p1)", kezd, (object)veg ?? DBNull.Value);
+                }
+
+                var anna = new DBVendeg { Id = 21, Nev = "Anna", VendegCsoport = new DBVendegCsoport { Id = 11, Nev = "Iroda" } };
+                Assert.Equal(TimeSpan.FromHours(8), new TranzakcioRepository(ri).TranzakcioLekerdezesVendeghez(Fdt, 21).Single().Idotartam);
+                Assert.Equal(2, new TranzakcioEsemenyRepository(ri).TranzakcioEsemenyLekerdezesVendeghez(Fdt, anna).Count);
+                Assert.Equal(new[] { 1 }, new VendegCsoportRepository(ri).VendegCsoportTulajdonsagLekerdezes(anna.VendegCsoport).Keys);
+                Assert.Equal("Mérnök", new VendegRepository(ri).VendegTulajdonsagLekerdezes(anna).Single().Value.Ertek);
+                Assert.Equal("Anna", new VendegKimutatasRepository(ri).VendegTartozkodasiHelyLekerdezes(new List<int> { 1 }).Single().Nev);
+
+                // UCKimutatasVendegKorrigaltMunkaido: the group's template and the calendar, then the corrected sum.
+                var sablon = new MunkaidoSablonRepository(ri).MunkaidoSablonLekerdezes(new RelVendegCsoportMunkaidoSablonRepository(ri).VendegCsoportMunkaidoSablonIdLekerdezes(11));
+                var kalendar = new KalendarRepository(ri).KalendarLekerdezes(Fdt.MettolDatum, Fdt.MeddigDatum);
+                Assert.Equal(TimeSpan.FromHours(8), new VendegKimutatasRepository(ri).KorrigaltMunkaidoLekerdezesVendegIdMozgasJogcimmel(Fdt, anna, sablon, kalendar).KorrigaltMunkaido);
+
+                Assert.Equal(1, new VendegRepository(ri).VendegJarmuLekerdezesIdoszak(anna, Nap, Nap.AddDays(1)).Single().JarmuId);
+                var jarmu = new DBJarmu { Id = 1 };
+                jarmu.Ceg.Id = 5;
+                Assert.Equal((uint)900, new JarmuRepository(ri).JarmuEszkozLekerdezesIdoszak(jarmu, Nap, Nap.AddDays(1)).Single().EszkozId);
+                Assert.Equal("Fuvar", new JarmuRepository(ri).JarmuCegLekerdezes(jarmu).Nev);
             }
         }
     }
