@@ -172,7 +172,20 @@ namespace Babilon.Tests.Display
 
                 var anna = new DBVendeg { Id = 21, Nev = "Anna", VendegCsoport = new DBVendegCsoport { Id = 11, Nev = "Iroda" } };
                 Assert.Equal(TimeSpan.FromHours(8), new TranzakcioRepository(ri).TranzakcioLekerdezesVendeghez(Fdt, 21).Single().Idotartam);
-                Assert.Equal(2, new TranzakcioEsemenyRepository(ri).TranzakcioEsemenyLekerdezesVendeghez(Fdt, anna).Count);
+                var esemenyek = new TranzakcioEsemenyRepository(ri).TranzakcioEsemenyLekerdezesVendeghez(Fdt, anna);
+                Assert.Equal(2, esemenyek.Count);
+                // WindowTranzakcioEsemenyMozgasJogcimmel's CSV export of these rows, written where the save dialog would write it.
+                string csv = System.IO.Path.GetTempFileName();
+                try
+                {
+                    Babilon.Display.Utils.Utils.WriteCSV(csv, Babilon.Display.Utils.Utils.CreateCSV(DBTranzakcioEsemeny.ListHeader(), esemenyek));
+                    string[] sorok = System.IO.File.ReadAllLines(csv, System.Text.Encoding.GetEncoding(1250));
+                    Assert.Equal(3, sorok.Length);
+                    Assert.Equal("Személy;Esemény tipus;Eszköz név;Zóna név;Megjegyzés;Felhasználó név;Dátum idő", sorok[0]);
+                    Assert.StartsWith("Anna;", sorok[1]);
+                    Assert.EndsWith(";Bejárat;;;2026.03.02 08:00:00", sorok[1]);
+                }
+                finally { System.IO.File.Delete(csv); }
                 Assert.Equal(new[] { 1 }, new VendegCsoportRepository(ri).VendegCsoportTulajdonsagLekerdezes(anna.VendegCsoport).Keys);
                 Assert.Equal("Mérnök", new VendegRepository(ri).VendegTulajdonsagLekerdezes(anna).Single().Value.Ertek);
                 Assert.Equal("Anna", new VendegKimutatasRepository(ri).VendegTartozkodasiHelyLekerdezes(new List<int> { 1 }).Single().Nev);

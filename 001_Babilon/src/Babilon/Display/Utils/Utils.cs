@@ -69,13 +69,18 @@ namespace Babilon.Display.Utils
         /// </summary>
         public static void ExportCVS(List<string> listHeader, IEnumerable<ICSV> entities)
         {
+            exportCSV_SaveFile(CreateCSV(listHeader, entities));
+        }
+
+        public static string CreateCSV(List<string> listHeader, IEnumerable<ICSV> entities)
+        {
             StringBuilder sb = new StringBuilder();
             if (listHeader != null && listHeader.Count > 0)
                 sb.AppendLine(string.Join(CSV_SEPARATOR, listHeader));
             if (entities != null)
                 foreach (ICSV item in entities)
                     sb.AppendLine(string.Join(CSV_SEPARATOR, item.ListProperties()));
-            exportCSV_SaveFile(sb.ToString());
+            return sb.ToString();
         }
 
         /// <summary>
@@ -88,7 +93,12 @@ namespace Babilon.Display.Utils
             save.DefaultExt = ".csv";
             save.FileName = string.Format("export_{0:yyyyMMdd_HHmmss}.csv", DateTime.Now);
             if (save.ShowDialog() == System.Windows.Forms.DialogResult.OK)
-                File.WriteAllText(save.FileName, csv, Encoding.GetEncoding(1250));
+                WriteCSV(save.FileName, csv);
+        }
+
+        public static void WriteCSV(string fileName, string csv)
+        {
+            File.WriteAllText(fileName, csv, Encoding.GetEncoding(1250));
         }
 
         private static string _cellText(DataGridColumn column, object item)
