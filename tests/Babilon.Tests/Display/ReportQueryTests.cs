@@ -53,6 +53,15 @@ namespace Babilon.Tests.Display
                 db.DM.DBPort.ExecuteCommand(sql);
         }
 
+        /// <summary>A Patrol registered as the device editor registers it, with its log tables.</summary>
+        static DBDevice Patrol(RepositoryInfo ri)
+        {
+            var patrol = new DBDevice { Nev = "Patrol", GyariSzam = 4242, HardverString = "1_0_0" };
+            patrol.EszkozTipus.Id = PatrolDeviceType.ID;
+            Assert.Equal(0, new EszkozRepository(ri).EszkozRegisztracio(patrol).Error);
+            return patrol;
+        }
+
         [Fact]
         public void Device_and_developer_reports_list_the_rows_of_the_chosen_device_within_the_range()
         {
@@ -61,9 +70,7 @@ namespace Babilon.Tests.Display
                 db.DM.UpdateDatabase();
                 Szemelyek(db);
                 var ri = new RepositoryInfo(db.DM);
-                var patrol = new DBDevice { Nev = "Patrol", GyariSzam = 4242, HardverString = "1_0_0" };
-                patrol.EszkozTipus.Id = PatrolDeviceType.ID;
-                Assert.Equal(0, new EszkozRepository(ri).EszkozRegisztracio(patrol).Error);
+                var patrol = Patrol(ri);
                 var kullancs = new DBDevice { Id = 900, EszkozTipus = new DBEszkozTipus { Id = KullancsDeviceType.ID } };
                 Sql(db, "insert into eszkoz (id, nev, eszkoz_tipus_id) values (900, 'Kullancs', @p0)", KullancsDeviceType.ID);
                 uint p = patrol.Id;
@@ -145,7 +152,6 @@ namespace Babilon.Tests.Display
                 {
                     "insert into zona (id, nev, megjegyzes, kapacitas, datum_ido, d, s) values (2, 'Raktár', '', 10, current_timestamp, 0, 0)",
                     "insert into eszkoz (id, nev) values (0, 'nincs')",
-                    "insert into eszkoz (id, nev) values (900, 'Kullancs')",
                     "insert into tulajdonsag (id, nev, megjegyzes, d, s) values (1, 'Beosztás', '', 0, 0)",
                     "insert into tulajdonsag (id, nev, megjegyzes, d, s) values (2, 'Régi', '', 1, 0)",
                     "insert into jog_vcs_tul (vendeg_csoport_id, tulajdonsag_id, jog, datum_ido, d) values (11, 1, 1, current_timestamp, 0)",
@@ -163,12 +169,22 @@ namespace Babilon.Tests.Display
                 // Anna: 8 hours in the range, one visit after it; Béla enters the other zone.
                 foreach (var (t, tipus, kartya, vendeg, zona) in new[] { (Be, 1, 101, 21, 1), (Be.AddHours(8), 4, 101, 21, 1), (Ki, 1, 101, 21, 1), (Ki.AddHours(1), 4, 101, 21, 1), (Be, 1, 102, 22, 2) })
                     Sql(db, "insert into tranzakcio_esemeny (id, eszkoz_id, kartya_id, vendeg_id, belepesi_azonosito, tipus, zona_id, datum_ido) values (gen_id(gen_tranzakcio_esemeny_id, 1), 0, @p0, @p1, @p2, @p3, @p4, @p5)", kartya, vendeg, t.Day, tipus, zona, t);
-                // Anna drives vehicle 1, on which device 900 sits; the later links are outside the range.
+                // Anna drives vehicle 1, on which the Patrol sits; the later links are outside the range.
+                var patrol = Patrol(ri);
+                uint p = patrol.Id;
                 foreach (var (kezd, veg) in new[] { (Be, (DateTime?)null), (Ki, Ki.AddHours(1)) })
                 {
                     Sql(db, "insert into rel_vendeg_jarmu (id, vendeg_id, jarmu_id, kezdo_datum_ido, veg_datum_ido) values (gen_id(gen_rel_vendeg_jarmu_id, 1), 21, 1, @p0, @p1)", kezd, (object)veg ?? DBNull.Value);
-                    Sql(db, "insert into rel_eszkoz_jarmu (id, eszkoz_id, jarmu_id, kezdo_datum_ido, veg_datum_ido) values (gen_id(gen_rel_eszkoz_jarmu_id, 1), 900, 1, @p0, @p1)", kezd, (object)veg ?? DBNull.Value);
+                    Sql(db, "insert into rel_eszkoz_jarmu (id, eszkoz_id, jarmu_id, kezdo_datum_ido, veg_datum_ido) values (gen_id(gen_rel_eszkoz_jarmu_id, 1), @p0, 1, @p1, @p2)", p, kezd, (object)veg ?? DBNull.Value);
+                    // A trip: Anna's card, then two powered GPS fixes (status: power, GPS valid) 1 km apart on the odometer.
+                    Sql(db, $"insert into eszkoz_naplo_spec_{p} (datum_ido, log_tipus, kartya_szam, kartya_szabvany) values (@p0, @p1, 1001, 0)", kezd.AddMinutes(-1), (int)TalsaTix.Enums.EszkozLogTipus.KARTYA_ERKEZETT);
+                    Sql(db, $"insert into eszkoz_naplo_{p} (datum_ido, log_tipus, statusz_bitek, gps_szelesseg, gps_hosszusag, kilometerora) values (@p0, 0, 3, 47.50, 19.0, 1000)", kezd);
+                    Sql(db, $"insert into eszkoz_naplo_{p} (datum_ido, log_tipus, statusz_bitek, gps_szelesseg, gps_hosszusag, kilometerora) values (@p0, 0, 3, 47.51, 19.0, 2000)", kezd.AddMinutes(1));
                 }
+                // The trip sheet's query reads only the START_FINISH_1 and EPCONTROL layouts (Enums: codes no device type of this code has);
+                // the Patrol's log has the START_FINISH_1 layout.
+                Sql(db, "insert into eszkoz_tipus (id, nev) values (@p0, 'Start-Finish')", (int)TalsaTix.Enums.EszkozTipusKod.START_FINISH_1);
+                Sql(db, "update eszkoz set eszkoz_tipus_id = @p0 where id = @p1", (int)TalsaTix.Enums.EszkozTipusKod.START_FINISH_1, p);
 
                 var anna = new DBVendeg { Id = 21, Nev = "Anna", VendegCsoport = new DBVendegCsoport { Id = 11, Nev = "Iroda" } };
                 Assert.Equal(TimeSpan.FromHours(8), new TranzakcioRepository(ri).TranzakcioLekerdezesVendeghez(Fdt, 21).Single().Idotartam);
@@ -198,8 +214,15 @@ namespace Babilon.Tests.Display
                 Assert.Equal(1, new VendegRepository(ri).VendegJarmuLekerdezesIdoszak(anna, Nap, Nap.AddDays(1)).Single().JarmuId);
                 var jarmu = new DBJarmu { Id = 1 };
                 jarmu.Ceg.Id = 5;
-                Assert.Equal((uint)900, new JarmuRepository(ri).JarmuEszkozLekerdezesIdoszak(jarmu, Nap, Nap.AddDays(1)).Single().EszkozId);
+                Assert.Equal(p, new JarmuRepository(ri).JarmuEszkozLekerdezesIdoszak(jarmu, Nap, Nap.AddDays(1)).Single().EszkozId);
                 Assert.Equal("Fuvar", new JarmuRepository(ri).JarmuCegLekerdezes(jarmu).Nev);
+                // EgyszerusitettMenetlevelKeszito (trip sheet, operating statistics, monthly leader report) with its power threshold of 120 s.
+                Lathato(new[] { patrol }, () =>
+                {
+                    var ut = new EszkozKimutatasRepository(ri).EszkozKimutatasEgyszerusitettMenetlevel(p, Fdt, 120).Single();
+                    Assert.Equal("Anna", ut.Sofor.Nev);
+                    Assert.Equal(1000, ut.KilometeroraVegMeter - ut.KilometeroraKezdetMeter);
+                });
             }
         }
     }
