@@ -1,5 +1,6 @@
 // Stand-in for WPF's PresentationCore (System.Windows.Media) under Mono: only the members the
-// server's running path loads (MeroModulStatusPacket keeps a Brush and picks one of Brushes).
+// server's running path loads (MeroModulStatusPacket keeps a Brush and picks one of Brushes) and the
+// report queries the tests run (the corrected work time colours its items).
 namespace System.Windows.Media
 {
     public abstract class Brush
