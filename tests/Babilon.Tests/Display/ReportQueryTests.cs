@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.Linq;
 using TalsaTix.Classes;
 using TalsaTix.DatabaseManager;
@@ -102,7 +101,8 @@ namespace Babilon.Tests.Display
                 Sql(db, "insert into rel_utvonal_ucs_2 (id, utvonal_id, utvonal_csomopont_id, kezdo_datum_ido, sorszam) values (1, 1, 1, @p0, 1)", Nap);
                 Sql(db, "insert into rel_utvonal_ucs_2 (id, utvonal_id, utvonal_csomopont_id, kezdo_datum_ido, sorszam) values (2, 1, 2, @p0, 2)", Nap);
                 var masnap = Nap.AddDays(1).AddHours(10);
-                foreach (var (perc, tipus, szam) in new[] { (0, 208, 1001), (1, 209, 7001), (2, 209, 7002), (3, 208, 1002), (4, 209, 7001), (5, 209, 7002) })
+                int indul = (int)TalsaTix.Enums.EszkozLogTipus.UTVONAL_INDUL, erintve = (int)TalsaTix.Enums.EszkozLogTipus.UTVONAL_CSOMOPONT_ERINTVE;
+                foreach (var (perc, tipus, szam) in new[] { (0, indul, 1001), (1, erintve, 7001), (2, erintve, 7002), (3, indul, 1002), (4, erintve, 7001), (5, erintve, 7002) })
                     Sql(db, $"insert into eszkoz_naplo_spec_{p} (datum_ido, log_tipus, kartya_szam, kartya_szabvany) values (@p0, @p1, @p2, 0)", masnap.AddMinutes(perc), tipus, szam);
                 // The triggers gave every card a right (0) on each device: Anna's card may pass the Patrol, the Kullancs's rights are deleted.
                 Sql(db, "update jog_eszkoz_kartya set jog = 1 where eszkoz_id = @p0 and kartya_id = 101", p);
@@ -139,7 +139,7 @@ namespace Babilon.Tests.Display
                 });
             }
         }
-    
+
         [Fact]
         public void Person_and_vehicle_reports_list_the_chosen_persons_and_vehicles_rows_within_the_range()
         {

@@ -6,7 +6,9 @@ namespace TalsaTix.WPF.Controls
 {
     /// <summary>
     /// Report grid that keeps its column order and widths in Settings: setting Settings applies
-    /// them to the columns by header, SaveSettings writes the current ones back.
+    /// them to the columns by header, SaveSettings writes the current ones back. A report XAML that
+    /// names no columns gets them generated from its rows (DataGrid's default); those that name
+    /// theirs turn that off.
     /// </summary>
     public class MyKimutatasDataGrid : DataGrid
     {
@@ -15,7 +17,6 @@ namespace TalsaTix.WPF.Controls
         public MyKimutatasDataGrid()
             : base()
         {
-            AutoGenerateColumns = false;
             IsReadOnly = true;
         }
 
