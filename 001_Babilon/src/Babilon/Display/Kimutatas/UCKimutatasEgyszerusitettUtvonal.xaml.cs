@@ -1,10 +1,5 @@
-using System;
-using System.Collections.Generic;
+using System.Collections;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
-using System.Threading;
-using System.Windows;
-using System.Windows.Controls;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 
@@ -13,32 +8,12 @@ namespace Babilon.Display.Kimutatas
     /// <summary>
     /// Eszköz egyszerűsített útvonal: the rows of EszkozKimutatasRepository.EszkozKimutatasEgyszerusitettUtvonal for the chosen device and period.
     /// </summary>
-    public partial class UCKimutatasEgyszerusitettUtvonal : UserControl, IDisposable
+    public partial class UCKimutatasEgyszerusitettUtvonal : UCKimutatasEszkozLekerdezes
     {
-        public static readonly DependencyProperty OCEntitiesProperty = DependencyProperty.Register(
-            "OCEntities", typeof(ObservableCollection<DBKimutatasTapGPS>), typeof(UCKimutatasEgyszerusitettUtvonal),
-            new PropertyMetadata(new ObservableCollection<DBKimutatasTapGPS>()));
-
-        private SynchronizationContext _context;
-        protected string _ucName = "";
-        protected DBDevice _device = null;
-
-        public ObservableCollection<DBKimutatasTapGPS> OCEntities
-        {
-            get { return (ObservableCollection<DBKimutatasTapGPS>)GetValue(OCEntitiesProperty); }
-            set { SetValue(OCEntitiesProperty, value); }
-        }
-
-        private FilterDateTime FDT
-        {
-            get { return dts.FilterDateTime; }
-        }
-
         public UCKimutatasEgyszerusitettUtvonal()
         {
             InitializeComponent();
-            _ucName = "Eszköz egyszerűsített útvonal";
-            _context = SynchronizationContext.Current;
+            _init("Eszköz egyszerűsített útvonal", dts, mddcbEszkoz, dataGrid);
         }
 
         public UCKimutatasEgyszerusitettUtvonal(DeviceInformation di) : this()
@@ -47,119 +22,20 @@ namespace Babilon.Display.Kimutatas
             SelectEszkoz();
         }
 
-        public void Init()
-        {
-            OCEntities = new ObservableCollection<DBKimutatasTapGPS>();
-            mddcbEszkoz.SelectedItem = null;
-            dts.SelectToday();
-        }
-
-        /// <summary>
-        /// Selects the stored device if the device list holds it.
-        /// </summary>
-        public void SelectEszkoz()
-        {
-            if (_device == null) return;
-            MaxDropDownComboBoxEszkoz_DropDownEvent(null);
-            foreach (DBDevice d in mddcbEszkoz.ItemsSource)
-            {
-                if (d.Id == _device.Id)
-                {
-                    mddcbEszkoz.SelectedItem = d;
-                    break;
-                }
-            }
-        }
-
-        public virtual void Dispose()
-        {
-            OCEntities = new ObservableCollection<DBKimutatasTapGPS>();
-        }
-
-        private void UCKimutatasEgyszerusitettUtvonal_Loaded(object sender, RoutedEventArgs e)
-        {
-            try
-            {
-                Loaded -= UCKimutatasEgyszerusitettUtvonal_Loaded;
-                SelectEszkoz();
-            }
-            catch (Exception ex)
-            {
-                Program.LogExceptionAndMessageBox(ex, "UCKimutatasEgyszerusitettUtvonal_Loaded", string.Format("Hiba az {0} betöltésekor!", _ucName));
-            }
-        }
-
-        private void MaxDropDownComboBoxEszkoz_DropDownEvent(object sender)
-        {
-            if (mddcbEszkoz.ItemsSource == null)
-            {
-                mddcbEszkoz.ItemsSource = DataSources.Instance.GetIMozgasSajatEszkozok();
-                mddcbEszkoz.Sort("Nev", ListSortDirection.Ascending);
-            }
-        }
-
-        private void refresh_OnClick(object sender, RoutedEventArgs e)
-        {
-            try
-            {
-                MaxDropDownComboBoxEszkoz_DropDownEvent(null);
-                _device = mddcbEszkoz.SelectedItem as DBDevice;
-                if (_device == null)
-                {
-                    Program.ShowWarningMessageBox("Kérem válasszon eszközt!", "Figyelmeztetés");
-                    return;
-                }
-                dts.RefreshDateTimeFilter();
-                LekerdezesAsync(_device, FDT);
-            }
-            catch (Exception ex)
-            {
-                Program.LogExceptionAndMessageBox(ex, "refresh_OnClick", string.Format("Hiba a {0} lekérdezésekor", _ucName));
-            }
-        }
-
-        private void export_OnClick(object sender, RoutedEventArgs e)
-        {
-            try
-            {
-                Utils.Utils.ExportCSV8(dataGrid);
-            }
-            catch (Exception ex)
-            {
-                Program.LogExceptionAndMessageBox(ex, "Export", "Hiba az exportáláskor!");
-            }
-        }
-
-        private delegate List<DBKimutatasTapGPS> AsyncLekerdezesDelegate(uint eszkozId, int eszkozTipus, FilterDateTime filter);
-
-        private void LekerdezesAsync(DBDevice device, FilterDateTime filter)
+        protected override IList _lekerdezes(DBDevice device, FilterDateTime filter)
         {
             EszkozKimutatasRepository r = new EszkozKimutatasRepository(DataSources.Instance.CreateRepositoryInfo());
-            AsyncLekerdezesDelegate del = r.EszkozKimutatasEgyszerusitettUtvonal;
-            del.BeginInvoke(device.Id, device.EszkozTipus.Id, filter, LekerdezesCallbackMethod, del);
-            Program.ShowProgressBar(string.Format("{0} lekérdezése...", _ucName), 0, true, "Kérem várjon");
+            return new ObservableCollection<DBKimutatasTapGPS>(r.EszkozKimutatasEgyszerusitettUtvonal(device.Id, device.EszkozTipus.Id, filter));
         }
 
-        private void LekerdezesCallbackMethod(IAsyncResult ar)
+        protected override IList _ures()
         {
-            SendOrPostCallback cb = delegate (object o)
-            {
-                try
-                {
-                    IAsyncResult iar = (IAsyncResult)o;
-                    AsyncLekerdezesDelegate del = (AsyncLekerdezesDelegate)iar.AsyncState;
-                    OCEntities = new ObservableCollection<DBKimutatasTapGPS>(del.EndInvoke(iar));
-                }
-                catch (Exception ex)
-                {
-                    Program.LogExceptionAndMessageBox(ex, "LekerdezesCallbackMethod", string.Format("Hiba az {0} lekérdezésekor!", _ucName));
-                }
-                finally
-                {
-                    Program.CloseProgressBar();
-                }
-            };
-            _context.Send(cb, ar);
+            return new ObservableCollection<DBKimutatasTapGPS>();
+        }
+
+        protected override IEnumerable _eszkozok()
+        {
+            return DataSources.Instance.GetIMozgasSajatEszkozok();
         }
     }
 }
