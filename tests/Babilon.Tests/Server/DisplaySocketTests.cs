@@ -7,8 +7,10 @@ using Babilon.Szerver;
 using TalsaTix.Collections;
 using TalsaTix.Communications;
 using TalsaTix.DatabaseManager.Entities;
+using TalsaTix.Devices;
 using TalsaTix.Log;
 using Xunit;
+using static Babilon.Tests.Server.FormSzerverJobTests;
 
 namespace Babilon.Tests.Server
 {
@@ -47,6 +49,95 @@ namespace Babilon.Tests.Server
             return null;
         }
 
+        /// <summary>
+        /// Runs step (the display's request or the server's own pass) until the display reads a
+        /// frame with the given command, at most ten times a second apart.
+        /// </summary>
+        private static byte[] _until(Action step, NetworkStream stream, SL2DAXEPacketInterpreter interpreter, RingByteArray buffer, DisplayCommand command)
+        {
+            byte[] answer = null;
+            for (int i = 0; i < 10 && answer == null; i++)
+            {
+                step();
+                answer = _waitForCommand(stream, interpreter, buffer, (byte)command, 1000);
+            }
+            Assert.NotNull(answer);
+            return answer;
+        }
+
+        /// <summary>
+        /// The display socket of a FormSzerver (made as FormSzerverJobTests makes it) keeps a
+        /// logged-in display up to date: after the display's device list (18) the form's
+        /// information pass sends the device's information (2), the watcher's table versions go
+        /// out from the queue (50), and while the display asks for installation (66, answered 67)
+        /// it gets the installation states of its devices (70) and of the channels (71).
+        /// </summary>
+        [Fact]
+        public void DisplaySocketSendsDeviceInformationTableVersionsAndInstallationStates()
+        {
+            Program.Logger = new NullLogger();
+            Program.LogFolderPath = _tempFolder("babilon-display-test");
+            FormSzerver form = _newForm();
+            DBDevice device = new DBDevice { Id = 7, Nev = "Olvaso" };
+            device.EszkozTipus.Id = 1;
+            form.DictDeviceInformation.Add(7, new DisplayBasePacketWithData((byte)2, 7, new DeviceInformation(device) { Verzio = 3 }));
+            form.DictEszkozTelepites.Add(7, new EszkozTelepites(device) { Allapot = EszkozTelepitesAllapot.Online, DTAllapot = DateTime.Now });
+            form.DictCsatornaTelepites.Add(5, new CsatornaTelepites(new DBCsatorna { Id = 5, Tipus = CsatornaTipus.TCP_IP, IPCim = "127.0.0.1", IPPort = 9000, SorosPortNev = "" }, CsatornaTelepitesAllapot.TCPPortFigyelve));
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            SocketLowLevelServer server = new SocketLowLevelServer(new DisplayDeviceImplementation(new DisplayInterpreterImplementation(), form), IPAddress.Loopback, port, "ServerDisplay", Program.LogFolderPath, 1024 * 1024, 2);
+            _set(form, "_serverDisplay", server);
+            server.Start();
+            try
+            {
+                using (TcpClient client = _connect(port))
+                {
+                    NetworkStream stream = client.GetStream();
+                    SL2DAXEPacketInterpreter interpreter = new SL2DAXEPacketInterpreter { DATA_MAXIMUM_SIZE = 12000 };
+                    RingByteArray buffer = new RingByteArray(65536);
+                    Action<byte[]> send = packet => { byte[] frame = interpreter.Encode(packet); stream.Write(frame, 0, frame.Length); };
+
+                    send(new BasePacketWithData(18, new DisplayPacketListDeviceId(new List<uint> { 7 })).ToBytes());
+                    DisplayBasePacketWithData info = new DisplayBasePacketWithData(new DeviceInformation());
+                    info.FromBytes(_until(() => _call(form, "_deviceInformationRefreshLogic"), stream, interpreter, buffer, DisplayCommand.DeviceInformation));
+                    Assert.Equal(7u, ((DeviceInformation)info.Data).DBDevice.Id);
+                    Assert.Equal(3u, ((DeviceInformation)info.Data).Verzio);
+
+                    SynchronizedQueue<DisplayBasePacketWithData> queue = (SynchronizedQueue<DisplayBasePacketWithData>)_get(form, "_queueCustomData");
+                    queue.Enqueue(new DisplayBasePacketWithData((byte)50, new DBTablaVerzio { EszkozVerzio = 42 }));
+                    DisplayBasePacketWithData tv = new DisplayBasePacketWithData(new DBTablaVerzio());
+                    tv.FromBytes(_until(() => _call(form, "_deviceCustomDataLogic"), stream, interpreter, buffer, DisplayCommand.TablaVerzio));
+                    Assert.Equal(42u, ((DBTablaVerzio)tv.Data).EszkozVerzio);
+
+                    _until(() => send(new DisplayBasePacket(DisplayCommand.EszkozTelepitesStartRequest).ToBytes()), stream, interpreter, buffer, DisplayCommand.EszkozTelepitesStartResponse);
+                    DisplayBasePacketWithData et = new DisplayBasePacketWithData(new EszkozTelepites());
+                    et.FromBytes(_until(() => { }, stream, interpreter, buffer, DisplayCommand.EszkozTelepitesAszinkronAdat));
+                    Assert.Equal(7u, ((EszkozTelepites)et.Data).Eszkoz.Id);
+                    Assert.Equal(EszkozTelepitesAllapot.Online, ((EszkozTelepites)et.Data).Allapot);
+                    DisplayBasePacketWithData ct = new DisplayBasePacketWithData(new CsatornaTelepites());
+                    ct.FromBytes(_until(() => { }, stream, interpreter, buffer, DisplayCommand.CsatornaTelepitesAszinkronAdat));
+                    Assert.Equal(CsatornaTelepitesAllapot.TCPPortFigyelve, ((CsatornaTelepites)ct.Data).Allapot);
+                }
+            }
+            finally
+            {
+                server.Stop();
+                server.Thread.Join(10000);
+            }
+        }
+
+        private static TcpClient _connect(int port)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(10); ; System.Threading.Thread.Sleep(100))
+            {
+                TcpClient client = new TcpClient();
+                try { client.Connect(IPAddress.Loopback, port); return client; }
+                catch (SocketException) { client.Close(); if (DateTime.Now > end) throw; }
+            }
+        }
+
         [Fact]
         public void DisplaySocketAnswersDatabaseInfoAndSendsTheTime()
         {
@@ -62,26 +153,14 @@ namespace Babilon.Tests.Server
             server.Start();
             try
             {
-                TcpClient client = null;
-                for (DateTime end = DateTime.Now.AddSeconds(10); client == null; System.Threading.Thread.Sleep(100))
-                {
-                    try { client = new TcpClient(); client.Connect(IPAddress.Loopback, port); }
-                    catch (SocketException) { client.Close(); client = null; if (DateTime.Now > end) throw; }
-                }
-                using (client)
+                using (TcpClient client = _connect(port))
                 {
                     NetworkStream stream = client.GetStream();
                     SL2DAXEPacketInterpreter interpreter = new SL2DAXEPacketInterpreter { DATA_MAXIMUM_SIZE = 12000 };
                     RingByteArray buffer = new RingByteArray(65536);
 
                     byte[] request = interpreter.Encode(new byte[] { (byte)DisplayCommand.DatabaseInfoRequest });
-                    byte[] answer = null;
-                    for (int i = 0; i < 10 && answer == null; i++)
-                    {
-                        stream.Write(request, 0, request.Length);
-                        answer = _waitForCommand(stream, interpreter, buffer, (byte)DisplayCommand.DatabaseInfoResponse, 1000);
-                    }
-                    Assert.NotNull(answer);
+                    byte[] answer = _until(() => stream.Write(request, 0, request.Length), stream, interpreter, buffer, DisplayCommand.DatabaseInfoResponse);
                     DisplayPacketDatabaseInfoFull dbInfo = new DisplayPacketDatabaseInfoFull();
                     new DisplayBasePacketWithData(dbInfo).FromBytes(answer);
                     Assert.Equal(ConfigSettings.DisplayDBDatasource, dbInfo.Datasource);
