@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -36,17 +37,21 @@ namespace Babilon.Tests.Server
         /// </summary>
         internal sealed class SimulatedDevice : IDisposable
         {
-            readonly TcpClient _client = new TcpClient();
+            readonly Stream _stream;
             readonly Interpreter _interpreter;
             readonly Func<byte[], byte[]> _answer;
             readonly Thread _thread;
             public readonly List<byte> Commands = new List<byte>();
 
             public SimulatedDevice(int port, Interpreter interpreter, Func<byte[], byte[]> answer)
+                : this(new TcpClient("127.0.0.1", port).GetStream(), interpreter, answer) { }
+
+            /// <summary>A device on another link, such as a pty's master end.</summary>
+            public SimulatedDevice(Stream stream, Interpreter interpreter, Func<byte[], byte[]> answer)
             {
+                _stream = stream;
                 _interpreter = interpreter;
                 _answer = answer;
-                _client.Connect(IPAddress.Loopback, port);
                 _thread = new Thread(_run) { IsBackground = true };
                 _thread.Start();
             }
@@ -59,7 +64,7 @@ namespace Babilon.Tests.Server
                 byte[] read = new byte[1024];
                 try
                 {
-                    NetworkStream stream = _client.GetStream();
+                    Stream stream = _stream;
                     int n;
                     while ((n = stream.Read(read, 0, read.Length)) > 0)
                     {
@@ -89,6 +94,7 @@ namespace Babilon.Tests.Server
                             data.CopyTo(reply, 3);
                             byte[] encoded = _interpreter.Encode(reply);
                             stream.Write(encoded, 0, encoded.Length);
+                            stream.Flush();
                         }
                     }
                 }
@@ -97,7 +103,7 @@ namespace Babilon.Tests.Server
 
             public void Dispose()
             {
-                _client.Close();
+                _stream.Close();
                 _thread.Join(5000);
             }
         }
@@ -140,10 +146,12 @@ namespace Babilon.Tests.Server
         {
             public readonly FormSzerver Form;
             public readonly int Port;
+            public readonly DBCsatorna Csatorna;
             readonly Dictionary<int, ILowLevelServer> _servers;
             readonly string _datasource, _database, _dbPort;
 
-            public TcpChannel(TestDatabase db, InterpreterTypes interpreter)
+            /// <param name="sorosPortNev">a serial port: the channel is a serial one on it instead</param>
+            public TcpChannel(TestDatabase db, InterpreterTypes interpreter, string sorosPortNev = null)
             {
                 Program.LogFolderPath = _tempFolder("babilon-device-test");
                 Form = _newForm();
@@ -156,8 +164,10 @@ namespace Babilon.Tests.Server
                 probe.Start();
                 Port = ((IPEndPoint)probe.LocalEndpoint).Port;
                 probe.Stop();
-                DBCsatorna csatorna = new DBCsatorna { Tipus = CsatornaTipus.TCP_IP, IPCim = "127.0.0.1", IPPort = Port, SorosPortNev = "", ErtelmezoTipus = interpreter };
-                Assert.Equal(0, new CsatornaRepository(new RepositoryInfo(db.DM)).CsatornaRegisztracio(csatorna).Error);
+                Csatorna = sorosPortNev == null
+                    ? new DBCsatorna { Tipus = CsatornaTipus.TCP_IP, IPCim = "127.0.0.1", IPPort = Port, SorosPortNev = "", ErtelmezoTipus = interpreter }
+                    : new DBCsatorna { Tipus = CsatornaTipus.SorosPort, IPCim = "", SorosPortNev = sorosPortNev, SorosPortSebesseg = 9600, ErtelmezoTipus = interpreter };
+                Assert.Equal(0, new CsatornaRepository(new RepositoryInfo(db.DM)).CsatornaRegisztracio(Csatorna).Error);
                 _datasource = _setConfig("DBDatasource", TestDatabase.DataSource);
                 _database = _setConfig("DBDatabase", db.Path);
                 _dbPort = _setConfig("DBPort", TestDatabase.Port);
