@@ -42,7 +42,7 @@ namespace Babilon.Szerver.SMSSender
         public PacketSendSMS(DBErtesites hiba)
         {
             Telefonszam = hiba.Felhasznalo.Telefonszam;
-            Uzenet = hiba.Uzenet;
+            Uzenet = hiba.SMSUzenet;
         }
         #endregion
 
