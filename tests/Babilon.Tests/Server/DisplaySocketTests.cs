@@ -67,20 +67,18 @@ namespace Babilon.Tests.Server
 
         /// <summary>
         /// The display socket of a FormSzerver (made as FormSzerverJobTests makes it) keeps a
-        /// logged-in display up to date: after the display's device list (18) the form's
-        /// information pass sends the device's information (2), the watcher's table versions go
-        /// out from the queue (50), and while the display asks for installation (66, answered 67)
-        /// it gets the installation states of its devices (70) and of the channels (71).
+        /// logged-in display up to date (its device information: DisplayConnectionTests): the
+        /// watcher's table versions go out from the queue (50), and while the display asks for
+        /// installation (66, answered 67) it gets the installation states of the devices of its
+        /// device list (70) and of the channels (71).
         /// </summary>
         [Fact]
-        public void DisplaySocketSendsDeviceInformationTableVersionsAndInstallationStates()
+        public void DisplaySocketSendsTableVersionsAndInstallationStates()
         {
             Program.Logger = new NullLogger();
             Program.LogFolderPath = _tempFolder("babilon-display-test");
             FormSzerver form = _newForm();
             DBDevice device = new DBDevice { Id = 7, Nev = "Olvaso" };
-            device.EszkozTipus.Id = 1;
-            form.DictDeviceInformation.Add(7, new DisplayBasePacketWithData((byte)2, 7, new DeviceInformation(device) { Verzio = 3 }));
             form.DictEszkozTelepites.Add(7, new EszkozTelepites(device) { Allapot = EszkozTelepitesAllapot.Online, DTAllapot = DateTime.Now });
             form.DictCsatornaTelepites.Add(5, new CsatornaTelepites(new DBCsatorna { Id = 5, Tipus = CsatornaTipus.TCP_IP, IPCim = "127.0.0.1", IPPort = 9000, SorosPortNev = "" }, CsatornaTelepitesAllapot.TCPPortFigyelve));
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -100,15 +98,14 @@ namespace Babilon.Tests.Server
                     Action<byte[]> send = packet => { byte[] frame = interpreter.Encode(packet); stream.Write(frame, 0, frame.Length); };
 
                     send(new BasePacketWithData(18, new DisplayPacketListDeviceId(new List<uint> { 7 })).ToBytes());
-                    DisplayBasePacketWithData info = new DisplayBasePacketWithData(new DeviceInformation());
-                    info.FromBytes(_until(() => _call(form, "_deviceInformationRefreshLogic"), stream, interpreter, buffer, DisplayCommand.DeviceInformation));
-                    Assert.Equal(7u, ((DeviceInformation)info.Data).DBDevice.Id);
-                    Assert.Equal(3u, ((DeviceInformation)info.Data).Verzio);
-
                     SynchronizedQueue<DisplayBasePacketWithData> queue = (SynchronizedQueue<DisplayBasePacketWithData>)_get(form, "_queueCustomData");
-                    queue.Enqueue(new DisplayBasePacketWithData((byte)50, new DBTablaVerzio { EszkozVerzio = 42 }));
                     DisplayBasePacketWithData tv = new DisplayBasePacketWithData(new DBTablaVerzio());
-                    tv.FromBytes(_until(() => _call(form, "_deviceCustomDataLogic"), stream, interpreter, buffer, DisplayCommand.TablaVerzio));
+                    // Queued on each pass, as the watcher queues it every 5 s.
+                    tv.FromBytes(_until(() =>
+                    {
+                        queue.Enqueue(new DisplayBasePacketWithData((byte)50, new DBTablaVerzio { EszkozVerzio = 42 }));
+                        _call(form, "_deviceCustomDataLogic");
+                    }, stream, interpreter, buffer, DisplayCommand.TablaVerzio));
                     Assert.Equal(42u, ((DBTablaVerzio)tv.Data).EszkozVerzio);
 
                     _until(() => send(new DisplayBasePacket(DisplayCommand.EszkozTelepitesStartRequest).ToBytes()), stream, interpreter, buffer, DisplayCommand.EszkozTelepitesStartResponse);
