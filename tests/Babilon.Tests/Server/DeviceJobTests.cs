@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -37,21 +36,17 @@ namespace Babilon.Tests.Server
         /// </summary>
         internal sealed class SimulatedDevice : IDisposable
         {
-            readonly Stream _stream;
+            readonly TcpClient _client = new TcpClient();
             readonly Interpreter _interpreter;
             readonly Func<byte[], byte[]> _answer;
             readonly Thread _thread;
             public readonly List<byte> Commands = new List<byte>();
 
             public SimulatedDevice(int port, Interpreter interpreter, Func<byte[], byte[]> answer)
-                : this(new TcpClient("127.0.0.1", port).GetStream(), interpreter, answer) { }
-
-            /// <summary>A device on another link, such as a pty's master end.</summary>
-            public SimulatedDevice(Stream stream, Interpreter interpreter, Func<byte[], byte[]> answer)
             {
-                _stream = stream;
                 _interpreter = interpreter;
                 _answer = answer;
+                _client.Connect(IPAddress.Loopback, port);
                 _thread = new Thread(_run) { IsBackground = true };
                 _thread.Start();
             }
@@ -64,7 +59,7 @@ namespace Babilon.Tests.Server
                 byte[] read = new byte[1024];
                 try
                 {
-                    Stream stream = _stream;
+                    NetworkStream stream = _client.GetStream();
                     int n;
                     while ((n = stream.Read(read, 0, read.Length)) > 0)
                     {
@@ -94,7 +89,6 @@ namespace Babilon.Tests.Server
                             data.CopyTo(reply, 3);
                             byte[] encoded = _interpreter.Encode(reply);
                             stream.Write(encoded, 0, encoded.Length);
-                            stream.Flush();
                         }
                     }
                 }
@@ -103,7 +97,7 @@ namespace Babilon.Tests.Server
 
             public void Dispose()
             {
-                _stream.Close();
+                _client.Close();
                 _thread.Join(5000);
             }
         }

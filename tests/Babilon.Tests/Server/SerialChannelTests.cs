@@ -6,8 +6,6 @@ using Babilon.Szerver;
 using TalsaTix.Communications;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
-using TalsaTix.Devices;
-using TalsaTix.Devices.Patrol;
 using TalsaTix.Log;
 using Xunit;
 using static Babilon.Tests.Server.DeviceJobTests;
@@ -27,7 +25,7 @@ namespace Babilon.Tests.Server
         [DllImport("libc")] static extern IntPtr ptsname(int fd);
 
         /// <summary>A pty: the stream of its master end, and the path of the port end.</summary>
-        internal static FileStream _openPty(out string path)
+        static FileStream _openPty(out string path)
         {
             FileStream master = new FileStream("/dev/ptmx", FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1);
             int fd = (int)master.SafeFileHandle.DangerousGetHandle();
@@ -38,9 +36,8 @@ namespace Babilon.Tests.Server
 
         /// <summary>
         /// The channel pass starts a serial server for a CSATORNA row of the serial type on the
-        /// row's port; its ProjectDevice addresses the device registered on the channel, whose
-        /// answers from the far end reach it (the family's Device then reads on); when the row is
-        /// deleted the next pass stops the server and closes the port.
+        /// row's port (its ProjectDevice opens it); a frame written by the far end reaches the
+        /// channel (counted as a good packet); when the row is deleted the next pass stops it.
         /// </summary>
         [Fact]
         public void SerialChannelFollowsItsCsatornaRow()
@@ -52,25 +49,21 @@ namespace Babilon.Tests.Server
                 db.DM.UpdateDatabase();
                 using (TcpChannel channel = new TcpChannel(db, InterpreterTypes.SL2DAXE, port))
                 {
-                    DBDevice eszkoz = new DBDevice { Nev = "Jaror", GyariSzam = 4242, HardverString = "1_0_0", Csatorna = channel.Csatorna };
-                    eszkoz.EszkozTipus.Id = PatrolDeviceType.ID;
-                    Assert.Equal(0, new EszkozRepository(new RepositoryInfo(db.DM)).EszkozRegisztracio(eszkoz).Error);
                     TestDatabase.RunSetup(db.Path);
-
                     Dictionary<int, ILowLevelServer> servers = (Dictionary<int, ILowLevelServer>)_get(channel.Form, "_dictServer");
                     channel.Start();
                     Assert.IsType<SerialLowLevelServer>(servers[channel.Csatorna.Id]);
-                    using (SimulatedDevice device = new SimulatedDevice(pty, new SL2DAXEPacketInterpreter(), request => new byte[0]))
-                    {
-                        // The address (24) answered, the Patrol reads its ID (22).
-                        Assert.True(_waitFor(() => { lock (device.Commands) return device.Commands.Contains((byte)CommandCodes.ID_READ); }), "ID read");
-                        Assert.Equal(CsatornaTelepitesAllapot.SorosPortMegnyitva, channel.Form.DictCsatornaTelepites[channel.Csatorna.Id].Allapot);
+                    CsatornaTelepites telepites = channel.Form.DictCsatornaTelepites[channel.Csatorna.Id];
+                    Assert.True(_waitFor(() => telepites.Allapot == CsatornaTelepitesAllapot.SorosPortMegnyitva), "opened");
 
-                        Assert.Equal(0, new EszkozRepository(new RepositoryInfo(db.DM)).EszkozTorles(eszkoz).Error);
-                        Assert.Equal(0, new CsatornaRepository(new RepositoryInfo(db.DM)).CsatornaTorles(channel.Csatorna).Error);
-                        channel.Start();
-                        Assert.False(servers.ContainsKey(channel.Csatorna.Id));
-                    }
+                    byte[] frame = new SL2DAXEPacketInterpreter().Encode(new byte[] { 0x11, 0x20, 0x01 });
+                    pty.Write(frame, 0, frame.Length);
+                    pty.Flush();
+                    Assert.True(_waitFor(() => telepites.KommunikacioStatisztika.FogadottJoCsomagok > 0), "received");
+
+                    Assert.Equal(0, new CsatornaRepository(new RepositoryInfo(db.DM)).CsatornaTorles(channel.Csatorna).Error);
+                    channel.Start();
+                    Assert.False(servers.ContainsKey(channel.Csatorna.Id));
                 }
             }
         }

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using Babilon.Szerver;
-using FirebirdSql.Data.FirebirdClient;
 using TalsaTix.Communications;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
@@ -52,12 +51,7 @@ namespace Babilon.Tests.Server
                     _call(form, "_hibalistaNincsSMSKuldveFrissites");
 
                     Assert.True(_waitFor(() => File.Exists(log) && File.ReadAllText(log) == "+36301234567\tOlvaso offline\n"), "sent to the modem");
-                    using (FbConnection conn = new FbConnection(db.ConnectionString()))
-                    {
-                        conn.Open();
-                        using (FbCommand cmd = new FbCommand("select sms_allapot from felhasznalo_ertesites where felhasznalo_id = 50", conn))
-                            Assert.True(_waitFor(() => Convert.ToInt32(cmd.ExecuteScalar()) == (int)DBErtesitesSMSAllapot.Elkuldve), "stored as sent");
-                    }
+                    Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select sms_allapot from felhasznalo_ertesites where felhasznalo_id = 50")) == (int)DBErtesitesSMSAllapot.Elkuldve), "stored as sent");
                 }
                 finally
                 {
