@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using Babilon.Szerver;
+using FirebirdSql.Data.FirebirdClient;
+using TalsaTix.Communications;
+using TalsaTix.DatabaseManager;
+using TalsaTix.DatabaseManager.Entities;
+using TalsaTix.Devices;
+using TalsaTix.Log;
+using Xunit;
+using R4 = TalsaTix.Devices.RFIDReader4;
+using static Babilon.Tests.Server.DeviceJobTests;
+
+namespace Babilon.Tests.Server
+{
+    /// <summary>
+    /// The jobs of the RFID reader, terminal, info panel, parking and zone controller families
+    /// from the server's channel start, as DeviceJobTests follows the Patrol's.
+    /// </summary>
+    [Collection("ConfigSettings")]
+    public class DeviceJobs2Tests
+    {
+        /// <summary>
+        /// Registers a device of each type (serial 4000 + type) with a command kod queued in
+        /// PARANCS, starts a TCP channel, connects a simulated device per type answering as
+        /// answer(type, serial) says, and checks that each is online, gets its command (state 2),
+        /// stores at least files log files (ESZKOZ_SEGED.FILE_SORSZAM) and, once gone, shows
+        /// offline with its CSATLAKOZAS row closed and its status stored; stored(type, status) then
+        /// checks the stored status.
+        /// </summary>
+        static void _job(int[] tipusok, uint kod, int files, Func<int, uint, Func<byte[], byte[]>> answer, Action<int, byte[]> stored)
+        {
+            Program.Logger = new NullLogger();
+            using (TestDatabase db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                List<DBDevice> eszkozok = new List<DBDevice>();
+                foreach (int tipus in tipusok)
+                {
+                    DBDevice eszkoz = new DBDevice { Nev = "E" + tipus, GyariSzam = (uint)(4000 + tipus), HardverString = "1_0_0" };
+                    eszkoz.EszkozTipus.Id = tipus;
+                    Assert.Equal(0, new EszkozRepository(new RepositoryInfo(db.DM)).EszkozRegisztracio(eszkoz).Error);
+                    new ParancsRepository(new RepositoryInfo(db.DM)).InsertParancs(eszkoz, kod, "");
+                    eszkozok.Add(eszkoz);
+                }
+                TestDatabase.RunSetup(db.Path);
+
+                using (TcpChannel channel = new TcpChannel(db, InterpreterTypes.SL2DAXE))
+                using (FbConnection conn = new FbConnection(db.ConnectionString()))
+                {
+                    conn.Open();
+                    Func<string, uint, int> scalar = (sql, id) =>
+                    {
+                        using (FbCommand cmd = new FbCommand(sql + id, conn))
+                            return Convert.ToInt32(cmd.ExecuteScalar() ?? -1);
+                    };
+                    channel.Start();
+                    List<SimulatedDevice> devices = new List<SimulatedDevice>();
+                    try
+                    {
+                        foreach (DBDevice eszkoz in eszkozok)
+                            devices.Add(new SimulatedDevice(channel.Port, new SL2DAXEPacketInterpreter(), answer(eszkoz.EszkozTipus.Id, eszkoz.GyariSzam)));
+                        for (int i = 0; i < eszkozok.Count; i++)
+                        {
+                            uint id = eszkozok[i].Id;
+                            Assert.True(_waitFor(() => channel.IsOnline(id)), "online " + tipusok[i]);
+                            Assert.True(_waitFor(() => scalar("select allapot from parancs where eszkoz_id = ", id) == 2), "parancs " + tipusok[i]);
+                            lock (devices[i].Commands)
+                                Assert.Contains((byte)kod, devices[i].Commands);
+                            Assert.True(_waitFor(() => scalar("select file_sorszam from eszkoz_seged where eszkoz_id = ", id) >= files), "napló " + tipusok[i]);
+                        }
+                    }
+                    finally
+                    {
+                        foreach (SimulatedDevice device in devices)
+                            device.Dispose();
+                    }
+                    for (int i = 0; i < eszkozok.Count; i++)
+                    {
+                        uint id = eszkozok[i].Id;
+                        Assert.True(_waitFor(() => channel.Form.DictEszkozTelepites[id].Allapot == EszkozTelepitesAllapot.Offline), "offline " + tipusok[i]);
+                        Assert.True(_waitFor(() => scalar("select count(*) from csatlakozas where lecsatlakozas_datum_ido is not null and eszkoz_id = ", id) == 1), "lecsatlakozas " + tipusok[i]);
+                        string allapot = null;
+                        Assert.True(_waitFor(() => !String.IsNullOrEmpty(allapot = new EszkozRepository(new RepositoryInfo(db.DM)).EszkozAllapotLekerdezes(id))), "allapot " + tipusok[i]);
+                        stored(tipusok[i], Packets.GetByteArrayFromHexText(allapot));
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// RFIDReader4: identified by its new ID, it reads its extended ID and status, runs the
+        /// queued command, reads log file 1 of the two its status reports and stores it.
+        /// </summary>
+        [Fact]
+        public void RFIDReader4IsIdentifiedReadCommandedAndGoesOffline()
+        {
+            _job(new[] { RFIDReader4DeviceType.ID }, 80, 1, (tipus, gyariSzam) =>
+            {
+                R4.IDExtendedPacket id = new R4.IDExtendedPacket { IDPacket = _idNew(tipus, gyariSzam), MaxNaploIndex = 100 };
+                R4.StatusExtendedPacket status = new R4.StatusExtendedPacket();
+                status.StatusPacket.WriteFileIndex = 2;
+                R4.LogFileHeaderWithFileId header = new R4.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(DateTime.UtcNow) };
+                return _answer(id.IDPacket.ToBytes(), null, id.ToBytes(), null, status.ToBytes(), new Dictionary<byte, Func<byte[], byte[]>>
+                {
+                    { 48, r => _logRead(2, header.ToBytes(), 194, 179, new byte[0]) },
+                });
+            }, (tipus, allapot) => new R4.RFIDReader4AllapotPacket().FromBytes(allapot));
+        }
+
+        /// <summary>
+        /// A device answering the requests by command: ID (new 22 or old 18, extended with 0x45),
+        /// status (16, extended with 0x45), ping (0xF0) echoed, the others from more by command,
+        /// anything else with the one byte 1 (done). Requests answered null are ignored.
+        /// </summary>
+        static Func<byte[], byte[]> _answer(byte[] idNew, byte[] idOld, byte[] idExtended, byte[] status, byte[] statusExtended, Dictionary<byte, Func<byte[], byte[]>> more = null)
+        {
+            return request =>
+            {
+                bool extended = request.Length > 3 && request[3] == 0x45;
+                Func<byte[], byte[]> other;
+                if (more != null && more.TryGetValue(request[0], out other))
+                    return other(request);
+                switch (request[0])
+                {
+                    case 22: return extended ? idExtended : idNew;
+                    case 18: return extended ? idExtended : idOld;
+                    case 16: return extended ? statusExtended : status;
+                    case 0xF0: return new byte[] { request[3] };
+                    default: return new byte[] { 1 };
+                }
+            };
+        }
+
+        /// <summary>A log read answer: error 0, the write index, then the file (header, CRC of header and records from the seeds, records).</summary>
+        static byte[] _logRead(uint writeIndex, byte[] header, byte sum, byte xor, byte[] records)
+        {
+            List<byte> data = new List<byte> { 0 };
+            data.AddRange(BitConverter.GetBytes(writeIndex));
+            foreach (byte b in header) { sum += b; xor ^= b; }
+            foreach (byte b in records) { sum += b; xor ^= b; }
+            data.AddRange(header);
+            data.Add(sum);
+            data.Add(xor);
+            data.AddRange(records);
+            return data.ToArray();
+        }
+
+        static IDPacketNew _idNew(int tipus, uint gyariSzam)
+        {
+            return new IDPacketNew { EszkozTipus = (ushort)tipus, GyariSzam = gyariSzam, PanelFoszam = 1 };
+        }
+    }
+}
