@@ -8,7 +8,10 @@ using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices;
 using TalsaTix.Log;
 using Xunit;
+using MT = TalsaTix.Devices.MunkaidoTerminal;
 using R4 = TalsaTix.Devices.RFIDReader4;
+using R4P = TalsaTix.Devices.RFIDReader4Pin;
+using RT = TalsaTix.Devices.RFIDTerminal;
 using static Babilon.Tests.Server.DeviceJobTests;
 
 namespace Babilon.Tests.Server
@@ -21,14 +24,14 @@ namespace Babilon.Tests.Server
     public class DeviceJobs2Tests
     {
         /// <summary>
-        /// Registers a device of each type (serial 4000 + type) with a command kod queued in
+        /// Registers a device of each type (as the display's reader window does, or by register) (serial 4000 + type) with a command kod queued in
         /// PARANCS, starts a TCP channel, connects a simulated device per type answering as
         /// answer(type, serial) says, and checks that each is online, gets its command (state 2),
         /// stores at least files log files (ESZKOZ_SEGED.FILE_SORSZAM) and, once gone, shows
         /// offline with its CSATLAKOZAS row closed and its status stored; stored(type, status) then
         /// checks the stored status.
         /// </summary>
-        static void _job(int[] tipusok, uint kod, int files, Func<int, uint, Func<byte[], byte[]>> answer, Action<int, byte[]> stored)
+        static void _job(int[] tipusok, uint kod, int files, Func<int, uint, Func<byte[], byte[]>> answer, Action<int, byte[]> stored, Func<EszkozRepository, DBDevice, EntityDBOperationResponse> register = null)
         {
             Program.Logger = new NullLogger();
             using (TestDatabase db = new TestDatabase())
@@ -39,7 +42,7 @@ namespace Babilon.Tests.Server
                 {
                     DBDevice eszkoz = new DBDevice { Nev = "E" + tipus, GyariSzam = (uint)(4000 + tipus), HardverString = "1_0_0" };
                     eszkoz.EszkozTipus.Id = tipus;
-                    Assert.Equal(0, new EszkozRepository(new RepositoryInfo(db.DM)).EszkozRegisztracio(eszkoz).Error);
+                    Assert.Equal(0, (register ?? ((r, e) => r.EszkozBeleptetoRegisztracio(e, new List<AParameter>())))(new EszkozRepository(new RepositoryInfo(db.DM)), eszkoz).Error);
                     new ParancsRepository(new RepositoryInfo(db.DM)).InsertParancs(eszkoz, kod, "");
                     eszkozok.Add(eszkoz);
                 }
@@ -89,23 +92,55 @@ namespace Babilon.Tests.Server
         }
 
         /// <summary>
-        /// RFIDReader4: identified by its new ID, it reads its extended ID and status, runs the
-        /// queued command, reads log file 1 of the two its status reports and stores it.
+        /// The readers and terminals of the new protocol (RFIDReader4, RFIDReader4Pin,
+        /// MunkaidoTerminal, RFIDTerminal), each on its own Device: identified by the new ID, each
+        /// reads its extended ID and status, runs the queued command, reads and stores log file 1
+        /// of the two its status reports, and stores the status it read when it goes away.
         /// </summary>
         [Fact]
-        public void RFIDReader4IsIdentifiedReadCommandedAndGoesOffline()
+        public void NewProtocolReadersAndTerminalsAreIdentifiedReadCommandedAndGoOffline()
         {
-            _job(new[] { RFIDReader4DeviceType.ID }, 80, 1, (tipus, gyariSzam) =>
+            MicroDateTime now = new MicroDateTime(DateTime.UtcNow);
+            _job(new[] { RFIDReader4DeviceType.ID, RFIDReader4PinDeviceType.ID_4PIN_GSB, MunkaidoTerminalDeviceType.ID, RFIDTerminalDeviceType.ID }, 80, 1, (tipus, gyariSzam) =>
             {
-                R4.IDExtendedPacket id = new R4.IDExtendedPacket { IDPacket = _idNew(tipus, gyariSzam), MaxNaploIndex = 100 };
-                R4.StatusExtendedPacket status = new R4.StatusExtendedPacket();
-                status.StatusPacket.WriteFileIndex = 2;
-                R4.LogFileHeaderWithFileId header = new R4.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(DateTime.UtcNow) };
-                return _answer(id.IDPacket.ToBytes(), null, id.ToBytes(), null, status.ToBytes(), new Dictionary<byte, Func<byte[], byte[]>>
+                if (tipus == RFIDReader4DeviceType.ID)
                 {
-                    { 48, r => _logRead(2, header.ToBytes(), 194, 179, new byte[0]) },
-                });
-            }, (tipus, allapot) => new R4.RFIDReader4AllapotPacket().FromBytes(allapot));
+                    R4.StatusExtendedPacket status = new R4.StatusExtendedPacket();
+                    status.StatusPacket.WriteFileIndex = 2;
+                    return _newProtocol(tipus, gyariSzam, new R4.IDExtendedPacket { MaxNaploIndex = 100 }, e => e.IDPacket, status.ToBytes(), new R4.LogFileHeaderWithFileId { FileIndex = 1, DateTime = now }.ToBytes());
+                }
+                if (tipus == RFIDReader4PinDeviceType.ID_4PIN_GSB)
+                {
+                    R4P.StatusExtendedPacket status = new R4P.StatusExtendedPacket();
+                    status.StatusPacket.WriteFileIndex = 2;
+                    return _newProtocol(tipus, gyariSzam, new R4P.IDExtendedPacket { MaxNaploIndex = 100 }, e => e.IDPacket, status.ToBytes(), new R4P.LogFileHeaderWithFileId { FileIndex = 1, DateTime = now }.ToBytes());
+                }
+                if (tipus == MunkaidoTerminalDeviceType.ID)
+                {
+                    MT.StatusExtendedPacket status = new MT.StatusExtendedPacket();
+                    status.StatusPacket.WriteFileIndex = 2;
+                    return _newProtocol(tipus, gyariSzam, new MT.IDExtendedPacket { MaxNaploIndex = 100 }, e => e.IDPacket, status.ToBytes(), new MT.LogFileHeaderWithFileId { FileIndex = 1, DateTime = now }.ToBytes());
+                }
+                // The terminal's full status has no ToBytes: its five bytes follow the status.
+                RT.StatusPacket terminalStatus = new RT.StatusPacket { WriteFileIndex = 2 };
+                List<byte> terminalStatusBytes = new List<byte>(terminalStatus.ToBytes()) { 0, 0, 0x10, 0, 0 };
+                return _newProtocol(tipus, gyariSzam, new RT.IDExtendedPacket { MaxNaploIndex = 100 }, e => e.IDPacket, terminalStatusBytes.ToArray(), new RT.LogFileHeaderWithFileId { FileIndex = 1, DateTime = now }.ToBytes());
+            }, (tipus, allapot) =>
+            {
+                if (tipus == RFIDReader4DeviceType.ID) new R4.RFIDReader4AllapotPacket().FromBytes(allapot);
+                else if (tipus == RFIDReader4PinDeviceType.ID_4PIN_GSB) new R4P.RFIDReader4PinAllapotPacket().FromBytes(allapot);
+                else if (tipus == MunkaidoTerminalDeviceType.ID) new MT.MunkaidoTerminalAllapotPacket().FromBytes(allapot);
+                else new RT.RFIDTerminalAllapotPacket().FromBytes(allapot);
+            });
+        }
+
+        /// <summary>A new-protocol device: the ID, extended ID and status given, and log file reads (48) answered with the header given and no records.</summary>
+        static Func<byte[], byte[]> _newProtocol<T>(int tipus, uint gyariSzam, T idExtended, Func<T, IDPacketNew> id, byte[] statusExtended, byte[] logHeader) where T : IPacket
+        {
+            return _answer(_idNew(id(idExtended), tipus, gyariSzam).ToBytes(), null, idExtended.ToBytes(), null, statusExtended, new Dictionary<byte, Func<byte[], byte[]>>
+            {
+                { 48, r => _logRead(2, logHeader, 194, 179, new byte[0]) },
+            });
         }
 
         /// <summary>
@@ -146,9 +181,12 @@ namespace Babilon.Tests.Server
             return data.ToArray();
         }
 
-        static IDPacketNew _idNew(int tipus, uint gyariSzam)
+        static IDPacketNew _idNew(IDPacketNew id, int tipus, uint gyariSzam)
         {
-            return new IDPacketNew { EszkozTipus = (ushort)tipus, GyariSzam = gyariSzam, PanelFoszam = 1 };
+            id.EszkozTipus = (ushort)tipus;
+            id.GyariSzam = gyariSzam;
+            id.PanelFoszam = 1;
+            return id;
         }
     }
 }
