@@ -8,6 +8,7 @@ using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices;
 using TalsaTix.Log;
 using Xunit;
+using IP = TalsaTix.Devices.Infopult;
 using MT = TalsaTix.Devices.MunkaidoTerminal;
 using R4 = TalsaTix.Devices.RFIDReader4;
 using R4P = TalsaTix.Devices.RFIDReader4Pin;
@@ -132,6 +133,22 @@ namespace Babilon.Tests.Server
                 else if (tipus == MunkaidoTerminalDeviceType.ID) new MT.MunkaidoTerminalAllapotPacket().FromBytes(allapot);
                 else new RT.RFIDTerminalAllapotPacket().FromBytes(allapot);
             });
+        }
+
+        /// <summary>
+        /// Infopult: the same job on its own Device, registered as the display registers it, with
+        /// the status body of its older software.
+        /// </summary>
+        [Fact]
+        public void InfopultIsIdentifiedReadCommandedAndGoesOffline()
+        {
+            _job(new[] { InfopultDeviceType.ID }, 80, 1, (tipus, gyariSzam) =>
+            {
+                // Its full status has no ToBytes: its twelve bytes follow the status.
+                List<byte> status = new List<byte>(new IP.StatusPacket { WriteFileIndex = 2 }.ToBytes());
+                status.AddRange(new byte[12]);
+                return _newProtocol(tipus, gyariSzam, new IP.IDExtendedPacket { MaxNaploIndex = 100 }, e => e.IDPacket, status.ToArray(), new IP.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(DateTime.UtcNow) }.ToBytes());
+            }, (tipus, allapot) => new IP.InfopultAllapotPacket().FromBytes(allapot), (r, e) => r.EszkozRegisztracio(e));
         }
 
         /// <summary>A new-protocol device: the ID, extended ID and status given, and log file reads (48) answered with the header given and no records.</summary>
