@@ -9,11 +9,14 @@ using TalsaTix.Devices;
 using TalsaTix.Log;
 using Xunit;
 using IP = TalsaTix.Devices.Infopult;
+using MR = TalsaTix.Devices.MultiRFIDReader;
 using MT = TalsaTix.Devices.MunkaidoTerminal;
 using R4 = TalsaTix.Devices.RFIDReader4;
 using R4P = TalsaTix.Devices.RFIDReader4Pin;
+using RR = TalsaTix.Devices.RFIDReader;
 using RT = TalsaTix.Devices.RFIDTerminal;
 using static Babilon.Tests.Server.DeviceJobTests;
+using static Babilon.Tests.Server.FormSzerverJobTests;
 
 namespace Babilon.Tests.Server
 {
@@ -28,11 +31,11 @@ namespace Babilon.Tests.Server
         /// Registers a device of each type (as the display's reader window does, or by register) (serial 4000 + type) with a command kod queued in
         /// PARANCS, starts a TCP channel, connects a simulated device per type answering as
         /// answer(type, serial) says, and checks that each is online, gets its command (state 2),
-        /// stores at least files log files (ESZKOZ_SEGED.FILE_SORSZAM) and, once gone, shows
-        /// offline with its CSATLAKOZAS row closed and its status stored; stored(type, status) then
-        /// checks the stored status.
+        /// stores its log files up to number utolsoFile (ESZKOZ_SEGED.FILE_SORSZAM, -1 before the first) and, once gone, shows
+        /// offline with its CSATLAKOZAS row closed and, where allapotPacket(type) gives the family's
+        /// state packet, its status stored in it.
         /// </summary>
-        static void _job(int[] tipusok, uint kod, int files, Func<int, uint, Func<byte[], byte[]>> answer, Action<int, byte[]> stored, Func<EszkozRepository, DBDevice, EntityDBOperationResponse> register = null)
+        static void _job(int[] tipusok, uint kod, int utolsoFile, Func<int, uint, Func<byte[], byte[]>> answer, Func<int, IPacket> allapotPacket, Func<EszkozRepository, DBDevice, EntityDBOperationResponse> register = null)
         {
             Program.Logger = new NullLogger();
             using (TestDatabase db = new TestDatabase())
@@ -58,6 +61,12 @@ namespace Babilon.Tests.Server
                         using (FbCommand cmd = new FbCommand(sql + id, conn))
                             return Convert.ToInt32(cmd.ExecuteScalar() ?? -1);
                     };
+                    // The server's start gives every device its entries before the channel
+                    // threads update them (the device pass adds the offline installation).
+                    _set(channel.Form, "_dm", db.DM);
+                    _call(channel.Form, "_initDeviceInformation");
+                    foreach (DBDevice eszkoz in eszkozok)
+                        channel.Form.DictEszkozTelepites.Add(eszkoz.Id, new EszkozTelepites(eszkoz) { Allapot = EszkozTelepitesAllapot.Offline });
                     channel.Start();
                     List<SimulatedDevice> devices = new List<SimulatedDevice>();
                     try
@@ -71,7 +80,7 @@ namespace Babilon.Tests.Server
                             Assert.True(_waitFor(() => scalar("select allapot from parancs where eszkoz_id = ", id) == 2), "parancs " + tipusok[i]);
                             lock (devices[i].Commands)
                                 Assert.Contains((byte)kod, devices[i].Commands);
-                            Assert.True(_waitFor(() => scalar("select file_sorszam from eszkoz_seged where eszkoz_id = ", id) >= files), "napló " + tipusok[i]);
+                            Assert.True(_waitFor(() => scalar("select file_sorszam from eszkoz_seged where eszkoz_id = ", id) == utolsoFile), "napló " + tipusok[i]);
                         }
                     }
                     finally
@@ -84,9 +93,13 @@ namespace Babilon.Tests.Server
                         uint id = eszkozok[i].Id;
                         Assert.True(_waitFor(() => channel.Form.DictEszkozTelepites[id].Allapot == EszkozTelepitesAllapot.Offline), "offline " + tipusok[i]);
                         Assert.True(_waitFor(() => scalar("select count(*) from csatlakozas where lecsatlakozas_datum_ido is not null and eszkoz_id = ", id) == 1), "lecsatlakozas " + tipusok[i]);
+                        IPacket stored = allapotPacket(tipusok[i]);
                         string allapot = null;
-                        Assert.True(_waitFor(() => !String.IsNullOrEmpty(allapot = new EszkozRepository(new RepositoryInfo(db.DM)).EszkozAllapotLekerdezes(id))), "allapot " + tipusok[i]);
-                        stored(tipusok[i], Packets.GetByteArrayFromHexText(allapot));
+                        if (stored != null)
+                        {
+                            Assert.True(_waitFor(() => !String.IsNullOrEmpty(allapot = new EszkozRepository(new RepositoryInfo(db.DM)).EszkozAllapotLekerdezes(id))), "allapot " + tipusok[i]);
+                            stored.FromBytes(Packets.GetByteArrayFromHexText(allapot));
+                        }
                     }
                 }
             }
@@ -95,8 +108,8 @@ namespace Babilon.Tests.Server
         /// <summary>
         /// The readers and terminals of the new protocol (RFIDReader4, RFIDReader4Pin,
         /// MunkaidoTerminal, RFIDTerminal), each on its own Device: identified by the new ID, each
-        /// reads its extended ID and status, runs the queued command, reads and stores log file 1
-        /// of the two its status reports, and stores the status it read when it goes away.
+        /// reads its extended ID and status, runs the queued command, reads and stores log files 0 and 1,
+        /// the two its status reports, and stores the status it read when it goes away.
         /// </summary>
         [Fact]
         public void NewProtocolReadersAndTerminalsAreIdentifiedReadCommandedAndGoOffline()
@@ -126,13 +139,8 @@ namespace Babilon.Tests.Server
                 RT.StatusPacket terminalStatus = new RT.StatusPacket { WriteFileIndex = 2 };
                 List<byte> terminalStatusBytes = new List<byte>(terminalStatus.ToBytes()) { 0, 0, 0x10, 0, 0 };
                 return _newProtocol(tipus, gyariSzam, new RT.IDExtendedPacket { MaxNaploIndex = 100 }, e => e.IDPacket, terminalStatusBytes.ToArray(), new RT.LogFileHeaderWithFileId { FileIndex = 1, DateTime = now }.ToBytes());
-            }, (tipus, allapot) =>
-            {
-                if (tipus == RFIDReader4DeviceType.ID) new R4.RFIDReader4AllapotPacket().FromBytes(allapot);
-                else if (tipus == RFIDReader4PinDeviceType.ID_4PIN_GSB) new R4P.RFIDReader4PinAllapotPacket().FromBytes(allapot);
-                else if (tipus == MunkaidoTerminalDeviceType.ID) new MT.MunkaidoTerminalAllapotPacket().FromBytes(allapot);
-                else new RT.RFIDTerminalAllapotPacket().FromBytes(allapot);
-            });
+            }, tipus => tipus == RFIDReader4DeviceType.ID ? new R4.RFIDReader4AllapotPacket() : tipus == RFIDReader4PinDeviceType.ID_4PIN_GSB ? new R4P.RFIDReader4PinAllapotPacket()
+                : tipus == MunkaidoTerminalDeviceType.ID ? (IPacket)new MT.MunkaidoTerminalAllapotPacket() : new RT.RFIDTerminalAllapotPacket());
         }
 
         /// <summary>
@@ -148,15 +156,43 @@ namespace Babilon.Tests.Server
                 List<byte> status = new List<byte>(new IP.StatusPacket { WriteFileIndex = 2 }.ToBytes());
                 status.AddRange(new byte[12]);
                 return _newProtocol(tipus, gyariSzam, new IP.IDExtendedPacket { MaxNaploIndex = 100 }, e => e.IDPacket, status.ToArray(), new IP.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(DateTime.UtcNow) }.ToBytes());
-            }, (tipus, allapot) => new IP.InfopultAllapotPacket().FromBytes(allapot), (r, e) => r.EszkozRegisztracio(e));
+            }, tipus => new IP.InfopultAllapotPacket(), (r, e) => r.EszkozRegisztracio(e));
         }
 
-        /// <summary>A new-protocol device: the ID, extended ID and status given, and log file reads (48) answered with the header given and no records.</summary>
+        /// <summary>
+        /// The readers of the old protocol (RFIDReader, MultiRFIDReader), each on its own Device:
+        /// identified by the old ID, each reads its extended ID and status, runs the queued
+        /// command, reads and stores the log file at read index 1 (write index 2) of its ring,
+        /// and (the MultiRFIDReader; the RFIDReader keeps none) stores the status it read when it goes
+        /// away.
+        /// </summary>
+        [Fact]
+        public void OldProtocolReadersAreIdentifiedReadCommandedAndGoOffline()
+        {
+            MicroDateTime now = new MicroDateTime(DateTime.UtcNow);
+            _job(new[] { RFIDReaderDeviceType.ID, MultiRFIDReaderDeviceType.ID }, 80, 0, (tipus, gyariSzam) =>
+            {
+                Dictionary<byte, Func<byte[], byte[]>> log = new Dictionary<byte, Func<byte[], byte[]>>();
+                if (tipus == RFIDReaderDeviceType.ID)
+                {
+                    RR.RFIDReaderStatusPacket status = new RR.RFIDReaderStatusPacket { ReadIndex = 1, WriteIndex = 2 };
+                    log[48] = r => _logFile(new byte[] { 2, 0 }, new RR.LogFileHeader { WriteIndex = 1, ReadIndex = 1, DateTime = now }.ToBytes(), 0, 0, new byte[0]);
+                    RR.IDExtendedPacket id = new RR.IDExtendedPacket { MaxNaploIndex = 100 };
+                    return _answer(null, _idOld(id.IDPacket, gyariSzam), id.ToBytes(), status.ToBytes(), null, log);
+                }
+                MR.StatusPacket multiStatus = new MR.StatusPacket { ReadIndex = 1, WriteIndex = 2 };
+                log[48] = r => _logFile(new byte[] { 2, 0 }, new MR.LogFileHeaderWithFileId { WriteIndex = 1, ReadIndex = 1, DateTime = now }.ToBytes(), 0, 0, new byte[0]);
+                MR.IDExtendedPacket multiId = new MR.IDExtendedPacket { MaxNaploIndex = 100 };
+                return _answer(null, _idOld(multiId.IDPacket, gyariSzam), multiId.ToBytes(), multiStatus.ToBytes(), null, log);
+            }, tipus => tipus == RFIDReaderDeviceType.ID ? null : new MR.MultiRFIDReaderAllapotPacket());
+        }
+
+        /// <summary>A new-protocol device: the ID, extended ID and status given, and log file reads (48) answered with error 0, write index 2, the header given and no records.</summary>
         static Func<byte[], byte[]> _newProtocol<T>(int tipus, uint gyariSzam, T idExtended, Func<T, IDPacketNew> id, byte[] statusExtended, byte[] logHeader) where T : IPacket
         {
             return _answer(_idNew(id(idExtended), tipus, gyariSzam).ToBytes(), null, idExtended.ToBytes(), null, statusExtended, new Dictionary<byte, Func<byte[], byte[]>>
             {
-                { 48, r => _logRead(2, logHeader, 194, 179, new byte[0]) },
+                { 48, r => _logFile(new byte[] { 0, 2, 0, 0, 0 }, logHeader, 194, 179, new byte[0]) },
             });
         }
 
@@ -184,11 +220,10 @@ namespace Babilon.Tests.Server
             };
         }
 
-        /// <summary>A log read answer: error 0, the write index, then the file (header, CRC of header and records from the seeds, records).</summary>
-        static byte[] _logRead(uint writeIndex, byte[] header, byte sum, byte xor, byte[] records)
+        /// <summary>A log file after the prefix given: header, CRC of header and records from the seeds, records.</summary>
+        static byte[] _logFile(byte[] prefix, byte[] header, byte sum, byte xor, byte[] records)
         {
-            List<byte> data = new List<byte> { 0 };
-            data.AddRange(BitConverter.GetBytes(writeIndex));
+            List<byte> data = new List<byte>(prefix);
             foreach (byte b in header) { sum += b; xor ^= b; }
             foreach (byte b in records) { sum += b; xor ^= b; }
             data.AddRange(header);
@@ -196,6 +231,13 @@ namespace Babilon.Tests.Server
             data.Add(xor);
             data.AddRange(records);
             return data.ToArray();
+        }
+
+        static byte[] _idOld(IDPacket id, uint gyariSzam)
+        {
+            id.GyariSzam = gyariSzam;
+            id.HardwareVersion = new byte[] { 1, 0, 0 };
+            return id.ToBytes();
         }
 
         static IDPacketNew _idNew(IDPacketNew id, int tipus, uint gyariSzam)
