@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using Babilon.Szerver;
 using FirebirdSql.Data.FirebirdClient;
 using TalsaTix.Communications;
@@ -11,6 +12,7 @@ using Xunit;
 using IP = TalsaTix.Devices.Infopult;
 using MR = TalsaTix.Devices.MultiRFIDReader;
 using MT = TalsaTix.Devices.MunkaidoTerminal;
+using ZV = TalsaTix.Devices.ZonaVezerlo;
 using R4 = TalsaTix.Devices.RFIDReader4;
 using R4P = TalsaTix.Devices.RFIDReader4Pin;
 using RR = TalsaTix.Devices.RFIDReader;
@@ -185,6 +187,30 @@ namespace Babilon.Tests.Server
                 MR.IDExtendedPacket multiId = new MR.IDExtendedPacket { MaxNaploIndex = 100 };
                 return _answer(null, _idOld(multiId.IDPacket, gyariSzam), multiId.ToBytes(), multiStatus.ToBytes(), null, log);
             }, tipus => tipus == RFIDReaderDeviceType.ID ? null : new MR.MultiRFIDReaderAllapotPacket());
+        }
+
+        /// <summary>
+        /// ZonaVezerlo: identified by the new ID, it reads its extended ID, status and measuring
+        /// modules (0x52), runs the queued command, reads and stores the log file at read index 1
+        /// (write index 2) of its ring, and stores its status when it goes away. No registration
+        /// of the repository takes its type, so it gets the common device record.
+        /// </summary>
+        [Fact]
+        public void ZonaVezerloIsIdentifiedReadCommandedAndGoesOffline()
+        {
+            _job(new[] { ZonaVezerloDeviceType.ID }, 80, 0, (tipus, gyariSzam) =>
+            {
+                ZV.IDExtendedPacket id = new ZV.IDExtendedPacket { MaxNaploIndex = 100 };
+                ZV.StatusExtendedPacket status = new ZV.StatusExtendedPacket();
+                status.StatusPacket.ReadIndex = 1;
+                status.StatusPacket.WriteIndex = 2;
+                byte[] header = new ZV.LogFileHeaderWithFileId { WriteIndex = 1, ReadIndex = 1, DateTime = new MicroDateTime(DateTime.UtcNow) }.ToBytes();
+                return _answer(_idNew(id.IDPacket, tipus, gyariSzam).ToBytes(), null, id.ToBytes(), null, status.ToBytes(), new Dictionary<byte, Func<byte[], byte[]>>
+                {
+                    { 0x52, r => new ZV.MeroModulPacket(new List<DBMeroModul>()).ToBytes() },
+                    { 48, r => _logFile(new byte[] { 2, 0 }, header, 0, 0, new byte[0]) },
+                });
+            }, tipus => new ZV.ZonaVezerloAllapotPacket(), (r, e) => (EntityDBOperationResponse)typeof(EszkozRepository).GetMethod("EszkozRegisztracioBase", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(r, new object[] { e }));
         }
 
         /// <summary>A new-protocol device: the ID, extended ID and status given, and log file reads (48) answered with error 0, write index 2, the header given and no records.</summary>
