@@ -13,6 +13,7 @@ using IP = TalsaTix.Devices.Infopult;
 using MR = TalsaTix.Devices.MultiRFIDReader;
 using MT = TalsaTix.Devices.MunkaidoTerminal;
 using ZV = TalsaTix.Devices.ZonaVezerlo;
+using PF = TalsaTix.Devices.ParkolohelyFigyelo;
 using R4 = TalsaTix.Devices.RFIDReader4;
 using R4P = TalsaTix.Devices.RFIDReader4Pin;
 using RR = TalsaTix.Devices.RFIDReader;
@@ -35,9 +36,10 @@ namespace Babilon.Tests.Server
         /// answer(type, serial) says, and checks that each is online, gets its command (state 2),
         /// stores its log files up to number utolsoFile (ESZKOZ_SEGED.FILE_SORSZAM, -1 before the first) and, once gone, shows
         /// offline with its CSATLAKOZAS row closed and, where allapotPacket(type) gives the family's
-        /// state packet, its status stored in it.
+        /// state packet, its status stored in it. rows makes further rows after the registration,
+        /// online checks the server while the devices are online.
         /// </summary>
-        static void _job(int[] tipusok, uint kod, int utolsoFile, Func<int, uint, Func<byte[], byte[]>> answer, Func<int, IPacket> allapotPacket, Func<EszkozRepository, DBDevice, EntityDBOperationResponse> register = null)
+        static void _job(int[] tipusok, uint kod, int utolsoFile, Func<int, uint, Func<byte[], byte[]>> answer, Func<int, IPacket> allapotPacket, Func<EszkozRepository, DBDevice, EntityDBOperationResponse> register = null, Action<DM, List<DBDevice>> rows = null, Action<FormSzerver> online = null)
         {
             Program.Logger = new NullLogger();
             using (TestDatabase db = new TestDatabase())
@@ -52,6 +54,7 @@ namespace Babilon.Tests.Server
                     new ParancsRepository(new RepositoryInfo(db.DM)).InsertParancs(eszkoz, kod, "");
                     eszkozok.Add(eszkoz);
                 }
+                rows?.Invoke(db.DM, eszkozok);
                 TestDatabase.RunSetup(db.Path);
 
                 using (TcpChannel channel = new TcpChannel(db, InterpreterTypes.SL2DAXE))
@@ -84,6 +87,7 @@ namespace Babilon.Tests.Server
                                 Assert.Contains((byte)kod, devices[i].Commands);
                             Assert.True(_waitFor(() => scalar("select file_sorszam from eszkoz_seged where eszkoz_id = ", id) == utolsoFile), "napló " + tipusok[i]);
                         }
+                        online?.Invoke(channel.Form);
                     }
                     finally
                     {
@@ -190,27 +194,49 @@ namespace Babilon.Tests.Server
         }
 
         /// <summary>
-        /// ZonaVezerlo: identified by the new ID, it reads its extended ID, status and measuring
-        /// modules (0x52), runs the queued command, reads and stores the log file at read index 1
-        /// (write index 2) of its ring, and stores its status when it goes away. No registration
-        /// of the repository takes its type, so it gets the common device record.
+        /// ZonaVezerlo and the ParkolohelyFigyelo watching it: the zone controller, identified by
+        /// the new ID, reads its extended ID, status and measuring modules (0x52), runs the queued
+        /// command, reads and stores the log file at read index 1 (write index 2) of its ring,
+        /// and stores its status when it goes away; the parking watcher on the virtual channel
+        /// counts its two measuring modules, one with a car, as one taken and one free place. No
+        /// registration of the repository takes the zone controller's type, so it gets the
+        /// common device record.
         /// </summary>
         [Fact]
-        public void ZonaVezerloIsIdentifiedReadCommandedAndGoesOffline()
+        public void ZonaVezerloAndItsParkolohelyFigyeloAreIdentifiedReadCommandedAndGoOffline()
         {
+            uint figyeloId = 0;
             _job(new[] { ZonaVezerloDeviceType.ID }, 80, 0, (tipus, gyariSzam) =>
             {
                 ZV.IDExtendedPacket id = new ZV.IDExtendedPacket { MaxNaploIndex = 100 };
                 ZV.StatusExtendedPacket status = new ZV.StatusExtendedPacket();
                 status.StatusPacket.ReadIndex = 1;
                 status.StatusPacket.WriteIndex = 2;
+                status.ZonaVezerloFullStatusPacket.MMCount = 2;
+                status.ZonaVezerloFullStatusPacket.MMStatus[0] = 0x20;
                 byte[] header = new ZV.LogFileHeaderWithFileId { WriteIndex = 1, ReadIndex = 1, DateTime = new MicroDateTime(DateTime.UtcNow) }.ToBytes();
                 return _answer(_idNew(id.IDPacket, tipus, gyariSzam).ToBytes(), null, id.ToBytes(), null, status.ToBytes(), new Dictionary<byte, Func<byte[], byte[]>>
                 {
                     { 0x52, r => new ZV.MeroModulPacket(new List<DBMeroModul>()).ToBytes() },
                     { 48, r => _logFile(new byte[] { 2, 0 }, header, 0, 0, new byte[0]) },
                 });
-            }, tipus => new ZV.ZonaVezerloAllapotPacket(), (r, e) => (EntityDBOperationResponse)typeof(EszkozRepository).GetMethod("EszkozRegisztracioBase", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(r, new object[] { e }));
+            }, tipus => new ZV.ZonaVezerloAllapotPacket(), (r, e) => (EntityDBOperationResponse)typeof(EszkozRepository).GetMethod("EszkozRegisztracioBase", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(r, new object[] { e }),
+            (dm, eszkozok) =>
+            {
+                for (uint i = 1; i <= 2; i++)
+                    Assert.Equal(0, new MeroModulRepository(new RepositoryInfo(dm)).MeroModulRegisztracio(new DBMeroModul { Eszkoz = eszkozok[0], GyariSzam = 700 + i }, 64).Error);
+                DBDevice figyelo = new DBDevice { Nev = "Parkolo", GyariSzam = 4007, HardverString = "1_0_0", Csatorna = DBCsatorna.VIRTUALIS.Copy() };
+                figyelo.EszkozTipus.Id = ParkolohelyFigyeloDeviceType.ID;
+                PF.ParkolohelyFigyeloParameters p = new PF.ParkolohelyFigyeloParameters();
+                p[PF.ParkolohelyFigyeloParameterName.ZONA_VEZERLO_1].Value = eszkozok[0].Id.ToString();
+                Assert.Equal(0, new EszkozRepository(new RepositoryInfo(dm)).EszkozParkolohelyFigyeloRegisztracio(figyelo, 0, 0, new List<AParameter> { p[PF.ParkolohelyFigyeloParameterName.ZONA_VEZERLO_1] }).Error);
+                figyeloId = figyelo.Id;
+            },
+            form => Assert.True(_waitFor(() =>
+            {
+                PF.ParkolohelyFigyeloAllapotPacket ap = ((DeviceInformation)form.DictDeviceInformation[figyeloId].Data).AllapotPacket as PF.ParkolohelyFigyeloAllapotPacket;
+                return ap != null && ap.FoglaltHelyekSzama == 1 && ap.SzabadHelyekSzama == 1;
+            }), "parkolóhelyek"));
         }
 
         /// <summary>A new-protocol device: the ID, extended ID and status given, and log file reads (48) answered with error 0, write index 2, the header given and no records.</summary>

@@ -1338,7 +1338,11 @@ namespace Babilon.Szerver
             bool ret = false;
             try
             {
-                if ((device.EszkozTipus.Id == 6) || (device.EszkozTipus.Id > 9) && (device.EszkozTipus.Id != 145))
+                // A virtual device (ParkolohelyFigyelo) is on no bus: it has no address to set and
+                // no command to answer, so it is taken as addressed.
+                if (Parser.CheckIsVirtualDevice(device.EszkozTipus.Id))
+                    ret = true;
+                else if ((device.EszkozTipus.Id == 6) || (device.EszkozTipus.Id > 9) && (device.EszkozTipus.Id != 145))
                 {
                     DeviceLogger.AddLog(DeviceID, LogLevel.Information, String.Format("Eszkoz cím beállítása. CS: {0}; Hardver: {1}; Gyári szám: {2};  CíM : {3}", device.EszkozTipus, device.HardverString, device.GyariSzam, device.Cim));
                     BasePacket responsePacket = new BasePacket();
