@@ -37,9 +37,10 @@ namespace Babilon.Tests.Server
         /// stores its log files up to number utolsoFile (ESZKOZ_SEGED.FILE_SORSZAM, -1 before the first) and, once gone, shows
         /// offline with its CSATLAKOZAS row closed and, where allapotPacket(type) gives the family's
         /// state packet, its status stored in it. rows makes further rows after the registration,
-        /// online checks the server while the devices are online.
+        /// online checks the server (and the database by the SQL given) while the
+        /// devices are online.
         /// </summary>
-        static void _job(int[] tipusok, uint kod, int utolsoFile, Func<int, uint, Func<byte[], byte[]>> answer, Func<int, IPacket> allapotPacket, Func<EszkozRepository, DBDevice, EntityDBOperationResponse> register = null, Action<DM, List<DBDevice>> rows = null, Action<FormSzerver> online = null)
+        static void _job(int[] tipusok, uint kod, int utolsoFile, Func<int, uint, Func<byte[], byte[]>> answer, Func<int, IPacket> allapotPacket, Func<EszkozRepository, DBDevice, EntityDBOperationResponse> register = null, Action<DM, List<DBDevice>> rows = null, Action<FormSzerver, Func<string, int>> online = null)
         {
             Program.Logger = new NullLogger();
             using (TestDatabase db = new TestDatabase())
@@ -61,9 +62,9 @@ namespace Babilon.Tests.Server
                 using (FbConnection conn = new FbConnection(db.ConnectionString()))
                 {
                     conn.Open();
-                    Func<string, uint, int> scalar = (sql, id) =>
+                    Func<string, int> scalar = sql =>
                     {
-                        using (FbCommand cmd = new FbCommand(sql + id, conn))
+                        using (FbCommand cmd = new FbCommand(sql, conn))
                             return Convert.ToInt32(cmd.ExecuteScalar() ?? -1);
                     };
                     // The server's start gives every device its entries before the channel
@@ -82,12 +83,12 @@ namespace Babilon.Tests.Server
                         {
                             uint id = eszkozok[i].Id;
                             Assert.True(_waitFor(() => channel.IsOnline(id)), "online " + tipusok[i]);
-                            Assert.True(_waitFor(() => scalar("select allapot from parancs where eszkoz_id = ", id) == 2), "parancs " + tipusok[i]);
+                            Assert.True(_waitFor(() => scalar("select allapot from parancs where eszkoz_id = " + id) == 2), "parancs " + tipusok[i]);
                             lock (devices[i].Commands)
                                 Assert.Contains((byte)kod, devices[i].Commands);
-                            Assert.True(_waitFor(() => scalar("select file_sorszam from eszkoz_seged where eszkoz_id = ", id) == utolsoFile), "napló " + tipusok[i]);
+                            Assert.True(_waitFor(() => scalar("select file_sorszam from eszkoz_seged where eszkoz_id = " + id) == utolsoFile), "napló " + tipusok[i]);
                         }
-                        online?.Invoke(channel.Form);
+                        online?.Invoke(channel.Form, scalar);
                     }
                     finally
                     {
@@ -98,7 +99,7 @@ namespace Babilon.Tests.Server
                     {
                         uint id = eszkozok[i].Id;
                         Assert.True(_waitFor(() => channel.Form.DictEszkozTelepites[id].Allapot == EszkozTelepitesAllapot.Offline), "offline " + tipusok[i]);
-                        Assert.True(_waitFor(() => scalar("select count(*) from csatlakozas where lecsatlakozas_datum_ido is not null and eszkoz_id = ", id) == 1), "lecsatlakozas " + tipusok[i]);
+                        Assert.True(_waitFor(() => scalar("select count(*) from csatlakozas where lecsatlakozas_datum_ido is not null and eszkoz_id = " + id) == 1), "lecsatlakozas " + tipusok[i]);
                         IPacket stored = allapotPacket(tipusok[i]);
                         string allapot = null;
                         if (stored != null)
@@ -127,7 +128,11 @@ namespace Babilon.Tests.Server
                 {
                     R4.StatusExtendedPacket status = new R4.StatusExtendedPacket();
                     status.StatusPacket.WriteFileIndex = 2;
-                    return _newProtocol(tipus, gyariSzam, new R4.IDExtendedPacket { MaxNaploIndex = 100 }, e => e.IDPacket, status.ToBytes(), new R4.LogFileHeaderWithFileId { FileIndex = 1, DateTime = now }.ToBytes());
+                    // Its log files hold an allowed entry (110) of card 12345 (125 kHz), which no guest has.
+                    R4.PacketKartyaSzam kartya = new R4.PacketKartyaSzam();
+                    kartya.FromBytes(BitConverter.GetBytes(0x0100000000003039UL));
+                    byte[] belepes = new R4.BaseLogPacket(110, DateTime.UtcNow, 0) { ILog = kartya }.ToBytes();
+                    return _newProtocol(tipus, gyariSzam, new R4.IDExtendedPacket { MaxNaploIndex = 100 }, e => e.IDPacket, status.ToBytes(), new R4.LogFileHeaderWithFileId { FileIndex = 1, DateTime = now, LogFileCount = 1, LogFileLength = (ushort)belepes.Length }.ToBytes(), belepes);
                 }
                 if (tipus == RFIDReader4PinDeviceType.ID_4PIN_GSB)
                 {
@@ -146,7 +151,8 @@ namespace Babilon.Tests.Server
                 List<byte> terminalStatusBytes = new List<byte>(terminalStatus.ToBytes()) { 0, 0, 0x10, 0, 0 };
                 return _newProtocol(tipus, gyariSzam, new RT.IDExtendedPacket { MaxNaploIndex = 100 }, e => e.IDPacket, terminalStatusBytes.ToArray(), new RT.LogFileHeaderWithFileId { FileIndex = 1, DateTime = now }.ToBytes());
             }, tipus => tipus == RFIDReader4DeviceType.ID ? new R4.RFIDReader4AllapotPacket() : tipus == RFIDReader4PinDeviceType.ID_4PIN_GSB ? new R4P.RFIDReader4PinAllapotPacket()
-                : tipus == MunkaidoTerminalDeviceType.ID ? (IPacket)new MT.MunkaidoTerminalAllapotPacket() : new RT.RFIDTerminalAllapotPacket());
+                : tipus == MunkaidoTerminalDeviceType.ID ? (IPacket)new MT.MunkaidoTerminalAllapotPacket() : new RT.RFIDTerminalAllapotPacket(), null, null,
+            (form, scalar) => Assert.True(_waitFor(() => scalar("select count(*) from eszkoz_naplo_spec_1 where log_tipus = 535 and kartya_szam = 12345") > 0), "ismeretlen kártya"));
         }
 
         /// <summary>
@@ -232,19 +238,19 @@ namespace Babilon.Tests.Server
                 Assert.Equal(0, new EszkozRepository(new RepositoryInfo(dm)).EszkozParkolohelyFigyeloRegisztracio(figyelo, 0, 0, new List<AParameter> { p[PF.ParkolohelyFigyeloParameterName.ZONA_VEZERLO_1] }).Error);
                 figyeloId = figyelo.Id;
             },
-            form => Assert.True(_waitFor(() =>
+            (form, scalar) => Assert.True(_waitFor(() =>
             {
                 PF.ParkolohelyFigyeloAllapotPacket ap = ((DeviceInformation)form.DictDeviceInformation[figyeloId].Data).AllapotPacket as PF.ParkolohelyFigyeloAllapotPacket;
                 return ap != null && ap.FoglaltHelyekSzama == 1 && ap.SzabadHelyekSzama == 1;
             }), "parkolóhelyek"));
         }
 
-        /// <summary>A new-protocol device: the ID, extended ID and status given, and log file reads (48) answered with error 0, write index 2, the header given and no records.</summary>
-        static Func<byte[], byte[]> _newProtocol<T>(int tipus, uint gyariSzam, T idExtended, Func<T, IDPacketNew> id, byte[] statusExtended, byte[] logHeader) where T : IPacket
+        /// <summary>A new-protocol device: the ID, extended ID and status given, and log file reads (48) answered with error 0, write index 2, the header and records given.</summary>
+        static Func<byte[], byte[]> _newProtocol<T>(int tipus, uint gyariSzam, T idExtended, Func<T, IDPacketNew> id, byte[] statusExtended, byte[] logHeader, byte[] records = null) where T : IPacket
         {
             return _answer(_idNew(id(idExtended), tipus, gyariSzam).ToBytes(), null, idExtended.ToBytes(), null, statusExtended, new Dictionary<byte, Func<byte[], byte[]>>
             {
-                { 48, r => _logFile(new byte[] { 0, 2, 0, 0, 0 }, logHeader, 194, 179, new byte[0]) },
+                { 48, r => _logFile(new byte[] { 0, 2, 0, 0, 0 }, logHeader, 194, 179, records ?? new byte[0]) },
             });
         }
 
