@@ -31,12 +31,13 @@ namespace Babilon.Tests.Server
     public class DeviceJobs2Tests
     {
         /// <summary>
-        /// Registers a device of each type (as the display's reader window does, or by register) (serial 4000 + type) with a command kod queued in
-        /// PARANCS, starts a TCP channel, connects a simulated device per type answering as
+        /// Registers a device of each type (serial 4000 + type; as the display's reader window does,
+        /// or by register) with a command kod queued in PARANCS, starts a TCP channel, connects a simulated device per type answering as
         /// answer(type, serial) says, and checks that each is online, gets its command (state 2),
-        /// stores its log files up to number utolsoFile (ESZKOZ_SEGED.FILE_SORSZAM, -1 before the first) and, once gone, shows
+        /// stores its log files up to number utolsoFile (ESZKOZ_SEGED.FILE_SORSZAM, -1 before the
+        /// first) and, once gone, shows
         /// offline with its CSATLAKOZAS row closed and, where allapotPacket(type) gives the family's
-        /// state packet, its status stored in it. rows makes further rows after the registration,
+        /// state packet, its status stored in it with the write index 2 its status reported. rows makes further rows after the registration,
         /// online checks the server (and the database by the SQL given) while the
         /// devices are online.
         /// </summary>
@@ -106,6 +107,7 @@ namespace Babilon.Tests.Server
                         {
                             Assert.True(_waitFor(() => !String.IsNullOrEmpty(allapot = new EszkozRepository(new RepositoryInfo(db.DM)).EszkozAllapotLekerdezes(id))), "allapot " + tipusok[i]);
                             stored.FromBytes(Packets.GetByteArrayFromHexText(allapot));
+                            Assert.Equal(2L, Convert.ToInt64(stored.GetType().GetProperty("WriteIndex").GetValue(stored)));
                         }
                     }
                 }
