@@ -130,7 +130,8 @@ namespace Babilon.Tests.Server
                 {
                     R4.StatusExtendedPacket status = new R4.StatusExtendedPacket();
                     status.StatusPacket.WriteFileIndex = 2;
-                    // Its log files hold an allowed entry (110) of card 12345 (125 kHz), which no guest has.
+                    // Its log files hold an allowed entry (110) of the registered card 12345 (125 kHz),
+                    // which enters its zone (a table of 10 places inside).
                     R4.PacketKartyaSzam kartya = new R4.PacketKartyaSzam();
                     kartya.FromBytes(BitConverter.GetBytes(0x0100000000003039UL));
                     byte[] belepes = new R4.BaseLogPacket(110, DateTime.UtcNow, 0) { ILog = kartya }.ToBytes();
@@ -153,8 +154,13 @@ namespace Babilon.Tests.Server
                 List<byte> terminalStatusBytes = new List<byte>(terminalStatus.ToBytes()) { 0, 0, 0x10, 0, 0 };
                 return _newProtocol(tipus, gyariSzam, new RT.IDExtendedPacket { MaxNaploIndex = 100 }, e => e.IDPacket, terminalStatusBytes.ToArray(), new RT.LogFileHeaderWithFileId { FileIndex = 1, DateTime = now }.ToBytes());
             }, tipus => tipus == RFIDReader4DeviceType.ID ? new R4.RFIDReader4AllapotPacket() : tipus == RFIDReader4PinDeviceType.ID_4PIN_GSB ? new R4P.RFIDReader4PinAllapotPacket()
-                : tipus == MunkaidoTerminalDeviceType.ID ? (IPacket)new MT.MunkaidoTerminalAllapotPacket() : new RT.RFIDTerminalAllapotPacket(), null, null,
-            (form, scalar) => Assert.True(_waitFor(() => scalar("select count(*) from eszkoz_naplo_spec_1 where log_tipus = 535 and kartya_szam = 12345") > 0), "ismeretlen kártya"));
+                : tipus == MunkaidoTerminalDeviceType.ID ? (IPacket)new MT.MunkaidoTerminalAllapotPacket() : new RT.RFIDTerminalAllapotPacket(), null,
+            (dm, eszkozok) =>
+            {
+                Assert.Equal(0, new KartyaRepository(new RepositoryInfo(dm)).KartyaRegisztracio(new DBKartya { Szam = 12345, Szabvany = 1 }).Error);
+                new BentlevoRepository(new RepositoryInfo(dm)).BentlevoTablaEpites(10);
+            },
+            (form, scalar) => Assert.True(_waitFor(() => scalar("select count(*) from tranzakcio_esemeny where tipus = 1") > 0), "belépés"));
         }
 
         /// <summary>
