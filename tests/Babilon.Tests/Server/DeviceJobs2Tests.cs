@@ -117,8 +117,9 @@ namespace Babilon.Tests.Server
         /// <summary>
         /// The readers and terminals of the new protocol (RFIDReader4, RFIDReader4Pin,
         /// MunkaidoTerminal, RFIDTerminal), each on its own Device: identified by the new ID, each
-        /// reads its extended ID and status, runs the queued command, reads and stores log files 0 and 1,
-        /// the two its status reports, and stores the status it read when it goes away.
+        /// reads its extended ID and status, runs the queued command, reads and stores log files 0
+        /// and 1, the two its status reports, registers the entry of the guest's card each holds,
+        /// and stores the status it read when it goes away.
         /// </summary>
         [Fact]
         public void NewProtocolReadersAndTerminalsAreIdentifiedReadCommandedAndGoOffline()
@@ -126,41 +127,52 @@ namespace Babilon.Tests.Server
             MicroDateTime now = new MicroDateTime(DateTime.UtcNow);
             _job(new[] { RFIDReader4DeviceType.ID, RFIDReader4PinDeviceType.ID_4PIN_GSB, MunkaidoTerminalDeviceType.ID, RFIDTerminalDeviceType.ID }, 80, 1, (tipus, gyariSzam) =>
             {
+                // Each log file holds an allowed entry (110) of the card 12345.
                 if (tipus == RFIDReader4DeviceType.ID)
                 {
                     R4.StatusExtendedPacket status = new R4.StatusExtendedPacket();
                     status.StatusPacket.WriteFileIndex = 2;
-                    // Its log files hold an allowed entry (110) of the registered card 12345 (125 kHz),
-                    // which enters its zone (a table of 10 places inside).
-                    R4.PacketKartyaSzam kartya = new R4.PacketKartyaSzam();
-                    kartya.FromBytes(BitConverter.GetBytes(0x0100000000003039UL));
-                    byte[] belepes = new R4.BaseLogPacket(110, DateTime.UtcNow, 0) { ILog = kartya }.ToBytes();
+                    byte[] belepes = new R4.BaseLogPacket(110, DateTime.UtcNow, 0) { ILog = _kartya(new R4.PacketKartyaSzam()) }.ToBytes();
                     return _newProtocol(tipus, gyariSzam, new R4.IDExtendedPacket { MaxNaploIndex = 100 }, e => e.IDPacket, status.ToBytes(), new R4.LogFileHeaderWithFileId { FileIndex = 1, DateTime = now, LogFileCount = 1, LogFileLength = (ushort)belepes.Length }.ToBytes(), belepes);
                 }
                 if (tipus == RFIDReader4PinDeviceType.ID_4PIN_GSB)
                 {
                     R4P.StatusExtendedPacket status = new R4P.StatusExtendedPacket();
                     status.StatusPacket.WriteFileIndex = 2;
-                    return _newProtocol(tipus, gyariSzam, new R4P.IDExtendedPacket { MaxNaploIndex = 100 }, e => e.IDPacket, status.ToBytes(), new R4P.LogFileHeaderWithFileId { FileIndex = 1, DateTime = now }.ToBytes());
+                    byte[] belepes = new R4P.BaseLogPacket(110, DateTime.UtcNow, 0) { ILog = _kartya(new R4P.PacketKartyaSzam()) }.ToBytes();
+                    return _newProtocol(tipus, gyariSzam, new R4P.IDExtendedPacket { MaxNaploIndex = 100 }, e => e.IDPacket, status.ToBytes(), new R4P.LogFileHeaderWithFileId { FileIndex = 1, DateTime = now, LogFileCount = 1, LogFileLength = (ushort)belepes.Length }.ToBytes(), belepes);
                 }
                 if (tipus == MunkaidoTerminalDeviceType.ID)
                 {
                     MT.StatusExtendedPacket status = new MT.StatusExtendedPacket();
                     status.StatusPacket.WriteFileIndex = 2;
-                    return _newProtocol(tipus, gyariSzam, new MT.IDExtendedPacket { MaxNaploIndex = 100 }, e => e.IDPacket, status.ToBytes(), new MT.LogFileHeaderWithFileId { FileIndex = 1, DateTime = now }.ToBytes());
+                    byte[] belepes = new MT.BaseLogPacket(110, DateTime.UtcNow, 0) { ILog = _kartya(new MT.PacketKartyaSzam()) }.ToBytes();
+                    return _newProtocol(tipus, gyariSzam, new MT.IDExtendedPacket { MaxNaploIndex = 100 }, e => e.IDPacket, status.ToBytes(), new MT.LogFileHeaderWithFileId { FileIndex = 1, DateTime = now, LogFileCount = 1, LogFileLength = (ushort)belepes.Length }.ToBytes(), belepes);
                 }
                 // The terminal's full status has no ToBytes: its five bytes follow the status.
                 RT.StatusPacket terminalStatus = new RT.StatusPacket { WriteFileIndex = 2 };
                 List<byte> terminalStatusBytes = new List<byte>(terminalStatus.ToBytes()) { 0, 0, 0x10, 0, 0 };
-                return _newProtocol(tipus, gyariSzam, new RT.IDExtendedPacket { MaxNaploIndex = 100 }, e => e.IDPacket, terminalStatusBytes.ToArray(), new RT.LogFileHeaderWithFileId { FileIndex = 1, DateTime = now }.ToBytes());
+                byte[] terminalBelepes = new RT.BaseLogPacket(110, DateTime.UtcNow, 0) { ILog = _kartya(new RT.PacketKartyaSzam()) }.ToBytes();
+                return _newProtocol(tipus, gyariSzam, new RT.IDExtendedPacket { MaxNaploIndex = 100 }, e => e.IDPacket, terminalStatusBytes.ToArray(), new RT.LogFileHeaderWithFileId { FileIndex = 1, DateTime = now, LogFileCount = 1, LogFileLength = (ushort)terminalBelepes.Length }.ToBytes(), terminalBelepes);
             }, tipus => tipus == RFIDReader4DeviceType.ID ? new R4.RFIDReader4AllapotPacket() : tipus == RFIDReader4PinDeviceType.ID_4PIN_GSB ? new R4P.RFIDReader4PinAllapotPacket()
-                : tipus == MunkaidoTerminalDeviceType.ID ? (IPacket)new MT.MunkaidoTerminalAllapotPacket() : new RT.RFIDTerminalAllapotPacket(), null,
-            (dm, eszkozok) =>
-            {
-                Assert.Equal(0, new KartyaRepository(new RepositoryInfo(dm)).KartyaRegisztracio(new DBKartya { Szam = 12345, Szabvany = 1 }).Error);
-                new BentlevoRepository(new RepositoryInfo(dm)).BentlevoTablaEpites(10);
-            },
-            (form, scalar) => Assert.True(_waitFor(() => scalar("select count(*) from tranzakcio_esemeny where tipus = 1") > 0), "belépés"));
+                : tipus == MunkaidoTerminalDeviceType.ID ? (IPacket)new MT.MunkaidoTerminalAllapotPacket() : new RT.RFIDTerminalAllapotPacket(), null, _kartyaSor,
+            (form, scalar) => Assert.True(_waitFor(() => scalar("select count(distinct eszkoz_id) from tranzakcio_esemeny where tipus = 1") == 4), "belépések"));
+        }
+
+        /// <summary>The card 12345 (125 kHz) of a guest, and a table of 10 places inside for its entry.</summary>
+        static void _kartyaSor(DM dm, List<DBDevice> eszkozok)
+        {
+            Assert.Equal(0, new KartyaRepository(new RepositoryInfo(dm)).KartyaRegisztracio(new DBKartya { Szam = 12345, Szabvany = 1 }).Error);
+            new BentlevoRepository(new RepositoryInfo(dm)).BentlevoTablaEpites(10);
+        }
+
+        /// <summary>A family's card packet read from the card 12345 of standard 1 (125 kHz).</summary>
+        static T _kartya<T>(T kartya) where T : IPacket
+        {
+            byte[] data = new byte[kartya.GetSize()];
+            BitConverter.GetBytes(0x0100000000003039UL).CopyTo(data, 0);
+            kartya.FromBytes(data);
+            return kartya;
         }
 
         /// <summary>
