@@ -155,15 +155,17 @@ namespace Babilon.Tests.Server
                 byte[] terminalBelepes = new RT.BaseLogPacket(110, DateTime.UtcNow, 0) { ILog = _kartya(new RT.PacketKartyaSzam()) }.ToBytes();
                 return _newProtocol(tipus, gyariSzam, new RT.IDExtendedPacket { MaxNaploIndex = 100 }, e => e.IDPacket, terminalStatusBytes.ToArray(), new RT.LogFileHeaderWithFileId { FileIndex = 1, DateTime = now, LogFileCount = 1, LogFileLength = (ushort)terminalBelepes.Length }.ToBytes(), terminalBelepes);
             }, tipus => tipus == RFIDReader4DeviceType.ID ? new R4.RFIDReader4AllapotPacket() : tipus == RFIDReader4PinDeviceType.ID_4PIN_GSB ? new R4P.RFIDReader4PinAllapotPacket()
-                : tipus == MunkaidoTerminalDeviceType.ID ? (IPacket)new MT.MunkaidoTerminalAllapotPacket() : new RT.RFIDTerminalAllapotPacket(), null, _kartyaSor,
+                : tipus == MunkaidoTerminalDeviceType.ID ? (IPacket)new MT.MunkaidoTerminalAllapotPacket() : new RT.RFIDTerminalAllapotPacket(), null, (dm, eszkozok) => _kartyaSor(dm),
             (form, scalar) => Assert.True(_waitFor(() => scalar("select count(distinct eszkoz_id) from tranzakcio_esemeny where tipus = 1") == 4), "belépések"));
         }
 
-        /// <summary>The card 12345 (125 kHz) of a guest, and a table of 10 places inside for its entry.</summary>
-        static void _kartyaSor(DM dm, List<DBDevice> eszkozok)
+        /// <summary>Registers the card 12345 (125 kHz) and a table of 10 places inside for its entry; gives the card's id.</summary>
+        static long _kartyaSor(DM dm)
         {
-            Assert.Equal(0, new KartyaRepository(new RepositoryInfo(dm)).KartyaRegisztracio(new DBKartya { Szam = 12345, Szabvany = 1 }).Error);
+            EntityDBOperationResponse kartya = new KartyaRepository(new RepositoryInfo(dm)).KartyaRegisztracio(new DBKartya { Szam = 12345, Szabvany = 1 });
+            Assert.Equal(0, kartya.Error);
             new BentlevoRepository(new RepositoryInfo(dm)).BentlevoTablaEpites(10);
+            return kartya.Id;
         }
 
         /// <summary>A family's card packet read from the card 12345 of standard 1 (125 kHz).</summary>
@@ -195,28 +197,34 @@ namespace Babilon.Tests.Server
         /// The readers of the old protocol (RFIDReader, MultiRFIDReader), each on its own Device:
         /// identified by the old ID, each reads its extended ID and status, runs the queued
         /// command, reads and stores the log file at read index 1 (write index 2) of its ring,
-        /// and (the MultiRFIDReader; the RFIDReader keeps none) stores the status it read when it goes
+        /// registers the entry of the card it holds, and (the MultiRFIDReader; the RFIDReader keeps none) stores the status it read when it goes
         /// away.
         /// </summary>
         [Fact]
         public void OldProtocolReadersAreIdentifiedReadCommandedAndGoOffline()
         {
             MicroDateTime now = new MicroDateTime(DateTime.UtcNow);
+            long kartyaId = 0;
             _job(new[] { RFIDReaderDeviceType.ID, MultiRFIDReaderDeviceType.ID }, 80, 0, (tipus, gyariSzam) =>
             {
+                // The log file holds an entry (110) of the card by its id, as these readers hold
+                // their card table.
                 Dictionary<byte, Func<byte[], byte[]>> log = new Dictionary<byte, Func<byte[], byte[]>>();
                 if (tipus == RFIDReaderDeviceType.ID)
                 {
                     RR.RFIDReaderStatusPacket status = new RR.RFIDReaderStatusPacket { ReadIndex = 1, WriteIndex = 2 };
-                    log[48] = r => _logFile(new byte[] { 2, 0 }, new RR.LogFileHeader { WriteIndex = 1, ReadIndex = 1, DateTime = now }.ToBytes(), 0, 0, new byte[0]);
+                    byte[] belepes = new RR.BaseLogPacket(110, DateTime.UtcNow) { ILog = new RR.RFIDReaderStatusBasePacket { KartyaId = (ushort)kartyaId } }.ToBytes();
+                    log[48] = r => _logFile(new byte[] { 2, 0 }, new RR.LogFileHeader { WriteIndex = 1, ReadIndex = 1, DateTime = now, LogFileCount = 1, LogFileLength = (ushort)belepes.Length }.ToBytes(), 0, 0, belepes);
                     RR.IDExtendedPacket id = new RR.IDExtendedPacket { MaxNaploIndex = 100 };
                     return _answer(null, _idOld(id.IDPacket, gyariSzam), id.ToBytes(), status.ToBytes(), null, log);
                 }
                 MR.StatusPacket multiStatus = new MR.StatusPacket { ReadIndex = 1, WriteIndex = 2 };
-                log[48] = r => _logFile(new byte[] { 2, 0 }, new MR.LogFileHeaderWithFileId { WriteIndex = 1, ReadIndex = 1, DateTime = now }.ToBytes(), 0, 0, new byte[0]);
+                byte[] multiBelepes = new MR.BaseLogPacket(110, DateTime.UtcNow, 0) { ILog = new MR.MultiRFIDReaderStatusBasePacket { KartyaId = (ushort)kartyaId } }.ToBytes();
+                log[48] = r => _logFile(new byte[] { 2, 0 }, new MR.LogFileHeaderWithFileId { WriteIndex = 1, ReadIndex = 1, DateTime = now, LogFileCount = 1, LogFileLength = (ushort)multiBelepes.Length }.ToBytes(), 0, 0, multiBelepes);
                 MR.IDExtendedPacket multiId = new MR.IDExtendedPacket { MaxNaploIndex = 100 };
                 return _answer(null, _idOld(multiId.IDPacket, gyariSzam), multiId.ToBytes(), multiStatus.ToBytes(), null, log);
-            }, tipus => tipus == RFIDReaderDeviceType.ID ? null : new MR.MultiRFIDReaderAllapotPacket());
+            }, tipus => tipus == RFIDReaderDeviceType.ID ? null : new MR.MultiRFIDReaderAllapotPacket(), null, (dm, eszkozok) => kartyaId = _kartyaSor(dm),
+            (form, scalar) => Assert.True(_waitFor(() => scalar("select count(distinct eszkoz_id) from tranzakcio_esemeny where tipus = 1 and kartya_id = " + kartyaId) == 2), "belépések"));
         }
 
         /// <summary>
