@@ -84,7 +84,7 @@ namespace Babilon.Tests.Server
                         {
                             uint id = eszkozok[i].Id;
                             Assert.True(_waitFor(() => channel.IsOnline(id)), "online " + tipusok[i]);
-                            Assert.True(_waitFor(() => scalar("select allapot from parancs where eszkoz_id = " + id) == 2), "parancs " + tipusok[i]);
+                            Assert.True(_waitFor(() => scalar("select allapot from parancs where kod = " + kod + " and eszkoz_id = " + id) == 2), "parancs " + tipusok[i]);
                             lock (devices[i].Commands)
                                 Assert.Contains((byte)kod, devices[i].Commands);
                             Assert.True(_waitFor(() => scalar("select file_sorszam from eszkoz_seged where eszkoz_id = " + id) == utolsoFile), "napló " + tipusok[i]);
