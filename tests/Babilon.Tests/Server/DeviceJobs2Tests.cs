@@ -41,7 +41,8 @@ namespace Babilon.Tests.Server
         /// online checks the server (and the database by the SQL given) while the
         /// devices are online.
         /// </summary>
-        static void _job(int[] tipusok, uint kod, int utolsoFile, Func<int, uint, Func<byte[], byte[]>> answer, Func<int, IPacket> allapotPacket, Func<EszkozRepository, DBDevice, EntityDBOperationResponse> register = null, Action<DM, List<DBDevice>> rows = null, Action<FormSzerver, Func<string, int>> online = null)
+        static void _job(int[] tipusok, uint kod, int utolsoFile, Func<int, uint, Func<byte[], byte[]>> answer, Func<int, IPacket> allapotPacket,
+            Func<EszkozRepository, DBDevice, EntityDBOperationResponse> register = null, Action<DM, List<DBDevice>> rows = null, Action<FormSzerver, Func<string, int>> online = null)
         {
             Program.Logger = new NullLogger();
             using (TestDatabase db = new TestDatabase())
@@ -159,7 +160,8 @@ namespace Babilon.Tests.Server
             (form, scalar) => Assert.True(_waitFor(() => scalar("select count(distinct eszkoz_id) from tranzakcio_esemeny where tipus = 1") == 4), "belépések"));
         }
 
-        /// <summary>Registers the card 12345 (125 kHz) and a table of 10 places inside for its entry; gives the card's id.</summary>
+        /// <summary>Registers the card 12345 (125 kHz) and a table of 10 places inside for its
+        /// entry; gives the card's id.</summary>
         static long _kartyaSor(DM dm)
         {
             EntityDBOperationResponse kartya = new KartyaRepository(new RepositoryInfo(dm)).KartyaRegisztracio(new DBKartya { Szam = 12345, Szabvany = 1 });
@@ -197,8 +199,8 @@ namespace Babilon.Tests.Server
         /// The readers of the old protocol (RFIDReader, MultiRFIDReader), each on its own Device:
         /// identified by the old ID, each reads its extended ID and status, runs the queued
         /// command, reads and stores the log file at read index 1 (write index 2) of its ring,
-        /// registers the entry of the card it holds, and (the MultiRFIDReader; the RFIDReader keeps none) stores the status it read when it goes
-        /// away.
+        /// registers the entry of the card it holds, and (the MultiRFIDReader; the RFIDReader keeps
+        /// none) stores the status it read when it goes away.
         /// </summary>
         [Fact]
         public void OldProtocolReadersAreIdentifiedReadCommandedAndGoOffline()
@@ -273,7 +275,10 @@ namespace Babilon.Tests.Server
             }), "parkolóhelyek"));
         }
 
-        /// <summary>A new-protocol device: the ID, extended ID and status given, and log file reads (48) answered with error 0, write index 2, the header and records given.</summary>
+        /// <summary>
+        /// A new-protocol device: the ID, extended ID and status given, and log file reads (48)
+        /// answered with error 0, write index 2, the header and records given.
+        /// </summary>
         static Func<byte[], byte[]> _newProtocol<T>(int tipus, uint gyariSzam, T idExtended, Func<T, IDPacketNew> id, byte[] statusExtended, byte[] logHeader, byte[] records = null) where T : IPacket
         {
             return _answer(_idNew(id(idExtended), tipus, gyariSzam).ToBytes(), null, idExtended.ToBytes(), null, statusExtended, new Dictionary<byte, Func<byte[], byte[]>>
@@ -306,7 +311,8 @@ namespace Babilon.Tests.Server
             };
         }
 
-        /// <summary>A log file after the prefix given: header, CRC of header and records from the seeds, records.</summary>
+        /// <summary>A log file after the prefix given: header, CRC of header and records from the
+        /// seeds, records.</summary>
         static byte[] _logFile(byte[] prefix, byte[] header, byte sum, byte xor, byte[] records)
         {
             List<byte> data = new List<byte>(prefix);
