@@ -31,14 +31,15 @@ namespace Babilon.Tests.Server
     public class DeviceJobs2Tests
     {
         /// <summary>
-        /// Registers a device of each type (serial 4000 + type; as the display's reader window does,
-        /// or by register) with a command kod queued in PARANCS, starts a TCP channel, connects a simulated device per type answering as
-        /// answer(type, serial) says, and checks that each is online, gets its command (state 2),
-        /// stores its log files up to number utolsoFile (ESZKOZ_SEGED.FILE_SORSZAM, -1 before the
-        /// first) and, once gone, shows
-        /// offline with its CSATLAKOZAS row closed and, where allapotPacket(type) gives the family's
-        /// state packet, its status stored in it with the write index 2 its status reported. rows makes further rows after the registration,
-        /// online checks the server (and the database by the SQL given) while the
+        /// Registers a device of each type (serial 4000 + type; as the display's reader window
+        /// does, or by register) with a command kod queued in PARANCS, starts a TCP channel,
+        /// connects a simulated device per type answering as answer(type, serial) says, and checks
+        /// that each is online, gets its command (state 2), stores its log files up to number
+        /// utolsoFile (ESZKOZ_SEGED.FILE_SORSZAM, -1 before the first) and gets the command kod + 1
+        /// queued while it is online; once gone, that it shows offline with its CSATLAKOZAS row
+        /// closed and, where allapotPacket(type) gives the family's state packet, its status stored
+        /// with the write index 2 its status reported. rows makes further rows after the
+        /// registration; online checks the server (and the database by the SQL given) while the
         /// devices are online.
         /// </summary>
         static void _job(int[] tipusok, uint kod, int utolsoFile, Func<int, uint, Func<byte[], byte[]>> answer, Func<int, IPacket> allapotPacket,
@@ -89,6 +90,19 @@ namespace Babilon.Tests.Server
                             lock (devices[i].Commands)
                                 Assert.Contains((byte)kod, devices[i].Commands);
                             Assert.True(_waitFor(() => scalar("select file_sorszam from eszkoz_seged where eszkoz_id = " + id) == utolsoFile), "napló " + tipusok[i]);
+                        }
+                        // A command queued while they are online: the watcher's command pass
+                        // tells the channel's devices.
+                        foreach (DBDevice eszkoz in eszkozok)
+                            new ParancsRepository(new RepositoryInfo(db.DM)).InsertParancs(eszkoz, kod + 1, "");
+                        _set(channel.Form, "_repoThreadParancs", new ParancsRepository(new RepositoryInfo(db.Connect())));
+                        _call(channel.Form, "_deviceParancslistaFrissites", 0u);
+                        for (int i = 0; i < eszkozok.Count; i++)
+                        {
+                            uint id = eszkozok[i].Id;
+                            Assert.True(_waitFor(() => scalar("select allapot from parancs where kod = " + (kod + 1) + " and eszkoz_id = " + id) == 2), "új parancs " + tipusok[i]);
+                            lock (devices[i].Commands)
+                                Assert.Contains((byte)(kod + 1), devices[i].Commands);
                         }
                         online?.Invoke(channel.Form, scalar);
                     }
