@@ -9,6 +9,7 @@ using TalsaTix.Devices;
 using TalsaTix.Log;
 using Xunit;
 using static Babilon.Tests.Server.DeviceJobTests;
+using OWS = TalsaTix.Devices.WeatherStation;
 using WS = TalsaTix.Devices.TalsaTixWeatherStation;
 
 namespace Babilon.Tests.Server
@@ -107,49 +108,81 @@ namespace Babilon.Tests.Server
         }
 
         /// <summary>
-        /// The TalsaTix weather station: its status is read and stored, its log file is read into
-        /// its file and log tables, the month's derived-data slots are made and the first hour is
-        /// computed, and a command queued in PARANCS is sent and marked done.
+        /// A weather station's job: its status is read and stored, the log file it answers to the
+        /// log read (48) is stored in its file table, the pending first hour of the month's derived
+        /// data is computed once the log's time is past it, and a command queued in PARANCS is sent
+        /// and marked done. The month's slots are made by plain SQL (making them all takes minutes).
         /// </summary>
-        [Fact]
-        public void TalsaTixWeatherStationStoresStatusLogAndDerivedDataAndRunsItsCommand()
+        static void _weatherStation(int tipus, uint gyariSzam, byte[] idNew, byte[] idExtended, byte[] status, Func<DateTime, byte[]> logRead)
         {
             Program.Logger = new NullLogger();
             using (TestDatabase db = new TestDatabase())
             {
                 db.DM.UpdateDatabase();
-                DBDevice eszkoz = _register(db, TalsaTixWeatherStationDeviceType.ID, 5401);
+                DBDevice eszkoz = _register(db, tipus, gyariSzam);
                 DBParancs parancs = new ParancsRepository(new RepositoryInfo(db.DM)).InsertParancs(eszkoz, 0x42, "");
-                // The month's derived-data slots are there already (making them all takes minutes):
-                // its monthly row and the pending first hour.
                 DateTime honap = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
                 _slot(db, "meteorologia_havi", eszkoz.Id, honap, honap.AddMonths(1));
                 _slot(db, "meteorologia_orai", eszkoz.Id, honap, honap.AddHours(1));
+                Dictionary<byte, byte[]> answers = new Dictionary<byte, byte[]> { { 22, idExtended }, { 16, status }, { 48, logRead(DateTime.SpecifyKind(honap.AddHours(3), DateTimeKind.Utc)) } };
 
-                WS.IDExtendedPacket id = new WS.IDExtendedPacket { MaxNaploIndex = 100 };
-                id.IDPacket.EszkozTipus = TalsaTixWeatherStationDeviceType.ID;
-                id.IDPacket.GyariSzam = 5401;
-                // The full status part is what the station only sends (its packet cannot write
-                // itself): zeros.
-                List<byte> status = new List<byte>(new WS.StatusPacket { WriteFileIndex = 2 }.ToBytes());
-                status.AddRange(new byte[WS.TalsaTixWeatherStationFullStatusPacket.Size]);
-                byte[] records;
-                byte[] file = Babilon.Tests.Devices.TalsaTixWeatherStation.LogFileTests.BuildFile(DateTime.SpecifyKind(honap.AddHours(3), DateTimeKind.Utc), out records);
-                List<byte> log = new List<byte>(new WS.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes());
-                log.AddRange(file);
-                Dictionary<byte, byte[]> answers = new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 48, log.ToArray() } };
-
-                _job(db, InterpreterTypes.SL2DAXE, new Interpreter[] { new SL2DAXEPacketInterpreter() }, new[] { eszkoz }, new[] { _answers(id.IDPacket.ToBytes(), answers) }, (channel, devices) =>
+                _job(db, InterpreterTypes.SL2DAXE, new Interpreter[] { new SL2DAXEPacketInterpreter() }, new[] { eszkoz }, new[] { _answers(idNew, answers) }, (channel, devices) =>
                 {
                     Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select count(*) from eszkoz_naplo_file_" + eszkoz.Id)) == 1), "naplo file");
                     Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select allapot from parancs where id = " + parancs.Id)) == 2), "parancs");
                     lock (devices[0].Commands)
                         Assert.Contains((byte)0x42, devices[0].Commands);
-                    // The log file's time is past the first hour: it is computed (3: no measurements).
+                    // 3: computed, with no measurements in the hour.
                     Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select allapot from meteorologia_orai where eszkoz_id = " + eszkoz.Id)) == 3), "orai");
                 });
                 Assert.False(String.IsNullOrEmpty(new EszkozRepository(new RepositoryInfo(db.DM)).EszkozAllapotLekerdezes(eszkoz.Id)));
             }
+        }
+
+        /// <summary>A log read answer: the response head, then the file with its checksum pair.</summary>
+        static byte[] _logRead(byte[] response, byte[] head, byte[] records)
+        {
+            byte sum = 0xC2, xor = 0xB3;
+            List<byte> file = new List<byte>(head);
+            file.AddRange(records);
+            foreach (byte b in file) { sum += b; xor ^= b; }
+            file.InsertRange(head.Length, new[] { sum, xor });
+            file.InsertRange(0, response);
+            return file.ToArray();
+        }
+
+        /// <summary>The TalsaTix weather station's job (see _weatherStation).</summary>
+        [Fact]
+        public void TalsaTixWeatherStationStoresStatusLogAndDerivedDataAndRunsItsCommand()
+        {
+            WS.IDExtendedPacket id = new WS.IDExtendedPacket { MaxNaploIndex = 100 };
+            id.IDPacket.EszkozTipus = TalsaTixWeatherStationDeviceType.ID;
+            id.IDPacket.GyariSzam = 5401;
+            // The full status part is what the station only sends (its packet cannot write
+            // itself): zeros.
+            List<byte> status = new List<byte>(new WS.StatusPacket { WriteFileIndex = 2 }.ToBytes());
+            status.AddRange(new byte[WS.TalsaTixWeatherStationFullStatusPacket.Size]);
+            _weatherStation(TalsaTixWeatherStationDeviceType.ID, 5401, id.IDPacket.ToBytes(), id.ToBytes(), status.ToArray(), utc =>
+            {
+                byte[] records;
+                byte[] file = Babilon.Tests.Devices.TalsaTixWeatherStation.LogFileTests.BuildFile(utc, out records);
+                List<byte> log = new List<byte>(new WS.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes());
+                log.AddRange(file);
+                return log.ToArray();
+            });
+        }
+
+        /// <summary>The older weather station's job (see _weatherStation), on its own classes.</summary>
+        [Fact]
+        public void WeatherStationStoresStatusLogAndDerivedDataAndRunsItsCommand()
+        {
+            OWS.IDExtendedPacket id = new OWS.IDExtendedPacket { MaxNaploIndex = 100 };
+            id.IDPacket.EszkozTipus = WeatherStationDeviceType.ID;
+            id.IDPacket.GyariSzam = 4601;
+            List<byte> status = new List<byte>(new OWS.StatusPacket { WriteFileIndex = 2 }.ToBytes());
+            status.AddRange(new byte[OWS.WeatherStationFullStatusPacket.Size]);
+            _weatherStation(WeatherStationDeviceType.ID, 4601, id.IDPacket.ToBytes(), id.ToBytes(), status.ToArray(), utc =>
+                _logRead(new OWS.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes(), new OWS.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(utc) }.ToBytes(), new byte[0]));
         }
     }
 }
