@@ -9,6 +9,8 @@ using TalsaTix.Devices;
 using TalsaTix.Log;
 using Xunit;
 using static Babilon.Tests.Server.DeviceJobTests;
+using Bazis = TalsaTix.Devices.TalsaTixWeatherStationBazis;
+using Common = TalsaTix.Devices.TalsaTixWeatherStationCommon;
 using OWS = TalsaTix.Devices.WeatherStation;
 using WS = TalsaTix.Devices.TalsaTixWeatherStation;
 
@@ -183,6 +185,19 @@ namespace Babilon.Tests.Server
             status.AddRange(new byte[OWS.WeatherStationFullStatusPacket.Size]);
             _weatherStation(WeatherStationDeviceType.ID, 4601, id.IDPacket.ToBytes(), id.ToBytes(), status.ToArray(), utc =>
                 _logRead(new OWS.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes(), new OWS.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(utc) }.ToBytes(), new byte[0]));
+        }
+
+        /// <summary>The weather-station base's own job (see _weatherStation), on the common classes.</summary>
+        [Fact]
+        public void TalsaTixWeatherStationBazisStoresStatusLogAndDerivedDataAndRunsItsCommand()
+        {
+            Common.IDExtendedPacket id = new Common.IDExtendedPacket { MaxNaploIndex = 100 };
+            id.IDPacket.EszkozTipus = TalsaTixWeatherSationBazisDeviceType.ID;
+            id.IDPacket.GyariSzam = 7301;
+            List<byte> status = new List<byte>(new Common.StatusPacket { WriteFileIndex = 2 }.ToBytes());
+            status.AddRange(new byte[Bazis.FullStatusPacket.Size]);
+            _weatherStation(TalsaTixWeatherSationBazisDeviceType.ID, 7301, id.IDPacket.ToBytes(), id.ToBytes(), status.ToArray(), utc =>
+                _logRead(new Common.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes(), new Common.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(utc) }.ToBytes(), new byte[0]));
         }
     }
 }
