@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Babilon.Szerver;
+using Babilon.Szerver.Providers;
 using FirebirdSql.Data.FirebirdClient;
 using TalsaTix.Communications;
 using TalsaTix.DatabaseManager;
@@ -198,6 +199,79 @@ namespace Babilon.Tests.Server
             status.AddRange(new byte[Bazis.FullStatusPacket.Size]);
             _weatherStation(TalsaTixWeatherSationBazisDeviceType.ID, 7301, id.IDPacket.ToBytes(), id.ToBytes(), status.ToArray(), utc =>
                 _logRead(new Common.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes(), new Common.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(utc) }.ToBytes(), new byte[0]));
+        }
+
+        /// <summary>A base's log file of one record, after the response head.</summary>
+        static byte[] _baseFile(byte[] response, DateTime utc, byte[] record)
+        {
+            return _logRead(response, new Common.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(utc), LogFileCount = 1, LogFileLength = (ushort)record.Length }.ToBytes(), record);
+        }
+
+        /// <summary>A node's log file (header only) wrapped in its base's file-in-file record (0xFA).</summary>
+        static byte[] _nodeRecord(int projectId, uint factoryId, DateTime utc)
+        {
+            byte[] file = _logRead(new byte[0], new Common.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(utc) }.ToBytes(), new byte[0]);
+            List<byte> record = new List<byte> { LogType.FILEBAN_FILE, 0, 0 };
+            record.AddRange(BitConverter.GetBytes((ushort)(6 + file.Length)));
+            record.AddRange(BitConverter.GetBytes((ushort)projectId));
+            record.AddRange(BitConverter.GetBytes(factoryId));
+            record.AddRange(file);
+            return record.ToArray();
+        }
+
+        /// <summary>
+        /// The weather-station bases' node job: the small node's file comes inside the base's log
+        /// file read from the device, the large node's inside a file of the RTK base stored but not
+        /// processed yet; each goes into its node's file table (the node is a base's PC setting
+        /// NODE1 and is found in the server's device list), and the RTK base marks its file done.
+        /// </summary>
+        [Fact]
+        public void WeatherStationBasesStoreTheirNodesLogFiles()
+        {
+            Program.Logger = new NullLogger();
+            using (TestDatabase db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                DBDevice bazis = _register(db, TalsaTixWeatherSationBazisDeviceType.ID, 7302);
+                DBDevice rtk = _register(db, TalsaTixWeatherStationRTKBazisDeviceType.ID, 7001);
+                DBDevice kis = _register(db, TalsaTixWeatherStationKisNodeDeviceType.ID, 7101);
+                DBDevice nagy = _register(db, TalsaTixWeatherStationNagyNodeDeviceType.ID, 7201);
+                BeallitasokPCRepository pc = new BeallitasokPCRepository(new RepositoryInfo(db.DM));
+                pc.BeallitasPCSet(bazis.Id, "NODE1", kis.Id, "");
+                pc.BeallitasPCSet(rtk.Id, "NODE1", nagy.Id, "");
+                DateTime honap = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
+                foreach (DBDevice eszkoz in new[] { bazis, rtk, kis, nagy })
+                    _slot(db, "meteorologia_havi", eszkoz.Id, honap, honap.AddMonths(1));
+                DateTime utc = DateTime.SpecifyKind(honap.AddHours(3), DateTimeKind.Utc);
+                byte[] rtkFile = _baseFile(new byte[0], utc, _nodeRecord(TalsaTixWeatherStationNagyNodeDeviceType.ID, 7201, utc));
+                new NaploRepository(new RepositoryInfo(db.DM)).NaploFileRegisztracio(new DBNaploFile3((int)rtk.Id, 1, 0, 1, rtkFile.Length, 0, 0, 0, utc, 0, 2, rtkFile));
+
+                Common.IDExtendedPacket id = new Common.IDExtendedPacket { MaxNaploIndex = 100 };
+                id.IDPacket.EszkozTipus = TalsaTixWeatherSationBazisDeviceType.ID;
+                id.IDPacket.GyariSzam = 7302;
+                List<byte> status = new List<byte>(new Common.StatusPacket { WriteFileIndex = 2 }.ToBytes());
+                status.AddRange(new byte[Bazis.FullStatusPacket.Size]);
+                byte[] log = _baseFile(new Common.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes(), utc, _nodeRecord(TalsaTixWeatherStationKisNodeDeviceType.ID, 7101, utc));
+                IDPacketNew rtkId = new IDPacketNew { EszkozTipus = TalsaTixWeatherStationRTKBazisDeviceType.ID, GyariSzam = 7001 };
+
+                DBEszkozProvider.Instance.Add(new List<DBDevice> { kis, nagy });
+                try
+                {
+                    _job(db, InterpreterTypes.SL2DAXE, new Interpreter[] { new SL2DAXEPacketInterpreter(), new SL2DAXEPacketInterpreter() }, new[] { bazis, rtk },
+                        new[] { _answers(id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 48, log } }), _answers(rtkId.ToBytes(), new Dictionary<byte, byte[]>()) },
+                        (channel, devices) =>
+                        {
+                            Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select count(*) from eszkoz_naplo_file_" + kis.Id)) == 1), "kis node");
+                            Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select count(*) from eszkoz_naplo_file_" + nagy.Id)) == 1), "nagy node");
+                            Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select count(*) from eszkoz_naplo_file_" + rtk.Id + " where feldolgozva = 1")) == 1), "rtk feldolgozva");
+                        });
+                }
+                finally
+                {
+                    DBEszkozProvider.Instance.ODEntitites.Remove(kis.Id);
+                    DBEszkozProvider.Instance.ODEntitites.Remove(nagy.Id);
+                }
+            }
         }
     }
 }
