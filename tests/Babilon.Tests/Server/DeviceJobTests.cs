@@ -95,6 +95,13 @@ namespace Babilon.Tests.Server
                 catch (Exception) { }
             }
 
+            /// <summary>Sends a packet (command, address, packet id, data) unasked.</summary>
+            public void Send(byte[] packet)
+            {
+                byte[] encoded = _interpreter.Encode(packet);
+                _client.GetStream().Write(encoded, 0, encoded.Length);
+            }
+
             public void Dispose()
             {
                 _client.Close();

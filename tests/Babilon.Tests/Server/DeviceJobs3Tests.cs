@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using Babilon.Szerver;
 using Babilon.Szerver.Providers;
 using FirebirdSql.Data.FirebirdClient;
@@ -7,6 +8,7 @@ using TalsaTix.Communications;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices;
+using TalsaTix.Devices.ProcesszFigyelo;
 using TalsaTix.Log;
 using Xunit;
 using static Babilon.Tests.Server.DeviceJobTests;
@@ -29,28 +31,42 @@ namespace Babilon.Tests.Server
         {
             DBDevice eszkoz = new DBDevice { Nev = "D" + gyariSzam, GyariSzam = gyariSzam, HardverString = "1_0_0" };
             eszkoz.EszkozTipus.Id = tipus;
-            Assert.Equal(0, new EszkozRepository(new RepositoryInfo(db.DM)).EszkozRegisztracio(eszkoz).Error);
+            EszkozRepository repo = new EszkozRepository(new RepositoryInfo(db.DM));
+            // The process watcher has no case in EszkozRegisztracio: it gets the common base record.
+            EntityDBOperationResponse response = tipus == ProcesszFigyeloDeviceType.ID
+                ? (EntityDBOperationResponse)typeof(EszkozRepository).GetMethod("EszkozRegisztracioBase", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(repo, new object[] { eszkoz })
+                : repo.EszkozRegisztracio(eszkoz);
+            Assert.Equal(0, response.Error);
             return eszkoz;
         }
 
         /// <summary>
         /// A device answering by command code: the ProjectDevice's plain ID request (22 without the
-        /// extended flag 0x45) with idNew, the old ID request (18) not at all, the ping with its
-        /// byte, a code in answers with its data, anything else with no data.
+        /// extended flag 0x45) with idNew (null: no answer), the ping with its byte, a code in
+        /// answers with its data, the old ID request (18) otherwise not at all, anything else with
+        /// no data.
         /// </summary>
         static Func<byte[], byte[]> _answers(byte[] idNew, Dictionary<byte, byte[]> answers)
         {
             return request =>
             {
                 byte[] data;
-                if (request[0] == 18)
-                    return null;
                 if (request[0] == 22 && !(request.Length > 3 && request[3] == 0x45))
                     return idNew;
                 if (request[0] == 0xF0)
                     return new byte[] { request[3] };
-                return answers.TryGetValue(request[0], out data) ? data : new byte[0];
+                if (answers.TryGetValue(request[0], out data))
+                    return data;
+                return request[0] == 18 ? null : new byte[0];
             };
+        }
+
+        /// <summary>A command queued in PARANCS: sent to the device and marked done (2).</summary>
+        static void _commandDone(TestDatabase db, DBParancs parancs, SimulatedDevice device)
+        {
+            Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select allapot from parancs where id = " + parancs.Id)) == 2), "parancs");
+            lock (device.Commands)
+                Assert.Contains((byte)parancs.Kod, device.Commands);
         }
 
         static object _scalar(TestDatabase db, string sql)
@@ -132,9 +148,7 @@ namespace Babilon.Tests.Server
                 _job(db, InterpreterTypes.SL2DAXE, new Interpreter[] { new SL2DAXEPacketInterpreter() }, new[] { eszkoz }, new[] { _answers(idNew, answers) }, (channel, devices) =>
                 {
                     Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select count(*) from eszkoz_naplo_file_" + eszkoz.Id)) == 1), "naplo file");
-                    Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select allapot from parancs where id = " + parancs.Id)) == 2), "parancs");
-                    lock (devices[0].Commands)
-                        Assert.Contains((byte)0x42, devices[0].Commands);
+                    _commandDone(db, parancs, devices[0]);
                     // 3: computed, with no measurements in the hour.
                     Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select allapot from meteorologia_orai where eszkoz_id = " + eszkoz.Id)) == 3), "orai");
                 });
@@ -271,6 +285,39 @@ namespace Babilon.Tests.Server
                     DBEszkozProvider.Instance.ODEntitites.Remove(kis.Id);
                     DBEszkozProvider.Instance.ODEntitites.Remove(nagy.Id);
                 }
+            }
+        }
+
+        /// <summary>
+        /// The process watcher, identified by the old ID request only: the status it sends unasked
+        /// (0xE2) is stored as its state when it goes away, and a command queued in PARANCS is sent
+        /// and marked done.
+        /// </summary>
+        [Fact]
+        public void ProcesszFigyeloStoresTheStatusItSendsAndRunsItsCommand()
+        {
+            Program.Logger = new NullLogger();
+            using (TestDatabase db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                DBDevice eszkoz = _register(db, ProcesszFigyeloDeviceType.ID, 501);
+                DBParancs parancs = new ParancsRepository(new RepositoryInfo(db.DM)).InsertParancs(eszkoz, 0x42, "");
+                IDPacket id = new IDPacket { GyariSzam = 501, HardwareVersion = new byte[] { 1, 0, 0 } };
+                ProcesszFigyeloStatusBasePacket status = new ProcesszFigyeloStatusBasePacket();
+                status.DictProcesszItem.Add(1, new ProcesszItem(1, "babilon", 50, 100));
+                List<byte> e2 = new List<byte> { 0xE2, 32, 0 };  // 32: the first address the channel gives out
+                e2.AddRange(status.ToBytes());
+
+                _job(db, InterpreterTypes.SL2DAXE, new Interpreter[] { new SL2DAXEPacketInterpreter() }, new[] { eszkoz }, new[] { _answers(null, new Dictionary<byte, byte[]> { { 18, id.ToBytes() } }) }, (channel, devices) =>
+                {
+                    _commandDone(db, parancs, devices[0]);
+                    devices[0].Send(e2.ToArray());
+                    Assert.True(_waitFor(() => ((DeviceInformation)channel.Form.DictDeviceInformation[eszkoz.Id].Data).AllapotPacket.StatusBasePacket is ProcesszFigyeloStatusBasePacket p && p.DictProcesszItem.ContainsKey(1)), "status shown");
+                });
+                ProcesszFigyeloAllapotPacket stored = new ProcesszFigyeloAllapotPacket();
+                Assert.True(_waitFor(() => !String.IsNullOrEmpty(new EszkozRepository(new RepositoryInfo(db.DM)).EszkozAllapotLekerdezes(eszkoz.Id))), "allapot");
+                stored.FromBytes(Packets.GetByteArrayFromHexText(new EszkozRepository(new RepositoryInfo(db.DM)).EszkozAllapotLekerdezes(eszkoz.Id)));
+                Assert.Equal("babilon", ((ProcesszFigyeloStatusBasePacket)stored.StatusBasePacket).DictProcesszItem[1].Nev);
             }
         }
     }
