@@ -320,5 +320,24 @@ namespace Babilon.Tests.Server
                 Assert.Equal("babilon", ((ProcesszFigyeloStatusBasePacket)stored.StatusBasePacket).DictProcesszItem[1].Nev);
             }
         }
+
+        /// <summary>
+        /// The CALNETIA weather station: identified from its ID, it shows online and runs a command
+        /// queued in PARANCS (sent and marked done) until it goes away.
+        /// </summary>
+        [Fact]
+        public void CALNETIAMeteorologiaIsIdentifiedAndRunsItsCommand()
+        {
+            Program.Logger = new NullLogger();
+            using (TestDatabase db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                DBDevice eszkoz = _register(db, CALNETIAMeteorologiaDeviceType.ID, 9601);
+                DBParancs parancs = new ParancsRepository(new RepositoryInfo(db.DM)).InsertParancs(eszkoz, 0x42, "");
+                IDPacketNew id = new IDPacketNew { EszkozTipus = CALNETIAMeteorologiaDeviceType.ID, GyariSzam = 9601 };
+                _job(db, InterpreterTypes.SL2DAXE, new Interpreter[] { new SL2DAXEPacketInterpreter() }, new[] { eszkoz }, new[] { _answers(id.ToBytes(), new Dictionary<byte, byte[]>()) },
+                    (channel, devices) => _commandDone(db, parancs, devices[0]));
+            }
+        }
     }
 }

@@ -98,6 +98,8 @@ namespace TalsaTix.Devices.CALNETIAMeteorologia
 
                 //frissíti az eszköz adatait
                 _eszkozFrisstioLogic();
+
+                _parancsElvegzoLogic();
             }
             catch (CommunicationException ce)
             {
