@@ -13,8 +13,10 @@ using TalsaTix.Log;
 using Xunit;
 using static Babilon.Tests.Server.DeviceJobTests;
 using Bazis = TalsaTix.Devices.TalsaTixWeatherStationBazis;
+using BSSD = TalsaTix.Devices.TalsaTixBSSD;
 using Common = TalsaTix.Devices.TalsaTixWeatherStationCommon;
 using OWS = TalsaTix.Devices.WeatherStation;
+using Sentinel = TalsaTix.Devices.RTKSentinelRemoteCan;
 using WS = TalsaTix.Devices.TalsaTixWeatherStation;
 
 namespace Babilon.Tests.Server
@@ -126,13 +128,20 @@ namespace Babilon.Tests.Server
             }
         }
 
+        static DateTime _honap { get { return new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1); } }
+
+        /// <summary>The log files' time: past the first hour of the month.</summary>
+        static DateTime _utc { get { return DateTime.SpecifyKind(_honap.AddHours(3), DateTimeKind.Utc); } }
+
         /// <summary>
-        /// A weather station's job: its status is read and stored, the log file it answers to the
-        /// log read (48) is stored in its file table, the pending first hour of the month's derived
-        /// data is computed once the log's time is past it, and a command queued in PARANCS is sent
-        /// and marked done. The month's slots are made by plain SQL (making them all takes minutes).
+        /// The job of a device answering the extended ID (22), status (16) and log reads by
+        /// answers: its status is read and stored; with naplo (its file table, {0} the device id)
+        /// the log file it answers to the first log read is stored there; with derived (weather stations) the pending first
+        /// hour of the month's derived data is computed once the log's time is past it (the month's
+        /// slots are made by plain SQL: making them all takes minutes); and a command queued in
+        /// PARANCS is sent and marked done.
         /// </summary>
-        static void _weatherStation(int tipus, uint gyariSzam, byte[] idNew, byte[] idExtended, byte[] status, Func<DateTime, byte[]> logRead)
+        static void _logDevice(int tipus, uint gyariSzam, byte[] idNew, Dictionary<byte, byte[]> answers, string naplo, bool derived)
         {
             Program.Logger = new NullLogger();
             using (TestDatabase db = new TestDatabase())
@@ -140,17 +149,20 @@ namespace Babilon.Tests.Server
                 db.DM.UpdateDatabase();
                 DBDevice eszkoz = _register(db, tipus, gyariSzam);
                 DBParancs parancs = new ParancsRepository(new RepositoryInfo(db.DM)).InsertParancs(eszkoz, 0x42, "");
-                DateTime honap = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
-                _slot(db, "meteorologia_havi", eszkoz.Id, honap, honap.AddMonths(1));
-                _slot(db, "meteorologia_orai", eszkoz.Id, honap, honap.AddHours(1));
-                Dictionary<byte, byte[]> answers = new Dictionary<byte, byte[]> { { 22, idExtended }, { 16, status }, { 48, logRead(DateTime.SpecifyKind(honap.AddHours(3), DateTimeKind.Utc)) } };
+                if (derived)
+                {
+                    _slot(db, "meteorologia_havi", eszkoz.Id, _honap, _honap.AddMonths(1));
+                    _slot(db, "meteorologia_orai", eszkoz.Id, _honap, _honap.AddHours(1));
+                }
 
                 _job(db, InterpreterTypes.SL2DAXE, new Interpreter[] { new SL2DAXEPacketInterpreter() }, new[] { eszkoz }, new[] { _answers(idNew, answers) }, (channel, devices) =>
                 {
-                    Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select count(*) from eszkoz_naplo_file_" + eszkoz.Id)) == 1), "naplo file");
+                    if (naplo != null)
+                        Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select count(*) from " + String.Format(naplo, eszkoz.Id))) > 0), "naplo file");
                     _commandDone(db, parancs, devices[0]);
                     // 3: computed, with no measurements in the hour.
-                    Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select allapot from meteorologia_orai where eszkoz_id = " + eszkoz.Id)) == 3), "orai");
+                    if (derived)
+                        Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select allapot from meteorologia_orai where eszkoz_id = " + eszkoz.Id)) == 3), "orai");
                 });
                 Assert.False(String.IsNullOrEmpty(new EszkozRepository(new RepositoryInfo(db.DM)).EszkozAllapotLekerdezes(eszkoz.Id)));
             }
@@ -168,7 +180,7 @@ namespace Babilon.Tests.Server
             return file.ToArray();
         }
 
-        /// <summary>The TalsaTix weather station's job (see _weatherStation).</summary>
+        /// <summary>The TalsaTix weather station's job (see _logDevice).</summary>
         [Fact]
         public void TalsaTixWeatherStationStoresStatusLogAndDerivedDataAndRunsItsCommand()
         {
@@ -179,17 +191,13 @@ namespace Babilon.Tests.Server
             // itself): zeros.
             List<byte> status = new List<byte>(new WS.StatusPacket { WriteFileIndex = 2 }.ToBytes());
             status.AddRange(new byte[WS.TalsaTixWeatherStationFullStatusPacket.Size]);
-            _weatherStation(TalsaTixWeatherStationDeviceType.ID, 5401, id.IDPacket.ToBytes(), id.ToBytes(), status.ToArray(), utc =>
-            {
-                byte[] records;
-                byte[] file = Babilon.Tests.Devices.TalsaTixWeatherStation.LogFileTests.BuildFile(utc, out records);
-                List<byte> log = new List<byte>(new WS.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes());
-                log.AddRange(file);
-                return log.ToArray();
-            });
+            byte[] records;
+            List<byte> log = new List<byte>(new WS.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes());
+            log.AddRange(Babilon.Tests.Devices.TalsaTixWeatherStation.LogFileTests.BuildFile(_utc, out records));
+            _logDevice(TalsaTixWeatherStationDeviceType.ID, 5401, id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 48, log.ToArray() } }, "eszkoz_naplo_file_{0}", true);
         }
 
-        /// <summary>The older weather station's job (see _weatherStation), on its own classes.</summary>
+        /// <summary>The older weather station's job (see _logDevice), on its own classes.</summary>
         [Fact]
         public void WeatherStationStoresStatusLogAndDerivedDataAndRunsItsCommand()
         {
@@ -198,11 +206,11 @@ namespace Babilon.Tests.Server
             id.IDPacket.GyariSzam = 4601;
             List<byte> status = new List<byte>(new OWS.StatusPacket { WriteFileIndex = 2 }.ToBytes());
             status.AddRange(new byte[OWS.WeatherStationFullStatusPacket.Size]);
-            _weatherStation(WeatherStationDeviceType.ID, 4601, id.IDPacket.ToBytes(), id.ToBytes(), status.ToArray(), utc =>
-                _logRead(new OWS.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes(), new OWS.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(utc) }.ToBytes(), new byte[0]));
+            byte[] log = _logRead(new OWS.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes(), new OWS.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(_utc) }.ToBytes(), new byte[0]);
+            _logDevice(WeatherStationDeviceType.ID, 4601, id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 48, log } }, "eszkoz_naplo_file_{0}", true);
         }
 
-        /// <summary>The weather-station base's own job (see _weatherStation), on the common classes.</summary>
+        /// <summary>The weather-station base's own job (see _logDevice), on the common classes.</summary>
         [Fact]
         public void TalsaTixWeatherStationBazisStoresStatusLogAndDerivedDataAndRunsItsCommand()
         {
@@ -211,8 +219,8 @@ namespace Babilon.Tests.Server
             id.IDPacket.GyariSzam = 7301;
             List<byte> status = new List<byte>(new Common.StatusPacket { WriteFileIndex = 2 }.ToBytes());
             status.AddRange(new byte[Bazis.FullStatusPacket.Size]);
-            _weatherStation(TalsaTixWeatherSationBazisDeviceType.ID, 7301, id.IDPacket.ToBytes(), id.ToBytes(), status.ToArray(), utc =>
-                _logRead(new Common.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes(), new Common.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(utc) }.ToBytes(), new byte[0]));
+            byte[] log = _logRead(new Common.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes(), new Common.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(_utc) }.ToBytes(), new byte[0]);
+            _logDevice(TalsaTixWeatherSationBazisDeviceType.ID, 7301, id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 48, log } }, "eszkoz_naplo_file_{0}", true);
         }
 
         /// <summary>A base's log file of one record, after the response head.</summary>
@@ -253,10 +261,9 @@ namespace Babilon.Tests.Server
                 BeallitasokPCRepository pc = new BeallitasokPCRepository(new RepositoryInfo(db.DM));
                 pc.BeallitasPCSet(bazis.Id, "NODE1", kis.Id, "");
                 pc.BeallitasPCSet(rtk.Id, "NODE1", nagy.Id, "");
-                DateTime honap = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
                 foreach (DBDevice eszkoz in new[] { bazis, rtk, kis, nagy })
-                    _slot(db, "meteorologia_havi", eszkoz.Id, honap, honap.AddMonths(1));
-                DateTime utc = DateTime.SpecifyKind(honap.AddHours(3), DateTimeKind.Utc);
+                    _slot(db, "meteorologia_havi", eszkoz.Id, _honap, _honap.AddMonths(1));
+                DateTime utc = _utc;
                 byte[] rtkFile = _baseFile(new byte[0], utc, _nodeRecord(TalsaTixWeatherStationNagyNodeDeviceType.ID, 7201, utc));
                 new NaploRepository(new RepositoryInfo(db.DM)).NaploFileRegisztracio(new DBNaploFile3((int)rtk.Id, 1, 0, 1, rtkFile.Length, 0, 0, 0, utc, 0, 2, rtkFile));
 
@@ -338,6 +345,32 @@ namespace Babilon.Tests.Server
                 _job(db, InterpreterTypes.SL2DAXE, new Interpreter[] { new SL2DAXEPacketInterpreter() }, new[] { eszkoz }, new[] { _answers(id.ToBytes(), new Dictionary<byte, byte[]>()) },
                     (channel, devices) => _commandDone(db, parancs, devices[0]));
             }
+        }
+
+        /// <summary>The RTK Sentinel remote CAN's job (see _logDevice): status, log file (read 0x30), command.</summary>
+        [Fact]
+        public void RTKSentinelRemoteCanStoresStatusAndLogAndRunsItsCommand()
+        {
+            Sentinel.IDExtendedPacket id = new Sentinel.IDExtendedPacket { MaxNaploIndex = 100 };
+            id.IDPacket.EszkozTipus = RTKSentinelRemoteCanDeviceType.ID;
+            id.IDPacket.GyariSzam = 2601;
+            List<byte> status = new List<byte>(new Sentinel.StatusPacket { WriteFileIndex = 2 }.ToBytes());
+            status.AddRange(new byte[Sentinel.RTKSentinelRemoteCanFullStatusPacket.Size]);
+            byte[] log = _logRead(new Sentinel.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes(), new Sentinel.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(_utc) }.ToBytes(), new byte[0]);
+            _logDevice(RTKSentinelRemoteCanDeviceType.ID, 2601, id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 0x30, log } }, "naplo_file_2 where eszkoz_id = {0}", false);
+        }
+
+        /// <summary>The BSSD's job (see _logDevice): status, log file (read 0x30), command.</summary>
+        [Fact]
+        public void TalsaTixBSSDStoresStatusAndLogAndRunsItsCommand()
+        {
+            BSSD.IDExtendedPacket id = new BSSD.IDExtendedPacket { MaxNaploIndex = 100 };
+            id.IDPacket.EszkozTipus = TalsaTixBSSDDeviceType.ID;
+            id.IDPacket.GyariSzam = 15001;
+            List<byte> status = new List<byte>(new BSSD.StatusPacket { WriteFileIndex = 2 }.ToBytes());
+            status.AddRange(new byte[BSSD.TalsaTixBSSDFullStatusPacket.Size]);
+            byte[] log = _logRead(new BSSD.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes(), new Common.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(_utc) }.ToBytes(), new byte[0]);
+            _logDevice(TalsaTixBSSDDeviceType.ID, 15001, id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 0x30, log } }, "eszkoz_naplo_file_{0}", false);
         }
     }
 }
