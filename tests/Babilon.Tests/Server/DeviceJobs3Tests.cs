@@ -12,6 +12,7 @@ using TalsaTix.Devices.ProcesszFigyelo;
 using TalsaTix.Log;
 using Xunit;
 using static Babilon.Tests.Server.DeviceJobTests;
+using Adagolo = TalsaTix.Devices.Adagolo;
 using Bazis = TalsaTix.Devices.TalsaTixWeatherStationBazis;
 using BSSD = TalsaTix.Devices.TalsaTixBSSD;
 using Common = TalsaTix.Devices.TalsaTixWeatherStationCommon;
@@ -371,6 +372,18 @@ namespace Babilon.Tests.Server
             status.AddRange(new byte[BSSD.TalsaTixBSSDFullStatusPacket.Size]);
             byte[] log = _logRead(new BSSD.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes(), new Common.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(_utc) }.ToBytes(), new byte[0]);
             _logDevice(TalsaTixBSSDDeviceType.ID, 15001, id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 0x30, log } }, "eszkoz_naplo_file_{0}", false);
+        }
+
+        /// <summary>The dispenser's job (see _logDevice; it reads no log files): status, command.</summary>
+        [Fact]
+        public void AdagoloStoresStatusAndRunsItsCommand()
+        {
+            Adagolo.IDExtendedPacket id = new Adagolo.IDExtendedPacket();
+            id.IDPacket.EszkozTipus = AdagoloDeviceType.ID;
+            id.IDPacket.GyariSzam = 7701;
+            List<byte> status = new List<byte>(new Adagolo.StatusPacket().ToBytes());
+            status.AddRange(new byte[Adagolo.AdagoloFullStatusPacket.Size]);
+            _logDevice(AdagoloDeviceType.ID, 7701, id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() } }, null, false);
         }
     }
 }
