@@ -13,6 +13,7 @@ using TalsaTix.Log;
 using Xunit;
 using static Babilon.Tests.Server.DeviceJobTests;
 using Adagolo = TalsaTix.Devices.Adagolo;
+using Atfolyas = TalsaTix.Devices.AtfolyasMero;
 using Bazis = TalsaTix.Devices.TalsaTixWeatherStationBazis;
 using BSSD = TalsaTix.Devices.TalsaTixBSSD;
 using Common = TalsaTix.Devices.TalsaTixWeatherStationCommon;
@@ -35,8 +36,9 @@ namespace Babilon.Tests.Server
             DBDevice eszkoz = new DBDevice { Nev = "D" + gyariSzam, GyariSzam = gyariSzam, HardverString = "1_0_0" };
             eszkoz.EszkozTipus.Id = tipus;
             EszkozRepository repo = new EszkozRepository(new RepositoryInfo(db.DM));
-            // The process watcher has no case in EszkozRegisztracio: it gets the common base record.
-            EntityDBOperationResponse response = tipus == ProcesszFigyeloDeviceType.ID
+            // The process watcher and the flow meter have no case in EszkozRegisztracio: they get
+            // the common base record.
+            EntityDBOperationResponse response = tipus == ProcesszFigyeloDeviceType.ID || tipus == AtfolyasMeroDeviceType.ID
                 ? (EntityDBOperationResponse)typeof(EszkozRepository).GetMethod("EszkozRegisztracioBase", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(repo, new object[] { eszkoz })
                 : repo.EszkozRegisztracio(eszkoz);
             Assert.Equal(0, response.Error);
@@ -170,9 +172,8 @@ namespace Babilon.Tests.Server
         }
 
         /// <summary>A log read answer: the response head, then the file with its checksum pair.</summary>
-        static byte[] _logRead(byte[] response, byte[] head, byte[] records)
+        static byte[] _logRead(byte[] response, byte[] head, byte[] records, byte sum = 0xC2, byte xor = 0xB3)
         {
-            byte sum = 0xC2, xor = 0xB3;
             List<byte> file = new List<byte>(head);
             file.AddRange(records);
             foreach (byte b in file) { sum += b; xor ^= b; }
@@ -384,6 +385,20 @@ namespace Babilon.Tests.Server
             List<byte> status = new List<byte>(new Adagolo.StatusPacket().ToBytes());
             status.AddRange(new byte[Adagolo.AdagoloFullStatusPacket.Size]);
             _logDevice(AdagoloDeviceType.ID, 7701, id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() } }, null, false);
+        }
+
+        /// <summary>
+        /// The flow meter's job (see _logDevice): status, the log file it answers to its read
+        /// (0x32: the file alone, its checksum pair seeded with 0), command.
+        /// </summary>
+        [Fact]
+        public void AtfolyasMeroStoresStatusAndLogAndRunsItsCommand()
+        {
+            Atfolyas.IDExtendedPacket id = new Atfolyas.IDExtendedPacket { MaxNaploIndex = 100 };
+            id.IDPacket.EszkozTipus = AtfolyasMeroDeviceType.ID;
+            id.IDPacket.GyariSzam = 1101;
+            byte[] log = _logRead(new byte[0], new Atfolyas.LogFileHeaderWithFileId { FileIndex = 2, DateTime = new MicroDateTime(_utc) }.ToBytes(), new byte[0], 0, 0);
+            _logDevice(AtfolyasMeroDeviceType.ID, 1101, id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, new Atfolyas.StatusPacket { FileIndex = 2 }.ToBytes() }, { 0x32, log } }, "naplo_file where eszkoz_id = {0}", false);
         }
     }
 }
