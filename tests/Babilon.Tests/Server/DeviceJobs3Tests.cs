@@ -167,7 +167,10 @@ namespace Babilon.Tests.Server
                     if (derived)
                         Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select allapot from meteorologia_orai where eszkoz_id = " + eszkoz.Id)) == 3), "orai");
                 });
-                Assert.False(String.IsNullOrEmpty(new EszkozRepository(new RepositoryInfo(db.DM)).EszkozAllapotLekerdezes(eszkoz.Id)));
+                // The stored state is the family's state packet.
+                string allapot = new EszkozRepository(new RepositoryInfo(db.DM)).EszkozAllapotLekerdezes(eszkoz.Id);
+                Assert.False(String.IsNullOrEmpty(allapot));
+                Parser.GetEszkozAllapotPacket(tipus).FromBytes(Packets.GetByteArrayFromHexText(allapot));
             }
         }
 
