@@ -215,19 +215,6 @@ namespace Babilon.Tests.Server
             _logDevice(WeatherStationDeviceType.ID, 4601, id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 48, log } }, "eszkoz_naplo_file_{0}", true);
         }
 
-        /// <summary>The weather-station base's own job (see _logDevice), on the common classes.</summary>
-        [Fact]
-        public void TalsaTixWeatherStationBazisStoresStatusLogAndDerivedDataAndRunsItsCommand()
-        {
-            Common.IDExtendedPacket id = new Common.IDExtendedPacket { MaxNaploIndex = 100 };
-            id.IDPacket.EszkozTipus = TalsaTixWeatherSationBazisDeviceType.ID;
-            id.IDPacket.GyariSzam = 7301;
-            List<byte> status = new List<byte>(new Common.StatusPacket { WriteFileIndex = 2 }.ToBytes());
-            status.AddRange(new byte[Bazis.FullStatusPacket.Size]);
-            byte[] log = _logRead(new Common.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes(), new Common.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(_utc) }.ToBytes(), new byte[0]);
-            _logDevice(TalsaTixWeatherSationBazisDeviceType.ID, 7301, id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 48, log } }, "eszkoz_naplo_file_{0}", true);
-        }
-
         /// <summary>A base's log file of one record, after the response head.</summary>
         static byte[] _baseFile(byte[] response, DateTime utc, byte[] record)
         {
@@ -247,13 +234,15 @@ namespace Babilon.Tests.Server
         }
 
         /// <summary>
-        /// The weather-station bases' node job: the small node's file comes inside the base's log
-        /// file read from the device, the large node's inside a file of the RTK base stored but not
+        /// The weather-station bases' job: the small node's file comes inside the base's log file
+        /// read from the device, the large node's inside a file of the RTK base stored but not
         /// processed yet; each goes into its node's file table (the node is a base's PC setting
         /// NODE1 and is found in the server's device list), and the RTK base marks its file done.
+        /// The base runs a command queued in PARANCS and computes its pending first hour of derived
+        /// data (as _logDevice); the RTK base sends no commands to its device.
         /// </summary>
         [Fact]
-        public void WeatherStationBasesStoreTheirNodesLogFiles()
+        public void WeatherStationBasesStoreTheirNodesLogFilesAndRunTheirCommands()
         {
             Program.Logger = new NullLogger();
             using (TestDatabase db = new TestDatabase())
@@ -268,6 +257,8 @@ namespace Babilon.Tests.Server
                 pc.BeallitasPCSet(rtk.Id, "NODE1", nagy.Id, "");
                 foreach (DBDevice eszkoz in new[] { bazis, rtk, kis, nagy })
                     _slot(db, "meteorologia_havi", eszkoz.Id, _honap, _honap.AddMonths(1));
+                _slot(db, "meteorologia_orai", bazis.Id, _honap, _honap.AddHours(1));
+                DBParancs parancs = new ParancsRepository(new RepositoryInfo(db.DM)).InsertParancs(bazis, 0x42, "");
                 DateTime utc = _utc;
                 byte[] rtkFile = _baseFile(new byte[0], utc, _nodeRecord(TalsaTixWeatherStationNagyNodeDeviceType.ID, 7201, utc));
                 new NaploRepository(new RepositoryInfo(db.DM)).NaploFileRegisztracio(new DBNaploFile3((int)rtk.Id, 1, 0, 1, rtkFile.Length, 0, 0, 0, utc, 0, 2, rtkFile));
@@ -290,6 +281,8 @@ namespace Babilon.Tests.Server
                             Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select count(*) from eszkoz_naplo_file_" + kis.Id)) == 1), "kis node");
                             Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select count(*) from eszkoz_naplo_file_" + nagy.Id)) == 1), "nagy node");
                             Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select count(*) from eszkoz_naplo_file_" + rtk.Id + " where feldolgozva = 1")) == 1), "rtk feldolgozva");
+                            _commandDone(db, parancs, devices[0]);
+                            Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select allapot from meteorologia_orai where eszkoz_id = " + bazis.Id)) == 3), "orai");
                         });
                 }
                 finally
