@@ -74,6 +74,14 @@ namespace Babilon.Tests.Server
                 Assert.Contains((byte)parancs.Kod, device.Commands);
         }
 
+        /// <summary>The state stored for the device (the device's end stores it).</summary>
+        static string _allapot(TestDatabase db, DBDevice eszkoz)
+        {
+            string allapot = null;
+            Assert.True(_waitFor(() => !String.IsNullOrEmpty(allapot = new EszkozRepository(new RepositoryInfo(db.DM)).EszkozAllapotLekerdezes(eszkoz.Id))), "allapot");
+            return allapot;
+        }
+
         static object _scalar(TestDatabase db, string sql)
         {
             using (FbConnection conn = new FbConnection(db.ConnectionString()))
@@ -100,13 +108,14 @@ namespace Babilon.Tests.Server
         }
 
         /// <summary>
-        /// The channel pass starts the channel, the devices connect one after another, each shows
-        /// online, online runs while they are connected; then they go away and show offline.
+        /// The channel pass starts an SL2DAXE channel (all these families talk through it), the
+        /// devices connect one after another, each shows online, online runs while they are
+        /// connected; then they go away and show offline.
         /// </summary>
-        static void _job(TestDatabase db, InterpreterTypes interpreter, Interpreter[] interpreters, DBDevice[] eszkozok, Func<byte[], byte[]>[] answers, Action<TcpChannel, SimulatedDevice[]> online)
+        static void _job(TestDatabase db, DBDevice[] eszkozok, Func<byte[], byte[]>[] answers, Action<TcpChannel, SimulatedDevice[]> online)
         {
             TestDatabase.RunSetup(db.Path);
-            using (TcpChannel channel = new TcpChannel(db, interpreter))
+            using (TcpChannel channel = new TcpChannel(db, InterpreterTypes.SL2DAXE))
             {
                 channel.Start();
                 SimulatedDevice[] devices = new SimulatedDevice[eszkozok.Length];
@@ -114,7 +123,7 @@ namespace Babilon.Tests.Server
                 {
                     for (int i = 0; i < eszkozok.Length; i++)
                     {
-                        devices[i] = new SimulatedDevice(channel.Port, interpreters[i], answers[i]);
+                        devices[i] = new SimulatedDevice(channel.Port, new SL2DAXEPacketInterpreter(), answers[i]);
                         int n = i;
                         Assert.True(_waitFor(() => channel.IsOnline(eszkozok[n].Id)), "online " + eszkozok[n].GyariSzam);
                     }
@@ -138,11 +147,12 @@ namespace Babilon.Tests.Server
 
         /// <summary>
         /// The job of a device answering the extended ID (22), status (16) and log reads by
-        /// answers: its status is read and stored; with naplo (its file table, {0} the device id)
-        /// the log file it answers to the first log read is stored there; with derived (weather stations) the pending first
-        /// hour of the month's derived data is computed once the log's time is past it (the month's
-        /// slots are made by plain SQL: making them all takes minutes); and a command queued in
-        /// PARANCS is sent and marked done.
+        /// answers (the full status part, which the families' packets only read, is zeros): its
+        /// status is read and stored as its state; with naplo (its file table, {0} the device id)
+        /// the log file it answers to the log read is stored there; with derived (weather
+        /// stations) the pending first hour of the month's derived data is computed once the
+        /// log's time is past it (the month's slots are made by plain SQL: making them all takes
+        /// minutes); and a command queued in PARANCS is sent and marked done.
         /// </summary>
         static void _logDevice(int tipus, uint gyariSzam, byte[] idNew, Dictionary<byte, byte[]> answers, string naplo, bool derived)
         {
@@ -158,7 +168,7 @@ namespace Babilon.Tests.Server
                     _slot(db, "meteorologia_orai", eszkoz.Id, _honap, _honap.AddHours(1));
                 }
 
-                _job(db, InterpreterTypes.SL2DAXE, new Interpreter[] { new SL2DAXEPacketInterpreter() }, new[] { eszkoz }, new[] { _answers(idNew, answers) }, (channel, devices) =>
+                _job(db, new[] { eszkoz }, new[] { _answers(idNew, answers) }, (channel, devices) =>
                 {
                     if (naplo != null)
                         Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select count(*) from " + String.Format(naplo, eszkoz.Id))) > 0), "naplo file");
@@ -168,9 +178,7 @@ namespace Babilon.Tests.Server
                         Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select allapot from meteorologia_orai where eszkoz_id = " + eszkoz.Id)) == 3), "orai");
                 });
                 // The stored state is the family's state packet.
-                string allapot = new EszkozRepository(new RepositoryInfo(db.DM)).EszkozAllapotLekerdezes(eszkoz.Id);
-                Assert.False(String.IsNullOrEmpty(allapot));
-                Parser.GetEszkozAllapotPacket(tipus).FromBytes(Packets.GetByteArrayFromHexText(allapot));
+                Parser.GetEszkozAllapotPacket(tipus).FromBytes(Packets.GetByteArrayFromHexText(_allapot(db, eszkoz)));
             }
         }
 
@@ -192,8 +200,6 @@ namespace Babilon.Tests.Server
             WS.IDExtendedPacket id = new WS.IDExtendedPacket { MaxNaploIndex = 100 };
             id.IDPacket.EszkozTipus = TalsaTixWeatherStationDeviceType.ID;
             id.IDPacket.GyariSzam = 5401;
-            // The full status part is what the station only sends (its packet cannot write
-            // itself): zeros.
             List<byte> status = new List<byte>(new WS.StatusPacket { WriteFileIndex = 2 }.ToBytes());
             status.AddRange(new byte[WS.TalsaTixWeatherStationFullStatusPacket.Size]);
             byte[] records;
@@ -274,7 +280,7 @@ namespace Babilon.Tests.Server
                 DBEszkozProvider.Instance.Add(new List<DBDevice> { kis, nagy });
                 try
                 {
-                    _job(db, InterpreterTypes.SL2DAXE, new Interpreter[] { new SL2DAXEPacketInterpreter(), new SL2DAXEPacketInterpreter() }, new[] { bazis, rtk },
+                    _job(db, new[] { bazis, rtk },
                         new[] { _answers(id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 48, log } }), _answers(rtkId.ToBytes(), new Dictionary<byte, byte[]>()) },
                         (channel, devices) =>
                         {
@@ -313,15 +319,14 @@ namespace Babilon.Tests.Server
                 List<byte> e2 = new List<byte> { 0xE2, 32, 0 };  // 32: the first address the channel gives out
                 e2.AddRange(status.ToBytes());
 
-                _job(db, InterpreterTypes.SL2DAXE, new Interpreter[] { new SL2DAXEPacketInterpreter() }, new[] { eszkoz }, new[] { _answers(null, new Dictionary<byte, byte[]> { { 18, id.ToBytes() } }) }, (channel, devices) =>
+                _job(db, new[] { eszkoz }, new[] { _answers(null, new Dictionary<byte, byte[]> { { 18, id.ToBytes() } }) }, (channel, devices) =>
                 {
                     _commandDone(db, parancs, devices[0]);
                     devices[0].Send(e2.ToArray());
                     Assert.True(_waitFor(() => ((DeviceInformation)channel.Form.DictDeviceInformation[eszkoz.Id].Data).AllapotPacket.StatusBasePacket is ProcesszFigyeloStatusBasePacket p && p.DictProcesszItem.ContainsKey(1)), "status shown");
                 });
                 ProcesszFigyeloAllapotPacket stored = new ProcesszFigyeloAllapotPacket();
-                Assert.True(_waitFor(() => !String.IsNullOrEmpty(new EszkozRepository(new RepositoryInfo(db.DM)).EszkozAllapotLekerdezes(eszkoz.Id))), "allapot");
-                stored.FromBytes(Packets.GetByteArrayFromHexText(new EszkozRepository(new RepositoryInfo(db.DM)).EszkozAllapotLekerdezes(eszkoz.Id)));
+                stored.FromBytes(Packets.GetByteArrayFromHexText(_allapot(db, eszkoz)));
                 Assert.Equal("babilon", ((ProcesszFigyeloStatusBasePacket)stored.StatusBasePacket).DictProcesszItem[1].Nev);
             }
         }
@@ -340,7 +345,7 @@ namespace Babilon.Tests.Server
                 DBDevice eszkoz = _register(db, CALNETIAMeteorologiaDeviceType.ID, 9601);
                 DBParancs parancs = new ParancsRepository(new RepositoryInfo(db.DM)).InsertParancs(eszkoz, 0x42, "");
                 IDPacketNew id = new IDPacketNew { EszkozTipus = CALNETIAMeteorologiaDeviceType.ID, GyariSzam = 9601 };
-                _job(db, InterpreterTypes.SL2DAXE, new Interpreter[] { new SL2DAXEPacketInterpreter() }, new[] { eszkoz }, new[] { _answers(id.ToBytes(), new Dictionary<byte, byte[]>()) },
+                _job(db, new[] { eszkoz }, new[] { _answers(id.ToBytes(), new Dictionary<byte, byte[]>()) },
                     (channel, devices) => _commandDone(db, parancs, devices[0]));
             }
         }
