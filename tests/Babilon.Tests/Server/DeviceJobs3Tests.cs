@@ -142,19 +142,24 @@ namespace Babilon.Tests.Server
 
         static DateTime _honap { get { return new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1); } }
 
-        /// <summary>The log files' time: past the first hour of the month.</summary>
-        static DateTime _utc { get { return DateTime.SpecifyKind(_honap.AddHours(3), DateTimeKind.Utc); } }
+        /// <summary>The derived-data hour the tests follow: 03:00 on the month's first day.</summary>
+        static DateTime _ora { get { return _honap.AddHours(3); } }
+
+        /// <summary>The last log file's time, more than an hour past the end of _ora.</summary>
+        static DateTime _utc { get { return DateTime.SpecifyKind(_ora.AddHours(2.5), DateTimeKind.Utc); } }
 
         /// <summary>
         /// The job of a device answering the extended ID (22), status (16) and log reads by
-        /// answers (the full status part, which the families' packets only read, is zeros): its
+        /// answer (the full status part, which the families' packets only read, is zeros): its
         /// status is read and stored as its state; with naplo (its file table, {0} the device id)
-        /// the log file it answers to the log read is stored there; with derived (weather
-        /// stations) the pending first hour of the month's derived data is computed once the
-        /// log's time is past it (the month's slots are made by plain SQL: making them all takes
-        /// minutes); and a command queued in PARANCS is sent and marked done.
+        /// the log file it answers to the log read is stored there; with orai (weather stations)
+        /// the pending hour _ora of the month's derived data is computed once the log's time is
+        /// past it and gets that state (2: from measurements, 3: none in the hour; the month's
+        /// slots are made by plain SQL: making them all takes minutes); and a command queued in
+        /// PARANCS is sent and marked done. With utolsoFile a log file of _utc is stored already
+        /// (number 0): reading goes on after it.
         /// </summary>
-        static void _logDevice(int tipus, uint gyariSzam, byte[] idNew, Dictionary<byte, byte[]> answers, string naplo, bool derived)
+        static void _logDevice(int tipus, uint gyariSzam, Func<byte[], byte[]> answer, string naplo, int orai, bool utolsoFile = false)
         {
             Program.Logger = new NullLogger();
             using (TestDatabase db = new TestDatabase())
@@ -162,20 +167,21 @@ namespace Babilon.Tests.Server
                 db.DM.UpdateDatabase();
                 DBDevice eszkoz = _register(db, tipus, gyariSzam);
                 DBParancs parancs = new ParancsRepository(new RepositoryInfo(db.DM)).InsertParancs(eszkoz, 0x42, "");
-                if (derived)
+                if (utolsoFile)
+                    new NaploRepository(new RepositoryInfo(db.DM)).NaploFileRegisztracio(new DBNaploFile3((int)eszkoz.Id, 0, 0, 0, 0, 0, 0, 0, _utc, 0, 1, new byte[0]));
+                if (orai != 0)
                 {
                     _slot(db, "meteorologia_havi", eszkoz.Id, _honap, _honap.AddMonths(1));
-                    _slot(db, "meteorologia_orai", eszkoz.Id, _honap, _honap.AddHours(1));
+                    _slot(db, "meteorologia_orai", eszkoz.Id, _ora, _ora.AddHours(1));
                 }
 
-                _job(db, new[] { eszkoz }, new[] { _answers(idNew, answers) }, (channel, devices) =>
+                _job(db, new[] { eszkoz }, new[] { answer }, (channel, devices) =>
                 {
                     if (naplo != null)
                         Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select count(*) from " + String.Format(naplo, eszkoz.Id))) > 0), "naplo file");
                     _commandDone(db, parancs, devices[0]);
-                    // 3: computed, with no measurements in the hour.
-                    if (derived)
-                        Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select allapot from meteorologia_orai where eszkoz_id = " + eszkoz.Id)) == 3), "orai");
+                    if (orai != 0)
+                        Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select allapot from meteorologia_orai where eszkoz_id = " + eszkoz.Id)) == orai), "orai");
                 });
                 // The stored state is the family's state packet.
                 Parser.GetEszkozAllapotPacket(tipus).FromBytes(Packets.GetByteArrayFromHexText(_allapot(db, eszkoz)));
@@ -193,7 +199,11 @@ namespace Babilon.Tests.Server
             return file.ToArray();
         }
 
-        /// <summary>The TalsaTix weather station's job (see _logDevice).</summary>
+        /// <summary>
+        /// The TalsaTix weather station's job (see _logDevice): the log file it answers holds a
+        /// measurement (130) half an hour into _ora, after the stored file of _utc, so the hour is
+        /// computed from it.
+        /// </summary>
         [Fact]
         public void TalsaTixWeatherStationStoresStatusLogAndDerivedDataAndRunsItsCommand()
         {
@@ -202,10 +212,13 @@ namespace Babilon.Tests.Server
             id.IDPacket.GyariSzam = 5401;
             List<byte> status = new List<byte>(new WS.StatusPacket { WriteFileIndex = 2 }.ToBytes());
             status.AddRange(new byte[WS.TalsaTixWeatherStationFullStatusPacket.Size]);
-            byte[] records;
-            List<byte> log = new List<byte>(new WS.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes());
-            log.AddRange(Babilon.Tests.Devices.TalsaTixWeatherStation.LogFileTests.BuildFile(_utc, out records));
-            _logDevice(TalsaTixWeatherStationDeviceType.ID, 5401, id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 48, log.ToArray() } }, "eszkoz_naplo_file_{0}", true);
+            WS.BaseLogPacket offset = new WS.BaseLogPacket((byte)WS.LogTipusok.SecOffset, _ora, 0);
+            ((WS.SecOffsetPacket)offset.ILog).Offset = 1800;
+            List<byte> records = new List<byte>(offset.ToBytes());
+            records.AddRange(new byte[] { (byte)WS.LogTipusok.WeatherMeasure, 0 });
+            records.AddRange(new byte[WS.TalsaTixWeatherStationMeasure130Packet.Size]);
+            byte[] log = _logRead(new WS.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes(), new WS.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(DateTime.SpecifyKind(_ora, DateTimeKind.Utc)), LogFileCount = 2, LogFileLength = (ushort)records.Count }.ToBytes(), records.ToArray());
+            _logDevice(TalsaTixWeatherStationDeviceType.ID, 5401, _answers(id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 48, log } }), "eszkoz_naplo_file_{0} where sorszam = 1", 2, true);
         }
 
         /// <summary>The older weather station's job (see _logDevice), on its own classes.</summary>
@@ -218,7 +231,7 @@ namespace Babilon.Tests.Server
             List<byte> status = new List<byte>(new OWS.StatusPacket { WriteFileIndex = 2 }.ToBytes());
             status.AddRange(new byte[OWS.WeatherStationFullStatusPacket.Size]);
             byte[] log = _logRead(new OWS.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes(), new OWS.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(_utc) }.ToBytes(), new byte[0]);
-            _logDevice(WeatherStationDeviceType.ID, 4601, id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 48, log } }, "eszkoz_naplo_file_{0}", true);
+            _logDevice(WeatherStationDeviceType.ID, 4601, _answers(id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 48, log } }), "eszkoz_naplo_file_{0}", 3);
         }
 
         /// <summary>A base's log file of one record, after the response head.</summary>
@@ -263,7 +276,7 @@ namespace Babilon.Tests.Server
                 pc.BeallitasPCSet(rtk.Id, "NODE1", nagy.Id, "");
                 foreach (DBDevice eszkoz in new[] { bazis, rtk, kis, nagy })
                     _slot(db, "meteorologia_havi", eszkoz.Id, _honap, _honap.AddMonths(1));
-                _slot(db, "meteorologia_orai", bazis.Id, _honap, _honap.AddHours(1));
+                _slot(db, "meteorologia_orai", bazis.Id, _ora, _ora.AddHours(1));
                 DBParancs parancs = new ParancsRepository(new RepositoryInfo(db.DM)).InsertParancs(bazis, 0x42, "");
                 DateTime utc = _utc;
                 byte[] rtkFile = _baseFile(new byte[0], utc, _nodeRecord(TalsaTixWeatherStationNagyNodeDeviceType.ID, 7201, utc));
@@ -360,7 +373,7 @@ namespace Babilon.Tests.Server
             List<byte> status = new List<byte>(new Sentinel.StatusPacket { WriteFileIndex = 2 }.ToBytes());
             status.AddRange(new byte[Sentinel.RTKSentinelRemoteCanFullStatusPacket.Size]);
             byte[] log = _logRead(new Sentinel.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes(), new Sentinel.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(_utc) }.ToBytes(), new byte[0]);
-            _logDevice(RTKSentinelRemoteCanDeviceType.ID, 2601, id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 0x30, log } }, "naplo_file_2 where eszkoz_id = {0}", false);
+            _logDevice(RTKSentinelRemoteCanDeviceType.ID, 2601, _answers(id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 0x30, log } }), "naplo_file_2 where eszkoz_id = {0}", 0);
         }
 
         /// <summary>The BSSD's job (see _logDevice): status, log file (read 0x30), command.</summary>
@@ -373,7 +386,7 @@ namespace Babilon.Tests.Server
             List<byte> status = new List<byte>(new BSSD.StatusPacket { WriteFileIndex = 2 }.ToBytes());
             status.AddRange(new byte[BSSD.TalsaTixBSSDFullStatusPacket.Size]);
             byte[] log = _logRead(new BSSD.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes(), new Common.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(_utc) }.ToBytes(), new byte[0]);
-            _logDevice(TalsaTixBSSDDeviceType.ID, 15001, id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 0x30, log } }, "eszkoz_naplo_file_{0}", false);
+            _logDevice(TalsaTixBSSDDeviceType.ID, 15001, _answers(id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 0x30, log } }), "eszkoz_naplo_file_{0}", 0);
         }
 
         /// <summary>The dispenser's job (see _logDevice; it reads no log files): status, command.</summary>
@@ -385,7 +398,7 @@ namespace Babilon.Tests.Server
             id.IDPacket.GyariSzam = 7701;
             List<byte> status = new List<byte>(new Adagolo.StatusPacket().ToBytes());
             status.AddRange(new byte[Adagolo.AdagoloFullStatusPacket.Size]);
-            _logDevice(AdagoloDeviceType.ID, 7701, id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() } }, null, false);
+            _logDevice(AdagoloDeviceType.ID, 7701, _answers(id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() } }), null, 0);
         }
 
         /// <summary>
@@ -399,7 +412,7 @@ namespace Babilon.Tests.Server
             id.IDPacket.EszkozTipus = AtfolyasMeroDeviceType.ID;
             id.IDPacket.GyariSzam = 1101;
             byte[] log = _logRead(new byte[0], new Atfolyas.LogFileHeaderWithFileId { FileIndex = 2, DateTime = new MicroDateTime(_utc) }.ToBytes(), new byte[0], 0, 0);
-            _logDevice(AtfolyasMeroDeviceType.ID, 1101, id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, new Atfolyas.StatusPacket { FileIndex = 2 }.ToBytes() }, { 0x32, log } }, "naplo_file where eszkoz_id = {0}", false);
+            _logDevice(AtfolyasMeroDeviceType.ID, 1101, _answers(id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, new Atfolyas.StatusPacket { FileIndex = 2 }.ToBytes() }, { 0x32, log } }), "naplo_file where eszkoz_id = {0}", 0);
         }
     }
 }

@@ -12,7 +12,7 @@ namespace Babilon.Tests.Devices.TalsaTixWeatherStation
     {
         // A log file as the station sends it: 18-byte header, 2-byte checksum, then the records,
         // each built by the station's own packet classes.
-        internal static byte[] BuildFile(DateTime utc, out byte[] records)
+        private static byte[] BuildFile(DateTime utc, out byte[] records)
         {
             var offset = new BaseLogPacket((byte)LogTipusok.SecOffset, utc, 0);
             ((SecOffsetPacket)offset.ILog).Offset = 300;
