@@ -221,7 +221,7 @@ namespace Babilon.Tests.Server
             _logDevice(TalsaTixWeatherStationDeviceType.ID, 5401, _answers(id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 48, log } }), "eszkoz_naplo_file_{0} where sorszam = 1", 2, true);
         }
 
-        /// <summary>The older weather station's job (see _logDevice), on its own classes.</summary>
+        /// <summary>The older weather station's job, as the TalsaTix weather station's on its own classes.</summary>
         [Fact]
         public void WeatherStationStoresStatusLogAndDerivedDataAndRunsItsCommand()
         {
@@ -230,8 +230,13 @@ namespace Babilon.Tests.Server
             id.IDPacket.GyariSzam = 4601;
             List<byte> status = new List<byte>(new OWS.StatusPacket { WriteFileIndex = 2 }.ToBytes());
             status.AddRange(new byte[OWS.WeatherStationFullStatusPacket.Size]);
-            byte[] log = _logRead(new OWS.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes(), new OWS.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(_utc) }.ToBytes(), new byte[0]);
-            _logDevice(WeatherStationDeviceType.ID, 4601, _answers(id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 48, log } }), "eszkoz_naplo_file_{0}", 3);
+            OWS.BaseLogPacket offset = new OWS.BaseLogPacket(10, _ora, 0);
+            ((OWS.SecOffsetPacket)offset.ILog).Offset = 1800;
+            List<byte> records = new List<byte>(offset.ToBytes());
+            records.AddRange(new byte[] { 130, 0 });
+            records.AddRange(new byte[OWS.WeatherStationMeasure130Packet.Size]);
+            byte[] log = _logRead(new OWS.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes(), new OWS.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(DateTime.SpecifyKind(_ora, DateTimeKind.Utc)), LogFileCount = 2, LogFileLength = (ushort)records.Count }.ToBytes(), records.ToArray());
+            _logDevice(WeatherStationDeviceType.ID, 4601, _answers(id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 48, log } }), "eszkoz_naplo_file_{0} where sorszam = 1", 2, true);
         }
 
         /// <summary>A base's log file of one record, after the response head.</summary>
