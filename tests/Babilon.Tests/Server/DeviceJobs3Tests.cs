@@ -239,22 +239,32 @@ namespace Babilon.Tests.Server
             _logDevice(WeatherStationDeviceType.ID, 4601, _answers(id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 48, log } }), "eszkoz_naplo_file_{0} where sorszam = 1", 2, true);
         }
 
-        /// <summary>A base's log file of one record, after the response head.</summary>
-        static byte[] _baseFile(byte[] response, DateTime utc, byte[] record)
+        /// <summary>A log file of the bases' and nodes' common layout, after the response head.</summary>
+        static byte[] _commonFile(byte[] response, uint index, DateTime utc, params byte[][] records)
         {
-            return _logRead(response, new Common.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(utc), LogFileCount = 1, LogFileLength = (ushort)record.Length }.ToBytes(), record);
+            List<byte> data = new List<byte>();
+            foreach (byte[] record in records)
+                data.AddRange(record);
+            return _logRead(response, new Common.LogFileHeaderWithFileId { FileIndex = index, DateTime = new MicroDateTime(utc), LogFileCount = (byte)records.Length, LogFileLength = (ushort)data.Count }.ToBytes(), data.ToArray());
         }
 
-        /// <summary>A node's log file (header only) wrapped in its base's file-in-file record (0xFA).</summary>
-        static byte[] _nodeRecord(int projectId, uint factoryId, DateTime utc)
+        /// <summary>A record of the common layout: type, seconds from the file's time, length, data.</summary>
+        static byte[] _record(byte type, ushort secOffset, byte[] data)
         {
-            byte[] file = _logRead(new byte[0], new Common.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(utc) }.ToBytes(), new byte[0]);
-            List<byte> record = new List<byte> { LogType.FILEBAN_FILE, 0, 0 };
-            record.AddRange(BitConverter.GetBytes((ushort)(6 + file.Length)));
-            record.AddRange(BitConverter.GetBytes((ushort)projectId));
-            record.AddRange(BitConverter.GetBytes(factoryId));
-            record.AddRange(file);
+            List<byte> record = new List<byte> { type };
+            record.AddRange(BitConverter.GetBytes(secOffset));
+            record.AddRange(BitConverter.GetBytes((ushort)data.Length));
+            record.AddRange(data);
             return record.ToArray();
+        }
+
+        /// <summary>A node's log file in its base's file-in-file record (0xFA).</summary>
+        static byte[] _nodeRecord(int projectId, uint factoryId, byte[] file)
+        {
+            List<byte> data = new List<byte>(BitConverter.GetBytes((ushort)projectId));
+            data.AddRange(BitConverter.GetBytes(factoryId));
+            data.AddRange(file);
+            return _record(LogType.FILEBAN_FILE, 0, data.ToArray());
         }
 
         /// <summary>
@@ -262,8 +272,10 @@ namespace Babilon.Tests.Server
         /// read from the device, the large node's inside a file of the RTK base stored but not
         /// processed yet; each goes into its node's file table (the node is a base's PC setting
         /// NODE1 and is found in the server's device list), and the RTK base marks its file done.
-        /// The base runs a command queued in PARANCS and computes its pending first hour of derived
-        /// data (as _logDevice); the RTK base sends no commands to its device.
+        /// The small node's first file holds a measurement (131) half an hour into _ora, its second
+        /// is of _utc: the node's hour _ora is computed from it. The base computes its own hour
+        /// (no measurements) and runs a command queued in PARANCS; the RTK base sends no commands
+        /// to its device.
         /// </summary>
         [Fact]
         public void WeatherStationBasesStoreTheirNodesLogFilesAndRunTheirCommands()
@@ -282,17 +294,25 @@ namespace Babilon.Tests.Server
                 foreach (DBDevice eszkoz in new[] { bazis, rtk, kis, nagy })
                     _slot(db, "meteorologia_havi", eszkoz.Id, _honap, _honap.AddMonths(1));
                 _slot(db, "meteorologia_orai", bazis.Id, _ora, _ora.AddHours(1));
+                _slot(db, "meteorologia_orai", kis.Id, _ora, _ora.AddHours(1));
                 DBParancs parancs = new ParancsRepository(new RepositoryInfo(db.DM)).InsertParancs(bazis, 0x42, "");
-                DateTime utc = _utc;
-                byte[] rtkFile = _baseFile(new byte[0], utc, _nodeRecord(TalsaTixWeatherStationNagyNodeDeviceType.ID, 7201, utc));
-                new NaploRepository(new RepositoryInfo(db.DM)).NaploFileRegisztracio(new DBNaploFile3((int)rtk.Id, 1, 0, 1, rtkFile.Length, 0, 0, 0, utc, 0, 2, rtkFile));
+                byte[] rtkFile = _commonFile(new byte[0], 1, _utc, _nodeRecord(TalsaTixWeatherStationNagyNodeDeviceType.ID, 7201, _commonFile(new byte[0], 1, _utc)));
+                new NaploRepository(new RepositoryInfo(db.DM)).NaploFileRegisztracio(new DBNaploFile3((int)rtk.Id, 1, 0, 1, rtkFile.Length, 0, 0, 0, _utc, 0, 2, rtkFile));
 
                 Common.IDExtendedPacket id = new Common.IDExtendedPacket { MaxNaploIndex = 100 };
                 id.IDPacket.EszkozTipus = TalsaTixWeatherSationBazisDeviceType.ID;
                 id.IDPacket.GyariSzam = 7302;
-                List<byte> status = new List<byte>(new Common.StatusPacket { WriteFileIndex = 2 }.ToBytes());
+                List<byte> status = new List<byte>(new Common.StatusPacket { WriteFileIndex = 1 }.ToBytes());
                 status.AddRange(new byte[Bazis.FullStatusPacket.Size]);
-                byte[] log = _baseFile(new Common.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes(), utc, _nodeRecord(TalsaTixWeatherStationKisNodeDeviceType.ID, 7101, utc));
+                // Measurement 131: sensor state (soil temperature bit), error word, three soil
+                // moistures, leaf wetness, soil temperature in 1/16 degrees.
+                List<byte> meres = new List<byte>();
+                foreach (short v in new short[] { 0x10, 0, 0, 0, 0, 0, 400 })
+                    meres.AddRange(BitConverter.GetBytes(v));
+                byte[] kisFile = _commonFile(new byte[0], 1, DateTime.SpecifyKind(_ora, DateTimeKind.Utc), _record(LogType.MeasureCommandTimeout, 1800, meres.ToArray()));
+                byte[] kisFile2 = _commonFile(new byte[0], 2, _utc, _record(LogType.MeasureCommandTimeout, 0, meres.ToArray()));
+                // The base reads from file 0 on.
+                byte[] log = _commonFile(new Common.LogReadResponseWithFileId { WriteIndex = 1 }.ToBytes(), 0, _utc, _nodeRecord(TalsaTixWeatherStationKisNodeDeviceType.ID, 7101, kisFile), _nodeRecord(TalsaTixWeatherStationKisNodeDeviceType.ID, 7101, kisFile2));
                 IDPacketNew rtkId = new IDPacketNew { EszkozTipus = TalsaTixWeatherStationRTKBazisDeviceType.ID, GyariSzam = 7001 };
 
                 DBEszkozProvider.Instance.Add(new List<DBDevice> { kis, nagy });
@@ -302,11 +322,12 @@ namespace Babilon.Tests.Server
                         new[] { _answers(id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 48, log } }), _answers(rtkId.ToBytes(), new Dictionary<byte, byte[]>()) },
                         (channel, devices) =>
                         {
-                            Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select count(*) from eszkoz_naplo_file_" + kis.Id)) == 1), "kis node");
+                            Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select count(*) from eszkoz_naplo_file_" + kis.Id)) == 2), "kis node");
                             Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select count(*) from eszkoz_naplo_file_" + nagy.Id)) == 1), "nagy node");
                             Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select count(*) from eszkoz_naplo_file_" + rtk.Id + " where feldolgozva = 1")) == 1), "rtk feldolgozva");
                             _commandDone(db, parancs, devices[0]);
                             Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select allapot from meteorologia_orai where eszkoz_id = " + bazis.Id)) == 3), "orai");
+                            Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select allapot from meteorologia_orai where eszkoz_id = " + kis.Id)) == 2), "kis orai");
                         });
                 }
                 finally
