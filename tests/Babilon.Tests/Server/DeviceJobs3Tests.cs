@@ -218,7 +218,7 @@ namespace Babilon.Tests.Server
             records.AddRange(new byte[] { (byte)WS.LogTipusok.WeatherMeasure, 0 });
             records.AddRange(new byte[WS.TalsaTixWeatherStationMeasure130Packet.Size]);
             byte[] log = _logRead(new WS.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes(), new WS.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(DateTime.SpecifyKind(_ora, DateTimeKind.Utc)), LogFileCount = 2, LogFileLength = (ushort)records.Count }.ToBytes(), records.ToArray());
-            _logDevice(TalsaTixWeatherStationDeviceType.ID, 5401, _answers(id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 48, log } }), "eszkoz_naplo_file_{0} where sorszam = 1", 2, true);
+            _logDevice(TalsaTixWeatherStationDeviceType.ID, 5401, _answers(id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 48, log } }), "eszkoz_naplo_file_{0} where sorszam = 1 and serult = 0", 2, true);
         }
 
         /// <summary>The older weather station's job, as the TalsaTix weather station's on its own classes.</summary>
@@ -236,7 +236,7 @@ namespace Babilon.Tests.Server
             records.AddRange(new byte[] { 130, 0 });
             records.AddRange(new byte[OWS.WeatherStationMeasure130Packet.Size]);
             byte[] log = _logRead(new OWS.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes(), new OWS.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(DateTime.SpecifyKind(_ora, DateTimeKind.Utc)), LogFileCount = 2, LogFileLength = (ushort)records.Count }.ToBytes(), records.ToArray());
-            _logDevice(WeatherStationDeviceType.ID, 4601, _answers(id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 48, log } }), "eszkoz_naplo_file_{0} where sorszam = 1", 2, true);
+            _logDevice(WeatherStationDeviceType.ID, 4601, _answers(id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 48, log } }), "eszkoz_naplo_file_{0} where sorszam = 1 and serult = 0", 2, true);
         }
 
         /// <summary>A log file of the bases' and nodes' common layout, after the response head.</summary>
@@ -396,10 +396,10 @@ namespace Babilon.Tests.Server
             Sentinel.IDExtendedPacket id = new Sentinel.IDExtendedPacket { MaxNaploIndex = 100 };
             id.IDPacket.EszkozTipus = RTKSentinelRemoteCanDeviceType.ID;
             id.IDPacket.GyariSzam = 2601;
-            List<byte> status = new List<byte>(new Sentinel.StatusPacket { WriteFileIndex = 2 }.ToBytes());
+            List<byte> status = new List<byte>(new Sentinel.StatusPacket { WriteFileIndex = 1 }.ToBytes());
             status.AddRange(new byte[Sentinel.RTKSentinelRemoteCanFullStatusPacket.Size]);
-            byte[] log = _logRead(new Sentinel.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes(), new Sentinel.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(_utc) }.ToBytes(), new byte[0]);
-            _logDevice(RTKSentinelRemoteCanDeviceType.ID, 2601, _answers(id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 0x30, log } }), "naplo_file_2 where eszkoz_id = {0}", 0);
+            byte[] log = _logRead(new Sentinel.LogReadResponseWithFileId { WriteIndex = 1 }.ToBytes(), new Sentinel.LogFileHeaderWithFileId { FileIndex = 0, DateTime = new MicroDateTime(_utc) }.ToBytes(), new byte[0]);
+            _logDevice(RTKSentinelRemoteCanDeviceType.ID, 2601, _answers(id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 0x30, log } }), "naplo_file_2 where eszkoz_id = {0} and serult = 0", 0);
         }
 
         /// <summary>The BSSD's job (see _logDevice): status, log file (read 0x30), command.</summary>
@@ -409,10 +409,10 @@ namespace Babilon.Tests.Server
             BSSD.IDExtendedPacket id = new BSSD.IDExtendedPacket { MaxNaploIndex = 100 };
             id.IDPacket.EszkozTipus = TalsaTixBSSDDeviceType.ID;
             id.IDPacket.GyariSzam = 15001;
-            List<byte> status = new List<byte>(new BSSD.StatusPacket { WriteFileIndex = 2 }.ToBytes());
+            List<byte> status = new List<byte>(new BSSD.StatusPacket { WriteFileIndex = 1 }.ToBytes());
             status.AddRange(new byte[BSSD.TalsaTixBSSDFullStatusPacket.Size]);
-            byte[] log = _logRead(new BSSD.LogReadResponseWithFileId { WriteIndex = 2 }.ToBytes(), new Common.LogFileHeaderWithFileId { FileIndex = 1, DateTime = new MicroDateTime(_utc) }.ToBytes(), new byte[0]);
-            _logDevice(TalsaTixBSSDDeviceType.ID, 15001, _answers(id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 0x30, log } }), "eszkoz_naplo_file_{0}", 0);
+            byte[] log = _logRead(new BSSD.LogReadResponseWithFileId { WriteIndex = 1 }.ToBytes(), new Common.LogFileHeaderWithFileId { FileIndex = 0, DateTime = new MicroDateTime(_utc) }.ToBytes(), new byte[0]);
+            _logDevice(TalsaTixBSSDDeviceType.ID, 15001, _answers(id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() }, { 0x30, log } }), "eszkoz_naplo_file_{0} where serult = 0", 0);
         }
 
         /// <summary>The dispenser's job (see _logDevice; it reads no log files): status, command.</summary>
@@ -438,7 +438,7 @@ namespace Babilon.Tests.Server
             id.IDPacket.EszkozTipus = AtfolyasMeroDeviceType.ID;
             id.IDPacket.GyariSzam = 1101;
             byte[] log = _logRead(new byte[0], new Atfolyas.LogFileHeaderWithFileId { FileIndex = 2, DateTime = new MicroDateTime(_utc) }.ToBytes(), new byte[0], 0, 0);
-            _logDevice(AtfolyasMeroDeviceType.ID, 1101, _answers(id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, new Atfolyas.StatusPacket { FileIndex = 2 }.ToBytes() }, { 0x32, log } }), "naplo_file where eszkoz_id = {0}", 0);
+            _logDevice(AtfolyasMeroDeviceType.ID, 1101, _answers(id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, new Atfolyas.StatusPacket { FileIndex = 2 }.ToBytes() }, { 0x32, log } }), "naplo_file where eszkoz_id = {0} and serult = 0", 0);
         }
     }
 }
