@@ -110,7 +110,7 @@ namespace Babilon.Tests.Server
         /// <summary>
         /// The channel pass starts an SL2DAXE channel (all these families talk through it), the
         /// devices connect one after another, each shows online, online runs while they are
-        /// connected; then they go away and show offline.
+        /// connected; then they go away, show offline and their connection rows are closed.
         /// </summary>
         static void _job(TestDatabase db, DBDevice[] eszkozok, Func<byte[], byte[]>[] answers, Action<TcpChannel, SimulatedDevice[]> online)
         {
@@ -136,7 +136,10 @@ namespace Babilon.Tests.Server
                             device.Dispose();
                 }
                 foreach (DBDevice eszkoz in eszkozok)
+                {
                     Assert.True(_waitFor(() => channel.Form.DictEszkozTelepites[eszkoz.Id].Allapot == EszkozTelepitesAllapot.Offline), "offline " + eszkoz.GyariSzam);
+                    Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select count(*) from csatlakozas where eszkoz_id = " + eszkoz.Id + " and lecsatlakozas_datum_ido is null")) == 0), "lecsatlakozas " + eszkoz.GyariSzam);
+                }
             }
         }
 

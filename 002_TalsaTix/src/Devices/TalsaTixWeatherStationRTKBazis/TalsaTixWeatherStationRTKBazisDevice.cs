@@ -245,6 +245,12 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationRTKBazis
 
         public override void EndProcess()
         {
+            if (_dbCsatlakozas != null)
+            {
+                _dbCsatlakozas.DTLecsatlakozas = DateTimeServer.Instance.DTNow;
+                _dbCsatlakozas.UDTLecsatlakozas = new MicroDateTime(_dbCsatlakozas.DTLecsatlakozas);
+                _repoCsatlakozas.Lecsatlakozas(_dbCsatlakozas);
+            }
             if (DBDevice != null)
             {
                 // The restart count is saved even if startup did not finish. State and XML are
