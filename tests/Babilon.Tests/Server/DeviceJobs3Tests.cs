@@ -82,16 +82,6 @@ namespace Babilon.Tests.Server
             return allapot;
         }
 
-        static object _scalar(TestDatabase db, string sql)
-        {
-            using (FbConnection conn = new FbConnection(db.ConnectionString()))
-            {
-                conn.Open();
-                using (FbCommand cmd = new FbCommand(sql, conn))
-                    return cmd.ExecuteScalar();
-            }
-        }
-
         static void _slot(TestDatabase db, string table, uint eszkozId, DateTime kezdo, DateTime veg)
         {
             using (FbConnection conn = new FbConnection(db.ConnectionString()))
