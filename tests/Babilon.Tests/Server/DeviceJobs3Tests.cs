@@ -182,7 +182,7 @@ namespace Babilon.Tests.Server
         }
 
         /// <summary>A log read answer: the response head, then the file with its checksum pair.</summary>
-        static byte[] _logRead(byte[] response, byte[] head, byte[] records, byte sum = 0xC2, byte xor = 0xB3)
+        internal static byte[] _logRead(byte[] response, byte[] head, byte[] records, byte sum = 0xC2, byte xor = 0xB3)
         {
             List<byte> file = new List<byte>(head);
             file.AddRange(records);

@@ -36,21 +36,8 @@ namespace Babilon.Tests.Devices.TalsaTixWeatherStation
                 LogFileLength = (ushort)records.Length,
                 SzoftverVerzio = 1
             };
-            byte[] head = header.ToBytes();
-
             // Checksum: byte sum from 0xC2 and XOR from 0xB3 over header and records.
-            byte sum = 0xC2, xor = 0xB3;
-            foreach (byte b in head) { sum += b; xor ^= b; }
-            foreach (byte b in records) { sum += b; xor ^= b; }
-
-            using (var ms = new MemoryStream())
-            {
-                ms.Write(head, 0, LogFileHeaderWithFileId.Size);
-                ms.WriteByte(sum);
-                ms.WriteByte(xor);
-                ms.Write(records, 0, records.Length);
-                return ms.ToArray();
-            }
+            return Babilon.Tests.Server.DeviceJobs3Tests._logRead(new byte[0], header.ToBytes(), records);
         }
 
         [Fact]

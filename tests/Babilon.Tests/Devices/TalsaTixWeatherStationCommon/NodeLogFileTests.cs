@@ -40,19 +40,8 @@ namespace Babilon.Tests.Devices.TalsaTixWeatherStationCommon
                 LogFileCount = declaredCount,
                 LogFileLength = (ushort)records.Length
             };
-            byte[] head = header.ToBytes();
-            byte sum = 0xC2, xor = 0xB3;
-            foreach (byte b in head) { sum += b; xor ^= b; }
-            foreach (byte b in records) { sum += b; xor ^= b; }
-
-            using (var ms = new MemoryStream())
-            {
-                ms.Write(head, 0, LogFileHeaderWithFileId.Size);
-                ms.WriteByte(sum);
-                ms.WriteByte(xor);
-                ms.Write(records, 0, records.Length);
-                return ms.ToArray();
-            }
+            // Checksum: byte sum from 0xC2 and XOR from 0xB3 over header and records.
+            return Babilon.Tests.Server.DeviceJobs3Tests._logRead(new byte[0], header.ToBytes(), records);
         }
 
         [Fact]
