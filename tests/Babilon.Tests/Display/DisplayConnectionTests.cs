@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -36,11 +37,10 @@ namespace Babilon.Tests.Display
 
         /// <summary>
         /// Display start: database info from the server, the database login with it, the user's login
-        /// and device list, and the device information that FormSzerver keeps (_initDeviceInformation)
-        /// and its display socket sends (_deviceInformationRefreshLogic) reaching DataSources.
+        /// and device list; then job runs with the server's form, the user's device and the display's
+        /// DisplayProjectDevice (whose UI-thread hand-overs go through context).
         /// </summary>
-        [Fact]
-        public void Display_logs_in_with_the_servers_database_info_and_receives_the_device_information()
+        private static void _loggedIn(SynchronizationContext context, Action<Babilon.Szerver.FormSzerver, DBDevice, DisplayProjectDevice> job)
         {
             Babilon.Szerver.Program.Logger = new NullLogger();
             // The display's Program is internal; its logger is set as its start sets it.
@@ -80,7 +80,7 @@ namespace Babilon.Tests.Display
                     // the display starts it again when it stopped.
                     for (DateTime end = DateTime.Now.AddSeconds(10); client == null || (client.Thread.Join(1000) && DateTime.Now < end); )
                     {
-                        client = new SocketClientLowLevelServer(new Elvelor.Display.DisplayDeviceImplementation(new Elvelor.Display.DisplayInterpreterImplementation(), new SynchronizationContext()), IPAddress.Loopback, port, "Server", logFolder, 1024 * 1024, 2);
+                        client = new SocketClientLowLevelServer(new Elvelor.Display.DisplayDeviceImplementation(new Elvelor.Display.DisplayInterpreterImplementation(), context), IPAddress.Loopback, port, "Server", logFolder, 1024 * 1024, 2);
                         client.Start();
                     }
                     Assert.True(_waitFor(() => DataSources.Instance.DataManager != null, 20000));
@@ -100,10 +100,9 @@ namespace Babilon.Tests.Display
                     DataSources.Instance.Felhasznalo = belepett;
                     DataSources.Instance.RefreshFelhasznaloEszkozok(new DBFelhasznalo { Id = belepett.Id }, belepett);
                     Assert.Equal(0u, DataSources.Instance.ListAllDeviceInformation[eszkoz.Id].Verzio);
-                    ((DisplayProjectDevice)client.DeviceCollection.Single()).AddFelhasznalo(belepett);
-
-                    Assert.True(_waitFor(() => DataSources.Instance.ListAllDeviceInformation[eszkoz.Id].Verzio == 1, 20000,
-                        () => _call(form, "_deviceInformationRefreshLogic")));
+                    DisplayProjectDevice device = (DisplayProjectDevice)client.DeviceCollection.Single();
+                    device.AddFelhasznalo(belepett);
+                    job(form, eszkoz, device);
                 }
                 finally
                 {
@@ -116,6 +115,50 @@ namespace Babilon.Tests.Display
                     DM.Felhasznalo = dmFelhasznalo;
                 }
             }
+        }
+
+        /// <summary>
+        /// The device information that FormSzerver keeps (_initDeviceInformation) and its display
+        /// socket sends (_deviceInformationRefreshLogic) reaching DataSources.
+        /// </summary>
+        [Fact]
+        public void Display_logs_in_with_the_servers_database_info_and_receives_the_device_information()
+        {
+            _loggedIn(new SynchronizationContext(), (form, eszkoz, device) =>
+                Assert.True(_waitFor(() => DataSources.Instance.ListAllDeviceInformation[eszkoz.Id].Verzio == 1, 20000,
+                    () => _call(form, "_deviceInformationRefreshLogic"))));
+        }
+
+        /// <summary>
+        /// Keeps what the display's DisplayProjectDevice hands to the UI thread (where WindowEszkozTelepites takes it).
+        /// </summary>
+        private class RecordingContext : SynchronizationContext
+        {
+            public readonly ConcurrentQueue<object> States = new ConcurrentQueue<object>();
+            public override void Send(SendOrPostCallback d, object state) { States.Enqueue(state); base.Send(d, state); }
+        }
+
+        /// <summary>
+        /// Eszköz telepítés: the start DataSources.ShowWindowEszkozTelepites sends when the window opens
+        /// brings the installation states of the user's device (70) and of the channels (71) to the
+        /// display; after the stop it sends when the window closes, none come.
+        /// </summary>
+        [Fact]
+        public void Display_receives_the_installation_states_between_start_and_stop()
+        {
+            RecordingContext context = new RecordingContext();
+            _loggedIn(context, (form, eszkoz, device) =>
+            {
+                form.DictEszkozTelepites.Add(eszkoz.Id, new EszkozTelepites(eszkoz) { Allapot = EszkozTelepitesAllapot.Online, DTAllapot = DateTime.Now });
+                form.DictCsatornaTelepites.Add(5, new CsatornaTelepites(new DBCsatorna { Id = 5, Tipus = CsatornaTipus.TCP_IP, IPCim = "127.0.0.1", IPPort = 9000, SorosPortNev = "" }, CsatornaTelepitesAllapot.TCPPortFigyelve));
+                device.StartEszkozTelepites();
+                Assert.True(_waitFor(() => context.States.OfType<EszkozTelepites>().Any(et => et.Eszkoz.Id == eszkoz.Id && et.Allapot == EszkozTelepitesAllapot.Online)
+                    && context.States.OfType<CsatornaTelepites>().Any(ct => ct.Allapot == CsatornaTelepitesAllapot.TCPPortFigyelve), 20000));
+                device.StopEszkozTelepites();
+                // The server sends the states every second: after the stop their count stays.
+                Func<int> telepitesek = () => context.States.Count(o => o is EszkozTelepites || o is CsatornaTelepites);
+                Assert.True(_waitFor(() => { int n = telepitesek(); Thread.Sleep(2500); return telepitesek() == n; }, 20000));
+            });
         }
     }
 }

@@ -447,7 +447,8 @@ namespace Babilon.Display
             if (WindowEszkozTelepites == null)
             {
                 WindowEszkozTelepites = new WindowEszkozTelepites();
-                WindowEszkozTelepites.Closed += delegate (object sender, EventArgs e) { WindowEszkozTelepites = null; };
+                WindowEszkozTelepites.Closed += delegate (object sender, EventArgs e) { WindowEszkozTelepites = null; DisplayProjectDevice?.StopEszkozTelepites(); };
+                DisplayProjectDevice?.StartEszkozTelepites();
             }
             WindowEszkozTelepites.Show();
             WindowEszkozTelepites.Activate();
@@ -478,11 +479,9 @@ namespace Babilon.Display
             {
                 FrameworkElementFactory panel = new FrameworkElementFactory(typeof(WrapPanel));
                 FrameworkElementFactory item = new FrameworkElementFactory(typeof(UCTabloItemFull));
-                _windowTablo = new Window()
+                _windowTablo = new MyMemoryWindow(DBFelhasznaloBeallitasok.SettingsWindowTablo.SettingsWindow)
                 {
                     Title = "Kártya tabló",
-                    Width = 1024,
-                    Height = 768,
                     Owner = MainWindow,
                     Content = new ItemsControl()
                     {
