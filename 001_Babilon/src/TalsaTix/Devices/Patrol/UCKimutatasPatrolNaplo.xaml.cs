@@ -352,7 +352,7 @@ namespace TalsaTix.Devices.Patrol
                 sb2.AppendLine(string.Format("map.panToBounds(bounds);"));
                 // fitBounds can zoom in very far when the points lie close together. This listener
                 // runs once, on the next zoom change, then removes itself. It tries to cap the
-                // zoom at 14, although setZoom is called without "map.".
+                // zoom at 14 through the map template's setZoom.
                 sb2.AppendLine("var zoomListener = google.maps.event.addListener(map, 'zoom_changed', function () { if (map.getZoom() > 14) setZoom(14); google.maps.event.removeListener(zoomListener); });");
 
                 scr = sb2.ToString();
