@@ -50,7 +50,8 @@ else
 fi
 
 # Users, and the grants for them on every object of the database. The server creates tables,
-# generators and triggers per device at run time, and its upgrade steps create and alter objects.
+# generators and triggers per device at run time, and its upgrade steps create and alter objects:
+# a DDL trigger gives the grants on those as they are created.
 isql "127.0.0.1:$DB" <<SQL
 CREATE OR ALTER USER BABILON PASSWORD '$BABILON_PW';
 CREATE OR ALTER USER "$DEV_USER" PASSWORD '$DEV_PW';
@@ -80,6 +81,17 @@ BEGIN
       EXECUTE STATEMENT 'GRANT DROP ANY ' || N || ' TO USER ' || U;
     END
   END
+END^
+CREATE OR ALTER TRIGGER JOGOK_DDL ACTIVE AFTER CREATE TABLE OR CREATE SEQUENCE OR CREATE PROCEDURE OR CREATE VIEW
+AS
+DECLARE N VARCHAR(100);
+BEGIN
+  /* What the programs create later (the upgrade steps, the per-device tables) gets the same grants
+     in the creating transaction, so that both users, and their open connections, can use it at once. */
+  N = DECODE(RDB\$GET_CONTEXT('DDL_TRIGGER', 'OBJECT_TYPE'), 'SEQUENCE', 'USAGE ON GENERATOR', 'PROCEDURE', 'EXECUTE ON PROCEDURE', 'ALL ON')
+    || ' "' || RDB\$GET_CONTEXT('DDL_TRIGGER', 'OBJECT_NAME') || '" TO ';
+  EXECUTE STATEMENT 'GRANT ' || N || '"BABILON" WITH GRANT OPTION';
+  EXECUTE STATEMENT 'GRANT ' || N || '"$DEV_USER" WITH GRANT OPTION';
 END^
 SET TERM ; ^
 COMMIT;

@@ -140,8 +140,7 @@ namespace Babilon.Tests.Server
         /// The server's side of a device job on a test database: a FormSzerver (made as
         /// FormSzerverJobTests makes it) whose channel pass starts a TCP channel on a free port of
         /// 127.0.0.1, with the server's database settings pointed at the test database until
-        /// disposed (the tests after it read the set-up database). Register the devices and run
-        /// the set-up script again before Start: the device user gets its grants from it.
+        /// disposed (the tests after it read the set-up database).
         /// </summary>
         internal sealed class TcpChannel : IDisposable
         {
@@ -207,10 +206,6 @@ namespace Babilon.Tests.Server
                 DBDevice eszkoz = new DBDevice { Nev = "Jaror", GyariSzam = 4242, HardverString = "1_0_0" };
                 eszkoz.EszkozTipus.Id = PatrolDeviceType.ID;
                 Assert.Equal(0, new EszkozRepository(new RepositoryInfo(db.DM)).EszkozRegisztracio(eszkoz).Error);
-                // The channel's ProjectDevice logs in as the device user, whose grants the set-up
-                // script gives on every object, so it runs again for those the upgrade and the
-                // registration made.
-                TestDatabase.RunSetup(db.Path);
 
                 DBParancs parancs = new ParancsRepository(new RepositoryInfo(db.DM)).InsertParancs(eszkoz, (uint)CommandCodes.DATE_TIME_WRITE, "", 0);
 

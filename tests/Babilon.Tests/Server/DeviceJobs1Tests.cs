@@ -39,7 +39,6 @@ namespace Babilon.Tests.Server
             EszkozRepository repo = new EszkozRepository(new RepositoryInfo(db.DM));
             Assert.Equal(0, (register ?? (r => r.EszkozRegisztracio(eszkoz)))(repo).Error);
             DBParancs parancs = new ParancsRepository(new RepositoryInfo(db.DM)).InsertParancs(eszkoz, kod, "", 0);
-            TestDatabase.RunSetup(db.Path);
             using (TcpChannel channel = new TcpChannel(db, InterpreterTypes.SL2DAXE))
             {
                 channel.Start();

@@ -59,7 +59,6 @@ namespace Babilon.Tests.Server
                     eszkozok.Add(eszkoz);
                 }
                 rows?.Invoke(db.DM, eszkozok);
-                TestDatabase.RunSetup(db.Path);
 
                 using (TcpChannel channel = new TcpChannel(db, InterpreterTypes.SL2DAXE))
                 using (FbConnection conn = new FbConnection(db.ConnectionString()))

@@ -104,7 +104,6 @@ namespace Babilon.Tests.Server
         /// </summary>
         static void _job(TestDatabase db, DBDevice[] eszkozok, Func<byte[], byte[]>[] answers, Action<TcpChannel, SimulatedDevice[]> online)
         {
-            TestDatabase.RunSetup(db.Path);
             using (TcpChannel channel = new TcpChannel(db, InterpreterTypes.SL2DAXE))
             {
                 channel.Start();

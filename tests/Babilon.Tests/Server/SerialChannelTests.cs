@@ -49,7 +49,6 @@ namespace Babilon.Tests.Server
                 db.DM.UpdateDatabase();
                 using (TcpChannel channel = new TcpChannel(db, InterpreterTypes.SL2DAXE, port))
                 {
-                    TestDatabase.RunSetup(db.Path);
                     Dictionary<int, ILowLevelServer> servers = (Dictionary<int, ILowLevelServer>)_get(channel.Form, "_dictServer");
                     channel.Start();
                     Assert.IsType<SerialLowLevelServer>(servers[channel.Csatorna.Id]);
