@@ -2,7 +2,9 @@ namespace TalsaTix.DatabaseManager
 {
     /// <summary>
     /// PARANCS.KOD values that the database manager itself queues. The row EszkozRepository writes when a
-    /// device is registered carries KOD 0, which the device classes pass over (they act on Kod > 0).
+    /// device is registered carries KOD 0. The device classes' command passes send every code below 255
+    /// to the device as its command byte, so the device gets command 0 at its first connection
+    /// (ParkolohelyFigyelo marks every row done unsent, the RTK weather-station base acts on 100058 only).
     /// </summary>
     public enum ParancsTipus
     {
