@@ -68,6 +68,8 @@ namespace Babilon.Szerver
         private NotifyIcon _NotifyIcon;
         private Icon _IconNormal;
         private bool _EnableClosing;
+        // Fejlesztői gépen nem rejtjük el az ablakot
+        private string _developerFilePath = "C:\\temp\\babilon_fejleszto.txt";
 
         private UDPSender _udpSender;
         private ILowLevelServer _serverDisplay;
@@ -95,6 +97,10 @@ namespace Babilon.Szerver
         public FormSzerver()
         {
             InitializeComponent();
+            // Out of the taskbar before the handle exists: set first in FormBabilon_Load, it recreates
+            // the handle, and under Mono the window's first map then waits forever.
+            if (!File.Exists(_developerFilePath))
+                ShowInTaskbar = false;
 
             Thread.CurrentThread.CurrentCulture = CultureInfo.GetCultureInfo("hu-HU");
             Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo("hu-HU");
@@ -843,11 +849,9 @@ namespace Babilon.Szerver
                 _udpSender.Start();
                 StartWebServer(ConfigSettings.WebServerPath, ConfigSettings.WebServerPort, ConfigSettings.WebSitePath, ConfigSettings.WebSiteName);
 
-                // Fejlesztői gépen nem rejtjük el az ablakot
-                string developerFilePath = "C:\\temp\\babilon_fejleszto.txt";
                 // Unless the marker file exists, the window is minimised and removed from the
                 // taskbar, and the tray icon is then the way to open it.
-                if (!File.Exists(developerFilePath))
+                if (!File.Exists(_developerFilePath))
                 {
                     WindowState = FormWindowState.Minimized;
                     ShowInTaskbar = false;
