@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using Babilon.Szerver;
 using TalsaTix.Classes;
@@ -30,6 +32,25 @@ namespace Babilon.Tests.Server
             }
             Assert.Equal(Program.GetLocalIP(), found.ServerIP);
             Assert.Equal(Program.MachineName, found.ComputerName);
+        }
+
+        /// <summary>
+        /// The announcement goes to UDPIPAddress (127.0.0.1 here): a socket bound to that address
+        /// alone gets it, which a broadcast would not reach.
+        /// </summary>
+        [Fact]
+        public void AnnouncementGoesToTheConfiguredAddress()
+        {
+            Program.Logger = new NullLogger();
+            using (UdpClient client = new UdpClient(new IPEndPoint(IPAddress.Parse(ConfigSettings.UDPIPAddress), ConfigSettings.UDPPort)))
+            {
+                client.Client.ReceiveTimeout = 10000;
+                UDPSender sender = new UDPSender();
+                sender.Start();
+                IPEndPoint from = null;
+                try { Assert.NotEmpty(client.Receive(ref from)); }
+                finally { sender.Stop(); }
+            }
         }
     }
 }

@@ -54,6 +54,7 @@ namespace Babilon.Szerver
         public static string BabilonEmailCim4 { get; private set; }
         public static int IsEmailForDeveloper { get; private set; }
         public static int UDPPort { get; private set; }
+        public static string UDPIPAddress { get; private set; }
         public static string Type { get; private set; }
         public static int IsService { get; private set; }
         public static string WebServerPath { get; private set; }
@@ -145,6 +146,7 @@ namespace Babilon.Szerver
             BabilonEmailCim4 = (string)appSettings["BabilonEmailCim4", typeof(string), ""];
             IsEmailForDeveloper = (int)appSettings["IsEmailForDeveloper", typeof(int), 0];
             UDPPort = (int)appSettings["UDPPort", typeof(int), 11009];
+            UDPIPAddress = (string)appSettings["UDPIPAddress", typeof(string), "127.0.0.1"];
 
             IsService = (int)appSettings["IsService", typeof(int), 0];
             BabilonSzerverService = (string)appSettings["BabilonSzerverService", typeof(string), @""];

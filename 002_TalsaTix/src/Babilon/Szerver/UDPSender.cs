@@ -9,7 +9,7 @@ using Babilon.Szerver.Properties;
 namespace Babilon.Szerver
 {
     /// <summary>
-    /// Broadcasts one prebuilt server-info datagram every _adatFrissitesIdokoz ms from a background
+    /// Sends one prebuilt server-info datagram to UDPIPAddress every _adatFrissitesIdokoz ms from a background
     /// thread until IsActive is cleared.
     /// </summary>
     public class UDPSender
@@ -18,10 +18,10 @@ namespace Babilon.Szerver
         /// <summary>Az UDPSender üzenetének portja.</summary>
         private static int Port = ConfigSettings.UDPPort;
         /// <summary>
-        /// Limited broadcast address; sending to it needs the Broadcast socket option set in
+        /// The address from UDPIPAddress; a broadcast address needs the Broadcast socket option set in
         /// _threadProcess.
         /// </summary>
-        private static string IPaddress = "255.255.255.255";
+        private static string IPaddress = ConfigSettings.UDPIPAddress;
         private Thread _thread = null;
         SLDAXEPacketInterpreter _interpreter;
         private int _adatFrissitesIdokoz = 2000;
