@@ -247,5 +247,16 @@ namespace Babilon.Tests.Server
             Assert.NotNull(_get(form, "_webServerProcess"));
             ((System.Diagnostics.Process)_get(form, "_webServerProcess")).WaitForExit(10000);
         }
+
+        /// <summary>
+        /// The Névjegy menu opens TalsaTix.Config.frmAbout, which reads its two images from its resources.
+        /// </summary>
+        [Fact]
+        public void AboutBoxReadsItsImages()
+        {
+            using (new TalsaTix.Config.frmAbout())
+            {
+            }
+        }
     }
 }
