@@ -146,7 +146,7 @@ namespace Babilon.Szerver
             BabilonEmailCim4 = (string)appSettings["BabilonEmailCim4", typeof(string), ""];
             IsEmailForDeveloper = (int)appSettings["IsEmailForDeveloper", typeof(int), 0];
             UDPPort = (int)appSettings["UDPPort", typeof(int), 11009];
-            UDPIPAddress = (string)appSettings["UDPIPAddress", typeof(string), "127.0.0.1"];
+            UDPIPAddress = (string)appSettings["UDPIPAddress", typeof(string), "255.255.255.255"];
 
             IsService = (int)appSettings["IsService", typeof(int), 0];
             BabilonSzerverService = (string)appSettings["BabilonSzerverService", typeof(string), @""];
