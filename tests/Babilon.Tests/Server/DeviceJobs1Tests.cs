@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Babilon.Szerver;
 using TalsaTix.Communications;
 using TalsaTix.DatabaseManager;
@@ -267,8 +268,10 @@ namespace Babilon.Tests.Server
                 byte[] id = new IDPacketNew { EszkozTipus = SMSKuldoSzerverDeviceType.ID, GyariSzam = 2222 }.ToBytes();
                 DBDevice eszkoz = _eszkoz(SMSKuldoSzerverDeviceType.ID, 2222);
 
+                // The third status request comes only after the second answer is in the state.
+                int statusok = 0;
                 SMS.SMSKuldoAllapotPacket stored = new SMS.SMSKuldoAllapotPacket();
-                stored.FromBytes(Packets.GetByteArrayFromHexText(_job(db, eszkoz, 0x48, _device(null, id, id, new SMS.StatusPacket { GSMStatusz = 15 }.ToBytes()), () => true, r => _base(r, eszkoz))));
+                stored.FromBytes(Packets.GetByteArrayFromHexText(_job(db, eszkoz, 0x48, _device(null, id, id, new SMS.StatusPacket { GSMStatusz = 15 }.ToBytes(), r => { if (r[0] == 16) Interlocked.Increment(ref statusok); return null; }), () => Volatile.Read(ref statusok) >= 3, r => _base(r, eszkoz))));
                 Assert.Equal(48, ((SMS.SMSKuldoDisplayStatusBasePacket)stored.StatusBasePacket).GSMTereroSzazalek);
             }
         }
@@ -288,8 +291,10 @@ namespace Babilon.Tests.Server
                 IDPacket id = new IDPacket { GyariSzam = 808, HardwareVersion = new byte[] { 1, 0, 0 } };
                 DBDevice eszkoz = _eszkoz(TotemOszlopDeviceType.ID, 808);
 
+                // The third status request comes only after the second answer is in the state.
+                int statusok = 0;
                 Totem.TotemOszlopAllapotPacket stored = new Totem.TotemOszlopAllapotPacket();
-                stored.FromBytes(Packets.GetByteArrayFromHexText(_job(db, eszkoz, 0x48, _device(id.ToBytes(), null, null, new Totem.StatusResponsePacket { GyariSzam = 808, Szoftver = 7 }.ToBytes()), () => true, r => _base(r, eszkoz))));
+                stored.FromBytes(Packets.GetByteArrayFromHexText(_job(db, eszkoz, 0x48, _device(id.ToBytes(), null, null, new Totem.StatusResponsePacket { GyariSzam = 808, Szoftver = 7 }.ToBytes(), r => { if (r[0] == 16) Interlocked.Increment(ref statusok); return null; }), () => Volatile.Read(ref statusok) >= 3, r => _base(r, eszkoz))));
                 Assert.Equal(7, ((Totem.TotemOszlopDisplayStatusBasePacket)stored.StatusBasePacket).Szoftver);
             }
         }
