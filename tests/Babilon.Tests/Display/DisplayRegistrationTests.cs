@@ -90,6 +90,16 @@ namespace Babilon.Tests.Display
                 Assert.False(belepett.FelhasznaloCsoport.FunctionList[DBProgramFunkcio.FEJLESZTO.Id].Jog);
                 Assert.Equal("1", belepett.GetCsatoloIdList());
                 Assert.Null(repo.FelhasznaloEllenorzes("portas", "rossz"));
+
+                // A second group and a second user take ids past the upgrade steps' system rows (group 2, user 2).
+                var csoport2 = new DBFelhasznaloCsoport { Nev = "Raktáros" };
+                csoport2.Csatolo.Id = 1;
+                Assert.Equal(0, new FelhasznaloCsoportRepository(ri).FelhasznaloCsoportRegisztracio(csoport2).Error);
+                var felhasznalo2 = new DBFelhasznalo { Nev = "raktaros", Jelszo = "titok2" };
+                felhasznalo2.FelhasznaloCsoport.Id = csoport2.Id;
+                felhasznalo2.ListCsatolo.Add(1, new DBCsatolo { Id = 1 });
+                Assert.Equal(0, repo.FelhasznaloRegisztracio(felhasznalo2).Error);
+                Assert.Equal(csoport2.Id, repo.FelhasznaloEllenorzes("raktaros", "titok2").FelhasznaloCsoport.Id);
             });
         }
 
