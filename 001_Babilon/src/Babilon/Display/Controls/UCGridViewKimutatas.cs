@@ -117,6 +117,10 @@ namespace Babilon.Display.Controls
             // The XAML bindings resolve against this control's own dependency properties, so a
             // DataContext from the parent does not reach the bindings inside.
             DataContext = this;
+            // The new / edit buttons follow IsNewVisible / IsEditVisible; the grid has no delete.
+            ucKezelesButtons.bNew.SetBinding(VisibilityProperty, new Binding("IsNewVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
+            ucKezelesButtons.bEdit.SetBinding(VisibilityProperty, new Binding("IsEditVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
+            ucKezelesButtons.bDelete.Visibility = Visibility.Collapsed;
             // Raises SelectionChanged; _refreshDateTimeFilter returns early unless the selector is
             // visible.
             cbTimeIntervalSelector.SelectedIndex = 0;

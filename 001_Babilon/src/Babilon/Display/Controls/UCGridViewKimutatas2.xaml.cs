@@ -112,6 +112,11 @@ namespace Babilon.Display.Controls
 
             this.DataContext = this;
 
+            // The new / edit buttons follow IsNewVisible / IsEditVisible; the grid has no delete.
+            this.ucKezelesButtons.bNew.SetBinding(VisibilityProperty, new System.Windows.Data.Binding("IsNewVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
+            this.ucKezelesButtons.bEdit.SetBinding(VisibilityProperty, new System.Windows.Data.Binding("IsEditVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
+            this.ucKezelesButtons.bDelete.Visibility = Visibility.Collapsed;
+
             this.cbTimeIntervalSelector.SelectedIndex = 0;
         }
 

@@ -127,6 +127,10 @@ namespace Elvelor.Display.Controls {
 			InitializeComponent();
 			_tsTimeIntervalFilter = new TimeSpan();
 			DataContext = this;
+			// The new / edit buttons follow IsNewVisible / IsEditVisible; the grid has no delete.
+			ucKezelesButtons.bNew.SetBinding(VisibilityProperty, new Binding("IsNewVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
+			ucKezelesButtons.bEdit.SetBinding(VisibilityProperty, new Binding("IsEditVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
+			ucKezelesButtons.bDelete.Visibility = Visibility.Collapsed;
 			// Starting on "Egyéni" leaves the date filters editable.
 			cbTimeIntervalSelector.SelectedIndex = 0;
 			//загружаем иконки по умолчанию для табиконок
