@@ -40,6 +40,8 @@ namespace Babilon.Display.Windows
             InitSize();
             InitializeComponent();
             _deviceInformation = di;
+            // The status panel follows this SMS sender, which the command goes to.
+            uccs.DeviceInformation = di;
             Loaded += WindowSMSKuldoCommand_Loaded;
             Closing += WindowSMSKuldoCommand_Closing;
             _repoBeallitasok = new BeallitasokRepository(DataSources.Instance.CreateRepositoryInfo());
@@ -62,6 +64,8 @@ namespace Babilon.Display.Windows
             try
             {
                 Loaded -= WindowSMSKuldoCommand_Loaded;
+                // The SMS goes to the phone number of the chosen device: the user's own devices with GSM.
+                cbEszkoz.ItemsSource = DataSources.Instance.GetIGSMSajatEszkozok();
             }
             catch (Exception ex)
             {
