@@ -159,6 +159,18 @@ namespace TalsaTix.Devices.Kullancs3
 				// changed notification flags.
 				_parameters = _originalParameters.Copy() as Kullancs3Parameters;
 				_parametersPC = _originalParametersPC.Copy() as ParametersPC;
+				// Értesítések: one row for each visible notification of group 2, the device's
+				// first, then the PC's.
+				foreach (AParameter ap in _parameters.GetParameterGroup(2).Values)
+				{
+					if (ap.IsVisible && ap.IsEnabled)
+						_addErtesitesParameter(_parameters, ap);
+				}
+				foreach (AParameter ap in _parametersPC.GetParameterGroup(2).Values)
+				{
+					if (ap.IsVisible && ap.IsEnabled)
+						_addErtesitesParameter(_parametersPC, ap);
+				}
 				tbAdminTel.Text = _parameters[Kullancs3ParameterName.MNG_TEL.ToString()].Value;
 				// Any stored value above zero counts as on, so "2" checks the box. A non-numeric
 				// value throws, and the catch closes the window.
@@ -261,6 +273,19 @@ namespace TalsaTix.Devices.Kullancs3
 		private void bCancel_Click(object sender, RoutedEventArgs e)
 		{
 			this.Close();
+		}
+
+		/// <summary>
+		/// Adds one notification row to gErtesites, as WindowEszkozBeallitasBase does: each row goes
+		/// before the closing star row.
+		/// </summary>
+		private void _addErtesitesParameter(IParameters p, AParameter ap)
+		{
+			WPF.Controls.MyErtesitesParameterRegistrationGrid mprg = new WPF.Controls.MyErtesitesParameterRegistrationGrid();
+			mprg.AddParameters(p, ap);
+			this.gErtesites.RowDefinitions.Insert(0, new RowDefinition { Height = new GridLength(1, GridUnitType.Auto) });
+			mprg.SetValue(Grid.RowProperty, this.gErtesites.RowDefinitions.Count - 2);
+			this.gErtesites.Children.Add(mprg);
 		}
 
 		/// <summary>
