@@ -130,6 +130,48 @@ namespace Babilon.Tests.Display
         }
 
         /// <summary>
+        /// WindowSMSKuldoCommand's device picker (cbEszkoz, filled in its Loaded): after the login's
+        /// device steps, the user's own devices that take an SMS (GSM); not a device without GSM,
+        /// nor another user's device.
+        /// </summary>
+        [Fact]
+        public void Sms_window_picker_lists_the_users_own_gsm_devices()
+        {
+            using (TestDatabase db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                RepositoryInfo ri = new RepositoryInfo(db.DM);
+                DBDevice patrol = new DBDevice { Nev = "Őr", GyariSzam = 5101, EszkozTipus = DBEszkozTipus.PATROL, HardverString = DBEszkozTipus.PATROL.Hardver };
+                DBDevice infopult = new DBDevice { Nev = "Portál", GyariSzam = 5102, EszkozTipus = DBEszkozTipus.INFOPULT, HardverString = DBEszkozTipus.INFOPULT.Hardver };
+                DBDevice masik = new DBDevice { Nev = "Átjelző", GyariSzam = 5103, EszkozTipus = DBEszkozTipus.GSM_ATJELZO, HardverString = DBEszkozTipus.GSM_ATJELZO.Hardver };
+                foreach (DBDevice d in new[] { patrol, infopult, masik })
+                    Assert.Equal(0, new EszkozRepository(ri).EszkozRegisztracio(d).Error);
+                DBFelhasznalo felhasznalo = new DBFelhasznalo { Nev = "Kovács Anna", Jelszo = "titok1" };
+                felhasznalo.FelhasznaloCsoport = new FelhasznaloCsoportRepository(ri).FelhasznaloCsoportLekerdezes(2).Copy();
+                felhasznalo.ODEszkozok.Add(patrol.Id, patrol);
+                felhasznalo.ODEszkozok.Add(infopult.Id, infopult);
+                Assert.Equal(0, new FelhasznaloRepository(ri).FelhasznaloRegisztracio(felhasznalo).Error);
+
+                DBFelhasznalo dmFelhasznalo = DM.Felhasznalo;
+                try
+                {
+                    DataSources dataSources = new DataSources();
+                    DBFelhasznalo belepett = new FelhasznaloRepository(ri).FelhasznaloEllenorzes("kovács anna", "titok1");
+                    foreach (DBDevice d in new EszkozRepository(ri).EszkozOsszesLekerdezes().Values)
+                        dataSources.AddDevice(d);
+                    dataSources.Felhasznalo = belepett;
+                    dataSources.RefreshFelhasznaloEszkozok(new DBFelhasznalo { Id = belepett.Id }, belepett);
+
+                    Assert.Equal(new[] { patrol.Id }, dataSources.GetIGSMSajatEszkozok().Select(d => d.Id));
+                }
+                finally
+                {
+                    DM.Felhasznalo = dmFelhasznalo;
+                }
+            }
+        }
+
+        /// <summary>
         /// Keeps what the display's DisplayProjectDevice hands to the UI thread (where WindowEszkozTelepites takes it).
         /// </summary>
         private class RecordingContext : SynchronizationContext
