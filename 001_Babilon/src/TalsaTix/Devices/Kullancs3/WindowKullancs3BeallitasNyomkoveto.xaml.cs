@@ -139,16 +139,8 @@ namespace TalsaTix.Devices.Kullancs3
                 
                 // Értesítések: one row for each visible notification of group 2, the device's
                 // first, then the PC's.
-                foreach (AParameter ap in this.Parameters.GetParameterGroup(2).Values)
-                {
-                    if (ap.IsVisible && ap.IsEnabled)
-                        this._addErtesitesParameter(this.Parameters, ap);
-                }
-                foreach (AParameter ap in this.ParametersPC.GetParameterGroup(2).Values)
-                {
-                    if (ap.IsVisible && ap.IsEnabled)
-                        this._addErtesitesParameter(this.ParametersPC, ap);
-                }
+                TalsaTix.WPF.Controls.MyErtesitesParameterRegistrationGrid.AddErtesitesGroup(this.gErtesites, this.Parameters);
+                TalsaTix.WPF.Controls.MyErtesitesParameterRegistrationGrid.AddErtesitesGroup(this.gErtesites, this.ParametersPC);
 
                 tbAdminTel.Text = this.Parameters[Kullancs3ParameterName.MNG_TEL.ToString()].Value;
 
@@ -300,19 +292,6 @@ namespace TalsaTix.Devices.Kullancs3
         private void bCancel_Click(object sender, RoutedEventArgs e)
         {
             this.Close();
-        }
-
-        /// <summary>
-        /// Adds one notification row to gErtesites, as WindowEszkozBeallitasBase does: each row goes
-        /// before the closing star row.
-        /// </summary>
-        private void _addErtesitesParameter(IParameters p, AParameter ap)
-        {
-            TalsaTix.WPF.Controls.MyErtesitesParameterRegistrationGrid mprg = new TalsaTix.WPF.Controls.MyErtesitesParameterRegistrationGrid();
-            mprg.AddParameters(p, ap);
-            this.gErtesites.RowDefinitions.Insert(0, new RowDefinition { Height = new GridLength(1, GridUnitType.Auto) });
-            mprg.SetValue(Grid.RowProperty, this.gErtesites.RowDefinitions.Count - 2);
-            this.gErtesites.Children.Add(mprg);
         }
 
         /// <summary>

@@ -161,16 +161,8 @@ namespace TalsaTix.Devices.Kullancs3
 				_parametersPC = _originalParametersPC.Copy() as ParametersPC;
 				// Értesítések: one row for each visible notification of group 2, the device's
 				// first, then the PC's.
-				foreach (AParameter ap in _parameters.GetParameterGroup(2).Values)
-				{
-					if (ap.IsVisible && ap.IsEnabled)
-						_addErtesitesParameter(_parameters, ap);
-				}
-				foreach (AParameter ap in _parametersPC.GetParameterGroup(2).Values)
-				{
-					if (ap.IsVisible && ap.IsEnabled)
-						_addErtesitesParameter(_parametersPC, ap);
-				}
+				WPF.Controls.MyErtesitesParameterRegistrationGrid.AddErtesitesGroup(gErtesites, _parameters);
+				WPF.Controls.MyErtesitesParameterRegistrationGrid.AddErtesitesGroup(gErtesites, _parametersPC);
 				tbAdminTel.Text = _parameters[Kullancs3ParameterName.MNG_TEL.ToString()].Value;
 				// Any stored value above zero counts as on, so "2" checks the box. A non-numeric
 				// value throws, and the catch closes the window.
@@ -273,19 +265,6 @@ namespace TalsaTix.Devices.Kullancs3
 		private void bCancel_Click(object sender, RoutedEventArgs e)
 		{
 			this.Close();
-		}
-
-		/// <summary>
-		/// Adds one notification row to gErtesites, as WindowEszkozBeallitasBase does: each row goes
-		/// before the closing star row.
-		/// </summary>
-		private void _addErtesitesParameter(IParameters p, AParameter ap)
-		{
-			WPF.Controls.MyErtesitesParameterRegistrationGrid mprg = new WPF.Controls.MyErtesitesParameterRegistrationGrid();
-			mprg.AddParameters(p, ap);
-			this.gErtesites.RowDefinitions.Insert(0, new RowDefinition { Height = new GridLength(1, GridUnitType.Auto) });
-			mprg.SetValue(Grid.RowProperty, this.gErtesites.RowDefinitions.Count - 2);
-			this.gErtesites.Children.Add(mprg);
 		}
 
 		/// <summary>

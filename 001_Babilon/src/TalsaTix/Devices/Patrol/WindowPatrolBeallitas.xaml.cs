@@ -192,11 +192,7 @@ namespace TalsaTix.Devices.Patrol
                 this.ParametersPC = this.OriginalParametersPC.Copy() as ParametersPC;
 
                 // Értesítések: one row for each visible notification of group 2.
-                foreach (AParameter ap in this.ParametersPC.GetParameterGroup(2).Values)
-                {
-                    if (ap.IsVisible && ap.IsEnabled)
-                        this._addErtesitesParameter(this.ParametersPC, ap);
-                }
+                MyErtesitesParameterRegistrationGrid.AddErtesitesGroup(this.gErtesites, this.ParametersPC);
 
                 // Alapértelmezett beállítások
                 cbOff.IsChecked = int.Parse(this.Parameters[PatrolParameterName.MNG_OFF_MODE.ToString()].Value) > 0 ? true : false;
@@ -349,19 +345,6 @@ namespace TalsaTix.Devices.Patrol
         private void bCancel_Click(object sender, RoutedEventArgs e)
         {
             this.Close();
-        }
-
-        /// <summary>
-        /// Adds one notification row to gErtesites, as WindowEszkozBeallitasBase does: each row goes
-        /// before the closing star row.
-        /// </summary>
-        private void _addErtesitesParameter(IParameters p, AParameter ap)
-        {
-            MyErtesitesParameterRegistrationGrid mprg = new MyErtesitesParameterRegistrationGrid();
-            mprg.AddParameters(p, ap);
-            this.gErtesites.RowDefinitions.Insert(0, new RowDefinition { Height = new GridLength(1, GridUnitType.Auto) });
-            mprg.SetValue(MyGrid.RowProperty, this.gErtesites.RowDefinitions.Count - 2);
-            this.gErtesites.Children.Add(mprg);
         }
 
         /// <summary>

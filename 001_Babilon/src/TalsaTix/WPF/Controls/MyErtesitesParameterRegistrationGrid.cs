@@ -43,6 +43,25 @@ namespace TalsaTix.WPF.Controls
 			ToolTipService.SetShowDuration(this, 60000);
 		}
 
+		/// <summary>
+		/// Adds one row to grid for each visible, enabled notification of the parameters' group 2, each before the
+		/// grid's closing star row, as WindowEszkozBeallitasBase._addErtesitesParameter places them (the tab
+		/// "Értesítések" of the Patrol and Kullancs3 settings windows).
+		/// </summary>
+		public static void AddErtesitesGroup(Grid grid, IParameters parameters)
+		{
+			foreach (AParameter ap in parameters.GetParameterGroup(2).Values)
+			{
+				if (!ap.IsVisible || !ap.IsEnabled)
+					continue;
+				MyErtesitesParameterRegistrationGrid mprg = new MyErtesitesParameterRegistrationGrid();
+				mprg.AddParameters(parameters, ap);
+				grid.RowDefinitions.Insert(0, new RowDefinition { Height = new GridLength(1, GridUnitType.Auto) });
+				mprg.SetValue(Grid.RowProperty, grid.RowDefinitions.Count - 2);
+				grid.Children.Add(mprg);
+			}
+		}
+
 		public void AddParameters(IParameters parameters, AParameter parameter)
 		{
 			string[] sourceArray = parameter.LabelName.Split(new string[] { "\n" }, System.StringSplitOptions.None);
