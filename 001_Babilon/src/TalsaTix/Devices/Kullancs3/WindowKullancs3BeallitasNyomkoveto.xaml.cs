@@ -137,6 +137,10 @@ namespace TalsaTix.Devices.Kullancs3
                 this.Parameters = this.OriginalParameters.Copy() as Kullancs3Parameters;
                 this.ParametersPC = this.OriginalParametersPC.Copy() as ParametersPC;
                 
+                // Értesítések: one row for each visible notification of group 2, the device's
+                // first, then the PC's.
+                TalsaTix.WPF.Controls.MyErtesitesParameterRegistrationGrid.AddErtesitesGroup(this.gErtesites, this.Parameters);
+                TalsaTix.WPF.Controls.MyErtesitesParameterRegistrationGrid.AddErtesitesGroup(this.gErtesites, this.ParametersPC);
 
                 tbAdminTel.Text = this.Parameters[Kullancs3ParameterName.MNG_TEL.ToString()].Value;
 

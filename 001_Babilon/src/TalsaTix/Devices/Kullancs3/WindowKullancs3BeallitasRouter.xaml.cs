@@ -159,6 +159,10 @@ namespace TalsaTix.Devices.Kullancs3
 				// changed notification flags.
 				_parameters = _originalParameters.Copy() as Kullancs3Parameters;
 				_parametersPC = _originalParametersPC.Copy() as ParametersPC;
+				// Értesítések: one row for each visible notification of group 2, the device's
+				// first, then the PC's.
+				WPF.Controls.MyErtesitesParameterRegistrationGrid.AddErtesitesGroup(gErtesites, _parameters);
+				WPF.Controls.MyErtesitesParameterRegistrationGrid.AddErtesitesGroup(gErtesites, _parametersPC);
 				tbAdminTel.Text = _parameters[Kullancs3ParameterName.MNG_TEL.ToString()].Value;
 				// Any stored value above zero counts as on, so "2" checks the box. A non-numeric
 				// value throws, and the catch closes the window.

@@ -191,6 +191,9 @@ namespace TalsaTix.Devices.Patrol
                 this.Parameters = this.OriginalParameters.Copy() as PatrolParameters;
                 this.ParametersPC = this.OriginalParametersPC.Copy() as ParametersPC;
 
+                // Értesítések: one row for each visible notification of group 2.
+                MyErtesitesParameterRegistrationGrid.AddErtesitesGroup(this.gErtesites, this.ParametersPC);
+
                 // Alapértelmezett beállítások
                 cbOff.IsChecked = int.Parse(this.Parameters[PatrolParameterName.MNG_OFF_MODE.ToString()].Value) > 0 ? true : false;
                 // Stored values are strings, so int.Parse throws on a non-numeric value and the
