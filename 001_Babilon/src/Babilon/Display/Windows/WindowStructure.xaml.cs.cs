@@ -113,6 +113,14 @@ namespace Babilon.Display.Windows
                 // Loaded handler must run only once.
                 Title += String.Format(" - {0}", _di.DBDevice.Nev);
 
+                // Klónozáshoz a felhasználó azonos tipusú eszközei: a klónozás gombok csak ilyenről
+                // engednek adatot átvenni (_checkEszkozTipus).
+                var azonosTipusuEszkozok = DataSources.Instance.GetAzonosTipusuSajatEszkozok(_di.DBDevice.EszkozTipus.Id);
+                cbDevcies.ItemsSource = azonosTipusuEszkozok;
+                cbDevciesLogStructure.ItemsSource = azonosTipusuEszkozok;
+                cbDevciesStructureParameter.ItemsSource = azonosTipusuEszkozok;
+                cbDevciesStructure.ItemsSource = azonosTipusuEszkozok;
+
                 // Eszközfejlesztő - strutkúrák beállítása
                 foreach (var structure in StructureCollection.StructureList)
                 {
@@ -612,6 +620,25 @@ namespace Babilon.Display.Windows
         {
             // Returning null means this converter only works in one-way bindings.
             return null;
+        }
+    }
+
+    /// <summary>
+    /// Az AData int típuskódja és a típuslista enum eleme között vált (ConverterParameter: az enum
+    /// típusa), így a típus oszlopok ComboBox-a az int tulajdonságot állítja
+    /// </summary>
+    public class ConverterDataTypeEnum : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return Enum.ToObject((Type)parameter, value);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // With nothing selected the stored code is left as it is.
+            if (value == null) return Binding.DoNothing;
+            return System.Convert.ToInt32(value);
         }
     }
 }
