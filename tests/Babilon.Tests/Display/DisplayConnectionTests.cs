@@ -132,10 +132,11 @@ namespace Babilon.Tests.Display
         /// <summary>
         /// WindowSMSKuldoCommand's device picker (cbEszkoz, filled in its Loaded): after the login's
         /// device steps, the user's own devices that take an SMS (GSM); not a device without GSM,
-        /// nor another user's device.
+        /// nor another user's device. WindowStructure's clone pickers: the user's own devices of the
+        /// window's device type.
         /// </summary>
         [Fact]
-        public void Sms_window_picker_lists_the_users_own_gsm_devices()
+        public void Sms_and_structure_window_pickers_list_the_users_own_devices_they_can_take()
         {
             using (TestDatabase db = new TestDatabase())
             {
@@ -163,6 +164,8 @@ namespace Babilon.Tests.Display
                     dataSources.RefreshFelhasznaloEszkozok(new DBFelhasznalo { Id = belepett.Id }, belepett);
 
                     Assert.Equal(new[] { patrol.Id }, dataSources.GetIGSMSajatEszkozok().Select(d => d.Id));
+                    Assert.Equal(new[] { infopult.Id }, dataSources.GetAzonosTipusuSajatEszkozok(DBEszkozTipus.INFOPULT.Id).Select(d => d.Id));
+                    Assert.Empty(dataSources.GetAzonosTipusuSajatEszkozok(DBEszkozTipus.GSM_ATJELZO.Id));
                 }
                 finally
                 {

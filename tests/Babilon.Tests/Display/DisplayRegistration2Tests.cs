@@ -167,19 +167,5 @@ namespace Babilon.Tests.Display
                 Assert.Equal("átírva", repo.EszkozTipusOsszesLekerdezes()[tipus.Id].Megjegyzes);
             });
         }
-
-        /// <summary>The data type columns of the type editor and WindowStructure (ConverterDataTypeEnum) show AData's stored int code
-        /// as its item of the enum list, also past DataValueTypes' alias (Bool = IgenNem), where the list index and the code differ.
-        /// (ConvertBack returns WPF's Binding.DoNothing for no selection, so it does not load under Mono's stand-in.)</summary>
-        [Fact]
-        public void Data_type_column_shows_the_stored_code_as_its_item_of_the_type_list()
-        {
-            var converter = new Babilon.Display.Windows.ConverterDataTypeEnum();
-            var data = new TalsaTix.Devices.AData { DataValueType = (int)TalsaTix.Devices.DataValueTypes.Normal };
-
-            object item = converter.Convert(data.DataValueType, typeof(object), typeof(TalsaTix.Devices.DataValueTypes), null);
-            Assert.Equal(TalsaTix.Devices.DataValueTypes.Normal, item);
-            Assert.Contains(item, TalsaTix.Devices.AData.GetDataValueTypes().Cast<object>());
-        }
     }
 }

@@ -410,6 +410,7 @@ namespace Babilon.Display.Regisztracio
                             DataSources.Instance.DBParancsAct = _repoParancs.InsertParancs(dbd, 302u, hex, 0);
 
                             WindowDeviceCommandStatus ws = new WindowDeviceCommandStatus();
+                            ws.uccs.DeviceInformation = DataSources.Instance.ListAllDeviceInformation[dbd.Id];
                             ws.StartCommandStatus(string.Format("{0} - Kilóméteróra korrekció", dbd.Nev), false);
                             ws.ShowDialog();
                         }
