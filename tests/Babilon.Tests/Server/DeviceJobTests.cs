@@ -182,6 +182,23 @@ namespace Babilon.Tests.Server
                     && Form.DictEszkozTelepites[eszkozId].Allapot == EszkozTelepitesAllapot.Online;
             }
 
+            /// <summary>
+            /// The device has left its connection: no ProjectDevice of the channel holds it, so its
+            /// end (which stores its state after its connection row is closed) has run.
+            /// </summary>
+            public bool Ended(uint eszkozId)
+            {
+                try
+                {
+                    return _servers.Values.SelectMany(server => server.DeviceCollection.ToList()).OfType<ProjectDevice>()
+                        .All(pd => pd.DictEszkozok == null || !pd.DictEszkozok.ContainsKey(eszkozId));
+                }
+                catch (Exception)
+                {
+                    return false;  // read while the connection's thread changed it: asked again
+                }
+            }
+
             public void Dispose()
             {
                 foreach (ILowLevelServer server in new List<ILowLevelServer>(_servers.Values))
@@ -270,6 +287,7 @@ namespace Babilon.Tests.Server
                         using (FbCommand cmd = new FbCommand("select count(*) from csatlakozas where eszkoz_id = " + eszkoz.Id + " and lecsatlakozas_datum_ido is not null", conn))
                             Assert.True(_waitFor(() => Convert.ToInt32(cmd.ExecuteScalar()) == 1), "lecsatlakozas");
                     }
+                    Assert.True(_waitFor(() => channel.Ended(eszkoz.Id)), "ended");
                     string allapot = null;
                     Assert.True(_waitFor(() => !String.IsNullOrEmpty(allapot = new EszkozRepository(new RepositoryInfo(db.DM)).EszkozAllapotLekerdezes(eszkoz.Id))), "allapot");
                     PatrolAllapotPacket stored = new PatrolAllapotPacket();

@@ -51,6 +51,7 @@ namespace Babilon.Tests.Server
                 }
                 Assert.True(_waitFor(() => channel.Form.DictEszkozTelepites[eszkoz.Id].Allapot == EszkozTelepitesAllapot.Offline), "offline");
                 Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select count(*) from csatlakozas where eszkoz_id = " + eszkoz.Id + " and lecsatlakozas_datum_ido is not null")) == 1), "lecsatlakozas");
+                Assert.True(_waitFor(() => channel.Ended(eszkoz.Id)), "ended");
                 string allapot = null;
                 Assert.True(_waitFor(() => !String.IsNullOrEmpty(allapot = repo.EszkozAllapotLekerdezes(eszkoz.Id))), "allapot");
                 return allapot;

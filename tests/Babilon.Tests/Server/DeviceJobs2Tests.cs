@@ -115,6 +115,7 @@ namespace Babilon.Tests.Server
                         uint id = eszkozok[i].Id;
                         Assert.True(_waitFor(() => channel.Form.DictEszkozTelepites[id].Allapot == EszkozTelepitesAllapot.Offline), "offline " + tipusok[i]);
                         Assert.True(_waitFor(() => scalar("select count(*) from csatlakozas where lecsatlakozas_datum_ido is not null and eszkoz_id = " + id) == 1), "lecsatlakozas " + tipusok[i]);
+                        Assert.True(_waitFor(() => channel.Ended(id)), "ended " + tipusok[i]);
                         IPacket stored = allapotPacket(tipusok[i]);
                         string allapot = null;
                         if (stored != null)

@@ -128,6 +128,7 @@ namespace Babilon.Tests.Server
                 {
                     Assert.True(_waitFor(() => channel.Form.DictEszkozTelepites[eszkoz.Id].Allapot == EszkozTelepitesAllapot.Offline), "offline " + eszkoz.GyariSzam);
                     Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select count(*) from csatlakozas where eszkoz_id = " + eszkoz.Id + " and lecsatlakozas_datum_ido is null")) == 0), "lecsatlakozas " + eszkoz.GyariSzam);
+                    Assert.True(_waitFor(() => channel.Ended(eszkoz.Id)), "ended " + eszkoz.GyariSzam);
                 }
             }
         }
