@@ -251,7 +251,7 @@ namespace TalsaTix.Devices.Kullancs3
 
                 // The coordinates are taken from the control. The five alarm flags are not
                 // assigned here; they are saved in whatever state their entries in ParametersPC
-                // hold.
+                // hold. Every other entry the user changed (the Értesítések tab's alarms) follows.
                 List<AParameter> lu3 = new List<AParameter>();
 
                 this.ParametersPC[ParameterNamePC.TERULETFIGYELES_KOORDINATA_1_SZELESSEG].Value = 
@@ -272,7 +272,11 @@ namespace TalsaTix.Devices.Kullancs3
                 lu3.Add(this.ParametersPC[ParameterNamePC.IS_FENYERZEKELO_RIASZTAS]);
                 lu3.Add(this.ParametersPC[ParameterNamePC.IS_SZABOTAZS_RIASZTAS]);
                 lu3.Add(this.ParametersPC[ParameterNamePC.IS_FELBORULT_RIASZTAS]);
-
+                foreach (AParameter ap in this.ParametersPC.DictParameters.Values)
+                {
+                    if (ap.Value != this.OriginalParametersPC[ap.DBName].Value && !lu3.Contains(ap))
+                        lu3.Add(ap);
+                }
 
                 if (lu3.Count > 0)
                 {

@@ -246,6 +246,12 @@ namespace TalsaTix.Devices.Kullancs3
 
 				List<AParameter> lParametersPC = new List<AParameter>();
 				lParametersPC.Add(_parametersPC[ParameterNamePC.IS_SZABOTAZS_RIASZTAS]);
+				// Every other entry the user changed: the light sensor box and the Értesítések tab's alarms.
+				foreach (AParameter ap in _parametersPC.DictParameters.Values)
+				{
+					if (ap.Value != _originalParametersPC[ap.DBName].Value && !lParametersPC.Contains(ap))
+						lParametersPC.Add(ap);
+				}
 				if (lParametersPC.Count > 0)
 				{
 					_repoBeallitasokPC.BeallitasokPCSet(_deviceInformation.DBDevice.Id, lParametersPC);
