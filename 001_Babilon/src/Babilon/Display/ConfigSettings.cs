@@ -125,9 +125,9 @@ namespace Babilon.Display
             config["ServerLogLevel"] = logLevel;
 
             ServerLogLevel = new SynchronizedList<TalsaTix.Log.LogLevel>();
-            // Unlike the static constructor, an empty value here is not dropped by the split, so
-            // an empty string makes Enum.Parse throw.
-            string[] s = config["ServerLogLevel", "Error,Communication,SQL,Information,Warning,Debug"].Split(',');
+            // As in the static constructor, empty entries are dropped by the split, so an empty
+            // string gives an empty list.
+            string[] s = config["ServerLogLevel", "Error,Communication,SQL,Information,Warning,Debug"].Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             foreach (string st in s)
             {
                 ServerLogLevel.Add((TalsaTix.Log.LogLevel)Enum.Parse(typeof(TalsaTix.Log.LogLevel), st.Trim(), ignoreCase: true));
