@@ -316,8 +316,7 @@ namespace Babilon.Display.Controls
                 }
                 catch (Exception ex)
                 {
-                    Program.LogException(ex, "_eszkozCsoportBeallitasokCallbackMethod", "Hiba az eszköz beállítások lekérdezésekor! ");
-                    throw ex;
+                    Program.LogExceptionAndMessageBox(ex, "_eszkozCsoportBeallitasokCallbackMethod", "Hiba az eszköz beállítások lekérdezésekor! ");
                 }
                 finally
                 {
