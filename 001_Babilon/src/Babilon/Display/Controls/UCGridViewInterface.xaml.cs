@@ -157,6 +157,7 @@ namespace Babilon.Display.Controls
                     if (ucGV.IsDataPagerVisible)
                     {
                         string count = _createSqlCount();
+                        _isRefresh = false;
                     }
                     else
                     {
@@ -166,6 +167,7 @@ namespace Babilon.Display.Controls
             }
             catch (Exception ex)
             {
+                _isRefresh = false;
                 Program.LogExceptionAndMessageBox(ex, "refreshFilter", string.Format("Hiba az {0} lekérdezésekor!", _ucName));
             }
         }
@@ -338,6 +340,7 @@ namespace Babilon.Display.Controls
                         // Reset in finally, so after a failed export the next query still fills
                         // the grid instead of exporting again.
                         _isExport = false;
+                        _isRefresh = false;
                         Program.CloseProgressBar();
                     }
                 }
