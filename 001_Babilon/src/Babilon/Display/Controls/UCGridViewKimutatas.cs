@@ -1286,7 +1286,8 @@ new PropertyMetadata(-1, CBAutomaticRefreshFunctionId_OnPropertyChanged));
         {
             // While this is set, timer ticks skip their refresh.
             _isRefreshing = true;
-
+            try
+            {
             _refreshDateTimeFilter();
             _refreshDateTimeFilterFromMonthSelector();
 
@@ -1301,7 +1302,11 @@ new PropertyMetadata(-1, CBAutomaticRefreshFunctionId_OnPropertyChanged));
                 if (OCEntities.Count > 0)
                     dataGrid.ScrollIntoView(OCEntities[OCEntities.Count - 1]);
             }
-            _isRefreshing = false;
+            }
+            finally
+            {
+                _isRefreshing = false;
+            }
         }
 
         public void _refreshDateTimeFilter()
@@ -1523,10 +1528,11 @@ new PropertyMetadata(-1, CBAutomaticRefreshFunctionId_OnPropertyChanged));
         private void dataGrid_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             e.Handled = true;
-            if (dataGrid.SelectedItem == null)
+            DataGrid dg = sender as DataGrid;
+            if (dg == null || dg.SelectedItem == null)
                 return;
 
-            RaiseItemSelectedEvent(this, dataGrid.SelectedItem);
+            RaiseItemSelectedEvent(this, dg.SelectedItem);
         }
 
         private void export_OnClick(object sender, RoutedEventArgs e)
