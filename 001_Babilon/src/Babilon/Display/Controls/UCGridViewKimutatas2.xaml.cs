@@ -1128,6 +1128,8 @@ namespace Babilon.Display.Controls
         {
             // While this flag is set, timer ticks skip instead of starting a nested refresh.
             _isRefreshing = true;
+            try
+            {
 
             _refreshDateTimeFilter();
             _refreshDateTimeFilterFromMonthSelector();
@@ -1141,8 +1143,11 @@ namespace Babilon.Display.Controls
                 if (OCEntities.Count > 0)
                     dataGrid.ScrollIntoView(OCEntities[OCEntities.Count - 1]);
             }
-
-            _isRefreshing = false;
+            }
+            finally
+            {
+                _isRefreshing = false;
+            }
         }
 
         /// <summary>
