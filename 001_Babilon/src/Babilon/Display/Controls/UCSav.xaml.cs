@@ -621,7 +621,7 @@ namespace Babilon.Display.Controls
 
             foreach (var t in list)
             {
-                if (t.DTLecsatlakozas > t.DTCsatlakozas)
+                if (t.DTLecsatlakozas > t.DTCsatlakozas && t.DTCsatlakozas != DateTime.MinValue)
                 {
                     // Only records with both times, and the disconnect after the connect, reach
                     // this point.
