@@ -10,6 +10,7 @@ using TalsaTix.WPF.Controls;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Classes;
 using System.Threading;
+using System.Globalization;
 using Babilon.Display.Utils;
 using TalsaTix;
 
@@ -140,7 +141,7 @@ namespace Babilon.Display.Kimutatas
                                 if (distanceKm.Length != 0 && res.Status == @"OK")
                                 {
                                     double minimumkilo = 0;
-                                    double.TryParse(distanceKm[0], out minimumkilo);
+                                    double.TryParse(distanceKm[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out minimumkilo);
                                     egyszMenetlevelItem.MinimumKilometer = minimumkilo;
 
                                     break;
@@ -425,6 +426,8 @@ namespace Babilon.Display.Kimutatas
                         Program.SetProgressBarValue((int)(((double)i / res.Count) * 100));
                 }
             }
+
+            _createMap(list.ToList(), _webBrowser);
 
             DBEgyszerusitettMenetlevel menetlevel = new DBEgyszerusitettMenetlevel();
             menetlevel.Verzio = 1;
