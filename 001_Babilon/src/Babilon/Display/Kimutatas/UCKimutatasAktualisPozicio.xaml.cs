@@ -102,9 +102,10 @@ namespace Babilon.Display.Kimutatas
             var sbScript = new StringBuilder();
 
             // This expects StatusBasePacket to implement IGPS. With the "as" cast, any other
-            // packet type gives null and the next line throws.
+            // packet type gives null and the map is then not centred.
             var status = di.AllapotPacket.StatusBasePacket as IGPS;
-            sbScript.AppendLine(string.Format("map.setCenter(new google.maps.LatLng({0},{1}));", status.GPSSzelessegStringJS, status.GPSHosszusagStringJS));
+            if (status != null)
+                sbScript.AppendLine(string.Format("map.setCenter(new google.maps.LatLng({0},{1}));", status.GPSSzelessegStringJS, status.GPSHosszusagStringJS));
             sbScript.AppendLine(string.Format("map.setZoom(14);"));
             template = sbScript.ToString();
 
