@@ -132,6 +132,10 @@ namespace Babilon.Display.Kimutatas
                     List<DBEsemeny> list = d.EndInvoke(iar);
                     _updateEntities(list);
                 }
+                catch (Exception ex)
+                {
+                    Program.LogExceptionAndMessageBox(ex, "LekerdezesCallbackMethod", string.Format("Hiba a {0} lekérdezésekor", this._ucName));
+                }
                 finally
                 {
                     Program.CloseProgressBar();
