@@ -238,13 +238,17 @@ namespace Babilon.Display.Kimutatas
                         List<DBEsemeny> list = d.EndInvoke(iar);
                         _updateEntities(list);
                     }
+                    catch (Exception ex)
+                    {
+                        Program.LogExceptionAndMessageBox(ex, "LekerdezesCallbackMethod", string.Format("Hiba a {0} lekérdezésekor", this._ucName));
+                    }
                     finally
                     {
                         Program.CloseProgressBar();
                     }
                 };
-                // Send, not Post, so the exception from EndInvoke propagates back through Send to
-                // this thread.
+                // Send, not Post, so this thread waits until the UI thread has handled the result
+                // or logged the exception from EndInvoke.
                 _context.Send(del, ar);
             }
 
