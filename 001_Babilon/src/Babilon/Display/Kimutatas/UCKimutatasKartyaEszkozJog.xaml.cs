@@ -79,9 +79,10 @@ namespace Babilon.Display.Kimutatas
 
         private void _updateEntities(List<DBKimutatasKartyaEszkozJog> entities)
         {
-            // A new collection gets a new default view, so a filter set on the old view does not
-            // carry over until the filter text changes again.
+            // A new collection gets a new default view, so the filter from the text boxes is
+            // applied again to it.
             OCEntities = new ObservableCollection<DBKimutatasKartyaEszkozJog>(entities);
+            _filter();
         }
 
         private void tc_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -165,8 +166,8 @@ namespace Babilon.Display.Kimutatas
                 if (!(string.IsNullOrEmpty(tGyariSzam) && string.IsNullOrEmpty(tEszkozNev) && string.IsNullOrEmpty(tVendegNev)) || !string.IsNullOrEmpty(tKartyaSzam)) tbFilter.IsFiltered = true;
                 else tbFilter.IsFiltered = false;
 
-                // The filter is set on the default view of the collection currently bound, so rows
-                // loaded later keep all of them until the text changes again.
+                // The filter is set on the default view of the collection currently bound; it is
+                // set again whenever a reload replaces the collection.
                 ICollectionView dataView = System.Windows.Data.CollectionViewSource.GetDefaultView(OCEntities);
 
                 // All four tests are case-insensitive prefix matches chained with AND; an empty
