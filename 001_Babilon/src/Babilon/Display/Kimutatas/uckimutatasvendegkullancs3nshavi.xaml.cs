@@ -193,13 +193,17 @@ namespace Babilon.Display.Kimutatas
 	                {
 	                    var iAr = (IAsyncResult) o;
 	                    var del = (AsyncLekerdezesDelegate) iAr.AsyncState;
-                        // EndInvoke rethrows any exception from the query. Here only the finally
-                        // block catches it, so the progress bar still closes.
+                        // EndInvoke rethrows any exception from the query. It is logged below, and
+                        // the finally block still closes the progress bar.
                         var entities = del.EndInvoke(iAr);
                         _kim = entities;
                         // A new collection is assigned rather than filled, which also replaces the
                         // shared default instance from the property metadata.
                         OCEntities = new ObservableCollection<DBKimutatasVendegKullancs3NSHaviItem>(_kim.ListDBKimutatasVendegKullancs3NSHaviItem);
+	                }
+	                catch (Exception ex)
+	                {
+	                    Program.LogExceptionAndMessageBox(ex, "LekerdezesCallbackMethod", string.Format("Hiba a {0} lekérdezésekor", _ucName));
 	                }
 	                finally
 	                {
