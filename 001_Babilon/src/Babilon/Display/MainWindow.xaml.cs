@@ -409,7 +409,9 @@ namespace Babilon.Display
                 // resolves the name again.
                 ConfigSettings.SetServerIPAddress(windowSzerverValaszto.SelectedItem.ComputerName, true);
 
-                _startServer(Program.GetIPFromHostName(windowSzerverValaszto.SelectedItem.ComputerName));
+                string ipAddressStr = Program.GetIPFromHostName(windowSzerverValaszto.SelectedItem.ComputerName);
+                if (!String.IsNullOrEmpty(ipAddressStr))
+                    _startServer(ipAddressStr);
 
                 DataSources.Instance.WindowSzerverValaszto.Closed -= WindowSzerverValaszto_Closed;
                 DataSources.Instance.WindowSzerverValaszto = null;
