@@ -173,7 +173,7 @@ namespace Babilon.Display
         {
             if (owner == null)
             {
-                if (Application.Current.MainWindow.IsLoaded) owner = Application.Current.MainWindow;
+                if (Application.Current.MainWindow != null && Application.Current.MainWindow.IsLoaded) owner = Application.Current.MainWindow;
             }
             LogDebug(message);
             return TalsaTix.WPF.Windows.MessageBoxWindow.Show(message
@@ -184,7 +184,7 @@ namespace Babilon.Display
         {
             if (owner == null)
             {
-                if (Application.Current.MainWindow.IsLoaded) owner = Application.Current.MainWindow;
+                if (Application.Current.MainWindow != null && Application.Current.MainWindow.IsLoaded) owner = Application.Current.MainWindow;
             }
             LogDebug(message);
             return TalsaTix.WPF.Windows.MessageBoxWindow.Show(message
@@ -195,7 +195,7 @@ namespace Babilon.Display
         {
             if (owner == null)
             {
-                if (Application.Current.MainWindow.IsLoaded) owner = Application.Current.MainWindow;
+                if (Application.Current.MainWindow != null && Application.Current.MainWindow.IsLoaded) owner = Application.Current.MainWindow;
             }
             LogDebug(message);
             return TalsaTix.WPF.Windows.MessageBoxWindow.Show(message
@@ -206,7 +206,7 @@ namespace Babilon.Display
         {
             if (owner == null)
             {
-                if (Application.Current.MainWindow.IsLoaded) owner = Application.Current.MainWindow;
+                if (Application.Current.MainWindow != null && Application.Current.MainWindow.IsLoaded) owner = Application.Current.MainWindow;
             }
             LogDebug(message);
             return TalsaTix.WPF.Windows.MessageBoxWindow.Show(message
@@ -547,17 +547,20 @@ namespace Babilon.Display
                 if (smtp == null) return;
                 if (string.IsNullOrEmpty(email) == true) return;
 
-                MailMessage message = new MailMessage();
+                using (MailMessage message = new MailMessage())
+                {
+                    message.To.Add(email);
+                    message.Subject = ConfigSettings.EmailTargya;
+                    message.From = new MailAddress(ConfigSettings.SMTPSzerverEmailCim, "Babilon");
+                    message.Body = uzenet;
 
-                message.To.Add(email);
-                message.Subject = ConfigSettings.EmailTargya;
-                message.From = new MailAddress(ConfigSettings.SMTPSzerverEmailCim, "Babilon");
-                message.Body = uzenet;
+                    using (Attachment attachment = new Attachment(fileName))
+                    {
+                        message.Attachments.Add(attachment);
 
-                Attachment attachment = new Attachment(fileName);
-                message.Attachments.Add(attachment);
-
-                smtp.Send(message);
+                        smtp.Send(message);
+                    }
+                }
             }
             catch (Exception ex)
             {
