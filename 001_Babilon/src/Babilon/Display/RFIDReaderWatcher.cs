@@ -250,7 +250,7 @@ namespace Babilon.Display
                 uint u = (uint)o;
                 if (KartyaErkezettEvent != null) KartyaErkezettEvent(sender, u);
             };
-            _context.Send(d, b);
+            _context.Post(d, b);
         }
         #endregion
 
