@@ -497,7 +497,15 @@ namespace Babilon.Display.Regisztracio
 				{
 					IAsyncResult o_ar= (IAsyncResult) o;
 					var worker = (AsyncLekerdezesDelegate)ar.AsyncState;
-					worker.EndInvoke(ar);
+					try
+					{
+						worker.EndInvoke(ar);
+					}
+					catch (Exception e)
+					{
+						Program.CloseProgressBar();
+						Program.LogExceptionAndMessageBox(e, "LekerdezesCallbackMethod", String.Format("Hiba az {0} alá tartozó eszközök lekérdezésekor!", WINDOW_NAME));
+					}
 				});
 			// No state is passed; the delegate uses the captured ar directly.
 			_context.Send(method, null);
