@@ -468,9 +468,18 @@ namespace Babilon.Display.Regisztracio
             // unused.
             _context.Send(o =>
             {
-                var ret = (IAsyncResult)o;
-                var del = (AsyncLekerdezesDelegate)ar.AsyncState;
-                del.EndInvoke(ar);
+                try
+                {
+                    var ret = (IAsyncResult)o;
+                    var del = (AsyncLekerdezesDelegate)ar.AsyncState;
+                    del.EndInvoke(ar);
+                }
+                catch (Exception ex)
+                {
+                    Program.LogExceptionAndMessageBox(ex, @"LekerdezesCallbackMethod",
+                                String.Format(@"Hiba az eszköz alá tartozó eszközök lekérdezésekor!"));
+                    Program.CloseProgressBar();
+                }
             }, null);
         }
         /// <summary>
@@ -512,7 +521,7 @@ namespace Babilon.Display.Regisztracio
                 finally
                 {
                     // This closes the progress bar that LekerdezesAsync opened.
-                    // LekerdezesCallbackMethod does not close it.
+                    // LekerdezesCallbackMethod closes it only when the query throws.
                     Program.CloseProgressBar();
                 }
             }, null);
