@@ -428,8 +428,16 @@ namespace Babilon.Display.Regisztracio
             {
                 // Completes the call. Any exception thrown inside _lekerdezes would surface here,
                 // on the UI thread.
-                AsyncLekerdezesDelegate del = (AsyncLekerdezesDelegate)ar.AsyncState;
-                del.EndInvoke(ar);
+                try
+                {
+                    AsyncLekerdezesDelegate del = (AsyncLekerdezesDelegate)ar.AsyncState;
+                    del.EndInvoke(ar);
+                }
+                catch (Exception ex)
+                {
+                    Program.CloseProgressBar();
+                    Program.LogExceptionAndMessageBox(ex, "LekerdezesCallbackMethod", string.Format("Hiba az {0} alá tartozó eszközök lekérdezésekor!", WINDOW_NAME));
+                }
             });
             // bemegyunk a durva lock-ba
             _context.Send(act, null);
