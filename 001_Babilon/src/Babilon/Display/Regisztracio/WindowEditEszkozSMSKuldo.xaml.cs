@@ -500,12 +500,29 @@ namespace Babilon.Display.Regisztracio
         /// </summary>
         private void _lekerdezes(DBDevice ent)
         {
-            List<uint> gyerekek = _repoEszkoz.EszkozGyerekLekerdezes(ent.Id);
+            List<uint> gyerekek = new List<uint>();
+            Exception hiba = null;
+            try
+            {
+                gyerekek = _repoEszkoz.EszkozGyerekLekerdezes(ent.Id);
+            }
+            catch (Exception exception)
+            {
+                hiba = exception;
+            }
 
             SendOrPostCallback method = delegate(Object o)
             {
                 try
                 {
+                    if (hiba != null)
+                    {
+                        Program.LogExceptionAndMessageBox(hiba, "_lekerdezes",
+                                                          String.Format(
+                                                             "Hiba az eszköz alá tartozó eszközök lekérdezésekor!"));
+                        return;
+                    }
+
                     List<DBDevice> beallitandok = new List<DBDevice>();
                     // The matches are collected first and removed afterwards, because removing
                     // from OsszesEszkoz while enumerating it would throw. The removed entries are
