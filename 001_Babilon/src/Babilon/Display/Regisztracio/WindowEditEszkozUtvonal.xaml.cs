@@ -643,8 +643,8 @@ namespace Babilon.Display.Regisztracio
         }
 
         /// <summary>
-        /// There is no catch here: an exception from the query is rethrown on the UI thread through
-        /// Send, after the progress bar is closed.
+        /// An exception from the query is caught and logged on the UI thread through Send, and the
+        /// progress bar is closed.
         /// </summary>
         private void LekerdezesCallbackMethod(IAsyncResult ar)
         {
@@ -655,6 +655,10 @@ namespace Babilon.Display.Regisztracio
                     IAsyncResult iar = (IAsyncResult)o;
                     AsyncLekerdezesDelegate del = (AsyncLekerdezesDelegate)iar.AsyncState;
                     del.EndInvoke(iar);
+                }
+                catch (Exception ex)
+                {
+                    Program.LogException(ex, "LekerdezesCallbackMethod", String.Format("Hiba a {0} lekérdezésekor!", WINDOW_NAME));
                 }
                 finally
                 {
