@@ -493,11 +493,16 @@ namespace Babilon.Display.Regisztracio
                 try
                 {
                     // EndInvoke rethrows any exception from _lekerdezes here, on the UI thread.
-                    // Because there is no catch, only the finally runs before the exception
-                    // propagates.
+                    // The exception is only logged, and the finally closes the progress bar.
                     IAsyncResult result = (IAsyncResult)o;
                     AsyncLekerdezesDelegate del = (AsyncLekerdezesDelegate)result.AsyncState;
                     del.EndInvoke(result);
+                }
+                catch (Exception exception)
+                {
+                    Program.LogException(exception,
+                                         "LekerdezesCallbackMethod",
+                                         String.Format("Hiba a {0} lekérdezésekor!", WINDOW_NAME));
                 }
                 finally
                 {
