@@ -108,13 +108,13 @@ namespace Babilon.Display.Regisztracio
                 ObservableCollection<DBCeg> osszesCeg = DBCegProvider.Instance.GetOsszesCeg().OC;
                 // The same rule applies to companies: a single company is preselected and its
                 // field is hidden.
+                cbCeg.ItemsSource = osszesCeg;
                 if (osszesCeg.Count == 1)
                 {
                     cbCeg.SelectedItem = osszesCeg[0];
                     lCeg.Visibility = Visibility.Collapsed;
                     cbCeg.Visibility = Visibility.Collapsed;
                 }
-                cbCeg.ItemsSource = osszesCeg;
                 // Loads the device list once at startup so an existing link can be matched to its
                 // item below. Opening the drop-down later reloads it.
                 MaxDropDownComboBoxEszkoz_DropDownEvent(null);
@@ -563,6 +563,10 @@ namespace Babilon.Display.Regisztracio
                     AsyncResult asynchResult = (AsyncResult)ar;
                     AsyncLekerdezesDelegate del = (AsyncLekerdezesDelegate)asynchResult.AsyncState;
                     del.EndInvoke(ar);
+                }
+                catch (Exception ex)
+                {
+                    Program.LogException(ex, "LekerdezesCallbackMethod", string.Format("Hiba a {0} lekérdezésekor!", WINDOW_NAME));
                 }
                 finally { Program.CloseProgressBar(); }
             };
