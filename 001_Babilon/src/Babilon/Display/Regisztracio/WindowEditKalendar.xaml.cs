@@ -188,8 +188,7 @@ namespace Babilon.Display.Regisztracio
           }
           catch (Exception ex)
           {
-            Program.LogException(ex, "FrissitesCallbackMethod", String.Format("Hiba az {0} frissítésekor!", WINDOW_NAME));
-            throw ex;
+            Program.LogExceptionAndMessageBox(ex, "FrissitesCallbackMethod", String.Format("Hiba az {0} frissítésekor!", WINDOW_NAME));
           }
 
         }
@@ -231,6 +230,10 @@ namespace Babilon.Display.Regisztracio
 
           // Replaces the helper's static data with the freshly loaded dictionary.
           CalendarMunkanapHelper.ODKalendar = dict;
+        }
+        catch (Exception ex)
+        {
+          Program.LogExceptionAndMessageBox(ex, "LekerdezesCallbackMethod", String.Format("Hiba a {0} lekérdezésekor!", WINDOW_NAME));
         }
         finally
         {
