@@ -342,7 +342,7 @@ namespace Babilon.Display.Regisztracio
             if (kartyaszabvany != null)
             {
                 // Standard 254 has no PIN; the PIN field is also hidden for it. Clearing the text
-                // here means the PIN assignment below is skipped.
+                // here means no PIN is saved below.
                 if (kartyaszabvany.Tipus == 254)
                 {
                     tbPin.Text = "";
@@ -358,6 +358,8 @@ namespace Babilon.Display.Regisztracio
 
                     if (!string.IsNullOrEmpty(tbPin.Text))
                         Entity.Pin = pin;
+                    else
+                        Entity.Pin = null;
 
                     Entity.Vendeg = ((DBVendeg)cbVendeg.SelectedItem).Copy();
                     Entity.KartyaCsoport = ((DBKartyaCsoport)cbKartyaCsoport.SelectedItem).Copy();
@@ -618,10 +620,14 @@ namespace Babilon.Display.Regisztracio
                     {
                         // The AsyncResult cast gives access to the delegate, and EndInvoke
                         // rethrows any exception from the worker thread. Here that exception is
-                        // not caught, but the progress bar is still closed.
+                        // logged, and the progress bar is still closed.
                         System.Runtime.Remoting.Messaging.AsyncResult result = (System.Runtime.Remoting.Messaging.AsyncResult)arg;
                         AsyncLekerdezesDelegate del = (AsyncLekerdezesDelegate)result.AsyncDelegate;
                         del.EndInvoke(result);
+                    }
+                    catch (Exception ex)
+                    {
+                        Program.LogException(ex, "LekerdezesCallbackMethod", String.Format("Hiba a {0} lekérdezésekor!", WINDOW_NAME));
                     }
                     finally
                     {
