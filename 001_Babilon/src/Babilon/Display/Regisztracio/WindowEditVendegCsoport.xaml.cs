@@ -515,8 +515,8 @@ namespace Babilon.Display.Regisztracio
         private void LekerdezesCallbackMethod(IAsyncResult ar)
         {
             // EndInvoke and the field write run on the UI thread through _context.Send, which also
-            // waits until they finish. An exception is logged, then rethrown after the progress
-            // bar is closed.
+            // waits until they finish. An exception is logged and shown, and the progress bar is
+            // always closed.
             SendOrPostCallback callback = o =>
             {
                 try
@@ -528,9 +528,8 @@ namespace Babilon.Display.Regisztracio
                 }
                 catch (Exception ex)
                 {
-                    Program.LogException(ex, "LekerdezesCallbackMethod",
+                    Program.LogExceptionAndMessageBox(ex, "LekerdezesCallbackMethod",
                         String.Format("Hiba a {0} lekérdezésekor!", WINDOW_NAME));
-                    throw ex;
                 }
                 finally
                 {
