@@ -64,6 +64,7 @@ namespace Babilon.Display
 			_dtClear = DateTime.Now.AddMinutes(10);
 			_timer = new System.Windows.Forms.Timer() { Interval = 1000 };
 			_timer.Tick += new EventHandler(_timer_Tick);
+			webBrowser1.LoadCompleted += webBrowser1_LoadCompleted;
 			_timer.Start();
 			Loaded += new RoutedEventHandler(UCDeviceInfoGoogleMap_Loaded);
 			_sort();
@@ -106,6 +107,23 @@ namespace Babilon.Display
 			}
 		}
 
+		bool _redrawTeruletOnLoad = false;
+
+		private void webBrowser1_LoadCompleted(object sender, System.Windows.Navigation.NavigationEventArgs e)
+		{
+			if (!_redrawTeruletOnLoad) return;
+			_redrawTeruletOnLoad = false;
+			try
+			{
+				webBrowser1.InvokeScript("removeTerulet");
+				_drawTerulet(_selectedDevice, _selectedDeviceParameters);
+			}
+			catch (Exception ex)
+			{
+				Program.LogException(ex, "UCDeviceInfoGoogleMap >> webBrowser1_LoadCompleted", "Hiba a terület rajzolásakor!");
+			}
+		}
+
 		void _timer_Tick(object sender, EventArgs e)
 		{
 			try
@@ -117,8 +135,8 @@ namespace Babilon.Display
 					if (_dtClear < DateTime.Now)
 					{
 						_initMap();
-						webBrowser1.InvokeScript("removeTerulet");
-						_drawTerulet(_selectedDevice, _selectedDeviceParameters);
+						// The area is redrawn once the reloaded page has finished loading.
+						_redrawTeruletOnLoad = true;
 						_dtClear = DateTime.Now.AddMinutes(10);
 						_dtRefresh = DateTime.MinValue;
 					}
@@ -243,6 +261,7 @@ namespace Babilon.Display
 					_selectedBorder.BorderBrush = Brushes.Transparent;
 				bo.BorderBrush = Brushes.White;
 				_selectedDevice = di;
+				_selectedDeviceParameters = null;
 				_selectedBorder = bo;
 
 				IGPS gps = di.AllapotPacket.StatusBasePacket as IGPS;
