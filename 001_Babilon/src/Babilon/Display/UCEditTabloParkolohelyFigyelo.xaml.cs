@@ -106,6 +106,7 @@ namespace Babilon.Display
                 ucLI.RightClickEvent -= ucLI_RightClickEvent;
             }
             wpItem.Children.Clear();
+            ODMeroModul.Clear();
 
             for (int i = 0; i < listMeroModuls.Count; i++)
             {
