@@ -102,7 +102,8 @@ namespace Babilon.Display
 			w.Closing += new System.ComponentModel.CancelEventHandler((s, ea) =>
 			{
 				_stopThread = true;
-				t.Join();
+				while (!t.Join(10))
+					this.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() => { }));
 			});
 
 			PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(TEE_Data_CS150_Visual_PropertyChanged);
