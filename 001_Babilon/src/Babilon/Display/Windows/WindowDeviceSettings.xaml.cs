@@ -993,7 +993,14 @@ namespace Babilon.Display.Windows
             };
 
             // Send blocks the worker until the UI thread has run the callback.
-            _context.Send(done, ar);
+            try
+            {
+                _context.Send(done, ar);
+            }
+            catch (Exception)
+            {
+                // Already logged on the UI thread.
+            }
         }
 
         /// <summary>
