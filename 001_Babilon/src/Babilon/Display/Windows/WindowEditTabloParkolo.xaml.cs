@@ -244,9 +244,10 @@ namespace Babilon.Display.Windows
             }
             catch (Exception ex)
             {
-                // Errors in the background part are only logged, since no message box can be shown
-                // from this thread.
+                // Errors in the background part are logged and rethrown, so EndInvoke in the callback
+                // reports them to the user on the UI thread.
                 Program.LogException(ex, "_save", "Hiba a mérőmodul pozíciók mentésekor!");
+                throw;
             }
         }
 
