@@ -553,8 +553,7 @@ namespace Babilon.Display.Windows
                 }
                 catch (Exception ex)
                 {
-                    Program.LogException(ex, "LekerdezesCallbackMethod", String.Format("Hiba a {0} lekérdezésekor!", WINDOW_NAME));
-                    throw ex;
+                    Program.LogExceptionAndMessageBox(ex, "LekerdezesCallbackMethod", String.Format("Hiba a {0} lekérdezésekor!", WINDOW_NAME), null);
                 }
                 finally
                 {
@@ -637,8 +636,7 @@ namespace Babilon.Display.Windows
                 }
                 catch (Exception ex)
                 {
-                    Program.LogException(ex, "_eszkozCsoportBeallitasokCallbackMethod", String.Format("Hiba a {0} lekérdezésekor!", WINDOW_NAME));
-                    throw ex;
+                    Program.LogExceptionAndMessageBox(ex, "_eszkozCsoportBeallitasokCallbackMethod", String.Format("Hiba a {0} lekérdezésekor!", WINDOW_NAME), null);
                 }
                 finally
                 {
@@ -763,8 +761,7 @@ namespace Babilon.Display.Windows
                 }
                 catch (Exception ex)
                 {
-                    Program.LogException(ex, "MentesCallbackMethod", String.Format("Hiba a {0} mentésekor!", WINDOW_NAME));
-                    throw ex;
+                    Program.LogExceptionAndMessageBox(ex, "MentesCallbackMethod", String.Format("Hiba a {0} mentésekor!", WINDOW_NAME), null);
                 }
                 finally
                 {
@@ -810,8 +807,7 @@ namespace Babilon.Display.Windows
                 }
                 catch (Exception ex)
                 {
-                    Program.LogException(ex, "MentesCsoportosanCallbackMethod", String.Format("Hiba a {0} mentésekor!", WINDOW_NAME));
-                    throw ex;
+                    Program.LogExceptionAndMessageBox(ex, "MentesCsoportosanCallbackMethod", String.Format("Hiba a {0} mentésekor!", WINDOW_NAME), null);
                 }
                 finally
                 {
