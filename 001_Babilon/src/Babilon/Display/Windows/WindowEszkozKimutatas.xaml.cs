@@ -393,7 +393,10 @@ namespace Babilon.Display.Windows
 						#region EszkozKimutatasTipus
 
 						case EszkozKimutatasTipus.Csatlakozas:
-							_tvCsatlakozas.IsSelected = true;
+							if (_tvCsatlakozas != null)
+								_tvCsatlakozas.IsSelected = true;
+							else if (_tvNaplo != null)
+								_tvNaplo.IsSelected = true;
 							break;
 						case EszkozKimutatasTipus.Terkep:
 							_tvTerkep.IsSelected = true;
