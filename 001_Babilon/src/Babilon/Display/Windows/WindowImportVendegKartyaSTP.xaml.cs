@@ -128,6 +128,14 @@ namespace Babilon.Display.Windows
                     AsyncImportDelegate invokeDelegate = (AsyncImportDelegate)result.AsyncState;
                     invokeDelegate.EndInvoke(ar);
                 }
+                catch (MyException ex)
+                {
+                    Program.LogExceptionAndMessageBox(ex, "ImportCallbackMethod", ex.Message);
+                }
+                catch (Exception ex)
+                {
+                    Program.LogExceptionAndMessageBox(ex, "ImportCallbackMethod", "Hiba az adatok importálásakor! ");
+                }
                 finally
                 {
                     Program.CloseProgressBar();
