@@ -191,9 +191,11 @@ namespace Babilon.Display.Windows {
                     if (!this._odParkolohelyFigyelo.ContainsKey(di.DBDevice.Id)) {
                         this._addParkolohelyFigyelo(di.DBDevice);
                     }
-                    // If the status packet is not a ParkolohelyFigyeloStatusBasePacket, this
-                    // throws. The rest of the pass is skipped and _timer_Tick logs the error.
-                    foreach (var mmSP in (di.AllapotPacket.StatusBasePacket as ParkolohelyFigyeloStatusBasePacket).MM) {  
+                    // A monitor that has not reported a ParkolohelyFigyeloStatusBasePacket yet is
+                    // skipped on this pass.
+                    var statusPacket = di.AllapotPacket == null ? null : di.AllapotPacket.StatusBasePacket as ParkolohelyFigyeloStatusBasePacket;
+                    if (statusPacket == null) continue;
+                    foreach (var mmSP in statusPacket.MM) {  
                         if (this._odParkolohelyFigyelo[di.DBDevice.Id].ContainsKey(mmSP.Id)) 
                             this._odParkolohelyFigyelo[di.DBDevice.Id][mmSP.Id].RefreshStatus(mmSP);
                         else {
