@@ -989,16 +989,19 @@ namespace Elvelor.Display.Controls {
 		/// </summary>
 		private void refresh_OnClick(object sender, RoutedEventArgs e) {
 			_isRefreshing = true;
-			_refreshDateTimeFilter();
-			_refreshDateTimeFilterFromMonthSelector();
-			RaiseRefreshEvent(this);
+			try {
+				_refreshDateTimeFilter();
+				_refreshDateTimeFilterFromMonthSelector();
+				RaiseRefreshEvent(this);
 
-			// With automatic refresh on, the grid scrolls to the last row after each reload.
-			if(cbAutomaticRefresh.SelectedIndex >= 1) {
-				if(OCEntities.Count > 0)
-					dataGrid.ScrollIntoView(OCEntities[OCEntities.Count - 1]);
+				// With automatic refresh on, the grid scrolls to the last row after each reload.
+				if(cbAutomaticRefresh.SelectedIndex >= 1) {
+					if(OCEntities.Count > 0)
+						dataGrid.ScrollIntoView(OCEntities[OCEntities.Count - 1]);
+				}
+			} finally {
+				_isRefreshing = false;
 			}
-			_isRefreshing = false;
 		}
 		private void new_OnClick(object sender, RoutedEventArgs e) {
 			RaiseNewEvent(this);
