@@ -441,9 +441,17 @@ namespace Elvelor.Display.Regisztracio
             {
                 var result = (IAsyncResult)o;
                 // EndInvoke rethrows any exception _lekerdezes threw on the worker thread. Here
-                // that happens on the UI thread, with no catch.
-                AsyncLekerdezesDelegate del = ((AsyncLekerdezesDelegate)ar.AsyncState);
-                del.EndInvoke(ar);
+                // that happens on the UI thread, where it is caught and the progress bar closed.
+                try
+                {
+                    AsyncLekerdezesDelegate del = ((AsyncLekerdezesDelegate)ar.AsyncState);
+                    del.EndInvoke(ar);
+                }
+                catch (Exception e)
+                {
+                    Program.CloseProgressBar();
+                    Program.LogExceptionAndMessageBox(e, "LekerdezesCallbackMethod", String.Format("Hiba az eszköz alá tartozó eszközök lekérdezésekor!"));
+                }
             };
 
             // Null is sent as the state because the lambda reads ar from the closure.
