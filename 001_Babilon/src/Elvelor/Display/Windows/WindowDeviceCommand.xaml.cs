@@ -306,7 +306,7 @@ namespace Babilon.Display.Windows
                 // single
                 if (_isSingle)
                 {
-                    _repoParancs.InsertParancs(_deviceInformation.DBDevice, dbP.Kod, para, 0);
+                    DataSources.Instance.DBParancsAct = _repoParancs.InsertParancs(_deviceInformation.DBDevice, dbP.Kod, para, 0);
                     _startCommandStatus(dbP.Nev);
                 }
                 //multi
@@ -724,6 +724,10 @@ namespace Babilon.Display.Windows
                     // when the worker finishes.
                     _actParancs = d.EndInvoke(iar);
                 }
+                catch (Exception ex)
+                {
+                    Program.LogException(ex, "MentesCallbackMethod", "Hiba a parancs kiadásakor!");
+                }
                 finally
                 {
                     Program.CloseProgressBar();
@@ -753,6 +757,10 @@ namespace Babilon.Display.Windows
                     IAsyncResult iar = (IAsyncResult)o;
                     AsyncMentesEszkozListaDelegate d = (AsyncMentesEszkozListaDelegate)iar.AsyncState;
                     d.EndInvoke(iar);
+                }
+                catch (Exception ex)
+                {
+                    Program.LogException(ex, "MentesEszkozListaCallbackMethod", "Hiba a parancs kiadásakor!");
                 }
                 finally
                 {
