@@ -86,6 +86,10 @@ namespace Elvelor.Display.Windows
                       // finally closes the progress bar either way.
                       ucExportVendegKartya.ucGV.OCEntities = new ObservableCollection<ICSV>(d.EndInvoke(res));
                   }
+                  catch (Exception ex)
+                  {
+                      Program.LogExceptionAndMessageBox(ex, "LekerdezesCallbackMethod", "Hiba az adatok lekérdezésekor! ", null);
+                  }
                   finally
                   {
                       Program.CloseProgressBar();
