@@ -31,10 +31,10 @@ private double _gpsHosszusagDouble;public byte Riasztas{get { return _riasztas; 
 // 142486500 / 600000 = 237.4775, and only the digits after the separator are kept and joined to
 // fok.
 short r = this.C_Error_1;return r;}}public byte GSMStatusz{ get { return 0;} }public byte GSMTereroSzazalek { get { return 0;} }public byte GPSSebessegKMH{get { return _gpsSebessegKMH; }set { _gpsSebessegKMH = value; }}public double GPSSzelessegDouble{get { return _gpsSzelessegDouble; }set { _gpsSzelessegDouble = value; }}public double GPSHosszusagDouble{get { return _gpsHosszusagDouble; }set { _gpsHosszusagDouble = value; }}public static double FokPerc(byte fok, uint fokperc){ 
-// The split on ',' and the joined "{0},{1}" string depend on a culture whose decimal separator is
-// a comma; under a '.' culture, Split(',')[1] has no element to take.
-string sec = (((float)fokperc)/600000.0f).ToString("0.00000000"); //142486500 / 600 0000 = 237.4775
-double val = double.Parse(String.Format("{0},{1}", fok.ToString(), sec.Split(',')[1]));
+// The split on '.' and the joined "{0}.{1}" string use the invariant culture, so the decimal
+// separator is always a dot whatever the current culture is.
+string sec = (((float)fokperc)/600000.0f).ToString("0.00000000", System.Globalization.CultureInfo.InvariantCulture); //142486500 / 600 0000 = 237.4775
+double val = double.Parse(String.Format("{0}.{1}", fok.ToString(), sec.Split('.')[1]), System.Globalization.CultureInfo.InvariantCulture);
 // The 4-byte field is laid out as three little-endian bytes of fraction, then a whole-degree byte
 // in val[3]; the top bit of the third byte carries the hemisphere sign.
 return val;}public static double GPSKoordinata(byte[] val){byte fok = val[3];byte[] p = new byte[4];Buffer.BlockCopy(val, 0, p, 0, 3);
