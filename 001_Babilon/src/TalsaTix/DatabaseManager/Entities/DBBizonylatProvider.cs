@@ -65,6 +65,10 @@ namespace TalsaTix.DatabaseManager.Entities
                     // progress bar.
                     asyncLekerdezes.EndInvoke(result);
                 }
+                catch (Exception ex)
+                {
+                    Program.LogExceptionAndMessageBox(ex, "MentesCallbackMethod", "Hiba a bizonylat mentésekor");
+                }
                 finally
                 {
                     CloseProgressBar();
