@@ -194,6 +194,10 @@ namespace TalsaTix.DatabaseManager.Entities
                         }
                     }
                 }
+                catch (Exception ex)
+                {
+                    Program.LogExceptionAndMessageBox(ex, "RefreshCallbackMethod", "Hiba a cégek lekérdezésekor");
+                }
                 finally
                 {
                     CloseProgressBar();
