@@ -166,6 +166,10 @@ namespace TalsaTix.DatabaseManager.Entities
                         }
                     }
                 }
+                catch (Exception ex)
+                {
+                    Program.LogExceptionAndMessageBox(ex, "RefreshCallbackMethod", "Hiba a logikai egységek lekérdezésekor");
+                }
                 finally
                 {
                     // Runs even when EndInvoke rethrows a query error, so the progress bar never
