@@ -182,6 +182,10 @@ namespace TalsaTix.DatabaseManager.Entities
                         }
                     }
                 }
+                catch (Exception ex)
+                {
+                    Program.LogExceptionAndMessageBox(ex, "RefreshCallbackMethod", "Hiba a kommunikáció tipusok lekérdezésekor");
+                }
                 finally
                 {
                     CloseProgressBar();
