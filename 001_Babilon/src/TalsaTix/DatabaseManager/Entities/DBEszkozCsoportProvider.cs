@@ -109,8 +109,8 @@ namespace TalsaTix.DatabaseManager.Entities
         }
 
         /// <summary>
-        /// EndInvoke rethrows query errors into the Send call; the progress bar is closed
-        /// regardless.
+        /// Query errors rethrown by EndInvoke are logged and the cache is marked not loaded; the
+        /// progress bar is closed regardless.
         /// </summary>
         void RefreshCallbackMethod(IAsyncResult ar)
         {
@@ -122,6 +122,11 @@ namespace TalsaTix.DatabaseManager.Entities
                     AsyncLekerdezesDelegate asyncLekerdezes = (AsyncLekerdezesDelegate)result.AsyncState;
                     ObservableDictionary<Int32, DBEszkozCsoport> res = asyncLekerdezes.EndInvoke(result);
                     _refresh(res);
+                }
+                catch (Exception ex)
+                {
+                    IsOsszesLekerdezve = false;
+                    Babilon.Display.Program.LogExceptionAndMessageBox(ex, "RefreshCallbackMethod", "Hiba az Eszköz csoportok lekérdezésekor");
                 }
                 finally
                 {
