@@ -244,6 +244,8 @@ namespace TalsaTix.DatabaseManager.Entities {
                             ODUtvonalCsomopont.Remove(key);
                         }
                     }
+                } catch (Exception ex) {
+                    Program.LogExceptionAndMessageBox(ex, "RefreshCallbackMethod", "Hiba az útvonal csomópontok lekérdezésekor", null);
                 } finally {
                     CloseProgressBar();
                 }
@@ -296,6 +298,8 @@ namespace TalsaTix.DatabaseManager.Entities {
                         _odUtvonalCsomopontNemStart.Add(utvonalCsomopont.Id, utvonalCsomopont);
                     }
 
+                } catch (Exception ex) {
+                    Program.LogExceptionAndMessageBox(ex, "NemStartLekerdezeesCallbackMethod", "Hiba a nem kezdő útvonal csomópontok lekérdezésekor", null);
                 } finally {
                     CloseProgressBar();
                 }
@@ -356,6 +360,8 @@ namespace TalsaTix.DatabaseManager.Entities {
                         _odUtvonalCsomopontSzabad.Add(utvonalCsomopont.Id, utvonalCsomopont);
                     }
 
+                } catch (Exception ex) {
+                    Program.LogExceptionAndMessageBox(ex, "SzabadLekerdezeesCallbackMethod", "Hiba a nem használt útvonal csomópontok lekérdezésekor", null);
                 } finally {
                     CloseProgressBar();
                 }
