@@ -214,6 +214,8 @@ namespace TalsaTix.DatabaseManager.Entities {
                             ODUtvonal.Remove(key);
                         }
                     }
+                } catch (Exception ex) {
+                    Program.LogExceptionAndMessageBox(ex, "RefreshCallbackMethod", "Hiba az útvonalak lekérdezésekor", null);
                 } finally {
                     CloseProgressBar();
                 }
