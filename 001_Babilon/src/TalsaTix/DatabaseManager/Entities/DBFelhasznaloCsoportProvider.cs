@@ -212,6 +212,9 @@ namespace TalsaTix.DatabaseManager.Entities {
                             ODFelhasznaloCsoport.Remove(key);
                         }
                     }
+                } catch (Exception ex) {
+                    _isOsszesLekerdezve = false;
+                    Program.LogExceptionAndMessageBox(ex, "RefreshCallbackMethod", "Hiba a felhasználó csoportok lekérdezésekor", null);
                 } finally {
                     CloseProgressBar();
                 }
