@@ -241,6 +241,9 @@ namespace TalsaTix.DatabaseManager.Entities {
                             ODFelhasznalo.Remove(key);
                         }
                     }
+                } catch (Exception ex) {
+                    _isOsszesLekerdezve = false;
+                    Program.LogExceptionAndMessageBox(ex, "RefreshCallbackMethod", "Hiba a felhasználók lekérdezésekor", null);
                 } finally {
                     CloseProgressBar();
                 }
