@@ -298,7 +298,7 @@ namespace TalsaTix.DatabaseManager.Entities
                                               {
                                                   // EndInvoke rethrows any exception from the query;
                                                   // finally still closes the progress bar, and the
-                                                  // exception then propagates out through Send.
+                                                  // exception is logged by the catch below.
                                                   ObservableDictionary<int, DBJarmu> res = del.EndInvoke(car);
 
                                                   List<DBJarmu> lista = new List<DBJarmu>(res.Values);
@@ -344,6 +344,12 @@ namespace TalsaTix.DatabaseManager.Entities
                                                   }
 
                                               }
+                                              catch (Exception ex)
+                                              {
+                                                  _isOsszesLekerdezve = false;
+                                                  Program.LogExceptionAndMessageBox(ex, "RefreshCallbackMethod",
+                                                                                    "Hiba a járművek lekérdezésekor");
+                                              }
                                               finally
                                               {
                                                   CloseProgressBar.Invoke();
@@ -384,6 +390,12 @@ namespace TalsaTix.DatabaseManager.Entities
                     {
                         _odJarmuGyartmanyok.Add(entity.Id, entity);
                     }
+                }
+                catch (Exception ex)
+                {
+                    _isOsszesGyartmanyLekerdezve = false;
+                    Program.LogExceptionAndMessageBox(ex, "LekerdezesJarmuGyartmanyCallbackMethod",
+                                                      "Hiba a jármű gyártmányok lekérdezésekor");
                 }
                 finally
                 {
@@ -434,6 +446,12 @@ namespace TalsaTix.DatabaseManager.Entities
                     {
                         _odJarmuTipusok.Add(entity.Id, entity);
                     }
+                }
+                catch (Exception ex)
+                {
+                    _isOsszesTipusLekerdezve = false;
+                    Program.LogExceptionAndMessageBox(ex, "LekerdezesJarmuTipusCallbackMethod",
+                                                      "Hiba a jármű típusok lekérdezésekor");
                 }
                 finally
                 {
