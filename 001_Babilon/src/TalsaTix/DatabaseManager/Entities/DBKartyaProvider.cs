@@ -272,6 +272,10 @@ namespace TalsaTix.DatabaseManager.Entities
 
 
                                               }
+                                              catch (Exception ex)
+                                              {
+                                                  Program.LogExceptionAndMessageBox(ex, "RefreshCallbackMethod", "Hiba a kártyák lekérdezésekor");
+                                              }
                                               finally
                                               {
                                                   CloseProgressBar.Invoke();
