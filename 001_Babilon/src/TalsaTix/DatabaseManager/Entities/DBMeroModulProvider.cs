@@ -224,6 +224,11 @@ namespace TalsaTix.DatabaseManager.Entities
 
 
                                               }
+                                              catch (Exception ex)
+                                              {
+                                                  Program.LogExceptionAndMessageBox(ex, "RefreshCallbackMethod",
+                                                                                    "Hiba a mérő modulok lekérdezésekor");
+                                              }
                                               finally
                                               {
                                                   CloseProgressBar.Invoke();
