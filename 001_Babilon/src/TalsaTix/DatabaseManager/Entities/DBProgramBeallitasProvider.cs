@@ -115,6 +115,10 @@ namespace TalsaTix.DatabaseManager.Entities
 
                     _refreshVerzio(res);
                 }
+                catch (Exception ex)
+                {
+                    LogExceptionAndMessageBox(ex, "RefreshCallbackMethod", "Hiba a program beállítások lekérdezésekor");
+                }
                 finally
                 {
                     CloseProgressBar();
