@@ -208,6 +208,12 @@ namespace TalsaTix.DatabaseManager.Entities
                         }
                     }
                 }
+                catch (Exception ex)
+                {
+                    if (ODTerulet.Count == 0)
+                        _isOsszesLekerdezve = false;
+                    Program.LogExceptionAndMessageBox(ex, "RefreshCallbackMethod", "Hiba a területek lekérdezésekor", null);
+                }
                 finally
                 {
                     CloseProgressBar();
@@ -216,7 +222,7 @@ namespace TalsaTix.DatabaseManager.Entities
             };
 
             // Send blocks the pool thread until the merge is done; an exception from EndInvoke is
-            // raised after the progress bar has closed.
+            // logged on the UI thread and the progress bar is closed.
             _context.Send(callback, ar);
         }
         #endregion
