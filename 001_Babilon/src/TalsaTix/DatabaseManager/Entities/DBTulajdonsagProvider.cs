@@ -73,8 +73,8 @@ namespace TalsaTix.DatabaseManager.Entities
 
         /// <summary>
         /// Also triggers the guest-group load, which may itself still be pending, so the groups
-        /// passed in can be empty. ChangedEvent fires before this data arrives, and the callback
-        /// never raises it.
+        /// passed in can be empty. ChangedEvent is raised by the callback once the data has been
+        /// merged.
         /// </summary>
         public ObservableDictionary<int, DBTulajdonsag> GetOsszesTulajdonsag()
         {
@@ -84,7 +84,6 @@ namespace TalsaTix.DatabaseManager.Entities
                     return _odTulajdonsag;
                 _refreshAsync(DBVendegCsoportProvider.Instance.GetOsszesVendegCsoport());
                 _isOsszesLekerdezve = true;
-                RaiseChangedEvent(this);
                 return _odTulajdonsag;
             }
             catch (Exception ex)
@@ -98,7 +97,7 @@ namespace TalsaTix.DatabaseManager.Entities
         {
             try
             {
-                // Unlike GetOsszesTulajdonsag, this raises no ChangedEvent.
+                // ChangedEvent is raised only by the callback, once the data has been merged.
                 _refreshAsync(DBVendegCsoportProvider.Instance.GetOsszesVendegCsoport());
                 _isOsszesLekerdezve = true;
             }
@@ -220,6 +219,13 @@ namespace TalsaTix.DatabaseManager.Entities
                             ODTulajdonsag.Remove(key);
                         }
                     }
+
+                    RaiseChangedEvent(this);
+                }
+                catch (Exception ex)
+                {
+                    _isOsszesLekerdezve = false;
+                    Program.LogExceptionAndMessageBox(ex, "RefreshCallbackMethod", "Hiba a tulajdonságok lekérdezésekor", null);
                 }
                 finally
                 {
