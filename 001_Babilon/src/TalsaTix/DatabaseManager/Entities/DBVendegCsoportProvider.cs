@@ -305,6 +305,11 @@ namespace TalsaTix.DatabaseManager.Entities
                         }
                     }
                 }
+                catch (Exception ex)
+                {
+                    _isOsszesLekerdezve = false;
+                    Program.LogExceptionAndMessageBox(ex, "RefreshCallbackMethod", "Hiba a Személy csoportok lekérdezésekor");
+                }
                 finally
                 {
                     // Always runs, so each ShowProgressBar call is matched by one CloseProgressBar
@@ -358,6 +363,10 @@ namespace TalsaTix.DatabaseManager.Entities
                     // thread, and any query exception is thrown again at this point.
                     _del.EndInvoke(__ar);
                 }
+                catch (Exception ex)
+                {
+                    Program.LogExceptionAndMessageBox(ex, "TulajdonsagLekerdezesCallbackMethod", "Hiba a Személy csoport tulajdonságok lekérdezésekor");
+                }
                 finally
                 {
                     CloseProgressBar();
@@ -404,6 +413,10 @@ namespace TalsaTix.DatabaseManager.Entities
                     // The work time template id was already written on the worker thread; this
                     // only collects errors and closes the progress bar.
                     _del.EndInvoke(__ar);
+                }
+                catch (Exception ex)
+                {
+                    Program.LogExceptionAndMessageBox(ex, "MunkaidoSablonLekerdezesCallbackMethod", "Hiba a Személy csoport munkaidő sablon lekérdezésekor");
                 }
                 finally
                 {
