@@ -236,6 +236,10 @@ namespace TalsaTix.DatabaseManager.Entities
                         }
                     }
                 }
+                catch (Exception ex)
+                {
+                    Program.LogExceptionAndMessageBox(ex, "RefreshCallbackMethod", "Hiba a Személyek lekérdezésekor");
+                }
                 finally
                 {
                     // Matches the ShowProgressBar call in _refreshAsync even if the query failed.
