@@ -231,6 +231,11 @@ namespace TalsaTix.DatabaseManager.Entities
                         }
                     }
                 }
+                catch (Exception ex)
+                {
+                    _isOsszesLekerdezve = false;
+                    Program.LogExceptionAndMessageBox(ex, "RefreshCallbackMethod", "Hiba a zónák lekérdezésekor");
+                }
                 finally
                 {
                     // Always closes the progress bar opened by _refreshAsync.
