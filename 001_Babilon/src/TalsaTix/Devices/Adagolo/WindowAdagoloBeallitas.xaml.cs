@@ -282,10 +282,12 @@ namespace TalsaTix.Devices.Adagolo
                 mpb = this.cbTankolasJelzoInputPon.IsChecked == true ? (byte)1 : (byte)0;
                 this.ParametersPC[ParameterNamePC.MM_TANKOLAS_JELZO_INPUT_POL].Value = mpb.ToString();
 
-                // The conversion table goes out as its stored hex string. An import earlier in
+                // Each conversion table goes out as its stored hex string. An import earlier in
                 // this session replaced that string; otherwise the loaded value is saved back
                 // unchanged.
                 plsBeallitasokPC.Add(this.ParametersPC[ParameterNamePC.LITER_KONVERZIO_1]);
+                plsBeallitasokPC.Add(this.ParametersPC[ParameterNamePC.LITER_KONVERZIO_2]);
+                plsBeallitasokPC.Add(this.ParametersPC[ParameterNamePC.LITER_KONVERZIO_3]);
                 plsBeallitasokPC.Add(this.ParametersPC[ParameterNamePC.MM_LITER_1]);
                 plsBeallitasokPC.Add(this.ParametersPC[ParameterNamePC.MM_TANKOLAS_JELZO_INPUT]);
                 plsBeallitasokPC.Add(this.ParametersPC[ParameterNamePC.MM_TANKOLAS_JELZO_INPUT_POL]);
@@ -547,7 +549,7 @@ namespace TalsaTix.Devices.Adagolo
 
         /// <summary>
         /// Runs on the worker thread and hands EndInvoke to the UI context. Any exception from the
-        /// query is rethrown there, after the progress bar has been closed.
+        /// query is logged there, and the progress bar is closed.
         /// </summary>
         private void LekerdezesCallbackMethod(IAsyncResult ar)
         {
@@ -563,7 +565,6 @@ namespace TalsaTix.Devices.Adagolo
                 catch (Exception ex)
                 {
                     Program.LogException(ex, "LekerdezesCallbackMethod", string.Format("Hiba a {0} lekérdezésekor!", WINDOW_NAME));
-                    throw ex;
                 }
                 finally
                 {
