@@ -155,7 +155,7 @@ namespace TalsaTix.Devices.AtfolyasMero
         {
             AtfolyasMeroAllapotPacket aamas = (AtfolyasMeroAllapotPacket)a;
 
-            DatumIdo = aamas.DatumIdo;
+            DatumIdo = aamas.DatumIdo.Copy();
             // DTDatumIdo is copied alongside DatumIdo because it is only recomputed in FromBytes,
             // not from the setter.
             DTDatumIdo = aamas.DTDatumIdo;
