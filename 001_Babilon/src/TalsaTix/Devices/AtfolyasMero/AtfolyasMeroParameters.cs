@@ -81,6 +81,7 @@ namespace TalsaTix.Devices.AtfolyasMero
             // Constructing the default set and then replacing both collections discards the
             // defaults; the result holds copies of this instance's parameters.
             AtfolyasMeroParameters doktrin = new AtfolyasMeroParameters();
+            doktrin.Verzio = Verzio;
 
             doktrin.DictParameters = new Dictionary<string, AParameter>();
             foreach (AParameter param in this.DictParameters.Values)
