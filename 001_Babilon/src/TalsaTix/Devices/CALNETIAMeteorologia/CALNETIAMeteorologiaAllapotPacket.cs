@@ -77,7 +77,7 @@ namespace TalsaTix.Devices.CALNETIAMeteorologia
         {
             CALNETIAMeteorologiaAllapotPacket aCALNETIA = (CALNETIAMeteorologiaAllapotPacket)a;
             Length = aCALNETIA.Length;
-            DatumIdo = aCALNETIA.DatumIdo;
+            DatumIdo = aCALNETIA.DatumIdo.Copy();
             // DTDatumIdo is copied on its own because Refresh does not derive it from DatumIdo.
             DTDatumIdo = aCALNETIA.DTDatumIdo;
             ReadIndex = aCALNETIA.ReadIndex;
