@@ -101,6 +101,7 @@ namespace TalsaTix.Devices.Infopult
         /// <param name="p">Ezt másoljuk</param>
         public InfopultParameters(InfopultParameters p)
         {
+            this.Verzio = p.Verzio;
             // Every parameter is deep-copied, so editing the copy never changes the source.
             this.DictParameters = new Dictionary<string, AParameter>();
             foreach (AParameter ap in p.DictParameters.Values)
@@ -141,6 +142,7 @@ namespace TalsaTix.Devices.Infopult
             {
                 ip.DictParameters.Add(ap.DBName, ap.Copy());
             }
+            ip.Verzio = this.Verzio;
             ip.ListAzonosErtekuParameterek = new List<AParameter>();
             foreach (AParameter ap in this.ListAzonosErtekuParameterek)
             {
