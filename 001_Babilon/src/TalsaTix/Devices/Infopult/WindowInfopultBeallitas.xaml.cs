@@ -791,8 +791,8 @@ namespace TalsaTix.Devices.Infopult
 
         /// <summary>
         /// This runs on the worker thread and uses Send to marshal onto the captured UI context.
-        /// EndInvoke there rethrows any exception from the query, which is logged and thrown again
-        /// after the progress bar is closed.
+        /// EndInvoke there rethrows any exception from the query, which is logged and shown to the
+        /// user, and the progress bar is closed.
         /// </summary>
         private void LekerdezesCallbackMethod(IAsyncResult ar)
         {
@@ -806,8 +806,7 @@ namespace TalsaTix.Devices.Infopult
                 }
                 catch (Exception ex)
                 {
-                    Program.LogException(ex, "LekerdezesCallbackMethod", String.Format("Hiba a {0} lekérdezésekor!", WINDOW_NAME));
-                    throw ex;
+                    Program.LogExceptionAndMessageBox(ex, "LekerdezesCallbackMethod", String.Format("Hiba a {0} lekérdezésekor!", WINDOW_NAME));
                 }
                 finally
                 {
