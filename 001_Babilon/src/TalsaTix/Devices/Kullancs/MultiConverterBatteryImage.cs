@@ -20,12 +20,15 @@ namespace TalsaTix.Devices.Kullancs
 
         /// <summary>
         /// value[0] is the charge level and value[1] the USB indicator; both are parsed through
-        /// ToString, so a null or non-numeric binding throws.
+        /// ToString, and a null or non-numeric binding returns DependencyProperty.UnsetValue.
         /// </summary>
         public object Convert(object[] value, Type targetType, object parameter, CultureInfo culture)
         {
-            var lPower = int.Parse(value[0].ToString()) ;
-            var lUsb = int.Parse(value[1].ToString()) ;
+            int lPower, lUsb;
+            if (value[0] == null || value[1] == null
+                || !int.TryParse(value[0].ToString(), out lPower)
+                || !int.TryParse(value[1].ToString(), out lUsb))
+                return DependencyProperty.UnsetValue;
             var lUrl = "Images/DeviceInfoItem/Akku0.png";
             // Bands are 81 and up, 61-80, 41-60, 21-40, 1-20, and 0 or below; for example 75 gives
             // the 80 icon and exactly 80 does too.
