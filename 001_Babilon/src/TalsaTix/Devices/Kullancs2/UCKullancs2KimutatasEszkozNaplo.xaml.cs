@@ -191,10 +191,11 @@ namespace TalsaTix.Devices.Kullancs2
           list.Add(naplo);
           }
         }
-      // When there are too many rows, the list is cleared and EndUpdate and the map rebuild are
-      // skipped, so the chart is left between BeginUpdate and EndUpdate.
+      // When there are too many rows, the list is cleared and the map rebuild is
+      // skipped.
       if (IsDataTableCountLimit && list.Count > DATA_TABLE_COUNT_LIMIT)
         {
+        ucChart.EndUpdate();
         MessageBoxWindow.Show("Túl sok adat van! Kérem szűkítse a keresési feltételeket!", "Figyelmeztetés", MessageBoxButton.OK, MessageBoxImage.Warning,null, false);
         list.Clear();
         }
