@@ -512,7 +512,6 @@ namespace TalsaTix.Devices.Kullancs3
                 catch (Exception ex)
                 {
                     Program.LogException(ex, "LekerdezesCallbackMethod", string.Format("Hiba a {0} lekérdezésekor!", WINDOW_NAME));
-                    throw ex;
                 }
                 finally
                 {
