@@ -307,14 +307,13 @@ namespace TalsaTix.Devices.Kullancs3
 					{
 						IAsyncResult iar = (IAsyncResult)o;
 						AsyncLekerdezesDelegate del = (AsyncLekerdezesDelegate)iar.AsyncState;
-						// EndInvoke rethrows any exception from _lekerdezes here on the UI thread.
-						// The progress bar is closed either way.
+						// EndInvoke rethrows any exception from _lekerdezes here on the UI thread,
+						// where it is logged. The progress bar is closed either way.
 						del.EndInvoke(iar);
 					}
 					catch (Exception ex)
 					{
 						Babilon.Display.Program.LogException(ex, "LekerdezesCallbackMethod", String.Format("Hiba a {0} lekérdezésekor!", WINDOW_NAME));
-						throw ex;
 					}
 					finally
 					{
