@@ -141,6 +141,7 @@ namespace TalsaTix.Devices.Kullancs3NS
 
 			p = new ParameterNumber(Kullancs3NSParameterName.DISABLE_FLASH.ToString(), 32, "0", ParameterType.Byte, "Flash kikapcsolása", "", VisualType.CheckBox, true); 
 			p.IsEnabled = false;
+			p.IndexOnDevice = index;
 			DictParameters.Add(p.DBName, p);
 
 			p = new ParameterNumber(Kullancs3NSParameterName.DISABLE_LED.ToString(), 33, "0", ParameterType.Byte, "Led kikapcsolása", "", VisualType.CheckBox, true); 
