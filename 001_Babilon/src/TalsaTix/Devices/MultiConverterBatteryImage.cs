@@ -15,11 +15,11 @@ namespace TalsaTix.Devices
         public object Convert(object[] value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             int battery = 0;
-            // This parse throws while the binding still supplies UnsetValue or null. The bool cast
-            // on value[1] throws in the same case.
-            battery = Int32.Parse(value[0].ToString());
+            // While the binding still supplies UnsetValue or null, this parse fails and battery stays 0.
+            // A value[1] that is not a bool counts as false in the same case.
+            Int32.TryParse(value[0] == null ? null : value[0].ToString(), out battery);
 
-            bool gsm = ((bool)value[1]);
+            bool gsm = value[1] is bool && ((bool)value[1]);
 
             string imgsource = "Images/DeviceInfoItem/Akku0.png";
             if (battery > 80)
