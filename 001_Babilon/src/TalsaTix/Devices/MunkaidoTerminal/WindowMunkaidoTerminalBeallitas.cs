@@ -437,8 +437,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
                 }
                 catch (Exception ex)
                 {
-                    Program.LogException(ex, "LekerdezesCallbackMethod", string.Format("Hiba a {0} lekérdezésekor!", WINDOW_NAME));
-                    throw ex;
+                    Program.LogExceptionAndMessageBox(ex, "LekerdezesCallbackMethod", string.Format("Hiba a {0} lekérdezésekor!", WINDOW_NAME), null);
                 }
                 finally
                 {
