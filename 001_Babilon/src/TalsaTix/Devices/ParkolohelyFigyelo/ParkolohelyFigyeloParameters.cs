@@ -137,6 +137,8 @@ namespace TalsaTix.Devices.ParkolohelyFigyelo
                 p.ListAzonosErtekuParameterek.Add(p.DictParameters[item.DBName]);
             }
 
+            p.Verzio = this.Verzio;
+
             return p;
         }
 
