@@ -113,7 +113,7 @@ namespace TalsaTix.Devices.ParkolohelyFigyelo
 
         public override void FromBytes(byte[] data)
         {
-            int size = GetSizeFromBytes();
+            int size = MinSize;
 
             if (data == null)
             {
