@@ -396,7 +396,6 @@ namespace TalsaTix.Devices.Patrol
                 catch (Exception ex)
                 {
                     Program.LogException(ex, "LekerdezesCallbackMethod", string.Format("Hiba a {0} lekérdezésekor!", WindowPatrolBeallitas.WINDOW_NAME));
-                    throw ex;
                 }
                 finally
                 {
