@@ -46,7 +46,7 @@ namespace TalsaTix.Devices.ProcesszFigyelo
         public override void Refresh(AAllapotPacket a)
         {
             ProcesszFigyeloAllapotPacket s = (ProcesszFigyeloAllapotPacket)a;
-            this.DatumIdo = s.DatumIdo;
+            this.DatumIdo = s.DatumIdo.Copy();
             this.DTDatumIdo = s.DTDatumIdo;
             this.StatusBasePacket.Refresh(s.StatusBasePacket);
         }
@@ -75,9 +75,8 @@ namespace TalsaTix.Devices.ProcesszFigyelo
         /// </summary>
         public override int GetSizeFromBytes()
         {
-            // The size check uses the current item count, not the count in the incoming data. A
-            // stale, larger dictionary can therefore reject valid short input.
-            return this.StatusBasePacket.GetSize() + ProcesszFigyeloAllapotPacket.BaseSize;
+            // The size check uses the base packet's minimum size, not the current item count.
+            return this.StatusBasePacket.GetSizeFromBytes() + ProcesszFigyeloAllapotPacket.BaseSize;
         }
 
 
