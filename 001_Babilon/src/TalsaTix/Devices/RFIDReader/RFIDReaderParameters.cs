@@ -70,6 +70,7 @@ namespace TalsaTix.Devices.RFIDReader
             foreach (AParameter parameter in ListAzonosErtekuParameterek)
                 tmp.ListAzonosErtekuParameterek.Add(tmp.DictParameters[parameter.DBName]);
 
+            tmp.Verzio = Verzio;
             return tmp;
         }
 
