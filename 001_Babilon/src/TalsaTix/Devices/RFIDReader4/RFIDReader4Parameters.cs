@@ -276,6 +276,9 @@ namespace TalsaTix.Devices.RFIDReader4
                 parameter = this[RFIDReader4ParameterName.ReleInvertalas];
                 Packets.ReadFromReaderCheckLength(reader, parameter);
 
+                parameter = this[RFIDReader4ParameterName.PinVarakozasiIdo];
+                Packets.ReadFromReaderCheckLength(reader, parameter);
+
                 parameter = this[RFIDReader4ParameterName.NyitasErzekeles];
                 Packets.ReadFromReaderCheckLength(reader, parameter);
 
