@@ -489,8 +489,7 @@ namespace TalsaTix.Devices.RFIDTerminal
                 }
                 catch (Exception ex)
                 {
-                    Program.LogException(ex, "LekerdezesCallbackMethod", string.Format("Hiba a {0} lekérdezésekor!", WINDOW_NAME));
-                    throw ex;
+                    Program.LogExceptionAndMessageBox(ex, "LekerdezesCallbackMethod", string.Format("Hiba a {0} lekérdezésekor!", WINDOW_NAME));
                 }
                 finally
                 {
