@@ -265,7 +265,15 @@ namespace TalsaTix.Devices.TalsaTixBSSD
                     Program.CloseProgressBar();
                 }
             };
-            _context.Send(posResult, ar);
+            try
+            {
+                _context.Send(posResult, ar);
+            }
+            catch (Exception)
+            {
+                // The exception has already been logged on the UI thread; it must not leave this
+                // thread-pool callback.
+            }
         }
 
         private void _lekerdezes()
