@@ -383,7 +383,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
             // BeginInvoke runs the repository query on a thread-pool thread. The delegate itself
             // is passed as the async state so the callback can call EndInvoke on the same
             // instance.
-            handler.BeginInvoke(eszkozId, filter.MettolDatumIdo, filter.MeddigDatumIdo, new List<int>(), LekerdezesCallbackMethod, handler);
+            handler.BeginInvoke(eszkozId, filter.MettolDatumIdo, filter.MeddigDatumIdo, listLogTipus, LekerdezesCallbackMethod, handler);
 
             // The progress bar is opened after the query has started. This still happens before
             // the callback can close it, because the callback's Send has to wait for the UI
