@@ -33,8 +33,8 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationNagyNode
         double _gpsHosszusagDouble;
 
         /// <summary>
-        /// Wire length of the packet: 1+1+1+1+1+1+1+1+4+4+1+1+1 = 18 bytes, the sum of the fields
-        /// read in FromBytes.
+        /// Minimum wire length: 1+1+1+1+1+1+1+1+4+4+1+1 = 18 bytes. The last error byte read in
+        /// FromBytes is optional: it is read only when the data holds it.
         /// </summary>
         public static int MinSize = 18;
         public static int Size = MinSize;
@@ -287,14 +287,14 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationNagyNode
         }
 
         /// <summary>
-        /// Builds "degrees,fraction" text and parses it, so this depends on a culture whose decimal
-        /// separator is a comma; with a dot separator Split(',')[1] throws. Only the fractional
-        /// digits of fokperc/600000 are kept, so a quotient of 1 or more loses its integer part.
+        /// Builds "degrees.fraction" text in the invariant culture and parses it, so the result
+        /// does not depend on the current culture. Only the fractional digits of fokperc/600000
+        /// are kept, so a quotient of 1 or more loses its integer part.
         /// </summary>
         public static double FokPerc(byte fok, uint fokperc)
         {
-            string perc = ((float)fokperc / 600000f).ToString("0.00000000");
-            return double.Parse(string.Format("{0},{1}", fok.ToString(), perc.Split(',')[1]));
+            string perc = ((float)fokperc / 600000f).ToString("0.00000000", System.Globalization.CultureInfo.InvariantCulture);
+            return double.Parse(string.Format("{0}.{1}", fok.ToString(), perc.Split('.')[1]), System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
