@@ -13,8 +13,10 @@ namespace TalsaTix.WPF.Controls
         public object Convert(object[] value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
 
-            ChartElement dataContextChartElement = (ChartElement)value[0];
-            ChartElement valueChartElement = (ChartElement)value[1];
+            ChartElement dataContextChartElement = value[0] as ChartElement;
+            ChartElement valueChartElement = value[1] as ChartElement;
+            if ((value[0] != null && dataContextChartElement == null) || (value[1] != null && valueChartElement == null))
+                return Brushes.Transparent;
 
             // Casting to object forces a reference comparison, so an overloaded equality operator
             // on ChartElement is never used here.
