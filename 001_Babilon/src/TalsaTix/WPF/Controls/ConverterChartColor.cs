@@ -17,7 +17,7 @@ namespace TalsaTix.WPF.Controls
             // null here.
             PropertyInfo[] colorPropertys = value[1] as PropertyInfo[];
 
-            if (chartColor != null)
+            if (chartColor != null && colorPropertys != null)
             {
                 foreach (PropertyInfo propertyInfo in colorPropertys)
                 {
