@@ -65,7 +65,7 @@ namespace TalsaTix.WPF.Controls
 
         public static readonly DependencyProperty CloseButtonVisibilityProperty =
             DependencyProperty.Register(
-             "IsCloseButtonVisible",
+             "CloseButtonVisibility",
              typeof(Visibility),
              typeof(UCForm),
              new PropertyMetadata(Visibility.Visible)
