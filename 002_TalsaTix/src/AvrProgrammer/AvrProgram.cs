@@ -99,10 +99,12 @@ namespace AvrProgrammer
                 // No separator is added because GetArgBase output begins with a space.
                 _LastCommand = p.FileName + p.Arguments;
                 var proc = Process.Start(p);
-                // Only standard output is read, and it is read to the end before WaitForExit so
-                // the child cannot block on a full pipe. Standard error is redirected but never
-                // read, so its text never reaches the caller.
+                // Standard error is read in the background while standard output is read to the
+                // end, both before WaitForExit, so the child cannot block on a full pipe. The error
+                // text is appended after the standard output.
+                var errorTask = proc.StandardError.ReadToEndAsync();
                 output = proc.StandardOutput.ReadToEnd();
+                output += errorTask.Result;
                 proc.WaitForExit();
                 exitCode = proc.ExitCode;
                 Console.WriteLine(output);
