@@ -197,12 +197,16 @@ namespace Babilon.Szerver
 
         /// <summary>
         /// The new value is written first and then read back through the indexer, so the list is
-        /// rebuilt from what the configuration now holds; an invalid name throws after the write,
-        /// leaving the bad value stored and the old list in place.
+        /// rebuilt from what the configuration now holds; an invalid name throws before the write,
+        /// leaving the stored value and the old list in place.
         /// </summary>
         public static void SetLogLevel(string logLevel)
         {
             AppSettingsIndexer appSettings = new AppSettingsIndexer();
+            foreach (var ll in logLevel.Split(','))
+            {
+                Enum.Parse(typeof(TalsaTix.Log.LogLevel), ll.Trim(), true);
+            }
             appSettings["LogLevel"] = logLevel;
             LogLevel = new SynchronizedList<TalsaTix.Log.LogLevel>();
             string[] logLevelString = appSettings["LogLevel", "Error,Communication,SQL,Information,Warning,Debug"].Split(',');
@@ -215,6 +219,10 @@ namespace Babilon.Szerver
         public static void SetServerLogLevel(string logLevel)
         {
             AppSettingsIndexer appSettings = new AppSettingsIndexer();
+            foreach (var ll in logLevel.Split(','))
+            {
+                Enum.Parse(typeof(TalsaTix.Log.LogLevel), ll.Trim(), true);
+            }
             appSettings["ServerLogLevel"] = logLevel;
             // A new list is built rather than the existing one cleared, so code still holding the
             // old list keeps seeing the old levels.
@@ -229,6 +237,10 @@ namespace Babilon.Szerver
         public static void SetDisplayServerLogLevel(string logLevel)
         {
             AppSettingsIndexer appSettings = new AppSettingsIndexer();
+            foreach (var ll in logLevel.Split(','))
+            {
+                Enum.Parse(typeof(TalsaTix.Log.LogLevel), ll.Trim(), true);
+            }
             appSettings["DisplayServerLogLevel"] = logLevel;
             DisplayServerLogLevel = new SynchronizedList<TalsaTix.Log.LogLevel>();
             // When the key reads back as empty, this fallback enables all six levels, not the
