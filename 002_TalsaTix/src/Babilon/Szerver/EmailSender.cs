@@ -94,6 +94,7 @@ namespace Babilon.Szerver
         }
         public void Start()
         {
+            if (_Thread != null && !IsActive) _Thread.Join();
             _Thread = new Thread(ThreadProcess);
             _Thread.IsBackground = true;
             _Thread.Name = "EmailSenderThread";
