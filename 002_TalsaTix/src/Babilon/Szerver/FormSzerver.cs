@@ -872,6 +872,12 @@ namespace Babilon.Szerver
             {
                 Program.Logger.AddLog(LogLevel.Debug, string.Format("Fő ablak bezárása függvény. Bezárása oka: {0} ; sender: {1}",
                     e.CloseReason, sender == null ? "NULL" : sender.ToString()));
+                if (!_EnableClosing && e.CloseReason == CloseReason.UserClosing)
+                {
+                    e.Cancel = true;
+                    WindowState = FormWindowState.Minimized;
+                    ShowInTaskbar = false;
+                }
             }
             catch
             {
