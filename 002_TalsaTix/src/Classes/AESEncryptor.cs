@@ -36,7 +36,7 @@ namespace TalsaTix.Classes
                 myAes.IV = new byte[16];
                 myAes.Key = Encoding.ASCII.GetBytes(key);
                 using (ICryptoTransform decryptor = myAes.CreateDecryptor()) {
-                    decryptedData = decryptor.TransformFinalBlock(source, 0, source.Length);
+                    decryptedData = decryptor.TransformFinalBlock(source, 0, length);
                 }
             }
             return decryptedData;
