@@ -146,7 +146,7 @@ namespace TalsaTix.Classes {
             // makes int.Parse or double.Parse throw, and the properties set before it keep their
             // new values.
             DisplayIndex = int.Parse(TalsaTix.Xml.XmlExtendedDocument.CheckAttribute(item, "I", "0"));
-            ColumnWidth = double.Parse(XmlExtendedDocument.CheckAttribute(item, "W", "60.0"));
+            ColumnWidth = double.Parse(XmlExtendedDocument.CheckAttribute(item, "W", (60.0).ToString()));
             // Any stored value above zero counts as shown, so "1", "2" and so on all load as
             // visible; zero or a negative value hides the column.
             IsShow = int.Parse(XmlExtendedDocument.CheckAttribute(item, "S", "1")) > 0 ? true : false;
