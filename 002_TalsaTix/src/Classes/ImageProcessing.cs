@@ -114,9 +114,10 @@ namespace TalsaTix.Classes
             if (bytes.Length == 0) return bitmap;
 
             using (var ms = new MemoryStream(bytes))
+            using (var loaded = new Bitmap(ms))
             {
                 // This reassignment drops the 1x1 placeholder without disposing it.
-                bitmap = new Bitmap(ms);
+                bitmap = new Bitmap(loaded);
             }
             
             return bitmap;
@@ -145,10 +146,10 @@ namespace TalsaTix.Classes
                 // Round-trips through BMP so that GDI+ can read the WPF frame and re-encode it in
                 // the requested format. Any failure yields an empty array.
                 var btmmap = new Bitmap(ms);
-                ms.Close();
                 // Copying through new Bitmap(btmmap) gives a bitmap that no longer depends on the
                 // closed stream it was loaded from.
                 var bitmap = new Bitmap(btmmap);
+                ms.Close();
 
                 var mrgMS = new MemoryStream();
                 bitmap.Save(mrgMS, iFormat);
@@ -174,8 +175,8 @@ namespace TalsaTix.Classes
                 encoder.Frames.Add(BitmapFrame.Create(bi));
                 encoder.Save(ms);
                 var btmmap = new Bitmap(ms);
-                ms.Close();
                 var bitmap = new Bitmap(btmmap);
+                ms.Close();
 
                 var mrgMS = new MemoryStream();
                 bitmap.Save(mrgMS, iFormat);
@@ -407,7 +408,10 @@ namespace TalsaTix.Classes
             using (MemoryStream iMS = new MemoryStream())
             {
                 bm.Save(iMS, imageFormat);
-                return new Bitmap(iMS);
+                using (var loaded = new Bitmap(iMS))
+                {
+                    return new Bitmap(loaded);
+                }
             }
         }
 
