@@ -41,6 +41,7 @@ namespace TalsaTix.Classes.ResourceFileManager
         public void CopyResources(string namespaceName)
         {
             var globalPath = namespaceName;
+            var brotherDirsToCopy = new Dictionary<string, bool>(StringComparer.OrdinalIgnoreCase);
             foreach (var resName in _resourceNames)
             {
                 try
@@ -90,9 +91,15 @@ namespace TalsaTix.Classes.ResourceFileManager
                     }
                     else if (resourceType == ResourceType.CheckBrothers)
                     {
-                        // CheckBrothers copies only when the target directory is missing or has no
-                        // files in it.
-                        if (!dir.Exists || dir.GetFiles().Length == 0) resourceShouldBeCopied = true;
+                        // CheckBrothers copies only when the target directory was missing or had no
+                        // files in it when first checked in this call.
+                        bool dirWasEmpty;
+                        if (!brotherDirsToCopy.TryGetValue(dir.FullName, out dirWasEmpty))
+                        {
+                            dirWasEmpty = !dir.Exists || dir.GetFiles().Length == 0;
+                            brotherDirsToCopy[dir.FullName] = dirWasEmpty;
+                        }
+                        if (dirWasEmpty) resourceShouldBeCopied = true;
                     }
 
                     if (resourceShouldBeCopied)
