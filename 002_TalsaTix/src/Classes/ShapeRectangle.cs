@@ -133,10 +133,10 @@ namespace TalsaTix.Classes
             // Missing attributes fall back to the same values as the constructor. double.Parse
             // uses the current culture, so a value written under a culture with a different
             // decimal separator can fail to parse or be misread.
-            X = double.Parse(TalsaTix.Xml.XmlExtendedDocument.CheckAttribute(element, "X", "-100.0"));
-            Y = double.Parse(TalsaTix.Xml.XmlExtendedDocument.CheckAttribute(element, "Y", "-100.0"));
-            Width = double.Parse(TalsaTix.Xml.XmlExtendedDocument.CheckAttribute(element, "WIDTH", "100.0"));
-            Height = double.Parse(TalsaTix.Xml.XmlExtendedDocument.CheckAttribute(element, "HEIGHT", "100.0"));
+            X = double.Parse(TalsaTix.Xml.XmlExtendedDocument.CheckAttribute(element, "X", (-100.0).ToString()));
+            Y = double.Parse(TalsaTix.Xml.XmlExtendedDocument.CheckAttribute(element, "Y", (-100.0).ToString()));
+            Width = double.Parse(TalsaTix.Xml.XmlExtendedDocument.CheckAttribute(element, "WIDTH", (100.0).ToString()));
+            Height = double.Parse(TalsaTix.Xml.XmlExtendedDocument.CheckAttribute(element, "HEIGHT", (100.0).ToString()));
         }
 
         /// <summary>
