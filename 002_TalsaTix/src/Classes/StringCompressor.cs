@@ -34,7 +34,9 @@ public static class StringCompressor
             decompressedBytes = new byte[originalLength];
             using (var deflateStream = new DeflateStream(memoryStream, CompressionMode.Decompress))
             {
-                deflateStream.Read(decompressedBytes, 0, decompressedBytes.Length);
+                int total = 0, read;
+                while (total < decompressedBytes.Length && (read = deflateStream.Read(decompressedBytes, total, decompressedBytes.Length - total)) > 0)
+                    total += read;
             }
         }
         return decompressedBytes;
