@@ -925,25 +925,26 @@ namespace TalsaTix.Communications
             // StartProcess runs once, MainProcess repeats while connected, and EndProcess runs
             // once after a disconnect. An exception in any of them skips EndProcess and ends the
             // thread.
+            ILogger logger = DeviceLogger;
             try
             {
 
                 try
                 {
 
-                    DeviceLogger.AddLog(String.Format("{0}", DeviceID), LogLevel.Information,
+                    logger.AddLog(String.Format("{0}", DeviceID), LogLevel.Information,
                         String.Format("PROJECT DEVICE START PROCESS;"));
 
                     StartProcess();
 
-                    DeviceLogger.AddLog(String.Format("{0}", DeviceID), LogLevel.Information,
+                    logger.AddLog(String.Format("{0}", DeviceID), LogLevel.Information,
                         String.Format("PROJECT DEVICE MAIN PROCESS"));
                     while (IsConnected)
                     {
                         MainProcess();
                     }
 
-                    DeviceLogger.AddLog(String.Format("{0}", DeviceID), LogLevel.Information,
+                    logger.AddLog(String.Format("{0}", DeviceID), LogLevel.Information,
                         String.Format("PROJECT DEVICE END PROCESS"));
                     EndProcess();
                 }
@@ -951,18 +952,18 @@ namespace TalsaTix.Communications
                 {
                     // The runtime rethrows ThreadAbortException at the end of this catch, but the
                     // finally block below still runs.
-                    DeviceLogger.AddLog(String.Format("{0}", DeviceID), LogLevel.Error,
+                    logger.AddLog(String.Format("{0}", DeviceID), LogLevel.Error,
                         String.Format("THREAD ABORT EXCEPTION! {0}", ex.ToString()));
                 }
                 catch (Exception ex)
                 {
-                    DeviceLogger.AddLog(String.Format("{0}", DeviceID), LogLevel.Error,
+                    logger.AddLog(String.Format("{0}", DeviceID), LogLevel.Error,
                        String.Format("PROJECT DEVICE EXCEPTION, HIBA: {0}; HELYE: {1};", ex.Message, ex.StackTrace));
                 }
             }
             finally
             {
-                DeviceLogger.AddLog(String.Format("{0}", DeviceID), LogLevel.Information,
+                logger.AddLog(String.Format("{0}", DeviceID), LogLevel.Information,
                     String.Format("PROJECT DEVICE THREAD BEFEJEZTE FUTASAT;"));
                 // The thread always ends by disposing its own device, whether the loop stopped
                 // through Disconnect or through an exception.
