@@ -503,7 +503,7 @@ namespace TalsaTix.Communications
                 LowLevelLayer.Interpreters.Remove(foundInterpreter);
                 // If the active interpreter is removed, the first remaining one becomes active.
                 if (PacketInterpreter == foundInterpreter)
-                    PacketInterpreter = Interpreters[0];
+                    PacketInterpreter = Interpreters.Count > 0 ? Interpreters[0] : null;
 
                 mp.ResponseMessage = "Saxe értelmező eltávolítva!";
                 mp.IsSuccess = true;
@@ -544,7 +544,7 @@ namespace TalsaTix.Communications
                 Interpreters.Remove(foundInterpreter);
                 LowLevelLayer.Interpreters.Remove(foundInterpreter);
                 if (PacketInterpreter == foundInterpreter)
-                    PacketInterpreter = Interpreters[0];
+                    PacketInterpreter = Interpreters.Count > 0 ? Interpreters[0] : null;
 
                 mp.ResponseMessage = "S2axe értelmező eltávolítva!";
                 mp.IsSuccess = true;
