@@ -127,7 +127,7 @@ namespace TalsaTix.Communications
 
             if ((RingByteArray.DataLength) > 0)
             {
-                for (int i = 0; i < RingByteArray.DataLength; i++)
+                for (int i = 0, n = RingByteArray.DataLength; i < n; i++)
                 {
                     // Only a 0x02 byte is tried as a packet start; any other byte is skipped.
                     if (RingByteArray.DataBuffer[RingByteArray.DataBufferIndex] == 0x02)
