@@ -168,7 +168,8 @@ namespace TalsaTix.Communications
         {
             byte[] packet, packetWithFrame;
             int i = 0;
-            while (i < buffer.DataLength)
+            int count = buffer.DataLength;
+            while (i < count)
             {
                 switch (DecodePart(buffer, out packet, out packetWithFrame))
                 {
