@@ -78,7 +78,9 @@ namespace TalsaTix.Communications
                         OnItemDisconnected(new LowLevelDeviceEventArgs(_device));
                         DeviceCollection.Remove(_device);
                         _device = null;
-                        _serialPort = new SerialPort(PortName, BaudRate);
+                        SerialPort previousPort = _serialPort;
+                        _serialPort = new SerialPort(PortName, BaudRate, previousPort.Parity, previousPort.DataBits, previousPort.StopBits);
+                        _serialPort.Handshake = previousPort.Handshake;
                     }
 
                     Thread.Sleep(50);
