@@ -83,7 +83,10 @@ namespace TalsaTix.Communications
                             DeviceCollection.Add(device);
                             OnItemConnected(new LowLevelDeviceEventArgs(device));
                             endpoint = new IPEndPoint(IPAddress.Any, _listenerPort);
-                            _dictBuffer.Add(address, new SynchronizedQueue<byte[]>(true, 1000, false));
+                            lock (_dictBuffer)
+                            {
+                                _dictBuffer.Add(address, new SynchronizedQueue<byte[]>(true, 1000, false));
+                            }
                             _dictBuffer[address].Enqueue(buffer);
                             device.Start();
                             Thread.Sleep(50);
@@ -101,8 +104,11 @@ namespace TalsaTix.Communications
                             ServerLogger.AddLog("LowLevelServer Thread", LogLevel.Information, string.Format("Eszkoz lecsatlakozott. Azonosito: {0}", device.LowLevelLayer.Name));
                             OnItemDisconnected(new LowLevelDeviceEventArgs(device));
                             DeviceCollection.Remove(device);
-                            if (_dictBuffer.ContainsKey(device.LowLevelLayer.Name))
-                                _dictBuffer.Remove(device.LowLevelLayer.Name);
+                            lock (_dictBuffer)
+                            {
+                                if (_dictBuffer.ContainsKey(device.LowLevelLayer.Name))
+                                    _dictBuffer.Remove(device.LowLevelLayer.Name);
+                            }
                             Thread.Sleep(50);
                         }
                         else
@@ -124,8 +130,11 @@ namespace TalsaTix.Communications
                     device.Thread.Join();
                     ServerLogger.AddLog("LowLevelServer Thread", LogLevel.Information, string.Format("Eszköz lecsatlakoztatása, mert a szerver szála leállt!. Azonosito: {0}", device.LowLevelLayer.Name));
                     DeviceCollection.Remove(device);
-                    if (_dictBuffer.ContainsKey(device.LowLevelLayer.Name))
-                        _dictBuffer.Remove(device.LowLevelLayer.Name);
+                    lock (_dictBuffer)
+                    {
+                        if (_dictBuffer.ContainsKey(device.LowLevelLayer.Name))
+                            _dictBuffer.Remove(device.LowLevelLayer.Name);
+                    }
                 }
 
                 _listener.Close();
@@ -144,7 +153,12 @@ namespace TalsaTix.Communications
         {
             lock (_lockSend)
             {
-                return _dictBuffer[endpoint].Dequeue();
+                SynchronizedQueue<byte[]> queue;
+                lock (_dictBuffer)
+                {
+                    queue = _dictBuffer[endpoint];
+                }
+                return queue.Dequeue();
             }
         }
 
@@ -152,8 +166,13 @@ namespace TalsaTix.Communications
         {
             lock (_lockAvailable)
             {
-                if (_dictBuffer[endpoint].Count > 0)
-                    return _dictBuffer[endpoint].Peek().Length;
+                SynchronizedQueue<byte[]> queue;
+                lock (_dictBuffer)
+                {
+                    queue = _dictBuffer[endpoint];
+                }
+                if (queue.Count > 0)
+                    return queue.Peek().Length;
 
                 return 0;
             }
