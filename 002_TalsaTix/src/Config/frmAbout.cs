@@ -63,8 +63,8 @@ namespace TalsaTix.Config
             this.lAuthorValue.Text = authorValue;
             this.lContactText.Text = contactsText;
             lEMailText.Text = emailText;
-            // Only the shown text changes here; the click handlers always open their own fixed
-            // addresses, and the web link keeps its designer text.
+            // Only the shown text changes here; the e-mail link opens the address it shows, and the
+            // web link keeps its designer text and opens its own fixed address.
             lEMailValue.Text = emailValue;
             lPhoneText.Text = phoneText;
             lPhoneValue.Text = phoneValue;
@@ -80,7 +80,7 @@ namespace TalsaTix.Config
 
         private void lEMailValue_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            Process.Start("mailto:info@vendor-software.example");
+            Process.Start("mailto:" + lEMailValue.Text);
 
         }
             
