@@ -405,10 +405,14 @@ namespace TalsaTix.Database
         public static DataTable CreateDataTableFromString(string s)
         {
             DataTable result = new DataTable();
+            DataSet ds = new DataSet();
             using (StringReader sr = new StringReader(s))
             {
-                result.ReadXml(sr);
+                ds.ReadXml(sr);
             }
+            if (ds.Tables.Count == 0) return result;
+            result = ds.Tables[0];
+            ds.Tables.Remove(result);
             return result;
         }
     }
