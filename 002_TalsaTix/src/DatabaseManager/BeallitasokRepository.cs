@@ -313,7 +313,7 @@ namespace TalsaTix.DatabaseManager
 
                         else
                         {
-                            if (dp[key].Value != irtek)
+                            if (dp[key].Value != "" && dp[key].Value != irtek)
                             {
                                 isEqual = false;
                                 break;
