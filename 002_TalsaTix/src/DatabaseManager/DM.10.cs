@@ -558,11 +558,13 @@ namespace TalsaTix.DatabaseManager
                                 string sqlRead = String.Format("select t1.sorszam from naplo_file_2 t1 where t1.id ={0}", eszkozNaploFileId);
                                 string sorszamString = DBPort.ReadOneData(sqlRead);
 
-                                // long.Parse throws if the value read is not a number. That throw
-                                // aborts the whole step through the catch block, so no row is
-                                // updated and version 114 is not recorded.
-                                long sorszam = long.Parse(sorszamString);
-                                sqlList.Add(String.Format("update eszkoz_seged t1 set t1.file_sorszam = {0} where t1.id = {1}", sorszam, id));
+                                // If the value read is not a number, for example because the file
+                                // row is missing, nothing is queued and FILE_SORSZAM keeps -1.
+                                long sorszam;
+                                if (long.TryParse(sorszamString, out sorszam))
+                                {
+                                    sqlList.Add(String.Format("update eszkoz_seged t1 set t1.file_sorszam = {0} where t1.id = {1}", sorszam, id));
+                                }
 
                                 break;
                             }
