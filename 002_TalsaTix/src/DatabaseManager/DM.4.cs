@@ -596,6 +596,8 @@ END");
 
                 foreach (DataRow row in table.Rows)
                 {
+                    if (row["vendeg_id"] == DBNull.Value)
+                        continue;
                     int id = int.Parse(row["id"].ToString());
                     int vendeg_id = int.Parse(row["vendeg_id"].ToString());
                     SQLList.Add(string.Format("update tranzakcio_esemeny t1 set t1.vendeg_id = {0} where t1.id = {1}", vendeg_id, id));
