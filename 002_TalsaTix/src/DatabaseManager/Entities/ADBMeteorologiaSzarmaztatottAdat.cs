@@ -220,9 +220,9 @@ namespace TalsaTix.DatabaseManager.Entities {
                 levelnedvesseg.Add(tmpMeres.LevelnedvessegSum);
             }
 
-            // The same division by 60 as the daily level, applied here to the sum of the daily
-            // leaf-wetness values.
-            entity.LevelnedvessegSum = levelnedvesseg.Sum / 60;
+            // The daily leaf-wetness values were already divided by 60 at the daily level, so
+            // they are only summed here.
+            entity.LevelnedvessegSum = levelnedvesseg.Sum;
         }
 
         /// <summary>
