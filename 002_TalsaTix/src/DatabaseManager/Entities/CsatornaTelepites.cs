@@ -225,9 +225,10 @@ namespace TalsaTix.DatabaseManager.Entities
         }
 
         public CsatornaTelepites Copy() {
-            // The parameterless constructor leaves Csatorna null, so the Refresh call reaches
-            // Csatorna.Refresh with no object behind it.
+            // The parameterless constructor leaves Csatorna null, so the copy is given its own
+            // DBCsatorna, which Refresh fills from this object's Csatorna.
             var cs = new CsatornaTelepites();
+            cs.Csatorna = new DBCsatorna();
             cs.Refresh(this);
             return cs;
         }
