@@ -186,6 +186,11 @@ namespace TalsaTix.DatabaseManager.Entities
 			Megjegyzes = v.Megjegyzes;
 			Csatolmany = v.Csatolmany;
 			SetCsatolmanyKepFromCsatlomany();
+			if (Csatolmany.Length == 0)
+			{
+				CsatolmanyBitmap = null;
+				CsatolmanyKep = null;
+			}
 		}
 		
 		public DBDisztributor Copy()
