@@ -1160,8 +1160,8 @@ namespace TalsaTix.DatabaseManager.Entities
 
         public void SetTGyartmanyIdFromRow(DataRow dr)
         {
-            // Reads the ID column, the same one SetIdFromRow uses.
-            GyartmanyId = int.Parse(dr["ID"].ToString());
+            // Reads the JARMU_GYARTMANY_ID column, the id of the make.
+            GyartmanyId = int.Parse(dr["JARMU_GYARTMANY_ID"].ToString());
         }
 
         public void SetNevFromRow(DataRow dr)
