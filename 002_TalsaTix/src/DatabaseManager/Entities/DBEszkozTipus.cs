@@ -1556,6 +1556,7 @@ namespace TalsaTix.DatabaseManager.Entities
             this.Nev = et.Nev;
             this.Hardver = et.Hardver;
             this.Megjegyzes = et.Megjegyzes;
+            this.IsActive = et.IsActive;
             this.IsDeleted = et.IsDeleted;
             this.IsSystem = et.IsSystem;
             this.DataList.Refresh( et.DataList);
