@@ -194,9 +194,9 @@ namespace TalsaTix.DatabaseManager.Entities
         }
 
         /// <summary>
-        /// Order matters: a completed route that ran over time is reported as IDOTULLEPES. The
-        /// ROSSZ_SORREND branch is reached only when IsTeljesitve is true and IsIdotullepes is
-        /// false, which the first branch has already taken, so the result is never ROSSZ_SORREND.
+        /// Order matters: a completed route that ran over time is reported as IDOTULLEPES. A
+        /// completed route within time whose nodes were touched in the wrong order is reported
+        /// as ROSSZ_SORREND.
         /// </summary>
         public int Allapot
         {
@@ -205,7 +205,7 @@ namespace TalsaTix.DatabaseManager.Entities
                 bool IsTeljesitveValue = IsTeljesitve;
                 bool IsIdotullepesValue = IsIdotullepes;
 
-                if (IsTeljesitveValue && !IsIdotullepesValue)
+                if (IsTeljesitveValue && !IsIdotullepesValue && !IsRosszSorrend)
                     return BejartUtvonalAllapot.TELJESITVE.Tipus;
                 else if (IsTeljesitveValue && IsIdotullepesValue)
                     return BejartUtvonalAllapot.IDOTULLEPES.Tipus;
