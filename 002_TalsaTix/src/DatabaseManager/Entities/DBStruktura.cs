@@ -3,6 +3,7 @@ using TalsaTix.Database;
 using TalsaTix.Devices;
 using System;
 using System.Data;
+using System.Globalization;
 using System.Xml;
 
 namespace TalsaTix.DatabaseManager.Entities
@@ -110,7 +111,7 @@ namespace TalsaTix.DatabaseManager.Entities
             {
                 // Uses a fixed pattern that does not depend on culture; MinValue gives "0001.01.01
                 // 00:00:00".
-                DatumIdoString = value.ToString("yyyy.MM.dd HH:mm:ss");
+                DatumIdoString = value.ToString("yyyy.MM.dd HH:mm:ss", CultureInfo.InvariantCulture);
                 if (_datumIdo != value)
                 {
                     _datumIdo = value;
