@@ -276,10 +276,9 @@ namespace TalsaTix.DatabaseManager.Entities
                 if (_kezdoDatumIdo != value)
                 {
                     _kezdoDatumIdo = value;
-                    // The notification name is "DatumIdo", not this property's name, and the
-                    // string setter raises "DatumIdoString"; bindings listening under the property
-                    // names get no update.
-                    OnPropertyChanged("DatumIdo");
+                    // The notification uses this property's name, and the string setter raises
+                    // its own property's name.
+                    OnPropertyChanged("KezdoDatumIdo");
                 }
             }
         }
@@ -294,7 +293,7 @@ namespace TalsaTix.DatabaseManager.Entities
                 if (_kezdoDatumIdoString != value)
                 {
                     _kezdoDatumIdoString = value;
-                    OnPropertyChanged("DatumIdoString");
+                    OnPropertyChanged("KezdoDatumIdoString");
                 }
             }
         }
@@ -582,7 +581,7 @@ namespace TalsaTix.DatabaseManager.Entities
 
             // Values in the enum show their name, others show the raw number.
             if (Enum.IsDefined(typeof(TranzakcioAllapotEnum), allapot))
-                TranzakcioAllapotString = TranzakcioAllapot.ToString();
+                TranzakcioAllapotString = ((TranzakcioAllapotEnum)allapot).ToString();
             else
                 TranzakcioAllapotString = allapot.ToString();
         }
