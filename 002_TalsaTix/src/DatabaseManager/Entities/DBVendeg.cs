@@ -309,6 +309,11 @@ namespace TalsaTix.DatabaseManager.Entities
             // Rebuilds the bitmap and image from the copied bytes, so they come from Csatolmany
             // and not from v's bitmap.
             SetCsatolmanyKepFromCsatlomany();
+            if (Csatolmany.Length == 0)
+            {
+                CsatolmanyBitmap = null;
+                CsatolmanyKep = null;
+            }
             ODTulajdonsag.Clear();
             foreach (KeyValuePair<int, DBVendegTulajdonsag> pair in v.ODTulajdonsag.Dict)
             {
