@@ -43,6 +43,7 @@ namespace TalsaTix.DatabaseManager.Entities
         public DisplayPacketSoftware(int size = DEFAULT_SIZE)
         {
             Data = new byte[0];
+            NextBlock = new byte[0];
             SIZE = size;
         }
 
