@@ -411,8 +411,8 @@ namespace TalsaTix.DatabaseManager.Entities
                 Color = Brushes.Red;
                 sb.AppendLine("Kommunikációs hiba!");
             }
-            // With no bit set the message is empty and Color keeps its last value instead of going
-            // back to gray.
+            // With no bit set the message is empty and Color goes back to gray.
+            if (sb.Length == 0) Color = Brushes.Gray;
             Message = sb.ToString();
         }
 
