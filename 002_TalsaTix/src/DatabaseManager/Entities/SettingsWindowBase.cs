@@ -70,7 +70,7 @@ namespace TalsaTix.DatabaseManager.Entities
             if (windowNode != null)
                 SettingsWindow = new SettingsWindow(windowNode);
             else
-                SettingsWindow = _alap.SettingsWindow;
+                SettingsWindow = new SettingsWindow();
 
             var filterDateNode = element.SelectSingleNode("FILTER_DATE_TIME") as XmlExtendedElement;
             if (filterDateNode != null)
