@@ -100,12 +100,11 @@ namespace TalsaTix.DatabaseManager.Entities
             IsAutomataScroll = element.CheckAttribute("AUTOMATA_SCROLL", "1") == "1";
             TabloNezet = (TabloNezet)Enum.Parse(typeof(TabloNezet), element.CheckAttribute("TABLO_NEZET", _alap.TabloNezet.ToString()));
 
-            // With no WINDOW child, the default's SettingsWindow instance is assigned, so it is
-            // shared rather than copied.
+            // With no WINDOW child, a fresh default SettingsWindow is assigned, as Alap does.
             if (element.SelectSingleNode("WINDOW") != null)
                 SettingsWindow = new SettingsWindow((XmlExtendedElement)element.SelectSingleNode("WINDOW"));
             else
-                SettingsWindow = _alap.SettingsWindow;
+                SettingsWindow = new SettingsWindow();
             var node = element.SelectSingleNode("TULAJDONSAGOK");
 
             // Without a TULAJDONSAGOK element the existing properties stay; with one, even an
