@@ -67,7 +67,7 @@ namespace TalsaTix.DatabaseManager.Entities
             if (windowNode != null)
                 SettingsWindow = new SettingsWindow(windowNode);
             else
-                SettingsWindow = _alap.SettingsWindow;
+                SettingsWindow = new SettingsWindow();
 
 
             // View reads from this same element, not from a child node.
