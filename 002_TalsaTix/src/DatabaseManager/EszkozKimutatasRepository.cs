@@ -1530,7 +1530,10 @@ namespace TalsaTix.DatabaseManager
                                         // and records the person from the card. That person is
                                         // attached to the routes that follow.
                                         if (result != null && result.Utvonal != null)
+                                        {
                                             listResult.Add(result);
+                                            result = null;
+                                        }
 
                                         // If the start row has no known person, the previous
                                         // person's id and name are kept.
@@ -1573,6 +1576,7 @@ namespace TalsaTix.DatabaseManager
                                             }
                                             else
                                                 listResult.Add(result);
+                                            result = null;
                                         }
                                         // A touched checkpoint that is the start node of a route
                                         // opens a new route. If the join matches several routes,
