@@ -322,7 +322,7 @@ namespace TalsaTix.DatabaseManager
                 if (!wasTransactionOpen)
                     _dataProvider.Rollback();
 
-                _exceptionHandling(ex, "FelhasznaloBeallitasokFrissites", "Hiba a kártya csoport regisztrációjakor", parameters);
+                throw _exceptionHandling(ex, "FelhasznaloBeallitasokFrissites", "Hiba a kártya csoport regisztrációjakor", parameters);
             }
         }
 
@@ -341,7 +341,7 @@ namespace TalsaTix.DatabaseManager
             }
             catch (Exception ex)
             {
-                _exceptionHandling(ex, "FelhasznaloJelszoFrissites", "Hiba a felhasználó jelszavának frissítésekor", null);
+                throw _exceptionHandling(ex, "FelhasznaloJelszoFrissites", "Hiba a felhasználó jelszavának frissítésekor", null);
             }
         }
 
@@ -360,7 +360,7 @@ namespace TalsaTix.DatabaseManager
             }
             catch (Exception ex)
             {
-                _exceptionHandling(ex, "FelhasznaloTelefonFrissites", "Hiba a felhasználó jelszavának frissítésekor", null);
+                throw _exceptionHandling(ex, "FelhasznaloTelefonFrissites", "Hiba a felhasználó jelszavának frissítésekor", null);
             }
         }
 
