@@ -260,10 +260,14 @@ namespace Babilon.Display.Kimutatas
                                       //3.2 - kinyerjük a visszatérési értéket..
                                       AsyncLekerdezesDelegate dlgt2 = (AsyncLekerdezesDelegate) ar2.AsyncState;
                                       // EndInvoke rethrows here, on the UI thread, any exception
-                                      // thrown by _lekerdezes. The finally block still closes the
-                                      // progress bar, so the bar is never left open after a failed
-                                      // query.
+                                      // thrown by _lekerdezes. It is logged below, and the finally
+                                      // block still closes the progress bar, so the bar is never
+                                      // left open after a failed query.
                                       _kim = dlgt2.EndInvoke(ar2);
+                                  }
+                                  catch (Exception ex)
+                                  {
+                                      Program.LogExceptionAndMessageBox(ex, "LekerdezesCallbackMethod", String.Format("Hiba a {0} lekérdezésekor", _ucName));
                                   }
                                   finally
                                   {
