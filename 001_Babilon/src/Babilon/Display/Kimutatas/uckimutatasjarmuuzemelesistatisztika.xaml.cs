@@ -232,8 +232,13 @@ namespace Babilon.Display.Kimutatas
                                       //3.2 - kinyerjük a visszatérési értéket..
                                       AsyncLekerdezesDelegate dlgt2 = (AsyncLekerdezesDelegate)ar2.AsyncState;
                                       // Any exception from _lekerdezes surfaces here on the UI
-                                      // thread. The finally block still closes the progress bar.
+                                      // thread and is logged below. The finally block still closes
+                                      // the progress bar.
                                       _kim = dlgt2.EndInvoke(ar2);
+                                  }
+                                  catch (Exception ex)
+                                  {
+                                      Program.LogExceptionAndMessageBox(ex, "LekerdezesCallbackMethod", String.Format("Hiba a {0} lekérdezésekor", _ucName));
                                   }
                                   finally
                                   {
