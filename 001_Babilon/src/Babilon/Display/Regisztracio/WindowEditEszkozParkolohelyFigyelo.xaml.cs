@@ -505,10 +505,18 @@ namespace Babilon.Display.Regisztracio
         {
             System.Threading.SendOrPostCallback method = delegate
             {
-                AsyncLekerdezesDelegate dlg = (AsyncLekerdezesDelegate) ar.AsyncState;
-                // Any exception from _lekerdezes is rethrown here on the UI thread. Nothing here
-                // catches it.
-                dlg.EndInvoke(ar);
+                // Any exception from _lekerdezes is rethrown here on the UI thread; the progress bar
+                // it would have closed is closed here.
+                try
+                {
+                    AsyncLekerdezesDelegate dlg = (AsyncLekerdezesDelegate) ar.AsyncState;
+                    dlg.EndInvoke(ar);
+                }
+                catch (Exception ex)
+                {
+                    Program.CloseProgressBar();
+                    Program.LogExceptionAndMessageBox(ex, "LekerdezesCallbackMethod", String.Format("Hiba az {0} alá tartozó eszközök lekérdezésekor!", WINDOW_NAME));
+                }
             };
 
             _context.Send(method, null);
