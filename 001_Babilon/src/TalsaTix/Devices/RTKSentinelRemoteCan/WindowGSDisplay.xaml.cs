@@ -603,7 +603,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
         void LekerdezesCallbackMethod(IAsyncResult ar)
         {
             // EndInvoke is called on the UI thread, so an exception from the query is logged and
-            // rethrown there. The progress bar closes whether or not the query fails.
+            // reported there. The progress bar closes whether or not the query fails.
             SendOrPostCallback callBack = delegate(object o)
             {
                 try
@@ -614,8 +614,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
                 }
                 catch (Exception ex)
                 {
-                    Babilon.Display.Program.LogException(ex, "LekerdezesCallbackMethod", string.Format("Hiba a {0} lekérdezésekor!", WINDOW_NAME));
-                    throw ex;
+                    Babilon.Display.Program.LogExceptionAndMessageBox(ex, "LekerdezesCallbackMethod", string.Format("Hiba a {0} lekérdezésekor!", WINDOW_NAME));
                 }
                 finally
                 {
