@@ -320,14 +320,16 @@ namespace TalsaTix.WPF.Controls
     }
     /// <summary>
     /// Gives the selected element a DarkGray border and every other one a Transparent border. Both
-    /// values are cast straight to ChartElement and compared by reference.
+    /// values are compared by reference; a value that is not a ChartElement gets Transparent.
     /// </summary>
     public class ChartSelectorBorderBrushMultiConverter : System.Windows.Data.IMultiValueConverter
     {
         public object Convert(object[] value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            ChartElement acv = (ChartElement)value[0];
-            ChartElement selectedACV = (ChartElement)value[1];
+            ChartElement acv = value[0] as ChartElement;
+            ChartElement selectedACV = value[1] as ChartElement;
+            if ((value[0] != null && acv == null) || (value[1] != null && selectedACV == null))
+                return System.Windows.Media.Brushes.Transparent;
             if (acv == selectedACV)
                 return System.Windows.Media.Brushes.DarkGray;
             else
@@ -351,7 +353,7 @@ namespace TalsaTix.WPF.Controls
         {
             SolidColorBrush brush = value[0] as SolidColorBrush;
             System.Reflection.PropertyInfo[] brushes = value[1] as System.Reflection.PropertyInfo[];
-            if (brush != null)
+            if (brush != null && brushes != null)
             {
                 foreach (System.Reflection.PropertyInfo pi in brushes)
                 {
