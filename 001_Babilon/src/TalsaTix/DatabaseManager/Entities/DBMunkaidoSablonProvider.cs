@@ -249,6 +249,11 @@ namespace TalsaTix.DatabaseManager.Entities
                         }
                     }
                 }
+                catch (Exception ex)
+                {
+                    _isOsszesLekerdezve = false;
+                    Program.LogExceptionAndMessageBox(ex, "RefreshCallbackMethod", "Hiba a munkaidő sablonok lekérdezésekor", null);
+                }
                 finally
                 {
                     CloseProgressBar();
