@@ -216,6 +216,11 @@ namespace TalsaTix.DatabaseManager.Entities
 
                                                   _refresh(res);
                                               }
+                                              catch (Exception ex)
+                                              {
+                                                  _isOsszesLekerdezve = false;
+                                                  Program.LogExceptionAndMessageBox(ex, "RefreshCallbackMethod", "Hiba a mozgás jogcímek lekérdezésekor");
+                                              }
                                               finally
                                               {
                                                   CloseProgressBar.Invoke();
