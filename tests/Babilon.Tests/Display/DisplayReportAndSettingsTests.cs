@@ -93,4 +93,72 @@ namespace Babilon.Tests.Display
             }
         }
     }
+
+    /// <summary>
+    /// The display's settings load (DBProgramBeallitasProvider.Refresh, as MainWindow calls it) when the
+    /// database cannot be read. In the ConfigSettings collection: DisplayConnectionTests sets the
+    /// providers' delegates too.
+    /// </summary>
+    [Collection("ConfigSettings")]
+    public class DisplaySettingsLoadTests
+    {
+        private sealed class RecordingContext : System.Threading.SynchronizationContext
+        {
+            public Exception Escaped;
+            public readonly System.Threading.ManualResetEventSlim Done = new System.Threading.ManualResetEventSlim();
+
+            public override void Send(System.Threading.SendOrPostCallback d, object state)
+            {
+                try { d(state); }
+                catch (Exception ex) { Escaped = ex; }
+                finally { Done.Set(); }
+            }
+        }
+
+        private string _uzenet;
+
+        // The delegate's last parameter is a WPF Window, which this project does not reference.
+        private void _logExceptionAndMessageBox(Exception ex, string function, string message, object owner)
+        {
+            _uzenet = message;
+        }
+
+        [Fact]
+        public void A_failed_settings_load_is_reported_and_does_not_escape_to_the_worker_thread()
+        {
+            var context = new RecordingContext();
+            var logField = typeof(DBProviderBase).GetField("LOG_EXCEPTION_AND_MESSAGEBOX");
+            var regiContext = DBProviderBase.Context;
+            var regiDm = DBProviderBase.GET_DATA_MANAGER;
+            var regiShow = DBProviderBase.SHOW_PROGRESS_BAR;
+            var regiClose = DBProviderBase.CLOSE_PROGRESS_BAR;
+            object regiLog = logField.GetValue(null);
+            try
+            {
+                DBProviderBase.Context = context;
+                DBProviderBase.SHOW_PROGRESS_BAR = (label, value, isValue, title) => { };
+                DBProviderBase.CLOSE_PROGRESS_BAR = () => { };
+                logField.SetValue(null, Delegate.CreateDelegate(logField.FieldType, this,
+                    GetType().GetMethod("_logExceptionAndMessageBox", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)));
+                // A data manager that could not connect to its database: the query fails.
+                string hianyzik = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "babilon-missing-" + Guid.NewGuid().ToString("N") + ".fdb");
+                DBProviderBase.GET_DATA_MANAGER = () => new DM(new TalsaTix.Log.NullLogger(), TestDatabase.DataSource, hianyzik, TestDatabase.Port);
+
+                DBProgramBeallitasProvider.Instance.Refresh();
+
+                Assert.True(context.Done.Wait(60000));
+                Assert.Null(context.Escaped);
+                Assert.Equal("Hiba a program beállítások lekérdezésekor", _uzenet);
+            }
+            finally
+            {
+                DBProviderBase.Context = regiContext;
+                DBProviderBase.GET_DATA_MANAGER = regiDm;
+                DBProviderBase.SHOW_PROGRESS_BAR = regiShow;
+                DBProviderBase.CLOSE_PROGRESS_BAR = regiClose;
+                logField.SetValue(null, regiLog);
+                DBProgramBeallitasProvider.Instance.Init();
+            }
+        }
+    }
 }
