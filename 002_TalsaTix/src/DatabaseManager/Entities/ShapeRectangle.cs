@@ -87,10 +87,10 @@ namespace TalsaTix.DatabaseManager.Entities
                 return;
 
             Name = XmlExtendedDocument.CheckAttribute(element, "NAME", "");
-            X = double.Parse(XmlExtendedDocument.CheckAttribute(element, "X", "-100.0"));
-            Y = double.Parse(XmlExtendedDocument.CheckAttribute(element, "Y", "-100.0"));
-            Width = double.Parse(XmlExtendedDocument.CheckAttribute(element, "WIDTH", "100.0"));
-            Height = double.Parse(XmlExtendedDocument.CheckAttribute(element, "HEIGHT", "100.0"));
+            X = double.Parse(XmlExtendedDocument.CheckAttribute(element, "X", (-100.0).ToString()));
+            Y = double.Parse(XmlExtendedDocument.CheckAttribute(element, "Y", (-100.0).ToString()));
+            Width = double.Parse(XmlExtendedDocument.CheckAttribute(element, "WIDTH", (100.0).ToString()));
+            Height = double.Parse(XmlExtendedDocument.CheckAttribute(element, "HEIGHT", (100.0).ToString()));
         }
 
         /// <summary>
