@@ -111,7 +111,7 @@ namespace TalsaTix.DatabaseManager.Entities
             // int.Parse and double.Parse throw on malformed text; W is parsed with the current
             // culture.
             DisplayIndex = int.Parse(XmlExtendedDocument.CheckAttribute(item, "I", "0"));
-            ColumnWidth = double.Parse(XmlExtendedDocument.CheckAttribute(item, "W", "60.0"));
+            ColumnWidth = double.Parse(XmlExtendedDocument.CheckAttribute(item, "W", (60.0).ToString()));
         }
 
         public void SaveToXml(XmlExtendedElement item)
