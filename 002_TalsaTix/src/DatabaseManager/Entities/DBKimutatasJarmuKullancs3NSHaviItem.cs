@@ -323,7 +323,7 @@ namespace TalsaTix.DatabaseManager.Entities
             OsszNap = int.Parse(XmlExtendedDocument.CheckAttribute(element, "OSSZ_NAP", "0"));
             // double.Parse uses the current culture, so a value written with another decimal
             // separator may not read back.
-            TankoltUzemanyag = double.Parse(XmlExtendedDocument.CheckAttribute(element, "TANKOLT_UZEMANYAG", "0.0"));
+            TankoltUzemanyag = double.Parse(XmlExtendedDocument.CheckAttribute(element, "TANKOLT_UZEMANYAG", (0.0).ToString()));
         }
 
         public void SaveToXml(XmlExtendedElement parent)
