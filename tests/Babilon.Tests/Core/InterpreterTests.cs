@@ -93,5 +93,39 @@ namespace Babilon.Tests.Core
             Assert.True(deleteable);
             Assert.False(raised);
         }
+
+        class Layer : LowLevelLayer
+        {
+            public override void SendData(byte[] data) { }
+            public override void ReceiveData() { ReceiveCore(); }
+            public override void Dispose(bool disposing) { }
+        }
+
+        [Fact]
+        public void Frame_after_more_stray_bytes_than_its_length_is_decoded_in_one_receive()
+        {
+            SLDAXEPacketInterpreter interpreter = new SLDAXEPacketInterpreter();
+            byte[] frame = interpreter.Encode(Payload);
+            Layer layer = new Layer { Interpreters = new System.Collections.Generic.List<IInterpreter> { interpreter } };
+            layer.RingByteArray.AddRange(new byte[frame.Length + 2]);
+            layer.RingByteArray.AddRange(frame);
+            byte[] decoded = null;
+            interpreter.DataInterpretedEvent += (s, p, pwf) => decoded = p;
+
+            layer.ReceiveData();
+            Assert.Equal(Payload, decoded);
+        }
+
+        [Fact]
+        public void DecodeBuffer_finds_a_frame_after_more_stray_bytes_than_its_length()
+        {
+            SLDAXEPacketInterpreter interpreter = new SLDAXEPacketInterpreter();
+            byte[] frame = interpreter.Encode(Payload);
+            RingByteArray buffer = new RingByteArray(64);
+            buffer.AddRange(new byte[frame.Length + 2]);
+            buffer.AddRange(frame);
+
+            Assert.Equal(Payload, interpreter.DecodeBuffer(buffer));
+        }
     }
 }
