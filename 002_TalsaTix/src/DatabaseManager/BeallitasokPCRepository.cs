@@ -325,7 +325,7 @@ namespace TalsaTix.DatabaseManager
                         {
                             // Strings are compared by ordinal value, so "05" and "5" count as
                             // different.
-                            if (dp[key].Value != irtek)
+                            if (dp[key].Value != "" && dp[key].Value != irtek)
                             {
                                 isEqual = false;
                                 break;
