@@ -127,7 +127,9 @@ namespace TalsaTix.DatabaseManager
                 sqlParameterList.Add(_dataProvider.CreateDataParameter("@par_gyari_szam", entity.GyariSzam));
                 sqlParameterList.Add(_dataProvider.CreateDataParameter("@par_megjegyzes", entity.Megjegyzes.Substring(0, Math.Min(entity.Megjegyzes.Length,1000))));
                 sqlParameterList.Add(_dataProvider.CreateDataParameter("@par_tipus", entity.Tipus));
-                sqlParameterList.Add(_dataProvider.CreateDataParameter("@par_max_mero_modul_szam", maxMeroModulSzam));
+                // SP_U_MERO_MODUL counts the module itself while it stays on the same device, so
+                // the limit is raised by that one module.
+                sqlParameterList.Add(_dataProvider.CreateDataParameter("@par_max_mero_modul_szam", originalEntity.Eszkoz.Id == entity.Eszkoz.Id ? maxMeroModulSzam + 1 : maxMeroModulSzam));
 
                 //Tárolt eljárás meghívása
                 DataTable dtResult = _dataProvider.ReadDataTable("SP_U_MERO_MODUL", sqlParameterList, CommandType.StoredProcedure);
