@@ -25,6 +25,22 @@ namespace Babilon.Tests.Database
             }
         }
 
+        /// <summary>Step 45 back-fills the guest of transaction events from their card; an event whose card has no guest must not stop the upgrade.</summary>
+        [Fact]
+        public void Step_45_is_registered_when_an_events_card_has_no_guest()
+        {
+            using (var db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                db.DM.DBPort.ExecuteCommand("delete from adatbazis_verzio where azonosito = 45");
+                db.DM.DBPort.ExecuteCommand("insert into kartya (id, szam, szabvany, vendeg_id) values (501, '501', 0, null)");
+                db.DM.DBPort.ExecuteCommand("insert into tranzakcio_esemeny (id, kartya_id, vendeg_id) values (601, 501, null)");
+
+                db.DM.UpdateDatabase();
+                Assert.Contains(45, db.DM.AdatbazisVerzioLekerdezes());
+            }
+        }
+
         [Fact]
         public void VendegCsoport_insert_list_update_and_soft_delete()
         {

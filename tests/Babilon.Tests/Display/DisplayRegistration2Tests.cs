@@ -154,6 +154,24 @@ namespace Babilon.Tests.Display
             });
         }
 
+        /// <summary>The measurement module editor saves an edit of a module on a device that holds as many modules as the limit allows.</summary>
+        [Fact]
+        public void Measurement_module_on_a_device_at_its_limit_is_edited()
+        {
+            Bejelentkezve((db, ri) =>
+            {
+                db.DM.DBPort.ExecuteCommand("insert into eszkoz (id, gyari_szam, nev, eszkoz_tipus_id) values (9, 8001, 'Zona', " + DBEszkozTipus.ZONA_VEZERLO.Id + ")");
+                var vezerlo = new DBDevice { Id = 9, Nev = "Zona", EszkozTipus = DBEszkozTipus.ZONA_VEZERLO };
+
+                var repo = new MeroModulRepository(ri);
+                var modul = new DBMeroModul { GyariSzam = 42, Eszkoz = vezerlo.Copy() };
+                Assert.Equal(0, repo.MeroModulRegisztracio(modul, 1).Error);
+                var modositott = repo.MeroModulOsszesLekerdezes()[modul.Id].Copy();
+                modositott.Megjegyzes = "átírva";
+                Assert.Equal(0, repo.MeroModulFrissites(repo.MeroModulOsszesLekerdezes()[modul.Id], modositott, 1).Error);
+            });
+        }
+
         /// <summary>The device type editor (edit only) saves a listed type through EszkozTipusFrissites and the page's list shows the change.</summary>
         [Fact]
         public void Device_type_edited_as_its_editor_saves_it_is_listed_with_the_change()
