@@ -168,7 +168,7 @@ namespace TalsaTix.Devices.AtfolyasMero
 		public override void Refresh(AAllapotPacket a)
 		{
 			AtfolyasMeroAllapotPacket tmp = ((AtfolyasMeroAllapotPacket)a);
-			DatumIdo = tmp.DatumIdo;
+			DatumIdo = tmp.DatumIdo.Copy();
 			DTDatumIdo = tmp.DTDatumIdo;
 			ReadIndex = tmp.ReadIndex;
 			WriteIndex = tmp.WriteIndex;
