@@ -121,7 +121,7 @@ namespace TalsaTix.Devices.CALNETIAMeteorologia
         {
             CALNETIAMeteorologiaAllapotPacket dlp = (CALNETIAMeteorologiaAllapotPacket)a;
             Length = dlp.Length;
-            DatumIdo = dlp.DatumIdo;
+            DatumIdo = dlp.DatumIdo.Copy();
             DTDatumIdo = dlp.DTDatumIdo;
             ReadIndex = dlp.ReadIndex;
             WriteIndex = dlp.WriteIndex;
