@@ -44,7 +44,7 @@ namespace TalsaTix.Devices.ProcesszFigyelo
         public override void Refresh(AAllapotPacket a)
         {
             ProcesszFigyeloAllapotPacket aaR = (ProcesszFigyeloAllapotPacket)a;
-            DatumIdo = aaR.DatumIdo;
+            DatumIdo = aaR.DatumIdo.Copy();
             DTDatumIdo = aaR.DTDatumIdo;
             StatusBasePacket.Refresh(aaR.StatusBasePacket);
         }
@@ -63,14 +63,13 @@ namespace TalsaTix.Devices.ProcesszFigyelo
         #region IPacket interaface
         public override int GetSize()
         {
-            // The status part's size is its current size, so a size check against incoming data
-            // depends on what is already loaded.
+            // The status part's size is its current size.
             return StatusBasePacket.GetSize() + BaseSize;
         }
 
         public override int GetSizeFromBytes()
         {
-            return StatusBasePacket.GetSize() + BaseSize;
+            return StatusBasePacket.GetSizeFromBytes() + BaseSize;
         }
 
         public override byte[] ToBytes()
