@@ -79,6 +79,7 @@ namespace TalsaTix.Devices.AtfolyasMero
 		public override IParameters Copy()
 		{
 			AtfolyasMeroParameters paramateretek = new AtfolyasMeroParameters();
+			paramateretek.Verzio = Verzio;
 			paramateretek.DictParameters = new Dictionary<string, AParameter>();
 			foreach(AParameter paramater in DictParameters.Values)
 			{
