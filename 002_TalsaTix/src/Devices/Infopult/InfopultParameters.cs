@@ -136,6 +136,7 @@ namespace TalsaTix.Devices.Infopult
         public override IParameters Copy()
         {
             InfopultParameters ecop = new InfopultParameters();
+            ecop.Verzio = this.Verzio;
 
             ecop.DictParameters = new Dictionary<string, AParameter>();
             foreach (AParameter ap in DictParameters.Values)
