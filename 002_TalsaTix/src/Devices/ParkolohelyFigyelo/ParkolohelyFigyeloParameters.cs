@@ -109,6 +109,7 @@ namespace TalsaTix.Devices.ParkolohelyFigyelo
         public override IParameters Copy()
         {
             ParkolohelyFigyeloParameters p = new ParkolohelyFigyeloParameters();
+            p.Verzio = this.Verzio;
             p.DictParameters = new Dictionary<string, AParameter>();
             foreach (var dp in DictParameters.Values)
             {
