@@ -55,6 +55,7 @@ namespace TalsaTix.Devices.RFIDReader
 		public override IParameters Copy()
 		{
             RFIDReaderParameters pi = new RFIDReaderParameters(); 
+            pi.Verzio = Verzio;
             pi.DictParameters = new Dictionary<string, AParameter>();     
             foreach (AParameter par in DictParameters.Values)
             {
