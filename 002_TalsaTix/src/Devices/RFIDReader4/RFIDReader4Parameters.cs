@@ -217,6 +217,8 @@ namespace TalsaTix.Devices.RFIDReader4
                 Communications.Packets.ReadFromReaderCheckLength(br, p);
                 p = this[RFIDReader4ParameterName.ReleInvertalas];
                 Communications.Packets.ReadFromReaderCheckLength(br, p);
+                p = this[RFIDReader4ParameterName.PinVarakozasiIdo];
+                Communications.Packets.ReadFromReaderCheckLength(br, p);
                 p = this[RFIDReader4ParameterName.NyitasErzekeles];
                 Communications.Packets.ReadFromReaderCheckLength(br, p);
                 p = this[RFIDReader4ParameterName.NyitasErzekelesTuresiIdo];
