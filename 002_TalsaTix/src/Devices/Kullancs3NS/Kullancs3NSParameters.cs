@@ -169,7 +169,7 @@ namespace TalsaTix.Devices.Kullancs3NS
             DictParameters.Add(a.DBName, a);
             a = new ParameterNumber(Kullancs3NSParameterName.DISABLE_FLASH.ToString(), 32, "0", ParameterType.Byte, "Flash kikapcsolása", "", VisualType.CheckBox, true);
             a.IsEnabled = false;
-
+            a.IndexOnDevice = idx;
             DictParameters.Add(a.DBName, a);
             a = new ParameterNumber(Kullancs3NSParameterName.DISABLE_LED.ToString(), 33, "0", ParameterType.Byte, "Led kikapcsolása", "", VisualType.CheckBox, true);
             a.IsEnabled = false;
