@@ -126,8 +126,7 @@ namespace TalsaTix.Devices.ParkolohelyFigyelo
 
         public override int GetSizeFromBytes()
         {
-            // Uses the current MM count, not the count in the data, so the length check in
-            // FromBytes only covers the fixed head when the collection is empty.
+            // Uses the current MM count, not the count in the data.
             return MinSize + (MM.Count * MeroModulStatusPacket.Size);
         }
 
@@ -154,7 +153,7 @@ namespace TalsaTix.Devices.ParkolohelyFigyelo
 
         public override void FromBytes(byte[] data)
         {
-            var mySize = GetSizeFromBytes();
+            var mySize = MinSize;
  
             if (data == null)
                 throw new ArgumentNullException("A 'data' értéke null.");
