@@ -310,8 +310,6 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                 catch (Exception ex)
                 {
                     Program.LogException(ex, "LekerdezesCallbackMethod", String.Format("Hiba a {0} lekérdezésekor!", WINDOW_NAME));
-                    // Rethrows after logging; the progress bar still closes in finally.
-                    throw ex;
                 }
                 finally
                 {
