@@ -318,8 +318,8 @@ namespace TalsaTix.Devices.RFIDReader4
 
         /// <summary>
         /// Runs on the worker thread. It uses Send to marshal EndInvoke to the UI thread, so any
-        /// exception from the query surfaces there. After logging, the exception is rethrown on the
-        /// UI thread, and the progress bar is closed in every case.
+        /// exception from the query surfaces there. It is logged, and the progress bar is closed in
+        /// every case.
         /// </summary>
         private void LekerdezesCallbackMethod(IAsyncResult ar)
         {
@@ -334,7 +334,6 @@ namespace TalsaTix.Devices.RFIDReader4
                 catch (Exception err)
                 {
                     Babilon.Display.Program.LogException(err, "LekerdezesCallbackMethod", string.Format("Hiba a {0} lekérdezésekor!", WINDOW_NAME));
-                    throw err;
                 }
                 finally
                 {
