@@ -33,6 +33,21 @@ namespace Babilon.Tests.Devices.RFIDReader4
             Assert.Throws<PacketException>(() => new StatusExtendedPacket().FromBytes(new byte[frame.Length - 1]));
         }
 
+        [Fact]
+        public void Parameters_RoundTrip_KeepsTailParametersInPlace()
+        {
+            var sent = new RFIDReader4Parameters();
+            sent[RFIDReader4ParameterName.PinVarakozasiIdo].Value = "25";
+            sent[RFIDReader4ParameterName.NyitasErzekeles].Value = "2";
+            sent[RFIDReader4ParameterName.KulcsAtadasTuresiIdo].Value = "7";
+
+            var got = new RFIDReader4Parameters();
+            got.FromBytes(sent.ToBytes());
+            Assert.Equal("25", got[RFIDReader4ParameterName.PinVarakozasiIdo].Value);
+            Assert.Equal("2", got[RFIDReader4ParameterName.NyitasErzekeles].Value);
+            Assert.Equal("7", got[RFIDReader4ParameterName.KulcsAtadasTuresiIdo].Value);
+        }
+
         private static byte[] Record(byte type, byte secOffset, byte[] body)
         {
             var ms = new MemoryStream();
