@@ -875,13 +875,13 @@ namespace TalsaTix.Devices
         /// <summary>
         /// Builds degrees and minutes as a decimal by text. It divides the minutes value by 600000
         /// (ten-thousandths of a minute, times 60), formats the result to eight places, and splices
-        /// the fractional digits after the degrees. This relies on a comma decimal separator both
-        /// when splitting and when parsing. For example, 47 and 300000 give 47.5.
+        /// the fractional digits after the degrees. Splitting and parsing use the invariant culture.
+        /// For example, 47 and 300000 give 47.5.
         /// </summary>
         public static double FokPerc(byte fok, uint fokperc)
         {
-            var s = ((float)fokperc / 600000).ToString("0.00000000");
-            return double.Parse(String.Format("{0},{1}", fok.ToString(), s.Split(',')[1]));
+            var s = ((float)fokperc / 600000).ToString("0.00000000", System.Globalization.CultureInfo.InvariantCulture);
+            return double.Parse(String.Format("{0}.{1}", fok.ToString(), s.Split('.')[1]), System.Globalization.CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// Byte width of the value on the wire. FromBytes needs at least this many bytes, and an
