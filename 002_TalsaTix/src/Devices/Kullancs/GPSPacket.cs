@@ -126,11 +126,10 @@ namespace TalsaTix.Devices.Kullancs
         /// </summary>
         private static double FokPerc(byte fok, uint fokperc)
         {
-            // Splitting on ',' and parsing the result assume a culture that uses a comma as
-            // decimal separator; under a dot culture the split index fails.
-            string num = ((float)fokperc / 600000).ToString("0.00000000");
+            // Formatting, splitting and parsing use the invariant culture.
+            string num = ((float)fokperc / 600000).ToString("0.00000000", System.Globalization.CultureInfo.InvariantCulture);
 
-            return double.Parse(string.Format("{0},{1}", fok.ToString(), num.Split(',')[1]));
+            return double.Parse(string.Format("{0}.{1}", fok.ToString(), num.Split('.')[1]), System.Globalization.CultureInfo.InvariantCulture);
         }
         #endregion
 
