@@ -803,12 +803,11 @@ namespace TalsaTix.Devices.Kullancs3
 		{
 			// The minute value is divided by 600000, which is 60 minutes × 10000. For example,
 			// 300000 gives 0.5, and with fok = 47 the result is 47.5.
-			string s = (fokperc / 600000.0f).ToString("0.00000000");
+			string s = (fokperc / 600000.0f).ToString("0.00000000", System.Globalization.CultureInfo.InvariantCulture);
 
-			// The degrees are joined to the fraction's digits with a comma and parsed back. Both
-			// ToString and Parse use the current culture, so this relies on that culture using a
-			// comma as the decimal separator.
-			return double.Parse(String.Format("{0},{1}", fok.ToString(), s.Split(',')[1]));
+			// The degrees are joined to the fraction's digits with a dot and parsed back, both in
+			// the invariant culture.
+			return double.Parse(String.Format("{0}.{1}", fok.ToString(), s.Split('.')[1]), System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		#endregion Fok, Perc konvertálása
