@@ -190,10 +190,9 @@ namespace TalsaTix.Devices.Kullancs3NS
             // The fractional value is fokperc/600000, formatted to 8 decimals. For example, 300000
             // gives 0.5, so with fok 47 the result is 47.5.
             var d = (float)fokperc / 600000;
-            var vperc = d.ToString("0.00000000");
-            // This splits and parses on a comma, so it depends on a culture whose decimal
-            // separator is a comma. With a dot the Split index throws.
-            return Double.Parse(String.Format("{0},{1}", fok.ToString(), vperc.Split(',')[1]));
+            var vperc = d.ToString("0.00000000", System.Globalization.CultureInfo.InvariantCulture);
+            // Split and parse use the invariant culture, so the current culture does not matter.
+            return Double.Parse(String.Format("{0}.{1}", fok.ToString(), vperc.Split('.')[1]), System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
