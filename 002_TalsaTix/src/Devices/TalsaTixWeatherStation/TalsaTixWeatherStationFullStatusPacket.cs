@@ -278,13 +278,12 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
         /// <summary>
         /// Divides fokperc by 600000 to get the fraction of a degree, then keeps only its digits
         /// after the separator and appends them to the whole degrees. For example, fok 47 with
-        /// 300000 gives 0.5, so 47.5. Both the split on ',' and the parse depend on the current
-        /// culture using a comma decimal separator.
+        /// 300000 gives 0.5, so 47.5. The split and the parse use the invariant culture.
         /// </summary>
         public static double FokPerc(byte fok, uint fokperc)
         {
-            string str = ((float)fokperc / 600000f).ToString("0.00000000");
-            return Double.Parse(String.Format("{0},{1}", fok.ToString(),str.Split(',')[1]));
+            string str = ((float)fokperc / 600000f).ToString("0.00000000", System.Globalization.CultureInfo.InvariantCulture);
+            return Double.Parse(String.Format("{0}.{1}", fok.ToString(),str.Split('.')[1]), System.Globalization.CultureInfo.InvariantCulture);
             
         }
         /// <summary>
