@@ -396,6 +396,10 @@ namespace Babilon.Display.Regisztracio
 					var caller = (AsyncLekerdezesDelegate)res.AsyncState;
 					caller.EndInvoke(res);
 				}
+				catch (Exception ex)
+				{
+					Program.LogExceptionAndMessageBox(ex, "LekerdezesCallbackMethod", string.Format("Hiba a {0} lekérdezésekor!", WINDOW_NAME));
+				}
 				finally
 				{
 					Program.CloseProgressBar();
