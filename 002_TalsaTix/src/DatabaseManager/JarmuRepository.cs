@@ -147,6 +147,12 @@ namespace TalsaTix.DatabaseManager
 
                 EntityDBOperationResponse eRes = new EntityDBOperationResponse();
                 eRes.Id = entity.Id;
+                if (!_checkJog(DBProgramFunkcio.JARMU.Id))
+                {
+                    eRes.Error = 1000;
+                    eRes.Message = EntityDBOperationResponseError.GetJogErrorString();
+                    return eRes;
+                }
 
                 isTransactionOpenModositas = _dataProvider.IsTransactionOpen;
                 if (!isTransactionOpenModositas)
@@ -285,6 +291,12 @@ namespace TalsaTix.DatabaseManager
             {
                 EntityDBOperationResponse eRes = new EntityDBOperationResponse();
                 eRes.Id = entity.Id;
+                if (!_checkJog(DBProgramFunkcio.JARMU.Id))
+                {
+                    eRes.Error = 1000;
+                    eRes.Message = EntityDBOperationResponseError.GetJogErrorString();
+                    return eRes;
+                }
 
                 isTransactionOpenModositas = _dataProvider.IsTransactionOpen;
                 if (!isTransactionOpenModositas)
