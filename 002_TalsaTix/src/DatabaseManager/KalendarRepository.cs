@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using TalsaTix.Classes;
 using TalsaTix.DatabaseManager.Entities;
 
@@ -72,11 +73,10 @@ namespace TalsaTix.DatabaseManager
 
                 _log.Info(functionName);
 
-                // The dates are formatted into the SQL as text, so the result depends on how the
-                // current culture prints a DateTime; only the date part of start and end is used,
-                // and both ends are inclusive.
+                // The dates are formatted into the SQL as invariant yyyy-MM-dd text; only the date
+                // part of start and end is used, and both ends are inclusive.
                 string command = String.Format(@"{0} FROM kalendar t1 WHERE t1.datum >= '{1}' AND t1.datum <='{2}' ORDER BY t1.id ASC",                     
-                    _kalendarLekerdezesBase(), start.Date, end.Date);
+                    _kalendarLekerdezesBase(), start.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture), end.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
 
                 DataTable dt = _dataProvider.ReadDataTable(command);
 
