@@ -237,6 +237,13 @@ namespace TalsaTix.DatabaseManager
             {
                 EntityDBOperationResponse ret = new EntityDBOperationResponse();
 
+                if (!_dataProvider._checkJog(DBProgramFunkcio.MOZGAS_JOGCIM.Id))
+                {
+                    ret.Error = 1000;
+                    ret.Message = EntityDBOperationResponseError.GetJogErrorString();
+                    return ret;
+                }
+
                 ret.Id = entity.Id;
 
                 isTransactionOpen = _dataProvider.IsTransactionOpen;
