@@ -207,8 +207,8 @@ namespace TalsaTix.DatabaseManager
 
         /// <summary>
         /// Returns up to 1000 commands whose verzio is greater than the given one, deleted ones
-        /// included, so a caller can pull changes in batches; the query has no order clause, so
-        /// which 1000 come back is not fixed.
+        /// included, so a caller can pull changes in batches; rows are ordered by verzio, so the
+        /// 1000 lowest versions come back.
         /// </summary>
         public List<DBParancs> ParancsLekerdezesVerzio(uint verzio)
         {
@@ -218,7 +218,7 @@ namespace TalsaTix.DatabaseManager
 
                 _log.Debug("Parancs lekerdezése. verzio: {0}", verzio);
 
-                string query = String.Format("select first 1000 t1.id, t1.eszkoz_id, t1.kod, t1.parameterek, t1.valasz, t1.datum_ido, t1.allapot, t1.allapot_datum_ido, t1.d, t1.verzio  from parancs t1 where (t1.verzio > {0})", verzio);
+                string query = String.Format("select first 1000 t1.id, t1.eszkoz_id, t1.kod, t1.parameterek, t1.valasz, t1.datum_ido, t1.allapot, t1.allapot_datum_ido, t1.d, t1.verzio  from parancs t1 where (t1.verzio > {0}) order by t1.verzio", verzio);
 
                 DataTable dataTable = _dataProvider.ReadDataTable(query);
 
