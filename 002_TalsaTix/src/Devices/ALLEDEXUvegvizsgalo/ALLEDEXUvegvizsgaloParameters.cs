@@ -89,7 +89,7 @@ namespace TalsaTix.Devices.ALLEDEXUvegvizsgalo {
             int i = MIN_PARAMETER_COUNT;
             foreach (AParameter p in DictParameters.Values)
             {
-                if (i == 1)
+                if (i > DictParameters.Count)
                 {
                     break;
                 }
@@ -132,7 +132,7 @@ namespace TalsaTix.Devices.ALLEDEXUvegvizsgalo {
                 int i = MIN_PARAMETER_COUNT;
                 foreach (AParameter p in DictParameters.Values)
                 {
-                    if (i == 1)
+                    if (i > DictParameters.Count)
                     {
                         break;
                     }
