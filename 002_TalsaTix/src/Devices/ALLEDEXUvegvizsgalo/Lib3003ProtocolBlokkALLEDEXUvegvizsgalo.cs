@@ -277,9 +277,9 @@ namespace TalsaTix.Devices.ALLEDEXUvegvizsgalo
 			using (MemoryStream mw = new MemoryStream(GetSize()))
 			{
 				BinaryWriter bw = new BinaryWriter(mw);
-				bw.Write((UInt16)_error);
 				bw.Write(_counter);
 				bw.Write(_resetCnt);
+				bw.Write((UInt16)_error);
 
 				bw.Flush();
 				return mw.GetBuffer();
@@ -833,7 +833,8 @@ namespace TalsaTix.Devices.ALLEDEXUvegvizsgalo
 				// The count byte on the wire is twice the number of entries, so it is halved here.
 				// Its value is not checked against ListSize, so a count above 16 indexes past the
 				// eight preallocated entries and throws.
-				for (int n = 0; n < (Count / 2); n++)
+				Count = (byte)(Count / 2);
+				for (int n = 0; n < Count; n++)
 				{
 					UInt16 i = 0;
 					UInt16 j = 0;
@@ -941,7 +942,8 @@ namespace TalsaTix.Devices.ALLEDEXUvegvizsgalo
 				// The count byte is doubled on the wire, so it is halved here. Its value is not
 				// checked against ListSize, so a count above 16 goes past the eight preallocated
 				// entries and throws.
-				for (int n = 0; n < (Count / 2); n++)
+				Count = (byte)(Count / 2);
+				for (int n = 0; n < Count; n++)
 				{
 					Byte a = 0;
 					Byte b = 0;
