@@ -165,7 +165,7 @@ namespace TalsaTix.Devices.Adagolo
             AdagoloAllapotPacket ap = (AdagoloAllapotPacket)a;
 
             Length = ap.Length;
-            DatumIdo = ap.DatumIdo;
+            DatumIdo = ap.DatumIdo.Copy();
             DTDatumIdo = ap.DTDatumIdo;
             ReadIndex = ap.ReadIndex;
             WriteIndex = ap.WriteIndex;
