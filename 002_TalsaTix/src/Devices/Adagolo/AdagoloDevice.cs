@@ -509,8 +509,8 @@ namespace TalsaTix.Devices.Adagolo
 
             #region parancs ellenorzes szoftverfrissites parancs ellenorzes
             _listCommands = _repoParancs.EszkozParancsLekerdezes(EszkozRekordId);
-            // A pending firmware update is run before anything else; either way the connection is
-            // then closed and the rest of startup is skipped.
+            // A pending firmware update is run before anything else; the connection is then closed
+            // and the rest of startup is skipped, unless the device already runs that version.
             foreach (DBParancs parancs in _listCommands)
             {
                 DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, string.Format("Parancs vizsgálása, hogy szoftverfrissítés parancs-e. Parancs kód (hex): {0}, Parancs Id: {1}", parancs.Kod.ToString("X2"), parancs.Id));
@@ -521,6 +521,11 @@ namespace TalsaTix.Devices.Adagolo
                         _repoParancs.ParancsAllapot(parancs, 2);
                         this.IsConnected = false;
                         return;
+                    }
+                    else if (_idPacket.SzoftverVerzio == parancs.Parameterek[0])
+                    {
+                        _repoParancs.ParancsAllapot(parancs, 2);
+                        break;
                     }
                     else
                     {
