@@ -183,6 +183,8 @@ namespace TalsaTix.Devices.Adagolo
         {
             AdagoloParameters result = new AdagoloParameters();
 
+            result.Verzio = Verzio;
+
             result.DictParameters = new Dictionary<string, AParameter>();
             foreach (AParameter a in DictParameters.Values)
             {
