@@ -613,9 +613,6 @@ namespace TalsaTix.Devices.AtfolyasMero
             {
                 try
                 {
-                    // The counter is moved forward before the read, so a file that throws a
-                    // PacketException is skipped for good rather than retried on every cycle.
-                    _fileSorszam++;
                     // If the server is more than MaxNaploIndex files behind the device, it jumps
                     // to the oldest file the device still keeps. Example: FileIndex 1000 and
                     // MaxNaploIndex 200 move a sorszam of 700 to 800. The long casts stop the
@@ -633,9 +630,13 @@ namespace TalsaTix.Devices.AtfolyasMero
                         throw new LogException(0x01, LogError.GetLogErrorString(0x01));
 
                     _naploActionWithFileId(logFile);
+                    _fileSorszam++;
                 }
                 catch (PacketException ex)
                 {
+                    // A file that throws a PacketException is skipped for good rather than
+                    // retried on every cycle.
+                    _fileSorszam++;
                     DeviceLogger.AddLog(String.Format("{0}", GyariSzam), LogLevel.Error, String.Format("SÉRÜLT NAPLÓBEJEGYZÉS! FileSorszám: {0}", _fileSorszam));
                     DeviceLogger.AddLog(String.Format("{0}", GyariSzam), LogLevel.Debug, String.Format("_naploOlvasoLogic >> HIBA: {0}", ex.ToString()));
                 }
