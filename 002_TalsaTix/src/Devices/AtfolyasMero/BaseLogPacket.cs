@@ -154,7 +154,7 @@ namespace TalsaTix.Devices.AtfolyasMero
         public override string ToString()
         {
             return string.Format("LogType:{0}; Index:{1}; UTC:{2}; Log:{3}",
-                LogTipus, Sorszam, UDatumIdo.ToDateTime().ToString("yyyy.MM.dd HH:mm:ss"), this.ILog.ToString());
+                LogTipus, Sorszam, UDatumIdo.ToDateTime().ToString("yyyy.MM.dd HH:mm:ss"), this.ILog != null ? this.ILog.ToString() : string.Empty);
         }
         #endregion
 
