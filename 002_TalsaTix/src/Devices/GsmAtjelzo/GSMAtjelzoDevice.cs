@@ -487,7 +487,7 @@ namespace TalsaTix.Devices.GsmAtjelzo
         /// </summary>
         public override void EndProcess()
         {
-            DBCsatlakozas csatlakozas = this._deviceInformation.DBCsatlakozas;
+            DBCsatlakozas csatlakozas = this._deviceInformation != null ? this._deviceInformation.DBCsatlakozas : null;
             if (csatlakozas != null)
             {
                 csatlakozas.DTLecsatlakozas = DateTimeServer.Instance.DTNow;
@@ -515,8 +515,11 @@ namespace TalsaTix.Devices.GsmAtjelzo
                     _repoEszkoz.EszkozXmlFrissites(EszkozRekordId, xdoc.OuterXml);
                 }
 
-                this._deviceInformation.Verzio++;
-                this._form.AddDeviceInformation(this._dbpwd);
+                if (this._deviceInformation != null)
+                {
+                    this._deviceInformation.Verzio++;
+                    this._form.AddDeviceInformation(this._dbpwd);
+                }
             }
         }
 
