@@ -174,6 +174,8 @@ namespace TalsaTix.Devices.GsmAtjelzo
                 {
                     this._gsmSocketReady = value;
                     OnPropertyChanged("GSMSocketReady");
+                    OnPropertyChanged("IsGSMSzerverKommunikacio");
+                    OnPropertyChanged("GSMStatuszString");
                 }
             }
         }
