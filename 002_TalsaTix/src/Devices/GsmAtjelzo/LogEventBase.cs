@@ -70,9 +70,9 @@ namespace TalsaTix.Devices.GsmAtjelzo
 
 		public override string ToString()
 		{
-			// This throws if ILog is null, for example for an unlisted type or after the
-			// parameterless constructor.
-			return "LogType:" + this.LogTipus + "; UTC:" + this.UDatumIdo.ToDateTime().ToString("yyyy.MM.dd HH:mm:ss") + "; Log:" + this.ILog.ToString();
+			// ILog can be null, for example for an unlisted type or after the parameterless
+			// constructor. Then the body text is left empty.
+			return "LogType:" + this.LogTipus + "; UTC:" + this.UDatumIdo.ToDateTime().ToString("yyyy.MM.dd HH:mm:ss") + "; Log:" + (this.ILog != null ? this.ILog.ToString() : "");
 		}
 
 		/// <summary>
