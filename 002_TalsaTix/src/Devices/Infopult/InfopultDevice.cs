@@ -478,14 +478,21 @@ namespace TalsaTix.Devices.Infopult
                 {
                     if (BootLoader(parancs.Parameterek[0]))
                     {
-                        // On failure the command is left in its state, so it is tried again after
-                        // reconnecting.
                         _repoParancs.ParancsAllapot(parancs, (short)ParancsAllapot.RogziotAllapot);
                         IsConnected = false;
                         return;
                     }
                     else 
                     {
+                        // On failure the command's state is lowered, so it is tried again after
+                        // reconnecting until it falls below the limit and is deleted.
+                        if ((short)parancs.Allapot < ConfigSettings.ParancsAllapotHatar)
+                        {
+                            _repoParancs.ParancsAllapot(parancs, (short)((short)parancs.Allapot - MaxErrorCount));
+                            _repoParancs.ParancsTorles(parancs); //Parancs törlése
+                        }
+                        else
+                            _repoParancs.ParancsAllapot(parancs, (short)((short)parancs.Allapot - MaxErrorCount));
                         Thread.Sleep(1000);
                         IsConnected = false;
                         return;
