@@ -109,11 +109,11 @@ namespace TalsaTix.Devices.Kullancs
         #region Override methods
 
         /// <summary>
-        /// Throws when ILog is null, as it is for unlisted log types.
+        /// The Log part is empty when ILog is null, as it is for unlisted log types.
         /// </summary>
         public override string ToString()
         {
-            return string.Format("LogType:{0}; Index:{1}; UTC:{2}; Log:{3}", LogTipus, Sorszam, UDatumIdo.ToDateTime().ToString("yyyy.MM.dd HH:mm:ss"), ILog.ToString());
+            return string.Format("LogType:{0}; Index:{1}; UTC:{2}; Log:{3}", LogTipus, Sorszam, UDatumIdo.ToDateTime().ToString("yyyy.MM.dd HH:mm:ss"), ILog != null ? ILog.ToString() : string.Empty);
         }
 
         #endregion
@@ -230,9 +230,9 @@ namespace TalsaTix.Devices.Kullancs
                 Packets.ReadFromReader(br, ref LogTipus);
                 Packets.ReadFromReader(br, ref _sorszam);
                 Packets.ReadFromReader(br, UDatumIdo);
-                // Only types 1, 5 and 6 get a payload here; for any other type ILog keeps its
-                // previous value and is not read.
-                if (LogTipus == 1)
+                // Only the types listed in the constructor get a payload here; for any other type
+                // ILog keeps its previous value and is not read.
+                if (LogTipus == 1 || LogTipus == 17 || LogTipus == 33 || LogTipus == 49 || LogTipus == 65)
                 {
                     ILog = new KullancsStatusBasePacket();
                     Packets.ReadFromReader(br, ILog);
@@ -245,6 +245,16 @@ namespace TalsaTix.Devices.Kullancs
                 if (LogTipus == 6)
                 {
                     ILog = new KullancsStatusBaseExtended2Packet();
+                    Packets.ReadFromReader(br, ILog);
+                }
+                if (LogTipus == 2)
+                {
+                    ILog = new DebugPacket();
+                    Packets.ReadFromReader(br, ILog);
+                }
+                if (LogTipus == 3 || LogTipus == 4)
+                {
+                    ILog = new PacketResetLog();
                     Packets.ReadFromReader(br, ILog);
                 }
             }
