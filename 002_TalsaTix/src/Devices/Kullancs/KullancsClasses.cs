@@ -643,7 +643,7 @@ namespace TalsaTix.Devices.Kullancs {
                 bw.Write(Error);
                 bw.Write(GPSPacket.ToBytes());
                 bw.Flush();
-                return ms.GetBuffer();
+                return ms.ToArray();
             }
         }
 
@@ -679,10 +679,10 @@ namespace TalsaTix.Devices.Kullancs {
                 IsTeruletFigyelesString = IsTeruletFigyeles == true ? "Igen" : "Nem";
 
                 Packets.ReadFromReader(br, ref _gyorsulasEsMegszakitas);
-                // Acceleration is set only when bit 7 is set; otherwise _gyorsulas keeps its
-                // previous value. It is also written to the field directly, so no change
+                // Acceleration is the low 7 bits and bit 7 is the interrupt flag. It is also
+                // written to the field directly, so no change
                 // notification is raised for Gyorsulas.
-                if (_gyorsulasEsMegszakitas >= 0x80) _gyorsulas = (byte)(_gyorsulasEsMegszakitas - 0x80);
+                _gyorsulas = (byte)(_gyorsulasEsMegszakitas & 0x7F);
                 GyorsulasMegszakitas = (_gyorsulasEsMegszakitas & 0x80) > 0 ? (byte)1 : (byte)0;
 
                 Packets.ReadFromReader(br, ref _error);
@@ -796,7 +796,7 @@ namespace TalsaTix.Devices.Kullancs {
                 bw.Write(base.ToBytes());
                 bw.Write(Homerseklet);
                 bw.Flush();
-                return ms.GetBuffer();
+                return ms.ToArray();
             }
         }
 
@@ -928,7 +928,7 @@ namespace TalsaTix.Devices.Kullancs {
                 bw.Write(Homerseklet);
                 bw.Write(ElektromosAkkuFeszultseg);
                 bw.Flush();
-                return ms.GetBuffer();
+                return ms.ToArray();
             }
         }
 
