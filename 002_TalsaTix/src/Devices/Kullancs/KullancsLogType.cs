@@ -116,6 +116,7 @@ namespace TalsaTix.Devices.Kullancs
 			defaultHiba.Index = index2++;
 			defaultHiba.DBName = String.Format("GSM_TERERO");
 			defaultHiba.InitName(String.Format("GSM térerő (%)"));
+			defaultHiba.DataValueType = (byte)DataValueTypes.Normal;
 			defaultHiba.DataCommunicationType = (byte)DataDatabaseCommunicationType.Byte;
 			listDefaultDbIrasok.Add(defaultHiba);
 
@@ -166,13 +167,14 @@ namespace TalsaTix.Devices.Kullancs
 			defaultHiba.DBName = String.Format("GPS_VALOS");
 			defaultHiba.InitName(String.Format("GPS érvényesség"));
 			// GPS_VALOS inherits BoolFromInt from the previous entry.
-			defaultHiba.DataValueType = (byte)DataValueTypes.Place6;
+			defaultHiba.DataValueType = (byte)DataValueTypes.Bool;
 			listDefaultDbIrasok.Add(defaultHiba);
 
 			defaultHiba = defaultHiba.Copy();
 			defaultHiba.Index = index2++;
 			defaultHiba.DBName = String.Format("GPS_SZELESSEG");
 			defaultHiba.InitName(String.Format("GPS szélesség"));
+			defaultHiba.DataValueType = (byte)DataValueTypes.Place6;
 			defaultHiba.DataCommunicationType = (byte)DataDatabaseCommunicationType.Szorzo100000;
 			defaultHiba.DataDatabaseType = (byte)DataDatabaseSQLType.Lat;
 			listDefaultDbIrasok.Add(defaultHiba);
@@ -188,6 +190,7 @@ namespace TalsaTix.Devices.Kullancs
 			defaultHiba.Index = index2++;
 			defaultHiba.DBName = String.Format("GPS_MUHOLDAK_SZAMA");
 			defaultHiba.InitName(String.Format("GPS műholdak száma"));
+			defaultHiba.DataValueType = (byte)DataValueTypes.Normal;
 			defaultHiba.DataCommunicationType = (byte)DataDatabaseCommunicationType.Byte;
 			defaultHiba.DataDatabaseType = (byte)DataDatabaseSQLType.Smallint;
 			listDefaultDbIrasok.Add(defaultHiba);
