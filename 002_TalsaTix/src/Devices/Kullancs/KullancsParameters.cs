@@ -436,6 +436,7 @@ namespace TalsaTix.Devices.Kullancs
 				result.ListAzonosErtekuParameterek.Add(
 					result.DictParameters[ap.DBName]);
 			}
+			result.Verzio = this.Verzio;
 
 			return result;
 		}
