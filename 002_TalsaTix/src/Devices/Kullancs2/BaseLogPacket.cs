@@ -88,7 +88,7 @@ namespace TalsaTix.Devices.Kullancs2
         public override string ToString()
         {
             return string.Format( "LogType:{0}; Index:{1}; UTC:{2}; Log:{3}", this.LogTipus, this.Sorszam,
-                this.UDatumIdo.ToDateTime().ToString( "yyyy.MM.dd HH:mm:ss" ), this.ILog.ToString() );
+                this.UDatumIdo.ToDateTime().ToString( "yyyy.MM.dd HH:mm:ss" ), this.ILog );
         }
 
         /// <summary>
@@ -210,11 +210,15 @@ namespace TalsaTix.Devices.Kullancs2
                 Packets.ReadFromReader( reader, ref this._sorszam );
                 Packets.ReadFromReader( reader, this.UDatumIdo );
 
-                // Only type 20 gets a body on the database path. Every other type keeps whatever
-                // ILog the constructor assigned, and no body bytes are read for it.
+                // Only type 20 gets a new body on the database path. Every other type keeps whatever
+                // ILog the constructor assigned, and its body bytes are read into it when present.
                 if ( this.LogTipus == 20 )
                 {
                     this.ILog = new Kullancs2StatusBasePacket();
+                    Packets.ReadFromReader( reader, this.ILog );
+                }
+                else if ( this.ILog != null )
+                {
                     Packets.ReadFromReader( reader, this.ILog );
                 }
             }
