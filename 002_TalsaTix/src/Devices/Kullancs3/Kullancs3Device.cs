@@ -716,6 +716,14 @@ namespace TalsaTix.Devices.Kullancs3
                             return;
                         }
 
+                        if (dbpcurrent.Allapot < ConfigSettings.ParancsAllapotHatar)
+                        {
+                            _repoParancs.ParancsAllapot(dbpcurrent, (short)(dbpcurrent.Allapot - this.MaxErrorCount));
+                            _repoParancs.ParancsTorles(dbpcurrent);
+                        }
+                        else
+                            _repoParancs.ParancsAllapot(dbpcurrent, (short)(dbpcurrent.Allapot - this.MaxErrorCount));
+
                         System.Threading.Thread.Sleep(1000);
                         IsConnected = false;
 
