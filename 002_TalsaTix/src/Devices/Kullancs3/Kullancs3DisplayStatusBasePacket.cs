@@ -18,8 +18,8 @@ namespace TalsaTix.Devices.Kullancs3
     {
         #region Minimális méretek
         public static int MinSize = 79;
-        public static int Size = 111 + Kullancs3DisplayStatusBasePacket.SoforLength + 1;
         public static int SoforLength = 32 * 2;
+        public static int Size = 111 + Kullancs3DisplayStatusBasePacket.SoforLength + 1;
         #endregion
 
         #region Konstruktorok        
@@ -1337,9 +1337,8 @@ namespace TalsaTix.Devices.Kullancs3
                 bw.Write(bytSofor);
 
                 bw.Flush();
-                // GetBuffer returns the stream's internal array, whose length is the array's
-                // capacity rather than the number of bytes written.
-                ret = ms.GetBuffer();
+                // ToArray copies only the bytes written, not the stream's whole internal array.
+                ret = ms.ToArray();
             }
             return ret;
         }
