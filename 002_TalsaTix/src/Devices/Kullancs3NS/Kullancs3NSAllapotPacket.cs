@@ -110,7 +110,7 @@ namespace TalsaTix.Devices.Kullancs3NS {
     public override void Refresh(AAllapotPacket a) {
       Kullancs3NSAllapotPacket t = (Kullancs3NSAllapotPacket)a;
       Length = t.Length;
-      DatumIdo = t.DatumIdo;
+      DatumIdo = t.DatumIdo.Copy();
       DTDatumIdo = t.DTDatumIdo;
       ReadIndex = t.ReadIndex;
       WriteIndex = t.WriteIndex;
