@@ -617,8 +617,22 @@ namespace TalsaTix.Devices.Kullancs3NS
 
                 if (k.Kod == 12)
                 {
+                    if (_idPacket.SzoftverVerzio == k.Parameterek[0])
+                    {
+                        _repoParancs.ParancsAllapot(k, 2);
+                        continue;
+                    }
+
                     if (!BootLoader(k.Parameterek[0]))
                     {
+                        if ((short)k.Allapot < Babilon.Szerver.ConfigSettings.ParancsAllapotHatar)
+                        {
+                            _repoParancs.ParancsAllapot(k, (short)((short)k.Allapot - MaxErrorCount));
+                            _repoParancs.ParancsTorles(k);
+                        }
+                        else
+                            _repoParancs.ParancsAllapot(k, (short)((short)k.Allapot - MaxErrorCount));
+
                         System.Threading.Thread.Sleep(1000);
                         IsConnected = false;
                         return;
