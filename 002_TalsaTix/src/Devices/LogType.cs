@@ -1497,6 +1497,7 @@ namespace TalsaTix.Devices
             _initRTKSentinelRemoteCan();
             _initRFIDTerminal();
             _initMultiRFIDReader();
+            _initAtfolyasMero();
             _initRFIDReader4();
             _initRFIDReader4125KhzMifare();
             _initRFIDReader4Mifare();
