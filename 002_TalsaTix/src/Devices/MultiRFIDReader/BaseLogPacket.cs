@@ -124,7 +124,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
         public override String ToString()
         {
             return string.Format("LogType:{0}; Index:{1}; UTC:{2}; Log:{3}",
-				LogTipus, LogIndex, UDatumIdo.ToDateTime().ToString("yyyy.MM.dd HH:mm:ss"), 	ILog.ToString());
+				LogTipus, LogIndex, UDatumIdo.ToDateTime().ToString("yyyy.MM.dd HH:mm:ss"), 	ILog);
         }
         #endregion
 
