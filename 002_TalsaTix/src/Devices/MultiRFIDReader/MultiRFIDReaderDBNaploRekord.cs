@@ -162,7 +162,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
 
     public void SetKartyaSzamFromRow(DataRow dr)
     {
-      KartyaSzam = DataRowValue.GetRowValue(dr, "KARTYA_SZAM", 0u);
+      KartyaSzam = DataRowValue.GetRowValue(dr, "KARTYA_SZAM", 0L);
     }
 
     public void SetKartyaSzabvanyFromRow(DataRow dr)
