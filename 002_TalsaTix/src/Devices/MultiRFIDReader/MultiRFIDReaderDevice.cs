@@ -507,6 +507,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
             {
                 Program.LogInformation(String.Format("Az eszköz gyári száma az ID válaszban: 0!"));
                 DeviceLogger.AddLog(String.Format("{0}", _idPacket.GyariSzam), LogLevel.Information, String.Format("Az eszköz gyári száma az ID válaszban: 0!"));
+                IsConnected = false;
                 return;
             }
 
