@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices.Kullancs3;
 
@@ -466,25 +467,23 @@ namespace TalsaTix.Devices
             get
             {
                 double x = 0;
-                // Points are turned into commas before parsing, and the parse uses the current
-                // culture. With a culture whose decimal separator is a comma, the example
-                // "46.2717633" becomes "46,2717633" and reads as 46.2717633. Under another culture
-                // the same text can parse to a different number or fail.
-                double.TryParse(this[ParameterNamePC.GPS_SZELESSEG].Value.Replace(".", ","), out x);
+                // Commas are turned into points before parsing, and the parse uses the invariant
+                // culture. Both "46.2717633" and "46,2717633" read as 46.2717633 under any
+                // culture.
+                double.TryParse(this[ParameterNamePC.GPS_SZELESSEG].Value.Replace(",", "."), NumberStyles.Float, CultureInfo.InvariantCulture, out x);
                 return x;
             }
         }
         /// <summary>
-        /// Parsed the same way as GPSSzelesseg. It returns 0 when parsing fails, and the result
-        /// depends on the current culture's decimal separator.
+        /// Parsed the same way as GPSSzelesseg. It returns 0 when parsing fails.
         /// </summary>
         public double GPSHosszusag
         {
             get
             {
                 double x = 0;
-                // Same point-to-comma replacement and culture dependence as the latitude above.
-                double.TryParse(this[ParameterNamePC.GPS_HOSSZUSAG].Value.Replace(".", ","), out x);
+                // Same comma-to-point replacement and invariant-culture parse as the latitude above.
+                double.TryParse(this[ParameterNamePC.GPS_HOSSZUSAG].Value.Replace(",", "."), NumberStyles.Float, CultureInfo.InvariantCulture, out x);
                 return x;
             }
         }
