@@ -219,6 +219,7 @@ namespace TalsaTix.Devices.ParkolohelyFigyelo
                 Packets.ReadFromReader(br, ref _szinkronizalatlanNaplokSzama);
 
                 Packets.ReadFromReader(br, ref _ciklusIdo);
+                _datumIdo = new MicroDateTime();
                 Packets.ReadFromReader(br, _datumIdo);
 
                 Packets.ReadFromReader(br, ref _foglaltHelyekSzama);
