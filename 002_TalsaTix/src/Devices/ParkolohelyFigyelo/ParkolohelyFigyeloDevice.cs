@@ -315,7 +315,8 @@ namespace TalsaTix.Devices.ParkolohelyFigyelo
                         // The version is read back after the save so the in-memory packet carries
                         // the version the database gave it.
                         _beallitasVerzio = _repoBeallitasok.BeallitasokVerzioLekerdezes(EszkozRekordId);
-                       _setSettingsAll(p, parancs);                       
+                       _setSettingsAll(p, parancs);
+                        _refreshUzemenKivul();
                     }
 
                     _repoParancs.ParancsAllapot(parancs, 2);
