@@ -552,6 +552,11 @@ namespace TalsaTix.Devices.Patrol
                 DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, String.Format("Parancs vizsgálása, hogy szoftverfrissítés parancs-e. Parancs kód (hex): {0}, Parancs Id: {1}", c.Kod.ToString("X2"), c.Id));
                 if (c.Kod == (uint)CommandCodes.BOOT_LOADER)
                 {
+                    if (_idPacket.SzoftverVerzio == c.Parameterek[0])
+                    {
+                        _repoParancs.ParancsAllapot(c, 2);
+                        break;
+                    }
                     if (BootLoader(c.Parameterek[0]))
                     {
                         _repoParancs.ParancsAllapot(c, 2);
@@ -560,6 +565,13 @@ namespace TalsaTix.Devices.Patrol
                     }
 
                     System.Threading.Thread.Sleep(1000);
+                    if ((short)c.Allapot < Babilon.Szerver.ConfigSettings.ParancsAllapotHatar)
+                    {
+                        _repoParancs.ParancsAllapot(c, (short)((short)c.Allapot - MaxErrorCount));
+                        _repoParancs.ParancsTorles(c);
+                    }
+                    else
+                        _repoParancs.ParancsAllapot(c, (short)((short)c.Allapot - MaxErrorCount));
                     IsConnected = false;
                     return;
                 }
