@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using TalsaTix.Classes;
 using TalsaTix.Communications;
@@ -240,11 +241,11 @@ namespace TalsaTix.Devices.Patrol
         {
             // Only the fractional digits of fokperc/600000 are used, so the degree part must come
             // from fok and fokperc must stay below 600000.
-            string p = ((float)fokperc / 600000f).ToString("0.00000000");
+            string p = ((float)fokperc / 600000f).ToString("0.00000000", CultureInfo.InvariantCulture);
 
-            // The string is split on ',' as the decimal separator. For example, fok 47 with
+            // The string is split on '.' as the decimal separator. For example, fok 47 with
             // fokperc 300000 gives 47.5.
-            return double.Parse(string.Format("{0},{1}", fok.ToString(), p.Split(new char[] { ',' })[1]));
+            return double.Parse(string.Format(CultureInfo.InvariantCulture, "{0}.{1}", fok.ToString(CultureInfo.InvariantCulture), p.Split(new char[] { '.' })[1]), CultureInfo.InvariantCulture);
         }
 
         public static double GPSKoordinata(byte[] val)
