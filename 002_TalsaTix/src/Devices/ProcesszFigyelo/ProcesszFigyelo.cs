@@ -76,9 +76,9 @@ namespace TalsaTix.Devices.ProcesszFigyelo
 
         public override int GetSize()
         {
-            // The per-item size here uses ProcesszItem.BASE_SIZE (12), while each item actually
-            // writes GetSize() (76) bytes, name included.
-            return BASE_SIZE + DictProcesszItem.Count * ProcesszItem.BASE_SIZE;
+            // Each item writes ProcesszItem.BASE_SIZE + ProcesszItem.NEV_SIZE (76) bytes, name
+            // included.
+            return BASE_SIZE + DictProcesszItem.Count * (ProcesszItem.BASE_SIZE + ProcesszItem.NEV_SIZE);
         }
 
         public override int GetSizeFromBytes()
@@ -360,7 +360,7 @@ namespace TalsaTix.Devices.ProcesszFigyelo
                 if (_status != value)
                 {
                     _status = value;
-                    OnPropertyChanged("ProcesszStatus");
+                    OnPropertyChanged("Status");
                 }
             }
         }
