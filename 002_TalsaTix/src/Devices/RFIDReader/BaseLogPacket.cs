@@ -123,8 +123,8 @@ namespace TalsaTix.Devices.RFIDReader
         /// <returns>A String.</returns>
         public override string ToString()
         {
-            // Throws when ILog is null, that is for a type with no body.
-            return String.Format("LogType:{0}; Index:{1}; UTC:{2}; Log:{3}", LogTipus, LogIndex, UDatumIdo.ToDateTime().ToString("yyyy.MM.dd HH:mm:ss"), ILog.ToString());
+            // ILog is null for a type with no body; the Log part is then empty.
+            return String.Format("LogType:{0}; Index:{1}; UTC:{2}; Log:{3}", LogTipus, LogIndex, UDatumIdo.ToDateTime().ToString("yyyy.MM.dd HH:mm:ss"), ILog != null ? ILog.ToString() : String.Empty);
         }
 
         /// <summary>
