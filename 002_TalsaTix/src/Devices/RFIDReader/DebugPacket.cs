@@ -99,9 +99,8 @@ namespace TalsaTix.Devices.RFIDReader
         /// <returns>A byte array hossza.</returns>
         public int GetSize()
         {
-            // Counts the Length value itself, not the one-byte length field: with Length 3 and a
-            // 3-byte message this gives 6, while ToBytes writes 4 bytes.
-            return Length + Uzenet.Length;
+            // Counts the one-byte length field and the message bytes, as ToBytes writes them.
+            return BaseSize + Uzenet.Length;
         }
 
         /// <summary>
