@@ -58,7 +58,7 @@ namespace TalsaTix.Devices.RFIDReader
         {
             // Before parsing, the new LogFile has no records, so the minimum is 2 + 13 + 2 = 17
             // bytes.
-            return LogFile.GetSize() + Size;
+            return new LogFile().GetSize() + Size;
         }
 
         /// <summary>
