@@ -52,7 +52,7 @@ namespace TalsaTix.Devices.RFIDReader
 
         public int GetSize()
         {
-            return IDExtendedPacket.BaseSize;
+            return IDExtendedPacket.BaseSize + this.IDPacket.GetSize();
         }
 
         /// <summary>
