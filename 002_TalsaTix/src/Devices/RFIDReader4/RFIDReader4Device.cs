@@ -503,8 +503,9 @@ namespace TalsaTix.Devices.RFIDReader4
             #region Boot Loader firmware küldése
 
             _listCommands = _repoParancs.EszkozParancsLekerdezes(EszkozRekordId);
-            // A pending firmware update is run before any other start-up step. The connection is
-            // dropped after it either way, and the command is marked done only on success.
+            // A pending firmware update is run before any other start-up step. The command is
+            // marked done on success or when the device already runs that version. Otherwise its
+            // state is reduced as in the command logic, and the connection is dropped.
             foreach (var cmd in _listCommands)
             {
                 DeviceLogger.AddLog($"DeviceID: {GyariSzam}", LogLevel.Debug, $"Parancs vizsgálása, hogy szoftverfrissítés parancs-e. Parancs kód (hex): {cmd.Kod.ToString("X2")}, Parancs Id: {cmd.Id}");
@@ -516,6 +517,20 @@ namespace TalsaTix.Devices.RFIDReader4
                         IsConnected = false;
                         return;
                     }
+
+                    if (_idPacket.SzoftverVerzio == cmd.Parameterek[0])
+                    {
+                        _repoParancs.ParancsAllapot(cmd, 2);
+                        break;
+                    }
+
+                    if ((short)cmd.Allapot < ConfigSettings.ParancsAllapotHatar)
+                    {
+                        _repoParancs.ParancsAllapot(cmd, (short)((short)cmd.Allapot - MaxErrorCount));
+                        _repoParancs.ParancsTorles(cmd);
+                    }
+                    else
+                        _repoParancs.ParancsAllapot(cmd, (short)((short)cmd.Allapot - MaxErrorCount));
 
                     Thread.Sleep(1000);
                     IsConnected = false;
