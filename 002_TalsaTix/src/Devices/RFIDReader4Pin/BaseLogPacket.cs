@@ -108,8 +108,8 @@ namespace TalsaTix.Devices.RFIDReader4Pin
 
         public override string ToString()
         {
-            // Throws when ILog is null, that is, for any type without a body class.
-            return string.Format("LogType:{0}; Index:{1}; UTC:{2}; Log:{3}", LogTipus, Sorszam, UDatumIdo.ToDateTime().ToString("yyyy.MM.dd HH:mm:ss"), ILog.ToString());
+            // ILog is null for any type without a body class; the log part is then empty.
+            return string.Format("LogType:{0}; Index:{1}; UTC:{2}; Log:{3}", LogTipus, Sorszam, UDatumIdo.ToDateTime().ToString("yyyy.MM.dd HH:mm:ss"), ILog != null ? ILog.ToString() : string.Empty);
         }
 
 
