@@ -125,7 +125,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
             // The cast throws if a different AAllapotPacket type is passed in.
             RFIDReader4PinAllapotPacket ahp = (RFIDReader4PinAllapotPacket)ap;
             Length = ahp.Length;
-            DatumIdo = ahp.DatumIdo;
+            DatumIdo = ahp.DatumIdo.Copy();
             DTDatumIdo = ahp.DTDatumIdo;
             ReadIndex = ahp.ReadIndex;
             WriteIndex = ahp.WriteIndex;
