@@ -73,8 +73,8 @@ namespace TalsaTix.Devices.RFIDTerminal
       
         public override string ToString()
         {
-            // Throws when ILog is null, which happens for any type not listed.
-            return String.Format("LogType:{0}; Index:{1}; UTC:{2}; Log:{3}",LogTipus, Sorszam, UDatumIdo.ToDateTime().ToString("yyyy.MM.dd HH:mm:ss"), ILog.ToString());
+            // ILog is null for any type not listed; the Log part is then left empty.
+            return String.Format("LogType:{0}; Index:{1}; UTC:{2}; Log:{3}",LogTipus, Sorszam, UDatumIdo.ToDateTime().ToString("yyyy.MM.dd HH:mm:ss"), ILog != null ? ILog.ToString() : String.Empty);
         }
         #region IPacket members
         public int GetSize()
