@@ -495,6 +495,13 @@ namespace TalsaTix.Devices.RFIDTerminal
                         }
                         else
                         {
+                            if ((short)dbP.Allapot < ConfigSettings.ParancsAllapotHatar)
+                            {
+                                _repoParancs.ParancsAllapot(dbP, (short)((short)dbP.Allapot - MaxErrorCount));
+                                _repoParancs.ParancsTorles(dbP);
+                            }
+                            else
+                                _repoParancs.ParancsAllapot(dbP, (short)((short)dbP.Allapot - MaxErrorCount));
                             Thread.Sleep(1000);
                             IsConnected = false;
                             return;
