@@ -315,7 +315,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan {
             In1 = (_allapot & 0x02) != 0;
             Out1 = (_allapot & (1 << 2)) != 0;
             Out2 = (_allapot & (1 << 3)) != 0;
-            Uzemmod = (byte)((Allapot & 0x1E) >> 4);
+            Uzemmod = (byte)((Allapot & 0x30) >> 4);
             switch (Uzemmod) {
                 case 0:UzemmodString = "Normál";break;
                 case 1:UzemmodString = "GSDisplay";break;
