@@ -293,15 +293,14 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan {
             IsCanHiba = (Error & 4) > 0;
         }
         /// <summary>
-        /// Allapot bits 0..3 are In0, In1, Out1, Out2. The mode is taken from the bits selected by
-        /// the mask and shift below.
+        /// Allapot bits 0..3 are In0, In1, Out1, Out2, and bits 4 and 5 hold the mode.
         /// </summary>
         private void _refreshAllapot() {
             In0 = (Allapot & 1) > 0;
             In1 = (Allapot & 2) > 0;
             Out1 = (Allapot & 4) > 0;
             Out2 = (Allapot & 8) > 0;
-            Uzemmod = (byte) ((Allapot & 0x1E) >> 4);
+            Uzemmod = (byte) ((Allapot & 0x30) >> 4);
             // Mode values without a name give an empty string, never null.
             switch (Uzemmod) {
                 case 0:UzemmodString = "Normál";break;
