@@ -76,10 +76,12 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
 
                 writer.Write(this.Error);
                 writer.Write(this.WriteIndex);
+                if (this.FileAdat != null)
+                    writer.Write(this.FileAdat);
 
                 writer.Flush();
 
-                return stream.GetBuffer();
+                return stream.ToArray();
             }
         }
 
@@ -329,9 +331,9 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
             //header
             for (var i = 0; i < LogFileHeader.Adat.Length; i++)
             {
-                // This covers all of LogFileHeader.Adat, which is the whole array passed to the
-                // header's FromBytes. In LogFileWithFileId.FromBytes that array is the full block,
-                // CRC and records included.
+                // This covers all of LogFileHeader.Adat, which is the array passed to the header's
+                // FromBytes. In LogFileWithFileId.FromBytes that array is the 18 header bytes that
+                // Packets.ReadFromReader reads.
                 calcHead_1 += LogFileHeader.Adat[i];
                 calcHead_2 ^= LogFileHeader.Adat[i];
             }
