@@ -88,7 +88,7 @@ namespace TalsaTix.Devices.SMSKuldo
 
         public override string ToString()
         {
-            return string.Format("LogType:{0}; Index:{1}; UTC:{2}; Log:{3}", this.LogTipus, this.Sorszam, this.UDatumIdo.ToDateTime().ToString("yyyy.MM.dd HH:mm:ss"), this.ILog.ToString());
+            return string.Format("LogType:{0}; Index:{1}; UTC:{2}; Log:{3}", this.LogTipus, this.Sorszam, this.UDatumIdo.ToDateTime().ToString("yyyy.MM.dd HH:mm:ss"), this.ILog != null ? this.ILog.ToString() : string.Empty);
         }
 
         #region IPacket Members
