@@ -375,14 +375,14 @@ namespace TalsaTix.Devices
 
                 foreach (Structure s in StructureList)
                 {
-                    // ToBytes returns the whole internal buffer, so any unused space after a
-                    // layout's own bytes would be written here too.
-                    writer.Write(s.ToBytes());
+                    // ToBytes returns the whole internal buffer, so only the layout's own bytes
+                    // are written here.
+                    writer.Write(s.ToBytes(), 0, s.GetSize());
                 }
 
                 writer.Flush();
 
-                return stream.GetBuffer();
+                return stream.ToArray();
             }
         }
 
@@ -401,12 +401,12 @@ namespace TalsaTix.Devices
 
                 foreach (Structure s in LogTypeStructureList)
                 {
-                    writer.Write(s.ToBytes());
+                    writer.Write(s.ToBytes(), 0, s.GetSize());
                 }
 
                 writer.Flush();
 
-                return stream.GetBuffer();
+                return stream.ToArray();
             }
         }
 
