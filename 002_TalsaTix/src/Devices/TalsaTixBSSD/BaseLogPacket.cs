@@ -152,8 +152,8 @@ namespace TalsaTix.Devices.TalsaTixBSSD
         }
 
         /// <summary>
-        /// Writes only the type and offset, not the Length field, so the output is two bytes
-        /// shorter than GetSize reports.
+        /// Writes the type, offset and Length field before the payload, in the order FromBytes
+        /// reads them.
         /// </summary>
         public byte[] ToBytes()
         {
@@ -163,6 +163,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
 
                 br.Write(this.LogTipus);
                 br.Write(this.SecOffset);
+                br.Write(this.Length);
                 if (ILog != null)
                     br.Write(this.ILog.ToBytes());
                 br.Flush();
@@ -192,7 +193,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
                 // Both offsets are added in seconds; e.g. SecOffset 30 with SecOffsetExt 70000
                 // moves the base time forward by 70030 s, which would not fit in the two-byte
                 // field alone.
-                this.DTDatumIdo = this.DTDatumIdo.AddSeconds(this.SecOffset + this.SecOffsetExt);
+                this.DTDatumIdo = this.DTDatumIdo.AddSeconds((ushort)this.SecOffset + this.SecOffsetExt);
                 this.UDatumIdo = new MicroDateTime(this.DTDatumIdo);
 
                 // The payload is read straight after the 5-byte header from the same reader, so
