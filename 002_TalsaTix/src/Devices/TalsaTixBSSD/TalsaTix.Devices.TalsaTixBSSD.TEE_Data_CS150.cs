@@ -530,8 +530,8 @@ namespace TalsaTix.Devices.TalsaTixBSSD
         }
 
         /// <summary>
-        /// Always exactly IP_COUNT entries are sent. Unused slots keep whatever value they last
-        /// held; a new instance starts them at 0.
+        /// Always exactly IP_COUNT entries are sent. Unused slots are cleared to 0 by Update; a new
+        /// instance starts them at 0.
         /// </summary>
         private UInt32[] _ip = new uint[IP_COUNT];
         public UInt32[] Ip
@@ -542,13 +542,14 @@ namespace TalsaTix.Devices.TalsaTixBSSD
         /// <summary>
         /// Each address string is converted into the matching slot of the fixed 50-entry array. A
         /// visual list longer than 50 throws IndexOutOfRangeException. A shorter list leaves the
-        /// later slots unchanged rather than cleared.
+        /// later slots cleared to 0.
         /// </summary>
         public void Update(TEE_Data_AlertPing_CS150_Visual ping)
         {
             User                = ping.User;
             OutOn               = ping.OutOn;            
             StringExtensions.ToNormalByteArray(ping.AlertName, AlertName);
+            Array.Clear(Ip, 0, Ip.Length);
             for (int i = 0; i < ping.Ip.Count; i++) 
             {
                 Ip[i] = StringExtensions.IPAddressStringToUInt32(ping.Ip[i].Ip);
