@@ -120,15 +120,15 @@ namespace TalsaTix.Devices.TalsaTixBSSD
 
 		/// <summary>
 		/// Throws InvalidCastException if other is a different AAllapotPacket subtype. The date
-		/// object is shared by reference, not cloned. The base packet is refreshed in place rather
-		/// than replaced.
+		/// object is copied, not shared. The base packet is refreshed in place rather than
+		/// replaced.
 		/// </summary>
 		public override void Refresh(AAllapotPacket other)
 		{
 			var talsaTixBSSDAllapotPacket = (TalsaTixBSSDAllapotPacket) other;
 
 			this.Length = talsaTixBSSDAllapotPacket.Length;
-			this.DatumIdo = talsaTixBSSDAllapotPacket.DatumIdo;
+			this.DatumIdo = talsaTixBSSDAllapotPacket.DatumIdo.Copy();
 			this.DTDatumIdo = talsaTixBSSDAllapotPacket.DTDatumIdo;
 			this.ReadIndex = talsaTixBSSDAllapotPacket.ReadIndex;
 			this.WriteIndex = talsaTixBSSDAllapotPacket.WriteIndex;
@@ -224,8 +224,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
 				Packets.ReadFromReader(reader, ref this._writeIndex);
 				Packets.ReadFromReader(reader, ref this._szinkronizalatlanNaplokSzama);
 				Packets.ReadFromReader(reader, ref this._ciklusIdo);
-				// Fills the existing date object in place. Any earlier Refresh target that shares
-				// this reference sees the change without a notification.
+				// Fills the existing date object in place.
 				Packets.ReadFromReader(reader, this._datumIdo);
 				// Everything after the first BaseSize bytes goes to the base packet. This assumes
 				// the header fields and date occupy exactly BaseSize bytes.
