@@ -812,8 +812,11 @@ namespace TalsaTix.Devices.TalsaTixBSSD
                     _repoEszkoz.EszkozXmlFrissites(EszkozRekordId, doc.OuterXml);
                 }
 
-                _deviceInformation.Verzio++;
-                _form.AddDeviceInformation(_dbpwd);
+                if (_deviceInformation != null)
+                {
+                    _deviceInformation.Verzio++;
+                    _form.AddDeviceInformation(_dbpwd);
+                }
             }
         }
 
