@@ -122,7 +122,7 @@
                     LogTipus,
                     Sorszam,
                     UDatumIdo.ToDateTime().ToString("yyyy.MM.dd HH:mm:ss"),
-                    ILog.ToString());
+                    ILog != null ? ILog.ToString() : String.Empty);
             }
             #endregion
 
