@@ -141,7 +141,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
         {
             var allapot = (TalsaTixWeatherStationAllapotPacket)a;
             this.Length = allapot.Length;
-            this.DatumIdo = allapot.DatumIdo;
+            this.DatumIdo = allapot.DatumIdo.Copy();
             this.DTDatumIdo = allapot.DTDatumIdo;
 
             this.ReadIndex = allapot.ReadIndex;
