@@ -46,9 +46,9 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
 			if (cwsfsp != null)
 			{
 				Riasztas = cwsfsp.Riasztas;
-				// Hiba is narrowed to short here, so error bits above 0x7FFF from the packet do
+				// Hiba is narrowed to 16 bits here, so error bits above 0xFFFF from the packet do
 				// not survive into Hiba.
-				Hiba = (short)cwsfsp.Error;
+				Hiba = (short)cwsfsp.Error & 0xFFFF;
 				// Kept in step with Hiba here too, since the derived flags are not recomputed when
 				// Hiba is set later.
 				this._refreshError( (short)this.Hiba );
@@ -262,7 +262,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
 
 		public void SetHibaFromRow( DataRow dr )
 		{
-			this.Hiba = DataRowValue.GetRowValue( dr, "HIBA_BYTE", (short)0 );
+			this.Hiba = DataRowValue.GetRowValue( dr, "HIBA_BYTE", (short)0 ) & 0xFFFF;
 		}
 
 		public void SetRiasztasFromRow( DataRow dr )
