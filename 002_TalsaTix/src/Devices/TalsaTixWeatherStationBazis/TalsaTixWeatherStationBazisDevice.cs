@@ -1587,7 +1587,6 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
             DBDevice d = szah.DBDevice;
             if (d == null) return;
             DBNaploFile3 nf = this._repoNaplo.UtolsoEszkozNaploFileLekerdezes((int)d.Id);
-            this._dtUtolsoNaploFile = nf.FileDatumIdo;
             DeviceLogger.AddLog(LogLevel.Information, String.Format("Adatbázisból kiolvasott utolsó napló file DátumIdő: EszközId: {0}, {1}", d.Id, nf.FileDatumIdoString));
             szah.DTUtolsoNaploFile = nf.FileDatumIdo;
         }
@@ -2134,6 +2133,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
                         if (this._hibaItemList[765].IsGenerated)
                         {
                             String uzenet = LogType.GetErtesitesUzenet(766, this.DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                            this._repoErtesites.ErtesitesRegisztracio(this.EszkozRekordId, 766, blp.DTDatumIdo, "", "");
                             this._hibaItemList[765].IsGenerated = false;
                             this.DeviceLogger.AddLog(LogLevel.Information, uzenet);
                         }
