@@ -19,8 +19,8 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
         public DBNaploRekord(DataRow dr)
             : base(dr)
         {
-            // Only these columns are read. IsRTCHiba and IsFlashHiba are never set from a row here
-            // and stay false.
+            // Only these columns are read. IsRTCHiba and IsFlashHiba are derived from the Hiba
+            // value when it is set.
             SetAllapotFromRow(dr);
             SetHibaFromRow(dr);
             SetRiasztasFromRow(dr);
@@ -132,10 +132,11 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
             }
         }
 
+        private int _hiba;
         public int Hiba
         {
-            get;
-            set;
+            get { return _hiba; }
+            set { _hiba = value; _refreshError(value); }
         }
         public string HibaHexString
         {
