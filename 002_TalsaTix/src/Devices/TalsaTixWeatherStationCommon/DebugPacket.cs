@@ -32,7 +32,9 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon {
 
         public DebugPacket(DataRow dr):this()
         {
-            FromBytes(Packets.GetByteArrayFromHexText(dr["ADAT_STRING"].ToString()));
+            byte[] bytes = Packets.GetByteArrayFromHexText(dr["ADAT_STRING"].ToString());
+            Init(bytes.Length);
+            FromBytes(bytes);
         }
 
 
