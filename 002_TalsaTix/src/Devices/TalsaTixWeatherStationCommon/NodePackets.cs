@@ -328,7 +328,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
                 writer.Write(_buffer);
 
                 writer.Flush();
-                return ret.GetBuffer();
+                return ret.ToArray();
             }
         }
 
@@ -525,7 +525,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
             {
                 var writer = new BinaryWriter(ret);
 
-                // Layout: 1 + 2 + 4 + 4 + 2 + 2 + 4 + 4 + 1 + 4 = 28 bytes.
+                // Layout: 1 + 2 + 4 + 4 + 2 + 2 + 4 + 4 + 1 + 4 + 2 = 30 bytes.
                 writer.Write(_index);
                 writer.Write(_projectId);
                 writer.Write(_factoryId);
@@ -536,6 +536,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
                 writer.Write(_lastLogReadSec);
                 writer.Write(_lastLogReadResult);
                 writer.Write(_cmdRecordId);
+                writer.Write(_sensorEnable2);
 
                 writer.Flush();
                 return ret.GetBuffer();
