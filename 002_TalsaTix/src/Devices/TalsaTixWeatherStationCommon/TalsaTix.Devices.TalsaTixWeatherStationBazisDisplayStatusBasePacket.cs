@@ -1554,10 +1554,12 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
             this.SzenzorAllapot = (short)sbp.SzenzorAllapot;
             this.SzenzorHiba = sbp.SzenzorHiba;
 
-            // Stays 0 when the text of the float does not parse as an unsigned 16-bit integer. In
+            // Stays 0 when the value is not a number or falls outside the unsigned 16-bit range. In
             // that case the voltage is 0 and the battery percentage computed from it clamps to 0.
             ushort valNum = 0;
-            ushort.TryParse(((float)sbp.BattV).ToString(), out valNum);
+            float battV = (float)sbp.BattV;
+            if (battV >= 0 && battV <= ushort.MaxValue)
+                valNum = (ushort)battV;
 
             this.TapFeszultseg = valNum;
             // Must run after TapFeszultseg is set, because the percentage is derived from the
@@ -1787,8 +1789,8 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
 
                 // These two shorts are the last four bytes, 128 to 131, of the full 132-byte
                 // layout.
-                Packets.ReadFromReader(rd, ref _szenzorAllapot2);
-                Packets.ReadFromReader(rd, ref _szenzorHiba2);
+                Packets.ReadFromReaderCheckLength(rd, ref _szenzorAllapot2);
+                Packets.ReadFromReaderCheckLength(rd, ref _szenzorHiba2);
             }
         }
     }
