@@ -162,7 +162,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
             // the setters so every change raises its notification.
             var cap = (TalsaTixWeatherStationBazisAllapotPacket)a;
             this.Length = cap.Length;
-            this.DatumIdo = cap.DatumIdo;
+            this.DatumIdo = cap.DatumIdo.Copy();
             this.DTDatumIdo = cap.DTDatumIdo;
             this.ReadIndex = cap.ReadIndex;
             this.WriteIndex = cap.WriteIndex;
@@ -178,8 +178,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
         /// </summary>
         public override AAllapotPacket Copy()
         {
-            // The copy shares the DatumIdo instance with the source, because Refresh assigns the
-            // reference.
+            // The copy gets its own DatumIdo instance, because Refresh copies the time.
             var ret = new TalsaTixWeatherStationBazisAllapotPacket();
             ret.Refresh(this);
             return ret;
