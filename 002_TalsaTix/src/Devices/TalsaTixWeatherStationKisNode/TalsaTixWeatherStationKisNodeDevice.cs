@@ -258,6 +258,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationKisNode
                         if (hibaItemList[(int)EarszolEvent.AllomasDold].IsGenerated)
                         {
                             string msg = LogType.GetErtesitesUzenet((int)EarszolEvent.AllomasNormal, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                            repository.ErtesitesRegisztracio(DBDevice.Id, (int)EarszolEvent.AllomasNormal, blp.DTDatumIdo, "", "");
                             hibaItemList[(int)EarszolEvent.AllomasDold].IsGenerated = false;
                             dm.LogInformation(msg);
                         }
