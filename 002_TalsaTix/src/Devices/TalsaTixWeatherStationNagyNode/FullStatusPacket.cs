@@ -2,6 +2,7 @@ using TalsaTix.Classes;
 using TalsaTix.Communications;
 using System;
 using System.Drawing.Drawing2D;
+using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -13,7 +14,8 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationNagyNode
         public const double KNOT_TO_KMH = 1.852;
         /// <summary>
         /// MinSize and Size are both 18: 1+1+1 status bytes, 3 radio bytes, 2 GPS bytes, two 4-byte
-        /// coordinates, and 3 beacon bytes.
+        /// coordinates, and 2 beacon bytes. A third beacon byte, the error high byte, is optional
+        /// and read only when the data holds it.
         /// </summary>
         public static int MinSize = 18;
         public static int Size = 18;
@@ -153,10 +155,10 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationNagyNode
         /// </summary>
         public static double FokPerc(byte fok, uint fokperc)
         {
-            // Both the split on ',' and the parse rely on a culture whose decimal separator is a
-            // comma. Otherwise Split yields one element and [1] throws.
-            string val = ((float)fokperc / 600000).ToString("0.00000000");
-            return Double.Parse(string.Format("{0},{1}", fok.ToString(),val.Split(',')[1]));
+            // Both the split on '.' and the parse use the invariant culture, whose decimal
+            // separator is a dot.
+            string val = ((float)fokperc / 600000).ToString("0.00000000", CultureInfo.InvariantCulture);
+            return Double.Parse(string.Format("{0}.{1}", fok.ToString(),val.Split('.')[1]), CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// Layout: bytes 0-2 are a little-endian minutes value, whose top bit in byte 2 is the
