@@ -64,9 +64,8 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationRTKBazis
                 bw.Write(FullStatusPacket.ToBytes());
 
                 bw.Flush();
-                // GetBuffer returns the stream's whole internal array, so the result can be longer
-                // than the bytes written.
-                return ms.GetBuffer();
+                // ToArray returns exactly the bytes written.
+                return ms.ToArray();
             }
         }
 
