@@ -35,7 +35,7 @@ namespace TalsaTix.Devices.TotemOszlop
         public override void Refresh(AAllapotPacket a)
         {
             var sP = (TotemOszlopAllapotPacket)a;
-            DatumIdo = sP.DatumIdo;
+            DatumIdo = sP.DatumIdo.Copy();
             DTDatumIdo = sP.DTDatumIdo;
             ReadIndex = sP.ReadIndex;
             WriteIndex = sP.WriteIndex;
