@@ -150,7 +150,7 @@ namespace TalsaTix.Devices.WeatherStation
         {
             var p = (WeatherStationAllapotPacket) a;
             Length = p.Length;
-            DatumIdo = p.DatumIdo;
+            DatumIdo = p.DatumIdo.Copy();
             DTDatumIdo = p.DTDatumIdo;
             ReadIndex = p.ReadIndex;
             WriteIndex = p.WriteIndex;
