@@ -714,8 +714,11 @@ namespace TalsaTix.Devices.WeatherStation
                     _repoEszkoz.EszkozXmlFrissites(EszkozRekordId, xml.OuterXml);
                 }
 
-                _deviceInformation.Verzio += 1;
-                _form.AddDeviceInformation(_dbpwd);
+                if (_deviceInformation != null)
+                {
+                    _deviceInformation.Verzio += 1;
+                    _form.AddDeviceInformation(_dbpwd);
+                }
             }
         }
 
