@@ -776,7 +776,7 @@ namespace TalsaTix.Devices.WeatherStation
         public override string ToString()
         {
             string sBaseLog = String.Format("LogType:{0}; Index:{1}; UTC:{2}; Log:{3}",
-                                            LogTipus, Sorszam, UDatumIdo.ToDateTime().ToString("yyyy.MM.dd HH:mm:ss"), ILog.ToString());
+                                            LogTipus, Sorszam, UDatumIdo.ToDateTime().ToString("yyyy.MM.dd HH:mm:ss"), ILog != null ? ILog.ToString() : String.Empty);
 
             return sBaseLog;
         }
