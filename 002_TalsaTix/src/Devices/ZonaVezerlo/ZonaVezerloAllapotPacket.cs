@@ -208,7 +208,7 @@ namespace TalsaTix.Devices.ZonaVezerlo
             // copied through the setters, so only fields that actually change raise
             // PropertyChanged.
             ZonaVezerloAllapotPacket ap = (ZonaVezerloAllapotPacket)(object)a;
-            this.DatumIdo = ap.DatumIdo;
+            this.DatumIdo = ap.DatumIdo.Copy();
             // DTDatumIdo is copied directly, not recomputed from DatumIdo, so both keep the
             // source's pair as it is.
             this.DTDatumIdo = ap.DTDatumIdo;
