@@ -110,6 +110,11 @@ namespace TalsaTix.Devices.ZonaVezerlo
                 this.MMAnalog[i] = sbp.MMAnalog[i];
             }
             this.DisplayAnalog = sbp.DisplayAnalog;
+            for (int i = 0; i < this.MMSzoftver.Length; i++)
+            {
+                this.MMSzoftver[i] = sbp.MMSzoftver[i];
+            }
+            this.DisplaySzoftver = sbp.DisplaySzoftver;
             this.Adat = new byte[sbp.Adat.Length];
             for (int i = 0; i < this.Adat.Length; i++)
             {
