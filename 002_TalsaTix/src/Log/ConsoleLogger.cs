@@ -38,7 +38,7 @@ namespace TalsaTix.Log
 
         public void AddLog(string category, LogLevel Level, string Text)
         {
-            if (!IsEnabled || !CheckConsole() || !LevelHighLimit.Contains(Level))
+            if (!IsEnabled || !CheckConsole() || LevelHighLimit == null || !LevelHighLimit.Contains(Level))
                 return;
 
             try
