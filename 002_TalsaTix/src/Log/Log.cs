@@ -64,7 +64,7 @@ namespace TalsaTix.Log
         public FileLoggerThreadSimple(String FileName, int FileSize) : this(FileName, FileSize, 10) { }
         public FileLoggerThreadSimple(String FileName, int FileSize, int FileCount) : this(FileName, FileSize, FileCount, null) { }
         public FileLoggerThreadSimple(String FileName, int FileSize, Encoding encoding) : this(FileName, FileSize, 10, encoding) { }
-	public FileLoggerThreadSimple(String FileName, int FileSize, int FileCount, Encoding encoding) : this(FileName, FileSize, 10, encoding, 2, 1024) { }
+	public FileLoggerThreadSimple(String FileName, int FileSize, int FileCount, Encoding encoding) : this(FileName, FileSize, FileCount, encoding, 2, 1024) { }
 
 	/// <summary>
 	/// Holds the pending text for one file and the time it may next be flushed. Text is shared with
@@ -181,12 +181,11 @@ namespace TalsaTix.Log
 
 						// lockolunk
 						lock(l.Lock)	{	
-							// The text is copied and cleared in one locked step. Lines added after
-							// that go into the next flush and are not lost.
+							// The text is copied in one locked step and removed only after it is
+							// written. Lines added after that go into the next flush and are not lost.
 							Text = l.Text.ToString();
 							// következő írás
 							l.NextWrite = DateTime.Now.AddSeconds(this.FileWriteMaxTime);
-							l.Text.Length = 0;
 						}
 					}
 
@@ -196,6 +195,7 @@ namespace TalsaTix.Log
 						System.IO.File.AppendAllText(Filename, Text, _DefaultEncoding);
 					else
 						System.IO.File.AppendAllText(Filename, Text, _Encoding);
+                            lock (l.Lock) l.Text.Remove(0, Math.Min(Text.Length, l.Text.Length));
                             l.ErrorCnt = 0;
 
 
@@ -730,7 +730,7 @@ namespace TalsaTix.Log
         public MultiFileLoggerThread(String FileName, int FileSize) : this(FileName, FileSize, 10, null) { }
         public MultiFileLoggerThread(String FileName, int FileSize, int FileCount) : this(FileName, FileSize, FileCount, null) { }
         public MultiFileLoggerThread(String FileName, int FileSize, Encoding encoding) : this(FileName, FileSize, 10, encoding) { }
-        public MultiFileLoggerThread(String FileName, int FileSize, int FileCount, Encoding encoding) : this(FileName, FileSize, 10, encoding, 10, 1024) { }
+        public MultiFileLoggerThread(String FileName, int FileSize, int FileCount, Encoding encoding) : this(FileName, FileSize, FileCount, encoding, 10, 1024) { }
         
         /// <summary>
         /// Device 0 is registered under the given file name before the writer thread starts. Other
