@@ -313,16 +313,17 @@ namespace TalsaTix
 		{
 			newValue = newValue ?? string.Empty;
 
-			// The check that newValue differs from oldValue prevents an endless loop when the
+			// The check that newValue differs from oldValue skips the work when the
 			// replacement equals the search text.
 			if (string.IsNullOrEmpty(self) || string.IsNullOrEmpty(oldValue) || oldValue.Equals(newValue, comparisonType)) return self;
 
-			int i;
-			// The search restarts from index 0 on each pass, so if newValue contains oldValue the
-			// loop never ends.
-			while ((i = self.IndexOf(oldValue, 0, comparisonType)) != -1)
+			int i, start = 0;
+			// The search continues after each inserted newValue, so text it contains is not
+			// matched again.
+			while ((i = self.IndexOf(oldValue, start, comparisonType)) != -1)
 			{
 				self = self.Remove(i, oldValue.Length).Insert(i, newValue);
+				start = i + newValue.Length;
 			}                               
 			return self;
 		}
