@@ -69,10 +69,11 @@ namespace TalsaTix
 		{
 			// The minutes are converted to a fraction of a degree, and its decimals are joined as
 			// text after the degree byte. For example, 300000 gives 0.50000, so 47 degrees becomes
-			// 47.50000. This assumes the fraction is below one degree.
+			// 47.50000. Any whole degrees in the rounded fraction are added to the result.
 			var doubleString = ((double)fokperc / 600000d).ToString("N5", System.Globalization.CultureInfo.InvariantCulture);
-			var fokpercString = doubleString.Split('.')[1];
-			return double.Parse(string.Format("{0}.{1}", fok, fokpercString), System.Globalization.CultureInfo.InvariantCulture);
+			var doubleParts = doubleString.Split('.');
+			var fokpercString = doubleParts[1];
+			return int.Parse(doubleParts[0], System.Globalization.CultureInfo.InvariantCulture) + double.Parse(string.Format("{0}.{1}", fok, fokpercString), System.Globalization.CultureInfo.InvariantCulture);
 		}
 	}
 }
