@@ -266,7 +266,7 @@ namespace TalsaTix.WPF.Controls
                 if (this._actualChartIndex != value)
                 {
                     this._actualChartIndex = value;
-                    this.Notify("ActualChartDataIndex");
+                    this.Notify("ActualChartIndex");
                 }
             }
         }
