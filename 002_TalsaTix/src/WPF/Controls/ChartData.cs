@@ -113,15 +113,23 @@ namespace TalsaTix.WPF.Controls
         }
 
         /// <summary>
-        /// Shifts positions but not the key index, whose stored positions then point past the
-        /// shortened lists.
+        /// Shifts positions and the key index alike, dropping index entries of removed points.
         /// </summary>
         public void RemoveFirstDatas(int count)
         {
             _dataSetKeys.RemoveRange(0, count);
             _dataSetValues.RemoveRange(0, count);
             _dataSetPoints.RemoveRange(0, count);
+            ShiftKeyIndex(0, count);
             int t = _dataSetPoints.Count;
+        }
+
+        private void ShiftKeyIndex(int start, int count)
+        {
+            var kept = _keyIndex.Where(e => e.Value < start || e.Value >= start + count).ToList();
+            _keyIndex.Clear();
+            foreach (var e in kept)
+                _keyIndex.Add(e.Key, e.Value < start ? e.Value : e.Value - count);
         }
 
         public IEnumerator GetEnumerator()
@@ -185,7 +193,7 @@ namespace TalsaTix.WPF.Controls
             double value = Convert.ToDouble(item.Value);
 
             _dataSetKeys.Add(item.Key);
-            _dataSetValues.Add(item.Value);
+            _dataSetValues.Add(value);
             _dataSetPoints.Add(new System.Windows.Point(key, value));
 
             RaiseChartDataAddedEvent(this, new ChartDataAddedEventArgs(key, value));
@@ -213,7 +221,7 @@ namespace TalsaTix.WPF.Controls
 
             _keyIndex.Add(dataKey, _dataSetKeys.Count);
             _dataSetKeys.Add(key);
-            _dataSetValues.Add(item);
+            _dataSetValues.Add(dataValue);
             _dataSetPoints.Add(new System.Windows.Point((double)dataKey, dataValue));
 
             RaiseChartDataAddedEvent(this, new ChartDataAddedEventArgs(dataKey, dataValue));
@@ -221,7 +229,12 @@ namespace TalsaTix.WPF.Controls
 
         public void RemoveAt(int index)
         {
-            _DataSet.RemoveAt(index);
+            if (index < _DataSet.Count)
+                _DataSet.RemoveAt(index);
+            _dataSetKeys.RemoveAt(index);
+            _dataSetValues.RemoveAt(index);
+            _dataSetPoints.RemoveAt(index);
+            ShiftKeyIndex(index, 1);
         }
 
         /// <summary>
