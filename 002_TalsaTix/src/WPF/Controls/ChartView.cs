@@ -592,11 +592,12 @@ namespace TalsaTix.WPF.Controls
                     d.Height = p.Y;
                     Binding bndC = new Binding("Color") { Source = this };
                     d.SetBinding(Path.FillProperty, bndC);
-                    d.ToolTip = String.Format("({0}, {1})", ChartDataKeys[idx], ChartData[idx++].Y);
+                    d.ToolTip = String.Format("({0}, {1})", ChartDataKeys[idx], ChartData[idx].Y);
                     d.SetValue(Canvas.LeftProperty, p.X);
                     d.SetValue(Canvas.TopProperty, (double)0);
                     ChartCanvas.Children.Add(d);
                 }
+                idx++;
 
             }
         }
@@ -707,7 +708,7 @@ namespace TalsaTix.WPF.Controls
             {
                 System.Windows.Shapes.Rectangle d = new System.Windows.Shapes.Rectangle();
                 d.Width = 6;
-                d.Height = cp.Y;
+                d.Height = Math.Max(0, cp.Y);
                 Binding bndC = new Binding("Color") { Source = this };
                 d.SetBinding(Path.FillProperty, bndC);
                 d.SetValue(Canvas.LeftProperty, cp.X);
@@ -1102,7 +1103,7 @@ namespace TalsaTix.WPF.Controls
                 Label l = new Label();
                 double buffXTime = buffX / XRate + MinX;
                 long buffXTimeLong = (long)buffXTime;
-                DateTime buffDT = new DateTime(buffXTimeLong);
+                DateTime buffDT = buffXTimeLong > 0 ? new DateTime(buffXTimeLong) : DateTime.MinValue;
                 // X is read as DateTime ticks. A result later than the cutoff is shown as date and
                 // time, anything else as a number with two decimals.
                 if (buffDT > new DateTime(1900, 1, 1))
