@@ -118,10 +118,9 @@ namespace TalsaTix.WPF.Controls
 
                 if (sendertextbox.SelectedText.Length > 0)
                 {
-                    // Removes the selection assuming the caret sits at its start, then moves it
-                    // back by the selection length; Math.Max keeps it from going negative.
-                    stringafterinput = sendertextbox.Text.Remove(oldcaretposition, sendertextbox.SelectedText.Length);
-                    oldcaretposition = Math.Max(0, oldcaretposition - sendertextbox.SelectedText.Length);
+                    // Removes the selection and puts the insert point at its start.
+                    stringafterinput = sendertextbox.Text.Remove(sendertextbox.SelectionStart, sendertextbox.SelectionLength);
+                    oldcaretposition = sendertextbox.SelectionStart;
                 }
                 long parsednumber;
                 // Predicts the text as it would be after the key so it can be parsed; keys whose
