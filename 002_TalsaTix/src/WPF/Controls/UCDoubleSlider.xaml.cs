@@ -88,7 +88,7 @@ namespace TalsaTix.WPF.Controls
             long min = (long)e.NewValue;
             if (uc.MaxValue < min) uc.MaxValue = min;
             if (uc.LeftIndex < min) uc.LeftIndex = min;
-            if (uc.RightIndex < min) { uc._rightI = uc._leftI; uc.RightIndex = uc._listTicks[uc._rightI]; }
+            if (uc.RightIndex < min) { uc._rightI = uc._leftI; uc.RightIndex = uc._listTicks.ContainsKey(uc._rightI) ? uc._listTicks[uc._rightI] : uc.LeftIndex; }
         }
 
         public long MaxValue
@@ -112,7 +112,7 @@ namespace TalsaTix.WPF.Controls
             long max = (long)e.NewValue;
             if (uc.MinValue > max) uc.MinValue = max;
             if (uc.RightIndex > max) uc.RightIndex = max;
-            if (uc.LeftIndex > max) { uc._leftI = uc._rightI; uc.LeftIndex = uc._listTicks[uc._leftI]; }
+            if (uc.LeftIndex > max) { uc._leftI = uc._rightI; uc.LeftIndex = uc._listTicks.ContainsKey(uc._leftI) ? uc._listTicks[uc._leftI] : uc.RightIndex; }
         }
 
         public long LeftIndex
