@@ -22,9 +22,9 @@ namespace TalsaTix.Xml
 
         public string XPath(bool WithIndexes)
         {
-            if (ParentNode == null)
+            if (OwnerElement == null)
                 return null;
-            return ((XmlExtendedElement)ParentNode).XPath(WithIndexes) + "/@" + Name;
+            return ((XmlExtendedElement)OwnerElement).XPath(WithIndexes) + "/@" + Name;
         }
 
         public override System.Xml.Schema.IXmlSchemaInfo SchemaInfo
