@@ -273,7 +273,8 @@ namespace TalsaTix.Xml
             {
                 if (base.SchemaInfo == null || base.SchemaInfo.SchemaType == null)
                 {
-                    return NullXml.SchemaInfo;
+                    if (NullXml != null)
+                        return NullXml.SchemaInfo;
                 }
                 return base.SchemaInfo;
             }
@@ -368,7 +369,7 @@ namespace TalsaTix.Xml
                     value.InnerText = node.InnerText;
                     temp.AppendChild(value);
                 }
-                else
+                else if (node is XmlExtendedElement)
                     cloneDocument((XmlExtendedElement)node, desDoc);
             }
         }
@@ -390,9 +391,11 @@ namespace TalsaTix.Xml
             for (int i = 0; i < srcElement.ChildNodes.Count; i++)
             {
                 XmlExtendedElement childElement = (srcElement.ChildNodes[i] as XmlExtendedElement);
-                // ji counts same-named elements that come before this child in document order,
-                // which gives its position for the recursive copy.
-                XmlNodeList nodeList = srcElement.GetElementsByTagName(childElement.Name);
+                if (childElement == null)
+                    continue;
+                // ji counts same-named sibling elements that come before this child, which gives
+                // its position for the recursive copy.
+                XmlNodeList nodeList = srcElement.ChildNodes;
 
                 int ji = 0;
                 foreach (XmlNode node in nodeList)
@@ -401,7 +404,8 @@ namespace TalsaTix.Xml
                     {
                         break;
                     }
-                    ji++;
+                    if (node.Name == childElement.Name)
+                        ji++;
                 }
                 CloneElement(childElement, tempElement, ji);
             }
@@ -443,8 +447,9 @@ namespace TalsaTix.Xml
             }
             else
             {
-                foreach (XmlExtendedElement element in actualNode.ChildNodes)
-                    changeLanguage(element, langKey);
+                foreach (XmlNode element in actualNode.ChildNodes)
+                    if (element is XmlExtendedElement)
+                        changeLanguage((XmlExtendedElement)element, langKey);
             }
 
         }
