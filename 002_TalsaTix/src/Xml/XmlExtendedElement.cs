@@ -178,7 +178,8 @@ namespace TalsaTix.Xml
             if (!Deep)
                 return;
             foreach (XmlNode node in this.ChildNodes)
-                ((XmlExtendedElement)node).AddPossibleNodes(Deep, WithDefaultValues);
+                if (node is XmlExtendedElement)
+                    ((XmlExtendedElement)node).AddPossibleNodes(Deep, WithDefaultValues);
         }
 
         /// <summary>
@@ -201,7 +202,7 @@ namespace TalsaTix.Xml
                             return this.InsertAfter(newChild, this.SelectSingleNode(item + "[last()]"));
                     }
                     else
-                        LastNode = this.SelectSingleNode(item + "[last()]");
+                        LastNode = this.SelectSingleNode(item + "[last()]") ?? LastNode;
                 }
 
             }
@@ -219,9 +220,9 @@ namespace TalsaTix.Xml
         public bool DeleteEmptyNodes()
         {
             System.Collections.Generic.Queue<XmlNode> qnodes = new System.Collections.Generic.Queue<XmlNode>();
-            foreach (XmlElement node in ChildNodes)
+            foreach (XmlNode node in ChildNodes)
             {
-                if (((XmlExtendedElement)node).DeleteEmptyNodes())
+                if (node is XmlExtendedElement && ((XmlExtendedElement)node).DeleteEmptyNodes())
                 {
                     qnodes.Enqueue(node);
                 }
@@ -376,7 +377,14 @@ namespace TalsaTix.Xml
 
             foreach (XmlNode Element in ChildNodes)
             {
-                XmlNode CompareResult = ((XmlExtendedElement)Element).CompareWithList(Node.SelectNodes(Element.Name));
+                XmlNode CompareResult = null;
+                XmlNodeList Candidates = Element is XmlExtendedElement ? Node.SelectNodes(Element.Name) : Node.ChildNodes;
+                foreach (XmlNode FNode in Candidates)
+                    if (!CompareNodes.Contains(FNode) && (Element is XmlExtendedElement ? ((XmlExtendedElement)Element).CompareWith(FNode) : (FNode.NodeType == Element.NodeType && FNode.Value == Element.Value)))
+                    {
+                        CompareResult = FNode;
+                        break;
+                    }
                 if (CompareResult != null)
                     CompareNodes.Add(CompareResult);
                 else
