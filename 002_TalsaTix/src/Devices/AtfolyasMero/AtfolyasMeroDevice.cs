@@ -131,7 +131,8 @@ namespace TalsaTix.Devices.AtfolyasMero
             {
                 DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, String.Format("Parancs vizsgálása, hogy szoftverfrissítés parancs-e. Parancs kód (hex): {0}, Parancs Id: {1}", parancs.Kod.ToString("X2"), parancs.Id));
                 // Firmware commands run before any other exchange. A successful update ends the
-                // connection, and a failure throws out of StartProcess.
+                // connection, a device already on that version has the command marked done, and a
+                // failure throws out of StartProcess.
                 if (parancs.Kod == 0x0C) //Szoftverfrissítés
                 {
                     if (BootLoader(parancs.Parameterek[0]))
@@ -139,6 +140,11 @@ namespace TalsaTix.Devices.AtfolyasMero
                         _repoParancs.ParancsAllapot(parancs, 2);
                         IsConnected = false;
                         return;
+                    }
+                    else if (_idPacket.SzoftverVerzio == parancs.Parameterek[0])
+                    {
+                        _repoParancs.ParancsAllapot(parancs, 2);
+                        break;
                     }
                     else throw new Exception("Szoftverfrissítés sikertelen!");
                 }
