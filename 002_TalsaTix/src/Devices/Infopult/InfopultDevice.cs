@@ -470,7 +470,8 @@ namespace TalsaTix.Devices.Infopult
             //Szinkronizálatlan parancsok keresése
             _listCommands = _repoParancs.EszkozParancsLekerdezes(EszkozRekordId);
             // A pending BOOT command is handled before any status or settings work. Whether it
-            // succeeds or fails, the connection is ended so the device reconnects fresh.
+            // succeeds or fails, the connection is ended so the device reconnects fresh; a device
+            // already on that version has the command marked done.
             foreach (DBParancs parancs in _listCommands)
             {
                 DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), TalsaTix.Log.LogLevel.Debug, String.Format("Parancs vizsgálása, hogy szoftverfrissítés parancs-e. Parancs kód (hex): {0}, Parancs Id: {1}", parancs.Kod.ToString("X2"), parancs.Id));
@@ -481,6 +482,11 @@ namespace TalsaTix.Devices.Infopult
                         _repoParancs.ParancsAllapot(parancs, (short)ParancsAllapot.RogziotAllapot);
                         IsConnected = false;
                         return;
+                    }
+                    else if (_idPacket.SzoftverVerzio == parancs.Parameterek[0])
+                    {
+                        _repoParancs.ParancsAllapot(parancs, (short)ParancsAllapot.RogziotAllapot);
+                        break;
                     }
                     else 
                     {
