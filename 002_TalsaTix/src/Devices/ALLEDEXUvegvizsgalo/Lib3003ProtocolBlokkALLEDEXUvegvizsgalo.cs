@@ -490,7 +490,7 @@ namespace TalsaTix.Devices.ALLEDEXUvegvizsgalo
 			WriteIndex = sap.WriteIndex;
 			SzinkronizalatlanNaplokSzama = sap.SzinkronizalatlanNaplokSzama;
 			CiklusIdo = sap.CiklusIdo;
-			DatumIdo = sap.DatumIdo;
+			DatumIdo = sap.DatumIdo.Copy();
 			DTDatumIdo = sap.DTDatumIdo;
 
 			StatusBasePacket.Refresh(sap.StatusBasePacket);
