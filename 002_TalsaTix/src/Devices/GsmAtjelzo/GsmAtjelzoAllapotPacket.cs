@@ -130,7 +130,7 @@ namespace TalsaTix.Devices.GsmAtjelzo
             if (pgp != null)
             {
                 Length = pgp.Length;
-                DatumIdo = pgp.DatumIdo;
+                DatumIdo = pgp.DatumIdo.Copy();
                 // DTDatumIdo is copied as well because it is only recomputed in the constructor
                 // and in FromBytes.
                 DTDatumIdo = pgp.DTDatumIdo;
