@@ -129,7 +129,7 @@ namespace TalsaTix.Devices.Infopult
         {
             InfopultAllapotPacket ugyap = (InfopultAllapotPacket)a;
             Length = ugyap.Length;
-            DatumIdo = ugyap.DatumIdo;
+            DatumIdo = ugyap.DatumIdo.Copy();
             DTDatumIdo = ugyap.DTDatumIdo;
             ReadIndex = ugyap.ReadIndex;
             WriteIndex = ugyap.WriteIndex;
