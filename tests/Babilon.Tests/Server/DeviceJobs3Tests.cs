@@ -421,6 +421,34 @@ namespace Babilon.Tests.Server
         }
 
         /// <summary>
+        /// The dispenser with a firmware command (0x0C) for the version it already runs: the
+        /// command is marked done and the job goes on, running the next command.
+        /// </summary>
+        [Fact]
+        public void AdagoloMarksAFirmwareCommandForItsOwnVersionDone()
+        {
+            Program.Logger = new NullLogger();
+            using (TestDatabase db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                Adagolo.IDExtendedPacket id = new Adagolo.IDExtendedPacket();
+                id.IDPacket.EszkozTipus = AdagoloDeviceType.ID;
+                id.IDPacket.GyariSzam = 7702;
+                List<byte> status = new List<byte>(new Adagolo.StatusPacket().ToBytes());
+                status.AddRange(new byte[Adagolo.AdagoloFullStatusPacket.Size]);
+                DBDevice eszkoz = _register(db, AdagoloDeviceType.ID, 7702);
+                ParancsRepository repo = new ParancsRepository(new RepositoryInfo(db.DM));
+                DBParancs frissites = repo.InsertParancs(eszkoz, 0x0C, id.IDPacket.SzoftverVerzio.ToString("X2"));
+                DBParancs parancs = repo.InsertParancs(eszkoz, 0x42, "");
+                _job(db, new[] { eszkoz }, new[] { _answers(id.IDPacket.ToBytes(), new Dictionary<byte, byte[]> { { 22, id.ToBytes() }, { 16, status.ToArray() } }) }, (channel, devices) =>
+                {
+                    Assert.True(_waitFor(() => Convert.ToInt32(_scalar(db, "select allapot from parancs where id = " + frissites.Id)) == 2), "frissites");
+                    _commandDone(db, parancs, devices[0]);
+                });
+            }
+        }
+
+        /// <summary>
         /// The flow meter's job (see _logDevice): status, the log file it answers to its read
         /// (0x32: the file alone, its checksum pair seeded with 0), command.
         /// </summary>
