@@ -86,6 +86,7 @@ namespace TalsaTix.Devices.Kullancs
             Hosszusag = dr["GPS_HOSSZUSAG"].ToString();
             MuholdakSzama = byte.Parse(dr["GPS_MUHOLDAK_SZAMA"].ToString());
             Sebesseg = byte.Parse(dr["GPS_SEBESSEG"].ToString());
+            _sebessegRaw = (byte)Math.Round(Sebesseg / KNOT_TO_KMH);
 
             // Rebuilds the flag byte from row text; a satellite count above 15 would spill into
             // the direction and validity bits.
@@ -101,11 +102,10 @@ namespace TalsaTix.Devices.Kullancs
             LatitudeTurn = (byte)(StatuszLatitudeTurnLongitudeTurnMuholdakSzama & 0x40);
             LongitudeTurn = (byte)(StatuszLatitudeTurnLongitudeTurnMuholdakSzama & 0x20);
 
-            // The coordinate text must contain a '.'; otherwise tmp[1] throws
-            // IndexOutOfRangeException.
+            // The coordinate text may omit the '.'; a missing fraction counts as zero.
             string[] tmp = Szelesseg.Split('.');
             SzelessegiFok = byte.Parse(tmp[0]);
-            SzelessegiFokPerc = uint.Parse(tmp[1]) * 600000;
+            SzelessegiFokPerc = (uint)Math.Round(double.Parse("0." + (tmp.Length > 1 ? tmp[1] : "0"), System.Globalization.CultureInfo.InvariantCulture) * 600000);
             Latitude = BitConverter.GetBytes(SzelessegiFokPerc);
             // The highest byte of the 4-byte value holds whole degrees; the lower three bytes hold
             // the fraction.
@@ -113,7 +113,7 @@ namespace TalsaTix.Devices.Kullancs
 
             tmp = Hosszusag.Split('.');
             HosszusagiFok = byte.Parse(tmp[0]);
-            HosszusagiFokPerc = uint.Parse(tmp[1]) * 600000;
+            HosszusagiFokPerc = (uint)Math.Round(double.Parse("0." + (tmp.Length > 1 ? tmp[1] : "0"), System.Globalization.CultureInfo.InvariantCulture) * 600000);
             Longitude = BitConverter.GetBytes(HosszusagiFokPerc);
             Longitude[3] = HosszusagiFok;
         }
