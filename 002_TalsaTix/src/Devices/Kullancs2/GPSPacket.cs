@@ -67,9 +67,9 @@ namespace TalsaTix.Devices.Kullancs2
 
             split = Szelesseg.Split('.');
             SzelessegiFok = byte.Parse(split[0]);
-            // The fractional digits are taken as a whole number and scaled by 600000, so "47.5"
-            // gives 5 * 600000 = 3000000; "47.50" would give a different value.
-            SzelessegiFokPerc = uint.Parse(split[1]) * 600000;
+            // The fractional part is scaled by 600000, so "47.5" gives 0.5 * 600000 = 300000,
+            // the same as "47.50".
+            SzelessegiFokPerc = (uint)Math.Round(double.Parse("0." + split[1], System.Globalization.CultureInfo.InvariantCulture) * 600000);
             Latitude = BitConverter.GetBytes(SzelessegiFokPerc);
             // The high byte is overwritten with whole degrees, so only the low 3 bytes keep the
             // scaled fraction.
@@ -77,7 +77,7 @@ namespace TalsaTix.Devices.Kullancs2
 
             split = Hosszusag.Split('.');
             HosszusagiFok = byte.Parse(split[0]);
-            HosszusagiFokPerc = uint.Parse(split[1]) * 600000;
+            HosszusagiFokPerc = (uint)Math.Round(double.Parse("0." + split[1], System.Globalization.CultureInfo.InvariantCulture) * 600000);
             Longitude = BitConverter.GetBytes(HosszusagiFokPerc);
             Longitude[3] = HosszusagiFok;
         }
