@@ -1216,9 +1216,9 @@ namespace TalsaTix.Devices.Kullancs3
 			Kullancs3AllapotPacket ap = (Kullancs3AllapotPacket)a;
 			
 			Length = ap.Length;
-			// The MicroDateTime is passed by reference, so after Refresh or Copy both records
-			// share one instance.
-			DatumIdo= ap.DatumIdo;
+			// The MicroDateTime is copied, so after Refresh or Copy each record keeps its own
+			// instance.
+			DatumIdo= ap.DatumIdo.Copy();
 			DTDatumIdo= ap.DTDatumIdo;
 			ReadIndex = ap.ReadIndex;
 			WriteIndex = ap.WriteIndex;
