@@ -36,6 +36,7 @@ namespace TalsaTix.Devices.ProcesszFigyelo
                 if (_datumIdo != value)
                 {
                     _datumIdo = value;
+                    DTDatumIdo = _datumIdo.ToDateTime();
                     OnPropertyChanged("DatumIdo");
                 }
             }
