@@ -139,7 +139,7 @@ namespace TalsaTix.Devices.Kullancs2
 		public override void Refresh(AAllapotPacket aallapotpacket)
 		{
 			Kullancs2AllapotPacket allapotpacket = (aallapotpacket as Kullancs2AllapotPacket);
-			this.DatumIdo = allapotpacket.DatumIdo;
+			this.DatumIdo = allapotpacket.DatumIdo.Copy();
 			this.DTDatumIdo = allapotpacket.DTDatumIdo;
 			this.ReadIndex = allapotpacket.ReadIndex;
 			this.WriteIndex = allapotpacket.WriteIndex;
