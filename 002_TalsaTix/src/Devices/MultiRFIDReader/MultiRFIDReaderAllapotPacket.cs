@@ -164,7 +164,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
             this.WriteIndex = ap.WriteIndex;
             this.SzinkronizalatlanNaplokSzama = ap.SzinkronizalatlanNaplokSzama;
             this.CiklusIdo = ap.CiklusIdo;
-            this.DatumIdo = ap.DatumIdo;
+            this.DatumIdo = ap.DatumIdo.Copy();
 			this.DTDatumIdo = ap.DTDatumIdo;
             this.StatusBasePacket.Refresh(ap.StatusBasePacket);
         }
