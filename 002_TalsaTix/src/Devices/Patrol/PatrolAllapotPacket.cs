@@ -161,7 +161,7 @@ namespace TalsaTix.Devices.Patrol
             // at this cast.
             PatrolAllapotPacket p = (PatrolAllapotPacket)a;
             this.Length = p.Length;
-            this.DatumIdo = p.DatumIdo;
+            this.DatumIdo = p.DatumIdo.Copy();
             this.DTDatumIdo = p.DTDatumIdo;
             this.ReadIndex = p.ReadIndex;
             this.WriteIndex = p.WriteIndex;
