@@ -134,7 +134,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
         {
             var d = (MunkaidoTerminalAllapotPacket)a;
             Length = d.Length;
-            DatumIdo = d.DatumIdo;
+            DatumIdo = d.DatumIdo.Copy();
             DTDatumIdo = d.DTDatumIdo;
             ReadIndex = d.ReadIndex;
             WriteIndex = d.WriteIndex;
