@@ -74,7 +74,7 @@ namespace TalsaTix.Devices.Kullancs
         public override void Refresh(AAllapotPacket a)
         {
             KullancsAllapotPacket k = (KullancsAllapotPacket)a;
-            this.DatumIdo = k.DatumIdo;
+            this.DatumIdo = k.DatumIdo.Copy();
             this.DTDatumIdo = k.DTDatumIdo;
             this.ReadIndex = k.ReadIndex;
             this.WriteIndex = k.WriteIndex;
