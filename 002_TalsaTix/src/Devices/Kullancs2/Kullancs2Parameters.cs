@@ -275,6 +275,7 @@ namespace TalsaTix.Devices.Kullancs2
             {
                 c.ListAzonosErtekuParameterek.Add(c.DictParameters[ap.DBName]);
             }
+            c.Verzio = this.Verzio;
 
             return c;
         }
