@@ -126,6 +126,7 @@ namespace TalsaTix.Devices.Kullancs3
             foreach (AParameter item in this.ListAzonosErtekuParameterek) {
             	kp.ListAzonosErtekuParameterek.Add(kp.DictParameters[item.DBName]);
             }
+            kp.Verzio = this.Verzio;
             
             return kp;
         }
