@@ -250,6 +250,7 @@ namespace TalsaTix.Devices.Kullancs3NS
             {
                 p.ListAzonosErtekuParameterek.Add(p.DictParameters[a.DBName]);
             }
+            p.Verzio = Verzio;
 
             return p;
         }
