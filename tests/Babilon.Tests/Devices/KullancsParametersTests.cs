@@ -54,5 +54,18 @@ namespace Babilon.Tests.Devices
             Assert.Equal("500", olvasott[KullancsParameterName.GPS_ALERT_DISTANCE].Value);
             Assert.Throws<Exception>(() => new KullancsParameters().FromBytes(new byte[regi.Length - 1]));
         }
+
+        [Fact]
+        public void Settings_Copy_SentWithSameVersion()
+        {
+            KullancsParameters eredeti = _beallitasSorokbol(new Dictionary<string, string> { { "GSM_PORT", "30123" } });
+            eredeti.Verzio = 12;
+
+            KullancsParameters olvasott = new KullancsParameters();
+            olvasott.FromBytes(((KullancsParameters)eredeti.Copy()).ToBytes());
+
+            Assert.Equal(12, olvasott.Verzio);
+            Assert.Equal("30123", olvasott[KullancsParameterName.GSM_PORT].Value);
+        }
     }
 }
