@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Threading;
 using TalsaTix.Communications;
+using TalsaTix.Devices;
 using TalsaTix.Devices.Kullancs3NS;
 using Xunit;
 
@@ -42,6 +43,24 @@ namespace Babilon.Tests.Devices
             Assert.Equal(120u, sep.StatusPacket.WriteFileIndex);
             Assert.Equal(118u, sep.StatusPacket.ReadFileIndex);
             Assert.Equal(4, sep.Kullancs3NSFullStatusPacket.Error);
+        }
+
+        [Fact]
+        public void StoredStatus_CopyKeepsItsTimeWhenOriginalReadsAgain()
+        {
+            Kullancs3NSAllapotPacket elso = new Kullancs3NSAllapotPacket();
+            elso.DatumIdo = new MicroDateTime(new DateTime(2024, 3, 5, 10, 20, 30));
+            elso.DTDatumIdo = elso.DatumIdo.ToDateTime();
+            Kullancs3NSAllapotPacket masodik = new Kullancs3NSAllapotPacket();
+            masodik.DatumIdo = new MicroDateTime(new DateTime(2024, 3, 6, 11, 0, 0));
+            byte[] ujabb = masodik.ToBytes();
+
+            Kullancs3NSAllapotPacket masolat = (Kullancs3NSAllapotPacket)elso.Copy();
+            elso.FromBytes(ujabb);
+
+            Assert.Equal(new DateTime(2024, 3, 6, 11, 0, 0), elso.DTDatumIdo);
+            Assert.Equal(new DateTime(2024, 3, 5, 10, 20, 30), masolat.DatumIdo.ToDateTime());
+            Assert.Equal(masolat.DTDatumIdo, masolat.DatumIdo.ToDateTime());
         }
 
         [Fact]
