@@ -559,7 +559,8 @@ namespace TalsaTix.Devices.RFIDReader4Pin
             #region BootLoader
 
             // A queued firmware update is handled before anything else. Whether it succeeds or
-            // not, the connection ends, so the rest of the start-up is skipped.
+            // not, the connection ends, so the rest of the start-up is skipped. On failure the
+            // command's state is reduced as in the command logic, so it is not retried forever.
             foreach (var parancs in _listCommands)
             {
                 DeviceLogger.AddLog(String.Format("DeviceID: {0}",GyariSzam), LogLevel.Debug, String.Format("Parancs vizsgálása, hogy szoftverfrissítés parancs-e. Parancs kód (hex): {0}, Parancs Id: {1}",parancs.Kod.ToString("X2"),parancs.Id));
@@ -572,6 +573,12 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                         IsConnected = false;
                         return;
                     }
+                    if (((short)parancs.Allapot < Babilon.Szerver.ConfigSettings.ParancsAllapotHatar))
+                    {
+                        _repoParancs.ParancsAllapot(parancs, (short)((short)parancs.Allapot - MaxErrorCount));
+                        _repoParancs.ParancsTorles(parancs);
+                    }
+                    else _repoParancs.ParancsAllapot(parancs, (short)((short)parancs.Allapot - MaxErrorCount));
                     System.Threading.Thread.Sleep(1000);
                     IsConnected = false;
                     return;
