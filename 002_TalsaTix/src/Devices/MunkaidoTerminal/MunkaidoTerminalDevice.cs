@@ -562,7 +562,8 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 			{
 				base.DeviceLogger.AddLog(string.Format("DeviceID: {0}", this.GyariSzam), LogLevel.Debug, string.Format("Parancs vizsgálása, hogy szoftverfrissítés parancs-e. Parancs kód (hex): {0}, Parancs Id: {1}", dbparancs.Kod.ToString("X2"), dbparancs.Id));
 				// A pending firmware command is run before status and settings are read, and the
-				// connection is closed afterwards whatever the result.
+				// connection is closed afterwards whatever the result. On failure the command's
+				// state is reduced as in the command logic, so it is not retried forever.
 				if (dbparancs.Kod == 12u)
 				{
 					if (this.BootLoader(dbparancs.Parameterek[0]))
@@ -570,6 +571,15 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 						this._repoParancs.ParancsAllapot(dbparancs, 2);
 						base.IsConnected = false;
 						return;
+					}
+					if ((short)dbparancs.Allapot < ConfigSettings.ParancsAllapotHatar)
+					{
+						this._repoParancs.ParancsAllapot(dbparancs, (short)((short)dbparancs.Allapot - this.MaxErrorCount));
+						this._repoParancs.ParancsTorles(dbparancs);
+					}
+					else
+					{
+						this._repoParancs.ParancsAllapot(dbparancs, (short)((short)dbparancs.Allapot - this.MaxErrorCount));
 					}
 					Thread.Sleep(1000);
 					base.IsConnected = false;
