@@ -130,7 +130,7 @@ namespace TalsaTix.Devices.RFIDReader4
             RFIDReader4AllapotPacket tmp = (RFIDReader4AllapotPacket)a;
 
             this.Length = tmp.Length;
-            this.DatumIdo = tmp.DatumIdo;
+            this.DatumIdo = tmp.DatumIdo.Copy();
             this.DTDatumIdo = tmp.DTDatumIdo;
             this.ReadIndex = tmp.ReadIndex;
             this.WriteIndex = tmp.WriteIndex;
