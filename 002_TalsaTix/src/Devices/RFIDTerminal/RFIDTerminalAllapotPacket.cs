@@ -84,7 +84,7 @@ namespace TalsaTix.Devices.RFIDTerminal
         {
             RFIDTerminalAllapotPacket s = (RFIDTerminalAllapotPacket)a;
             this.Length = s.Length;
-            this.DatumIdo = s.DatumIdo;
+            this.DatumIdo = s.DatumIdo.Copy();
             this.DTDatumIdo = s.DTDatumIdo;
             this.ReadIndex = s.ReadIndex;
             this.WriteIndex = s.WriteIndex;
