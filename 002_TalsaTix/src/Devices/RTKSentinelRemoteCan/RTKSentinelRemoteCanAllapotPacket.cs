@@ -139,7 +139,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
             RTKSentinelRemoteCanAllapotPacket allp = (RTKSentinelRemoteCanAllapotPacket)a;
 
             Length = allp.Length;
-            DatumIdo = allp.DatumIdo;
+            DatumIdo = allp.DatumIdo.Copy();
             DTDatumIdo = allp.DTDatumIdo;
             ReadIndex = allp.ReadIndex;
             WriteIndex = allp.WriteIndex;
