@@ -93,7 +93,7 @@ namespace TalsaTix.Devices.SMSKuldo
             SMSKuldoAllapotPacket sStatus = (SMSKuldoAllapotPacket)status;
 
             this.Length = sStatus.Length;
-            this.DatumIdo = sStatus.DatumIdo;
+            this.DatumIdo = sStatus.DatumIdo.Copy();
             this.DTDatumIdo = sStatus.DTDatumIdo;
             this.CiklusIdo = sStatus.CiklusIdo;
 
@@ -110,8 +110,7 @@ namespace TalsaTix.Devices.SMSKuldo
         }
 
         /// <summary>
-        /// The copy is made through Refresh, so it gets new values but shares the same DatumIdo
-        /// instance.
+        /// The copy is made through Refresh, so it gets new values and its own DatumIdo instance.
         /// </summary>
         public override AAllapotPacket Copy()
         {
