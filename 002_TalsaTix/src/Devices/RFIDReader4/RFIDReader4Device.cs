@@ -684,8 +684,11 @@ namespace TalsaTix.Devices.RFIDReader4
                     XmlExtendedDocument xDoc = DBDevice.SaveToXml();
                     _repoEszkoz.EszkozXmlFrissites(EszkozRekordId, xDoc.OuterXml);
 
-                    _deviceInformation.Verzio += 1;
-                    _form.AddDeviceInformation(_dbpwd);
+                    if (_deviceInformation != null)
+                    {
+                        _deviceInformation.Verzio += 1;
+                        _form.AddDeviceInformation(_dbpwd);
+                    }
                 }
             }
         }
