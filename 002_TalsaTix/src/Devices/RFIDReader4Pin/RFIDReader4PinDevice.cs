@@ -732,8 +732,11 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                     XmlExtendedDocument xml = DBDevice.SaveToXml();
                     _repoEszkoz.EszkozXmlFrissites(EszkozRekordId, xml.OuterXml);
 
-                    _deviceInformation.Verzio++;
-                    _form.AddDeviceInformation(_dbpwd);
+                    if (_deviceInformation != null)
+                    {
+                        _deviceInformation.Verzio++;
+                        _form.AddDeviceInformation(_dbpwd);
+                    }
                 }
             }
 
