@@ -631,8 +631,11 @@ namespace TalsaTix.Devices.RFIDTerminal
                     DBDevice.HibaItemList = _hibaItemList;
                     TalsaTix.Xml.XmlExtendedDocument xmlDoc = DBDevice.SaveToXml();
                     _repoEszkoz.EszkozXmlFrissites(EszkozRekordId, xmlDoc.OuterXml);
-                    _deviceInformation.Verzio++;
-                    _form.AddDeviceInformation(_dbpwd);
+                    if (_deviceInformation != null)
+                    {
+                        _deviceInformation.Verzio++;
+                        _form.AddDeviceInformation(_dbpwd);
+                    }
                 }
             }
         }
