@@ -615,8 +615,11 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
           DBDevice.HibaItemList = _hibaItemList;
           XmlExtendedDocument xml = DBDevice.SaveToXml();
           _repoEszkoz.EszkozXmlFrissites(EszkozRekordId, xml.OuterXml);
-          _deviceInformation.Verzio++;
-          _form.AddDeviceInformation(_dbpwd);
+          if (_deviceInformation != null)
+          {
+            _deviceInformation.Verzio++;
+            _form.AddDeviceInformation(_dbpwd);
+          }
         }
       }
       if(_listener != null)
