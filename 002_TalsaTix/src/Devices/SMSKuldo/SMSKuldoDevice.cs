@@ -668,8 +668,11 @@ namespace TalsaTix.Devices.SMSKuldo
                                 $"Eszköz XML: {xml.OuterXml}");
 
                     //Display packet
-                    _deviceInformation.Verzio++;
-                    _form.AddDeviceInformation(_dbpwd);
+                    if (_deviceInformation != null)
+                    {
+                        _deviceInformation.Verzio++;
+                        _form.AddDeviceInformation(_dbpwd);
+                    }
 
                 }
             }
