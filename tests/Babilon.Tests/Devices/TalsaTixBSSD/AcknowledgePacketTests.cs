@@ -1,3 +1,4 @@
+using System;
 using TalsaTix.Devices;
 using TalsaTix.Devices.TalsaTixBSSD;
 using Xunit;
@@ -23,6 +24,20 @@ namespace Babilon.Tests.Devices.TalsaTixBSSD
             back.FromBytes(data);
             Assert.Equal(0x8000, back.DsTemp);
             Assert.Equal(0x08, back.Other);
+        }
+
+        [Fact]
+        public void Log_record_keeps_its_length_and_an_offset_above_32767_seconds_moves_the_time_forward()
+        {
+            var start = new DateTime(2024, 7, 1, 0, 0, 0);
+            // Type 7 (time setting), offset 40000 s, length 6, then the 6-byte date.
+            byte[] record = { 7, 0x40, 0x9C, 6, 0, 24, 7, 1, 11, 6, 40 };
+
+            var blp = new BaseLogPacket(7, start, 0);
+            blp.FromBytes(record);
+
+            Assert.Equal(start.AddSeconds(40000), blp.DTDatumIdo);
+            Assert.Equal(record, blp.ToBytes());
         }
     }
 }
