@@ -278,9 +278,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationNagyNode
                             {
                                 string ertUzenet = LogType.GetErtesitesUzenet((int)ErrorType.LOGNET_ALLOMASRAJONNAN_ID,
                                    DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                                // Ending a tilt alert only clears the flag and writes the log; no
-                                // notification record is stored for it, unlike the sensor-fault
-                                // end.
+                                eRepo.ErtesitesRegisztracio(DBDevice.Id, (int)ErrorType.LOGNET_ALLOMASRAJONNAN_ID, blp.DTDatumIdo, "", "");
                                 hibaItemList[(int)ErrorType.LOGNET_ALLOMASRAJOTT_ID].IsGenerated = false;
                                 dm.LogInformation(ertUzenet);
                             }
