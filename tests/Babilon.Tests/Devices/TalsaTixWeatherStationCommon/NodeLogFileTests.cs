@@ -70,5 +70,20 @@ namespace Babilon.Tests.Devices.TalsaTixWeatherStationCommon
             Assert.Equal(5, lf.Serult);
             Assert.Empty(lf.BaseLogArray);
         }
+
+        [Fact]
+        public void Base_status_without_the_second_sensor_words_is_read()
+        {
+            // A status of 128 bytes: everything up to and with the base id, without the two
+            // trailing sensor words.
+            var p = new TalsaTixWeatherStationBazisDisplayStatusBasePacket { BazisId = 7302 };
+            byte[] data = new byte[128];
+            Array.Copy(p.ToBytes(), data, data.Length);
+
+            var read = new TalsaTixWeatherStationBazisDisplayStatusBasePacket();
+            read.FromBytes(data);
+
+            Assert.Equal(7302u, read.BazisId);
+        }
     }
 }
