@@ -139,7 +139,7 @@ namespace TalsaTix.Devices.RFIDReader
             WriteIndex = rdp.WriteIndex;
             SzinkronizalatlanNaplokSzama = rdp.SzinkronizalatlanNaplokSzama;
             CiklusIdo = rdp.CiklusIdo;
-            DatumIdo = rdp.DatumIdo;
+            DatumIdo = rdp.DatumIdo.Copy();
             DTDatumIdo = rdp.DTDatumIdo;
             StatusBasePacket.Refresh(rdp.StatusBasePacket);
         }
