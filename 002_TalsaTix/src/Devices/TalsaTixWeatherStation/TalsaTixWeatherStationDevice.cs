@@ -669,8 +669,11 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
           XmlExtendedDocument xml = DBDevice.SaveToXml();
           _repoEszkoz.EszkozXmlFrissites(EszkozRekordId, xml.OuterXml);
         }
-        _deviceInformation.Verzio++;
-        _form.AddDeviceInformation(_dbpwd);
+        if (_deviceInformation != null)
+        {
+          _deviceInformation.Verzio++;
+          _form.AddDeviceInformation(_dbpwd);
+        }
       }
     }
 
