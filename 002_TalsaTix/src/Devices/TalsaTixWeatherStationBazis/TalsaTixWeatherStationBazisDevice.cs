@@ -936,9 +936,12 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
 
                 #region Monitor eszköz állapotának frissítése
 
-                this._deviceInformation.Verzio++;
+                if (this._deviceInformation != null)
+                {
+                    this._deviceInformation.Verzio++;
 
-                this._form.AddDeviceInformation(this._dbpwd);
+                    this._form.AddDeviceInformation(this._dbpwd);
+                }
 
                 #endregion
 
