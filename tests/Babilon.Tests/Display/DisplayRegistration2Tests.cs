@@ -82,6 +82,42 @@ namespace Babilon.Tests.Display
             });
         }
 
+        /// <summary>A user whose group lacks the vehicle and movement title rights gets the right error (1000, which the editors show) when saving or deleting a vehicle or deleting a title, and nothing changes.</summary>
+        [Fact]
+        public void User_without_the_right_is_refused_vehicle_edit_and_delete_and_title_delete()
+        {
+            Bejelentkezve((db, ri) =>
+            {
+                var repo = new JarmuRepository(ri);
+                var jarmu = new DBJarmu { Rendszam = "XYZ-789", Megjegyzes = "eredeti" };
+                jarmu.Csatolo = DM.Felhasznalo.ListCsatolo.Values.First().Copy();
+                Assert.Equal(0, repo.JarmuRegisztracio(jarmu).Error);
+                var repoJogcim = new MozgasJogcimRepository(ri);
+                var jogcim = new DBMozgasJogcim { Nev = "Kiküldetés" };
+                Assert.Equal(0, repoJogcim.MozgasJogcimRegisztracio(jogcim).Error);
+
+                var csoport = new DBFelhasznaloCsoport { Nev = "Portás" };
+                csoport.Csatolo.Id = jarmu.Csatolo.Id;
+                csoport.FunctionList.Add(DBProgramFunkcio.CEG.Id, new DBFelhasznaloCsoportProgramFunkcio { ProgramFunkcio = DBProgramFunkcio.CEG, Jog = true });
+                Assert.Equal(0, new FelhasznaloCsoportRepository(ri).FelhasznaloCsoportRegisztracio(csoport).Error);
+                var felhasznalo = new DBFelhasznalo { Nev = "portas", Jelszo = "titok" };
+                felhasznalo.FelhasznaloCsoport.Id = csoport.Id;
+                felhasznalo.ListCsatolo.Add(jarmu.Csatolo.Id, new DBCsatolo { Id = jarmu.Csatolo.Id });
+                Assert.Equal(0, new FelhasznaloRepository(ri).FelhasznaloRegisztracio(felhasznalo).Error);
+                DM.Felhasznalo = new FelhasznaloRepository(ri).FelhasznaloEllenorzes("portas", "titok");
+
+                var eredeti = repo.JarmuOsszesLekerdezes()[jarmu.Id];
+                var modositott = eredeti.Copy();
+                modositott.Megjegyzes = "átírva";
+                Assert.Equal(1000, repo.JarmuFrissites(eredeti, modositott).Error);
+                Assert.Equal(1000, repo.JarmuTorles(eredeti).Error);
+                Assert.Equal("eredeti", repo.JarmuOsszesLekerdezes()[jarmu.Id].Megjegyzes);
+
+                Assert.Equal(1000, repoJogcim.MozgasJogcimTorles(jogcim).Error);
+                Assert.True(repoJogcim.MozgasJogcimOsszesLekerdezes().ContainsKey(jogcim.Id));
+            });
+        }
+
         /// <summary>A connector is saved under the user's connector as WindowEditCsatolo saves it and DBCsatoloProvider lists it.</summary>
         [Fact]
         public void Connector_is_saved_under_a_parent_and_listed()
