@@ -537,8 +537,8 @@ namespace TalsaTix.Devices.WeatherStation
             {
                 DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, String.Format("Parancs vizsgálása, hogy szoftverfrissítés parancs-e. Parancs kód (hex): {0}, Parancs Id: {1}", dbP.Kod.ToString("X2"), dbP.Id));
                 // A queued firmware update runs before any other exchange. The connection is
-                // closed whether it succeeds or fails, and the command is marked done only on
-                // success.
+                // closed whether it succeeds or fails; the command is marked done on success,
+                // and on failure its state is lowered as in the command logic.
                 if (dbP.Kod == 0x0C)
                 {
                     if (BootLoader(dbP.Parameterek[0]) == true)
@@ -550,6 +550,13 @@ namespace TalsaTix.Devices.WeatherStation
                     }
                     else
                     {
+                        if ((short)dbP.Allapot < ConfigSettings.ParancsAllapotHatar)
+                        {
+                            _repoParancs.ParancsAllapot(dbP, (short)((short)dbP.Allapot - MaxErrorCount));
+                            _repoParancs.ParancsTorles(dbP);
+                        }
+                        else
+                            _repoParancs.ParancsAllapot(dbP, (short)((short)dbP.Allapot - MaxErrorCount));
                         Thread.Sleep(1000);
                         IsConnected = false;
                         _pd.Disconnect();
