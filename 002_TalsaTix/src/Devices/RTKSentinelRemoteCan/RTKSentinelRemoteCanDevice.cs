@@ -478,8 +478,20 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
             IsConnected = false;
             return;
           }
+          else if (_idPacket.SzoftverVerzio == dbParancs.Parameterek[0])
+          {
+            _repoParancs.ParancsAllapot(dbParancs, 2);
+            break;
+          }
           else
           {
+            if ((short)dbParancs.Allapot < ConfigSettings.ParancsAllapotHatar)
+            {
+              _repoParancs.ParancsAllapot(dbParancs, (short)((short)dbParancs.Allapot - MaxErrorCount));
+              _repoParancs.ParancsTorles(dbParancs);
+            }
+            else
+              _repoParancs.ParancsAllapot(dbParancs, (short)((short)dbParancs.Allapot - MaxErrorCount));
             Thread.Sleep(1000);
             IsConnected = false;
             return;
