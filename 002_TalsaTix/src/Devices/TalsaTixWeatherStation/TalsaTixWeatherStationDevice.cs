@@ -516,7 +516,8 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
       {
         DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, string.Format("Parancs vizsgálása, hogy szoftverfrissítés parancs-e. Parancs kód (hex): {0}, Parancs Id: {1}", parancs.Kod.ToString("X2"), parancs.Id));
         // Only the first firmware command found is executed. The connection is closed afterwards
-        // whether it succeeded or not. Only a success marks the command done.
+        // whether it succeeded or not. A success marks the command done; a failure lowers its
+        // state as in the command logic.
         if (parancs.Kod == 12u)
         {
           if (BootLoader(parancs.Parameterek[0]))
@@ -526,6 +527,13 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
             _pd.Disconnect();
             return;
           }
+          if ((short)parancs.Allapot < Babilon.Szerver.ConfigSettings.ParancsAllapotHatar)
+          {
+            _repoParancs.ParancsAllapot(parancs, (short)((short)parancs.Allapot - MaxErrorCount));
+            _repoParancs.ParancsTorles(parancs);
+          }
+          else
+            _repoParancs.ParancsAllapot(parancs, (short)((short)parancs.Allapot - MaxErrorCount));
           Thread.Sleep(1000);
           IsConnected = false;
           _pd.Disconnect();
