@@ -403,6 +403,13 @@ namespace TalsaTix.Devices.GsmAtjelzo
                         }
                         else
                         {
+                            if ((short)dBParancs.Allapot < ConfigSettings.ParancsAllapotHatar)
+                            {
+                                this._repoParancs.ParancsAllapot(dBParancs, (short)((short)dBParancs.Allapot - MaxErrorCount));
+                                this._repoParancs.ParancsTorles(dBParancs);
+                            }
+                            else
+                                this._repoParancs.ParancsAllapot(dBParancs, (short)((short)dBParancs.Allapot - MaxErrorCount));
                             System.Threading.Thread.Sleep(1000);
                             this.IsConnected = false;
                             this._pd.Disconnect();
