@@ -194,7 +194,8 @@ namespace TalsaTix.Devices.ZonaVezerlo
 
                 // A pending firmware update runs before anything else. The session ends after it
                 // whether it succeeded or not, and the reconnect then talks to the new firmware.
-                // Only the success path marks the command done.
+                // Success, or a device already on that version (start-up then goes on), marks the
+                // command done; a failure lowers its state as in the command logic.
                 foreach (DBParancs dp in this._listCommands)
                 {
                     this.DeviceLogger.AddLog(String.Format("DeviceID: {0}", this.GyariSzam), TalsaTix.Log.LogLevel.Debug, String.Format("Parancs vizsgálása, hogy szoftverfrissítés parancs-e. Parancs kód (hex): {0}, Parancs Id: {1}", dp.Kod.ToString("X2"), dp.Id));
@@ -207,8 +208,20 @@ namespace TalsaTix.Devices.ZonaVezerlo
                             IsConnected = false;
                             return;
                         }
+                        else if (this._idPacket.SzoftverVerzio == dp.Parameterek[0])
+                        {
+                            this._repoParancs.ParancsAllapot(dp, 2);
+                            break;
+                        }
                         else
                         {
+                            if ((short)dp.Allapot < ConfigSettings.ParancsAllapotHatar)
+                            {
+                                this._repoParancs.ParancsAllapot(dp, (short)((short)dp.Allapot - this.MaxErrorCount));
+                                this._repoParancs.ParancsTorles(dp);
+                            }
+                            else
+                                this._repoParancs.ParancsAllapot(dp, (short)((short)dp.Allapot - this.MaxErrorCount));
                             System.Threading.Thread.Sleep(1000);
 
                             IsConnected = false;
