@@ -639,6 +639,13 @@ namespace TalsaTix.Devices.TalsaTixBSSD
                         }
                         else
                         {
+                            if ((short)parancs.Allapot < Babilon.Szerver.ConfigSettings.ParancsAllapotHatar)
+                            {
+                                _repoParancs.ParancsAllapot(parancs, (short)((short)parancs.Allapot - MaxErrorCount));
+                                _repoParancs.ParancsTorles(parancs);
+                            }
+                            else
+                                _repoParancs.ParancsAllapot(parancs, (short)((short)parancs.Allapot - MaxErrorCount));
                             System.Threading.Thread.Sleep(1000);
                             //Frissítés sikertelen volt.
 
