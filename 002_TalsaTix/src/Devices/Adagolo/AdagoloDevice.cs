@@ -529,8 +529,15 @@ namespace TalsaTix.Devices.Adagolo
                     }
                     else
                     {
-                        // After a failed update the command stays pending, so it is retried on the
-                        // next connection.
+                        // After a failed update the command's state is lowered as in the command
+                        // logic, so it is retried on a later connection until it is deleted.
+                        if ((short)parancs.Allapot < Babilon.Szerver.ConfigSettings.ParancsAllapotHatar)
+                        {
+                            _repoParancs.ParancsAllapot(parancs, (short)((short)parancs.Allapot - MaxErrorCount));
+                            _repoParancs.ParancsTorles(parancs);
+                        }
+                        else
+                            _repoParancs.ParancsAllapot(parancs, (short)((short)parancs.Allapot - MaxErrorCount));
                         Thread.Sleep(1000);
                         this.IsConnected = false;
                         return;
