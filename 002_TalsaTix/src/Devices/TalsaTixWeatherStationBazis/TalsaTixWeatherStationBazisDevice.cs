@@ -681,13 +681,20 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
                     if (BootLoader(parancs.Parameterek[0]))
                     {
                         this._repoParancs.ParancsAllapot(parancs, 2);
-                        // The command is marked done only on success. On failure it stays queued
-                        // and is tried again on the next connection.
+                        // The command is marked done on success. On failure its state is lowered
+                        // as in the command logic, until it falls below the limit and is deleted.
                         this.IsConnected = false;
                         this._pd.Disconnect();
                     }
                     else
                     {
+                        if ((short)parancs.Allapot < ConfigSettings.ParancsAllapotHatar)
+                        {
+                            this._repoParancs.ParancsAllapot(parancs, (short)((short)parancs.Allapot - this.MaxErrorCount));
+                            this._repoParancs.ParancsTorles(parancs);
+                        }
+                        else
+                            this._repoParancs.ParancsAllapot(parancs, (short)((short)parancs.Allapot - this.MaxErrorCount));
                         Thread.Sleep(1000);
                         this.IsConnected = false;
                         this._pd.Disconnect();
