@@ -132,7 +132,8 @@ namespace TalsaTix.Devices.AtfolyasMero
                 DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, String.Format("Parancs vizsgálása, hogy szoftverfrissítés parancs-e. Parancs kód (hex): {0}, Parancs Id: {1}", parancs.Kod.ToString("X2"), parancs.Id));
                 // Firmware commands run before any other exchange. A successful update ends the
                 // connection, a device already on that version has the command marked done, and a
-                // failure throws out of StartProcess.
+                // failure lowers the command's state as in the command logic and throws out of
+                // StartProcess.
                 if (parancs.Kod == 0x0C) //Szoftverfrissítés
                 {
                     if (BootLoader(parancs.Parameterek[0]))
@@ -146,7 +147,14 @@ namespace TalsaTix.Devices.AtfolyasMero
                         _repoParancs.ParancsAllapot(parancs, 2);
                         break;
                     }
-                    else throw new Exception("Szoftverfrissítés sikertelen!");
+                    if ((short)parancs.Allapot < ConfigSettings.ParancsAllapotHatar)
+                    {
+                        _repoParancs.ParancsAllapot(parancs, (short)((short)parancs.Allapot - MaxErrorCount));
+                        _repoParancs.ParancsTorles(parancs);
+                    }
+                    else
+                        _repoParancs.ParancsAllapot(parancs, (short)((short)parancs.Allapot - MaxErrorCount));
+                    throw new Exception("Szoftverfrissítés sikertelen!");
                 }
             }
             //Bootloaderben van a device
