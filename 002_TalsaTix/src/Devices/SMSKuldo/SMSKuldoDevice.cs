@@ -550,6 +550,11 @@ namespace TalsaTix.Devices.SMSKuldo
                         IsConnected = false;
                         return;
                     }
+                    else if (_idPacket.SzoftverVerzio == item.Parameterek[0])
+                    {
+                        _repoParancs.ParancsAllapot(item, 2);
+                        break;
+                    }
                     else
                     {
                         throw new Exception("Szoftverfrissítés sikertelen!");
