@@ -716,6 +716,12 @@ namespace TalsaTix.Devices.Kullancs3
                             return;
                         }
 
+                        if (_idPacket.SzoftverVerzio == dbpcurrent.Parameterek[0])
+                        {
+                            _repoParancs.ParancsAllapot(dbpcurrent, 2);
+                            break;
+                        }
+
                         if (dbpcurrent.Allapot < ConfigSettings.ParancsAllapotHatar)
                         {
                             _repoParancs.ParancsAllapot(dbpcurrent, (short)(dbpcurrent.Allapot - this.MaxErrorCount));
