@@ -484,7 +484,8 @@ namespace TalsaTix.Devices.RFIDTerminal
                                              string.Format("Parancs vizsgálása, hogy szoftverfrissítés parancs-e. Parancs kód (hex): {0}, Parancs Id: {1}", dbP.Kod.ToString("X2"), dbP.Id));
                     // A queued firmware update is handled before anything else at start-up.
                     // Whether it succeeds or fails, the connection is dropped so the terminal
-                    // reconnects with its new or old image.
+                    // reconnects with its new or old image. A terminal already on that version has
+                    // the command marked done and starts up.
                     if (dbP.Kod == (uint)TalsaTix.Communications.PacketType.PT_BootLoader)
                     {
                         if (BootLoader(dbP.Parameterek[0]))
@@ -492,6 +493,11 @@ namespace TalsaTix.Devices.RFIDTerminal
                             _repoParancs.ParancsAllapot(dbP, 2);
                             IsConnected = false;
                             return;
+                        }
+                        else if (_idPacket.SzoftverVerzio == dbP.Parameterek[0])
+                        {
+                            _repoParancs.ParancsAllapot(dbP, 2);
+                            break;
                         }
                         else
                         {
