@@ -193,28 +193,18 @@ namespace TalsaTix.Devices
         public static List<System.IO.FileInfo> GetHexFirmwareFiles(System.IO.DirectoryInfo di, int eszkozTipus)
         {
             // The pattern "*{type}.*.hex" matches names such as "AB12.7.hex" for type 12; names
-            // of other types that it also matches ("AB112.7.hex") and .hexenc files are removed.
+            // of other types that it also matches ("AB112.7.hex"), as the server's firmware list reads
+            // them, and .hexenc files are removed.
             // GetFileVersion reads the version from the part after the first dot.
             var list = new List<System.IO.FileInfo>(di.GetFiles(String.Format("*{0}.*.hex", eszkozTipus)));
-            list.RemoveAll(f => !String.Equals(f.Extension, ".hex", StringComparison.OrdinalIgnoreCase) || !_isTipusFile(f, eszkozTipus));
+            list.RemoveAll(f => !String.Equals(f.Extension, ".hex", StringComparison.OrdinalIgnoreCase) || FormSzerver._getFileVersion2(f).EszkozTipus != eszkozTipus);
             return list;
-        }
-
-        private static bool _isTipusFile(System.IO.FileInfo f, int eszkozTipus)
-        {
-            // The type is read as the server's firmware list reads it: "<type>.<version>.hex",
-            // the type possibly after a two-character prefix.
-            var prefix = f.Name.Split('.')[0];
-            uint tipus;
-            if (!uint.TryParse(prefix, out tipus) && !(prefix.Length > 2 && uint.TryParse(prefix.Substring(2), out tipus)))
-                return false;
-            return tipus == eszkozTipus;
         }
 
         public static List<System.IO.FileInfo> GetHexencFirmwareFiles(System.IO.DirectoryInfo di, int eszkozTipus)
         {
             var list = new List<System.IO.FileInfo>(di.GetFiles(String.Format("*{0}.*.hexenc", eszkozTipus)));
-            list.RemoveAll(f => !_isTipusFile(f, eszkozTipus));
+            list.RemoveAll(f => FormSzerver._getFileVersion2(f).EszkozTipus != eszkozTipus);
             return list;
         }
         #endregion

@@ -785,7 +785,7 @@ namespace Babilon.Szerver
         /// two characters. "x.34.hex" gives type 0 and is dropped. "12.hex" has fewer than three
         /// parts and returns an empty result.
         /// </summary>
-        private DisplayPacketEszkozTipusSzoftverVerzio _getFileVersion2(FileInfo fi)
+        internal static DisplayPacketEszkozTipusSzoftverVerzio _getFileVersion2(FileInfo fi)
         {
             // fájlnév formátum: <eszköztípus>.<verzió>.<kiterjesztés>, az eszköztípus előtt két karakteres előtag is állhat
             string[] parts = fi.Name.Split('.');
