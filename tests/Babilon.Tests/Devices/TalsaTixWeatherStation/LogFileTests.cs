@@ -37,7 +37,7 @@ namespace Babilon.Tests.Devices.TalsaTixWeatherStation
                 SzoftverVerzio = 1
             };
             // Checksum: byte sum from 0xC2 and XOR from 0xB3 over header and records.
-            return Babilon.Tests.Server.DeviceJobs3Tests._logRead(new byte[0], header.ToBytes(), records);
+            return Babilon.Tests.Server.MeasuringDeviceJobTests._logRead(new byte[0], header.ToBytes(), records);
         }
 
         [Fact]

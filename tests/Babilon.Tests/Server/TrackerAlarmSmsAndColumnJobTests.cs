@@ -26,7 +26,7 @@ namespace Babilon.Tests.Server
     /// family's packets, ProjectDevice identifies it, the family's Device reads and stores it.
     /// </summary>
     [Collection("ConfigSettings")]
-    public class DeviceJobs1Tests
+    public class TrackerAlarmSmsAndColumnJobTests
     {
         /// <summary>
         /// Registers the device as the program does (register: as its editor window does;

@@ -11,7 +11,7 @@ namespace Babilon.Tests.Display
     /// The registration pages DisplayRegistrationTests leaves out: each test saves as the page's
     /// WindowEdit* editor saves and lists as its UCKezeles* page (through its DB*Provider) lists.
     /// </summary>
-    public class DisplayRegistration2Tests
+    public class DisplayDeviceAndPlaceRegistrationTests
     {
         /// <summary>The area editor saves through TeruletRegisztracio; DBTeruletProvider lists it; a second of the same name is refused.</summary>
         [Fact]

@@ -28,7 +28,7 @@ namespace Babilon.Tests.Server
     /// from the server's channel start, as DeviceJobTests follows the Patrol's.
     /// </summary>
     [Collection("ConfigSettings")]
-    public class DeviceJobs2Tests
+    public class ReaderTerminalAndZoneControllerJobTests
     {
         /// <summary>
         /// Registers a device of each type (serial 4000 + type; as the display's reader window

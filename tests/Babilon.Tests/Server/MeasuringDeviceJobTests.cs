@@ -29,7 +29,7 @@ namespace Babilon.Tests.Server
     /// files stored, PARANCS commands sent, offline when the device goes away.
     /// </summary>
     [Collection("ConfigSettings")]
-    public class DeviceJobs3Tests
+    public class MeasuringDeviceJobTests
     {
         static DBDevice _register(TestDatabase db, int tipus, uint gyariSzam)
         {
