@@ -219,11 +219,11 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationKisNode
                 case LogType.LIGHT1_START:
                     if (ppc.IsFenyerzekeloRiasztas)
                     {
-                        if (!hibaItemList[(int)EarszolEvent.FenyerzekeloValtozas].IsGenerated)
+                        if (!hibaItemList[EarszolEvent.FenyerzekeloValtozas].IsGenerated)
                         {
-                            string msg = LogType.GetErtesitesUzenet((int)EarszolEvent.FenyerzekeloValtozas, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                            repository.ErtesitesRegisztracio(DBDevice.Id, (int)EarszolEvent.FenyerzekeloValtozas, blp.DTDatumIdo, "", "");
-                            hibaItemList[(int)EarszolEvent.FenyerzekeloValtozas].IsGenerated = true;
+                            string msg = LogType.GetErtesitesUzenet(EarszolEvent.FenyerzekeloValtozas, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                            repository.ErtesitesRegisztracio(DBDevice.Id, EarszolEvent.FenyerzekeloValtozas, blp.DTDatumIdo, "", "");
+                            hibaItemList[EarszolEvent.FenyerzekeloValtozas].IsGenerated = true;
                             dm.LogInformation(msg);
                         }
                     }
@@ -231,11 +231,11 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationKisNode
                 case LogType.LIGHT1_STOP:
                     if (ppc.IsFenyerzekeloRiasztas)
                     {
-                        if (hibaItemList[(int)EarszolEvent.FenyerzekeloValtozas].IsGenerated)
+                        if (hibaItemList[EarszolEvent.FenyerzekeloValtozas].IsGenerated)
                         {
-                            string msg = LogType.GetErtesitesUzenet((int)EarszolEvent.FenyerzekeloNormal, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                            repository.ErtesitesRegisztracio(DBDevice.Id, (int)EarszolEvent.FenyerzekeloNormal, blp.DTDatumIdo, "", "");
-                            hibaItemList[(int)EarszolEvent.FenyerzekeloValtozas].IsGenerated = false;
+                            string msg = LogType.GetErtesitesUzenet(EarszolEvent.FenyerzekeloNormal, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                            repository.ErtesitesRegisztracio(DBDevice.Id, EarszolEvent.FenyerzekeloNormal, blp.DTDatumIdo, "", "");
+                            hibaItemList[EarszolEvent.FenyerzekeloValtozas].IsGenerated = false;
                             dm.LogInformation(msg);
                         }
                     }
@@ -243,11 +243,11 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationKisNode
                 case LogType.ALARM_STATION_START:
                     if (ppc.IsAllomasDolesRiasztas)
                     {
-                        if (!hibaItemList[(int)EarszolEvent.AllomasDold].IsGenerated)
+                        if (!hibaItemList[EarszolEvent.AllomasDold].IsGenerated)
                         {
-                            string msg = LogType.GetErtesitesUzenet((int)EarszolEvent.AllomasDold, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                            repository.ErtesitesRegisztracio(DBDevice.Id, (int)EarszolEvent.AllomasDold, blp.DTDatumIdo, "", "");
-                            hibaItemList[(int)EarszolEvent.AllomasDold].IsGenerated = true;
+                            string msg = LogType.GetErtesitesUzenet(EarszolEvent.AllomasDold, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                            repository.ErtesitesRegisztracio(DBDevice.Id, EarszolEvent.AllomasDold, blp.DTDatumIdo, "", "");
+                            hibaItemList[EarszolEvent.AllomasDold].IsGenerated = true;
                             dm.LogInformation(msg);
                         }
                     }
@@ -255,11 +255,11 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationKisNode
                 case LogType.ALARM_STATION_STOP:
                     if (ppc.IsAllomasDolesRiasztas)
                     {
-                        if (hibaItemList[(int)EarszolEvent.AllomasDold].IsGenerated)
+                        if (hibaItemList[EarszolEvent.AllomasDold].IsGenerated)
                         {
-                            string msg = LogType.GetErtesitesUzenet((int)EarszolEvent.AllomasNormal, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                            repository.ErtesitesRegisztracio(DBDevice.Id, (int)EarszolEvent.AllomasNormal, blp.DTDatumIdo, "", "");
-                            hibaItemList[(int)EarszolEvent.AllomasDold].IsGenerated = false;
+                            string msg = LogType.GetErtesitesUzenet(EarszolEvent.AllomasNormal, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                            repository.ErtesitesRegisztracio(DBDevice.Id, EarszolEvent.AllomasNormal, blp.DTDatumIdo, "", "");
+                            hibaItemList[EarszolEvent.AllomasDold].IsGenerated = false;
                             dm.LogInformation(msg);
                         }
                     }
@@ -269,11 +269,11 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationKisNode
                         return;
                     if (ppc.IsSzenzorHibaRiasztas)
                     {
-                        if (!hibaItemList[(int)EarszolEvent.SenzorHiba].IsGenerated)
+                        if (!hibaItemList[EarszolEvent.SenzorHiba].IsGenerated)
                         {
-                            string msg = LogType.GetErtesitesUzenet((int)EarszolEvent.SenzorHiba, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                            repository.ErtesitesRegisztracio(DBDevice.Id, (int)EarszolEvent.SenzorHiba, blp.DTDatumIdo, "", "");
-                            hibaItemList[(int)EarszolEvent.SenzorHiba].IsGenerated = true;
+                            string msg = LogType.GetErtesitesUzenet(EarszolEvent.SenzorHiba, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                            repository.ErtesitesRegisztracio(DBDevice.Id, EarszolEvent.SenzorHiba, blp.DTDatumIdo, "", "");
+                            hibaItemList[EarszolEvent.SenzorHiba].IsGenerated = true;
                             dm.LogInformation(msg);
                         }
                     }
@@ -283,11 +283,11 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationKisNode
                         return;
                     if (ppc.IsSzenzorHibaRiasztas)
                     {
-                        if (hibaItemList[(int)EarszolEvent.SenzorHiba].IsGenerated)
+                        if (hibaItemList[EarszolEvent.SenzorHiba].IsGenerated)
                         {
-                            string msg = LogType.GetErtesitesUzenet((int)EarszolEvent.SenzorJohet, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                            repository.ErtesitesRegisztracio(DBDevice.Id, (int)EarszolEvent.SenzorJohet, blp.DTDatumIdo, "", "");
-                            hibaItemList[(int)EarszolEvent.SenzorHiba].IsGenerated = false;
+                            string msg = LogType.GetErtesitesUzenet(EarszolEvent.SenzorJohet, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                            repository.ErtesitesRegisztracio(DBDevice.Id, EarszolEvent.SenzorJohet, blp.DTDatumIdo, "", "");
+                            hibaItemList[EarszolEvent.SenzorHiba].IsGenerated = false;
                             dm.LogInformation(msg);
                         }
                     }

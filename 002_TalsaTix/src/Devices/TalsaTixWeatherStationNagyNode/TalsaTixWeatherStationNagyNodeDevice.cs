@@ -258,12 +258,12 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationNagyNode
                     {
                         if (ppc.IsAllomasDolesRiasztas)
                         {
-                            if (!hibaItemList[(int)ErrorType.LOGNET_ALLOMASRAJOTT_ID].IsGenerated)
+                            if (!hibaItemList[ErrorType.LOGNET_ALLOMASRAJOTT_ID].IsGenerated)
                             {
-                                string ertUzenet = LogType.GetErtesitesUzenet((int)ErrorType.LOGNET_ALLOMASRAJOTT_ID,
+                                string ertUzenet = LogType.GetErtesitesUzenet(ErrorType.LOGNET_ALLOMASRAJOTT_ID,
                                         DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                                eRepo.ErtesitesRegisztracio(DBDevice.Id, (int)ErrorType.LOGNET_ALLOMASRAJOTT_ID, blp.DTDatumIdo, "", "");
-                                hibaItemList[(int)ErrorType.LOGNET_ALLOMASRAJOTT_ID].IsGenerated = true;
+                                eRepo.ErtesitesRegisztracio(DBDevice.Id, ErrorType.LOGNET_ALLOMASRAJOTT_ID, blp.DTDatumIdo, "", "");
+                                hibaItemList[ErrorType.LOGNET_ALLOMASRAJOTT_ID].IsGenerated = true;
                                 dm.LogInformation(ertUzenet);
                             }
                         }
@@ -274,12 +274,12 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationNagyNode
                         if (ppc.IsAllomasDolesRiasztas)
                         {
                             // An end event without a preceding start event is ignored.
-                            if (hibaItemList[(int)ErrorType.LOGNET_ALLOMASRAJOTT_ID].IsGenerated)
+                            if (hibaItemList[ErrorType.LOGNET_ALLOMASRAJOTT_ID].IsGenerated)
                             {
-                                string ertUzenet = LogType.GetErtesitesUzenet((int)ErrorType.LOGNET_ALLOMASRAJONNAN_ID,
+                                string ertUzenet = LogType.GetErtesitesUzenet(ErrorType.LOGNET_ALLOMASRAJONNAN_ID,
                                    DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                                eRepo.ErtesitesRegisztracio(DBDevice.Id, (int)ErrorType.LOGNET_ALLOMASRAJONNAN_ID, blp.DTDatumIdo, "", "");
-                                hibaItemList[(int)ErrorType.LOGNET_ALLOMASRAJOTT_ID].IsGenerated = false;
+                                eRepo.ErtesitesRegisztracio(DBDevice.Id, ErrorType.LOGNET_ALLOMASRAJONNAN_ID, blp.DTDatumIdo, "", "");
+                                hibaItemList[ErrorType.LOGNET_ALLOMASRAJOTT_ID].IsGenerated = false;
                                 dm.LogInformation(ertUzenet);
                             }
                         }
@@ -289,12 +289,12 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationNagyNode
                     {
                         if (ppc.IsSzenzorHibaRiasztas)
                         {
-                            if (!hibaItemList[(int)ErrorType.SZENZOR_SZENZORHIBA_ID].IsGenerated)
+                            if (!hibaItemList[ErrorType.SZENZOR_SZENZORHIBA_ID].IsGenerated)
                             {
-                                string ertUzenet = LogType.GetErtesitesUzenet((int)ErrorType.SZENZOR_SZENZORHIBA_ID,
+                                string ertUzenet = LogType.GetErtesitesUzenet(ErrorType.SZENZOR_SZENZORHIBA_ID,
                                         DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                                eRepo.ErtesitesRegisztracio(DBDevice.Id, (int)ErrorType.SZENZOR_SZENZORHIBA_ID, blp.DTDatumIdo, "", "");
-                                hibaItemList[(int)ErrorType.SZENZOR_SZENZORHIBA_ID].IsGenerated = true;
+                                eRepo.ErtesitesRegisztracio(DBDevice.Id, ErrorType.SZENZOR_SZENZORHIBA_ID, blp.DTDatumIdo, "", "");
+                                hibaItemList[ErrorType.SZENZOR_SZENZORHIBA_ID].IsGenerated = true;
                                 dm.LogInformation(ertUzenet);
                             }
                         }
@@ -304,12 +304,12 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationNagyNode
                     {
                         if (ppc.IsSzenzorHibaRiasztas)
                         {
-                            if (hibaItemList[(int)ErrorType.SZENZOR_SZENZORHIBA_ID].IsGenerated)
+                            if (hibaItemList[ErrorType.SZENZOR_SZENZORHIBA_ID].IsGenerated)
                             {
-                                string ertUzenet = LogType.GetErtesitesUzenet((int)ErrorType.SZENZOR_SZENZORHIBAVEGE_ID,
+                                string ertUzenet = LogType.GetErtesitesUzenet(ErrorType.SZENZOR_SZENZORHIBAVEGE_ID,
                                        DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                                eRepo.ErtesitesRegisztracio(DBDevice.Id, (int)ErrorType.SZENZOR_SZENZORHIBAVEGE_ID, blp.DTDatumIdo, "", "");
-                                hibaItemList[(int)ErrorType.SZENZOR_SZENZORHIBA_ID].IsGenerated = false;
+                                eRepo.ErtesitesRegisztracio(DBDevice.Id, ErrorType.SZENZOR_SZENZORHIBAVEGE_ID, blp.DTDatumIdo, "", "");
+                                hibaItemList[ErrorType.SZENZOR_SZENZORHIBA_ID].IsGenerated = false;
                                 dm.LogInformation(ertUzenet);
                             }
                         }
