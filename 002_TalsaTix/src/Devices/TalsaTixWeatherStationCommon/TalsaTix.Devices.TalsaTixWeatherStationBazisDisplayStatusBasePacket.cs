@@ -1603,7 +1603,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
             // The divisor is 750, the width of the clamped range. For example, 3825 gives (3825 -
             // 3450) / 750 * 100 = 50. The cast to byte truncates, so 3449 or below reads 0 and
             // 4200 or above reads 100.
-            double szazalek = ((val - 3450) / (double)(7.5 * 100)) * 100.0;
+            double szazalek = ((val - 3450) / (7.5 * 100)) * 100.0;
             return (byte)szazalek;
         }
 

@@ -207,7 +207,7 @@ namespace TalsaTix.Devices.ZonaVezerlo
             // Throws InvalidCastException when given any other AAllapotPacket type. Values are
             // copied through the setters, so only fields that actually change raise
             // PropertyChanged.
-            ZonaVezerloAllapotPacket ap = (ZonaVezerloAllapotPacket)(object)a;
+            ZonaVezerloAllapotPacket ap = (ZonaVezerloAllapotPacket)a;
             this.DatumIdo = ap.DatumIdo.Copy();
             // DTDatumIdo is copied directly, not recomputed from DatumIdo, so both keep the
             // source's pair as it is.

@@ -326,7 +326,7 @@ namespace TalsaTix.Devices.ZonaVezerlo
         {
             // Throws InvalidCastException for other AStatusBasePacket types. Each module slot is
             // refreshed in place. The source must have at least as many slots as this packet.
-            ZonaVezerloStatusBasePacket a = (ZonaVezerloStatusBasePacket)(object)s;
+            ZonaVezerloStatusBasePacket a = (ZonaVezerloStatusBasePacket)s;
             this.TempTCN75Avg = a.TempTCN75Avg;
             this.DioIn = a.DioIn;
             this.DioOut = a.DioOut;
