@@ -158,8 +158,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
         /// </summary>
         public static UInt16 GetLws(UInt16 raw)
         {
-            UInt16 rtn = (UInt16)(raw & 0x0007);
-            return rtn;
+            return (UInt16)(raw & 0x0007);
         }
 
         /// <summary>
@@ -182,8 +181,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
         /// </summary>
         public static float CalculateData1(UInt32 raw)
         {
-            float rtn = 1f * raw / 10.0f;
-            return rtn;
+            return 1f * raw / 10.0f;
         }
 
         /// <summary>
@@ -191,14 +189,12 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
         /// </summary>
         public static float CalculateData2(Int16 raw)
         {
-            float rtn = 1f * raw / 100.0f;
-            return rtn;
+            return 1f * raw / 100.0f;
         }
 
         public static float CalculateData3(UInt32 raw)
         {
-            float rtn = 1f * raw / 100.0f;
-            return rtn;
+            return 1f * raw / 100.0f;
         }
 
         /// <summary>
@@ -206,8 +202,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
         /// </summary>
         public static float CalculateBattV(UInt16 raw)
         {
-            float rtn = raw;
-            return rtn;
+            return raw;
         }
 
         /// <summary>
@@ -215,8 +210,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
         /// </summary>
         public static float CalculateAirTC(Int16 raw)
         {
-            float rtn = 1f * raw / 10.0f;
-            return rtn;
+            return 1f * raw / 10.0f;
         }
 
         /// <summary>
@@ -224,14 +218,12 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
         /// </summary>
         public static float CalculateRH(UInt16 raw)
         {
-            float rtn = 1f * raw / 100.0f;
-            return rtn;
+            return 1f * raw / 100.0f;
         }
 
         public static float CalculateSlrW(int raw)
         {
-            float rtn = raw;
-            return rtn;
+            return raw;
         }
 
         /// <summary>
@@ -244,8 +236,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
 
         public static float CalculateT107_C(Int16 raw)
         {
-            float rtn = 1f * raw / 10.0f;
-            return rtn;
+            return 1f * raw / 10.0f;
         }
 
         /// <summary>
@@ -303,8 +294,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
         /// </summary>
         public static float CalculateRain_mm(UInt16 raw)
         {
-            float rtn = 1f * raw / 100.0f;
-            return rtn;
+            return 1f * raw / 100.0f;
         }
 
         /// <summary>
@@ -327,25 +317,21 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
 
         public static float CalculateT107_C_2(Int16 raw)
         {
-            float rtn = 1f * raw / 10.0f;
-            return rtn;
+            return 1f * raw / 10.0f;
         }
 
         public static float CalculateT107_C_3(Int16 raw)
         {
-            float rtn = 1f * raw / 10.0f;
-            return rtn;
+            return 1f * raw / 10.0f;
         }
         public static float CalculateWEC_1(UInt16 raw)
         {
-            float rtn = (float)(1f * raw / 100.0f);
-            return rtn;
+            return (float)(1f * raw / 100.0f);
         }
 
         public static float CalculateWEC_2(UInt16 raw)
         {
-            float rtn = (float)(1f * raw / 100.0f);
-            return rtn;
+            return (float)(1f * raw / 100.0f);
         }
         /// <summary>
         /// Takes an int so it can hold 32-bit potential values. Scaled in tenths. For example, 1234
@@ -353,13 +339,11 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
         /// </summary>
         public static float CalculateWP_1(int raw)
         {
-            float rtn = (float)(1f * raw / 10.0f);
-            return rtn;
+            return (float)(1f * raw / 10.0f);
         }
         public static float CalculateWP_2(int raw)
         {
-            float rtn = (float)(1f * raw / 10.0f);
-            return rtn;
+            return (float)(1f * raw / 10.0f);
         }
 
         #endregion
