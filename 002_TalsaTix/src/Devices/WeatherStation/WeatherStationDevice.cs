@@ -436,8 +436,7 @@ namespace TalsaTix.Devices.WeatherStation
             }
 
             DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "Firmware file: {0}", fi.FullName);
-            byte[] arrayToWrite = File.ReadAllBytes(fi.FullName);
-            return arrayToWrite;
+            return File.ReadAllBytes(fi.FullName);
         }
 
         #region constructor

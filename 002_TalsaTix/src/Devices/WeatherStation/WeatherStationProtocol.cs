@@ -472,8 +472,7 @@ namespace TalsaTix.Devices.WeatherStation
         }
         public override string ToString()
         {
-            string s = String.Format("Üzenet: {0}; ", UzenetString);
-            return s;
+            return String.Format("Üzenet: {0}; ", UzenetString);
         }
         #region IPacket Members
 
@@ -563,8 +562,7 @@ namespace TalsaTix.Devices.WeatherStation
 
         public override string ToString()
         {
-            string s = String.Format("RekordId: {0}; InicializalasFileSorszam: {1}", RekordId, InicializalasFileSorszam);
-            return s;
+            return String.Format("RekordId: {0}; InicializalasFileSorszam: {1}", RekordId, InicializalasFileSorszam);
         }
         #endregion
 

@@ -1077,8 +1077,7 @@ namespace TalsaTix.Devices.ZonaVezerlo
 
             this.DeviceLogger.AddLog(String.Format("DeviceID: {0}", this.GyariSzam), TalsaTix.Log.LogLevel.Debug, "Firmware file: {0}", fi.FullName);
 
-            Byte[] result = File.ReadAllBytes(fi.FullName);
-            return result;
+            return File.ReadAllBytes(fi.FullName);
             
         }
         #region News
