@@ -339,17 +339,17 @@ namespace TalsaTix.Devices.SMSKuldo
 
         public byte[] GetCRCBytes(byte[] data)
         {
-            // The two-byte check starts from the fixed seeds 0xC2 and 0xB3. b7 is a sum that wraps
-            // modulo 256 and b8 is an XOR of all bytes, so for data {0x01, 0x02} the result is
+            // The two-byte check starts from the fixed seeds 0xC2 and 0xB3. osszeg is a sum that wraps
+            // modulo 256 and kizaroVagy is an XOR of all bytes, so for data {0x01, 0x02} the result is
             // {0xC5, 0xB0}.
-            byte b7 = 0xC2; //Összeg
-            byte b8 = 0xB3; //Bitenkénti kizáró vagy
+            byte osszeg = 0xC2; //Összeg
+            byte kizaroVagy = 0xB3; //Bitenkénti kizáró vagy
             foreach (byte b in data)
             {
-                b7 += b;
-                b8 ^= b;
+                osszeg += b;
+                kizaroVagy ^= b;
             }
-            return new byte[] { b7, b8 };
+            return new byte[] { osszeg, kizaroVagy };
         }
 
         /// <summary>
@@ -1350,9 +1350,9 @@ namespace TalsaTix.Devices.SMSKuldo
             // Byte 0 must stay 0. The version follows in the platform's byte order, which is
             // little-endian on Windows; for example, 258 gives {0, 2, 1}.
             data[0] = 0; //!!!!FONTOS Itt az alsó bájt legyen a 0 Használatban lesz később a 2. bájt is
-            byte[] b16 = BitConverter.GetBytes(verzio);
-            data[1] = (byte)b16[0];
-            data[2] = (byte)b16[1];
+            byte[] verzioBajtok = BitConverter.GetBytes(verzio);
+            data[1] = verzioBajtok[0];
+            data[2] = verzioBajtok[1];
 
             BasePacketWithDataArray request = new BasePacketWithDataArray((byte)64, data);
             CallCommand(request, new BasePacket(), Timeout);

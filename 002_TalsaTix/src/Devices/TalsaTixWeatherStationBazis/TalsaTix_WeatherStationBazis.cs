@@ -511,19 +511,19 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
         /// </summary>
         public static double GPSKoordinata(byte[] val)
         {
-            byte b3 = val[3];
-            byte[] b022 = new byte[4];
-            Buffer.BlockCopy(val, 0, b022, 0, 3);
+            byte fok = val[3];
+            byte[] fokpercBajtok = new byte[4];
+            Buffer.BlockCopy(val, 0, fokpercBajtok, 0, 3);
             // A clear sign bit makes the result negative, so a set bit means a positive
             // coordinate.
-            byte pn = (byte)(b022[2] & 0b_1000_0000);//pozitív vagy negatív
+            byte pn = (byte)(fokpercBajtok[2] & 0b_1000_0000);//pozitív vagy negatív
             // The sign bit is masked off before the conversion so it does not add to the minute
             // count; the fourth buffer byte stays zero.
-            b022[2] = (byte)(b022[2] & 0b_0111_1111);
+            fokpercBajtok[2] = (byte)(fokpercBajtok[2] & 0b_0111_1111);
 
-            UInt32 il = BitConverter.ToUInt32(b022, 0);
+            UInt32 fokperc = BitConverter.ToUInt32(fokpercBajtok, 0);
 
-            double result = FokPerc(b3, il);
+            double result = FokPerc(fok, fokperc);
             if (pn == 0)
                 result *= -1;
 
