@@ -440,8 +440,7 @@ namespace TalsaTix.Devices.SMSKuldo
 
             DeviceLogger.AddLog($"DeviceID: {GyariSzam}", TalsaTix.Log.LogLevel.Debug, "Firmware file: {0}", fi.FullName);
             // The whole file is read into memory; the caller strips any hexenc header.
-            byte[] fwData = File.ReadAllBytes(fi.FullName);                     
-            return fwData;
+            return File.ReadAllBytes(fi.FullName);
         }
 
         /// <summary>
