@@ -807,10 +807,10 @@ namespace TalsaTix.Devices.TalsaTixBSSD
                 {
                     if (_ap != null)
                     {
-                        byte[] ap8 = _ap.ToBytes();
-                        _repoEszkoz.EszkozAllapotFrissites(EszkozRekordId, ap8);
+                        byte[] apBytes = _ap.ToBytes();
+                        _repoEszkoz.EszkozAllapotFrissites(EszkozRekordId, apBytes);
                         
-                        LogInformation(string.Format("Adatbázisba írt állapot: {0}", Packets.GetHexStringFromByteArray(ap8)));
+                        LogInformation(string.Format("Adatbázisba írt állapot: {0}", Packets.GetHexStringFromByteArray(apBytes)));
                     }
 
                     DBDevice.HibaItemList = _hibaItemList;

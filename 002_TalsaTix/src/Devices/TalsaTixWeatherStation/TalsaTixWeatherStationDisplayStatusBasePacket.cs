@@ -792,38 +792,38 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
         {
             // The cast throws if s is a different packet type. Every field is copied through its
             // setter, so only values that actually change raise notifications.
-            var csickos_sbp = (TalsaTixWeatherStationDisplayStatusBasePacket)s;
+            var sbp = (TalsaTixWeatherStationDisplayStatusBasePacket)s;
 
-            GSMStatusz = csickos_sbp.GSMStatusz;
-            GSMTereroSzazalek = csickos_sbp.GSMTereroSzazalek;
-            AkkuSzintSzazalek = csickos_sbp.AkkuSzintSzazalek;
-            TapFeszultseg = csickos_sbp.TapFeszultseg;
-            Error = csickos_sbp.Error;
-            Riasztas = csickos_sbp.Riasztas;
-            MaxFileSzam = csickos_sbp.MaxFileSzam;
-            Allapot = csickos_sbp.Allapot;
-            GPSSebessegKMH = csickos_sbp.GPSSebessegKMH;
-            GPSSzelesseg = csickos_sbp.GPSSzelesseg;
-            GPSHosszusag = csickos_sbp.GPSHosszusag;
-            GPSMuholdakSzama = csickos_sbp.GPSMuholdakSzama;
-            AirTC = csickos_sbp.AirTC;
-            T107_C = csickos_sbp.T107_C;
-            RH = csickos_sbp.RH;
-            Nyomas = csickos_sbp.Nyomas;
-            WS_ms = csickos_sbp.WS_ms;
-            WindDir = csickos_sbp.WindDir;
-            Rain_mm = csickos_sbp.Rain_mm;
-            LWMDry = csickos_sbp.LWMDry;
-            LWMCon = csickos_sbp.LWMCon;
-            LWMWet = csickos_sbp.LWMWet;
+            GSMStatusz = sbp.GSMStatusz;
+            GSMTereroSzazalek = sbp.GSMTereroSzazalek;
+            AkkuSzintSzazalek = sbp.AkkuSzintSzazalek;
+            TapFeszultseg = sbp.TapFeszultseg;
+            Error = sbp.Error;
+            Riasztas = sbp.Riasztas;
+            MaxFileSzam = sbp.MaxFileSzam;
+            Allapot = sbp.Allapot;
+            GPSSebessegKMH = sbp.GPSSebessegKMH;
+            GPSSzelesseg = sbp.GPSSzelesseg;
+            GPSHosszusag = sbp.GPSHosszusag;
+            GPSMuholdakSzama = sbp.GPSMuholdakSzama;
+            AirTC = sbp.AirTC;
+            T107_C = sbp.T107_C;
+            RH = sbp.RH;
+            Nyomas = sbp.Nyomas;
+            WS_ms = sbp.WS_ms;
+            WindDir = sbp.WindDir;
+            Rain_mm = sbp.Rain_mm;
+            LWMDry = sbp.LWMDry;
+            LWMCon = sbp.LWMCon;
+            LWMWet = sbp.LWMWet;
         }
         public override AStatusBasePacket Copy()
         {
             // A new instance is filled through Refresh, so the copy holds every field, including
             // the sensor readings.
-            TalsaTixWeatherStationDisplayStatusBasePacket csickos_sbp = new TalsaTixWeatherStationDisplayStatusBasePacket();
-            csickos_sbp.Refresh(this);
-            return csickos_sbp;
+            TalsaTixWeatherStationDisplayStatusBasePacket sbp = new TalsaTixWeatherStationDisplayStatusBasePacket();
+            sbp.Refresh(this);
+            return sbp;
         }
         public virtual void RefreshFromFullStatusPacket(TalsaTixWeatherStationFullStatusPacket sbp)
         {

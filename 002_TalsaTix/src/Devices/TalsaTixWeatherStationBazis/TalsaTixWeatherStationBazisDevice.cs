@@ -234,14 +234,14 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
                     BasePacket clearPacket = new BasePacket(6);
                     BasePacketWithDataArray responsePacketClear = new BasePacketWithDataArray();
 
-                    bool ret5 = CallCommand(clearPacket, responsePacketClear, Timeout, null);
-                    if (!ret5)
+                    bool valaszErkezett = CallCommand(clearPacket, responsePacketClear, Timeout, null);
+                    if (!valaszErkezett)
                     {
                         DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), LogLevel.Error, "Clear parancsra nem érkezett válasz.");
                         return ret;
                     }
-                    var ret6 = responsePacketClear.Adatok[0];
-                    if (ret6 == 0)
+                    var torlesEredmeny = responsePacketClear.Adatok[0];
+                    if (torlesEredmeny == 0)
                     {
                         DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), LogLevel.Error, "Clear parancs végrehajtása sikertelen volt.");
                         return ret;
@@ -294,8 +294,8 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
 
                         // Each flash write gets a fixed 10 second timeout instead of the device
                         // Timeout. No reply at all aborts the whole upload.
-                        var ret5 = CallCommand(requestPacketWithData, responsePacketWithData, 10000, null);
-                        if (!ret5)
+                        var valaszErkezett = CallCommand(requestPacketWithData, responsePacketWithData, 10000, null);
+                        if (!valaszErkezett)
                         {
                             DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), LogLevel.Error, "Szektor irasa sikertelen volt: PacketID:{0}, Address:{1}", requestPacketWithData.PacketID, request.FlashAddress);
                             return ret;
@@ -900,10 +900,10 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
 
                     if (this._ap != null)
                     {
-                        var ret = this._ap.ToBytes();
+                        var apbytes = this._ap.ToBytes();
 
-                        this._repoEszkoz.EszkozAllapotFrissites(this.EszkozRekordId, ret);
-                        LogInformation(String.Format("Adatbázisba írt állapot: {0}", Packets.GetHexStringFromByteArray(ret)));
+                        this._repoEszkoz.EszkozAllapotFrissites(this.EszkozRekordId, apbytes);
+                        LogInformation(String.Format("Adatbázisba írt állapot: {0}", Packets.GetHexStringFromByteArray(apbytes)));
                     }
 
                     #endregion
@@ -924,9 +924,9 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
                     {
                         if (szah.DBDevice != null)
                         {
-                            var ret = szah.DeviceInformation.AllapotPacket.ToBytes();
-                            this._repoEszkoz.EszkozAllapotFrissites(szah.DBDevice.Id, ret);
-                            LogInformation(String.Format("Adatbázisba írt állapot: EszközId:{0}, {1}", szah.DBDevice.Id, Packets.GetHexStringFromByteArray(ret)));
+                            var apbytes = szah.DeviceInformation.AllapotPacket.ToBytes();
+                            this._repoEszkoz.EszkozAllapotFrissites(szah.DBDevice.Id, apbytes);
+                            LogInformation(String.Format("Adatbázisba írt állapot: EszközId:{0}, {1}", szah.DBDevice.Id, Packets.GetHexStringFromByteArray(apbytes)));
 
                             #region Monitor node eszköz állapotának frissítése
 
