@@ -138,7 +138,7 @@ namespace TalsaTix.Devices.SMSKuldo
                 bool SEND_CLEAR_PACKET = false;
                 if (!SEND_CLEAR_PACKET)
                 {
-                    BasePacket clearCommand = new BasePacket((byte)6);
+                    BasePacket clearCommand = new BasePacket(Command.FLASH_TORLES);
                     BasePacketWithDataArray clearResponse = new BasePacketWithDataArray();
                     if (!CallCommand(clearCommand, clearResponse, Timeout))
                     {
@@ -161,7 +161,7 @@ namespace TalsaTix.Devices.SMSKuldo
                 // FlashAddress advancing; the address starts at 0.
                 FlashWriteRequestPacket flashWriteRequestPacket = new FlashWriteRequestPacket(0, new byte[PACKETSIZE]);
                 BasePacketWithData flashWriteRequestBasePacket = new BasePacketWithData(flashWriteRequestPacket);
-                flashWriteRequestBasePacket.Command = 10;
+                flashWriteRequestBasePacket.Command = Command.FLASH_IRAS;
 
                 FlashWriteResponsePacket flashWriteResponsePacket = new FlashWriteResponsePacket();
                 BasePacketWithData flashWriteResponseBasePacket = new BasePacketWithData(flashWriteResponsePacket);
@@ -283,7 +283,7 @@ namespace TalsaTix.Devices.SMSKuldo
                 DeviceLogger.AddLog($"DeviceID: {GyariSzam}", TalsaTix.Log.LogLevel.Debug, "BootLoader parancs kuldese...");                
                 // The restart command (12) is sent without waiting for a reply, because the device
                 // reboots into the new firmware.
-                _pd.Send(_pd.PacketInterpreter, new BasePacket((byte)12, DeviceAddress).ToBytes());
+                _pd.Send(_pd.PacketInterpreter, new BasePacket(Command.BOOT_LOADER, DeviceAddress).ToBytes());
                 DeviceLogger.AddLog($"DeviceID: {GyariSzam}", TalsaTix.Log.LogLevel.Debug, "A frissites sikeres volt.");
                 result = true;
                 return result;        
@@ -1322,7 +1322,7 @@ namespace TalsaTix.Devices.SMSKuldo
         {
             DeviceLogger.AddLog(TalsaTix.Log.LogLevel.Debug, $"Eszköz beállítások lekerdezese.");
 
-            BasePacket request = new BasePacket((byte)70);
+            BasePacket request = new BasePacket(Command.GET_SETTINGS_ALL);
             BasePacketWithData response = new BasePacketWithData(settingsPacket);
 
             return CallCommand(request, response, Timeout);
@@ -1337,7 +1337,7 @@ namespace TalsaTix.Devices.SMSKuldo
             DeviceLogger.AddLog(TalsaTix.Log.LogLevel.Debug, "Eszköz beállítások kuldese.");
             BasePacketWithData request = new BasePacketWithData(settings);
             request.Address = DeviceAddress;
-            request.Command = 68;
+            request.Command = Command.SET_SETTINGS_ALL;
             BasePacket response = new BasePacket();
             return CallCommand(request, response, Timeout, parancs);
         }
@@ -1353,7 +1353,7 @@ namespace TalsaTix.Devices.SMSKuldo
             data[1] = verzioBajtok[0];
             data[2] = verzioBajtok[1];
 
-            BasePacketWithDataArray request = new BasePacketWithDataArray((byte)64, data);
+            BasePacketWithDataArray request = new BasePacketWithDataArray(Command.SET_SETTING, data);
             CallCommand(request, new BasePacket(), Timeout);
         }
 
@@ -1365,7 +1365,7 @@ namespace TalsaTix.Devices.SMSKuldo
         {
             DeviceLogger.AddLog(Log.LogLevel.Debug, "Ora pontosito.");
             PacketOraPontositoSzerver _respPacket = new PacketOraPontositoSzerver(DateTime.Now);
-            BasePacket request = new BasePacketWithData((byte)72, DeviceAddress, _respPacket);
+            BasePacket request = new BasePacketWithData(Command.SET_DATETIME, DeviceAddress, _respPacket);
             CallCommand(request, new BasePacket(), Timeout, parancs);
         }
 
@@ -1376,7 +1376,7 @@ namespace TalsaTix.Devices.SMSKuldo
         private bool _getID(IDPacketNew idPacket)
         {
             DeviceLogger.AddLog(TalsaTix.Log.LogLevel.Information, $"Eszköz azonositó lekérdezése.");
-            BasePacket request = new BasePacket((byte)22);
+            BasePacket request = new BasePacket(Command.ID_NEW);
             BasePacketWithData response = new BasePacketWithData(idPacket);
 
             return CallCommand(request, response, Timeout);
@@ -1387,7 +1387,7 @@ namespace TalsaTix.Devices.SMSKuldo
             DeviceLogger.AddLog(TalsaTix.Log.LogLevel.Information, $"Eszköz azonositó kibővített változatának lekérdezése.");
             // This is the same ID command (22) with a one-byte parameter 69, used to request the
             // extended form of the ID.
-            BasePacketWithDataArray request_ = new BasePacketWithDataArray((byte)22, new byte[] { 69 });
+            BasePacketWithDataArray request_ = new BasePacketWithDataArray(Command.ID_NEW, new byte[] { 69 });
             BasePacketWithData response = new BasePacketWithData(idExtendedPacket);
 
             return CallCommand(request_, response, Timeout);
@@ -1401,13 +1401,13 @@ namespace TalsaTix.Devices.SMSKuldo
         {
             BasePacketWithData request = new BasePacketWithData(statusPacket);
 
-            return CallCommand(new BasePacket((byte)16), request, Timeout);
+            return CallCommand(new BasePacket(Command.STATUS), request, Timeout);
 
         }
 
         private void _reset(DBParancs parancs)
         {
-            BasePacketWithData request = new BasePacketWithData((byte)32, new ResetPacket(parancs.Id));
+            BasePacketWithData request = new BasePacketWithData(Command.RESET, new ResetPacket(parancs.Id));
             BasePacket response = new BasePacket();
 
             CallCommand(request, response, Timeout, parancs);
@@ -1419,14 +1419,14 @@ namespace TalsaTix.Devices.SMSKuldo
             DeviceLogger.AddLog(TalsaTix.Log.LogLevel.Debug, $"Eszköz gyári állapotba állítása. ParancsRecrodId: {packet.RecordId}, rekord Sorszám: {packet.RecordIndex}, file sorszám: {packet.FileIndex}");
             BasePacket response = new BasePacket();
             // A factory reset gets 15 extra seconds on top of the normal timeout.
-            return CallCommand(new BasePacketWithData((byte)34, packet), response, Timeout + 15000, parancs);
+            return CallCommand(new BasePacketWithData(Command.GYARI_ALLAPOT, packet), response, Timeout + 15000, parancs);
         }
 
         private void _inic(uint fileSorszam, uint rekordSorszam, DBParancs parancs = null)
         {
             PacketInicWithFileId packet = new PacketInicWithFileId(fileSorszam, rekordSorszam);
             DeviceLogger.AddLog(TalsaTix.Log.LogLevel.Debug, $"Inicializálás parancs. Rekord sorszám: {rekordSorszam}, File sorszám: {fileSorszam}");
-            BasePacketWithData request = new BasePacketWithData((byte)36, DeviceAddress, packet);
+            BasePacketWithData request = new BasePacketWithData(Command.INICIALIZALAS, DeviceAddress, packet);
 
             CallCommand(request, new BasePacket(), Timeout + 12000, parancs);            
         }
@@ -1438,7 +1438,7 @@ namespace TalsaTix.Devices.SMSKuldo
         {
             // Command 240 with the parameter 0xAF is used because the device answers it; the
             // one-byte response buffer has to exist beforehand.
-            BasePacketWithDataArray request = new BasePacketWithDataArray((byte)240, new byte[] { 0xAF });
+            BasePacketWithDataArray request = new BasePacketWithDataArray(Command.PING, new byte[] { 0xAF });
             BasePacketWithDataArray response = new BasePacketWithDataArray();
             response.Adatok = new byte[1];
 
