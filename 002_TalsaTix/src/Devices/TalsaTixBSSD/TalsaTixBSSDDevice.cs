@@ -157,7 +157,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
                 {
                     #region Clear
                     //ClearCommand
-                    BasePacket bpClear = new BasePacket((byte)0x06);
+                    BasePacket bpClear = new BasePacket(Command.FLASH_TORLES);
                     BasePacketWithDataArray bpwdArrayClear = new BasePacketWithDataArray();
 
                     if (!CallCommand(bpClear, bpwdArrayClear, Timeout))
@@ -179,7 +179,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
                 //FlashWriteCommand
                 FlashWriteRequestPacket fpFlashWrite = new FlashWriteRequestPacket(0x00, new byte[PACKETSIZE]);
                 BasePacketWithData bpwdFlashWrite = new BasePacketWithData(fpFlashWrite);
-                bpwdFlashWrite.Command = 0x0A;
+                bpwdFlashWrite.Command = Command.FLASH_IRAS;
 
                 FlashWriteResponsePacket fwrp = new FlashWriteResponsePacket();
                 BasePacketWithData bpFwrp = new BasePacketWithData(fwrp);
@@ -325,7 +325,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
 
                 // The final command is sent without waiting for an answer, because no reply is
                 // read here. Success is reported once it has been sent.
-                _pd.Send(_pd.PacketInterpreter, new BasePacket((byte)0x0C, DeviceAddress).ToBytes(), null);
+                _pd.Send(_pd.PacketInterpreter, new BasePacket(Command.BOOT_LOADER, DeviceAddress).ToBytes(), null);
 
                 DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), Log.LogLevel.Debug, "A frissites sikeres volt.");
 
@@ -1164,7 +1164,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
             {
                 if (_packetAsyncParamsVersion != null)
                 {
-                    CallCommand(new BasePacket((byte)0x5A),
+                    CallCommand(new BasePacket(Command.PARAMETER_VALASZ),
                     new BasePacket(), Timeout);
 
                     // Sets the device version in local state only after the acknowledging command
@@ -1903,7 +1903,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
 
             // The requested file index goes out as 4 bytes in the machine byte order of
             // BitConverter.
-            CallCommand(new BasePacketWithDataArray((byte)0x30, BitConverter.GetBytes(fileSorszam)), bpd, Timeout);
+            CallCommand(new BasePacketWithDataArray(Command.NAPLO, BitConverter.GetBytes(fileSorszam)), bpd, Timeout);
 
             return (lr);
         }
@@ -1912,7 +1912,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
         {
             DeviceLogger.AddLog(Log.LogLevel.Debug, string.Format("Eszköz beállítások lekerdezese."));
 
-            BasePacket bpd = new BasePacket((byte)0x46);
+            BasePacket bpd = new BasePacket(Command.GET_SETTINGS_ALL);
             BasePacketWithData bpwdRet = new BasePacketWithData(settingsPacket);
 
             return (CallCommand(bpd, bpwdRet, Timeout));
@@ -1929,7 +1929,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
 
             BasePacketWithData bpd = new BasePacketWithData(settings);
             bpd.Address = DeviceAddress;
-            bpd.Command = 0x44;
+            bpd.Command = Command.SET_SETTINGS_ALL;
 
             BasePacket bpdRet = new BasePacket();
 
@@ -1946,7 +1946,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
 
             BasePacketWithDataArray bpwd = new BasePacketWithDataArray();
             bpwd.Adatok = new byte[] { bCommand, ba[0], ba[1] };
-            bpwd.Command = 0x40;
+            bpwd.Command = Command.SET_SETTING;
 
             BasePacket bpRet = new BasePacket();
 
@@ -1966,7 +1966,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
             data[2] = verzioByte[1];
 
             BasePacketWithDataArray settingSet = new BasePacketWithDataArray(
-                (byte)0x40,
+                Command.SET_SETTING,
                 data);
 
             CallCommand(settingSet, new BasePacket(), Timeout);
@@ -2019,7 +2019,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
 
             // The clock is set in UTC.
             PacketOraPontositoSzerver opsp = new PacketOraPontositoSzerver(DateTime.UtcNow);
-            BasePacketWithData bpwd = new BasePacketWithData((byte)0x48, DeviceAddress, opsp);
+            BasePacketWithData bpwd = new BasePacketWithData(Command.SET_DATETIME, DeviceAddress, opsp);
 
             int errorCountTemp = MaxErrorCount;
 
@@ -2043,19 +2043,19 @@ namespace TalsaTix.Devices.TalsaTixBSSD
 
             BasePacketWithData id = new BasePacketWithData(idExtendedPacket);
 
-            return (CallCommand(new BasePacketWithDataArray((byte)0x16, new byte[] { 0x45 }), id, Timeout));
+            return (CallCommand(new BasePacketWithDataArray(Command.ID_NEW, new byte[] { 0x45 }), id, Timeout));
         }
 
         private bool _getStatusExtended(StatusExtendedPacket statusPacket)
         {
             BasePacketWithData bp = new BasePacketWithData(statusPacket);
 
-            return (CallCommand(new BasePacketWithDataArray((byte)0x10, new byte[] { 0x45 }), bp, Timeout));
+            return (CallCommand(new BasePacketWithDataArray(Command.STATUS, new byte[] { 0x45 }), bp, Timeout));
         }
 
         private void _reset(DBParancs parancs)
         {
-            BasePacketWithData bpd = new BasePacketWithData((byte)0x20, new ResetPacket(parancs.Id));
+            BasePacketWithData bpd = new BasePacketWithData(Command.RESET, new ResetPacket(parancs.Id));
             BasePacket bp = new BasePacket();
             CallCommand(bpd, bp, Timeout, parancs);
         }
@@ -2066,7 +2066,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
 
             DeviceLogger.AddLog(Log.LogLevel.Debug, string.Format("Eszköz gyári állapotba állítása. ParancsRecordId: {0}, file sorszám: {1}", piw.RecordId, piw.FileIndex));
 
-            BasePacketWithData bpd = new BasePacketWithData((byte)0x22, piw);
+            BasePacketWithData bpd = new BasePacketWithData(Command.GYARI_ALLAPOT, piw);
 
             BasePacket bp = new BasePacket();
 
@@ -2083,7 +2083,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
 
             DeviceLogger.AddLog(Log.LogLevel.Debug, string.Format("Inicializálás parancs. File sorszám: {0}", fileSorszam));
 
-            BasePacketWithData bpd = new BasePacketWithData((byte)0x24,DeviceAddress, piw);
+            BasePacketWithData bpd = new BasePacketWithData(Command.INICIALIZALAS,DeviceAddress, piw);
 
             // Init waits 15 s rather than the normal Timeout.
             CallCommand(bpd, new BasePacket(), 15000, parancs);
@@ -2091,7 +2091,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
 
         private bool _ping()
         {
-            BasePacketWithDataArray bp = new BasePacketWithDataArray((byte)0xF0, new byte[] { 0xAF });
+            BasePacketWithDataArray bp = new BasePacketWithDataArray(Command.PING, new byte[] { 0xAF });
             BasePacketWithDataArray bpArray = new BasePacketWithDataArray();
             bpArray.Adatok = new byte[1];
 
