@@ -230,7 +230,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
         // already written.
         if (!isFolytatas)
         {
-          BasePacket clearPacket = new BasePacket((byte)6);
+          BasePacket clearPacket = new BasePacket(Command.FLASH_TORLES);
           BasePacketWithDataArray clearValasz = new BasePacketWithDataArray();
           if (!CallCommand(clearPacket, clearValasz, Timeout, null))
           {
@@ -247,7 +247,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
 
         FlashWriteRequestPacket flashRequest = new FlashWriteRequestPacket(0u, new byte[PACKETSIZE]);
         BasePacketWithData requestPacket = new BasePacketWithData(flashRequest);
-        requestPacket.Command = 10;
+        requestPacket.Command = Command.FLASH_IRAS;
         FlashWriteResponsePacket flashResponse = new FlashWriteResponsePacket();
         BasePacketWithData responsePacket = new BasePacketWithData(flashResponse);
         int hibaSzamlalo = 0;
@@ -344,7 +344,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
         DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "BootLoader parancs kuldese...");
         // The boot command is sent raw, without waiting for a reply, because the device restarts
         // into the new firmware.
-        _pd.Send(_pd.PacketInterpreter, new BasePacket((byte)12, DeviceAddress).ToBytes(), (DBDevice)null);
+        _pd.Send(_pd.PacketInterpreter, new BasePacket(Command.BOOT_LOADER, DeviceAddress).ToBytes(), (DBDevice)null);
         DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "A frissites sikeres volt.");
         isSikeres = true;
         return isSikeres;
@@ -1005,7 +1005,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
       {
         if (_packetAsyncParamsVersion != null)
         {
-          CallCommand(new BasePacket((byte)90), new BasePacket(), Timeout, null);
+          CallCommand(new BasePacket(Command.PARAMETER_VALASZ), new BasePacket(), Timeout, null);
           _statusExtendedPacket.StatusPacket.ParamsVersion = _packetAsyncParamsVersion.Verzio;
           _packetAsyncParamsVersion = null;
         }
@@ -2098,14 +2098,14 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
       DeviceLogger.AddLog(LogLevel.Information, string.Format("Naplo logfile lekérdezése. file sorszám: {0}", fileSorszam));
       LogReadResponseWithFileId valasz = new LogReadResponseWithFileId();
       BasePacketWithData valaszPacket = new BasePacketWithData(valasz);
-      CallCommand(new BasePacketWithDataArray((byte)48, BitConverter.GetBytes(fileSorszam)), valaszPacket, Timeout, null);
+      CallCommand(new BasePacketWithDataArray(Command.NAPLO, BitConverter.GetBytes(fileSorszam)), valaszPacket, Timeout, null);
       return valasz;
     }
 
     private bool _getSettings(AParameters settingsPacket)
     {
       DeviceLogger.AddLog(LogLevel.Debug, "Eszköz beállítások lekerdezese.");
-      BasePacket keres = new BasePacket((byte)70);
+      BasePacket keres = new BasePacket(Command.GET_SETTINGS_ALL);
       BasePacketWithData valasz = new BasePacketWithData(settingsPacket);
       return CallCommand(keres, valasz, Timeout, null);
     }
@@ -2115,7 +2115,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
       DeviceLogger.AddLog(LogLevel.Debug, "Eszköz beállítások kuldese.");
       BasePacketWithData keres = new BasePacketWithData(settings);
       keres.Address = DeviceAddress;
-      keres.Command = 68;
+      keres.Command = Command.SET_SETTINGS_ALL;
       BasePacket valasz = new BasePacket();
       return CallCommand(keres, valasz, Timeout, parancs);
     }
@@ -2131,7 +2131,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
       byte[] portBytes = BitConverter.GetBytes((ushort)port);
       BasePacketWithDataArray keres = new BasePacketWithDataArray();
       keres.Adatok = new byte[] { parameterKod, portBytes[0], portBytes[1] };
-      keres.Command = 64;
+      keres.Command = Command.SET_SETTING;
       BasePacket valasz = new BasePacket();
       return CallCommand(keres, valasz, Timeout, null);
     }
@@ -2147,7 +2147,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
       byte[] verzioBytes = BitConverter.GetBytes(verzio);
       adatok[1] = verzioBytes[0];
       adatok[2] = verzioBytes[1];
-      BasePacketWithDataArray keres = new BasePacketWithDataArray((byte)64, adatok);
+      BasePacketWithDataArray keres = new BasePacketWithDataArray(Command.SET_SETTING, adatok);
       CallCommand(keres, new BasePacket(), Timeout, null);
     }
 
@@ -2156,7 +2156,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
       DeviceLogger.AddLog(LogLevel.Debug, "Ora pontosito.");
       // The clock is sent in UTC.
       PacketOraPontositoSzerver oraPacket = new PacketOraPontositoSzerver(DateTime.UtcNow);
-      BasePacketWithData keres = new BasePacketWithData((byte)72, DeviceAddress, oraPacket);
+      BasePacketWithData keres = new BasePacketWithData(Command.SET_DATETIME, DeviceAddress, oraPacket);
       CallCommand(keres, new BasePacket(), Timeout, parancs);
     }
 
@@ -2165,18 +2165,18 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
       DeviceLogger.AddLog(LogLevel.Information, "Eszköz azonositó kibővített változatának lekérdezése.");
       BasePacketWithData valasz = new BasePacketWithData(idExtendedPacket);
       // The extended ID and status requests both carry a single parameter byte, 69.
-      return CallCommand(new BasePacketWithDataArray((byte)22, new byte[] { 69 }), valasz, Timeout, null);
+      return CallCommand(new BasePacketWithDataArray(Command.ID_NEW, new byte[] { 69 }), valasz, Timeout, null);
     }
 
     private bool _getStatusExtended(StatusExtendedPacket statusPacket)
     {
       BasePacketWithData valasz = new BasePacketWithData(statusPacket);
-      return CallCommand(new BasePacketWithDataArray((byte)16, new byte[] { 69 }), valasz, Timeout, null);
+      return CallCommand(new BasePacketWithDataArray(Command.STATUS, new byte[] { 69 }), valasz, Timeout, null);
     }
 
     private void _reset(DBParancs parancs)
     {
-      BasePacketWithData keres = new BasePacketWithData((byte)32, new ResetPacket(parancs.Id));
+      BasePacketWithData keres = new BasePacketWithData(Command.RESET, new ResetPacket(parancs.Id));
       BasePacket valasz = new BasePacket();
       CallCommand(keres, valasz, Timeout, parancs);
     }
@@ -2186,7 +2186,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
       PacketGyariAllapotWithFileId gyariAllapotPacket = new PacketGyariAllapotWithFileId(parancs.Id, fileSorszam);
       DeviceLogger.AddLog(LogLevel.Debug, string.Format("Eszköz gyári állapotba állítása. ParancsRecrodId: {0}, file sorszám: {1}", gyariAllapotPacket.RecordId, gyariAllapotPacket.FileIndex));
       BasePacket valasz = new BasePacket();
-      return CallCommand(new BasePacketWithData((byte)34, gyariAllapotPacket), valasz, Timeout, parancs);
+      return CallCommand(new BasePacketWithData(Command.GYARI_ALLAPOT, gyariAllapotPacket), valasz, Timeout, parancs);
     }
 
     private void _inic(uint fileSorszam, DBParancs parancs)
@@ -2195,13 +2195,13 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
       _setSettingsVersion(0);
       PacketInicWithFileId inicPacket = new PacketInicWithFileId(fileSorszam, parancs.Id);
       DeviceLogger.AddLog(LogLevel.Debug, string.Format("Inicializálás parancs. File sorszám: {0}", fileSorszam));
-      BasePacketWithData keres = new BasePacketWithData((byte)36, DeviceAddress, inicPacket);
+      BasePacketWithData keres = new BasePacketWithData(Command.INICIALIZALAS, DeviceAddress, inicPacket);
       CallCommand(keres, new BasePacket(), Timeout, parancs);
     }
 
     private bool _ping()
     {
-      BasePacketWithDataArray keres = new BasePacketWithDataArray((byte)240, new byte[] { 175 });
+      BasePacketWithDataArray keres = new BasePacketWithDataArray(Command.PING, new byte[] { 175 });
       BasePacketWithDataArray valasz = new BasePacketWithDataArray();
       valasz.Adatok = new byte[1];
       return CallCommand(keres, valasz, Timeout, null);
@@ -2210,7 +2210,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
     private void _sleep(DBParancs parancs = null)
     {
       PacketSleep sleepPacket = new PacketSleep();
-      BasePacketWithData keres = new BasePacketWithData((byte)40, DeviceAddress, sleepPacket);
+      BasePacketWithData keres = new BasePacketWithData(Command.SLEEP, DeviceAddress, sleepPacket);
       CallCommand(keres, new BasePacket(), Timeout, parancs);
     }
   }
