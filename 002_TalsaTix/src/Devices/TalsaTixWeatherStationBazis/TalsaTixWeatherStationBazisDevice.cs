@@ -231,7 +231,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
 
                     // Command 6 clears the flash before a fresh upload. A missing reply, or a
                     // first reply byte of 0, aborts without writing anything.
-                    BasePacket clearPacket = new BasePacket(6);
+                    BasePacket clearPacket = new BasePacket(Command.FLASH_TORLES);
                     BasePacketWithDataArray responsePacketClear = new BasePacketWithDataArray();
 
                     bool valaszErkezett = CallCommand(clearPacket, responsePacketClear, Timeout, null);
@@ -256,7 +256,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
                 // in place between sends.
                 var request = new FlashWriteRequestPacket(0, new byte[PACKETSIZE]);
                 var requestPacketWithData = new BasePacketWithData(request);
-                requestPacketWithData.Command = 10;
+                requestPacketWithData.Command = Command.FLASH_IRAS;
                 var response = new FlashWriteResponsePacket();
                 var responsePacketWithData = new BasePacketWithData(response);
                 int hiba = 0;
@@ -388,7 +388,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
                 BasePacketWithDataArray responsePacketBootLoader = new BasePacketWithDataArray();
                 // The boot command is sent without waiting for a reply. Success is reported as
                 // soon as it has been sent.
-                this._pd.Send(this._pd.PacketInterpreter, new BasePacket(12, this.DeviceAddress).ToBytes());
+                this._pd.Send(this._pd.PacketInterpreter, new BasePacket(Command.BOOT_LOADER, this.DeviceAddress).ToBytes());
 
                 DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "A frissites sikeres volt.");
                 ret = true;
@@ -1428,7 +1428,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
             {
                 if (this._packetAsyncParamsVersion != null)
                 {
-                    this.CallCommand(new BasePacket(90), new BasePacket(), this.Timeout, null);
+                    this.CallCommand(new BasePacket(Command.PARAMETER_VALASZ), new BasePacket(), this.Timeout, null);
                     this._statusExtendedPacket.StatusPacket.ParamsVersion = this._packetAsyncParamsVersion.Verzio;
                     this._packetAsyncParamsVersion = null;
                 }
@@ -2389,7 +2389,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
             TalsaTixWeatherStationCommon.LogReadResponseWithFileId lrr = new LogReadResponseWithFileId();
 
             var pwd = new BasePacketWithData(lrr);
-            CallCommand(new BasePacketWithDataArray(48, BitConverter.GetBytes(fileSorszam)), pwd, Timeout, null);
+            CallCommand(new BasePacketWithDataArray(Command.NAPLO, BitConverter.GetBytes(fileSorszam)), pwd, Timeout, null);
             return lrr;
         }
 
@@ -2397,7 +2397,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
         {
             this.DeviceLogger.AddLog(LogLevel.Debug, String.Format("Eszköz beállítások lekerdezese."));
 
-            var sendPacket = new BasePacket(70);
+            var sendPacket = new BasePacket(Command.GET_SETTINGS_ALL);
             var receivePacket = new BasePacketWithData(settingsPacket);
             return this.CallCommand(sendPacket, receivePacket, Timeout, null);
         }
@@ -2408,7 +2408,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
 
             var sendPacket = new BasePacketWithData(settings);
             sendPacket.Address = this.DeviceAddress;
-            sendPacket.Command = 68;
+            sendPacket.Command = Command.SET_SETTINGS_ALL;
             var receivePacket = new BasePacket();
             return this.CallCommand(sendPacket, receivePacket, Timeout, parancs);
         }
@@ -2438,7 +2438,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
             byte[] ver = BitConverter.GetBytes(verzio);
             buffer[1] = ver[0];
             buffer[2] = ver[1];
-            var request = new BasePacketWithDataArray(64, buffer);
+            var request = new BasePacketWithDataArray(Command.SET_SETTING, buffer);
             CallCommand(request, new BasePacket(), Timeout, null);
         }
 
@@ -2451,7 +2451,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
             this.DeviceLogger.AddLog(LogLevel.Debug, "Ora pontosito.");
             PacketOraPontositoSzerver p = new PacketOraPontositoSzerver(DateTime.UtcNow);
 
-            BasePacketWithData request = new BasePacketWithData(72, this.DeviceAddress, p);
+            BasePacketWithData request = new BasePacketWithData(Command.SET_DATETIME, this.DeviceAddress, p);
             //Ha nem válaszolt ne pingeljen vissza
             int errorCount = this.MaxErrorCount;
             try
@@ -2470,18 +2470,18 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
             this.DeviceLogger.AddLog(LogLevel.Information, String.Format("Eszköz azonositó kibővített változatának lekérdezése."));
 
             var sendPacket = new BasePacketWithData(idExtendedPacket);
-            return this.CallCommand(new BasePacketWithDataArray(22, new byte[] { 0x45 }), sendPacket, Timeout, null);
+            return this.CallCommand(new BasePacketWithDataArray(Command.ID_NEW, new byte[] { 0x45 }), sendPacket, Timeout, null);
         }
 
         private bool _getStatusExtended(StatusExtendedPacket statusPacket)
         {
             var receivePacket = new BasePacketWithData(statusPacket);
-            return this.CallCommand(new BasePacketWithDataArray(16, new byte[] { 0x45 }), receivePacket, Timeout, null);
+            return this.CallCommand(new BasePacketWithDataArray(Command.STATUS, new byte[] { 0x45 }), receivePacket, Timeout, null);
         }
 
         private void _reset(DBParancs parancs)
         {
-            BasePacketWithData request = new BasePacketWithData(32, new ResetPacket(parancs.Id));
+            BasePacketWithData request = new BasePacketWithData(Command.RESET, new ResetPacket(parancs.Id));
             BasePacket response = new BasePacket();
             this.CallCommand(request, response, Timeout, parancs);
         }
@@ -2491,7 +2491,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
             var p = new PacketGyariAllapotWithFileId(parancs.Id, fileSorszam);
             this.DeviceLogger.AddLog(LogLevel.Debug, String.Format("Eszköz gyári állapotba állítása. ParancsRecordId: {0}, file sorszám: {1}", p.RecordId, p.FileIndex));
             var receivePacket = new BasePacket();
-            return this.CallCommand(new BasePacketWithData(34, p), receivePacket, Timeout, parancs);
+            return this.CallCommand(new BasePacketWithData(Command.GYARI_ALLAPOT, p), receivePacket, Timeout, parancs);
         }
 
         /// <summary>
@@ -2503,7 +2503,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
             this._setSettingsVersion(0);
             PacketInicWithFileId pinif = new PacketInicWithFileId(fileSorszam, parancs.Id);
             this.DeviceLogger.AddLog(LogLevel.Debug, String.Format("Inicializálás parancs. File sorszám: {0}", fileSorszam));
-            var request = new BasePacketWithData(36, this.DeviceAddress, pinif);
+            var request = new BasePacketWithData(Command.INICIALIZALAS, this.DeviceAddress, pinif);
             CallCommand(request, new BasePacket(), 15000, parancs);
         }
 
@@ -2513,7 +2513,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
         /// </summary>
         private bool _ping()
         {
-            var sendPacket = new BasePacketWithDataArray(0xf0, new byte[] { 175 });
+            var sendPacket = new BasePacketWithDataArray(Command.PING, new byte[] { 175 });
             var receivePacket = new BasePacketWithDataArray() { Adatok = new byte[1] };
             return this.CallCommand(sendPacket, receivePacket, Timeout, null);
         }
@@ -2521,7 +2521,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
         private void _sleep(DBParancs parancs = null)
         {
             var p = new PacketSleep();
-            var request = new BasePacketWithData(40, this.DeviceAddress, p);
+            var request = new BasePacketWithData(Command.SLEEP, this.DeviceAddress, p);
             CallCommand(request, new BasePacket(), Timeout, parancs);
         }
 
