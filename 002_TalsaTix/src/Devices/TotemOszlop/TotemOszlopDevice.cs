@@ -139,7 +139,7 @@ namespace TalsaTix.Devices.TotemOszlop
                 // packets that the skip loop below assumes are already written.
                 if (!clearFg)
                 {
-                    BasePacket clear = new BasePacket(0x06);
+                    BasePacket clear = new BasePacket(Command.FLASH_TORLES);
                     BasePacketWithDataArray clearAnswer = new BasePacketWithDataArray();
                     if (!CallCommand(clear, clearAnswer, Timeout, null))
                     {
@@ -158,7 +158,7 @@ namespace TalsaTix.Devices.TotemOszlop
 
                 FlashWriteRequestPacket fwrp = new FlashWriteRequestPacket(0, new byte[PACKETSIZE]);
                 BasePacketWithData fwr = new BasePacketWithData(fwrp);
-                fwr.Command = 0x0A;
+                fwr.Command = Command.FLASH_IRAS;
                 FlashWriteResponsePacket fwrap = new FlashWriteResponsePacket();
                 BasePacketWithData fwra = new BasePacketWithData(fwrap);
 
@@ -282,7 +282,7 @@ namespace TalsaTix.Devices.TotemOszlop
                 BasePacketWithDataArray startAnswer = new BasePacketWithDataArray();
                 // The start command is sent without waiting for an answer. The device is expected
                 // to leave the bootloader, so the update counts as successful right after sending.
-                _pd.Send(_pd.PacketInterpreter, new BasePacket(12, DeviceAddress).ToBytes(), null);
+                _pd.Send(_pd.PacketInterpreter, new BasePacket(Command.BOOT_LOADER, DeviceAddress).ToBytes(), null);
 
                 DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), global::TalsaTix.Log.LogLevel.Debug, "A frissites sikeres volt.");
 
@@ -937,7 +937,7 @@ namespace TalsaTix.Devices.TotemOszlop
         private bool _getSettings(AParameters settingsPacket)
         {
             DeviceLogger.AddLog(global::TalsaTix.Log.LogLevel.Debug, string.Format("Eszköz beállítások lekerdezese."));
-            BasePacket request = new BasePacket(0x46);
+            BasePacket request = new BasePacket(Command.GET_SETTINGS_ALL);
             BasePacketWithData answer = new BasePacketWithData(settingsPacket);
             return CallCommand(request, answer, Timeout, null);
         }
@@ -947,7 +947,7 @@ namespace TalsaTix.Devices.TotemOszlop
             DeviceLogger.AddLog(global::TalsaTix.Log.LogLevel.Debug, string.Format("Eszköz beállítások kuldese."));
             BasePacketWithData packet = new BasePacketWithData(settings);
             packet.Address = DeviceAddress;
-            packet.Command = 0x44;
+            packet.Command = Command.SET_SETTINGS_ALL;
             BasePacket answer = new BasePacket();
             return CallCommand(packet, answer, Timeout, parancs);
         }
@@ -962,7 +962,7 @@ namespace TalsaTix.Devices.TotemOszlop
             byte[] tempVerzio = BitConverter.GetBytes(verzio);
             tempData[1] = tempVerzio[0];
             tempData[2] = tempVerzio[1];
-            BasePacketWithDataArray setSettingsVersion = new BasePacketWithDataArray(0x40, tempData);
+            BasePacketWithDataArray setSettingsVersion = new BasePacketWithDataArray(Command.SET_SETTING, tempData);
             CallCommand(setSettingsVersion, new BasePacket(), Timeout, null);
         }
 
@@ -970,7 +970,7 @@ namespace TalsaTix.Devices.TotemOszlop
         {
             DeviceLogger.AddLog(global::TalsaTix.Log.LogLevel.Debug, "Ora pontosito.");
             PacketOraPontositoSzerver packet = new PacketOraPontositoSzerver(DateTime.UtcNow);
-            BasePacketWithData oraPontosito = new BasePacketWithData(0x48, DeviceAddress, packet);
+            BasePacketWithData oraPontosito = new BasePacketWithData(Command.SET_DATETIME, DeviceAddress, packet);
             CallCommand(oraPontosito, new BasePacket(), Timeout, parancs);
         }
 
@@ -978,18 +978,18 @@ namespace TalsaTix.Devices.TotemOszlop
         {
             DeviceLogger.AddLog(global::TalsaTix.Log.LogLevel.Information, string.Format("Eszköz azonositó lekérdezése."));
             BasePacketWithData getID = new BasePacketWithData(idPacket);
-            return CallCommand(new BasePacket(0x12), getID, Timeout, null);
+            return CallCommand(new BasePacket(Command.ID), getID, Timeout, null);
         }
 
         private bool _getStatus(StatusRequestPacket request, StatusResponsePacket statusPacket)
         {
             BasePacketWithData getStatus = new BasePacketWithData(statusPacket);
-            return CallCommand(new BasePacketWithData(0x10, request), getStatus, Timeout, null);
+            return CallCommand(new BasePacketWithData(Command.STATUS, request), getStatus, Timeout, null);
         }
 
         private void _reset(DBParancs parancs)
         {
-            BasePacketWithData cmdReset = new BasePacketWithData(0x20, new ResetPacket(parancs.Id));
+            BasePacketWithData cmdReset = new BasePacketWithData(Command.RESET, new ResetPacket(parancs.Id));
         
 
             BasePacket answer = new BasePacket();  
@@ -1003,14 +1003,14 @@ namespace TalsaTix.Devices.TotemOszlop
 
             BasePacket answer = new BasePacket();
             // The factory-reset command waits 15 seconds longer than the normal timeout.
-            return CallCommand(new BasePacketWithData(0x22, packet), answer, (Timeout + 15000), parancs);
+            return CallCommand(new BasePacketWithData(Command.GYARI_ALLAPOT, packet), answer, (Timeout + 15000), parancs);
         }
 
         private bool _ping()
         {
             // The ping is command 240 with a single data byte. The answer buffer is pre-sized to
             // one byte.
-            BasePacketWithDataArray cmdPing = new BasePacketWithDataArray(240, new byte[1] { 0xAF });
+            BasePacketWithDataArray cmdPing = new BasePacketWithDataArray(Command.PING, new byte[1] { 0xAF });
             BasePacketWithDataArray answer = new BasePacketWithDataArray();
             answer.Adatok = new byte[1];
             return CallCommand(cmdPing, answer, Timeout, null);
