@@ -155,7 +155,7 @@ namespace TalsaTix.Devices.WeatherStation
                 // keep the sectors that were already written.
                 if (!isUceBoot)
                 {
-                    BasePacket command = new BasePacket(6);
+                    BasePacket command = new BasePacket(Command.FLASH_TORLES);
 
                     BasePacketWithDataArray responseArray = new BasePacketWithDataArray();
                     if (CallCommand(command, responseArray, Timeout) == false)
@@ -173,7 +173,7 @@ namespace TalsaTix.Devices.WeatherStation
 
                 FlashWriteRequestPacket flashWriteRequestPacket = new FlashWriteRequestPacket(0x00, new byte[PACKETSIZE]);
                 BasePacketWithData flashWriteRequest = new BasePacketWithData(flashWriteRequestPacket);
-                flashWriteRequest.Command = 10;
+                flashWriteRequest.Command = Command.FLASH_IRAS;
 
                 FlashWriteResponsePacket flashWriteResponsePacket = new FlashWriteResponsePacket();
                 BasePacketWithData flashWriteResponse = new BasePacketWithData(flashWriteResponsePacket);
@@ -290,7 +290,7 @@ namespace TalsaTix.Devices.WeatherStation
                 BasePacketWithDataArray tmpResponseBootArray = new BasePacketWithDataArray();
                 // The boot command is sent without waiting for a reply, and success is reported
                 // right after it is sent.
-                _pd.Send(_pd.PacketInterpreter, new BasePacket(12, DeviceAddress).ToBytes());
+                _pd.Send(_pd.PacketInterpreter, new BasePacket(Command.BOOT_LOADER, DeviceAddress).ToBytes());
                 DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "A frissites sikeres volt.");
 
                 retVal = true;
@@ -1032,7 +1032,7 @@ namespace TalsaTix.Devices.WeatherStation
             {
                 if (_packetAsyncParamsVersion != null)
                 {
-                    CallCommand(new BasePacket(0x5A), new BasePacket(), Timeout);
+                    CallCommand(new BasePacket(Command.PARAMETER_VALASZ), new BasePacket(), Timeout);
                     _statusExtendedPacket.StatusPacket.ParamsVersion = _packetAsyncParamsVersion.Verzio;
                     _packetAsyncParamsVersion = null;
                 }
@@ -2157,7 +2157,7 @@ namespace TalsaTix.Devices.WeatherStation
             LogReadResponseWithFileId pv = new LogReadResponseWithFileId();
             BasePacketWithData valasz = new BasePacketWithData(pv);
 
-            CallCommand(new BasePacketWithDataArray(48, System.BitConverter.GetBytes(fileSorszam)), valasz, Timeout);
+            CallCommand(new BasePacketWithDataArray(Command.NAPLO, System.BitConverter.GetBytes(fileSorszam)), valasz, Timeout);
 
             return pv;
         }
@@ -2173,7 +2173,7 @@ namespace TalsaTix.Devices.WeatherStation
         {
             DeviceLogger.AddLog(LogLevel.Debug, String.Format("Eszköz beállítások lekerdezese."));
 
-            BasePacket packetLekerdezes = new BasePacket(0x46);
+            BasePacket packetLekerdezes = new BasePacket(Command.GET_SETTINGS_ALL);
             BasePacketWithData responseLekerdezes = new BasePacketWithData(settingsPacket);
             return CallCommand(packetLekerdezes, responseLekerdezes, Timeout);
         }
@@ -2190,7 +2190,7 @@ namespace TalsaTix.Devices.WeatherStation
             //A beállítás csomag összeállítása
             BasePacketWithData commandSetParams = new BasePacketWithData(settings);
             commandSetParams.Address = this.DeviceAddress;
-            commandSetParams.Command = 0x44;
+            commandSetParams.Command = Command.SET_SETTINGS_ALL;
             BasePacket valasz = new BasePacket();
             return CallCommand(commandSetParams, valasz, Timeout, parancs);
         }
@@ -2212,7 +2212,7 @@ namespace TalsaTix.Devices.WeatherStation
             //A beállítás csomag összeállítása
             BasePacketWithDataArray PortDataSetting = new BasePacketWithDataArray();
             PortDataSetting.Adatok = new byte[] { cim, dataPort[0], dataPort[1] };
-            PortDataSetting.Command = 0x40;
+            PortDataSetting.Command = Command.SET_SETTING;
 
             BasePacket valasz = new BasePacket();
             return CallCommand(PortDataSetting, valasz, Timeout);
@@ -2234,7 +2234,7 @@ namespace TalsaTix.Devices.WeatherStation
             arrayAdatok[1] = arrayVersion[0];
             arrayAdatok[2] = arrayVersion[1];
 
-            BasePacketWithDataArray responseVersionArray = new BasePacketWithDataArray((byte)0x40, arrayAdatok);
+            BasePacketWithDataArray responseVersionArray = new BasePacketWithDataArray(Command.SET_SETTING, arrayAdatok);
             CallCommand(responseVersionArray, new BasePacket(), Timeout);
         }
 
@@ -2246,7 +2246,7 @@ namespace TalsaTix.Devices.WeatherStation
             DeviceLogger.AddLog(LogLevel.Debug, String.Format("Ora pontosito."));
             // The clock is always set to UTC.
             PacketOraPontositoSzerver packet = new PacketOraPontositoSzerver(DateTime.UtcNow);
-            BasePacketWithData commandSetParams = new BasePacketWithData(0x48, DeviceAddress, packet);
+            BasePacketWithData commandSetParams = new BasePacketWithData(Command.SET_DATETIME, DeviceAddress, packet);
             CallCommand(commandSetParams, new BasePacket(), Timeout, parancs);
         }
 
@@ -2257,7 +2257,7 @@ namespace TalsaTix.Devices.WeatherStation
         {
             DeviceLogger.AddLog(LogLevel.Information, String.Format("Eszköz azonositó kibővített változatának lekérdezése."));
             BasePacketWithData valasz = new BasePacketWithData(idExtendedPacket);
-            return CallCommand(new BasePacketWithDataArray(0x16, new byte[] { 0x45 }), valasz, Timeout);
+            return CallCommand(new BasePacketWithDataArray(Command.ID_NEW, new byte[] { 0x45 }), valasz, Timeout);
         }
 
         /// <summary>
@@ -2266,7 +2266,7 @@ namespace TalsaTix.Devices.WeatherStation
         private bool _getStatusExtended(StatusExtendedPacket statusPacket)
         {
             BasePacketWithData valasz = new BasePacketWithData(statusPacket);
-            return CallCommand(new BasePacketWithDataArray(0x10, new byte[] { 0x45 }), valasz, Timeout);
+            return CallCommand(new BasePacketWithDataArray(Command.STATUS, new byte[] { 0x45 }), valasz, Timeout);
         }
 
         /// <summary>
@@ -2274,7 +2274,7 @@ namespace TalsaTix.Devices.WeatherStation
         /// </summary>
         private void _reset(DBParancs parancs)
         {
-            BasePacketWithData requestCommand = new BasePacketWithData(0x20, new ResetPacket(parancs.Id));
+            BasePacketWithData requestCommand = new BasePacketWithData(Command.RESET, new ResetPacket(parancs.Id));
             BasePacket valasz = new BasePacket();
             CallCommand(requestCommand, valasz, Timeout, parancs);
         }
@@ -2289,7 +2289,7 @@ namespace TalsaTix.Devices.WeatherStation
             PacketGyariAllapotWithFileId packet = new PacketGyariAllapotWithFileId(parancs.Id, fileSorszam);
             DeviceLogger.AddLog(LogLevel.Debug, String.Format("Eszköz gyári állapotba állítása. ParancsRecrodId: {0}, file sorszám: {1}", packet.RecordId, packet.FileIndex));
             BasePacket deviceResult = new BasePacket();
-            return CallCommand(new BasePacketWithData(0x22, packet), deviceResult, Timeout, parancs);
+            return CallCommand(new BasePacketWithData(Command.GYARI_ALLAPOT, packet), deviceResult, Timeout, parancs);
         }
 
         //
@@ -2303,13 +2303,13 @@ namespace TalsaTix.Devices.WeatherStation
             PacketInicWithFileId packet = new PacketInicWithFileId(fileSorszam, parancs.Id);
             DeviceLogger.AddLog(LogLevel.Debug, String.Format("Inicializálás parancs. File sorszám: {0}", fileSorszam));
 
-            BasePacketWithData commandSetParams = new BasePacketWithData(0x24, DeviceAddress, packet);
+            BasePacketWithData commandSetParams = new BasePacketWithData(Command.INICIALIZALAS, DeviceAddress, packet);
             CallCommand(commandSetParams, new BasePacket(), Timeout, parancs);
         }
 
         private bool _ping()
         {
-            BasePacketWithDataArray pingRequestPacket = new BasePacketWithDataArray(0xF0, new byte[] { 0xaf });
+            BasePacketWithDataArray pingRequestPacket = new BasePacketWithDataArray(Command.PING, new byte[] { 0xaf });
             BasePacketWithDataArray pingResponsePacket = new BasePacketWithDataArray { Adatok = new byte[1] };
             return CallCommand(pingRequestPacket, pingResponsePacket, Timeout);
         }
@@ -2320,7 +2320,7 @@ namespace TalsaTix.Devices.WeatherStation
         private void _sleep(DBParancs parancs = null)
         {
             PacketSleep ps = new PacketSleep();
-            BasePacketWithData commandSetParams = new BasePacketWithData(0x28, DeviceAddress, ps);
+            BasePacketWithData commandSetParams = new BasePacketWithData(Command.SLEEP, DeviceAddress, ps);
             CallCommand(commandSetParams, new BasePacket(), Timeout, parancs);
         }
 
