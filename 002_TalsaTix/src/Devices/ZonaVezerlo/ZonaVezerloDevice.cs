@@ -777,7 +777,7 @@ namespace TalsaTix.Devices.ZonaVezerlo
                 {
                     // A new download first sends command 6 (clear). A first response byte of 0
                     // means the clear failed.
-                    BasePacket bpResp = new BasePacket((Byte)6); //Clear
+                    BasePacket bpResp = new BasePacket(Command.FLASH_TORLES); //Clear
                     BasePacketWithDataArray resp = new BasePacketWithDataArray();
 
                     if (!this.CallCommand(bpResp, resp, this.Timeout))
@@ -798,7 +798,7 @@ namespace TalsaTix.Devices.ZonaVezerlo
 
                 FlashWriteRequestPacket fwrreq = new FlashWriteRequestPacket(0x00, new Byte[PACKETSIZE]);
                 BasePacketWithData bpreq = new BasePacketWithData(fwrreq);
-                bpreq.Command = 0x0A;
+                bpreq.Command = Command.FLASH_IRAS;
                 FlashWriteResponsePacket fwrresp = new FlashWriteResponsePacket();
                 BasePacketWithData bpresp = new BasePacketWithData(fwrresp);
                 Int32 counter = 0;
@@ -911,7 +911,7 @@ namespace TalsaTix.Devices.ZonaVezerlo
 
                 // The final 0x0C is sent without waiting for an answer, because the device
                 // restarts into the new firmware.
-                this._pd.Send(this._pd.PacketInterpreter, new BasePacket((Byte)0x0C, this.DeviceAddress).ToBytes(), (DBDevice)null);
+                this._pd.Send(this._pd.PacketInterpreter, new BasePacket(Command.BOOT_LOADER, this.DeviceAddress).ToBytes(), (DBDevice)null);
 
                 this.DeviceLogger.AddLog(String.Format("DeviceID: {0}", this.GyariSzam), TalsaTix.Log.LogLevel.Debug, "A frissites sikeres volt.");
 
@@ -1146,7 +1146,7 @@ namespace TalsaTix.Devices.ZonaVezerlo
             {
                 if (this._packetAsyncParamsVersion != null)
                 {
-                    CallCommand(new BasePacket(90), new BasePacket(), Timeout);
+                    CallCommand(new BasePacket(Command.PARAMETER_VALASZ), new BasePacket(), Timeout);
                     this._statusPacket.ParamsVersion = this._packetAsyncParamsVersion.Verzio;
                     this._packetAsyncParamsVersion = null;
                 }
@@ -1912,7 +1912,7 @@ namespace TalsaTix.Devices.ZonaVezerlo
 
             LogReadResponse lfr = new LogReadResponse();
             BasePacketWithData bp = new BasePacketWithData(lfr);
-            this.CallCommand(new BasePacketWithDataArray(0x30, BitConverter.GetBytes(readIndex)), bp, this.Timeout);
+            this.CallCommand(new BasePacketWithDataArray(Command.NAPLO, BitConverter.GetBytes(readIndex)), bp, this.Timeout);
 
             return lfr;
         }
@@ -1923,7 +1923,7 @@ namespace TalsaTix.Devices.ZonaVezerlo
 
             LogReadResponseWithFileId lfr = new LogReadResponseWithFileId();
             BasePacketWithData bp = new BasePacketWithData(lfr);
-            this.CallCommand(new BasePacketWithDataArray(0x30, BitConverter.GetBytes(readIndex)), bp, this.Timeout);
+            this.CallCommand(new BasePacketWithDataArray(Command.NAPLO, BitConverter.GetBytes(readIndex)), bp, this.Timeout);
 
             return lfr;
         }
@@ -1942,7 +1942,7 @@ namespace TalsaTix.Devices.ZonaVezerlo
         Boolean _getSettings(AParameters settingsPacket)
         {
             this.DeviceLogger.AddLog(TalsaTix.Log.LogLevel.Debug, String.Format("Eszköz beállítások lekerdezese."));
-            BasePacket btpReq = new BasePacket(0x46);
+            BasePacket btpReq = new BasePacket(Command.GET_SETTINGS_ALL);
             BasePacketWithData resp = new BasePacketWithData(settingsPacket);
 
             return this.CallCommand(btpReq, resp, this.Timeout);
@@ -1953,7 +1953,7 @@ namespace TalsaTix.Devices.ZonaVezerlo
             this.DeviceLogger.AddLog(TalsaTix.Log.LogLevel.Debug, "Eszköz beállítások kuldese.");
             BasePacketWithData req = new BasePacketWithData(settings);
             req.Address = this.DeviceAddress;
-            req.Command = 0x44;
+            req.Command = Command.SET_SETTINGS_ALL;
 
             BasePacket resp = new BasePacket();
             return this.CallCommand(req, resp, this.Timeout, parancs);
@@ -1971,7 +1971,7 @@ namespace TalsaTix.Devices.ZonaVezerlo
             data[2] = verz[1];
 
             this.DeviceLogger.AddLog(TalsaTix.Log.LogLevel.Information, String.Format("Eszkoz beállítás verzió beállítása. Verzio: {0}", verzio));
-            BasePacketWithDataArray reqpd = new BasePacketWithDataArray(0x40, data);
+            BasePacketWithDataArray reqpd = new BasePacketWithDataArray(Command.SET_SETTING, data);
             this.CallCommand(reqpd, new BasePacket(), this.Timeout);
         }
 
@@ -1981,20 +1981,20 @@ namespace TalsaTix.Devices.ZonaVezerlo
             this.DeviceLogger.AddLog(TalsaTix.Log.LogLevel.Debug, "Ora pontosito.");
             // The clock is set from UTC.
             PacketOraPontositoSzerver pops = new PacketOraPontositoSzerver(DateTime.UtcNow);
-            BasePacketWithData bp = new BasePacketWithData(0x48, this.DeviceAddress, pops);
+            BasePacketWithData bp = new BasePacketWithData(Command.SET_DATETIME, this.DeviceAddress, pops);
             this.CallCommand(bp, new BasePacket(), this.Timeout, parancs);
         }
 
         void _sendSzabadHelyekSzama(UInt16 szabadHelyek)
         {
-            BasePacketWithDataArray b = new BasePacketWithDataArray(0x58, BitConverter.GetBytes(szabadHelyek));
+            BasePacketWithDataArray b = new BasePacketWithDataArray(Command.SEND_SZABAD_HELYEK, BitConverter.GetBytes(szabadHelyek));
             this.CallCommand(b, new BasePacket(), Timeout);
         }
 
         void _sendMeroModul(MeroModulPacket mmp, DBParancs parancs = null)
         {
             this.DeviceLogger.AddLog(TalsaTix.Log.LogLevel.Debug, "Mérő modulok küldése.");
-            BasePacketWithData bp = new BasePacketWithData(0x50, mmp);
+            BasePacketWithData bp = new BasePacketWithData(Command.SET_MERO_MODUL, mmp);
             this.CallCommand(bp, new BasePacket(), this.Timeout, parancs);
         }
 
@@ -2014,7 +2014,7 @@ namespace TalsaTix.Devices.ZonaVezerlo
         MeroModulPacket _getMeroModul(DBParancs parancs = null)
         {
             MeroModulPacket mmp = new MeroModulPacket();
-            BasePacket bp = new BasePacket(0x52);
+            BasePacket bp = new BasePacket(Command.GET_MERO_MODUL);
             this.CallCommand(bp, new BasePacketWithData(mmp), Timeout, parancs);
             return mmp;
         }
@@ -2024,7 +2024,7 @@ namespace TalsaTix.Devices.ZonaVezerlo
             this.DeviceLogger.AddLog(TalsaTix.Log.LogLevel.Information, String.Format("Eszköz azonositó lekérdezése."));
             BasePacketWithData bp = new BasePacketWithData(idPacket);
 
-            return this.CallCommand(new BasePacket(0x12), bp, this.Timeout);
+            return this.CallCommand(new BasePacket(Command.ID), bp, this.Timeout);
         }
 
         Boolean _getIDExtended(IDExtendedPacket idExtendedPacket)
@@ -2032,26 +2032,26 @@ namespace TalsaTix.Devices.ZonaVezerlo
             this.DeviceLogger.AddLog(TalsaTix.Log.LogLevel.Information, String.Format("Eszköz azonositó kibővített változatának lekérdezése."));
             BasePacketWithData bp = new BasePacketWithData(idExtendedPacket);
 
-            return this.CallCommand(new BasePacketWithDataArray(0x16, new Byte[] { 0x45 }), bp, this.Timeout);
+            return this.CallCommand(new BasePacketWithDataArray(Command.ID_NEW, new Byte[] { 0x45 }), bp, this.Timeout);
         }
 
         Boolean _getStatus(StatusPacket statusPacket)
         {
             BasePacketWithData bp = new BasePacketWithData(statusPacket);
 
-            return this.CallCommand(new BasePacket(0x10), bp, this.Timeout);
+            return this.CallCommand(new BasePacket(Command.STATUS), bp, this.Timeout);
         }
 
         Boolean _getStatusExtended(StatusExtendedPacket statusPacket)
         {
             BasePacketWithData bp = new BasePacketWithData(statusPacket);
 
-            return this.CallCommand(new BasePacketWithDataArray(0x10, new Byte[] { 0x45 }), bp, this.Timeout);
+            return this.CallCommand(new BasePacketWithDataArray(Command.STATUS, new Byte[] { 0x45 }), bp, this.Timeout);
         }
 
         void _reset(DBParancs parancs)
         {
-            BasePacketWithData bp = new BasePacketWithData(0x20, new ResetPacket(parancs.Id));
+            BasePacketWithData bp = new BasePacketWithData(Command.RESET, new ResetPacket(parancs.Id));
             this.CallCommand(bp, new BasePacket(), this.Timeout, parancs);
         }
 
@@ -2063,7 +2063,7 @@ namespace TalsaTix.Devices.ZonaVezerlo
 
             // Factory reset is given 15 s on top of the normal timeout, and init 12 s, because the
             // device needs longer to answer.
-            return this.CallCommand(new BasePacketWithData(0x22, pacet_gyari_allapot), new BasePacket(), this.Timeout + 15000, parancs);
+            return this.CallCommand(new BasePacketWithData(Command.GYARI_ALLAPOT, pacet_gyari_allapot), new BasePacket(), this.Timeout + 15000, parancs);
         }
 
         Boolean _gyariAllapot(UInt32 fileSorszam, UInt32 rekordSorszam, DBParancs parancs)
@@ -2072,7 +2072,7 @@ namespace TalsaTix.Devices.ZonaVezerlo
 
             this.DeviceLogger.AddLog(TalsaTix.Log.LogLevel.Debug, String.Format("Eszköz gyári állapotba állítása. ParancsRecrodId: {0}, rekord Sorszám: {1}, file sorszám: {2}", pacet_gyari_allapot.RecordId, pacet_gyari_allapot.RecordIndex, pacet_gyari_allapot.FileIndex));
 
-            return this.CallCommand(new BasePacketWithData(0x22, pacet_gyari_allapot), new BasePacket(), this.Timeout + 15000, parancs);
+            return this.CallCommand(new BasePacketWithData(Command.GYARI_ALLAPOT, pacet_gyari_allapot), new BasePacket(), this.Timeout + 15000, parancs);
         }
 
         void _inic(UInt32 rekordSorszam, DBParancs parancs = null)
@@ -2081,7 +2081,7 @@ namespace TalsaTix.Devices.ZonaVezerlo
 
             this.DeviceLogger.AddLog(TalsaTix.Log.LogLevel.Debug, String.Format("Inicializálás parancs. RekordId: {0}", rekordSorszam));
 
-            BasePacketWithData bp = new BasePacketWithData(0x24, this.DeviceAddress, pacet_inic);
+            BasePacketWithData bp = new BasePacketWithData(Command.INICIALIZALAS, this.DeviceAddress, pacet_inic);
 
             this.CallCommand(bp, new BasePacket(), this.Timeout + 12000, parancs);
         }
@@ -2091,7 +2091,7 @@ namespace TalsaTix.Devices.ZonaVezerlo
 
             this.DeviceLogger.AddLog(TalsaTix.Log.LogLevel.Debug, String.Format("Inicializálás parancs. Rekord sorszám: {0}, File sorszám: {1}", rekordSorszam, fileSorszam));
 
-            BasePacketWithData bp = new BasePacketWithData(0x24, this.DeviceAddress, pacet_inic);
+            BasePacketWithData bp = new BasePacketWithData(Command.INICIALIZALAS, this.DeviceAddress, pacet_inic);
 
             this.CallCommand(bp, new BasePacket(), this.Timeout + 12000, parancs);
         }
@@ -2099,7 +2099,7 @@ namespace TalsaTix.Devices.ZonaVezerlo
         Boolean _ping()
         {
             // The ping expects a one-byte answer.
-            BasePacketWithDataArray req = new BasePacketWithDataArray(0xF0, new Byte[] { 0xAF });
+            BasePacketWithDataArray req = new BasePacketWithDataArray(Command.PING, new Byte[] { 0xAF });
             BasePacketWithDataArray resp = new BasePacketWithDataArray();
             resp.Adatok = new Byte[1];
 
