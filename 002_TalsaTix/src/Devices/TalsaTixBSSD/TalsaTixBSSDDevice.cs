@@ -845,7 +845,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
 
             // Asynchronous 0xE4 only ever raises WriteFileIndex, so a late or repeated message
             // cannot lower it.
-            if (rp.Packet.Length > 0 && rp.Packet[0] == 0xE4) // Index írás Aszinkron üzenet
+            if (rp.Packet.Length > 0 && rp.Packet[0] == Command.ASYNC_WRITE_INDEX) // Index írás Aszinkron üzenet
             {
                 PacketAsyncWriteIndex packetAsyncWriteIndex = new PacketAsyncWriteIndex();
                 BasePacketWithData bpwd = new BasePacketWithData(packetAsyncWriteIndex);
@@ -856,7 +856,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
                 if (packetAsyncWriteIndex.WriteIndex > _statusExtendedPacket.StatusPacket.WriteFileIndex)
                     _statusExtendedPacket.StatusPacket.WriteFileIndex = packetAsyncWriteIndex.WriteIndex;
             }
-            else if (rp.Packet.Length > 0 && rp.Packet[0] == 0xE0) // Paraméter verzió Aszinkron üzenet
+            else if (rp.Packet.Length > 0 && rp.Packet[0] == Command.ASYNC_PARAMETER_VERZIO) // Paraméter verzió Aszinkron üzenet
             {
                 PacketAsyncParamsVersion packetAsyncParmasVersion = new PacketAsyncParamsVersion();
                 BasePacketWithData bpwd = new BasePacketWithData(packetAsyncParmasVersion);

@@ -706,7 +706,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
     public override void DeviceReceivedPacketListProcess(ReceivedPacket rp)
     {
       DBDevice.FogadottCsomagok++;
-      if (rp.Packet.Length != 0 && rp.Packet[0] == 228)
+      if (rp.Packet.Length != 0 && rp.Packet[0] == Command.ASYNC_WRITE_INDEX)
       {
         PacketAsyncWriteIndex writeIndexPacket = new PacketAsyncWriteIndex();
         BasePacketWithData packet = new BasePacketWithData(writeIndexPacket);
@@ -715,7 +715,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
         if (writeIndexPacket.WriteIndex > _statusExtendedPacket.StatusPacket.WriteFileIndex)
           _statusExtendedPacket.StatusPacket.WriteFileIndex = writeIndexPacket.WriteIndex;
       }
-      else if (rp.Packet.Length != 0 && rp.Packet[0] == 224)
+      else if (rp.Packet.Length != 0 && rp.Packet[0] == Command.ASYNC_PARAMETER_VERZIO)
       {
         PacketAsyncParamsVersion paramsVersionPacket = new PacketAsyncParamsVersion();
         BasePacketWithData packet = new BasePacketWithData(paramsVersionPacket);

@@ -989,7 +989,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
         {
             this.DBDevice.FogadottCsomagok++;
 
-            if (rp.Packet.Length > 0 && rp.Packet[0] == 0xe4)
+            if (rp.Packet.Length > 0 && rp.Packet[0] == Command.ASYNC_WRITE_INDEX)
             {
                 //228	E4	1110 0100	0xE4	Asyn Új napló bejegyzés értesítés
                 PacketAsyncWriteIndex packet = new PacketAsyncWriteIndex();
@@ -999,7 +999,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
                     packet.WriteIndex, this._statusExtendedPacket.StatusPacket.WriteFileIndex));
                 if (packet.WriteIndex > this._statusExtendedPacket.StatusPacket.WriteFileIndex) this._statusExtendedPacket.StatusPacket.WriteFileIndex = packet.WriteIndex;
             }
-            else if (rp.Packet.Length > 0 && rp.Packet[0] == 0xe0)
+            else if (rp.Packet.Length > 0 && rp.Packet[0] == Command.ASYNC_PARAMETER_VERZIO)
             {
                 //224	E0	1110 0000	0xE0	Asyn Paraméter verzió érkezett válasz
                 PacketAsyncParamsVersion packet = new PacketAsyncParamsVersion();

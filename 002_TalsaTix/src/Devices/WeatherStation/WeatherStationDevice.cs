@@ -752,7 +752,7 @@ namespace TalsaTix.Devices.WeatherStation
             DBDevice.FogadottCsomagok += 1;
             // 0xE4 is an unsolicited notice that the device logged a new file. The cached write
             // index only ever moves forward.
-            if (rp.Packet.Length > 0 && rp.Packet[0] == 0xE4)
+            if (rp.Packet.Length > 0 && rp.Packet[0] == Command.ASYNC_WRITE_INDEX)
             {
                 // Aszinkron üzenet eszköztől
                 PacketAsyncWriteIndex paWriteIndex = new PacketAsyncWriteIndex();
@@ -762,7 +762,7 @@ namespace TalsaTix.Devices.WeatherStation
                 if (paWriteIndex.WriteIndex > _statusExtendedPacket.StatusPacket.WriteFileIndex)
                     _statusExtendedPacket.StatusPacket.WriteFileIndex = paWriteIndex.WriteIndex;
             }
-            else if (rp.Packet.Length > 0 && rp.Packet[0] == 0xE0)
+            else if (rp.Packet.Length > 0 && rp.Packet[0] == Command.ASYNC_PARAMETER_VERZIO)
             {
                 // Aszinkron Beállítás verzió eszköztől
                 PacketAsyncParamsVersion paIndex = new PacketAsyncParamsVersion();
