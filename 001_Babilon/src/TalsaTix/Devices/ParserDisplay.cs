@@ -46,25 +46,25 @@ namespace TalsaTix.Devices
         {
             switch (di.DBDevice.EszkozTipus.Id)
             {
-                case 26:
+                case RTKSentinelRemoteCanDeviceType.ID:
                     return new WindowEszkozBeallitasRTKSentinelRemoteCan(di);
-                case 46:
+                case WeatherStationDeviceType.ID:
                     return new WindowEszkozBeallitasWeatherStation(di);
-                case 54:
+                case TalsaTixWeatherStationDeviceType.ID:
                     return new WindowEszkozBeallitasTalsaTixWeatherStation(di);
-                case 73:
+                case TalsaTixWeatherSationBazisDeviceType.ID:
                     return new WindowEszkozBeallitasTalsaTixWeatherStationBazis(di);
-                case 71:
+                case TalsaTixWeatherStationKisNodeDeviceType.ID:
                     return new WindowEszkozBeallitasTalsaTixWeatherStationKisNode(di);
-                case 72:
+                case TalsaTixWeatherStationNagyNodeDeviceType.ID:
                     return new WindowEszkozBeallitasTalsaTixWeatherStationNagyNode(di);
-                case 70:
+                case TalsaTixWeatherStationRTKBazisDeviceType.ID:
                     return new WindowEszkozBeallitasTalsaTixWeatherStationRTKBazis(di);
-                case 96:
+                case CALNETIAMeteorologiaDeviceType.ID:
                     return new WindowEszkozBeallitasCALNETIAMeteorologia(di);
-                case 12:
+                case GSMAtjelzoDeviceType.ID:
                     return new WindowEszkozBeallitasGsmAtjelzo(di);
-                case 77:
+                case AdagoloDeviceType.ID:
                     return new WindowEszkozBeallitasAdagolo(di);
                 default:
                     break;
@@ -83,21 +83,21 @@ namespace TalsaTix.Devices
 
             switch (i)
             {
-                case 26:
+                case RTKSentinelRemoteCanDeviceType.ID:
                     return new WindowEszkozBeallitasRTKSentinelRemoteCan(list);
-                case 46:
+                case WeatherStationDeviceType.ID:
                     return new WindowEszkozBeallitasWeatherStation(list);
-                case 54:
+                case TalsaTixWeatherStationDeviceType.ID:
                     return new WindowEszkozBeallitasTalsaTixWeatherStation(list);
-                case 73:
+                case TalsaTixWeatherSationBazisDeviceType.ID:
                     return new WindowEszkozBeallitasTalsaTixWeatherStationBazis(list);
-                case 71:
+                case TalsaTixWeatherStationKisNodeDeviceType.ID:
                     return new WindowEszkozBeallitasTalsaTixWeatherStationKisNode(list);
-                case 72:
+                case TalsaTixWeatherStationNagyNodeDeviceType.ID:
                     return new WindowEszkozBeallitasTalsaTixWeatherStationNagyNode(list);
-                case 96:
+                case CALNETIAMeteorologiaDeviceType.ID:
                     return new WindowEszkozBeallitasCALNETIAMeteorologia(list);
-                case 12:
+                case GSMAtjelzoDeviceType.ID:
                     return new WindowEszkozBeallitasGsmAtjelzo(list);
                 default:
                     break;
@@ -115,10 +115,10 @@ namespace TalsaTix.Devices
         {
             switch (eszkozTipus)
             {
-                case 2:
-                case 145:
+                case KullancsDeviceType.ID:
+                case KullancsDeviceType.ID_RS485:
                     return new UCKullancsKimutatasEszkozNaplo();
-                case 4:
+                case Kullancs2DeviceType.ID:
                     return new UCKullancs2KimutatasEszkozNaplo();
                 default:
                     break;
@@ -139,12 +139,12 @@ namespace TalsaTix.Devices
         {
             switch (eszkozTipus)
             {
-                case 1:
+                case RFIDReaderDeviceType.ID:
                     return DBFelhasznaloBeallitasok.SettingsWindowRFIDReaderNaplo;
-                case 2:
-                case 145:
+                case KullancsDeviceType.ID:
+                case KullancsDeviceType.ID_RS485:
                     return DBFelhasznaloBeallitasok.SettingsWindowKullancsNaplo;
-                case 4:
+                case Kullancs2DeviceType.ID:
                     return DBFelhasznaloBeallitasok.SettingsWindowKullancs2Naplo;
                 default:
                     break;
