@@ -147,7 +147,7 @@ namespace TalsaTix.Devices.AtfolyasMero
             if (mddcbEszkoz.ItemsSource == null)
             {
                 // Loaded once, when the list is first needed; later opens reuse it.
-                mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(11);
+                mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(AtfolyasMeroDeviceType.ID);
                 mddcbEszkoz.Sort("Nev", ListSortDirection.Ascending);//végén rendezúnk
             }
         }

@@ -181,7 +181,7 @@ namespace TalsaTix.Devices.GsmAtjelzo
             // Loads the device list only once; later calls keep the existing, possibly stale list.
             if (mddcbEszkoz.ItemsSource == null)
             {
-                mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(12);
+                mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(GSMAtjelzoDeviceType.ID);
                 mddcbEszkoz.Sort("Nev", ListSortDirection.Ascending);
             }
         }

@@ -174,7 +174,7 @@ typeof(UCKimutatasKullancs3Naplo), new PropertyMetadata(new ObservableCollection
             {
                 // The device list is fetched only once, on the first drop-down or refresh. Later
                 // calls keep the existing list and its sort.
-                mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(25);
+                mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(Kullancs3DeviceType.ID);
                 mddcbEszkoz.Sort("Nev", ListSortDirection.Ascending);
             }
         }

@@ -146,7 +146,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
         {
             if (mddcbEszkoz.ItemsSource == null)           
             {
-                mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(9); //MultiRFIDReader = 9
+                mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(MultiRFIDReaderDeviceType.ID);
                 mddcbEszkoz.Sort("Nev", ListSortDirection.Ascending);
             }
         }

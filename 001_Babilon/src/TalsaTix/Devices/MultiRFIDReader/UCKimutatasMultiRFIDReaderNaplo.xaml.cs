@@ -152,7 +152,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
         {
             if (mddcbEszkoz.ItemsSource == null)
             {
-                mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(9); //multirfidreader
+                mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(MultiRFIDReaderDeviceType.ID);
                 mddcbEszkoz.Sort("Nev", ListSortDirection.Ascending);
             }
         }

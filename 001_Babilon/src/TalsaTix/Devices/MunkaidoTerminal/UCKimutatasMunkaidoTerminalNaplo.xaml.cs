@@ -118,7 +118,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
             // Fetched only while ItemsSource is null, so the device list loads once per control.
             if (mddcbEszkoz.ItemsSource == null)
             {
-                mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(63 /*TYPE_MUNKAIDO_TERMINAL*/);
+                mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(MunkaidoTerminalDeviceType.ID);
                 mddcbEszkoz.Sort("Nev", System.ComponentModel.ListSortDirection.Ascending);
             }
         }

@@ -169,7 +169,7 @@ namespace TalsaTix.Devices.Patrol
         {
             if (mddcbEszkoz.ItemsSource == null)
             {
-                mddcbEszkoz.ItemsSource = Babilon.Display.DataSources.Instance.GetAzonosTipusuSajatEszkozok(13);    //Patrol
+                mddcbEszkoz.ItemsSource = Babilon.Display.DataSources.Instance.GetAzonosTipusuSajatEszkozok(PatrolDeviceType.ID);
                 mddcbEszkoz.Sort("Nev", ListSortDirection.Ascending);
             }
         }

@@ -128,7 +128,7 @@ namespace TalsaTix.Devices.RFIDReader
         {
             if (mddcbEszkoz.ItemsSource == null)
             {
-                mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(1);
+                mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(RFIDReaderDeviceType.ID);
                 mddcbEszkoz.Sort("Nev", ListSortDirection.Ascending);
             }
         }

@@ -143,7 +143,7 @@ namespace TalsaTix.Devices.RFIDReader
             {
                 case true:
                     {
-                        this.mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(1);
+                        this.mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(RFIDReaderDeviceType.ID);
                         this.mddcbEszkoz.Sort("Nev", System.ComponentModel.ListSortDirection.Ascending);
                         break;
                     }

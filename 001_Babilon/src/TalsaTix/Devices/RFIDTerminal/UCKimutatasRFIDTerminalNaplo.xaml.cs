@@ -143,7 +143,7 @@ namespace TalsaTix.Devices.RFIDTerminal
             if (mddcbEszkoz.ItemsSource == null)
             {
                 this.mddcbEszkoz.ItemsSource =
-                    DataSources.Instance.GetAzonosTipusuSajatEszkozok(30);
+                    DataSources.Instance.GetAzonosTipusuSajatEszkozok(RFIDTerminalDeviceType.ID);
                 this.mddcbEszkoz.Sort("Nev", System.ComponentModel.ListSortDirection.Ascending);
             }
         }

@@ -232,7 +232,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
 			// appear until the control is recreated.
 			if (mddcbEszkoz.ItemsSource == null)
 			{
-				mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(150);
+				mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(TalsaTixBSSDDeviceType.ID);
 				mddcbEszkoz.Sort("Nev", System.ComponentModel.ListSortDirection.Ascending);
 			}
 		}

@@ -204,7 +204,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
             if (mddcbEszkoz.ItemsSource == null)
             {
                 // Lists the user's devices of type 54, sorted by name.
-                mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(54);
+                mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(TalsaTixWeatherStationDeviceType.ID);
                 mddcbEszkoz.Sort("Nev", ListSortDirection.Ascending);
             }
         }

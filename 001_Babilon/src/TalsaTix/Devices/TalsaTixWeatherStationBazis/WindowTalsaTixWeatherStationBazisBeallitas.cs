@@ -118,8 +118,8 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
                 ucbn = new UCBeallitasNode();
                 // Devices of both listed types are merged into one list and then sorted by name.
                 // Selectors therefore show them mixed, not grouped by type.
-                List<DBDevice> node_list = Babilon.Display.DataSources.Instance.GetAzonosTipusuEszkozok(71).ToList();
-                node_list.AddRange(Babilon.Display.DataSources.Instance.GetAzonosTipusuEszkozok(72).ToList());
+                List<DBDevice> node_list = Babilon.Display.DataSources.Instance.GetAzonosTipusuEszkozok(TalsaTixWeatherStationKisNodeDeviceType.ID).ToList();
+                node_list.AddRange(Babilon.Display.DataSources.Instance.GetAzonosTipusuEszkozok(TalsaTixWeatherStationNagyNodeDeviceType.ID).ToList());
                 node_list = node_list.OrderBy(a => a.Nev).ToList();
                 // The "Nincs" entry with Id 0 is inserted after sorting, so it always stays first
                 // whatever the device names are. It gives the node selector a way to leave a slot

@@ -268,7 +268,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
             }
 
             // For device types 71 and 72 the N-prefixed status columns are hidden.
-            if (_device.EszkozTipus.Id == 71 || _device.EszkozTipus.Id == 72)
+            if (_device.EszkozTipus.Id == TalsaTixWeatherStationKisNodeDeviceType.ID || _device.EszkozTipus.Id == TalsaTixWeatherStationNagyNodeDeviceType.ID)
             {
                 cNIndex.Visibility = Visibility.Collapsed;
                 cNEszkozTipus.Visibility = Visibility.Collapsed;

@@ -231,9 +231,9 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
             {
                 // The station list is built only while ItemsSource is null. After that it stays
                 // cached for the life of the control, and refresh does not reload it.
-                var list1 = DataSources.Instance.GetAzonosTipusuSajatEszkozok(73).ToList();
-                list1.AddRange(DataSources.Instance.GetAzonosTipusuSajatEszkozok(71).ToList());
-                list1.AddRange(DataSources.Instance.GetAzonosTipusuSajatEszkozok(72).ToList());
+                var list1 = DataSources.Instance.GetAzonosTipusuSajatEszkozok(TalsaTixWeatherSationBazisDeviceType.ID).ToList();
+                list1.AddRange(DataSources.Instance.GetAzonosTipusuSajatEszkozok(TalsaTixWeatherStationKisNodeDeviceType.ID).ToList());
+                list1.AddRange(DataSources.Instance.GetAzonosTipusuSajatEszkozok(TalsaTixWeatherStationNagyNodeDeviceType.ID).ToList());
                 mddcbEszkoz.ItemsSource = list1;
                 mddcbEszkoz.Sort("Nev", ListSortDirection.Ascending);
             }

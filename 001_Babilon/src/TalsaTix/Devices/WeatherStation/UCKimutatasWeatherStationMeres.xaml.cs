@@ -172,7 +172,7 @@ namespace TalsaTix.Devices.WeatherStation
 			{
 				// Only stations of device type 46 are listed, and the list is loaded once; later
 				// calls keep the existing list.
-				mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(46);
+				mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(WeatherStationDeviceType.ID);
 				mddcbEszkoz.Sort("Nev", System.ComponentModel.ListSortDirection.Ascending);
 			}
 		}

@@ -244,7 +244,7 @@ namespace TalsaTix.Devices.WeatherStation
             {
                 // 46 is the device type this view is built for, the same value used for the log
                 // type list.
-                mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(46);
+                mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(WeatherStationDeviceType.ID);
                 mddcbEszkoz.Sort("Nev", ListSortDirection.Ascending);
             }
         }

@@ -158,7 +158,7 @@ namespace TalsaTix.Devices.ZonaVezerlo
 		{
 			if (mddcbEszkoz.ItemsSource == null)
 			{
-				mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(6);
+				mddcbEszkoz.ItemsSource = DataSources.Instance.GetAzonosTipusuSajatEszkozok(ZonaVezerloDeviceType.ID);
 				mddcbEszkoz.Sort("Nev", ListSortDirection.Ascending);
 			}
 		}
