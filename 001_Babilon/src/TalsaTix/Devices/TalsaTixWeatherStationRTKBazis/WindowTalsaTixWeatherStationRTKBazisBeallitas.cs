@@ -60,14 +60,14 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationRTKBazis
                 ucbn = new UCBeallitasNode();
 
                 // Both node types are offered together, sorted by name.
-                List<DBDevice> list1 = Babilon.Display.DataSources.Instance.GetAzonosTipusuEszkozok((byte)TalsaTixWeatherStationKisNodeDeviceType.ID).ToList();
-                list1.AddRange(Babilon.Display.DataSources.Instance.GetAzonosTipusuEszkozok((byte)TalsaTixWeatherStationNagyNodeDeviceType.ID).ToList());
-                list1 = list1.OrderBy(a => a.Nev).ToList();
+                List<DBDevice> nodeList = Babilon.Display.DataSources.Instance.GetAzonosTipusuEszkozok(TalsaTixWeatherStationKisNodeDeviceType.ID).ToList();
+                nodeList.AddRange(Babilon.Display.DataSources.Instance.GetAzonosTipusuEszkozok(TalsaTixWeatherStationNagyNodeDeviceType.ID).ToList());
+                nodeList = nodeList.OrderBy(a => a.Nev).ToList();
                 // The "Nincs" entry with Id 0 is inserted after sorting, so it always stays first
                 // as the no-node choice.
-                list1.Insert(0, new DBDevice { Id = 0, Nev = "Nincs" });
+                nodeList.Insert(0, new DBDevice { Id = 0, Nev = "Nincs" });
 
-                ucbn.Init(_deviceInformation.DBDevice, list1, ppc);
+                ucbn.Init(_deviceInformation.DBDevice, nodeList, ppc);
                 AddControl("Node-ok", ucbn);
             }
 
