@@ -231,10 +231,10 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
             {
                 // The station list is built only while ItemsSource is null. After that it stays
                 // cached for the life of the control, and refresh does not reload it.
-                var list1 = DataSources.Instance.GetAzonosTipusuSajatEszkozok(TalsaTixWeatherSationBazisDeviceType.ID).ToList();
-                list1.AddRange(DataSources.Instance.GetAzonosTipusuSajatEszkozok(TalsaTixWeatherStationKisNodeDeviceType.ID).ToList());
-                list1.AddRange(DataSources.Instance.GetAzonosTipusuSajatEszkozok(TalsaTixWeatherStationNagyNodeDeviceType.ID).ToList());
-                mddcbEszkoz.ItemsSource = list1;
+                var allomasok = DataSources.Instance.GetAzonosTipusuSajatEszkozok(TalsaTixWeatherSationBazisDeviceType.ID).ToList();
+                allomasok.AddRange(DataSources.Instance.GetAzonosTipusuSajatEszkozok(TalsaTixWeatherStationKisNodeDeviceType.ID).ToList());
+                allomasok.AddRange(DataSources.Instance.GetAzonosTipusuSajatEszkozok(TalsaTixWeatherStationNagyNodeDeviceType.ID).ToList());
+                mddcbEszkoz.ItemsSource = allomasok;
                 mddcbEszkoz.Sort("Nev", ListSortDirection.Ascending);
             }
         }
