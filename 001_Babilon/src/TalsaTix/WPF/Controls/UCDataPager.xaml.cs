@@ -237,10 +237,10 @@ namespace TalsaTix.WPF.Controls
 
         private void cbSeat_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var obj = sender as ComboBox;
+            var comboBox = sender as ComboBox;
             // Clearing the items leaves the selection null, and that case is ignored.
-            if(obj.SelectedValue!=null)
-                Index = int.Parse(obj.SelectedValue.ToString());
+            if(comboBox.SelectedValue!=null)
+                Index = int.Parse(comboBox.SelectedValue.ToString());
         }   
     }
 }
