@@ -44,7 +44,7 @@ namespace TalsaTix.Devices.Kullancs2
     public UCKullancs2KimutatasEszkozNaplo()
       : base()
       {
-      _tableName = Parser.GetNaploTablaNev((int)DBEszkozTipus.KULLANCS2.Id);
+      _tableName = Parser.GetNaploTablaNev(DBEszkozTipus.KULLANCS2.Id);
       ucGV.IsTabItemTablazatVisible = true;
       ucGV.IsTabItemMapVisible = true;
       ucGV.IsTabItemChartVisible = true;

@@ -159,7 +159,7 @@ namespace TalsaTix.Devices.Kullancs3
                 var szervizVan = (template[3] & 0b00100000) > 0;
                 cbSzerviz.IsChecked = szervizVan;
 
-                var sebessegHatar = (byte)template[8];
+                var sebessegHatar = template[8];
                 tbSebessegHatar.Value = sebessegHatar;
 
                 // The watched rectangle is two corners, each given as a latitude and longitude
