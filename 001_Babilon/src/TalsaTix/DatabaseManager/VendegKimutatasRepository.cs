@@ -27,7 +27,7 @@ namespace TalsaTix.DatabaseManager
         {
             try
             {
-                List<DBVendeg> temp = new List<DBVendeg>();
+                List<DBVendeg> listVendeg = new List<DBVendeg>();
                 StringBuilder builder = new StringBuilder();
                 for (int i = 0; i < list.Count; i++)
                 {
@@ -53,10 +53,10 @@ namespace TalsaTix.DatabaseManager
                     p.Id = id;
                     p.SetNevFromRow(row);
                     p.SetVendegCsoportFromRow(row);
-                    temp.Add(p);
+                    listVendeg.Add(p);
                 }
 
-                return temp;
+                return listVendeg;
             }
             catch (Exception ex)
             {
@@ -74,11 +74,11 @@ namespace TalsaTix.DatabaseManager
             {
                 List<DBTranzakcio> listTranzakcio = new TranzakcioRepository(_ri).TranzakcioLekerdezesVendeghez(filter, vendeg.Id);
 
-                DBMunkaido temp = new DBMunkaido();
+                DBMunkaido munkaido = new DBMunkaido();
                 List<string> listNap = new List<string>();
                 foreach (DBTranzakcio item in listTranzakcio)
                 {
-                    temp.LedolgozottOrakSzama += item.Idotartam.TotalHours;
+                    munkaido.LedolgozottOrakSzama += item.Idotartam.TotalHours;
 
                     // Days are compared as "year-month-day" strings without zero padding. This
                     // still works because the parts together identify the date.
@@ -100,10 +100,10 @@ namespace TalsaTix.DatabaseManager
                     }
 
                 }
-                temp.LedolgozottNapokSzama = listNap.Count;
-                temp.Vendeg = vendeg;
-                temp.ListTranzakcio = listTranzakcio;
-                return temp;
+                munkaido.LedolgozottNapokSzama = listNap.Count;
+                munkaido.Vendeg = vendeg;
+                munkaido.ListTranzakcio = listTranzakcio;
+                return munkaido;
             }
             catch (Exception ex)
             {
@@ -125,11 +125,11 @@ namespace TalsaTix.DatabaseManager
                 // savTran is built but not used in the totals below.
                 SavVendegTranzakciok savTran = SavVendegTranzakciok.CreateSavFromTranzakciok(vendeg, listTranzakcio);
 
-                DBMunkaido temp = new DBMunkaido();
+                DBMunkaido munkaido = new DBMunkaido();
                 List<string> listNap = new List<string>();
                 foreach (DBTranzakcio item in listTranzakcio)
                 {
-                    temp.LedolgozottOrakSzama += item.Idotartam.TotalHours;
+                    munkaido.LedolgozottOrakSzama += item.Idotartam.TotalHours;
 
                     string nap = string.Format("{0}-{1}-{2}", item.KezdoDatumIdo.Year, item.KezdoDatumIdo.Month, item.KezdoDatumIdo.Day);
                     if (listNap.Contains(nap) == false)
@@ -146,10 +146,10 @@ namespace TalsaTix.DatabaseManager
                     }
 
                 }
-                temp.LedolgozottNapokSzama = listNap.Count;
-                temp.Vendeg = vendeg;
-                temp.ListTranzakcio = listTranzakcio;
-                return temp;
+                munkaido.LedolgozottNapokSzama = listNap.Count;
+                munkaido.Vendeg = vendeg;
+                munkaido.ListTranzakcio = listTranzakcio;
+                return munkaido;
             }
             catch (Exception ex)
             {
@@ -196,7 +196,7 @@ namespace TalsaTix.DatabaseManager
         {
             try
             {
-                List<DBVendegTartozkodasHely> temp = new List<DBVendegTartozkodasHely>();
+                List<DBVendegTartozkodasHely> listTartozkodasHely = new List<DBVendegTartozkodasHely>();
 
                 string com = string.Format("select t1.id as vendeg_id, t1.vendeg_nev, t1.utolso_tr_e_datum_ido as datum_ido, t1.zona_id, t1.zona_nev  FROM VW_VENDEG_TARTOZKODASI_HELY t1 order by t1.utolso_tr_e_datum_ido ");
                 if (listZona.Count == 0)
@@ -206,7 +206,7 @@ namespace TalsaTix.DatabaseManager
                     foreach (DataRow row in dtTable.Rows)
                     {
                         DBVendegTartozkodasHely vtzh = new DBVendegTartozkodasHely(row);
-                        temp.Add(vtzh);
+                        listTartozkodasHely.Add(vtzh);
                     }
                 }
                 else
@@ -221,11 +221,11 @@ namespace TalsaTix.DatabaseManager
                     {
                         DBVendegTartozkodasHely vtzh = new DBVendegTartozkodasHely(row);
                         if (listZona.Contains(vtzh.ZonaId))
-                            temp.Add(vtzh);
+                            listTartozkodasHely.Add(vtzh);
                     }
                 }
 
-                return temp;
+                return listTartozkodasHely;
             }
             catch (Exception ex)
             {
