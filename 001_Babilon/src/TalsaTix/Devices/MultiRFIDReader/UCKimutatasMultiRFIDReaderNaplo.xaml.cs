@@ -245,8 +245,8 @@ namespace TalsaTix.Devices.MultiRFIDReader
                 try
                 {
                     IAsyncResult ar2 = (IAsyncResult) o;
-                    var temp = (AsyncLekerdezesDelegate) ar2.AsyncState;
-                    var list = temp.EndInvoke(ar2);
+                    var del = (AsyncLekerdezesDelegate) ar2.AsyncState;
+                    var list = del.EndInvoke(ar2);
                     _updateEntities(list);
                 }
                 catch (Exception ex)

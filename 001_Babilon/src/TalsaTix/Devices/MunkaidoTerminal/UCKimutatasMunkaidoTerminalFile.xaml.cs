@@ -105,7 +105,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 
         private void _updateEntities(List<DBNaploFile2> list)
         {
-            var temp = new List<MunkaidoTerminalDBNaploRekord>();
+            var rekordok = new List<MunkaidoTerminalDBNaploRekord>();
 
             // Id runs across all files from 1, while Index restarts at 1 in each file. Two files
             // with 3 and 2 rows give Id 1 to 5 and Index 1,2,3,1,2.
@@ -132,19 +132,19 @@ namespace TalsaTix.Devices.MunkaidoTerminal
                         d.Id = id++;
                         d.Index = index++;
 
-                        temp.Add(d);
+                        rekordok.Add(d);
                     }
                 }
             }
 
             // Sorted after numbering, so Id and Index keep load order while the grid shows
             // IDBLogComparer order.
-            temp.Sort(new IDBLogComparer());
+            rekordok.Sort(new IDBLogComparer());
 
 
             // A new collection replaces the old one, so the grid gets a single ItemsSource change
             // and the shared default is not filled.
-            this.OCEntities = new ObservableCollection<MunkaidoTerminalDBNaploRekord>(temp);
+            this.OCEntities = new ObservableCollection<MunkaidoTerminalDBNaploRekord>(rekordok);
         }
 
         private void export_OnClick(object sender, RoutedEventArgs e)
