@@ -105,9 +105,9 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationNagyNode
 
                   if (bid > 0 && Babilon.Display.DataSources.Instance.Eszkozok.ContainsKey(bid))
                   {
-                        var dummy_eszkoz = Babilon.Display.DataSources.Instance.Eszkozok[bid];
+                        var bazis = Babilon.Display.DataSources.Instance.Eszkozok[bid];
                         TalsaTix.DatabaseManager.ParancsRepository parancsRepo = new DatabaseManager.ParancsRepository(Babilon.Display.DataSources.Instance.CreateRepositoryInfo());
-                        parancsRepo.InsertParancs(dummy_eszkoz, (uint)Command.STATUS, "", 0);
+                        parancsRepo.InsertParancs(bazis, (uint)Command.STATUS, "", 0);
                   }
             }
 
@@ -126,8 +126,8 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationNagyNode
                         uint bid = (_dictDeviceInformation[dev.Id].AllapotPacket.StatusBasePacket as TalsaTixWeatherStationBazisDisplayStatusBasePacket).BazisId;
                         if (bid > 0 && Babilon.Display.DataSources.Instance.Eszkozok.ContainsKey(bid))
                         {
-                              var dummy_eszkoz = Babilon.Display.DataSources.Instance.Eszkozok[bid];
-                              if (!listKuldes.Contains(dummy_eszkoz)) listKuldes.Add(dummy_eszkoz);
+                              var bazis = Babilon.Display.DataSources.Instance.Eszkozok[bid];
+                              if (!listKuldes.Contains(bazis)) listKuldes.Add(bazis);
                         }
                         // Progress as a percentage of devices processed; counter starts at 1 so
                         // the last device gives 100.
