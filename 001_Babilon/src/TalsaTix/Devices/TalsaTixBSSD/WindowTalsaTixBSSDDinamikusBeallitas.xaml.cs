@@ -292,8 +292,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
                     TEE_Data_CS150_Visual = new TEE_Data_CS150_Visual();
                     if (parameters != null)
                     {
-                        TEE_Data_CS150_Visual temp = JsonConvert.DeserializeObject<TEE_Data_CS150_Visual>(parameters.Ertek);
-                        TEE_Data_CS150_Visual = temp;
+                        TEE_Data_CS150_Visual = JsonConvert.DeserializeObject<TEE_Data_CS150_Visual>(parameters.Ertek);
                     }
                 }
                 catch (Exception ex)
