@@ -164,23 +164,23 @@ namespace TalsaTix.Devices.Infopult
             // Only columns that are both flagged for the chart and present in _dictChartElement
             // can be read below. _refreshFromView keeps the two in step, provided the column is
             // chartable.
-            bool b1 = ListColumnHeaderItem["Analog1"].IsOnChart;
-            bool b2 = ListColumnHeaderItem["Analog2"].IsOnChart;
-            bool b3 = ListColumnHeaderItem["Liter1 konvertált"].IsOnChart;
-            bool b4 = ListColumnHeaderItem["Liter2 konvertált"].IsOnChart;
+            bool an1Diagramon = ListColumnHeaderItem["Analog1"].IsOnChart;
+            bool an2Diagramon = ListColumnHeaderItem["Analog2"].IsOnChart;
+            bool lit1KonvDiagramon = ListColumnHeaderItem["Liter1 konvertált"].IsOnChart;
+            bool lit2KonvDiagramon = ListColumnHeaderItem["Liter2 konvertált"].IsOnChart;
 
             ChartElement ceAn1 = null;
             ChartElement ceAn2 = null;
             ChartElement ceLit1Konv = null;
             ChartElement ceLit2Konv = null;
 
-            if (b1)
+            if (an1Diagramon)
                 ceAn1 = _dictChartElement["Analog1"];
-            if (b2)
+            if (an2Diagramon)
                 ceAn2 = _dictChartElement["Analog2"];
-            if (b3)
+            if (lit1KonvDiagramon)
                 ceLit1Konv = _dictChartElement["Liter1 konvertált"];
-            if (b4)
+            if (lit2KonvDiagramon)
                 ceLit2Konv = _dictChartElement["Liter2 konvertált"];
 
             // The chart is cleared before new points are added, so each query replaces the plotted
@@ -193,22 +193,22 @@ namespace TalsaTix.Devices.Infopult
             foreach (InfopultDBNaploRekord item in entities)
             {
                 DateTime dt = item.DatumIdo;
-                if (b1)
+                if (an1Diagramon)
                 {
                     if(item.MMLiter1Analog != null)
                         ceAn1.Add(dt, int.Parse(item.MMLiter1Analog.ToString()) );
                 }
-                if (b2)
+                if (an2Diagramon)
                 {
                     if (item.MMLiter2Analog != null)
                         ceAn2.Add(dt, int.Parse(item.MMLiter2Analog.ToString()));
                 }
-                if (b3)
+                if (lit1KonvDiagramon)
                 {
                     if(item.MMLiter1Konvertalt != null)
                         ceLit1Konv.Add(dt, int.Parse(item.MMLiter1Konvertalt.ToString()) );
                 }
-                if (b4)
+                if (lit2KonvDiagramon)
                 {
                     if(item.MMLiter2Konvertalt != null)
                         ceLit2Konv.Add(dt, int.Parse(item.MMLiter2Konvertalt.ToString()) );
@@ -260,7 +260,7 @@ namespace TalsaTix.Devices.Infopult
             try
             {
                 //Nézet frissítése
-                int i1 = 0;
+                int oszlopIndex = 0;
                 foreach (ColumnHeaderItem item in view.ListViewItem)
                 {
                     // A line is kept on the chart only if the view asks for it and the column
@@ -299,13 +299,13 @@ namespace TalsaTix.Devices.Infopult
                         // Grid columns are matched to view items by position only, so ListViewItem
                         // must hold the same items in the same order as the grid columns, or the
                         // wrong columns are hidden.
-                        dataGrid.Columns[i1].Visibility = Visibility.Visible;
+                        dataGrid.Columns[oszlopIndex].Visibility = Visibility.Visible;
                     }
                     else
                     {
-                        dataGrid.Columns[i1].Visibility = Visibility.Collapsed;
+                        dataGrid.Columns[oszlopIndex].Visibility = Visibility.Collapsed;
                     }
-                    i1++;
+                    oszlopIndex++;
                 }
 
                 this.SaveGridProperties();
