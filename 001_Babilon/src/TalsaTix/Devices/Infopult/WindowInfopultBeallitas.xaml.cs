@@ -739,8 +739,8 @@ namespace TalsaTix.Devices.Infopult
             {
                 // The stored hex text is decoded back into the table, then exported with an empty
                 // header list.
-                LiterConvPacket tmp = new LiterConvPacket(ParametersPC[ParameterNamePC.LITER_KONVERZIO_1].Value);
-                Babilon.Display.Utils.Utils.ExportCVS(new List<String>(), tmp.List);
+                LiterConvPacket konverziosTabla = new LiterConvPacket(ParametersPC[ParameterNamePC.LITER_KONVERZIO_1].Value);
+                Babilon.Display.Utils.Utils.ExportCVS(new List<String>(), konverziosTabla.List);
             }
             catch (Exception ex)
             {
@@ -752,8 +752,8 @@ namespace TalsaTix.Devices.Infopult
         {
             try
             {
-                LiterConvPacket tmp = new LiterConvPacket(ParametersPC[ParameterNamePC.LITER_KONVERZIO_2].Value);
-                Babilon.Display.Utils.Utils.ExportCVS(new List<String>(), tmp.List);
+                LiterConvPacket konverziosTabla = new LiterConvPacket(ParametersPC[ParameterNamePC.LITER_KONVERZIO_2].Value);
+                Babilon.Display.Utils.Utils.ExportCVS(new List<String>(), konverziosTabla.List);
             }
             catch (Exception ex)
             {
@@ -765,8 +765,8 @@ namespace TalsaTix.Devices.Infopult
         {
             try
             {
-                LiterConvPacket tmp = new LiterConvPacket(ParametersPC[ParameterNamePC.LITER_KONVERZIO_3].Value);
-                Babilon.Display.Utils.Utils.ExportCVS(new List<String>(), tmp.List);
+                LiterConvPacket konverziosTabla = new LiterConvPacket(ParametersPC[ParameterNamePC.LITER_KONVERZIO_3].Value);
+                Babilon.Display.Utils.Utils.ExportCVS(new List<String>(), konverziosTabla.List);
             }
             catch (Exception ex)
             {
