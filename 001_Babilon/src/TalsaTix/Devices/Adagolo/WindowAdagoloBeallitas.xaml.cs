@@ -204,7 +204,7 @@ namespace TalsaTix.Devices.Adagolo
                 {
                     foreach (var parameter in ParametersPC.DictParameters.Values)
                     {
-                        if (parameter.ParameterGroup == 2)
+                        if (parameter.ParameterGroup == ParameterGroups.Ertesites)
                         {
                             if (!(parameter as ParameterErtesites).IsSMS.Equals((OriginalParametersPC[parameter.DBName] as ParameterErtesites).IsSMS)
                                 || !(parameter as ParameterErtesites).IsEmail.Equals((OriginalParametersPC[parameter.DBName] as ParameterErtesites).IsEmail))

@@ -306,7 +306,7 @@ namespace TalsaTix.Devices.Infopult
                 {
                     foreach (AParameter ap in ParametersPC.DictParameters.Values)
                     {
-                        if (ap.ParameterGroup == 2)
+                        if (ap.ParameterGroup == ParameterGroups.Ertesites)
                         {
                             if (((ParameterErtesites)ap).IsSMS != ((ParameterErtesites)OriginalParametersPC[ap.DBName]).IsSMS ||
                                 ((ParameterErtesites)ap).IsEmail != ((ParameterErtesites)OriginalParametersPC[ap.DBName]).IsEmail)

@@ -363,7 +363,7 @@ namespace TalsaTix.Devices.Kullancs3
                 {
                     foreach (AParameter ap in ParametersPC.DictParameters.Values)
                     {
-                        if (ap.ParameterGroup == 2)
+                        if (ap.ParameterGroup == ParameterGroups.Ertesites)
                         {
                             if (((ParameterErtesites)ap).IsSMS != ((ParameterErtesites)OriginalParametersPC[ap.DBName]).IsSMS
                               || !((ParameterErtesites)ap).IsEmail == ((ParameterErtesites)OriginalParametersPC[ap.DBName]).IsEmail)
@@ -373,7 +373,7 @@ namespace TalsaTix.Devices.Kullancs3
                 }
                 foreach (AParameter ap in Parameters.DictParameters.Values)
                 {
-                    if (ap.ParameterGroup == 2)
+                    if (ap.ParameterGroup == ParameterGroups.Ertesites)
                     {
                         if (((ParameterErtesites)ap).IsSMS != ((ParameterErtesites)OriginalParameters[ap.DBName]).IsSMS
                           || !((ParameterErtesites)ap).IsEmail == ((ParameterErtesites)OriginalParameters[ap.DBName]).IsEmail)

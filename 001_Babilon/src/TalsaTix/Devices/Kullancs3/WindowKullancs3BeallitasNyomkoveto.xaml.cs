@@ -201,7 +201,7 @@ namespace TalsaTix.Devices.Kullancs3
                 {
                     foreach (var aprm in this.ParametersPC.DictParameters.Values)
                     {
-                        if (aprm.ParameterGroup == 2)
+                        if (aprm.ParameterGroup == ParameterGroups.Ertesites)
                         {
                             if (((ParameterErtesites)aprm).IsSMS != ((ParameterErtesites)this.OriginalParametersPC[aprm.DBName]).IsSMS ||
                                 ((ParameterErtesites)aprm).IsEmail != ((ParameterErtesites)this.OriginalParametersPC[aprm.DBName]).IsEmail)
@@ -213,7 +213,7 @@ namespace TalsaTix.Devices.Kullancs3
 
                 foreach (var aparameter in this.Parameters.DictParameters.Values)
                 {
-                    if (aparameter.ParameterGroup == 2)
+                    if (aparameter.ParameterGroup == ParameterGroups.Ertesites)
                     {
                         if (((ParameterErtesites)aparameter).IsSMS != ((ParameterErtesites)this.OriginalParameters[aparameter.DBName]).IsSMS ||
                             ((ParameterErtesites)aparameter).IsEmail != ((ParameterErtesites)this.OriginalParameters[aparameter.DBName]).IsEmail)

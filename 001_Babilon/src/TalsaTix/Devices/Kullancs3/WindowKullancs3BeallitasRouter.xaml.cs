@@ -199,7 +199,7 @@ namespace TalsaTix.Devices.Kullancs3
 					{
 						switch (ap.ParameterGroup)
 						{
-							case 2: // értesítési csoport
+							case ParameterGroups.Ertesites: // értesítési csoport
 								// The cast assumes every group 2 parameter is a
 								// ParameterErtesites. Its original is found by DBName.
 								if (((ParameterErtesites)ap).IsSMS != ((ParameterErtesites)_originalParametersPC[ap.DBName]).IsSMS
@@ -216,7 +216,7 @@ namespace TalsaTix.Devices.Kullancs3
 				{
 					switch (ap.ParameterGroup)
 					{
-						case 2: // értesítési csoport
+						case ParameterGroups.Ertesites: // értesítési csoport
 							if (((ParameterErtesites)ap).IsSMS != ((ParameterErtesites)_originalParameters[ap.DBName]).IsSMS
 								||((ParameterErtesites)ap).IsEmail != ((ParameterErtesites)_originalParameters[ap.DBName]).IsEmail)
 								lPCParameters.Add(ap);

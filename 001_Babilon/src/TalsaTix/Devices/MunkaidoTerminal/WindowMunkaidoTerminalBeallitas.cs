@@ -278,7 +278,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 				{
 					foreach (var parameter in ParametersPC.DictParameters.Values)
 					{
-						if (parameter.ParameterGroup == 2)
+						if (parameter.ParameterGroup == ParameterGroups.Ertesites)
 						{
 							// Every group 2 parameter is cast to ParameterErtesites and matched to
 							// its original by DBName. It is queued only if its SMS or e-mail flag

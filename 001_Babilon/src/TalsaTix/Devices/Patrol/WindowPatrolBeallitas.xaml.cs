@@ -265,7 +265,7 @@ namespace TalsaTix.Devices.Patrol
                 {
                     foreach (AParameter par in this.ParametersPC.DictParameters.Values)
                     {
-                        if (par.ParameterGroup == 2)
+                        if (par.ParameterGroup == ParameterGroups.Ertesites)
                         {
                             // Only notification entries whose SMS or e-mail choice differs from
                             // the original are saved. The lookup by DBName expects the original

@@ -117,7 +117,7 @@ namespace TalsaTix.Devices.RFIDReader4
                 
                 // Overlays the user's stored SMS and email choices on the notification parameters
                 // in group 3. Types that have no stored choice keep their defaults.
-                foreach (var pe in this.OriginalParametersPC.GetParameterGroup((int)ParameterGroups.ErtesitesParameter).Values)
+                foreach (var pe in this.OriginalParametersPC.GetParameterGroup(ParameterGroups.ErtesitesParameter).Values)
                 {
                     foreach (var er in ((ParameterErtesites)pe).DictEszkozFelhasznaloErtesites.Values)
                     {
@@ -211,7 +211,7 @@ namespace TalsaTix.Devices.RFIDReader4
                 {
                     foreach (var p in this.ParametersPC.DictParameters.Values)
                     {
-                        if (p.ParameterGroup == (int)ParameterGroups.ErtesitesParameter)
+                        if (p.ParameterGroup == ParameterGroups.ErtesitesParameter)
                         {
                             // Only notification entries whose SMS or email flag differs from the
                             // loaded original are written.

@@ -205,7 +205,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                     // flags. Nothing is written when no flag differs from the original.
                     foreach (AParameter p in ParametersPC.DictParameters.Values)
                     {
-                        if (p.ParameterGroup == 2)
+                        if (p.ParameterGroup == ParameterGroups.Ertesites)
                         {
                             if (((ParameterErtesites)p).IsSMS != ((ParameterErtesites)OriginalParametersPC[p.DBName]).IsSMS ||
                                 ((ParameterErtesites)p).IsEmail != ((ParameterErtesites)OriginalParametersPC[p.DBName]).IsEmail) lstParameterPCMod.Add(p);

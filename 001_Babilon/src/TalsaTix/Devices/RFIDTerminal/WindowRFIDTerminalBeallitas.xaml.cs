@@ -337,7 +337,7 @@ namespace TalsaTix.Devices.RFIDTerminal
                 {
                     foreach (AParameter pp in this.ParametersPC.DictParameters.Values)
                     {
-                        if (pp.ParameterGroup == 2)
+                        if (pp.ParameterGroup == ParameterGroups.Ertesites)
                         {
                             // A notification parameter is sent only when its SMS or email flag
                             // differs from the original with the same DBName. With no differences,
