@@ -252,7 +252,7 @@ typeof(UCKimutatasKullancs3Naplo), new PropertyMetadata(new ObservableCollection
                 // The chart series depend on the log type. Type 20 fills the status series, 518
                 // fills all measurement series, and 519 fills only W1 and Szintjel1. Other types
                 // appear only in the table and on the map.
-                if (item.LogTipus == 20)
+                if (item.LogTipus == LogType.STATUS)
                 {
                     _ceAkku.Add(item.DatumIdo, item.AkkuSzintSzazalek);
                     _ceGSMTerero.Add(item.DatumIdo, item.GSMTerero);
@@ -261,7 +261,7 @@ typeof(UCKimutatasKullancs3Naplo), new PropertyMetadata(new ObservableCollection
                     // The power state is plotted as 1 or -1 so it shows as a two-level line.
                     _ceTap.Add(item.DatumIdo, item.IsTap ? 1 : -1);
                 }
-                if (item.LogTipus == 518)
+                if (item.LogTipus == LogType.MERES_128)
                 {
                     _ceMozgas.Add(item.DatumIdo, item.Meres.MozgasIntenzitas);
                     _ceW1.Add(item.DatumIdo, item.Meres.W1Homerseklet);
@@ -273,7 +273,7 @@ typeof(UCKimutatasKullancs3Naplo), new PropertyMetadata(new ObservableCollection
                     _ceFrekvencia1.Add(item.DatumIdo, item.Meres.Frekvencia1);
                     _ceFrekvencia2.Add(item.DatumIdo, item.Meres.Frekvencia2);
                 }
-                if (item.LogTipus == 519)
+                if (item.LogTipus == LogType.MERES_129)
                 {
                     _ceW1.Add(item.DatumIdo, item.Meres.W1Homerseklet);
                     _ceSzintjel1.Add(item.DatumIdo, item.Meres.Szintjel1Konvertalt);

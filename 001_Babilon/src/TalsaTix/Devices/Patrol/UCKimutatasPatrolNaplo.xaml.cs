@@ -235,7 +235,7 @@ namespace TalsaTix.Devices.Patrol
             {
                 // Only log type 20 (GPS records) feeds the charts. Other types are still listed in
                 // the table and may appear on the map if they carry coordinates.
-                if(e.LogTipus == 20)    //GPS elemek megjelenítése
+                if(e.LogTipus == LogType.STATUS)    //GPS elemek megjelenítése
                 {
                     _ceAkku.Add(e.DatumIdo, (Int32)e.AkkuSzintSzazalek);
                     _ceGSMTerero.Add(e.DatumIdo, (Int32)e.GSMTerero);

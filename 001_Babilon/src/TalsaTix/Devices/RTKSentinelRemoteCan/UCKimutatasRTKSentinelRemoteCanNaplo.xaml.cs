@@ -236,7 +236,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
             {
                 // Only type 20 records carry signal strength and voltage; the cast assumes such
                 // records are RTKSentinelRemoteCanDBNaploRekord and would throw on null otherwise.
-                if (r.LogTipus == 20)
+                if (r.LogTipus == LogType.STATUS)
                 {
                     RTKSentinelRemoteCanDBNaploRekord trEsLogRid = r as RTKSentinelRemoteCanDBNaploRekord;
 
