@@ -300,7 +300,7 @@ namespace TalsaTix.Devices.Adagolo
 
                 (new TalsaTix.DatabaseManager.ParancsRepository
                     (DataSources.Instance.CreateRepositoryInfo()))
-                    .InsertParancs(_deviceInformation.DBDevice, 100018u, "", 0);
+                    .InsertParancs(_deviceInformation.DBDevice, Command.SEND_DATAS, "", 0);
 
             } catch (Exception ex) {
                 Program.LogExceptionAndMessageBox(ex, MethodInfo.GetCurrentMethod().Name, "Hiba az eszköz beállítások mentésekor!");

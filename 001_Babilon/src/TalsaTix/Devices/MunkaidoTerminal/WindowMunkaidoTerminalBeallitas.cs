@@ -378,7 +378,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 				// The terminal command is queued only after the notification, device and PC saves
 				// have all returned. If any of them throws, earlier saves stay stored and no
 				// command is queued.
-				new ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInformation.DBDevice, 100024u, "", 0);
+				new ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInformation.DBDevice, Command.SEND_MOZGAS_JOGCIM, "", 0);
 			}
 			catch (Exception ex)
             {

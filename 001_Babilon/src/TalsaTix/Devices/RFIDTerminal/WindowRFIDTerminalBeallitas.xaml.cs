@@ -434,7 +434,7 @@ namespace TalsaTix.Devices.RFIDTerminal
 
                 ParancsRepository dcr = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo());
                 // The command is queued only after all the saves above succeed.
-                dcr.InsertParancs(_deviceInformation.DBDevice, 100024u, "", 0);
+                dcr.InsertParancs(_deviceInformation.DBDevice, Command.SEND_MOZGAS_JOGCIM, "", 0);
             }
             catch (Exception ex)
             {

@@ -152,7 +152,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationBazis
                 TalsaTix.DatabaseManager.ParancsRepository parancsRepository = new TalsaTix.DatabaseManager.ParancsRepository(DataSources.Instance.CreateRepositoryInfo());
                 // The command is queued for the station device _d, not for the node. The node is
                 // named only through the hex parameter string.
-                parancsRepository.InsertParancs(_d, 100060, DateString, 0);
+                parancsRepository.InsertParancs(_d, Command.WEATHER_STATION_NODE_INIC, DateString, 0);
                         
                 Program.ShowInformationMessageBox("Node inicializálás parancs kiadva!", null);
             }

@@ -132,7 +132,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationRTKBazis
             {
                 //setting kérést kell továbbküldeni mindegyik RTKBazisnak.
                 ParancsRepository prepo = new ParancsRepository(Babilon.Display.DataSources.Instance.CreateRepositoryInfo());
-                prepo.InsertParancs(_deviceInformation.DBDevice, 100058, "", 0);
+                prepo.InsertParancs(_deviceInformation.DBDevice, Command.WEATHER_STATION_SEND_DATA, "", 0);
 
             }
         }
