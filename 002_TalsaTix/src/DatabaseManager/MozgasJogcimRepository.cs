@@ -187,7 +187,7 @@ namespace TalsaTix.DatabaseManager
                 _dataProvider.ExecuteCommand(sql, iparParams);
 
                 // Érintett eszközökre frissités parancs küldése
-                var sql1 = string.Format("SELECT t1.id FROM eszkoz t1 WHERE t1.eszkoz_tipus_id = {0}", 30);
+                var sql1 = string.Format("SELECT t1.id FROM eszkoz t1 WHERE t1.eszkoz_tipus_id = {0}", (int)EszkozTipus.RFIDTerminal);
                 var dt1 = _dataProvider.ReadDataTable(sql1);
                 var parancsRepo = new ParancsRepository(_ri);
 
@@ -195,7 +195,7 @@ namespace TalsaTix.DatabaseManager
                 {
                     uint eid = uint.Parse(r["id"].ToString());
                     var dbEszkoz = new DBDevice() { Id = eid };
-                    parancsRepo.InsertParancs(dbEszkoz, 100024, "", 0);
+                    parancsRepo.InsertParancs(dbEszkoz, Devices.Command.SEND_MOZGAS_JOGCIM, "", 0);
                 }
 
                 ret.Message = "Mozgás jogcím frissítése sikeres!";
@@ -259,7 +259,7 @@ namespace TalsaTix.DatabaseManager
                 _dataProvider.ExecuteCommand(sql, iparParams);
 
                 // Érintett eszközökre frissités parancs küldése
-                var sql1 = string.Format("SELECT t1.id FROM eszkoz t1 WHERE t1.eszkoz_tipus_id = {0}", 30);
+                var sql1 = string.Format("SELECT t1.id FROM eszkoz t1 WHERE t1.eszkoz_tipus_id = {0}", (int)EszkozTipus.RFIDTerminal);
                 var dt1 = _dataProvider.ReadDataTable(sql1);
                 var parancsRepo = new ParancsRepository(_ri);
 
@@ -267,7 +267,7 @@ namespace TalsaTix.DatabaseManager
                 {
                     uint eid = uint.Parse(r["id"].ToString());
                     var dbEszkoz = new DBDevice() { Id = eid };
-                    parancsRepo.InsertParancs(dbEszkoz, 100024, "", 0);
+                    parancsRepo.InsertParancs(dbEszkoz, Devices.Command.SEND_MOZGAS_JOGCIM, "", 0);
                 }
 
                 // Események naplózása
