@@ -63,7 +63,7 @@ namespace TalsaTix.DatabaseManager {
                 // The fixed columns id, datum_ido and log_tipus come first, then one column for
                 // each entry of ListNaploAdat in the dictionary's enumeration order.
                 // DBNaploRekordGSMAtjelzo is built from each row of this result.
-                foreach (var naplo in DBEszkozTipus.DictTipus[12].ListNaploAdat.Values)
+                foreach (var naplo in DBEszkozTipus.DictTipus[type.Id].ListNaploAdat.Values)
                 {
                     sb.Append(string.Format(" , {0} ", naplo.OszlopNev));
                 }
@@ -88,7 +88,7 @@ namespace TalsaTix.DatabaseManager {
                 sb.Append(string.Format("SELECT FIRST {0} t1.id, t1.datum_ido, t1.log_tipus ", SELECT_MAX_COUNT));
                 // The special query takes its extra columns from ListNaploAdatSpec of the same
                 // DictTipus entry, and its rows are built as DBNaploRekordSpecGSMAtjelzo.
-                foreach (var naplo in DBEszkozTipus.DictTipus[12].ListNaploAdatSpec.Values)
+                foreach (var naplo in DBEszkozTipus.DictTipus[type.Id].ListNaploAdatSpec.Values)
                 {
                     sb.Append(string.Format(" , {0} ", naplo.OszlopNev));
                 }

@@ -63,7 +63,7 @@ namespace TalsaTix.DatabaseManager
 
                 // The column list comes from the type description stored under key 150, so the
                 // SELECT matches that type's log table.
-                foreach (DBEszkozNaploAdat naploAdat in DBEszkozTipus.DictTipus[150].ListNaploAdat.Values)
+                foreach (DBEszkozNaploAdat naploAdat in DBEszkozTipus.DictTipus[devTipus.Id].ListNaploAdat.Values)
                 {
                     sb.Append(String.Format(" , {0} ", naploAdat.OszlopNev));
                 }
@@ -82,7 +82,7 @@ namespace TalsaTix.DatabaseManager
 
                 // The spec table has its own column set, taken from ListNaploAdatSpec of the same
                 // type entry.
-                foreach (DBEszkozNaploAdat naploAdat in DBEszkozTipus.DictTipus[150].ListNaploAdatSpec.Values)
+                foreach (DBEszkozNaploAdat naploAdat in DBEszkozTipus.DictTipus[devTipus.Id].ListNaploAdatSpec.Values)
                 {
                     sb.Append(String.Format(" , {0} ", naploAdat.OszlopNev));
                 }
