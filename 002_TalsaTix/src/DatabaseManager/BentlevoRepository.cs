@@ -108,9 +108,7 @@ namespace TalsaTix.DatabaseManager
                         " where (t1.verzio_eszkoz > {0}) order by t1.verzio_eszkoz asc",
                         verzio
                         );
-                var dt = _dataProvider.ReadDataTable(query);
-
-                return dt;
+                return _dataProvider.ReadDataTable(query);
             }
             catch (System.Exception exception)
             {
@@ -245,8 +243,7 @@ namespace TalsaTix.DatabaseManager
             try
             {
                 var query = "select t1.* from bentlevo t1";
-                DataTable dataTablename = _dataProvider.ReadDataTable(query);
-                return dataTablename;
+                return _dataProvider.ReadDataTable(query);
             }
             catch (System.Exception exception)
             {

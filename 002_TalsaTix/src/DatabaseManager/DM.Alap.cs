@@ -852,8 +852,7 @@ namespace TalsaTix.DatabaseManager
             try
             {
                
-                DataTable table = _DBPort.ReadDataTable(sql);
-                return table;
+                return _DBPort.ReadDataTable(sql);
             }
             catch (Exception e)
             {

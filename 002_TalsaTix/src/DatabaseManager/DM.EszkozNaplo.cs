@@ -1157,8 +1157,7 @@ namespace TalsaTix.DatabaseManager
                 // give an empty record.
                 if (dt.Rows.Count == 1)
                 {
-                    RFIDReaderDBNaploRekord ret = new RFIDReaderDBNaploRekord(dt.Rows[0]);
-                    return ret;
+                    return new RFIDReaderDBNaploRekord(dt.Rows[0]);
                 }
                 return new RFIDReaderDBNaploRekord();
             }

@@ -497,8 +497,7 @@ namespace TalsaTix.DatabaseManager
                 parameters.Add(_dataProvider.CreateDataParameter("@par_email", email.ToLower()));
                 string query = string.Format("select t1.jelszo from felhasznalo t1 where ((t1.d = 0) and (t1.email = @par_email))");
                 DataTable tabla = _dataProvider.ReadDataTable(query, parameters);
-                string jelszo = tabla.Rows.Count > 0 ? tabla.Rows[0][0].ToString() : null;
-                return jelszo;
+                return tabla.Rows.Count > 0 ? tabla.Rows[0][0].ToString() : null;
             }
             catch (Exception ex)
             {
@@ -516,8 +515,7 @@ namespace TalsaTix.DatabaseManager
                 parameters.Add(_dataProvider.CreateDataParameter("@par_email", email.ToLower()));
                 string query = string.Format("select t1.nev from felhasznalo t1 where ((t1.d = 0) and (t1.email = @par_email))");
                 DataTable tabla = _dataProvider.ReadDataTable(query, parameters);
-                string nev = tabla.Rows.Count > 0 ? tabla.Rows[0][0].ToString() : null;
-                return nev;
+                return tabla.Rows.Count > 0 ? tabla.Rows[0][0].ToString() : null;
             }
             catch (Exception ex)
             {

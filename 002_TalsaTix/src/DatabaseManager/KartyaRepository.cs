@@ -465,9 +465,7 @@ namespace TalsaTix.DatabaseManager
                 " t1.eszkoz_id, t1.d from vw_kartya_2 t1 where t1.eszkoz_id = {0} and t1.verzio_eszkoz > {1} " +
                 " order by verzio_eszkoz asc", eszkozId, verzio);
 
-                DataTable dt = _dataProvider.ReadDataTable(sql);
-
-                return dt;
+                return _dataProvider.ReadDataTable(sql);
             }
             catch (Exception ex)
             {

@@ -98,8 +98,7 @@ namespace TalsaTix.DatabaseManager
                 // record".
                 if (table.Rows.Count == 1)
                 {
-                    KullancsDBNaploRekord rekord = new KullancsDBNaploRekord(table.Rows[0]);
-                    return rekord;
+                    return new KullancsDBNaploRekord(table.Rows[0]);
                 }
                 return new KullancsDBNaploRekord();
             }

@@ -253,8 +253,7 @@ namespace TalsaTix.DatabaseManager
                 // give an empty DBNaploFile.
                 if( query.Rows.Count == 1 )
                 {
-                    var response = new DBNaploFile( query.Rows[0] );
-                    return response;
+                    return new DBNaploFile( query.Rows[0] );
                 }
                 return new DBNaploFile();
             }

@@ -126,8 +126,7 @@ namespace TalsaTix.DatabaseManager
                 DataTable dt = this._dataProvider.ReadDataTable("SP_S_UTOLSO_STRUKTURA", lip, CommandType.StoredProcedure);
                 if (dt.Rows.Count != 1)
                     return null;
-                DBStruktura retval = new DBStruktura(dt.Rows[0]);
-                return retval;
+                return new DBStruktura(dt.Rows[0]);
             }
             catch (Exception e)
             {

@@ -273,8 +273,7 @@ namespace TalsaTix.DatabaseManager
                 }
                 if (dt.Rows[0]["kep"] is System.DBNull)
                     return alternateImage;
-                byte[] retvalBytes = (byte[])dt.Rows[0]["kep"];
-                return retvalBytes;
+                return (byte[])dt.Rows[0]["kep"];
             }
             catch (Exception e)
             {

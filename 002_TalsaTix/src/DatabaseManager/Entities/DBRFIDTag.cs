@@ -282,9 +282,7 @@ namespace TalsaTix.DatabaseManager.Entities
         /// </summary>
         public List<string> ListProperties()
         {
-            List<string> tmp = new List<string>();
-
-            return tmp;
+            return new List<string>();
         }
     }
 }

@@ -346,8 +346,7 @@ namespace TalsaTix.DatabaseManager.Entities
         }
         public TranzakcioEsemenyTipus Copy()
         {
-            TranzakcioEsemenyTipus e = new TranzakcioEsemenyTipus(this.Id, this.Nev);
-            return e;
+            return new TranzakcioEsemenyTipus(this.Id, this.Nev);
         }
         public bool IsEquals(TranzakcioEsemenyTipus e)
         {
