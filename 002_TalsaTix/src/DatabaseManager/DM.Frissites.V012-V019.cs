@@ -66,7 +66,7 @@ namespace TalsaTix.DatabaseManager
 
                 // Registration happens before _commit, so if it throws, the catch also rolls back
                 // the objects created above and the step can be rerun.
-                AdatbazisVerzioRegisztacio(12);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NAPLO_REKORD_ZONA_VEZ_TABLA_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> NAPLO_REKORD_ZONA_VEZ_TABLA_LETREHOZAS sikeres");
             }
@@ -145,7 +145,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(lista.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(13);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.MERO_MODUL_TABLA_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> MERO_MODUL_TABLA_LETREHOZAS sikeres");
             }
@@ -219,7 +219,7 @@ END");
                 sql = String.Format("GRANT EXECUTE ON PROCEDURE SP_I_MERO_MODUL TO BABILON");
                 _DBPort.ExecuteCommand(sql, false, 10);
 
-                AdatbazisVerzioRegisztacio(14);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_I_MERO_MODUL_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_I_MERO_MODUL létrehozás sikeres");
             }
@@ -286,7 +286,7 @@ END");
                 sql = String.Format("GRANT EXECUTE ON PROCEDURE SP_U_MERO_MODUL TO BABILON");
                 _DBPort.ExecuteCommand(sql, false, 10);
 
-                AdatbazisVerzioRegisztacio(15);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_U_MERO_MODUL_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_U_MERO_MODUL létrehozás sikeres");
             }
@@ -347,7 +347,7 @@ END");
 
                 _DBPort.ExecuteCommandList(lista.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(16);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NAPLO_REKORD_PARK_FIGY_TABLA_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> NAPLO_REKORD_PARK_FIGY_TABLA_LETREHOZAS sikeres");
             }
@@ -408,7 +408,7 @@ END");
 
                 _DBPort.ExecuteCommandList(lista.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(17);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NAPLO_REKORD_TOTEM_TABLA_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> NAPLO_REKORD_TOTEM_TABLA_LETREHOZAS sikeres");
             }
@@ -477,7 +477,7 @@ END");
 
                 _DBPort.ExecuteCommandList(lista.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(18);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.BEALLITAS_PC_TABLA_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> BEALLITAS_PC_TABLA_LETREHOZAS sikeres");
             }
@@ -536,7 +536,7 @@ END");
                 sql = String.Format("GRANT EXECUTE ON PROCEDURE SP_BEALLITAS_PC_SET TO BABILON");
                 _DBPort.ExecuteCommand(sql, false, 10);
 
-                AdatbazisVerzioRegisztacio(19);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_BEALLITAS_PC_SET_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_BEALLITAS_PC_SET létrehozás sikeres");
             }

@@ -160,7 +160,7 @@ END");
 
                 // The version number is registered before _commit, so a failure while registering
                 // still reaches the rollback in the catch block.
-                AdatbazisVerzioRegisztacio(20);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_GET_VERZIOK_FRISSITES);
 
                 _commit();
 
@@ -200,7 +200,7 @@ END");
 
                 _DBPort.ExecuteCommand(Command, false, 10);
 
-                AdatbazisVerzioRegisztacio(21);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.ESZKOZ_SEGED_TABLA_CSATLAKOZAS_ID_OSZLOP_LETREHOZAS);
 
                 _commit();
 
@@ -244,7 +244,7 @@ END");
                 // registered.
                 _DBPort.ExecuteCommandList(Commands.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(22);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.ESZKOZ_SEGED_TABLA_CSATLAKOZAS_ID_ADAT_FRISSITES);
 
                 _commit();
 
@@ -280,7 +280,7 @@ END");
 
                 _DBPort.ExecuteCommand(Command, false, 10);
 
-                AdatbazisVerzioRegisztacio(23);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.ESZKOZ_TABLA_TELEFONSZAM_OSZLOP_LETREHOZAS);
 
                 _commit();
 
@@ -354,7 +354,7 @@ END");
 
                 _DBPort.ExecuteCommand(Command, false, 10);
 
-                AdatbazisVerzioRegisztacio(24);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_I_ESZKOZ_FRISSITES_2);
 
                 _commit();
 
@@ -413,7 +413,7 @@ END");
 
                 _DBPort.ExecuteCommand(Command, false, 10);
 
-                AdatbazisVerzioRegisztacio(25);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_U_ESZKOZ_FRISSITES);
 
                 _commit();
 
@@ -466,7 +466,7 @@ END");
 
                 _DBPort.ExecuteCommandList(Commands.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(27);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.PROGRAM_MODUL_TABLA_LETREHOZAS);
 
                 _commit();
 
@@ -502,7 +502,7 @@ END");
 
                 _DBPort.ExecuteCommand(Command, false, 10);
 
-                AdatbazisVerzioRegisztacio(28);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.ESZKOZ_TIPUS_TABLA_AKTIV_OSZLOP_LETREHOZAS);
 
                 _commit();
 
@@ -543,7 +543,7 @@ END");
 
                 _DBPort.ExecuteCommandList(Commands.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(29);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.ESZKOZ_TIPUS_TABLA_AKTIV_OSZLOP_INICIALIZALAS);
 
                 _commit();
 
@@ -630,7 +630,7 @@ END");
 
                 _DBPort.ExecuteCommandList(Commands.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(30);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.TERULET_TABLA_LETREHOZAS);
 
                 _commit();
 
@@ -701,7 +701,7 @@ END");
 
                 _DBPort.ExecuteCommand(Command, false, 10);
 
-                AdatbazisVerzioRegisztacio(31);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_I_TERULET_LETREHOZAS);
 
                 _commit();
 
@@ -804,7 +804,7 @@ END");
 
                 _DBPort.ExecuteCommand(Command, false, 10);
 
-                AdatbazisVerzioRegisztacio(33);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.PROGRAM_FUNKCIO_TABLA_AKTIV_OSZLOP_LETREHOZAS);
 
                 _commit();
 
@@ -844,7 +844,7 @@ END");
 
                 _DBPort.ExecuteCommandList(Commands.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(34);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.PROGRAM_FUNKCIO_TABLA_AKTIV_OSZLOP_INICIALIZALAS);
 
                 _commit();
 
@@ -879,7 +879,7 @@ END");
 
                 _DBPort.ExecuteCommand(Command, false, 10);
 
-                AdatbazisVerzioRegisztacio(35);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.ESEMENY_TABLA_REKORD_ID_OSZLOP_LETREHOZAS);
 
                 _commit();
 

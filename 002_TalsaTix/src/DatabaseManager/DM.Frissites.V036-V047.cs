@@ -63,7 +63,7 @@ END");
 
                 // The version is recorded inside the try and before the commit. If recording
                 // fails, the catch rolls back the procedure change as well.
-                AdatbazisVerzioRegisztacio(36);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_I_ESEMENY_FRISSITES);
 
                 _commit();
 
@@ -220,7 +220,7 @@ END");
 @"GRANT EXECUTE ON PROCEDURE SP_GET_VERZIOK TO BABILON");
                 _DBPort.ExecuteCommand(sql);
 
-                AdatbazisVerzioRegisztacio(37);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_GET_VERZIOK_FRISSITES_2);
 
                 _commit();
 
@@ -290,7 +290,7 @@ END");
                 _DBPort.ExecuteCommandList(SQLList.GetEnumerator());
 
 
-                AdatbazisVerzioRegisztacio(38);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NR_MULTI_RFIDREADER_TABLA_LETREHOZAS);
                 _commit();
 
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> NR_MULTI_RFIDREADER_TABLA_LETREHOZAS sikeres");
@@ -318,7 +318,7 @@ END");
 @"alter table KARTYA add SZABVANY Int32");
                 _DBPort.ExecuteCommand(sql);
 
-                AdatbazisVerzioRegisztacio(39);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.KARTYA_TABLA_SZABVANY_OSZLOP_LETREHOZAS);
                 _commit();
 
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> KARTYA_TABLA_SZABVANY_OSZLOP_LETREHOZAS sikeres");
@@ -406,7 +406,7 @@ END");
 @"GRANT EXECUTE ON PROCEDURE SP_I_KARTYA_2 TO BABILON");
                 _DBPort.ExecuteCommand(sql);
 
-                AdatbazisVerzioRegisztacio(40);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_I_KARTYA_2_LETREHOZAS);
                 _commit();
 
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_I_KARTYA_2 létrehozás sikeres");
@@ -450,7 +450,7 @@ inner join kartya_csoport t3 on (t3.id = t1.kartya_csoport_id);");
 @"GRANT ALL ON VW_KARTYA_2 TO BABILON WITH GRANT OPTION");
                 _DBPort.ExecuteCommand(sql);
 
-                AdatbazisVerzioRegisztacio(41);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.VW_KARTYA_2_LETREHOZAS);
                 _commit();
 
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> VW_KARTYA_2 létrehozás sikeres");
@@ -478,7 +478,7 @@ inner join kartya_csoport t3 on (t3.id = t1.kartya_csoport_id);");
 @"CREATE ASCENDING INDEX NAPLO_FILE_IDX_FOGADAS ON NAPLO_FILE (FOGADAS_DATUM_IDO)");
                 _DBPort.ExecuteCommand(sql);
 
-                AdatbazisVerzioRegisztacio(42);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NAPLO_FILE_IDX_FOGADAS_DATUM_IDO_LETREHOZAS);
                 _commit();
 
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> NAPLO_FILE_IDX_FOGADAS_DATUM_IDO_LETREHOZAS sikeres");
@@ -509,7 +509,7 @@ inner join kartya_csoport t3 on (t3.id = t1.kartya_csoport_id);");
                 sql = "ALTER TABLE TRANZAKCIO_ESEMENY ADD CONSTRAINT FK_TRANZAKCIO_ESEMENY_VI FOREIGN KEY (VENDEG_ID) REFERENCES VENDEG (ID) ON DELETE SET DEFAULT ON UPDATE CASCADE";
                 _DBPort.ExecuteCommand(sql);
 
-                AdatbazisVerzioRegisztacio(43);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.TRANZAKCIO_ESEMENY_TABLA_VENDEG_ID_OSZLOP_LETREHOZAS);
                 _commit();
 
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> TRANZAKCIO_ESEMENY_TABLA_VENDEG_ID_OSZLOP_LETREHOZAS sikeres");
@@ -562,7 +562,7 @@ END");
 @"GRANT EXECUTE ON PROCEDURE SP_I_TRANZAKCIO_ESEMENY_2 TO BABILON");
                 _DBPort.ExecuteCommand(sql);
 
-                AdatbazisVerzioRegisztacio(44);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_I_TRANZAKCIO_ESEMENY_2_LETREHOZAS);
                 _commit();
 
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_I_TRANZAKCIO_ESEMENY_2 létrehozás sikeres");
@@ -607,7 +607,7 @@ END");
                 // back-fill. An empty result runs no statements.
                 _DBPort.ExecuteCommandList(SQLList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(45);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.TRANZAKCIO_ESEMENY_TABLA_VENDEG_ID_ADAT_FRISSITES);
                 _commit();
 
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> TRANZAKCIO_ESEMENY_TABLA_VENDEG_ID_ADAT_FRISSITES sikeres");
@@ -677,7 +677,7 @@ END");
                 _DBPort.ExecuteCommandList(SQLList.GetEnumerator());
 
 
-                AdatbazisVerzioRegisztacio(46);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.VENDEG_TR_SEGED_TABLA_LETREHOZAS);
                 _commit();
 
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> VENDEG_TR_SEGED_TABLA_LETREHOZAS sikeres");
@@ -713,7 +713,7 @@ END");
                 _DBPort.ExecuteCommandList(SQLList.GetEnumerator());
 
 
-                AdatbazisVerzioRegisztacio(47);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.VENDEG_AI_TRIGGER_LETREHOZAS);
                 _commit();
 
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> VENDEG_AI_TRIGGER_LETREHOZAS sikeres");

@@ -75,7 +75,7 @@ namespace TalsaTix.DatabaseManager
 
                 // The version is registered before the commit, so the schema change and its
                 // version number are committed together or not at all.
-                AdatbazisVerzioRegisztacio(48); //TRANZAKCIO_ESEMENY_AI_TRIGGER_LETREHOZAS
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.TRANZAKCIO_ESEMENY_AI_TRIGGER_LETREHOZAS); //TRANZAKCIO_ESEMENY_AI_TRIGGER_LETREHOZAS
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> TRANZAKCIO_ESEMENY_AI_TRIGGER_LETREHOZAS sikeres");
             }
@@ -119,7 +119,7 @@ where ((t2.d = 0) and (t2.s = 0));");
                 string sqlgrantstr = String.Format("GRANT ALL ON VW_VENDEG_TARTOZKODASI_HELY TO BABILON WITH GRANT OPTION");
                 _DBPort.ExecuteCommand(sqlgrantstr, false, 10);
 
-                AdatbazisVerzioRegisztacio(49); //VW_VENDEG_TARTOZKODASI_HELY_LETREHOZAS
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.VW_VENDEG_TARTOZKODASI_HELY_LETREHOZAS); //VW_VENDEG_TARTOZKODASI_HELY_LETREHOZAS
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> VW_VENDEG_TARTOZKODASI_HELY létrehozás sikeres");
             }
@@ -143,7 +143,7 @@ where ((t2.d = 0) and (t2.s = 0));");
                 string sqlstr = String.Format("alter table CSATORNA add KOMMUNIKACIOS_HATARIDO Int32");
                 _DBPort.ExecuteCommand(sqlstr, false, 10);
 
-                AdatbazisVerzioRegisztacio(50); //CSATORNA_TABLA_KOMMUNIKACIOS_HATARIDO_OSZLOP_LETREHOZAS
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.CSATORNA_TABLA_KOMMUNIKACIOS_HATARIDO_OSZLOP_LETREHOZAS); //CSATORNA_TABLA_KOMMUNIKACIOS_HATARIDO_OSZLOP_LETREHOZAS
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> CSATORNA_TABLA_KOMMUNIKACIOS_HATARIDO_OSZLOP_LETREHOZAS sikeres");
             }
@@ -193,7 +193,7 @@ where ((t2.d = 0) and (t2.s = 0));");
                 _DBPort.ExecuteCommandList(cmdList.GetEnumerator());
 
                 // This version follows 50, because the updates write the column that step adds.
-                AdatbazisVerzioRegisztacio(51); //CSATORNA_TABLA_KOMMUNIKACIOS_HATARIDO_ADAT_FRISSITES
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.CSATORNA_TABLA_KOMMUNIKACIOS_HATARIDO_ADAT_FRISSITES); //CSATORNA_TABLA_KOMMUNIKACIOS_HATARIDO_ADAT_FRISSITES
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> CSATORNA_TABLA_KOMMUNIKACIOS_HATARIDO_ADAT_FRISSITES sikeres");
             }
@@ -264,7 +264,7 @@ END");
                 string sqlgrstr = String.Format("GRANT EXECUTE ON PROCEDURE SP_I_CSATORNA_2 TO BABILON");
                 _DBPort.ExecuteCommand(sqlgrstr, false, 10);
 
-                AdatbazisVerzioRegisztacio(52); //SP_I_CSATORNA_2_LETREHOZAS
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_I_CSATORNA_2_LETREHOZAS); //SP_I_CSATORNA_2_LETREHOZAS
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_I_CSATORNA_2_LETREHOZAS sikeres");
             }
@@ -338,7 +338,7 @@ END");
                 string sqlgrstr = String.Format("GRANT EXECUTE ON PROCEDURE SP_U_CSATORNA_2 TO BABILON");
                 _DBPort.ExecuteCommand(sqlgrstr, false, 10);
 
-                AdatbazisVerzioRegisztacio(53); //SP_U_CSATORNA_2_LETREHOZAS
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_U_CSATORNA_2_LETREHOZAS); //SP_U_CSATORNA_2_LETREHOZAS
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_U_CSATORNA_2_LETREHOZAS sikeres");
             }
@@ -395,7 +395,7 @@ END");
 
                 _DBPort.ExecuteCommandList(command_list.GetEnumerator());
                 
-                AdatbazisVerzioRegisztacio(54); //NR_ATFOLYAS_MERO_TABLA_LETREHOZAS
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NR_ATFOLYAS_MERO_TABLA_LETREHOZAS); //NR_ATFOLYAS_MERO_TABLA_LETREHOZAS
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> NR_ATFOLYAS_MERO_TABLA_LETREHOZAS sikeres");
             }
@@ -450,7 +450,7 @@ END");
 
                 _DBPort.ExecuteCommandList(command_list.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(55); //ATFOLYAS_MERO_TANKOLAS_TABLA_LETREHOZAS
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.ATFOLYAS_MERO_TANKOLAS_TABLA_LETREHOZAS); //ATFOLYAS_MERO_TANKOLAS_TABLA_LETREHOZAS
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> ATFOLYAS_MERO_TANKOLAS_TABLA_LETREHOZAS sikeres");
             }
@@ -498,7 +498,7 @@ END");
                 string sqlgrstr = String.Format("GRANT EXECUTE ON PROCEDURE SP_U_ESZKOZ_2 TO BABILON");
                 _DBPort.ExecuteCommand(sqlgrstr, false, 10);
 
-                AdatbazisVerzioRegisztacio(56); //SP_U_ESZKOZ_2_LETREHOZAS
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_U_ESZKOZ_2_LETREHOZAS); //SP_U_ESZKOZ_2_LETREHOZAS
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_U_ESZKOZ_2_LETREHOZAS sikeres");
             }
@@ -622,7 +622,7 @@ END");
 
                 _DBPort.ExecuteCommandList(command_list.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(57); //ESZKOZ_BU_TRIGGER_FRISSITES
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.ESZKOZ_BU_TRIGGER_FRISSITES); //ESZKOZ_BU_TRIGGER_FRISSITES
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> ESZKOZ_BU_TRIGGER_FRISSITES sikeres");
             }

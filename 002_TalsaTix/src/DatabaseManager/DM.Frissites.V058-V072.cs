@@ -41,7 +41,7 @@ namespace TalsaTix.DatabaseManager
                 _DBPort.ExecuteCommandList(SQL_DOMAINLIST.GetEnumerator());
 
 
-                AdatbazisVerzioRegisztacio(58);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.BOOL_CHAR_DOMAIN_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> BOOL_CHAR_DOMAIN_LETREHOZAS sikeres");
 
@@ -70,7 +70,7 @@ namespace TalsaTix.DatabaseManager
                 _DBPort.ExecuteCommand(SQL, false, 10);
 
 
-                AdatbazisVerzioRegisztacio(59);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.BEALLITAS_TABLA_AKTIV_OSZLOP_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> BEALLITAS_TABLA_AKTIV_OSZLOP_LETREHOZAS sikeres");
 
@@ -98,7 +98,7 @@ namespace TalsaTix.DatabaseManager
                 _DBPort.ExecuteCommand(SQL, false, 10);
 
 
-                AdatbazisVerzioRegisztacio(60);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.BEALLITAS_PC_TABLA_AKTIV_OSZLOP_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> BEALLITAS_PC_TABLA_AKTIV_OSZLOP_LETREHOZAS sikeres");
 
@@ -159,7 +159,7 @@ END");
                 string SQL_GRANT = string.Format(@"GRANT EXECUTE ON PROCEDURE SP_BEALLITAS_SET_2 TO BABILON");
                 _DBPort.ExecuteCommand(SQL_GRANT, false, 10);
 
-                AdatbazisVerzioRegisztacio(61);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_BEALLITAS_SET_2_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_BEALLITAS_SET_2_LETREHOZAS sikeres");
 
@@ -214,7 +214,7 @@ END");
                 string SQL_GRANT = string.Format(@"GRANT EXECUTE ON PROCEDURE SP_BEALLITAS_PC_SET_2 TO BABILON");
                 _DBPort.ExecuteCommand(SQL_GRANT, false, 10);
 
-                AdatbazisVerzioRegisztacio(62);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_BEALLITAS_PC_SET_2_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_BEALLITAS_PC_SET_2_LETREHOZAS sikeres");
 
@@ -289,7 +289,7 @@ END");
                 
                 _DBPort.ExecuteCommandList(SQL_LIST.GetEnumerator());
                 
-                AdatbazisVerzioRegisztacio(63);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.ESZKOZ_FELH_ERT_TABLA_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> ESZKOZ_FELH_ERT_TABLA_LETREHOZAS sikeres");
             }
@@ -365,7 +365,7 @@ END");
                 string SQL_GRANT = string.Format(@"GRANT EXECUTE ON PROCEDURE SP_U_ESZKOZ_FELH_ERT TO BABILON");
                 _DBPort.ExecuteCommand(SQL_GRANT, false, 10);
 
-                AdatbazisVerzioRegisztacio(64);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_U_ESZKOZ_FELH_ERT_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_U_ESZKOZ_FELH_ERT_LETREHOZAS sikeres");
 
@@ -396,7 +396,7 @@ END");
                 _DBPort.ExecuteCommand(SQL, false, 10);
 
 
-                AdatbazisVerzioRegisztacio(65);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.HIBALISTA_TABLA_SMS_UZENET_OSZLOP_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> HIBALISTA_TABLA_SMS_UZENET_OSZLOP_LETREHOZAS sikeres");
 
@@ -444,7 +444,7 @@ END");
                     
                 }
 
-                AdatbazisVerzioRegisztacio(66);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.KULDOTT_SMS_DARAB_KULDOTT_SMS_HATAR_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> KULDOTT_SMS_DARAB_KULDOTT_SMS_HATAR_LETREHOZAS sikeres");
 
@@ -536,7 +536,7 @@ END");
                 string SQL_GRANT = string.Format(@"GRANT EXECUTE ON PROCEDURE SP_I_HIBALISTA_2 TO BABILON");
                 _DBPort.ExecuteCommand(SQL_GRANT, false, 10);
 
-                AdatbazisVerzioRegisztacio(67);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_I_HIBALISTA_2_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_I_HIBALISTA_2_LETREHOZAS sikeres");
 
@@ -594,7 +594,7 @@ END", @"""");
                 string SQL_GRANT = string.Format(@"GRANT EXECUTE ON PROCEDURE DEV_FILL_MERO_MODUL TO BABILON");
                 _DBPort.ExecuteCommand(SQL_GRANT, false, 10);
 
-                AdatbazisVerzioRegisztacio(68);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.DEV_FILL_MERO_MODUL_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> DEV_FILL_MERO_MODUL_LETREHOZAS sikeres");
 
@@ -622,7 +622,7 @@ END", @"""");
                 _DBPort.ExecuteCommand(SQL, false, 10);
 
 
-                AdatbazisVerzioRegisztacio(69);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.MERO_MODUL_TABLA_ANALOG_KUSZOB_OSZLOP_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> MERO_MODUL_TABLA_ANALOG_KUSZOB_OSZLOP_LETREHOZAS sikeres");
 
@@ -650,7 +650,7 @@ END", @"""");
                 _DBPort.ExecuteCommand(SQL, false, 10);
 
 
-                AdatbazisVerzioRegisztacio(70);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.MERO_MODUL_TABLA_ANALOG_KUSZOB_ALSO_OSZLOP_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> MERO_MODUL_TABLA_ANALOG_KUSZOB_ALSO_OSZLOP_LETREHOZAS sikeres");
 
@@ -708,7 +708,7 @@ END", @"""");
                 _DBPort.ExecuteCommandList(SQL_LIST.GetEnumerator());
 
 
-                AdatbazisVerzioRegisztacio(71);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.PARANCS_TABLA_KOD_MODOSITAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> PARANCS_TABLA_KOD_MODOSITAS sikeres");
 
@@ -740,7 +740,7 @@ END", @"""");
                 _DBPort.ExecuteCommand(SQL, false, 10);
 
 
-                AdatbazisVerzioRegisztacio(72);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.PARANCS_TABLA_KOD_TIPUS_MODOSITAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> PARANCS_TABLA_KOD_TIPUS_MODOSITAS sikeres");
 

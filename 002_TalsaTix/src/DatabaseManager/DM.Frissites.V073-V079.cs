@@ -26,7 +26,7 @@ namespace TalsaTix.DatabaseManager
                 }
                 // The version is registered inside the try. If registration throws, the catch also
                 // rolls back the column change, and the step stays unrecorded.
-                AdatbazisVerzioRegisztacio(73);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.PARANCS_TABLA_CIM_OSZLOP_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> PARANCS_TABLA_CIM_OSZLOP_LETREHOZAS sikeres");
             }
@@ -78,7 +78,7 @@ namespace TalsaTix.DatabaseManager
                     string _SQLCommandText = string.Format("GRANT EXECUTE ON PROCEDURE SP_I_PARANCS TO BABILON");
                     _DBPort.ExecuteCommand(_SQLCommandText, false, 10);
                 }
-                AdatbazisVerzioRegisztacio(74);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_I_PARANCS_FRISSITES);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_I_PARANCS_FRISSITES sikeres");
             }
@@ -169,7 +169,7 @@ namespace TalsaTix.DatabaseManager
                     string _SQLCommandText = string.Format("GRANT EXECUTE ON PROCEDURE SP_I_HIBALISTA_2 TO BABILON");
                     _DBPort.ExecuteCommand(_SQLCommandText, false, 10);
                 }
-                AdatbazisVerzioRegisztacio(75);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_I_HIBALISTA_2_FRISSITES);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_I_HIBALISTA_2_FRISSITES sikeres");
             }
@@ -202,7 +202,7 @@ namespace TalsaTix.DatabaseManager
 
                     _DBPort.ExecuteCommandList(_SQLCommandTextList.GetEnumerator());
                 }
-                AdatbazisVerzioRegisztacio(76);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NAPLO_FILE_LYUK_TABLA_ESZKOZ_KULSO_KULCS_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> NAPLO_FILE_LYUK_TABLA_ESZKOZ_KULSO_KULCS_LETREHOZAS sikeres");
             }
@@ -284,7 +284,7 @@ namespace TalsaTix.DatabaseManager
 
                     _DBPort.ExecuteCommandList(_SQLCommandTextList.GetEnumerator());
                 }
-                AdatbazisVerzioRegisztacio(77);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.ERTESITES_TABLA_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> ERTESITES_TABLA_LETREHOZAS sikeres");
             }
@@ -359,7 +359,7 @@ namespace TalsaTix.DatabaseManager
 
                     _DBPort.ExecuteCommandList(_SQLCommandTextList.GetEnumerator());
                 }
-                AdatbazisVerzioRegisztacio(78);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.FELHASZNALO_ERTESITES_TABLA_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> FELHASZNALO_ERTESITES_TABLA_LETREHOZAS sikeres");
             }
@@ -458,7 +458,7 @@ namespace TalsaTix.DatabaseManager
                     string _SQLCommandText = string.Format("GRANT EXECUTE ON PROCEDURE SP_I_ERTESITES TO BABILON");
                     _DBPort.ExecuteCommand(_SQLCommandText, false, 10);
                 }
-                AdatbazisVerzioRegisztacio(79);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_I_ERTESITES_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_I_ERTESITES_LETREHOZAS sikeres");
             }

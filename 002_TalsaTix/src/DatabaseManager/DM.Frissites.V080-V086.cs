@@ -126,7 +126,7 @@ values (@par_eszkoz_id, @par_tipus, @par_uzenet, @par_sms_uzenet, @par_datum_ido
                 // The version number is written in the same transaction as the converted data, so
                 // it is stored only if the whole conversion commits. On failure neither the rows
                 // nor the number remain, and the step can run again.
-                AdatbazisVerzioRegisztacio(80);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.HIBALISTA_KONVERZIO_ERTESITES_TABLABA);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> HIBALISTA_KONVERZIO_ERTESITES_TABLABA sikeres");
             }
@@ -288,7 +288,7 @@ END");
                 cmd = string.Format(@"GRANT EXECUTE ON PROCEDURE SP_GET_VERZIOK TO BABILON");
                 _DBPort.ExecuteCommand(cmd, false, 10);
 
-                AdatbazisVerzioRegisztacio(81);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_GET_VERZIOK_FRISSITES_3);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_GET_VERZIOK_FRISSITES_3 sikeres");
             }
@@ -345,7 +345,7 @@ END");
                 // rolls back the whole step, including the version number.
                 _DBPort.ExecuteCommandList(cmdList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(82);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NAPLO_FILE_2_TABLA_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> NAPLO_FILE_2_TABLA_LETREHOZAS sikeres");
             }
@@ -396,7 +396,7 @@ END");
                 cmd = string.Format(@"GRANT EXECUTE ON PROCEDURE SP_I_NAPLO_FILE_2_1 TO BABILON");
                 _DBPort.ExecuteCommand(cmd, false, 10);
 
-                AdatbazisVerzioRegisztacio(83);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_I_NAPLO_FILE_2_1_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_I_NAPLO_FILE_2_1_LETREHOZAS sikeres");
             }
@@ -458,7 +458,7 @@ END
                 cmd = string.Format(@"GRANT EXECUTE ON PROCEDURE SP_I_ESZKOZ TO BABILON");
                 _DBPort.ExecuteCommand(cmd, false, 10);
 
-                AdatbazisVerzioRegisztacio(84);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_I_ESZKOZ_FRISSITES_3);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_I_ESZKOZ_FRISSITES_3 sikeres");
             }
@@ -508,7 +508,7 @@ END
 
                 _DBPort.ExecuteCommandList(cmdList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(85);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.KULDOTT_SMS_FELHASZNALO_TABLA_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> KULDOTT_SMS_FELHASZNALO_TABLA_LETREHOZAS sikeres");
             }
@@ -552,7 +552,7 @@ public void FOGADOTT_SMS_TABLA_LETREHOZAS()
 
                 _DBPort.ExecuteCommandList(cmdList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(86);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.FOGADOTT_SMS_TABLA_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> FOGADOTT_SMS_TABLA_LETREHOZAS sikeres");
             }

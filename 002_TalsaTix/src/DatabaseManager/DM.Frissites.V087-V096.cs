@@ -59,7 +59,7 @@ namespace TalsaTix.DatabaseManager
                 _DBPort.ExecuteCommandList(qry.GetEnumerator());
                 // Registered before commit so that the version number and the schema objects
                 // become visible together.
-                AdatbazisVerzioRegisztacio(87);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.KULDOTT_SMS_ESZKOZ_TABLA_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> KULDOTT_SMS_ESZKOZ_TABLA_LETREHOZAS sikeres");
             }
@@ -128,7 +128,7 @@ namespace TalsaTix.DatabaseManager
                 qry.Add("GRANT ALL ON UTVONAL TO BABILON WITH GRANT OPTION");
          
                 _DBPort.ExecuteCommandList(qry.GetEnumerator());
-                AdatbazisVerzioRegisztacio(88);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.UTVONAL_TABLA_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> UTVONAL_TABLA_LETREHOZAS sikeres");
             }
@@ -193,7 +193,7 @@ namespace TalsaTix.DatabaseManager
                 qry.Add("GRANT ALL ON UTVONAL_CSOMOPONT TO BABILON WITH GRANT OPTION");
 
                 _DBPort.ExecuteCommandList(qry.GetEnumerator());
-                AdatbazisVerzioRegisztacio(89);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.UTVONAL_CSOMOPONT_TABLA_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> UTVONAL_CSOMOPONT_TABLA_LETREHOZAS sikeres");
             }
@@ -261,7 +261,7 @@ namespace TalsaTix.DatabaseManager
                 
 
                 _DBPort.ExecuteCommandList(qry.GetEnumerator());
-                AdatbazisVerzioRegisztacio(90);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.REL_UTVONAL_UTVONAL_CSOMOPONT_TABLA_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> REL_UTVONAL_UTVONAL_CSOMOPONT_TABLA_LETREHOZAS sikeres");
             }
@@ -328,7 +328,7 @@ namespace TalsaTix.DatabaseManager
                 qry.Add("GRANT ALL ON REL_ESZKOZ_UTVONAL TO BABILON WITH GRANT OPTION");
 
                 _DBPort.ExecuteCommandList(qry.GetEnumerator());
-                AdatbazisVerzioRegisztacio(92);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.REL_ESZKOZ_UTVONAL_TABLA_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> REL_ESZKOZ_UTVONAL_TABLA_LETREHOZAS sikeres");
             }
@@ -376,7 +376,7 @@ END
                 str_qry = string.Format(@"GRANT EXECUTE ON PROCEDURE SP_U_REL_ESZKOZ_UTVONAL TO BABILON");
                 _DBPort.ExecuteCommand(str_qry);
 
-                AdatbazisVerzioRegisztacio(93);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_U_REL_ESZKOZ_UTVONAL_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_U_REL_ESZKOZ_UTVONAL_LETREHOZAS sikeres");
             }
@@ -403,7 +403,7 @@ END
                 string str_qry = string.Format(@"update kartya t1 set t1.szabvany = 1 where (t1.szabvany is null) or (t1.szabvany = 0)");
                 _DBPort.ExecuteCommand(str_qry);
 
-                AdatbazisVerzioRegisztacio(94);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.KARTYA_TABLA_SZABVANY_OSZLOP_FRISSITES);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> KARTYA_TABLA_SZABVANY_OSZLOP_FRISSITES sikeres");
             }
@@ -580,7 +580,7 @@ END");
                 str_qry = string.Format(@"GRANT EXECUTE ON PROCEDURE SP_GET_VERZIOK TO BABILON");
                 _DBPort.ExecuteCommand(str_qry);
 
-                AdatbazisVerzioRegisztacio(95);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_GET_VERZIOK_FRISSITES_4);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_GET_VERZIOK_FRISSITES_4 sikeres");
             }
@@ -629,7 +629,7 @@ END");
                 qry.Add("GRANT ALL ON MEGTETT_UTVONAL TO BABILON WITH GRANT OPTION");
 
                 _DBPort.ExecuteCommandList(qry.GetEnumerator());
-                AdatbazisVerzioRegisztacio(96);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.MEGTETT_UTVONAL_TABLA_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> MEGTETT_UTVONAL_TABLA_LETREHOZAS sikeres");
             }

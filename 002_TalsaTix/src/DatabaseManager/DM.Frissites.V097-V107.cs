@@ -54,7 +54,7 @@ namespace TalsaTix.DatabaseManager
                 this._DBPort.ExecuteCommandList(_commands.GetEnumerator());
                 // The version is registered before the commit, so the schema change and its
                 // version number are committed or rolled back together.
-                AdatbazisVerzioRegisztacio(97);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.CSATOLO_TABLA_LETREHOZAS);
                
                 _commit();
                 this.DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> CSATOLO_TABLA_LEREHOZAS sikeres");
@@ -88,7 +88,7 @@ namespace TalsaTix.DatabaseManager
          
                 this._DBPort.ExecuteCommandList(_commands.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(98);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.CSATOLO_TABLA_INICIALIZALAS);
     
                 _commit();
                 this.DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> CSATOLO_TABLA_INICIALIZALAS sikeres");
@@ -142,7 +142,7 @@ namespace TalsaTix.DatabaseManager
                 _commands.Add("GRANT ALL ON REL_FELHASZNALO_CSATOLO TO BABILON WITH GRANT OPTION");
           
                 this._DBPort.ExecuteCommandList(_commands.GetEnumerator());
-                AdatbazisVerzioRegisztacio(99);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.REL_FELHASZNALO_CSATOLO_TABLA_LETREHOZAS);
    
                 _commit();
                 this.DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> REL_FELHASZNALO_CSATOLO_TABLA_LETREHOZAS sikeres");
@@ -194,7 +194,7 @@ namespace TalsaTix.DatabaseManager
                 // An empty user list gives an empty command list. The version is still registered.
                 this._DBPort.ExecuteCommandList(_commands.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(100);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.REL_FELHASZNALO_CSATOLO_TABLA_INICIALIZALAS);
 
                 _commit();
                 this.DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> REL_FELHASZNALO_CSATOLO_TABLA_INICIALIZALAS sikeres");
@@ -240,7 +240,7 @@ namespace TalsaTix.DatabaseManager
                 _commands.Add("GRANT ALL ON JARMU_GYARTMANY TO BABILON WITH GRANT OPTION");
 
                 this._DBPort.ExecuteCommandList(_commands.GetEnumerator());
-                AdatbazisVerzioRegisztacio(101);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.JARMU_GYARTMANY_TABLA_LETREHOZAS);
                
                 _commit();
                 this.DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> JARMU_GYARTMANY_TABLA_LETREHOZAS sikeres");
@@ -320,7 +320,7 @@ namespace TalsaTix.DatabaseManager
                 _commands.Add(_getJarmuGyartmanyInsert("VOLVO"));
                 this._DBPort.ExecuteCommandList(_commands.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(102);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.JARMU_GYARTMANY_TABLA_INICIALIZALAS);
 
                 _commit();
                 this.DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> JARMU_GYARTMANY_TABLA_INICIALIZALAS sikeres");
@@ -378,7 +378,7 @@ namespace TalsaTix.DatabaseManager
                 _commands.Add("GRANT ALL ON JARMU_TIPUS TO BABILON WITH GRANT OPTION");
 
                 this._DBPort.ExecuteCommandList(_commands.GetEnumerator());
-                AdatbazisVerzioRegisztacio(103);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.JARMU_TIPUS_TABLA_LETREHOZAS);
                 
                 _commit();
                 this.DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> JARMU_TIPUS_TABLA_LETREHOZAS sikeres");
@@ -409,7 +409,7 @@ namespace TalsaTix.DatabaseManager
 
                 this._DBPort.ExecuteCommandList(_commands.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(104);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.JARMU_TIPUS_TABLA_INICIALIZALAS);
             
                 _commit();
                 this.DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> JARMU_TIPUS_TABLA_INICIALIZALAS sikeres");
@@ -491,7 +491,7 @@ namespace TalsaTix.DatabaseManager
                 _commands.Add("GRANT ALL ON JARMU TO BABILON WITH GRANT OPTION");
 
                 this._DBPort.ExecuteCommandList(_commands.GetEnumerator());
-                AdatbazisVerzioRegisztacio(105);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.JARMU_TABLA_LETREHOZAS);
                
                 _commit();
                 this.DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> JARMU_TABLA_LETREHOZAS sikeres");
@@ -562,7 +562,7 @@ END");
 
                 string query2 = string.Format(@"GRANT EXECUTE ON PROCEDURE SP_I_JARMU TO BABILON");
                 _DBPort.ExecuteCommand(query2, false, 10);
-                AdatbazisVerzioRegisztacio(106);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_I_JARMU_LETREHOZAS);
                 _commit();
                 this.DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_I_JARMU létrehozás sikeres");
             }
@@ -628,7 +628,7 @@ END");
                 // The CREATE runs before the GRANT, even though the GRANT text is built first.
                 this._DBPort.ExecuteCommand(query, false, 10);
                 _DBPort.ExecuteCommand(query2, false, 10);
-                AdatbazisVerzioRegisztacio(107);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_U_JARMU_LETREHOZAS);
                 _commit();
                 this.DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_U_JARMU létrehozás sikeres");
             }

@@ -194,7 +194,7 @@ namespace TalsaTix.DatabaseManager
 
                 // The version is registered inside the same transaction as the DDL, so it is
                 // stored only if every statement before it succeeded.
-                AdatbazisVerzioRegisztacio(108);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_GET_VERZIOK_FRISSITES_5);
 
                 _commit();
 
@@ -272,7 +272,7 @@ namespace TalsaTix.DatabaseManager
 
                 // Each upgrade step records its own number, so versions 108 to 119 follow the
                 // order these methods are expected to run in.
-                AdatbazisVerzioRegisztacio(109);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.REL_ESZKOZ_JARMU_TABLA_LETREHOZAS);
 
                 _commit();
 
@@ -344,7 +344,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(sqlList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(110);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.REL_VENDEG_JARMU_TABLA_LETREHOZAS);
 
                 _commit();
 
@@ -407,7 +407,7 @@ namespace TalsaTix.DatabaseManager
 
                 #endregion
 
-                AdatbazisVerzioRegisztacio(111);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_GET_CSATOLO_GYEREK_LETREHOZAS);
 
                 _commit();
 
@@ -470,7 +470,7 @@ namespace TalsaTix.DatabaseManager
 
                 #endregion
 
-                AdatbazisVerzioRegisztacio(112);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_GET_FELHASZNALO_CSATOLO_LETREHOZAS);
 
                 _commit();
 
@@ -505,7 +505,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(sqlList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(113);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.ESZKOZ_SEGED_TABLA_OLVASASI_INDEX_OSZLOP_LETREHOZAS);
 
                 _commit();
 
@@ -633,7 +633,7 @@ namespace TalsaTix.DatabaseManager
                 // same transaction as the reads.
                 _DBPort.ExecuteCommandList(sqlList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(114);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.ESZKOZ_SEGED_TABLA_OLVASASI_INDEX_OSZLOP_INICIALIZALAS);
 
                 _commit();
 
@@ -666,7 +666,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommand(sql);
 
-                AdatbazisVerzioRegisztacio(115);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.KARTYA_SZABVANY_OSZLOP_NOT_NULL_LETREHOZAS);
 
                 _commit();
 
@@ -699,7 +699,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommand(sql);
 
-                AdatbazisVerzioRegisztacio(116);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.KARTYA_SZAM_SZABVANY_INDEX_LETREHOZAS);
 
                 _commit();
 
@@ -744,7 +744,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(sqlList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(117);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.CSATOLO_AI_TRIGGER_LETREHOZAS);
 
                 _commit();
 
@@ -799,7 +799,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(sqlList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(118);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.CIM_TABLA_LETREHOZAS);
 
                 _commit();
 
@@ -834,7 +834,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(sqlList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(119);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.CIM_TABLA_INICIALIZALAS);
 
                 _commit();
 

@@ -81,7 +81,7 @@ namespace TalsaTix.DatabaseManager
                 i_s.Add("GRANT ALL ON CEG TO BABILON WITH GRANT OPTION");
 
                 _DBPort.ExecuteCommandList(i_s.GetEnumerator());
-                AdatbazisVerzioRegisztacio(120);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.CEG_TABLA_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> CEG_TABLA_LETREHOZAS sikeres");
             }
@@ -105,7 +105,7 @@ namespace TalsaTix.DatabaseManager
                 i_s.Add("INSERT INTO CEG(ID,CSATOLO_ID,NEV,TELJES_NEV,MEGJEGYZES,CIM_ID,CEGJEGYZEKSZAM,ADOSZAM,DATUM_IDO,D)  VALUES (0, 0, 'RENDSZER', '', '', 0, '', '','2015.01.17. 7:00',0)");
 
                 _DBPort.ExecuteCommandList(i_s.GetEnumerator());
-                AdatbazisVerzioRegisztacio(121);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.CEG_TABLA_INICIALIZALAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> CEG_TABLA_INICIALIZALAS sikeres");
             }
@@ -130,7 +130,7 @@ namespace TalsaTix.DatabaseManager
                 i_s.Add("ALTER TABLE JARMU ADD CONSTRAINT FK_JARMU_4 FOREIGN KEY (CEG_ID) REFERENCES CEG (ID) ON DELETE SET DEFAULT ON UPDATE CASCADE");
 
                 _DBPort.ExecuteCommandList(i_s.GetEnumerator());
-                AdatbazisVerzioRegisztacio(122);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.JARMU_TABLA_CEG_ID_OSZLOP_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> JARMU_TABLA_CEG_ID_OSZLOP_LETREHOZAS sikeres");
             }
@@ -316,7 +316,7 @@ END");
                 _DBPort.ExecuteCommand(i_s, false, 10);
                 String j_s = String.Format(@"GRANT EXECUTE ON PROCEDURE SP_GET_VERZIOK TO BABILON");
                 _DBPort.ExecuteCommand(j_s, false, 10);
-                AdatbazisVerzioRegisztacio(123);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_GET_VERZIOK_FRISSITES_6);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_GET_VERZIOK_FRISSITES_6 sikeres");
             }
@@ -377,7 +377,7 @@ END");
                 _DBPort.ExecuteCommand(i_s, false, 10);
                 String j_s = String.Format(@"GRANT EXECUTE ON PROCEDURE SP_I_JARMU TO BABILON");
                 _DBPort.ExecuteCommand(j_s, false, 10);
-                AdatbazisVerzioRegisztacio(124);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_I_JARMU_FRISSITES);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_I_JARMU frissítés sikeres");
             }
@@ -436,7 +436,7 @@ END");
                 _DBPort.ExecuteCommand(i_s, false, 10);
                 String j_s = String.Format(@"GRANT EXECUTE ON PROCEDURE SP_U_JARMU TO BABILON");
                 _DBPort.ExecuteCommand(j_s, false, 10);
-                AdatbazisVerzioRegisztacio(125);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_U_JARMU_FRISSITES);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_U_JARMU frissítés sikeres");
             }
@@ -462,7 +462,7 @@ END");
                 i_s.Add(String.Format("alter table ESZKOZ_SEGED add ALLAPOT BLOB_32"));
 
                 _DBPort.ExecuteCommandList(i_s.GetEnumerator());
-                AdatbazisVerzioRegisztacio(126);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.ESZKOZ_SEGED_TABLA_ALLAPOT_OSZLOP_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> ESZKOZ_SEGED_TABLA_ALLAPOT_OSZLOP_LETREHOZAS sikeres");
             }
@@ -497,7 +497,7 @@ END");
                         _DBPort.ExecuteCommand("update eszkoz_seged t1 set t1.allapot = @par_allapot where t1.eszkoz_id = @par_eszkoz_id", pars, false, 10);
                 }
 
-                AdatbazisVerzioRegisztacio(127);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.ESZKOZ_SEGED_TABLA_ALLAPOT_OSZLOP_INICIALIZALAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> ESZKOZ_SEGED_TABLA_ALLAPOT_OSZLOP_INICIALIZALAS sikeres");
             }
@@ -522,7 +522,7 @@ END");
                 i_s.Add("ALTER TABLE vendeg_csoport ADD CONSTRAINT FK_VENDEG_CSOPORT_CSATOLO FOREIGN KEY (CSATOLO_ID) REFERENCES CSATOLO (ID) ON DELETE SET DEFAULT ON UPDATE CASCADE");
 
                 _DBPort.ExecuteCommandList(i_s.GetEnumerator());
-                AdatbazisVerzioRegisztacio(128);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.VENDEG_CSOPORT_TABLA_CSATOLO_ID_OSZLOP_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> VENDEG_CSOPORT_TABLA_CSATOLO_ID_OSZLOP_LETREHOZAS sikeres");
             }
@@ -547,7 +547,7 @@ END");
                 i_s.Add("ALTER TABLE felhasznalo_csoport ADD CONSTRAINT FK_FELHASZNALO_CSOPORT_CSATOLO FOREIGN KEY (CSATOLO_ID) REFERENCES CSATOLO (ID) ON DELETE SET DEFAULT ON UPDATE CASCADE");
 
                 _DBPort.ExecuteCommandList(i_s.GetEnumerator());
-                AdatbazisVerzioRegisztacio(129);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.FELHASZNALO_CSOPORT_TABLA_CSATOLO_ID_OSZLOP_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> FELHASZNALO_CSOPORT_TABLA_CSATOLO_ID_OSZLOP_LETREHOZAS sikeres");
             }
@@ -572,7 +572,7 @@ END");
                 i_s.Add(String.Format("UPDATE felhasznalo_csoport t1 SET t1.csatolo_id = 0 WHERE t1.s > 0"));
 
                 _DBPort.ExecuteCommandList(i_s.GetEnumerator());
-                AdatbazisVerzioRegisztacio(130);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.FELHASZNALO_CSOPORT_TABLA_CSATOLO_ID_OSZLOP_INICIALIZALAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> FELHASZNALO_CSOPORT_TABLA_CSATOLO_ID_OSZLOP_INICIALIZALAS sikeres");
             }
@@ -596,7 +596,7 @@ END");
                 i_s.Add(String.Format("DROP TRIGGER TULAJDONSAG_AI0"));
 
                 _DBPort.ExecuteCommandList(i_s.GetEnumerator());
-                AdatbazisVerzioRegisztacio(131);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.TULAJDONSAG_AI0_TRIGGER_TORLES);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> TULAJDONSAG_AI0_TRIGGER_TORLES sikeres");
             }
@@ -620,7 +620,7 @@ END");
                 i_s.Add(String.Format("DROP TRIGGER VENDEG_CSOPORT_AI0"));
 
                 _DBPort.ExecuteCommandList(i_s.GetEnumerator());
-                AdatbazisVerzioRegisztacio(132);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.VENDEG_CSOPORT_AI0_TRIGGER_TORLES);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> VENDEG_CSOPORT_AI0_TRIGGER_TORLES sikeres");
             }
@@ -673,7 +673,7 @@ END");
                 i_s1.Add("INSERT INTO CIM(ID, IRANYITOSZAM, VAROS, UTCA_HAZSZAM) VALUES (1, 0, '', '')");
 
                 _DBPort.ExecuteCommandList(i_s1.GetEnumerator());
-                AdatbazisVerzioRegisztacio(134);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.CIM_ID_MODOSITAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> CIM_ID_MODOSITAS sikeres");
             }

@@ -58,7 +58,7 @@ namespace TalsaTix.DatabaseManager
                 commandList.Add(String.Format("update csatolo t1 set t1.apa_id = 1 where t1.apa_id = 100"));
                 _DBPort.ExecuteCommandList(commandList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(135);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.CSATOLO_ID_MODOSITAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> CSATOLO_ID_MODOSITAS sikeres");
             }
@@ -90,7 +90,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(commandList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(136);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.CEG_TABLA_INICIALIZALAS_2);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> CEG_TABLA_INICIALIZALAS_2 sikeres");
             }
@@ -123,7 +123,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(commandList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(137);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.FELHASZNALO_CSOPORT_TABLA_INICIALIZALAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> FELHASZNALO_CSOPORT_TABLA_INICIALIZALAS sikeres");
             }
@@ -174,7 +174,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(commandList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(138);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.FELHASZNALO_TABLA_INICIALIZALAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> FELHASZNALO_TABLA_INICIALIZALAS sikeres");
             }
@@ -242,7 +242,7 @@ namespace TalsaTix.DatabaseManager
                 commandList.Add("GRANT ALL ON BIZONYLAT TO BABILON WITH GRANT OPTION");
                 _DBPort.ExecuteCommandList(commandList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(139);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.BIZONYLAT_TABLA_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> BIZONYLAT_TABLA_LETREHOZAS sikeres");
             }
@@ -348,7 +348,7 @@ END");
                 _DBPort.ExecuteCommand(gcommand, false, 10);
 
 
-                AdatbazisVerzioRegisztacio(140);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_I_ERTESITES_FRISSITES);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_I_ERTESITES frissítés sikeres");
             }
@@ -377,7 +377,7 @@ END");
 
                 _DBPort.ExecuteCommandList(commandList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(141);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NR_MULTI_RFIDREADER_KARTYA_SZAM_OSZLOP_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> NR_MULTI_RFIDREADER_KARTYA_SZAM_OSZLOP_LETREHOZAS sikeres");
             }
@@ -456,7 +456,7 @@ END");
                     lastId = end;
                 }
 
-                AdatbazisVerzioRegisztacio(142);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NR_MULTI_RFIDREADER_KARTYA_SZAM_OSZLOP_INICIALIZALAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> NR_MULTI_RFIDREADER_KARTYA_SZAM_OSZLOP_INICIALIZALAS sikeres");
             }
@@ -508,7 +508,7 @@ END");
 
                 _DBPort.ExecuteCommand(command, false, 10);
 
-                AdatbazisVerzioRegisztacio(143);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.KARTYA_BU_TRIGGER_FRISSITES);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> KARTYA_BU_TRIGGER frissítés sikeres");
             }
@@ -591,7 +591,7 @@ END
 
                 _DBPort.ExecuteCommand(command, false, 10);
 
-                AdatbazisVerzioRegisztacio(144);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.ESZKOZ_AI_TRIGGER_FRISSITES);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> ESZKOZ_AI_TRIGGER frissítés sikeres");
             }
@@ -620,7 +620,7 @@ END
 
                 _DBPort.ExecuteCommand(command, false, 10);
 
-                AdatbazisVerzioRegisztacio(145);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NAPLO_REKORD_KULLANCS2_IDX2_INACTIVE);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> NAPLO_REKORD_KULLANCS2_IDX2_INACTIVE sikeres");
             }
@@ -647,7 +647,7 @@ END
 
                 _DBPort.ExecuteCommand(command, false, 10);
 
-                AdatbazisVerzioRegisztacio(146);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NAPLO_REKORD_KULLANCS2_IDX3_INACTIVE);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> NAPLO_REKORD_KULLANCS2_IDX3_INACTIVE sikeres");
             }
@@ -676,7 +676,7 @@ END
 
                 _DBPort.ExecuteCommand(command, false, 10);
 
-                AdatbazisVerzioRegisztacio(147);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NAPLO_REKORD_KULLANCS2_IDX5_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> NAPLO_REKORD_KULLANCS2_IDX5_LETREHOZAS sikeres");
             }
@@ -703,7 +703,7 @@ END
 
                 _DBPort.ExecuteCommand(command, false, 10);
 
-                AdatbazisVerzioRegisztacio(148);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NAPLO_REKORD_KULLANCS_IDX1_INACTIVE);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> NAPLO_REKORD_KULLANCS_IDX1_INACTIVE sikeres");
             }
@@ -730,7 +730,7 @@ END
 
                 _DBPort.ExecuteCommand(command, false, 10);
 
-                AdatbazisVerzioRegisztacio(149);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NAPLO_REKORD_KULLANCS_IDX3_INACTIVE);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> NAPLO_REKORD_KULLANCS_IDX3_INACTIVE sikeres");
             }

@@ -42,7 +42,7 @@ namespace TalsaTix.DatabaseManager
                 string strQuery = string.Format(@"CREATE ASCENDING INDEX NAPLO_REKORD_KULLANCS_IDX5 ON NAPLO_REKORD_KULLANCS(ESZKOZ_ID,DATUM_IDO,LOG_TIPUS)");
                 _DBPort.ExecuteCommand(strQuery, false, 10);
 
-                AdatbazisVerzioRegisztacio(150);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NAPLO_REKORD_KULLANCS_IDX5_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> NAPLO_REKORD_KULLANCS_IDX5_LETREHOZAS sikeres");
             }
@@ -68,7 +68,7 @@ namespace TalsaTix.DatabaseManager
                 string strQuery = string.Format(@"alter index NR_MULTI_RFIDREADER_IDX2 inactive");
                 _DBPort.ExecuteCommand(strQuery, false, 10);
 
-                AdatbazisVerzioRegisztacio(151);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NR_MULTI_RFIDREADER_IDX2_INACTIVE);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> NR_MULTI_RFIDREADER_IDX2_INACTIVE sikeres");
             }
@@ -90,7 +90,7 @@ namespace TalsaTix.DatabaseManager
                 string strQuery = string.Format(@"alter index NR_MULTI_RFIDREADER_IDX3 inactive");
                 _DBPort.ExecuteCommand(strQuery, false, 10);
 
-                AdatbazisVerzioRegisztacio(152);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NR_MULTI_RFIDREADER_IDX3_INACTIVE);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> NR_MULTI_RFIDREADER_IDX3_INACTIVE sikeres");
             }
@@ -112,7 +112,7 @@ namespace TalsaTix.DatabaseManager
                     string strQuery = string.Format(@"CREATE ASCENDING INDEX NR_MULTI_RFIDREADER_IDX5 ON NR_MULTI_RFIDREADER(ESZKOZ_ID,DATUM_IDO,LOG_TIPUS)");
                     _DBPort.ExecuteCommand(strQuery, false, 10);
 
-                AdatbazisVerzioRegisztacio(153);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NR_MULTI_RFIDREADER_IDX5_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> NR_MULTI_RFIDREADER_IDX5_LETREHOZAS sikeres");
             }
@@ -136,7 +136,7 @@ namespace TalsaTix.DatabaseManager
                 string strQuery = string.Format(@"CREATE ASCENDING INDEX NAPLO_REKORD_RFIDREADER_IDX2 ON NAPLO_REKORD_RFIDREADER(DATUM_IDO)");
                 _DBPort.ExecuteCommand(strQuery, false, 10);
 
-                AdatbazisVerzioRegisztacio(154);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NAPLO_REKORD_RFIDREADER_IDX2_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> NAPLO_REKORD_RFIDREADER_IDX2_LETREHOZAS sikeres");
             }
@@ -158,7 +158,7 @@ namespace TalsaTix.DatabaseManager
                 string strQuery = string.Format(@"CREATE ASCENDING INDEX NAPLO_REKORD_RFIDREADER_IDX5 ON NAPLO_REKORD_RFIDREADER(ESZKOZ_ID,DATUM_IDO,LOG_TIPUS)");
                 _DBPort.ExecuteCommand(strQuery, false, 10);
 
-                AdatbazisVerzioRegisztacio(155);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NAPLO_REKORD_RFIDREADER_IDX5_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> NAPLO_REKORD_RFIDREADER_IDX5_LETREHOZAS sikeres");
             }
@@ -189,7 +189,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(qList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(156);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.FELHASZNALO_TABLA_VENDEG_ID_OSZLOP_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> FELHASZNALO_TABLA_VENDEG_ID_OSZLOP_LETREHOZAS sikeres");
             }
@@ -216,7 +216,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(qList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(157);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.RENDSZER_VENDEG_NEV_FRISSITES);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> RENDSZER_VENDEG_NEV_FRISSITES sikeres");
             }
@@ -279,7 +279,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(qList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(158);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.FELHASZNALO_TABLA_TOROLOT_FELHASZNALOK_ELLENORZESE);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> FELHASZNALO_TABLA_TOROLOT_FELHASZNALOK_ELLENORZESE sikeres");
             }
@@ -306,7 +306,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(qList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(159);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.FELHASZNALO_TABLA_U_FELHASZNALO_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> FELHASZNALO_TABLA_U_FELHASZNALO_LETREHOZAS sikeres");
             }
@@ -333,7 +333,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(qList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(160);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.CSATORNA_TABLA_KULSO_PORT_OSZLOP_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> CSATORNA_TABLA_KULSO_PORT_OSZLOP_LETREHOZAS sikeres");
             }
@@ -406,7 +406,7 @@ END");
                 string grantStr = string.Format(@"GRANT EXECUTE ON PROCEDURE SP_I_CSATORNA_3 TO BABILON");
                 _DBPort.ExecuteCommand(grantStr, false, 10);
 
-                AdatbazisVerzioRegisztacio(161);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_I_CSATORNA_3_LETREHOZAS);
                 _commit();
 
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_I_CSATORNA_3_LETREHOZAS sikeres");
@@ -484,7 +484,7 @@ END");
                 string grantStr = string.Format(@"GRANT EXECUTE ON PROCEDURE SP_U_CSATORNA_3 TO BABILON");
                 _DBPort.ExecuteCommand(grantStr, false, 10);
 
-                AdatbazisVerzioRegisztacio(162);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_U_CSATORNA_3_LETREHOZAS);
                 _commit();
 
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> SP_U_CSATORNA_3_LETREHOZAS sikeres");
@@ -513,7 +513,7 @@ END");
 
                 _DBPort.ExecuteCommandList(qList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(163);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NAPLO_REKORD_RFIDREADER_KARTYA_SZAM_OSZLOP_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> NAPLO_REKORD_RFIDREADER_KARTYA_SZAM_OSZLOP_LETREHOZAS sikeres");
             }
@@ -585,7 +585,7 @@ END");
                     qStartId = rekordId;
                 }
 
-                AdatbazisVerzioRegisztacio(164);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NAPLO_REKORD_RFIDREADER_KARTYA_SZAM_OSZLOP_INICIALIZALAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> NAPLO_REKORD_RFIDREADER_KARTYA_SZAM_OSZLOP_INICIALIZALAS sikeres");
             }
@@ -655,7 +655,7 @@ END");
 
                 _DBPort.ExecuteCommandList(qList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(165);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.MOZGAS_JOGCIM_TABLA_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> MOZGAS_JOGCIM_TABLA_LETREHOZAS sikeres");
             }
@@ -680,7 +680,7 @@ END");
                 mjr.MozgasJogcimRegisztracioRendszer(DBMozgasJogcim.KILEPES);
                 mjr.MozgasJogcimRegisztracioRendszer(DBMozgasJogcim.NINCS_JOGCIM);
 
-                AdatbazisVerzioRegisztacio(166);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.MOZGAS_JOGCIM_TABLA_INICIALIZALAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> MOZGAS_JOGCIM_TABLA_INICIALIZALAS sikeres");
             }
@@ -707,7 +707,7 @@ END");
 
                 _DBPort.ExecuteCommandList(qList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(167);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.TRANZAKCIO_ESEMENY_MOZGAS_JOGCIM_ID_OSZLOP_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> TRANZAKCIO_ESEMENY_MOZGAS_JOGCIM_ID_OSZLOP_LETREHOZAS sikeres");
             }

@@ -37,7 +37,7 @@ namespace TalsaTix.DatabaseManager
 
                 // The version is registered only after every command has run, so a failing command
                 // skips it. Each step carries the next number in order, from 168 here up to 179.
-                AdatbazisVerzioRegisztacio(168);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.VENDEG_TR_SEGED_TABLA_INICIALIZALAS);
 
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> VENDEG_TR_SEGED_TABLA_INICIALIZALAS sikeres");
@@ -89,7 +89,7 @@ namespace TalsaTix.DatabaseManager
                 }
                 _DBPort.ExecuteCommandList(list.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(169);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.INFOPULT_ESZKOZ_NAPLO_TABLA_MODOSITAS);
 
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> INFOPULT_ESZKOZ_NAPLO_TABLA_MODOSITAS sikeres");
@@ -167,7 +167,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(list.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(170);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.UTVONAL_2_TABLA_LETREHOZAS);
 
                 _commit();
                 this._logInformation(String.Format("AdatbázisVerzió >> {0} sikeres", ELJARAS_NEV));
@@ -238,7 +238,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(list.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(171);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.UTVONAL_CSOMOPONT_2_TABLA_LETREHOZAS);
 
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> UTVONAL_CSOMOPONT_2_TABLA_LETREHOZAS sikeres");
@@ -313,7 +313,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(list.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(172);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.REL_UTVONAL_UTVONAL_CSOMOPONT_2_TABLA_LETREHOZAS);
 
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> REL_UTVONAL_UTVONAL_CSOMOPONT_2_TABLA_LETREHOZAS sikeres");
@@ -352,7 +352,7 @@ namespace TalsaTix.DatabaseManager
                 
                 _DBPort.ExecuteCommandList(list.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(173);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.UTVONAL_2_START_UTVONAL_CSOMOPONT_ID_OSZLOP_LETREHOZAS);
 
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> UTVONAL_2_START_UTVONAL_CSOMOPONT_ID_OSZLOP_LETREHOZAS sikeres");
@@ -384,7 +384,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(list.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(174);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.UTVONAL_CSOMOPONT_2_UNIQUE_LETREHOZAS);
 
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> UTVONAL_CSOMOPONT_2_UNIQUE_LETREHOZAS sikeres");
@@ -413,7 +413,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(list.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(175);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.MOZGAS_JOGCIM_NAPI_MUNKAIDO_OSZLOP_LETREHOZAS);
 
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> MOZGAS_JOGCIM_NAPI_MUNKAIDO_OSZLOP_LETREHOZAS sikeres");
@@ -482,7 +482,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(list.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(176);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.MUNKAIDO_SABLON_TABLA_LETREHOZAS);
 
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> MUNKAIDO_SABLON_TABLA_LETREHOZAS sikeres");
@@ -545,7 +545,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(list.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(177);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.REL_MUNK_SAB_MOZG_JOG_TABLA_LETREHOZAS);
 
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> REL_MUNK_SAB_MOZG_JOG_TABLA_LETREHOZAS sikeres");
@@ -607,7 +607,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(list.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(178);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.REL_VEND_CSOP_MUNK_SAB_TABLA_LETREHOZAS);
 
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> REL_VEND_CSOP_MUNK_SAB_TABLA_LETREHOZAS sikeres");
@@ -636,7 +636,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(list.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(179);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.REL_UTVONAL_UCS_2_SORSZAM_OSZLOP_LETREHOZAS);
 
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> REL_UTVONAL_UCS_2_SORSZAM_OSZLOP_LETREHOZAS sikeres");

@@ -32,7 +32,7 @@ namespace TalsaTix.DatabaseManager
 
                 // The version is registered inside the same transaction as the schema change. Both
                 // commit together, or both roll back and the step stays unrecorded.
-                AdatbazisVerzioRegisztacio(180);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.UNQ_REL_UTVONAL_UCS_2_TORLES);
 
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> UNQ_REL_UTVONAL_UCS_2_TORLES sikeres");
@@ -85,7 +85,7 @@ begin
 END");
                 _DBPort.ExecuteCommand(strSqlCommand, false, 10);
 
-                AdatbazisVerzioRegisztacio(181);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.KARTYA_BU_TRIGGER_FRISSITES_2);
 
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> KARTYA_BU_TRIGGER_FRISSITES_2 sikeres");
@@ -142,7 +142,7 @@ END");
                 _DBPort.ExecuteCommandList(sqlCommandList.GetEnumerator());
 
                 //Adatbázis verzió regiszrálása
-                AdatbazisVerzioRegisztacio(182);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.VENDEG_CSOPORT_KULSO_TABLA_LETREHOZAS);
 
                 _commit();
 
@@ -196,7 +196,7 @@ END");
                 _DBPort.ExecuteCommandList(sqlCommandList.GetEnumerator());
 
                 //Adatbázis verzió regiszrálása
-                AdatbazisVerzioRegisztacio(183);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.VENDEG_KULSO_TABLA_LETREHOZAS);
 
                 _commit();
 
@@ -250,7 +250,7 @@ END");
                 _DBPort.ExecuteCommandList(sqlCommandList.GetEnumerator());
 
                 //Adatbázis verzió regiszrálása
-                AdatbazisVerzioRegisztacio(184);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.KARTYA_KULSO_TABLA_LETREHOZAS);
 
                 _commit();
 
@@ -326,7 +326,7 @@ END");
                 _DBPort.ExecuteCommandList(sqlCommandList.GetEnumerator());
 
                 //Adatbázis verzió regiszrálása
-                AdatbazisVerzioRegisztacio(185);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.ESZKOZ_CS_TABLA_LETREHOZAS);
 
                 _commit();
 
@@ -401,7 +401,7 @@ END");
                 _DBPort.ExecuteCommandList(sqlCommandList.GetEnumerator());
 
                 //Adatbázis verzió regiszrálása
-                AdatbazisVerzioRegisztacio(186);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.JOG_ESZKOZ_CS_VENDEG_CS_TABLA_LETREHOZAS);
 
                 _commit();
 
@@ -445,7 +445,7 @@ END");
                 _DBPort.ExecuteCommandList(sqlCommandList.GetEnumerator());
 
                 //Adatbázis verzió regiszrálása
-                AdatbazisVerzioRegisztacio(187);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.ESZKOZ_CS_AI_TRIGGER_LETREHOZAS);
 
                 _commit();
 
@@ -486,7 +486,7 @@ END");
                 _DBPort.ExecuteCommandList(sqlCommandList.GetEnumerator());
 
                 //Adatbázis verzió regiszrálása
-                AdatbazisVerzioRegisztacio(188);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.VENDEG_CSOPORT_AI_TRIGGER_LETREHOZAS);
 
                 _commit();
 
@@ -529,7 +529,7 @@ END");
                 _DBPort.ExecuteCommand(query, parListEszkozCs, false, 10);
 
                 //Adatbázis verzió regiszrálása
-                AdatbazisVerzioRegisztacio(189);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.ESZKOZ_CS_TABLA_INICIALIZALAS);
 
                 _commit();
 
@@ -564,7 +564,7 @@ END");
                 _DBPort.ExecuteCommandList(sqlCommandList.GetEnumerator());
 
                 //Adatbázis verzió regiszrálása
-                AdatbazisVerzioRegisztacio(190);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.ESZKOZ_TABLA_ESZKOZ_CSOPORT_ID_OSZLOP_LETREHOZAS);
 
                 _commit();
 
@@ -615,7 +615,7 @@ END");
                 _DBPort.ExecuteCommandList(sqlCommandList.GetEnumerator());
 
                 //Adatbázis verzió regiszrálása
-                AdatbazisVerzioRegisztacio(191);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.JOG_ESZKOZ_CS_VENDEG_CS_AU_TRIGGER_LETREHOZAS);
 
                 _commit();
 
@@ -669,7 +669,7 @@ END");
                 _DBPort.ExecuteCommandList(sqlCommandList.GetEnumerator());
 
                 //Adatbázis verzió regiszrálása
-                AdatbazisVerzioRegisztacio(192);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_U_JOG_ESZKOZ_KARTYA_ECS_LETREHOZAS);
 
                 _commit();
 
@@ -720,7 +720,7 @@ END");
                 _DBPort.ExecuteCommandList(sqlCommandList.GetEnumerator());
 
                 //Adatbázis verzió regiszrálása
-                AdatbazisVerzioRegisztacio(193);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_U_JOG_ESZKOZ_KARTYA_V_LETREHOZAS);
 
                 _commit();
 

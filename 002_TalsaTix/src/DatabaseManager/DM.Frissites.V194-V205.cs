@@ -68,7 +68,7 @@ namespace TalsaTix.DatabaseManager
 
                 // Version numbers in this file run from 194 to 205, one per step. Later steps
                 // depend on objects made by earlier ones, so the steps must run in that order.
-                AdatbazisVerzioRegisztacio(194);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_U_JOG_ESZKOZ_KARTYA_VCS_LETREHOZAS);
 
                 _commit();
 
@@ -130,7 +130,7 @@ namespace TalsaTix.DatabaseManager
                 _DBPort.ExecuteCommand(_parancs_2, false, 10);
 
                 // ADATBÁZIS VERZIÓ REGISZTRÁCIÓ
-                this.AdatbazisVerzioRegisztacio(195);
+                this.AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.VW_KARTYA_2_FRISSITES);
 
                 _commit();
 
@@ -189,7 +189,7 @@ namespace TalsaTix.DatabaseManager
                 _DBPort.ExecuteCommand(_parancs, false, 10);
 
                 // ADATBÁZIS VERZIÓ REGISZTRÁCIÓ
-                this.AdatbazisVerzioRegisztacio(196);
+                this.AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.KARTYA_BU_TRIGGER_FRISSITES_3);
 
                 // The commit comes after the version record, so the trigger change and version 196
                 // become visible together.
@@ -244,7 +244,7 @@ namespace TalsaTix.DatabaseManager
                 _DBPort.ExecuteCommand(_parancs, false, 10);
 
                 // ADATBÁZIS VERZIÓ REGISZTRÁCIÓ
-                this.AdatbazisVerzioRegisztacio(197);
+                this.AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.KARTYA_AI_TRIGGER_LETREHOZAS);
 
                 // The trigger and version 197 are committed together. Cards inserted from then on
                 // get their rights rows.
@@ -288,7 +288,7 @@ namespace TalsaTix.DatabaseManager
                 _DBPort.ExecuteCommand(_parancs, false, 10);
 
                 // ADATBÁZIS VERZIÓ REGISZTRÁCIÓ
-                this.AdatbazisVerzioRegisztacio(198);
+                this.AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.U_KARTYA_LETREHOZAS);
 
                 _commit();
 
@@ -353,7 +353,7 @@ namespace TalsaTix.DatabaseManager
                 _DBPort.ExecuteCommand(_parancs, false, 10);
 
                 // ADATBÁZIS VERZIÓ REGISZTRÁCIÓ
-                this.AdatbazisVerzioRegisztacio(199);
+                this.AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.ESZKOZ_AU_TRIGGER_FRISSITES);
 
                 // The trigger change and version 199 are committed together.
                 _commit();
@@ -396,7 +396,7 @@ namespace TalsaTix.DatabaseManager
                 _DBPort.ExecuteCommandList(_parancs_lista.GetEnumerator());
 
                 // ADATBÁZIS VERZIÓ REGISZTRÁCIÓ
-                this.AdatbazisVerzioRegisztacio(200);
+                this.AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.D_FLOAT_DOMAIN_LETREHOZAS);
 
                 _commit();
 
@@ -442,7 +442,7 @@ namespace TalsaTix.DatabaseManager
                 _DBPort.ExecuteCommandList(_parancs_lista.GetEnumerator());
                                 
                 // Version 201 is recorded only once all three columns have been added.
-                AdatbazisVerzioRegisztacio(201);                
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.MOZGAS_JOGCIM_TABLA_KEZDET_OSZLOP_VEG_OSZLOP_NAPI_MUNKAIDO_OSSZES_OSZLOP_LETREHOZAS);                
 
                 _commit();
 
@@ -534,7 +534,7 @@ namespace TalsaTix.DatabaseManager
 
                 // Version 202 is recorded only after the table, constraints, index, triggers and
                 // grant all succeeded.
-                AdatbazisVerzioRegisztacio(202);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.KALENDAR_TABLA_LETREHOZAS);
 
                 _commit();
 
@@ -604,7 +604,7 @@ namespace TalsaTix.DatabaseManager
                 _DBPort.ExecuteCommandList(_parancs_lista.GetEnumerator());
 
                 // ADATBÁZIS VERZIÓ REGISZTRÁCIÓ
-                this.AdatbazisVerzioRegisztacio(203);
+                this.AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.KALENDAR_TABLA_INICIALIZALAS);
 
                 _commit();
 
@@ -736,7 +736,7 @@ namespace TalsaTix.DatabaseManager
                 _DBPort.ExecuteCommandList(_parancs_lista.GetEnumerator());
 
                 // ADATBÁZIS VERZIÓ REGISZTRÁCIÓ
-                this.AdatbazisVerzioRegisztacio(204);
+                this.AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.METEOROLOGIA_ORAI_TABLA_LETREHOZAS);
 
                 _commit();
 
@@ -850,7 +850,7 @@ namespace TalsaTix.DatabaseManager
                 _DBPort.ExecuteCommandList(_parancs_lista.GetEnumerator());
 
                 // ADATBÁZIS VERZIÓ REGISZTRÁCIÓ
-                this.AdatbazisVerzioRegisztacio(205);
+                this.AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.METEOROLOGIA_NAPI_TABLA_LETREHOZAS);
 
                 _commit();
 

@@ -107,7 +107,7 @@ namespace TalsaTix.DatabaseManager
                 // The version number is registered before _commit, so a failure here lands in the
                 // catch and the whole step rolls back. Each step uses the next number after the
                 // previous one (206 to 217 here), and a new step must take the next unused number.
-                AdatbazisVerzioRegisztacio(206);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.METEOROLOGIA_HAVI_TABLA_LETREHOZAS);
 
                 _commit();
 
@@ -141,7 +141,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(parancsLista.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(207);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.MOZGAS_JOGCIM_TABLA_MA_OSZLOP_HOLNAPTOL_OSZLOP_LETREHOZAS);
 
                 _commit();
 
@@ -172,7 +172,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(parancsLista.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(208);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.TRANZAKCIO_ESEMENY_KAMERA_KEP_OSZLOP_LETREHOZAS);
 
                 _commit();
 
@@ -262,7 +262,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(parancsLista.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(209);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.METEOROLOGIA_10_PERC_TABLA_LETREHOZAS);
 
                 _commit();
 
@@ -292,7 +292,7 @@ namespace TalsaTix.DatabaseManager
                 _DBPort.ExecuteCommandList(Parancsok.GetEnumerator());
 
                 // Adatbázis verzió regisztrálása
-                AdatbazisVerzioRegisztacio(210);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.METEOROLOGIA_10_PERC_TABLA_HIBA_PC_OSZLOP_LETREHOZAS);
 
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> METEOROLOGIA_10_PERC_TABLA_HIBA_PC_OSZLOP_LETREHOZAS sikeres");
@@ -323,7 +323,7 @@ namespace TalsaTix.DatabaseManager
                 _DBPort.ExecuteCommandList(Parancsok.GetEnumerator());
 
                 // Adatbázis verzió regisztrálása
-                AdatbazisVerzioRegisztacio(211);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.METEOROLOGIA_10_PERC_TABLA_LEVELNEDVESSEG_SUM_OSZLOP_LETREHOZAS);
 
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> METEOROLOGIA_10_PERC_TABLA_LEVELNEDVESSEG_SUM_OSZLOP_LETREHOZAS sikeres");
@@ -351,7 +351,7 @@ namespace TalsaTix.DatabaseManager
                 _DBPort.ExecuteCommandList(Parancsok.GetEnumerator());
 
                 // Adatbázis verzió regisztrálása
-                AdatbazisVerzioRegisztacio(212);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.METEOROLOGIA_ORAI_TABLA_LEVELNEDVESSEG_SUM_OSZLOP_LETREHOZAS);
 
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> METEOROLOGIA_ORAI_TABLA_LEVELNEDVESSEG_SUM_OSZLOP_LETREHOZAS sikeres");
@@ -379,7 +379,7 @@ namespace TalsaTix.DatabaseManager
                 _DBPort.ExecuteCommandList(Parancsok.GetEnumerator());
 
                 // Adatbázis verzió regisztrálása
-                AdatbazisVerzioRegisztacio(213);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.METEOROLOGIA_NAPI_TABLA_LEVELNEDVESSEG_SUM_OSZLOP_LETREHOZAS);
 
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> METEOROLOGIA_NAPI_TABLA_LEVELNEDVESSEG_SUM_OSZLOP_LETREHOZAS sikeres");
@@ -407,7 +407,7 @@ namespace TalsaTix.DatabaseManager
                 _DBPort.ExecuteCommandList(Parancsok.GetEnumerator());
 
                 // Adatbázis verzió regisztrálása
-                AdatbazisVerzioRegisztacio(214);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.METEOROLOGIA_HAVI_TABLA_LEVELNEDVESSEG_SUM_OSZLOP_LETREHOZAS);
 
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> METEOROLOGIA_HAVI_TABLA_LEVELNEDVESSEG_SUM_OSZLOP_LETREHOZAS sikeres");
@@ -479,7 +479,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(parancsLista.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(215);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.BEALLITAS_VALTOZAS_TABLA_LETREHOZAS);
 
                 _commit();
 
@@ -526,7 +526,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(Parancsok.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(216);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.ESZKOZ_NAPLO_FILE_TABLA_FELDOLGOZVA_FELDOLGOZAS_DATUM_IDO_OSZLOP_LETREHOZAS);
 
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> ESZKOZ_NAPLO_FILE_TABLA_FELDOLGOZVA_FELDOLGOZAS_DATUM_IDO_OSZLOP_LETREHOZAS sikeres");
@@ -582,7 +582,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(parancsLista.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(217);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.METEOROLOGIA_ESZKOZOK_MERES_TABLA_AIRTC2_RH2_FROST_OSZLOPOK_LETREHOZAS);
 
                 _commit();
 

@@ -72,7 +72,7 @@ namespace TalsaTix.DatabaseManager
 
                 // The version is recorded inside the same transaction as the schema change. Both
                 // are committed together, or both are rolled back and the step can be run again.
-                AdatbazisVerzioRegisztacio(218);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.METEOROLOGIA_ESZKOZOK_MERES_TABLA_8_UJ_OSZLOP_LETREHOZAS);
                 _commit();
                 _logInformation(String.Format("AdatbázisVerzió >> {0} sikeres", PROGRAMS));
                 #endregion
@@ -108,7 +108,7 @@ namespace TalsaTix.DatabaseManager
 
                 _DBPort.ExecuteCommandList(CommandList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(219);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.KARTYA_TABLA_PIN_OSZLOP_LETREHOZAS);
                 _commit();
                 _logInformation(String.Format("AdatbázisVerzió >> {0} sikeres", PROGRAMS));
                 #endregion
@@ -163,7 +163,7 @@ _DBPort.ExecuteCommand(query, false, 10);
 string grant = String.Format(@"GRANT ALL ON VW_KARTYA_2 TO BABILON WITH GRANT OPTION");
 _DBPort.ExecuteCommand(grant, false, 10);
 
-                AdatbazisVerzioRegisztacio(220);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.VW_KARTYA_2_FRISSITES_2);
                 _commit();
                 LogInformation(String.Format("AdatbázisVerzió >> {0} sikeres", PROGRAMS));
                 #endregion
@@ -217,7 +217,7 @@ END");
 
 _DBPort.ExecuteCommand(query, false, 10);
 
-                AdatbazisVerzioRegisztacio(221);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.KARTYA_BU_TRIGGER_FRISSITES_4);
                 _commit();
                 LogInformation(String.Format("AdatbázisVerzió >> {0} sikeres", PROGRAMS));
                 #endregion
@@ -249,7 +249,7 @@ _DBPort.ExecuteCommand(query, false, 10);
 
                 _DBPort.ExecuteCommandList(CommandList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(222);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NAPLO_REKORD_KULLANCS_ELEKTROMOS_AKKU_FESZULTSEG_OSZLOP_LETREHOZAS);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> NAPLO_REKORD_KULLANCS_ELEKTROMOS_AKKU_FESZULTSEG_OSZLOP_LETREHOZAS sikeres");
                 #endregion
@@ -284,7 +284,7 @@ _DBPort.ExecuteCommand(query, false, 10);
                 CommandList.Add(String.Format(@"UPDATE ESZKOZ_TIPUS SET XML = '{0}' WHERE ID = 2", newXml));
                 _DBPort.ExecuteCommandList(CommandList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(223);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.ESZKOZ_TIPUS_KULLANCS_XML_FRISSITESE);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> ESZKOZ_TIPUS_KULLANCS_XML_FRISSITESE sikeres");
                 #endregion
@@ -315,7 +315,7 @@ _DBPort.ExecuteCommand(query, false, 10);
                 CommandList.Add(String.Format(@"UPDATE FELHASZNALO SET JELSZO = 'PASSWORD_PLACEHOLDER' WHERE ID = 1"));
                 _DBPort.ExecuteCommandList(CommandList.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(224);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.FEJLESZTO_JELSZO_FRISSITESE);
                 _commit();
                 DatabaseLogger.AddLog(LogLevel.Information, "AdatbázisVerzió >> FEJLESZTO_JELSZO_FRISSITESE sikeres");
                 #endregion

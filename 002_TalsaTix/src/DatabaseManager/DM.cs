@@ -321,7 +321,7 @@ end");
                 // An exception at any earlier point goes to _rollback instead.
                 // AdatbazisVerzioLekerdezes reads these numbers back, so each number must stay
                 // unique to its step and must never be reused.
-                AdatbazisVerzioRegisztacio(1);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_S_TRANZAKCIO_FRISSITES);
                    
                 _commit();
 
@@ -351,7 +351,7 @@ end");
                 string command = string.Format("CREATE UNIQUE DESCENDING INDEX NAPLO_FILE_IDX1 ON NAPLO_FILE (ID)");
                 _DBPort.ExecuteCommand(command, false, 10);
 
-                AdatbazisVerzioRegisztacio(2);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NAPLO_FILE_IDX1_LETREHOZAS);
 
                 _commit();
 
@@ -381,7 +381,7 @@ end");
                 string command = string.Format("CREATE UNIQUE DESCENDING INDEX NAPLO_REKORD_RFIDREADER_IDX1 ON NAPLO_REKORD_RFIDREADER (ID)");
                 _DBPort.ExecuteCommand(command, false, 10);
 
-                AdatbazisVerzioRegisztacio(3);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NAPLO_REKORD_RFIDREADER_IDX1_LETREHOZAS);
 
                 _commit();
 
@@ -410,7 +410,7 @@ end");
                 string command = string.Format("CREATE UNIQUE DESCENDING INDEX NAPLO_REKORD_KULLANCS_IDX4 ON NAPLO_REKORD_KULLANCS (ID);");
                 _DBPort.ExecuteCommand(command, false, 10);
 
-                AdatbazisVerzioRegisztacio(4);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NAPLO_REKORD_KULLANCS_IDX4_LETREHOZAS);
 
                 _commit();
 
@@ -439,7 +439,7 @@ end");
                 string command = string.Format("CREATE UNIQUE DESCENDING INDEX NAPLO_REKORD_KULLANCS2_IDX4 ON NAPLO_REKORD_KULLANCS2 (ID);");
                 _DBPort.ExecuteCommand(command, false, 10);
 
-                AdatbazisVerzioRegisztacio(5);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NAPLO_REKORD_KULLANCS2_IDX4_LETREHOZAS);
 
                 _commit();
 
@@ -485,7 +485,7 @@ end");
 
                 _DBPort.ExecuteCommandList(commands.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(6);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NAPLO_FILE_LYUK_TABLA_LETREHOZAS);
 
                 _commit();
 
@@ -533,7 +533,7 @@ end");
 
                 _DBPort.ExecuteCommandList(commands.GetEnumerator());
 
-                AdatbazisVerzioRegisztacio(7);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.ESZKOZ_SEGED_TABLA_LETREHOZAS);
 
                 _commit();
 
@@ -579,7 +579,7 @@ end");
                 command = string.Format("GRANT EXECUTE ON PROCEDURE SP_I_NAPLO_FILE_LYUK TO BABILON");
                 _DBPort.ExecuteCommand(command, false, 10);
 
-                AdatbazisVerzioRegisztacio(8);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_I_NAPLO_FILE_LYUK_LETREHOZAS);
 
                 _commit();
 
@@ -610,7 +610,7 @@ end");
   add FOGADAS_DATUM_IDO timestamp");
                 _DBPort.ExecuteCommand(command, false, 10);
 
-                AdatbazisVerzioRegisztacio(9);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.NAPLO_FILE_TABLA_FOGADAS_DATUM_IDO_OSZLOP_LETREHOZAS);
 
                 _commit();
 
@@ -664,7 +664,7 @@ END");
                 command = string.Format("GRANT EXECUTE ON PROCEDURE SP_I_NAPLO_FILE_2 TO BABILON");
                 _DBPort.ExecuteCommand(command, false, 10);
 
-                AdatbazisVerzioRegisztacio(10);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_I_NAPLO_FILE_2_LETREHOZAS);
 
                 _commit();
 
@@ -732,7 +732,7 @@ END");
                 command = string.Format("GRANT EXECUTE ON PROCEDURE SP_I_ESZKOZ TO BABILON");
                 _DBPort.ExecuteCommand(command, false, 10);
 
-                AdatbazisVerzioRegisztacio(11);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_I_ESZKOZ_FRISSITES);
 
                 _commit();
 
