@@ -768,7 +768,7 @@ END");
 
                 _DBPort.ExecuteCommand(Command, false, 10);
 
-                AdatbazisVerzioRegisztacio(STRING_32);
+                AdatbazisVerzioRegisztacio((int)AdatbazisAzonosito.SP_U_TERULET_LETREHOZAS);
 
                 _commit();
 
