@@ -401,12 +401,12 @@ namespace TalsaTix.DatabaseManager
                     case (int)TalsaTix.Enums.EszkozTipusKod.CONTROL_MOBIL_14:
                     case (int)TalsaTix.Enums.EszkozTipusKod.CONTROL_MOBIL_15:
                     case (int)TalsaTix.Enums.EszkozTipusKod.CONTROL_MOBIL_16:
-                        string espediDatabaseManager1 = String.Format("ESZKOZ_NAPLO_MERES_{0}", eszkozId);
+                        string meresLogDb = String.Format("ESZKOZ_NAPLO_MERES_{0}", eszkozId);
                         s = string.Format("select first {0} t1.datum_ido, t1.{1} " +
                                        " from {2} t1 " +
                                        " where {3} order by t1.datum_ido", SELECT_MAX_COUNT,
                                        DBEszkozNaploAdat.M_CR1000_BATTV.OszlopNev,
-                                       espediDatabaseManager1,
+                                       meresLogDb,
                                        _createDTWhereClause(filter, "datum_ido", "t1"));
                         break;
                     default:
@@ -731,11 +731,11 @@ namespace TalsaTix.DatabaseManager
                         s = sb1.ToString();
                         break;
                     case (int)TalsaTix.Enums.EszkozTipusKod.START_FINISH_1:
-                        string espediDatabaseManager1 = String.Format("ESZKOZ_NAPLO_MERES_{0}", eszkozId);
+                        string meresLogDb = String.Format("ESZKOZ_NAPLO_MERES_{0}", eszkozId);
                         StringBuilder sb2 = new StringBuilder();
                         sb2.Append(String.Format("select first {0} t1.datum_ido, t1.w1_homerseklet ", SELECT_MAX_COUNT));
                         sb2.Append(String.Format(" from {0} t1 where {1} and (t1.w1_homerseklet is not null) order by t1.datum_ido",
-                            espediDatabaseManager1, _createDTWhereClause(filter, "datum_ido", "t1")));
+                            meresLogDb, _createDTWhereClause(filter, "datum_ido", "t1")));
                         s = sb2.ToString();
                         break;
                 }
@@ -790,11 +790,11 @@ namespace TalsaTix.DatabaseManager
                 switch (eszkozTipus)
                 {
                     case (int)TalsaTix.Enums.EszkozTipusKod.START_FINISH_1:
-                        string espediDatabaseManager1 = String.Format("ESZKOZ_NAPLO_MERES_{0}", eszkozId);
+                        string meresLogDb = String.Format("ESZKOZ_NAPLO_MERES_{0}", eszkozId);
                         StringBuilder sb2 = new StringBuilder();
                         sb2.Append(String.Format("select first {0} t1.datum_ido, t1.szintjel_1 ", SELECT_MAX_COUNT));
                         sb2.Append(String.Format(" from {0} t1 where {1} and (t1.szintjel_1 is not null) order by t1.datum_ido",
-                            espediDatabaseManager1, _createDTWhereClause(filter, "datum_ido", "t1")));
+                            meresLogDb, _createDTWhereClause(filter, "datum_ido", "t1")));
                         s = sb2.ToString();
                         break;
                 }
@@ -2902,9 +2902,9 @@ namespace TalsaTix.DatabaseManager
                 _log.Info(string.Format("TÁBLA LEKÉRDEZÉS START",0));
                 string s = "";
 
-                string s2 = "";
+                string tipusWhere = "";
                 if (listLogTipus.Count > 0)
-                    s2 = string.Format(" AND {0}", _createEntityListWhereClause(listLogTipus, "log_tipus", "t1"));
+                    tipusWhere = string.Format(" AND {0}", _createEntityListWhereClause(listLogTipus, "log_tipus", "t1"));
 
 
                 StringBuilder sb = new StringBuilder();
@@ -2915,7 +2915,7 @@ namespace TalsaTix.DatabaseManager
                     sb.Append(String.Format(" , {0} ", adat.OszlopNev));
                 }
                 sb.Append(string.Format(" FROM {0} t1 WHERE {1} {2} ORDER BY t1.datum_ido",
-                    string.Format("ESZKOZ_NAPLO_{0}", eszkozId), _createDTWhereClause(filter, "datum_ido", "t1"), s2));
+                    string.Format("ESZKOZ_NAPLO_{0}", eszkozId), _createDTWhereClause(filter, "datum_ido", "t1"), tipusWhere));
                 s = sb.ToString();
                 DataTable dt = _dataProvider.ReadDataTable(s);
                 foreach (System.Data.DataRow dr in dt.Rows)
@@ -2933,7 +2933,7 @@ namespace TalsaTix.DatabaseManager
                     sb.Append(String.Format(" , {0} ", adat.OszlopNev));
                 }
                 sb.Append(string.Format(" FROM {0} t1 WHERE {1} {2} ORDER BY t1.datum_ido",
-                    string.Format("ESZKOZ_NAPLO_SPEC_{0}", eszkozId), _createDTWhereClause(filter, "datum_ido", "t1"), s2));
+                    string.Format("ESZKOZ_NAPLO_SPEC_{0}", eszkozId), _createDTWhereClause(filter, "datum_ido", "t1"), tipusWhere));
                 s = sb.ToString();
                 dt = _dataProvider.ReadDataTable(s);
                 foreach (System.Data.DataRow dr in dt.Rows)
@@ -2977,9 +2977,9 @@ namespace TalsaTix.DatabaseManager
 
                 string s = "";
 
-                string s2 = "";
+                string tipusWhere = "";
                 if (listLogTipus.Count > 0)
-                    s2 = string.Format(" AND {0}", _createEntityListWhereClause(listLogTipus, "log_tipus", "t1"));
+                    tipusWhere = string.Format(" AND {0}", _createEntityListWhereClause(listLogTipus, "log_tipus", "t1"));
 
 
                 StringBuilder sb = new StringBuilder();
@@ -2990,7 +2990,7 @@ namespace TalsaTix.DatabaseManager
                     sb.Append(String.Format(" , {0} ", adat.OszlopNev));
                 }
                 sb.Append(string.Format(" FROM {0} t1 WHERE {1} {2} ORDER BY t1.datum_ido",
-                    string.Format("ESZKOZ_NAPLO_{0}", eszkozId), _createDTWhereClause(filter, "datum_ido", "t1"), s2));
+                    string.Format("ESZKOZ_NAPLO_{0}", eszkozId), _createDTWhereClause(filter, "datum_ido", "t1"), tipusWhere));
                 s = sb.ToString();
                 DataTable dt = _dataProvider.ReadDataTable(s);
                 foreach (System.Data.DataRow dr in dt.Rows)
@@ -3008,7 +3008,7 @@ namespace TalsaTix.DatabaseManager
                     sb.Append(String.Format(" , {0} ", adat.OszlopNev));
                 }
                 sb.Append(string.Format(" FROM {0} t1 WHERE {1} {2} ORDER BY t1.datum_ido",
-                    string.Format("ESZKOZ_NAPLO_SPEC_{0}", eszkozId), _createDTWhereClause(filter, "datum_ido", "t1"), s2));
+                    string.Format("ESZKOZ_NAPLO_SPEC_{0}", eszkozId), _createDTWhereClause(filter, "datum_ido", "t1"), tipusWhere));
                 s = sb.ToString();
                 dt = _dataProvider.ReadDataTable(s);
                 foreach (System.Data.DataRow dr in dt.Rows)
