@@ -1486,25 +1486,25 @@ namespace TalsaTix.DatabaseManager
                 switch (eszkozTipus)
                 {
                     default:
-                        string especLogDbExternalExternal = String.Format("ESZKOZ_NAPLO_SPEC_{0}", eszkozId);
-                        StringBuilder sbExternalExternal = new StringBuilder();
-                        sbExternalExternal.Append(String.Format("SELECT first {0} t1.datum_ido, t1.log_tipus, t2.id as utvonal_csomopont_id, " +
+                        string especLogDb = String.Format("ESZKOZ_NAPLO_SPEC_{0}", eszkozId);
+                        StringBuilder sb = new StringBuilder();
+                        sb.Append(String.Format("SELECT first {0} t1.datum_ido, t1.log_tipus, t2.id as utvonal_csomopont_id, " +
                             "t2.nev as utvonal_csomopont_nev, " +
                         " t5.id AS vendeg_id, t5.nev AS vendeg_nev, " +
                         " t6.id AS utvonal_id", SELECT_MAX_COUNT));
-                        sbExternalExternal.Append(String.Format(" , t1.{0} ", DBEszkozNaploAdat.KARTYA_SZAM.OszlopNev));
-                        sbExternalExternal.Append(String.Format(" , t1.{0} ", DBEszkozNaploAdat.KARTYA_SZABVANY.OszlopNev));
+                        sb.Append(String.Format(" , t1.{0} ", DBEszkozNaploAdat.KARTYA_SZAM.OszlopNev));
+                        sb.Append(String.Format(" , t1.{0} ", DBEszkozNaploAdat.KARTYA_SZABVANY.OszlopNev));
                         // The inner select orders the log before the joins, so the rows come back
                         // in the time order the state machine needs.
-                        sbExternalExternal.Append(String.Format(" FROM (SELECT naplo.datum_ido, naplo.log_tipus, naplo.kartya_szam, naplo.kartya_szabvany " +
+                        sb.Append(String.Format(" FROM (SELECT naplo.datum_ido, naplo.log_tipus, naplo.kartya_szam, naplo.kartya_szabvany " +
                             " FROM {0} naplo WHERE {1} AND naplo.log_tipus IN ({2}, {3}, {4}) ORDER BY naplo.datum_ido ASC) t1" +
                             " LEFT JOIN UTVONAL_CSOMOPONT_2 t2 ON (t1.kartya_szam = t2.szam and t1.kartya_szabvany = t2.szabvany and t2.d = 0) " +
                             " LEFT JOIN KARTYA t3 ON (t1.kartya_szam = t3.szam and t1.kartya_szabvany = t3.szabvany and t3.d = 0)" +
                         " LEFT JOIN VENDEG t5 ON (t3.vendeg_id = t5.id and t5.d = 0) " +
                         " LEFT JOIN UTVONAL_2 t6 ON (t6.start_utvonal_csomopont_id = t2.id and t6.d = 0) " +
                             " ORDER BY t1.datum_ido ASC",
-                            especLogDbExternalExternal, _createDTWhereClause(filter, "datum_ido", "naplo"), (int)Enums.EszkozLogTipus.UTVONAL_INDUL, (int)Enums.EszkozLogTipus.UTVONAL_CSOMOPONT_ERINTVE, (int)Enums.EszkozLogTipus.UTVONAL_CSOMOPONT_ERINTES_VEGE));
-                        s = sbExternalExternal.ToString();
+                            especLogDb, _createDTWhereClause(filter, "datum_ido", "naplo"), (int)Enums.EszkozLogTipus.UTVONAL_INDUL, (int)Enums.EszkozLogTipus.UTVONAL_CSOMOPONT_ERINTVE, (int)Enums.EszkozLogTipus.UTVONAL_CSOMOPONT_ERINTES_VEGE));
+                        s = sb.ToString();
                         break;
                 }
 
