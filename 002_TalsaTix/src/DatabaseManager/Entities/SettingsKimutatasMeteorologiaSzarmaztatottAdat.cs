@@ -106,7 +106,7 @@ namespace TalsaTix.DatabaseManager.Entities
         }
         #endregion
 
-        #region IXmlStoreStore
+        #region IXmlStore Members
 
         public void LoadFromXml(XmlExtendedElement element)
         {
