@@ -274,7 +274,7 @@ namespace Babilon.Szerver
 						{
 							DisplayBasePacketWithData inputPacket = cp.RequestPacket as DisplayBasePacketWithData;
 
-							if (inputPacket.Command == 0x02)
+							if (inputPacket.Command == (byte)DisplayCommand.DeviceInformation)
 							{
 								DeviceInformation di = inputPacket.Data as DeviceInformation;
 								if (_dictDeviceInformation.ContainsKey(di.DBDevice.Id))
@@ -287,14 +287,14 @@ namespace Babilon.Szerver
 								for (int i = 0; i < sendedQueueSize; i++)
 								{
 									DisplayBasePacketWithData deviceInformationPacket = SendedPacketList[i].RequestPacket as DisplayBasePacketWithData;
-									if (deviceInformationPacket != null && deviceInformationPacket.Command == 0x02)
+									if (deviceInformationPacket != null && deviceInformationPacket.Command == (byte)DisplayCommand.DeviceInformation)
 									{
 										if (deviceInformationPacket.DeviceId == di.DBDevice.Id)
 											deviceInformationPacket.Data = di;
 									}
 								}
 							}
-							else if (inputPacket.Command == 0x32)
+							else if (inputPacket.Command == (byte)DisplayCommand.TablaVerzio)
 							{
 								DBTablaVerzio tv = inputPacket.Data as DBTablaVerzio;
 								if (!_tv.Equals(tv))
@@ -315,7 +315,7 @@ namespace Babilon.Szerver
 						{
 							DisplayBasePacketWithData inputPacket = cp.RequestPacket as DisplayBasePacketWithData;
 							DeviceInformation di = inputPacket.Data as DeviceInformation;
-							if (inputPacket.Command == 0x02)
+							if (inputPacket.Command == (byte)DisplayCommand.DeviceInformation)
 							{
 								if (_listDeviceId.Contains(inputPacket.DeviceId))
 								{
@@ -327,7 +327,7 @@ namespace Babilon.Szerver
 										_dictDeviceInformation.Add(inputPacket.DeviceId, inputPacket);
 								}
 							}
-							else if (inputPacket.Command == 0x34)
+							else if (inputPacket.Command == (byte)DisplayCommand.VirtualDeviceInformation)
 							{
 								if (_dictDeviceInformation.ContainsKey(inputPacket.DeviceId))
 									_dictDeviceInformation[inputPacket.DeviceId] = inputPacket;

@@ -519,9 +519,9 @@ namespace Babilon.Szerver
                     DeviceInformation di = new DeviceInformation(device);
                     di.Verzio = 1;
                     if (Parser.CheckIsVirtualDevice(device.EszkozTipus.Id))
-                        DictDeviceInformation.Add(device.Id, new DisplayBasePacketWithData((byte)52, device.Id, di));
+                        DictDeviceInformation.Add(device.Id, new DisplayBasePacketWithData((byte)DisplayCommand.VirtualDeviceInformation, device.Id, di));
                     else
-                        DictDeviceInformation.Add(device.Id, new DisplayBasePacketWithData((byte)2, device.Id, di));
+                        DictDeviceInformation.Add(device.Id, new DisplayBasePacketWithData((byte)DisplayCommand.DeviceInformation, device.Id, di));
                 }
 
                 if (!DictIsHibaGenerated.ContainsKey(device.Id))
@@ -709,7 +709,7 @@ namespace Babilon.Szerver
 
                 _listFirmwareVersions = versions;
 
-                DisplayBasePacketWithData dbp = new DisplayBasePacketWithData((DisplayCommand)22, new DisplayPacketListFirmwareVersion(_listFirmwareVersions));
+                DisplayBasePacketWithData dbp = new DisplayBasePacketWithData(DisplayCommand.ListFirmwareVersion, new DisplayPacketListFirmwareVersion(_listFirmwareVersions));
                 AddCustomData(dbp, false);
             }
             catch (Exception ex)
@@ -759,7 +759,7 @@ namespace Babilon.Szerver
 
                 _listEszkozTipusSzoftverVerzio = versions;
 
-                DisplayBasePacketWithData dbp = new DisplayBasePacketWithData((DisplayCommand)54, new DisplayPacketListEszkozTipusSzoftverVerzio(_listEszkozTipusSzoftverVerzio));
+                DisplayBasePacketWithData dbp = new DisplayBasePacketWithData(DisplayCommand.ListEszkozTipusSzoftverVerzio, new DisplayPacketListEszkozTipusSzoftverVerzio(_listEszkozTipusSzoftverVerzio));
                 AddCustomData(dbp, false);
             }
             catch (Exception ex)
@@ -1530,7 +1530,7 @@ namespace Babilon.Szerver
                     {
                         _listSerialPortNames = new List<string>(lsp);
 
-                        var dbp1 = new DisplayBasePacketWithData((DisplayCommand)48, new DisplayPacketListSerialPorts(_listSerialPortNames));
+                        var dbp1 = new DisplayBasePacketWithData(DisplayCommand.SerialPortNames, new DisplayPacketListSerialPorts(_listSerialPortNames));
                         AddCustomData(dbp1);
 
                     }
@@ -1542,7 +1542,7 @@ namespace Babilon.Szerver
                             {
                                 _listSerialPortNames = new List<string>(lsp);
 
-                                var dbp1 = new DisplayBasePacketWithData((DisplayCommand)48, new DisplayPacketListSerialPorts(_listSerialPortNames));
+                                var dbp1 = new DisplayBasePacketWithData(DisplayCommand.SerialPortNames, new DisplayPacketListSerialPorts(_listSerialPortNames));
                                 AddCustomData(dbp1);
                                 break;
                             }
@@ -1820,7 +1820,7 @@ namespace Babilon.Szerver
 
                             // The table version packet is queued every cycle, even when nothing
                             // changed. It goes straight to the queue, not through AddCustomData.
-                            _queueCustomData.Enqueue(new DisplayBasePacketWithData((byte)50, _tablaVerzio.Copy() as IPacket));
+                            _queueCustomData.Enqueue(new DisplayBasePacketWithData(DisplayCommand.TablaVerzio, _tablaVerzio.Copy() as IPacket));
                         }
                     }
                     catch (DBException ex)
@@ -2551,7 +2551,7 @@ namespace Babilon.Szerver
                                         (tmpDI.AllapotPacket.StatusBasePacket as TalsaTix.Devices.Kullancs3.Kullancs3DisplayStatusBasePacket).Template = ushort.Parse(pc[ParameterNamePC.K3_TEMPLATE.ToString()].Value);
                                     }
                                     tmpDI.Verzio = 1;
-                                    DictDeviceInformation.Add(device.Id, new DisplayBasePacketWithData((byte)2, device.Id, tmpDI));
+                                    DictDeviceInformation.Add(device.Id, new DisplayBasePacketWithData((byte)DisplayCommand.DeviceInformation, device.Id, tmpDI));
                                     if (!DictIsHibaGenerated.ContainsKey(device.Id))
                                         DictIsHibaGenerated.Add(device.Id, false);
                                     Program.Logger.AddLog(LogLevel.Debug, string.Format("Eszköz információs lista mérete: {0}", DictDeviceInformation.Count));
@@ -3025,10 +3025,10 @@ namespace Babilon.Szerver
                     // A new display is sent the current serial port and firmware lists. Queued
                     // packets go to every connected display, so the others receive them again as
                     // well.
-                    DisplayBasePacketWithData dbp1 = new DisplayBasePacketWithData((DisplayCommand)48, new DisplayPacketListSerialPorts(_listSerialPortNames));
+                    DisplayBasePacketWithData dbp1 = new DisplayBasePacketWithData(DisplayCommand.SerialPortNames, new DisplayPacketListSerialPorts(_listSerialPortNames));
                     AddCustomData(dbp1, false);
 
-                    DisplayBasePacketWithData dbp2 = new DisplayBasePacketWithData((DisplayCommand)54, new DisplayPacketListEszkozTipusSzoftverVerzio(_listEszkozTipusSzoftverVerzio));
+                    DisplayBasePacketWithData dbp2 = new DisplayBasePacketWithData(DisplayCommand.ListEszkozTipusSzoftverVerzio, new DisplayPacketListEszkozTipusSzoftverVerzio(_listEszkozTipusSzoftverVerzio));
                     AddCustomData(dbp2, false);
                 }
                 catch (Exception ex)
