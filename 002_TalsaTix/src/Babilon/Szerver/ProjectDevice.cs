@@ -520,7 +520,7 @@ namespace Babilon.Szerver
             {
                 DeviceAddress = 255;
 
-                BasePacketWithData pcAddress = new BasePacketWithData((byte)24, (byte)255, new PacketDeviceAddressEszkozTipus(originaladdress, (ushort)eszkozTipus, gyariSzam));
+                BasePacketWithData pcAddress = new BasePacketWithData((byte)CommandTypeENUM.SetEszkozCim, (byte)255, new PacketDeviceAddressEszkozTipus(originaladdress, (ushort)eszkozTipus, gyariSzam));
 
                 byte[] raddr = pcAddress.ToBytes();
                 DateTime TimeOutTime = DateTime.Now.AddMilliseconds(2000);
@@ -1342,12 +1342,12 @@ namespace Babilon.Szerver
                 // no command to answer, so it is taken as addressed.
                 if (Parser.CheckIsVirtualDevice(device.EszkozTipus.Id))
                     ret = true;
-                else if ((device.EszkozTipus.Id == 6) || (device.EszkozTipus.Id > 9) && (device.EszkozTipus.Id != 145))
+                else if ((device.EszkozTipus.Id == ZonaVezerloDeviceType.ID) || (device.EszkozTipus.Id > 9) && (device.EszkozTipus.Id != KullancsDeviceType.ID_RS485))
                 {
                     DeviceLogger.AddLog(DeviceID, LogLevel.Information, String.Format("Eszkoz cím beállítása. CS: {0}; Hardver: {1}; Gyári szám: {2};  CíM : {3}", device.EszkozTipus, device.HardverString, device.GyariSzam, device.Cim));
                     BasePacket responsePacket = new BasePacket();
 
-                    ret = CallCommand(new BasePacketWithData((byte)24, new PacketDeviceAddressEszkozTipus(device)), responsePacket, Timeout);
+                    ret = CallCommand(new BasePacketWithData((byte)CommandTypeENUM.SetEszkozCim, new PacketDeviceAddressEszkozTipus(device)), responsePacket, Timeout);
                 }
                 else
                 {
