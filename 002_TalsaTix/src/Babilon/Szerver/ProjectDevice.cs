@@ -481,7 +481,7 @@ namespace Babilon.Szerver
 
             if (IsSuccess)
             {
-                byte dummy = DeviceAddress;
+                byte savedAddress = DeviceAddress;
                 DeviceAddress = 255;
                 try
                 {
@@ -490,7 +490,7 @@ namespace Babilon.Szerver
                 }
                 finally
                 {
-                    DeviceAddress = dummy;
+                    DeviceAddress = savedAddress;
                 }
             }
             return IsSuccess;
