@@ -2378,7 +2378,7 @@ namespace Babilon.Szerver
         /// </summary>
         private uint _csatornaFrissites(uint verzio)
         {
-            uint tmpNewVersion = verzio;
+            uint ujCsatornaVerzio = verzio;
 
             try
             {
@@ -2387,8 +2387,8 @@ namespace Babilon.Szerver
                 List<DBCsatorna> ujCsatornaList = _repoThreadCsatorna.CsatornaLekerdezes(verzio);
                 foreach (DBCsatorna csat in ujCsatornaList)
                 {
-                    if (csat.Verzio > tmpNewVersion)
-                        tmpNewVersion = (uint)csat.Verzio;
+                    if (csat.Verzio > ujCsatornaVerzio)
+                        ujCsatornaVerzio = (uint)csat.Verzio;
                 }
 
                 SendOrPostCallback sopc = new SendOrPostCallback(delegate(object o)
@@ -2497,7 +2497,7 @@ namespace Babilon.Szerver
                 Program.LogException(ex, "_csatornaFrissites", "Hiba a _csatornaFrissites Logikában");
                 throw ex;
             }
-            return tmpNewVersion;
+            return ujCsatornaVerzio;
         }
 
         private uint _eszkozFrissites(uint verzio)
@@ -2784,11 +2784,11 @@ namespace Babilon.Szerver
                 try
                 {
                     LowLevelDeviceEventArgs eLLDEventArg = (LowLevelDeviceEventArgs)o;
-                    string tmpString = eLLDEventArg.Device.LowLevelLayer.Name;
+                    string layerName = eLLDEventArg.Device.LowLevelLayer.Name;
 
                     _deviceSMSSender = null;
 
-                    Program.Logger.AddLog(LogLevel.Information, "SOROS PORTI ESZKÖZ LECSATLAKOZOTT; NAME: " + tmpString);
+                    Program.Logger.AddLog(LogLevel.Information, "SOROS PORTI ESZKÖZ LECSATLAKOZOTT; NAME: " + layerName);
                 }
                 catch (Exception ex)
                 {
@@ -2806,10 +2806,10 @@ namespace Babilon.Szerver
                 try
                 {
                     LowLevelDeviceEventArgs eLLDEventArg = (LowLevelDeviceEventArgs)o;
-                    string tmpString = eLLDEventArg.Device.LowLevelLayer.Name;
+                    string layerName = eLLDEventArg.Device.LowLevelLayer.Name;
                     _deviceSMSSender = eLLDEventArg.Device as SMSSenderProjectDevice;
 
-                    Program.Logger.AddLog(LogLevel.Information, "SOROS PORTI ESZKÖZ CSATLAKOZOTT; NAME: " + tmpString);
+                    Program.Logger.AddLog(LogLevel.Information, "SOROS PORTI ESZKÖZ CSATLAKOZOTT; NAME: " + layerName);
                 }
                 catch (Exception ex)
                 {
@@ -2867,18 +2867,18 @@ namespace Babilon.Szerver
                         ProjectDevice device = (ProjectDevice)eLLDEventArg.Device;
 
 
-                        string tmpString = device.LowLevelLayer.Name;
+                        string layerName = device.LowLevelLayer.Name;
 
                         if (llSender is SerialLowLevelServer)
                         {
-                            Program.Logger.AddLog(LogLevel.Information, "Soros port bezárva: " + tmpString);
+                            Program.Logger.AddLog(LogLevel.Information, "Soros port bezárva: " + layerName);
                             // Only serial channels have an installation state tied to device
                             // connection; TCP channels change state only when the server stops.
                             if (DictCsatornaTelepites.ContainsKey((eLLDEventArg.Device as ProjectDevice).Csatorna.Id))
                                 DictCsatornaTelepites[(eLLDEventArg.Device as ProjectDevice).Csatorna.Id].AllapotValtozas(CsatornaTelepitesAllapot.SorosPortNincsMegnyitva);
                         }
                         else if (llSender is SocketLowLevelServer)
-                            Program.Logger.AddLog(LogLevel.Information, string.Format("ESZKOZ LECSATLAKOZOTT; GYÁRI SZÁM: {0}, IP: {1}", device.GyariSzam, tmpString));
+                            Program.Logger.AddLog(LogLevel.Information, string.Format("ESZKOZ LECSATLAKOZOTT; GYÁRI SZÁM: {0}, IP: {1}", device.GyariSzam, layerName));
                         else if (llSender is VirtualLowLevelServer)
                             Program.Logger.AddLog(LogLevel.Information, string.Format("VIRTUÁLIS ESZKOZ LECSATLAKOZOTT"));
 
@@ -2901,17 +2901,17 @@ namespace Babilon.Szerver
                     {
                         LowLevelDeviceEventArgs eLLDEventArg = (LowLevelDeviceEventArgs)o;
 
-                        string tmpString = eLLDEventArg.Device.LowLevelLayer.Name;
+                        string layerName = eLLDEventArg.Device.LowLevelLayer.Name;
 
                         // Here the server is read from the device itself, so sender is not passed.
                         if (eLLDEventArg.Device.Server is SerialLowLevelServer)
                         {
-                            Program.Logger.AddLog(LogLevel.Information, "Soros port megnyitva: " + tmpString);
+                            Program.Logger.AddLog(LogLevel.Information, "Soros port megnyitva: " + layerName);
                             if (DictCsatornaTelepites.ContainsKey((eLLDEventArg.Device as ProjectDevice).Csatorna.Id))
                                 DictCsatornaTelepites[(eLLDEventArg.Device as ProjectDevice).Csatorna.Id].AllapotValtozas(CsatornaTelepitesAllapot.SorosPortMegnyitva);
                         }
                         else if (eLLDEventArg.Device.Server is SocketLowLevelServer)
-                            Program.Logger.AddLog(LogLevel.Information, "ESZKOZ CSATLAKOZOTT; IP: " + tmpString);
+                            Program.Logger.AddLog(LogLevel.Information, "ESZKOZ CSATLAKOZOTT; IP: " + layerName);
                         else if (eLLDEventArg.Device.Server is VirtualLowLevelServer)
                             Program.Logger.AddLog(LogLevel.Information, "VIRTUÁLIS ESZKOZ CSATLAKOZOTT");
                     }
@@ -3001,8 +3001,8 @@ namespace Babilon.Szerver
                 try
                 {
                     LowLevelDeviceEventArgs eLLDEventArg = (LowLevelDeviceEventArgs)o;
-                    string tmpString = eLLDEventArg.Device.LowLevelLayer.Name;
-                    Program.Logger.AddLog(LogLevel.Information, "Display lecsatlakozott; IP: " + tmpString);
+                    string layerName = eLLDEventArg.Device.LowLevelLayer.Name;
+                    Program.Logger.AddLog(LogLevel.Information, "Display lecsatlakozott; IP: " + layerName);
                 }
                 catch (Exception ex)
                 {
@@ -3019,8 +3019,8 @@ namespace Babilon.Szerver
                 try
                 {
                     LowLevelDeviceEventArgs eLLDEventArg = (LowLevelDeviceEventArgs)o;
-                    string tmpString = eLLDEventArg.Device.LowLevelLayer.Name;
-                    Program.Logger.AddLog(LogLevel.Information, "Display csatlakozott; IP: " + tmpString);
+                    string layerName = eLLDEventArg.Device.LowLevelLayer.Name;
+                    Program.Logger.AddLog(LogLevel.Information, "Display csatlakozott; IP: " + layerName);
 
                     // A new display is sent the current serial port and firmware lists. Queued
                     // packets go to every connected display, so the others receive them again as
@@ -3083,8 +3083,8 @@ namespace Babilon.Szerver
                 try
                 {
                     LowLevelDeviceEventArgs eLLDEventArg = (LowLevelDeviceEventArgs)o;
-                    string tmpString = eLLDEventArg.Device.LowLevelLayer.Name;
-                    Program.Logger.AddLog(LogLevel.Information, "Display db lecsatlakozott; IP: " + tmpString);
+                    string layerName = eLLDEventArg.Device.LowLevelLayer.Name;
+                    Program.Logger.AddLog(LogLevel.Information, "Display db lecsatlakozott; IP: " + layerName);
                 }
                 catch (Exception ex)
                 {
@@ -3101,8 +3101,8 @@ namespace Babilon.Szerver
                 try
                 {
                     LowLevelDeviceEventArgs eLLDEventArg = (LowLevelDeviceEventArgs)o;
-                    string tmpString = eLLDEventArg.Device.LowLevelLayer.Name;
-                    Program.Logger.AddLog(LogLevel.Information, "Display db csatlakozott; IP: " + tmpString);
+                    string layerName = eLLDEventArg.Device.LowLevelLayer.Name;
+                    Program.Logger.AddLog(LogLevel.Information, "Display db csatlakozott; IP: " + layerName);
                 }
                 catch (Exception ex)
                 {
