@@ -17,8 +17,7 @@ namespace TalsaTix
 
 			byte[] bytes = Encoding.UTF8.GetBytes(str);
 			SHA256Managed hashstring = new SHA256Managed();
-			byte[] hash = hashstring.ComputeHash(bytes);
-			return hash;
+			return hashstring.ComputeHash(bytes);
 		}
 
 		public static byte[] ToSHA1Hash(this string str)
@@ -27,8 +26,7 @@ namespace TalsaTix
 
 			byte[] bytes = Encoding.UTF8.GetBytes(str);
 			SHA1Managed hashstring = new SHA1Managed();
-			byte[] hash = hashstring.ComputeHash(bytes);
-			return hash;
+			return hashstring.ComputeHash(bytes);
 		}
 
 		public static string ToBase64String(this string plainText)
@@ -51,8 +49,7 @@ namespace TalsaTix
 		public static byte[] FromBase64StringToArray(this string base64EncodedData)
 		{
 			if (string.IsNullOrEmpty(base64EncodedData)) return new byte[0];
-			var base64EncodedBytes = Convert.FromBase64String(base64EncodedData);
-			return base64EncodedBytes;
+			return Convert.FromBase64String(base64EncodedData);
 		}
 
 
@@ -111,15 +108,13 @@ namespace TalsaTix
 		public static string NormalBase64Encode(this string self, Encoding encoding)
 		{
 			byte[] buffer = encoding.GetBytes(self);
-			string str = Convert.ToBase64String(buffer);
-			return str;
+			return Convert.ToBase64String(buffer);
 		}
 
 		public static string NormalBase64EncodeWithLineBreaks(this string self)
 		{
 			byte[] buffer = Encoding.UTF8.GetBytes(self);
-			string str = Convert.ToBase64String(buffer, Base64FormattingOptions.InsertLineBreaks);
-			return str;
+			return Convert.ToBase64String(buffer, Base64FormattingOptions.InsertLineBreaks);
 		}
 
 		/// <summary>

@@ -52,8 +52,7 @@ namespace TalsaTix.Classes
 
             byte[] data = encoding.GetBytes(text);
 
-            string b64 = Convert.ToBase64String(data);
-            return b64;
+            return Convert.ToBase64String(data);
         }
 
 
@@ -61,8 +60,7 @@ namespace TalsaTix.Classes
 
             byte[] data = Encoding.UTF8.GetBytes(text);
 
-            string b64 = Convert.ToBase64String(data, Base64FormattingOptions.InsertLineBreaks);
-            return b64;
+            return Convert.ToBase64String(data, Base64FormattingOptions.InsertLineBreaks);
         }
     }
 

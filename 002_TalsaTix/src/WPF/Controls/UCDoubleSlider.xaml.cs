@@ -570,8 +570,7 @@ namespace TalsaTix.WPF.Controls
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            double left = (double)value;
-            return left;
+            return (double)value;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
