@@ -386,16 +386,16 @@ namespace TalsaTix
 		/// </summary>
 		public static int GetDeterministicHashCode(this string self)
 		{
-			int num1 = 352654597;
-			int num2 = num1;
+			int hash1 = 352654597;
+			int hash2 = hash1;
 			for (int index = 0; index < self.Length; index += 2)
 			{
-				num1 = (num1 << 5) + num1 ^ (int)self[index];
+				hash1 = (hash1 << 5) + hash1 ^ (int)self[index];
 				if (index == self.Length - 1)
 					break;
-				num2 = (num2 << 5) + num2 ^ (int)self[index + 1];
+				hash2 = (hash2 << 5) + hash2 ^ (int)self[index + 1];
 			}
-			return num1 + num2 * 1566083941;
+			return hash1 + hash2 * 1566083941;
 		}
 
 
