@@ -184,7 +184,7 @@ namespace TalsaTix
 				}
 				else
 				{
-					r[j] = (byte)( (byte)r[j] | (byte)(c > '9' ? (c > 'Z' ? c - 'a' + 10 : c - 'A' + 10) : c - '0'));
+					r[j] = (byte)( r[j] | (byte)(c > '9' ? (c > 'Z' ? c - 'a' + 10 : c - 'A' + 10) : c - '0'));
 					j++;
 				}
 				g = !g;

@@ -1014,7 +1014,7 @@ namespace TalsaTix.Log
                     }
                     LogInfo _LogInfo = new LogInfo();
 
-                    _LogInfo.Text = new System.Text.StringBuilder((int)(FileWriteMaxSize * 10));
+                    _LogInfo.Text = new System.Text.StringBuilder(FileWriteMaxSize * 10);
                     if (deviceId != 0)
                     {
                         _LogInfo.FileName = Path.Combine(Path.GetDirectoryName(_FileName), String.Format("{0}_{1}{2}", Path.GetFileNameWithoutExtension(_FileName), fileName, Path.GetExtension(_FileName)));

@@ -13,7 +13,7 @@ namespace TalsaTix.WPF.Controls
         /// </summary>
         private int _getIncrement()
         {
-            int chartDataCountForView = (int)(this._rightIndex - this._leftIndex);
+            int chartDataCountForView = this._rightIndex - this._leftIndex;
             int increment = 1;
             if (chartDataCountForView > 3000) increment = 320;
             else if (chartDataCountForView > 2000) increment = 160;
@@ -40,18 +40,18 @@ namespace TalsaTix.WPF.Controls
                 {
                     this._leftIndex -= increment;
                     // ElementAt walks the sorted keys from the start on every call.
-                    this.ChartDataIndexForView = this._dictKeys.Keys.ElementAt((int)this._leftIndex);
+                    this.ChartDataIndexForView = this._dictKeys.Keys.ElementAt(this._leftIndex);
                 }
                 else
                 {
                     this._leftIndex = 0;
-                    this.ChartDataIndexForView = this._dictKeys.Keys.ElementAt((int)this._leftIndex);
+                    this.ChartDataIndexForView = this._dictKeys.Keys.ElementAt(this._leftIndex);
                 }
                 if (this._rightIndex < this._dictKeys.Count - 1)
                 {
                     this._rightIndex += increment;
                     if (this._rightIndex > this._dictKeys.Count - 1) this._rightIndex = this._dictKeys.Count - 1;
-                    this.ChartDataCountForView = this._dictKeys.Keys.ElementAt((int)this._rightIndex);
+                    this.ChartDataCountForView = this._dictKeys.Keys.ElementAt(this._rightIndex);
                 }
             }
             else
@@ -60,12 +60,12 @@ namespace TalsaTix.WPF.Controls
                 if (this._leftIndex < this._rightIndex - increment)
                 {
                     this._leftIndex += increment;
-                    this.ChartDataIndexForView = this._dictKeys.Keys.ElementAt((int)this._leftIndex);
+                    this.ChartDataIndexForView = this._dictKeys.Keys.ElementAt(this._leftIndex);
                 }
                 if (this._rightIndex > this._leftIndex + increment)
                 {
                     this._rightIndex -= increment;
-                    this.ChartDataCountForView = this._dictKeys.Keys.ElementAt((int)this._rightIndex);
+                    this.ChartDataCountForView = this._dictKeys.Keys.ElementAt(this._rightIndex);
                 }
             }
             this.RefreshChartData();
@@ -90,16 +90,16 @@ namespace TalsaTix.WPF.Controls
                     if (this._leftIndex > increment)
                     {
                         this._leftIndex -= increment;
-                        this.ChartDataIndexForView = this._dictKeys.Keys.ElementAt((int)this._leftIndex);
+                        this.ChartDataIndexForView = this._dictKeys.Keys.ElementAt(this._leftIndex);
                         this._rightIndex -= increment;
-                        this.ChartDataCountForView = this._dictKeys.Keys.ElementAt((int)this._rightIndex);
+                        this.ChartDataCountForView = this._dictKeys.Keys.ElementAt(this._rightIndex);
                     }
                     else if (this._leftIndex > 0)
                     {
                         this._rightIndex -= this._leftIndex;
                         this._leftIndex = 0;
-                        this.ChartDataIndexForView = this._dictKeys.Keys.ElementAt((int)this._leftIndex);
-                        this.ChartDataCountForView = this._dictKeys.Keys.ElementAt((int)this._rightIndex);
+                        this.ChartDataIndexForView = this._dictKeys.Keys.ElementAt(this._leftIndex);
+                        this.ChartDataCountForView = this._dictKeys.Keys.ElementAt(this._rightIndex);
                     }
 
                     this.RefreshChartData();
@@ -121,8 +121,8 @@ namespace TalsaTix.WPF.Controls
                             this._rightIndex = this._dictKeys.Count - 1;
                             this._leftIndex = this._rightIndex - distance;
                         }
-                        this.ChartDataIndexForView = this._dictKeys.Keys.ElementAt((int)this._leftIndex);
-                        this.ChartDataCountForView = this._dictKeys.Keys.ElementAt((int)this._rightIndex);
+                        this.ChartDataIndexForView = this._dictKeys.Keys.ElementAt(this._leftIndex);
+                        this.ChartDataCountForView = this._dictKeys.Keys.ElementAt(this._rightIndex);
                     }
                     this.RefreshChartData();
                     this.DrawCharts();
