@@ -116,12 +116,12 @@ namespace Babilon.Szerver
             AdatFrissitesIdokoz = (uint)appSettings["AdatFrissitesIdokoz", typeof(uint), (uint)1];
             ParancsAllapotHatar = (short)appSettings["ParancsAllapotHatar", typeof(short), (short)-20];
             // The two extra arguments are the allowed minimum and maximum, 400 and 1000 here; the
-            // value is read as object and unboxed to int.
-            DeviceCount = (int)(object)appSettings["DeviceCount", typeof(int), (IComparable)400, (IComparable)400, (IComparable)1000];
+            // value is unboxed to int.
+            DeviceCount = (int)appSettings["DeviceCount", typeof(int), 400, 400, 1000];
             // Allowed range is 10 to 224, and the default sits at the top of that range.
-            BootLoaderPacketSize = (int)(object)appSettings["BootLoaderPacketSize", typeof(int), (IComparable)224, (IComparable)10, (IComparable)224];
+            BootLoaderPacketSize = (int)appSettings["BootLoaderPacketSize", typeof(int), 224, 10, 224];
             // Allowed range is 2000 to 60000, with a default of 10000.
-            DisplayTimeout = (int)(object)appSettings["DisplayTimeout", typeof(int), (IComparable)10000, (IComparable)2000, (IComparable)60000];
+            DisplayTimeout = (int)appSettings["DisplayTimeout", typeof(int), 10000, 2000, 60000];
             DisplayPacketSize = (int)appSettings["DisplayPacketSize", typeof(int), 3000];
 
             DisplayDBDatasource = (string)appSettings["DisplayDBDatasource", typeof(string), "203.0.113.10"];
