@@ -140,7 +140,7 @@ namespace TalsaTix.Log
             bool changeFile = false;
             string myFileName = string.Empty;
             byte[] currentSize = new byte[8];
-            long currentSize6 = 0;
+            long writeOffset = 0;
 
             DateTime date = DateTime.Now;
             int cnt = 0;
@@ -185,10 +185,10 @@ namespace TalsaTix.Log
                                 // text goes. This is not the file length, because the file is
                                 // preallocated.
                                 fs.Read(currentSize, 0, 8);
-                                currentSize6 = BitConverter.ToInt64(currentSize, 0);
+                                writeOffset = BitConverter.ToInt64(currentSize, 0);
                                 // When the write offset reaches FileSize, the file is rotated and
                                 // recreated. The buffered text then waits for the next pass.
-                                if (currentSize6 < FileSize)
+                                if (writeOffset < FileSize)
                                 {
                                     byte[] byteToWrite;
                                     // The buffer is taken and cleared under the lock, so AddLog
@@ -201,13 +201,13 @@ namespace TalsaTix.Log
                                         myLogInfo.Text.Length = 0;
                                     }
                                     fs.Seek(-8, System.IO.SeekOrigin.Current);
-                                    currentSize6 += byteToWrite.Length;
-                                    fs.Write(BitConverter.GetBytes(currentSize6), 0, 8);
+                                    writeOffset += byteToWrite.Length;
+                                    fs.Write(BitConverter.GetBytes(writeOffset), 0, 8);
                                     // After writing the header the stream is at offset 8, so this
                                     // lands on the old offset. For example, an old offset of 10
                                     // with 30 new bytes gives a header of 40 and a seek of
                                     // 8+(40-30-8)=10.
-                                    fs.Seek(currentSize6 - byteToWrite.Length - 8, System.IO.SeekOrigin.Current);
+                                    fs.Seek(writeOffset - byteToWrite.Length - 8, System.IO.SeekOrigin.Current);
                                     fs.Write(byteToWrite, 0, byteToWrite.Length);
                                     myLogInfo.ErrorCnt = 0;
                                 }

@@ -920,13 +920,13 @@ namespace TalsaTix.Log
             {
 
                 // fejlécet bedobjuk
-                byte[] _array = new byte[10];
-                _array[8] = (byte)'\r';
-                _array[9] = (byte)'\n';
-                fs.Write(_array, 0, 10);
-                long _param1 = fs.Position;
+                byte[] header = new byte[10];
+                header[8] = (byte)'\r';
+                header[9] = (byte)'\n';
+                fs.Write(header, 0, 10);
+                long filesize = fs.Position;
                 fs.Seek(0, SeekOrigin.Begin);
-                fs.Write(BitConverter.GetBytes(_param1), 0, 8);
+                fs.Write(BitConverter.GetBytes(filesize), 0, 8);
                 fs.SetLength(FileSize);
                 fs.Close();
             }
