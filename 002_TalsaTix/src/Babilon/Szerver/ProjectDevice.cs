@@ -445,7 +445,7 @@ namespace Babilon.Szerver
             Send(PacketInterpreter, NOP);
             // The last byte is the low byte of the current tick count, so consecutive RESET frames
             // differ.
-            byte[] cByteArr = new byte[13] { 0x20, 0xFF, 0X00, (Byte)'R', (Byte)'E', (Byte)'S', (Byte)'E', (Byte)'T', 0X00, 0x00, 0x00, 0x00, (Byte)DateTime.Now.Ticks };
+            byte[] cByteArr = new byte[13] { Command.RESET, 0xFF, 0X00, (Byte)'R', (Byte)'E', (Byte)'S', (Byte)'E', (Byte)'T', 0X00, 0x00, 0x00, 0x00, (Byte)DateTime.Now.Ticks };
             Send(PacketInterpreter, cByteArr);
             Byte[] CheckTime = new byte[1] { 0xC5 };
             DateTime CheckTimeEnd = DateTime.Now.AddMilliseconds(2000);
@@ -511,7 +511,7 @@ namespace Babilon.Szerver
 
             bool IsSuccess = false;
             DeviceAddress = deviceAddress;
-            byte[] cByteArr = new byte[13] { 0x20, DeviceAddress, 0X00, (Byte)'R', (Byte)'E', (Byte)'S', (Byte)'E', (Byte)'T', 0X00, 0x00, 0x00, 0x00, (Byte)DateTime.Now.Ticks };
+            byte[] cByteArr = new byte[13] { Command.RESET, DeviceAddress, 0X00, (Byte)'R', (Byte)'E', (Byte)'S', (Byte)'E', (Byte)'T', 0X00, 0x00, 0x00, 0x00, (Byte)DateTime.Now.Ticks };
             Send(PacketInterpreter, cByteArr);
             System.Threading.Thread.Sleep(500);
             byte originaladdress = DeviceAddress;
@@ -520,7 +520,7 @@ namespace Babilon.Szerver
             {
                 DeviceAddress = 255;
 
-                BasePacketWithData pcAddress = new BasePacketWithData((byte)CommandTypeENUM.SetEszkozCim, (byte)255, new PacketDeviceAddressEszkozTipus(originaladdress, (ushort)eszkozTipus, gyariSzam));
+                BasePacketWithData pcAddress = new BasePacketWithData(Command.SET_ADDRESS_ESZKOZ_TIPUSSAL, (byte)255, new PacketDeviceAddressEszkozTipus(originaladdress, (ushort)eszkozTipus, gyariSzam));
 
                 byte[] raddr = pcAddress.ToBytes();
                 DateTime TimeOutTime = DateTime.Now.AddMilliseconds(2000);
@@ -1299,7 +1299,7 @@ namespace Babilon.Szerver
 
         public bool GetStatus(Object sender)
         {
-            return _putPacketIntoQueueLimited(new CommunicationPacket(sender, new BasePacket(0x10), PacketType.StatusRequestPacket));
+            return _putPacketIntoQueueLimited(new CommunicationPacket(sender, new BasePacket(Command.STATUS), PacketType.StatusRequestPacket));
         }
 
         /// <summary>
@@ -1347,14 +1347,14 @@ namespace Babilon.Szerver
                     DeviceLogger.AddLog(DeviceID, LogLevel.Information, String.Format("Eszkoz cím beállítása. CS: {0}; Hardver: {1}; Gyári szám: {2};  CíM : {3}", device.EszkozTipus, device.HardverString, device.GyariSzam, device.Cim));
                     BasePacket responsePacket = new BasePacket();
 
-                    ret = CallCommand(new BasePacketWithData((byte)CommandTypeENUM.SetEszkozCim, new PacketDeviceAddressEszkozTipus(device)), responsePacket, Timeout);
+                    ret = CallCommand(new BasePacketWithData(Command.SET_ADDRESS_ESZKOZ_TIPUSSAL, new PacketDeviceAddressEszkozTipus(device)), responsePacket, Timeout);
                 }
                 else
                 {
                     DeviceLogger.AddLog(DeviceID, LogLevel.Information, String.Format("Eszkoz cím beállítása. Hardver: {0}; Gyári szám: {1};  CíM : {2}", device.HardverString, device.GyariSzam, device.Cim));
                     BasePacket responsePacket = new BasePacket();
 
-                    ret = CallCommand(new BasePacketWithData((byte)20, new PacketDeviceAddress(device)), responsePacket, Timeout);
+                    ret = CallCommand(new BasePacketWithData(Command.SET_ADDRESS, new PacketDeviceAddress(device)), responsePacket, Timeout);
                 }
             }
             catch (Exception ex)
@@ -1407,7 +1407,7 @@ namespace Babilon.Szerver
         private bool _ping()
         {
             DeviceLogger.AddLog(DeviceID, LogLevel.Information, String.Format("Ping"));
-            BasePacketWithDataArray pingPacket = new BasePacketWithDataArray((byte)240, new byte[1] { 0xAF });
+            BasePacketWithDataArray pingPacket = new BasePacketWithDataArray(Command.PING, new byte[1] { 0xAF });
             BasePacketWithDataArray pongPacket = new BasePacketWithDataArray();
             pongPacket.Adatok = new byte[1];
             return CallCommand(pingPacket, pongPacket, Timeout);
