@@ -1691,7 +1691,7 @@ namespace Babilon.Szerver
                                     {
                                         try
                                         {
-                                            _repoErtesites.ErtesitesRegisztracio(tmpDI.DBDevice.Id, 500, DateTimeServer.Instance.DTNow,
+                                            _repoErtesites.ErtesitesRegisztracio(tmpDI.DBDevice.Id, LogType.HIBA_NINCS_CSATLAKOZVA, DateTimeServer.Instance.DTNow,
                                                 string.Format("A(z) '{0}' eszkoz nincs csatlakozva {1} masodperce! Utolso lecsatlakozas ideje: {2}",
                                                 tmpDI.DBDevice.Nev, isRiasztasHaOfflineHatarido, tmpDI.DBCsatlakozas.DTLecsatlakozas.ToString("yyyy.MM.dd HH:mm:ss")), "");
                                             // The flag is set only after the registration
@@ -1719,7 +1719,7 @@ namespace Babilon.Szerver
                                     // The flag is cleared either way.
                                     if (DictIsHibaGenerated[tmpDI.DBDevice.Id])
                                     {
-                                        _repoErtesites.ErtesitesRegisztracio(tmpDI.DBDevice.Id, 501, DateTimeServer.Instance.DTNow,
+                                        _repoErtesites.ErtesitesRegisztracio(tmpDI.DBDevice.Id, LogType.CSATLAKOZVA_VAN, DateTimeServer.Instance.DTNow,
                                             string.Format("A(z) '{0}' eszkoz becsatlakozott {1} -kor!",
                                             tmpDI.DBDevice.Nev, tmpDI.DBCsatlakozas.DTCsatlakozas.ToString("yyyy.MM.dd HH:mm:ss")), "");
                                     }
