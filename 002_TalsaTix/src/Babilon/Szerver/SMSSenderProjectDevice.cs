@@ -220,7 +220,7 @@ namespace Babilon.Szerver
                             cp.ResponsePacketType = PacketType.SendSMSResponsePacket;
                             DBErtesites ertesites = cp.RequestPacket as DBErtesites;
                             SMSSender.PacketSendSMS psms = new SMSSender.PacketSendSMS(ertesites);
-                            BasePacketWithData sendPacket = new BasePacketWithData(0x50,psms);
+                            BasePacketWithData sendPacket = new BasePacketWithData((byte)SMSSender.SMSSenderCommand.SMSSend,psms);
                             BasePacketWithDataArray resultPacket = new BasePacketWithDataArray();
                             try
                             {
@@ -300,7 +300,7 @@ namespace Babilon.Szerver
         #region SLD AXE
         public void GetID(object sender)
         {
-            _putPacketIntoQueue(new CommunicationPacket(sender, new BasePacket(0x12), PacketType.IDRequestPacket));
+            _putPacketIntoQueue(new CommunicationPacket(sender, new BasePacket((byte)SMSSender.SMSSenderCommand.GetID), PacketType.IDRequestPacket));
         }
         // Send Custom Data RemoteUnit
         public void SendCustomData(object sender, byte[] customData)
@@ -311,7 +311,7 @@ namespace Babilon.Szerver
         }
         public bool GetStatus(object sender)
         {
-            return _putPacketIntoQueueLimited(new CommunicationPacket(sender, new BasePacket(0x10), PacketType.StatusRequestPacket));
+            return _putPacketIntoQueueLimited(new CommunicationPacket(sender, new BasePacket((byte)SMSSender.SMSSenderCommand.GetStatus), PacketType.StatusRequestPacket));
         }
         public void SendSMS(object sender, DBErtesites hiba)
         {
@@ -336,7 +336,7 @@ namespace Babilon.Szerver
         {
             DeviceLogger.AddLog(string.Format("DeviceID:{0}", DeviceID), TalsaTix.Log.LogLevel.Information, string.Format("Eszkoz azonosito lekerdezese."));
             BasePacketWithData resultPacket = new BasePacketWithData(idPacket);
-            return CallCommand(new BasePacket(0x12), resultPacket, Timeout);
+            return CallCommand(new BasePacket((byte)SMSSender.SMSSenderCommand.GetID), resultPacket, Timeout);
         }
         private void _sendCustomData(byte[] customData, List<byte> resultPacket)
         {
@@ -346,7 +346,7 @@ namespace Babilon.Szerver
         // ADDRESS 32
         private void _reset()
         {
-            BasePacketWithDataArray sendPacket = new BasePacketWithDataArray(0x20, Packets.GetBytesFromString("RESET", 6));//PayLoad
+            BasePacketWithDataArray sendPacket = new BasePacketWithDataArray((byte)SMSSender.SMSSenderCommand.Reset, Packets.GetBytesFromString("RESET", 6));//PayLoad
             BasePacket resultPacket = new BasePacket();
             CallCommand(sendPacket, resultPacket, Timeout);
 
