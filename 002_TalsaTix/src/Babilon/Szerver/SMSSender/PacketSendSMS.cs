@@ -15,7 +15,7 @@ namespace Babilon.Szerver.SMSSender
         /// Must equal TelefonszamLength + UzenetLength, 20 + 158 = 178, or the size check and the
         /// written length disagree.
         /// </summary>
-        public static int BaseSize = 158 + 20;
+        public static int BaseSize = UzenetLength + TelefonszamLength;
 
         /// <summary>
         /// Telefonszám.
