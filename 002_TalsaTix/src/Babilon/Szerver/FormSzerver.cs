@@ -1664,7 +1664,7 @@ namespace Babilon.Szerver
                         {
                             var di = DictDeviceSettingsPC[tmpDI.DBDevice.Id];
 
-                            uint isRiasztasHaOfflineHatarido = di.RiasztasHaOfflineHatarido;
+                            uint riasztasHaOfflineHatarido = di.RiasztasHaOfflineHatarido;
                             // Ha felügyelve van az eszköz, csak akkor generálunk hibát
                             if (di.IsRiasztasHaOffline)
                             {
@@ -1687,13 +1687,13 @@ namespace Babilon.Szerver
                                             // és ne is régiből hozott adatbázis rekord legyen a vizsgáltalt
                                             !tmpDI.DBCsatlakozas.UDTCsatlakozas.IsEqual(MicroDateTime.MinValue) && 
                                             // és a felügyeleti ideje letelt
-                                            tmpDI.DBCsatlakozas.DTLecsatlakozas.AddSeconds(isRiasztasHaOfflineHatarido) < DateTime.Now)
+                                            tmpDI.DBCsatlakozas.DTLecsatlakozas.AddSeconds(riasztasHaOfflineHatarido) < DateTime.Now)
                                     {
                                         try
                                         {
                                             _repoErtesites.ErtesitesRegisztracio(tmpDI.DBDevice.Id, LogType.HIBA_NINCS_CSATLAKOZVA, DateTimeServer.Instance.DTNow,
                                                 string.Format("A(z) '{0}' eszkoz nincs csatlakozva {1} masodperce! Utolso lecsatlakozas ideje: {2}",
-                                                tmpDI.DBDevice.Nev, isRiasztasHaOfflineHatarido, tmpDI.DBCsatlakozas.DTLecsatlakozas.ToString("yyyy.MM.dd HH:mm:ss")), "");
+                                                tmpDI.DBDevice.Nev, riasztasHaOfflineHatarido, tmpDI.DBCsatlakozas.DTLecsatlakozas.ToString("yyyy.MM.dd HH:mm:ss")), "");
                                             // The flag is set only after the registration
                                             // succeeds, so a failed registration is tried again 10
                                             // s later. Example: with a 300 s deadline and a
