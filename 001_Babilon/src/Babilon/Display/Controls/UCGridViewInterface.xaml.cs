@@ -326,7 +326,7 @@ namespace Babilon.Display.Controls
                 {
                     try
                     {
-                        IAsyncResult result = ar as IAsyncResult;
+                        IAsyncResult result = ar;
                         AsyncLekerdezesDelegate d = result.AsyncState as AsyncLekerdezesDelegate;
                         DataTable dtOutput = d.EndInvoke(result);
                         _updateEntities(CreateEntitiesFromDataTable(dtOutput));

@@ -416,7 +416,7 @@ namespace Babilon.Display.Kimutatas
             {
                 try
                 {
-                    IAsyncResult result = (IAsyncResult)ar;
+                    IAsyncResult result = ar;
                     AsyncLekerdezesDelegate task;
                     task = (AsyncLekerdezesDelegate)result.AsyncState;
                     List<DBTranzakcio> entities = task.EndInvoke(result);

@@ -253,7 +253,7 @@ namespace Babilon.Display.Kimutatas
             {
                 try
                 {
-                    IAsyncResult result = (IAsyncResult)ar;
+                    IAsyncResult result = ar;
                     AsyncLekerdezesDelegate del = (AsyncLekerdezesDelegate)result.AsyncState;
                     List<DBKimutatasBejartUtvonal> entities = del.EndInvoke(result);
                     _updateEntities(entities);

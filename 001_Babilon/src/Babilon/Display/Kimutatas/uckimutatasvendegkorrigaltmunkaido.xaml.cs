@@ -204,7 +204,7 @@ namespace Babilon.Display.Kimutatas
             {
                 try
                 {
-                    IAsyncResult result = (IAsyncResult)ar;
+                    IAsyncResult result = ar;
                     AsyncLekerdezesDelegate del = (AsyncLekerdezesDelegate)result.AsyncState;
                     List<DBKimutatasKorrigaltMunkaido> entities = del.EndInvoke(result);
                     _updateEntities(entities);

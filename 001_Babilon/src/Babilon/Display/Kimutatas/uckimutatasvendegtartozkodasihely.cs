@@ -178,7 +178,7 @@ namespace Babilon.Display.Kimutatas
             {
                 try
                 {
-                    IAsyncResult result = (IAsyncResult)ar;
+                    IAsyncResult result = ar;
                     AsyncLekerdezesDelegate task;
                     task = (AsyncLekerdezesDelegate)result.AsyncState;
                     List<DBVendegTartozkodasHely> entities = task.EndInvoke(result);

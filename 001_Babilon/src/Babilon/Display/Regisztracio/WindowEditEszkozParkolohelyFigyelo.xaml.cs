@@ -420,7 +420,7 @@ namespace Babilon.Display.Regisztracio
             {
                 try
                 {
-                    IAsyncResult res = (IAsyncResult) ar;
+                    IAsyncResult res = ar;
                     AsyncMentesDelegate dlg = (AsyncMentesDelegate) res.AsyncState;
                     // EndInvoke rethrows any exception from the repository call. That exception is
                     // only logged here, so _r keeps its earlier value.
@@ -466,7 +466,7 @@ namespace Babilon.Display.Regisztracio
             {
                 try
                 {
-                    IAsyncResult res = (IAsyncResult) ar;
+                    IAsyncResult res = ar;
                     AsyncEszkozFrissitesDelegate dlg = (AsyncEszkozFrissitesDelegate) res.AsyncState;
                     _r = dlg.EndInvoke(ar);
                 }

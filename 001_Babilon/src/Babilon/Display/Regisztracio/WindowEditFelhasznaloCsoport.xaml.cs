@@ -446,7 +446,7 @@ namespace Babilon.Display.Regisztracio
                     try
                     {
                         //átvesszük az adatokat
-                        var result = (IAsyncResult)ar;
+                        var result = ar;
                         var dlgt = (AsyncMentesDelegate)result.AsyncState;
                         _r = dlgt.EndInvoke(result);
                     }
@@ -488,7 +488,7 @@ namespace Babilon.Display.Regisztracio
                     try
                     {
                         //átvesszük az adatokat
-                        var result = (IAsyncResult)ar;
+                        var result = ar;
                         var dlgt = (AsyncFrissitesDelegate)result.AsyncState;
                         _r = dlgt.EndInvoke(result);
                     }

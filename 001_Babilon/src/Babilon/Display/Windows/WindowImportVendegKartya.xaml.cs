@@ -123,7 +123,7 @@ namespace Babilon.Display.Windows
             {
                 try
                 {
-                    IAsyncResult result = (IAsyncResult)ar;
+                    IAsyncResult result = ar;
                     AsyncImportDelegate invokeDelegate = (AsyncImportDelegate)result.AsyncState;
                     invokeDelegate.EndInvoke(ar);
                 }
