@@ -810,10 +810,10 @@ namespace Babilon.Display
 
                 // The group Id is the key in both dictionaries. Adding a group whose Id is already
                 // present throws here, and the catch logs it with the menu item already added.
-                _dictSajatMenuItem.Add((int)eszkozCsoport.Id, miItem);
+                _dictSajatMenuItem.Add(eszkozCsoport.Id, miItem);
 
                 Babilon.Display.Controls.UCDeviceInfoSajat ucDeviceInfoItem = _ucFormDevices.AddUCDeviceInfoItemSajat(eszkozCsoport);
-                DataSources.Instance.ListIDeviceInfoContolSajat.Add((int)eszkozCsoport.Id, ucDeviceInfoItem);
+                DataSources.Instance.ListIDeviceInfoContolSajat.Add(eszkozCsoport.Id, ucDeviceInfoItem);
 
                 foreach (DeviceInformation di in DataSources.Instance.ListAllDeviceInformation.Values)
                 {
@@ -838,13 +838,13 @@ namespace Babilon.Display
 
                 _ucFormDevices.RemoveUCDeviceInfoItemSajat(eszkozCsoport);
 
-                _dictSajatMenuItem[(int)eszkozCsoport.Id].Click -= new RoutedEventHandler(miDevicesSajat_Click);
+                _dictSajatMenuItem[eszkozCsoport.Id].Click -= new RoutedEventHandler(miDevicesSajat_Click);
 
-                miDevices.Items.Remove(_dictSajatMenuItem[(int)eszkozCsoport.Id]);
+                miDevices.Items.Remove(_dictSajatMenuItem[eszkozCsoport.Id]);
 
-                _dictSajatMenuItem.Remove((int)eszkozCsoport.Id);
+                _dictSajatMenuItem.Remove(eszkozCsoport.Id);
 
-                DataSources.Instance.ListIDeviceInfoContolSajat.Remove((int)eszkozCsoport.Id);
+                DataSources.Instance.ListIDeviceInfoContolSajat.Remove(eszkozCsoport.Id);
             }
             catch (Exception e)
             {
@@ -860,12 +860,12 @@ namespace Babilon.Display
         {
             try
             {
-                if (DataSources.Instance.ListIDeviceInfoContolSajat[(int)eszkozCsoport.Id] is Babilon.Display.Controls.UCDeviceInfoSajat)
-                    ((Babilon.Display.Controls.UCDeviceInfoSajat)DataSources.Instance.ListIDeviceInfoContolSajat[(int)eszkozCsoport.Id]).EszkozCsoport.Refresh(eszkozCsoport);
+                if (DataSources.Instance.ListIDeviceInfoContolSajat[eszkozCsoport.Id] is Babilon.Display.Controls.UCDeviceInfoSajat)
+                    ((Babilon.Display.Controls.UCDeviceInfoSajat)DataSources.Instance.ListIDeviceInfoContolSajat[eszkozCsoport.Id]).EszkozCsoport.Refresh(eszkozCsoport);
 
                 foreach (DeviceInformation di in DataSources.Instance.ListAllDeviceInformation.Values)
                 {
-                    DataSources.Instance.ListIDeviceInfoContolSajat[(int)eszkozCsoport.Id].RefreshDeviceInfoItem(di);
+                    DataSources.Instance.ListIDeviceInfoContolSajat[eszkozCsoport.Id].RefreshDeviceInfoItem(di);
                 }
             }
             catch (Exception e)
@@ -2259,7 +2259,7 @@ namespace Babilon.Display
                                     return;
                                 }
 
-                                if (iSzabvany != (int)DBKartya.KHZ125.Tipus && iSzabvany != (int)DBKartya.MIFARE.Tipus && iSzabvany != (int)DBKartya.TIRIS.Tipus && iSzabvany != (int)DBKartya.PIN.Tipus)
+                                if (iSzabvany != DBKartya.KHZ125.Tipus && iSzabvany != DBKartya.MIFARE.Tipus && iSzabvany != DBKartya.TIRIS.Tipus && iSzabvany != DBKartya.PIN.Tipus)
                                 {
                                     Program.LogExceptionAndMessageBox(null, "Személy és Kártya adatok importálása", String.Format("A {0}. sor {1}. cellája ({2}) nem egy megfelelő kártya szabvány!\nMegfelelő kártyaszabványok: \nKHZ125: {3}\nMifare: {4}\nTiris: {5}\nPIN: {6}", row, 4, iSzabvany, DBKartya.KHZ125.Tipus, DBKartya.MIFARE.Tipus, DBKartya.TIRIS.Tipus, DBKartya.PIN.Tipus));
                                     return;

@@ -115,7 +115,7 @@ namespace Elvelor.Display
                 // are the default ones registered for the relay-on type in DictParancs, and that
                 // type must be present there or the lookup throws.
                 DataSources.Instance.DBParancsAct =
-                    repository.InsertParancs(this._deviceInforamtion.DBDevice, (uint)TalsaTix.Devices.Command.RELE_BE, TalsaTix.Devices.Command.DictParancs[(uint)TalsaTix.Devices.Command.RELE_BE].ParameterekString, 0);
+                    repository.InsertParancs(this._deviceInforamtion.DBDevice, TalsaTix.Devices.Command.RELE_BE, TalsaTix.Devices.Command.DictParancs[TalsaTix.Devices.Command.RELE_BE].ParameterekString, 0);
                 // The message only confirms that the command was saved; it says nothing about
                 // whether the device has run it.
                 Program.ShowInformationMessageBox("Relé be parancs kiadva!");
@@ -143,7 +143,7 @@ namespace Elvelor.Display
                 // The new command replaces the current one in DataSources. Its parameters are the
                 // defaults for the relay-off type, which must be present in DictParancs.
                 DataSources.Instance.DBParancsAct =
-                    repository.InsertParancs(this._deviceInforamtion.DBDevice, (uint)TalsaTix.Devices.Command.RELE_KI, TalsaTix.Devices.Command.DictParancs[(uint)TalsaTix.Devices.Command.RELE_KI].ParameterekString, 0);
+                    repository.InsertParancs(this._deviceInforamtion.DBDevice, TalsaTix.Devices.Command.RELE_KI, TalsaTix.Devices.Command.DictParancs[TalsaTix.Devices.Command.RELE_KI].ParameterekString, 0);
                 // The message only confirms that the command was saved, not that the device has
                 // run it.
                 Program.ShowInformationMessageBox("Relé ki parancs kiadva!");

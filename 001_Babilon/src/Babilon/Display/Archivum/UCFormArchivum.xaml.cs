@@ -145,13 +145,11 @@ namespace Babilon.Display.Archivum
                 {
                     if (t.Tag == tbi)
                     {
-                        TreeViewItem tvit = t as TreeViewItem;
-                        tvit.IsSelected = true;
+                        t.IsSelected = true;
                     }
                     else
                     {
-                        TreeViewItem tvit = t as TreeViewItem;
-                        tvit.IsSelected = false;
+                        t.IsSelected = false;
                     }
                 }
             }

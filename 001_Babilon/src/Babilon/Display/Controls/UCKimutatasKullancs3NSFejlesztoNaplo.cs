@@ -139,7 +139,7 @@ namespace Babilon.Display.Controls
 
                     // EndInvoke throws again any exception from the query; the catch below reports
                     // it.
-                    List<Kullancs3NSDBNaploRekord> _entities = (List<Kullancs3NSDBNaploRekord>)del.EndInvoke(result);
+                    List<Kullancs3NSDBNaploRekord> _entities = del.EndInvoke(result);
                     _updateEntities(_entities);
                 }
                 catch (Exception ex)

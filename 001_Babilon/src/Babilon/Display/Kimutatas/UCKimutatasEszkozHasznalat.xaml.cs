@@ -263,10 +263,10 @@ namespace Babilon.Display.Kimutatas
                     switch (item.Tipus)
                     {
                         // belépés kiotSiker, belépési kérelmet
-                        case (Int32)TranzakcioTipus.kiotSiker:
-                        case (Int32)TranzakcioTipus.bpKerelem:
-                        case (Int32)TranzakcioTipus.belepSikeres:
-                        case (Int32)TranzakcioTipus.belepSikertelen:
+                        case TranzakcioTipus.kiotSiker:
+                        case TranzakcioTipus.bpKerelem:
+                        case TranzakcioTipus.belepSikeres:
+                        case TranzakcioTipus.belepSikertelen:
                             // Events from cards without a right on this device are ignored, so the
                             // daily total counts only listed cards.
                             if (dictKartyaEszkozHasznalat.ContainsKey(item.Kartya.Id))

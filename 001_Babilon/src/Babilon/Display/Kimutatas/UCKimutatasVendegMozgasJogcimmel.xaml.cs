@@ -437,7 +437,7 @@ namespace Babilon.Display.Kimutatas
 
                 // _selectedVendeg changes only here and in SetTranzakciok. _drawSav and the popup
                 // handlers all read it.
-                if (listVendeg.Count > 0) _selectedVendeg = (DBVendeg)listVendeg[0];
+                if (listVendeg.Count > 0) _selectedVendeg = listVendeg[0];
 
 
                 // The filter is refreshed before FDT is handed to the worker thread, so the query
