@@ -318,7 +318,7 @@ namespace Babilon.Display
                 // Command.DictParancs, so both must exist there; a missing key throws and is
                 // reported by the catch below. The returned row replaces
                 // DataSources.Instance.DBParancsAct each time.
-                DataSources.Instance.DBParancsAct = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInforamtion.DBDevice, 100010, Command.DictParancs[100010].ParameterekString);
+                DataSources.Instance.DBParancsAct = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInforamtion.DBDevice, Command.RELE_BE, Command.DictParancs[Command.RELE_BE].ParameterekString);
                 // Shown only after the insert returned without throwing. It confirms the command
                 // was stored, not that the device carried it out.
                 Program.ShowInformationMessageBox("Relé be parancs kiadva!");
@@ -335,7 +335,7 @@ namespace Babilon.Display
             {
                 // Same as the relay-on command but with its own code. The dictionary key and the
                 // inserted code must stay identical.
-                DataSources.Instance.DBParancsAct = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInforamtion.DBDevice, 100012, Command.DictParancs[100012].ParameterekString);
+                DataSources.Instance.DBParancsAct = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInforamtion.DBDevice, Command.RELE_KI, Command.DictParancs[Command.RELE_KI].ParameterekString);
                 Program.ShowInformationMessageBox("Relé ki parancs kiadva!");
             }
             catch (Exception ex)
@@ -350,7 +350,7 @@ namespace Babilon.Display
             {
                 // Same insert pattern for the output-on command. The code and the dictionary key
                 // must match.
-                DataSources.Instance.DBParancsAct = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInforamtion.DBDevice, 100014, Command.DictParancs[100014].ParameterekString);
+                DataSources.Instance.DBParancsAct = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInforamtion.DBDevice, Command.OC_BE, Command.DictParancs[Command.OC_BE].ParameterekString);
                 Program.ShowInformationMessageBox("OC be parancs kiadva!");
             }
             catch (Exception ex)
@@ -365,7 +365,7 @@ namespace Babilon.Display
             {
                 // Same insert pattern for the output-off command. The code and the dictionary key
                 // must match.
-                DataSources.Instance.DBParancsAct = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInforamtion.DBDevice, 100016, Command.DictParancs[100016].ParameterekString);
+                DataSources.Instance.DBParancsAct = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInforamtion.DBDevice, Command.OC_KI, Command.DictParancs[Command.OC_KI].ParameterekString);
                 Program.ShowInformationMessageBox("OC ki parancs kiadva!");
             }
             catch (Exception ex)

@@ -47,7 +47,7 @@ namespace Babilon.Display
             {
                 // Queues command 100010 with its default parameter string and stores the inserted
                 // row as the current command.
-                DataSources.Instance.DBParancsAct = new TalsaTix.DatabaseManager.ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInforamtion.DBDevice, 100010u, TalsaTix.Devices.Command.DictParancs[100010u].ParameterekString, 0);
+                DataSources.Instance.DBParancsAct = new TalsaTix.DatabaseManager.ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInforamtion.DBDevice, TalsaTix.Devices.Command.RELE_BE, TalsaTix.Devices.Command.DictParancs[TalsaTix.Devices.Command.RELE_BE].ParameterekString, 0);
                 Program.ShowInformationMessageBox("Relé be parancs kiadva!");
             }
             catch (Exception ex)
@@ -61,7 +61,7 @@ namespace Babilon.Display
             try
             {
                 // Same as the relay-on button, but queues command 100012.
-                DataSources.Instance.DBParancsAct = new TalsaTix.DatabaseManager.ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInforamtion.DBDevice, 100012u, TalsaTix.Devices.Command.DictParancs[100012u].ParameterekString, 0);
+                DataSources.Instance.DBParancsAct = new TalsaTix.DatabaseManager.ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInforamtion.DBDevice, TalsaTix.Devices.Command.RELE_KI, TalsaTix.Devices.Command.DictParancs[TalsaTix.Devices.Command.RELE_KI].ParameterekString, 0);
                 Program.ShowInformationMessageBox("Relé ki parancs kiadva!");
             }
             catch (Exception ex)

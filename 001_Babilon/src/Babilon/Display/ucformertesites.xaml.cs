@@ -74,7 +74,7 @@ namespace Babilon.Display
                             ap.SetParameterFromAlert(item.Tipus);
                             var packetStream = ap.ToBytes();
                             var paramData = TalsaTix.Communications.Packets.GetHexStringFromByteArray(packetStream);
-                            pr.InsertParancs(item.Eszkoz, 100084, paramData);
+                            pr.InsertParancs(item.Eszkoz, Command.ALERT_ACKNOWLEDGE, paramData);
                         }
                         
                        

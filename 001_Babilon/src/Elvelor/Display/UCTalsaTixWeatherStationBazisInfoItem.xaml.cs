@@ -104,7 +104,7 @@ namespace Elvelor.Display
             {
                 // A key that is missing from Command.DictParancs throws here and ends up in the
                 // catch below.
-                DataSources.Instance.DBParancsAct = new TalsaTix.DatabaseManager.ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(this._deviceInforamtion.DBDevice, 100064u, Command.DictParancs[100064u].ParameterekString);
+                DataSources.Instance.DBParancsAct = new TalsaTix.DatabaseManager.ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(this._deviceInforamtion.DBDevice, (uint)Command.ONTOZES_BE, Command.DictParancs[(uint)Command.ONTOZES_BE].ParameterekString);
                 Program.ShowInformationMessageBox("Öntözés parancs kiadva!");
             }
             catch (Exception ex)
@@ -119,7 +119,7 @@ namespace Elvelor.Display
         {
             try
             {
-                DataSources.Instance.DBParancsAct = new TalsaTix.DatabaseManager.ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(this._deviceInforamtion.DBDevice, 100066u, Command.DictParancs[100066u].ParameterekString);
+                DataSources.Instance.DBParancsAct = new TalsaTix.DatabaseManager.ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(this._deviceInforamtion.DBDevice, (uint)Command.ONTOZES_KI, Command.DictParancs[(uint)Command.ONTOZES_KI].ParameterekString);
                 Program.ShowInformationMessageBox("Öntözés kikapcsolás kiadva!");
             }
             catch (Exception ex)

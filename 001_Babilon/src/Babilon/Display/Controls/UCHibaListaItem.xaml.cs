@@ -67,7 +67,7 @@ namespace Babilon.Display.Controls
                         acknowledgePacket.SetParameterFromAlert(dBErtesites.Tipus);
                         byte[] ba = acknowledgePacket.ToBytes();
                         string hexString = TalsaTix.Communications.Packets.GetHexStringFromByteArray(ba);
-                        repP.InsertParancs(dBErtesites.Eszkoz, 100084u, hexString,0);
+                        repP.InsertParancs(dBErtesites.Eszkoz, (uint)Command.ALERT_ACKNOWLEDGE, hexString,0);
                     }
                 }
             }

@@ -76,7 +76,7 @@ namespace Babilon.Display.Controls
                 string s = string.Format("{0}{1}{2}", Packets.GetHexStringFromByteArray(BitConverter.GetBytes(mMod.GyariSzam)), "01", "00");
                 // The command is only stored as command 14 for the module's device; nothing is
                 // sent to the module from here.
-                repo.InsertParancs(mMod.Eszkoz, 14, s, 0);
+                repo.InsertParancs(mMod.Eszkoz, TalsaTix.Devices.Command.SEND_MERO_MODUL_SZOFTVERFRISSITES, s, 0);
             }
             catch (Exception ex)
             {

@@ -407,7 +407,7 @@ namespace Babilon.Display.Regisztracio
                             string hex = Packets.GetHexStringFromByteArray(BitConverter.GetBytes(kmn));
                             // The queued command is stored in DataSources before the status window
                             // opens, so that window tracks this command.
-                            DataSources.Instance.DBParancsAct = _repoParancs.InsertParancs(dbd, 302u, hex, 0);
+                            DataSources.Instance.DBParancsAct = _repoParancs.InsertParancs(dbd, TalsaTix.Devices.Command.KILOMETERORA_KORREKCIO, hex, 0);
 
                             WindowDeviceCommandStatus ws = new WindowDeviceCommandStatus();
                             ws.uccs.DeviceInformation = DataSources.Instance.ListAllDeviceInformation[dbd.Id];

@@ -71,7 +71,7 @@ namespace Babilon.Display.Windows
         var bytes = cmd.ToBytes();
         var commandHex = TalsaTix.Communications.Packets.GetHexStringFromByteArray(bytes);
         // The returned command replaces the one passed to the constructor.
-        _parancs = repository.InsertParancs(_device, 100076u, commandHex, 0);
+        _parancs = repository.InsertParancs(_device, (uint)TalsaTix.Devices.Command.OUTPUT_STATE_SET, commandHex, 0);
         _raiseParancsFeladvaEvent(this, _parancs.Id);
       }
       catch (Exception ex)

@@ -804,7 +804,7 @@ namespace Babilon.Display.Windows
                         // The whole device parameter set is serialized and sent as a hex string
                         // with command code 68, not just the changed items. The created command is
                         // kept in DataSources as the current one.
-                        DataSources.Instance.DBParancsAct = _repoParancs.InsertParancs(_deviceInformation.DBDevice, 68u, Packets.GetHexStringFromByteArray(Parameters.ToBytes()));
+                        DataSources.Instance.DBParancsAct = _repoParancs.InsertParancs(_deviceInformation.DBDevice, Command.SET_SETTINGS_ALL, Packets.GetHexStringFromByteArray(Parameters.ToBytes()));
 
                         _startCommandStatus("Eszköz beállítások küldése");
                     }

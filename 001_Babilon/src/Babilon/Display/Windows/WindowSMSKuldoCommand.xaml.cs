@@ -249,7 +249,7 @@ namespace Babilon.Display.Windows
                 // bytes as a hex string. The selected device's id and phone number travel inside
                 // the packet. The new command is stored in DataSources.Instance.DBParancsAct.
                 DataSources.Instance.DBParancsAct = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo())
-                    .InsertParancs(_deviceInformation.DBDevice, 100005u, Packets.GetHexStringFromByteArray(packet.ToBytes()));
+                    .InsertParancs(_deviceInformation.DBDevice, Command.SMS_KULDES, Packets.GetHexStringFromByteArray(packet.ToBytes()));
 
                 // Hides the form and shows the progress panel in its place.
                 _startCommandStatus("Parancs küldése", true);
@@ -356,7 +356,7 @@ namespace Babilon.Display.Windows
                 tbUzenet.Text += ap.IndexOnDevice.ToString("X2");
                 // Value bytes are appended only when the command's Kod is 64. For any other
                 // command the message ends with the parameter index.
-                if (_selectedCommand.Kod == 64)
+                if (_selectedCommand.Kod == Command.SET_SETTING)
                 {
                     if (ap is ParameterString)
                         tbUzenet.Text += Packets.GetHexStringFromByteArray(Packets.GetBytesEncoding1250(ap.Value, ap.Value.Length + 1));
