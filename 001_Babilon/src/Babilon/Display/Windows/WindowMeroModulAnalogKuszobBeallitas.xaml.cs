@@ -70,7 +70,7 @@ namespace Babilon.Display.Windows {
                 // Storing the values is not enough: the device receives them only through this
                 // queued command, which carries the packet bytes as a hex string.
                 paranccsorRepo.InsertParancs(this._mm.Eszkoz,
-                    100008u,
+                    TalsaTix.Devices.Command.SEND_MERO_MODUL_KUSZOB_ERTEK,
                     TalsaTix.Communications.Packets.GetHexStringFromByteArray(packet.ToBytes()));
 
                 // The window closes only when every step succeeds. On an exception it stays open
