@@ -403,8 +403,7 @@ namespace Babilon.Display.Controls
         {
             // Reads _eszkozId and KameraKepDatumIdo on the worker thread, using their values at
             // the moment it runs; it searches the device folder under KameraTempMappa by time.
-            string path3 = KameraKepKereses.KeresIdoAlapjan(KameraKepKereses.GetEszkozMappa(DBProgramBeallitasProvider.Instance.Entity.KameraTempMappa, _eszkozId), KameraKepDatumIdo);
-            return path3;
+            return KameraKepKereses.KeresIdoAlapjan(KameraKepKereses.GetEszkozMappa(DBProgramBeallitasProvider.Instance.Entity.KameraTempMappa, _eszkozId), KameraKepDatumIdo);
         }
         #endregion
     }

@@ -255,8 +255,7 @@ namespace Babilon.Display.Kimutatas
             // across devices.
             lEntities.Sort(delegate(DBKimutatasKartyaErkezett c1, DBKimutatasKartyaErkezett c2) { return c1.DatumIdo.CompareTo(c2.DatumIdo); });
        
-            List<DBKimutatasKartyaErkezett> entities = lEntities;
-            return entities;
+            return lEntities;
         }
     }
 }
