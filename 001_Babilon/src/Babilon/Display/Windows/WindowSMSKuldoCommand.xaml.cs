@@ -378,7 +378,7 @@ namespace Babilon.Display.Windows
                             case ParameterType.SByte: b = new byte[] { (byte)val }; break;
                             case ParameterType.Int16: b = BitConverter.GetBytes((Int16)val); break;
                             case ParameterType.Int32: b = BitConverter.GetBytes((Int32)val); break;
-                            case ParameterType.Int64: b = BitConverter.GetBytes((Int64)val); break;
+                            case ParameterType.Int64: b = BitConverter.GetBytes(val); break;
                             case ParameterType.UInt16: b = BitConverter.GetBytes((UInt16)val); break;
                             case ParameterType.UInt32: b = BitConverter.GetBytes((UInt32)val); break;
                         }
