@@ -293,7 +293,7 @@ namespace Babilon.Display.Windows
 							_tvNaplo = _createRFIDReader4PinNaploKimutatas();
 							break;
 						case EszkozTipusAzonosito.KombinaltMeteorologiaSimpleWeatherStation_Id:
-							_tvMeteorologiaOrai = _createMeteorolgiaOraiKimutatas();
+							_tvMeteorologiaOrai = _createMeteorologiaOraiKimutatas();
 							break;
 						case EszkozTipusAzonosito.BouletteStatistikaSzellemutca_Id:
 							_tvNaplo = _createTalsaTixBSSDNaploKimutatas();
@@ -371,10 +371,10 @@ namespace Babilon.Display.Windows
 					{
 						if (_deviceInformation.DBDevice.EszkozTipus.Id == EszkozTipusAzonosito.KombinaltMeteorologiaSimpleWeatherStation_Id == false)
 						{
-							_createMeteorolgia10PercKimutatas();
-							_tvMeteorologiaOrai = _createMeteorolgiaOraiKimutatas();
-							_createMeteorolgiaNapiKimutatas();
-							_createMeteorolgiaHaviKimutatas();
+							_createMeteorologia10PercKimutatas();
+							_tvMeteorologiaOrai = _createMeteorologiaOraiKimutatas();
+							_createMeteorologiaNapiKimutatas();
+							_createMeteorologiaHaviKimutatas();
 						}
 					}
 
@@ -1219,7 +1219,7 @@ namespace Babilon.Display.Windows
 			return _createTreeViewItem(ti);
 		}
 		#region Meteorologia
-		private TreeViewItem _createMeteorolgia10PercKimutatas()
+		private TreeViewItem _createMeteorologia10PercKimutatas()
 		{
 			UCKimutatasMeteorologia10Perc uc = new UCKimutatasMeteorologia10Perc(_deviceInformation);
 			uc.LoadSettings(_settings.SettingsKimutatasMeteorologiaSzarmaztatottAdat10Perc);
@@ -1228,7 +1228,7 @@ namespace Babilon.Display.Windows
 			return _createTreeViewItem(ti);
 		}
 
-		private TreeViewItem _createMeteorolgiaOraiKimutatas()
+		private TreeViewItem _createMeteorologiaOraiKimutatas()
 		{
 			UCKimutatasMeteorologiaOrai uc = new UCKimutatasMeteorologiaOrai(_deviceInformation);
 			uc.LoadSettings(_settings.SettingsKimutatasMeteorologiaSzarmaztatottAdatOrai);
@@ -1237,7 +1237,7 @@ namespace Babilon.Display.Windows
 			return _createTreeViewItem(ti);
 		}
 
-		private TreeViewItem _createMeteorolgiaNapiKimutatas()
+		private TreeViewItem _createMeteorologiaNapiKimutatas()
 		{
 			UCKimutatasMeteorologiaNapi uc = new UCKimutatasMeteorologiaNapi(_deviceInformation);
 			uc.LoadSettings(_settings.SettingsKimutatasMeteorologiaSzarmaztatottAdatNapi);
@@ -1246,7 +1246,7 @@ namespace Babilon.Display.Windows
 			return _createTreeViewItem(ti);
 		}
 
-		private TreeViewItem _createMeteorolgiaHaviKimutatas()
+		private TreeViewItem _createMeteorologiaHaviKimutatas()
 		{
 			UCKimutatasMeteorologiaHavi uc = new UCKimutatasMeteorologiaHavi(_deviceInformation);
 			uc.LoadSettings(_settings.SettingsKimutatasMeteorologiaSzarmaztatottAdatHavi);

@@ -27,7 +27,7 @@ namespace Babilon.Display.Windows
         IParameters _parameters = null;
         List<DBParancs> _listCommands = null;
         DeviceInformation _deviceInformation = null;
-        AParameter _acutalParameter = null;
+        AParameter _actualParameter = null;
         DBDevice _actualDevice = null;
         DBParancs _selectedCommand = null;
         BeallitasokRepository _repoBeallitasok;
@@ -318,20 +318,20 @@ namespace Babilon.Display.Windows
 
                 // Unsubscribes from the previous parameter before switching. Otherwise edits to it
                 // would still rewrite the message. The old editor control is removed as well.
-                if (_acutalParameter != null)
+                if (_actualParameter != null)
                 {
-                    _acutalParameter.ValueChangedEvent -= _acutalParameter_ValueChangedEvent;
-                    _acutalParameter = null;
+                    _actualParameter.ValueChangedEvent -= _actualParameter_ValueChangedEvent;
+                    _actualParameter = null;
                 }
                 gParameterErtek.Children.Clear();
                 if (cb.SelectedItem is AParameter)
                 {
-                    _acutalParameter = cb.SelectedItem as AParameter;
-                    _acutalParameter.ValueChangedEvent += _acutalParameter_ValueChangedEvent;
-                    _addParameter(_acutalParameter, 0);
+                    _actualParameter = cb.SelectedItem as AParameter;
+                    _actualParameter.ValueChangedEvent += _actualParameter_ValueChangedEvent;
+                    _addParameter(_actualParameter, 0);
                     // Builds the message at once from the parameter's current value, without
                     // waiting for an edit.
-                    _acutalParameter_ValueChangedEvent(_acutalParameter);
+                    _actualParameter_ValueChangedEvent(_actualParameter);
                 }
             }
             catch (Exception ex)
@@ -341,7 +341,7 @@ namespace Babilon.Display.Windows
         }
 
 
-        private void _acutalParameter_ValueChangedEvent(object sender)
+        private void _actualParameter_ValueChangedEvent(object sender)
         {
             try
             {
