@@ -16,7 +16,7 @@ namespace Babilon.Display
     {
         #region Field
 
-        protected DeviceInformation _deviceInforamtion;
+        protected DeviceInformation _deviceInformation;
 
         #endregion
 
@@ -27,7 +27,7 @@ namespace Babilon.Display
         }
 
         /// <summary>
-        /// The device info becomes the DataContext for the XAML bindings only; _deviceInforamtion,
+        /// The device info becomes the DataContext for the XAML bindings only; _deviceInformation,
         /// which the handlers pass on, is a separate field.
         /// </summary>
         public DeviceInfoItem2(DeviceInformation di)
@@ -46,7 +46,7 @@ namespace Babilon.Display
             try
             {
                 //Eszköz beállítások ablak megnyitása
-                Windows.WindowDeviceSettings newWindows = new Windows.WindowDeviceSettings(_deviceInforamtion);
+                Windows.WindowDeviceSettings newWindows = new Windows.WindowDeviceSettings(_deviceInformation);
                 // Owning the window by the main window keeps it above the main window and
                 // minimises it with it. Together with ShowInTaskbar false, it gets no taskbar
                 // button of its own.
@@ -68,7 +68,7 @@ namespace Babilon.Display
             try
             {
                 //Eszköz funkciók (switch/relé) ablak megnyitása
-                Windows.WindowDeviceCommand newWindows = new Windows.WindowDeviceCommand(_deviceInforamtion);
+                Windows.WindowDeviceCommand newWindows = new Windows.WindowDeviceCommand(_deviceInformation);
                 newWindows.Owner = Application.Current.MainWindow;
                 // Centred on the main window. Windows without this line use the default startup
                 // location.
@@ -90,7 +90,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.Csatlakozas);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.Csatlakozas);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Show();
@@ -106,7 +106,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.Naplo);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.Naplo);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Show();
@@ -129,7 +129,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.Meres);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.Meres);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Show();
@@ -153,12 +153,12 @@ namespace Babilon.Display
             {
                 // No window opens when the device has no entry in the command dictionary, or when
                 // its list is empty. The click is then silently ignored.
-                if (DataSources.Instance.DictParancsList.ContainsKey(_deviceInforamtion.DBDevice.Id))
+                if (DataSources.Instance.DictParancsList.ContainsKey(_deviceInformation.DBDevice.Id))
                 {
-                    if (DataSources.Instance.DictParancsList[_deviceInforamtion.DBDevice.Id].Count > 0)
+                    if (DataSources.Instance.DictParancsList[_deviceInformation.DBDevice.Id].Count > 0)
                     {
                         //Eszköz parancsok kimutatás ablak megnyitása
-                        Windows.WindowDeviceCommandList newWindows = new Windows.WindowDeviceCommandList(_deviceInforamtion, DataSources.Instance.DictParancsList[_deviceInforamtion.DBDevice.Id]);
+                        Windows.WindowDeviceCommandList newWindows = new Windows.WindowDeviceCommandList(_deviceInformation, DataSources.Instance.DictParancsList[_deviceInformation.DBDevice.Id]);
                         newWindows.Owner = Application.Current.MainWindow;
                         newWindows.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                         newWindows.ShowInTaskbar = false;
@@ -177,7 +177,7 @@ namespace Babilon.Display
             try
             {
                 //Eszköz név módosító ablak megnyitása
-                Windows.WindowDeviceEditName newWindows = new Windows.WindowDeviceEditName(_deviceInforamtion);
+                Windows.WindowDeviceEditName newWindows = new Windows.WindowDeviceEditName(_deviceInformation);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 // Modal, unlike the other windows on this tile. The click handler blocks until the
@@ -199,7 +199,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.Terkep);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.Terkep);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Show();
@@ -215,7 +215,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.GPSSebesseg);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.GPSSebesseg);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Show();
@@ -231,7 +231,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.Akku);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.Akku);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Show();
@@ -247,7 +247,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.Tap);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.Tap);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Show();
@@ -263,7 +263,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.GSMTerero);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.GSMTerero);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Show();
@@ -279,7 +279,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.Homerseklet);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.Homerseklet);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Show();
@@ -295,7 +295,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.Szintjel1);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.Szintjel1);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Show();
@@ -318,7 +318,7 @@ namespace Babilon.Display
                 // Command.DictParancs, so both must exist there; a missing key throws and is
                 // reported by the catch below. The returned row replaces
                 // DataSources.Instance.DBParancsAct each time.
-                DataSources.Instance.DBParancsAct = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInforamtion.DBDevice, Command.RELE_BE, Command.DictParancs[Command.RELE_BE].ParameterekString);
+                DataSources.Instance.DBParancsAct = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInformation.DBDevice, Command.RELE_BE, Command.DictParancs[Command.RELE_BE].ParameterekString);
                 // Shown only after the insert returned without throwing. It confirms the command
                 // was stored, not that the device carried it out.
                 Program.ShowInformationMessageBox("Relé be parancs kiadva!");
@@ -335,7 +335,7 @@ namespace Babilon.Display
             {
                 // Same as the relay-on command but with its own code. The dictionary key and the
                 // inserted code must stay identical.
-                DataSources.Instance.DBParancsAct = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInforamtion.DBDevice, Command.RELE_KI, Command.DictParancs[Command.RELE_KI].ParameterekString);
+                DataSources.Instance.DBParancsAct = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInformation.DBDevice, Command.RELE_KI, Command.DictParancs[Command.RELE_KI].ParameterekString);
                 Program.ShowInformationMessageBox("Relé ki parancs kiadva!");
             }
             catch (Exception ex)
@@ -350,7 +350,7 @@ namespace Babilon.Display
             {
                 // Same insert pattern for the output-on command. The code and the dictionary key
                 // must match.
-                DataSources.Instance.DBParancsAct = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInforamtion.DBDevice, Command.OC_BE, Command.DictParancs[Command.OC_BE].ParameterekString);
+                DataSources.Instance.DBParancsAct = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInformation.DBDevice, Command.OC_BE, Command.DictParancs[Command.OC_BE].ParameterekString);
                 Program.ShowInformationMessageBox("OC be parancs kiadva!");
             }
             catch (Exception ex)
@@ -365,7 +365,7 @@ namespace Babilon.Display
             {
                 // Same insert pattern for the output-off command. The code and the dictionary key
                 // must match.
-                DataSources.Instance.DBParancsAct = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInforamtion.DBDevice, Command.OC_KI, Command.DictParancs[Command.OC_KI].ParameterekString);
+                DataSources.Instance.DBParancsAct = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInformation.DBDevice, Command.OC_KI, Command.DictParancs[Command.OC_KI].ParameterekString);
                 Program.ShowInformationMessageBox("OC ki parancs kiadva!");
             }
             catch (Exception ex)
@@ -379,7 +379,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.Terkep);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.Terkep);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Show();
@@ -407,7 +407,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.MerreJart);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.MerreJart);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 // Subscribe before Show. Show can raise Loaded, and a handler added afterwards
@@ -444,7 +444,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.MerreJart);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.MerreJart);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Loaded += wdnTegnap_Loaded;
@@ -475,7 +475,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.MerreJart);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.MerreJart);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Loaded += wdnMerreJartAHeten_Loaded;
@@ -504,7 +504,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.MerreJart);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.MerreJart);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Loaded += wdnMerreJartMultHeten_Loaded;
@@ -535,7 +535,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.Tap);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.Tap);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Loaded += wdnTapMa_Loaded;
@@ -565,7 +565,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.Tap);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.Tap);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Loaded += wdnTapTegnap_Loaded;
@@ -594,7 +594,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.Tap);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.Tap);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Loaded += wdnTapAHeten_Loaded;
@@ -623,7 +623,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.Tap);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.Tap);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Loaded += wdnTapMultHeten_Loaded;
@@ -654,7 +654,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.Mozgas);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.Mozgas);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Loaded += wdnMikorMozgottMa_Loaded;
@@ -683,7 +683,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.Mozgas);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.Mozgas);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Loaded += wdnMikorMozgottTegnap_Loaded;
@@ -712,7 +712,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.Mozgas);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.Mozgas);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Loaded += wdnMikorMozgottAHeten_Loaded;
@@ -741,7 +741,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.Mozgas);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.Mozgas);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Loaded += wdnMikorMozgottMultHeten_Loaded;
@@ -772,7 +772,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.Bekapcsolva);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.Bekapcsolva);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Loaded += wdnBekapcsolvaMa_Loaded;
@@ -801,7 +801,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.Bekapcsolva);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.Bekapcsolva);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Loaded += wdnBekapcsolvaTegnap_Loaded;
@@ -830,7 +830,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.Bekapcsolva);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.Bekapcsolva);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Loaded += wdnBekapcsolvaAHeten_Loaded;
@@ -859,7 +859,7 @@ namespace Babilon.Display
             try
             {
                 //Kimutatások ablak megnyitása
-                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Windows.EszkozKimutatasTipus.Bekapcsolva);
+                Windows.WindowEszkozKimutatas newWindows = new Windows.WindowEszkozKimutatas(_deviceInformation, Windows.EszkozKimutatasTipus.Bekapcsolva);
                 newWindows.Owner = Application.Current.MainWindow;
                 newWindows.ShowInTaskbar = false;
                 newWindows.Loaded += wdnBekapcsolvaMultHeten_Loaded;

@@ -29,7 +29,7 @@ namespace Babilon.Display
             // The constructor taking a DeviceInformation sets the DataContext; with the
             // parameterless one it must be set before Loaded, or dev is null here.
             TalsaTix.DatabaseManager.Entities.DeviceInformation dev = this.DataContext as TalsaTix.DatabaseManager.Entities.DeviceInformation;
-            _deviceInforamtion = dev;
+            _deviceInformation = dev;
 
             // Throws if the device id has no entry in DictParancsList; the label then shows that
             // entry's pending commands.
@@ -47,7 +47,7 @@ namespace Babilon.Display
             {
                 // Queues command 100010 with its default parameter string and stores the inserted
                 // row as the current command.
-                DataSources.Instance.DBParancsAct = new TalsaTix.DatabaseManager.ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInforamtion.DBDevice, TalsaTix.Devices.Command.RELE_BE, TalsaTix.Devices.Command.DictParancs[TalsaTix.Devices.Command.RELE_BE].ParameterekString, 0);
+                DataSources.Instance.DBParancsAct = new TalsaTix.DatabaseManager.ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInformation.DBDevice, TalsaTix.Devices.Command.RELE_BE, TalsaTix.Devices.Command.DictParancs[TalsaTix.Devices.Command.RELE_BE].ParameterekString, 0);
                 Program.ShowInformationMessageBox("Relé be parancs kiadva!");
             }
             catch (Exception ex)
@@ -61,7 +61,7 @@ namespace Babilon.Display
             try
             {
                 // Same as the relay-on button, but queues command 100012.
-                DataSources.Instance.DBParancsAct = new TalsaTix.DatabaseManager.ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInforamtion.DBDevice, TalsaTix.Devices.Command.RELE_KI, TalsaTix.Devices.Command.DictParancs[TalsaTix.Devices.Command.RELE_KI].ParameterekString, 0);
+                DataSources.Instance.DBParancsAct = new TalsaTix.DatabaseManager.ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(_deviceInformation.DBDevice, TalsaTix.Devices.Command.RELE_KI, TalsaTix.Devices.Command.DictParancs[TalsaTix.Devices.Command.RELE_KI].ParameterekString, 0);
                 Program.ShowInformationMessageBox("Relé ki parancs kiadva!");
             }
             catch (Exception ex)
@@ -76,7 +76,7 @@ namespace Babilon.Display
                 // The menu is closed before the window opens, so it stays closed even if creating
                 // the window throws.
                 popUpSmart.IsOpen = false;
-                TalsaTix.Devices.Adagolo.WindowAdagoloBeallitas win = new TalsaTix.Devices.Adagolo.WindowAdagoloBeallitas(_deviceInforamtion) { Owner = Application.Current.MainWindow, ShowInTaskbar = false };
+                TalsaTix.Devices.Adagolo.WindowAdagoloBeallitas win = new TalsaTix.Devices.Adagolo.WindowAdagoloBeallitas(_deviceInformation) { Owner = Application.Current.MainWindow, ShowInTaskbar = false };
                 win.Show();
             }
             catch (Exception ex)

@@ -25,7 +25,7 @@ namespace Babilon.Display
             // Runs the setup once, even if the tile is loaded again.
             this.Loaded -= new RoutedEventHandler(InfoItem_Loaded);
             TalsaTix.DatabaseManager.Entities.DeviceInformation dev = this.DataContext as TalsaTix.DatabaseManager.Entities.DeviceInformation;
-            _deviceInforamtion = dev;
+            _deviceInformation = dev;
 
             // Throws if DataContext is not a DeviceInformation or its device has no entry in
             // DictParancsList.

@@ -11,7 +11,7 @@ namespace Babilon.Display
     /// </summary>
     public partial class UCCsatornaTelepitesInfoItem : UserControl
     {
-        private CsatornaTelepites _deviceInforamtion;
+        private CsatornaTelepites _deviceInformation;
 
         public UCCsatornaTelepitesInfoItem()
         {
@@ -30,7 +30,7 @@ namespace Babilon.Display
             // The handler removes itself so the item is read only on the first load.
             Loaded -= new RoutedEventHandler(InfoItem_Loaded);
             CsatornaTelepites csatornaTelepites = DataContext as CsatornaTelepites;
-            _deviceInforamtion = csatornaTelepites;
+            _deviceInformation = csatornaTelepites;
         }
 
     }

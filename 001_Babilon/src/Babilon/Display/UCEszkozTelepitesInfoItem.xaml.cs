@@ -11,7 +11,7 @@ namespace Babilon.Display
     /// </summary>
     public partial class UCEszkozTelepitesInfoItem : UserControl
     {
-        private EszkozTelepites _deviceInforamtion;
+        private EszkozTelepites _deviceInformation;
 
         public UCEszkozTelepitesInfoItem()
         {
@@ -32,7 +32,7 @@ namespace Babilon.Display
             // leaves the field null.
             Loaded -= new RoutedEventHandler(InfoItem_Loaded);
             EszkozTelepites eszkozTelepites = DataContext as EszkozTelepites;
-            _deviceInforamtion = eszkozTelepites;
+            _deviceInformation = eszkozTelepites;
         }
     }
 }

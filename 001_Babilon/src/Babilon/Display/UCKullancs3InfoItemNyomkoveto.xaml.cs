@@ -38,7 +38,7 @@ namespace Babilon.Display
             // binds the counter only once.
             Loaded -= UCInfoItem_Loaded;
             DeviceInformation di = DataContext as DeviceInformation;
-            _deviceInforamtion = di;
+            _deviceInformation = di;
             // The device id must already be a key in DictParancsList, otherwise the lookup throws.
             lParancsCount.DataContext = DataSources.Instance.DictParancsList[di.DBDevice.Id].OC;
         }
@@ -56,7 +56,7 @@ namespace Babilon.Display
             {
                 // Show is modeless; the owner keeps the window above the main window and lets the
                 // taskbar entry be hidden.
-                WindowKullancs3BeallitasNyomkoveto weba = new WindowKullancs3BeallitasNyomkoveto(_deviceInforamtion) { Owner = Application.Current.MainWindow, ShowInTaskbar = false };
+                WindowKullancs3BeallitasNyomkoveto weba = new WindowKullancs3BeallitasNyomkoveto(_deviceInformation) { Owner = Application.Current.MainWindow, ShowInTaskbar = false };
                 weba.Show();
             }
             catch (Exception ex)

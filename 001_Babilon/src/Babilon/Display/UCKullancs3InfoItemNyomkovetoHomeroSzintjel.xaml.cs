@@ -37,7 +37,7 @@ namespace Babilon.Display
             // Removed on the first run so later Loaded events do not repeat the binding.
             Loaded -= UCInfoItem_Loaded;
             DeviceInformation di = DataContext as DeviceInformation;
-            _deviceInforamtion = di;
+            _deviceInformation = di;
             // Requires a DeviceInformation in DataContext and an existing DictParancsList entry
             // for its device id; either one missing throws.
             lParancsCount.DataContext = DataSources.Instance.DictParancsList[di.DBDevice.Id].OC;
@@ -55,7 +55,7 @@ namespace Babilon.Display
             try
             {
                 // Modeless window owned by the main window; closing this tile does not close it.
-                WindowKullancs3BeallitasNyomkoveto weba = new WindowKullancs3BeallitasNyomkoveto(_deviceInforamtion) { Owner = Application.Current.MainWindow, ShowInTaskbar = false };
+                WindowKullancs3BeallitasNyomkoveto weba = new WindowKullancs3BeallitasNyomkoveto(_deviceInformation) { Owner = Application.Current.MainWindow, ShowInTaskbar = false };
                 weba.Show();
             }
             catch (Exception ex)

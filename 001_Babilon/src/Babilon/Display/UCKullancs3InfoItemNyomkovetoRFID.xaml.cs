@@ -37,7 +37,7 @@ namespace Babilon.Display
             // One-time initialisation: detaching keeps reloads from rebinding.
             Loaded -= UCInfoItem_Loaded;
             DeviceInformation di = DataContext as DeviceInformation;
-            _deviceInforamtion = di;
+            _deviceInformation = di;
             // Throws if DataContext is not a DeviceInformation or if the device id is missing from
             // DictParancsList.
             lParancsCount.DataContext = DataSources.Instance.DictParancsList[di.DBDevice.Id].OC;
@@ -55,7 +55,7 @@ namespace Babilon.Display
         {
             try
             {
-                WindowKullancs3BeallitasNyomkoveto weba = new WindowKullancs3BeallitasNyomkoveto(_deviceInforamtion) { Owner = Application.Current.MainWindow, ShowInTaskbar = false };
+                WindowKullancs3BeallitasNyomkoveto weba = new WindowKullancs3BeallitasNyomkoveto(_deviceInformation) { Owner = Application.Current.MainWindow, ShowInTaskbar = false };
                 weba.Show();
             }
             catch (Exception ex)

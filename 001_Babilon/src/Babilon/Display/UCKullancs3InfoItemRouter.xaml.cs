@@ -44,12 +44,12 @@ namespace Babilon.Display {
             Loaded -= UCInfoItem_Loaded;
             // The "as" cast gives null when the DataContext is not a DeviceInformation, and the
             // next line then throws.
-            _deviceInforamtion = DataContext as TalsaTix.DatabaseManager.Entities.DeviceInformation;
+            _deviceInformation = DataContext as TalsaTix.DatabaseManager.Entities.DeviceInformation;
 
             // The indexer throws KeyNotFoundException if the device has no entry in
             // DictParancsList, so the entry must exist before the card loads. The label binds to
             // Count, so its value follows the collection as commands are added or removed.
-            lParancsCount.DataContext = DataSources.Instance.DictParancsList[_deviceInforamtion.DBDevice.Id].OC;
+            lParancsCount.DataContext = DataSources.Instance.DictParancsList[_deviceInformation.DBDevice.Id].OC;
         }
 
 
@@ -60,7 +60,7 @@ namespace Babilon.Display {
         /// <param name="e">The <see cref="System.Windows.RoutedEventArgs"/> instance containing the event data.</param>
         protected void bEgyszeruBeallitasok_Click(object sender, RoutedEventArgs e) {
             try {
-                WindowKullancs3BeallitasRouter sbw = new WindowKullancs3BeallitasRouter(_deviceInforamtion) {
+                WindowKullancs3BeallitasRouter sbw = new WindowKullancs3BeallitasRouter(_deviceInformation) {
                     Owner = Application.Current.MainWindow,
                     ShowInTaskbar = false
                 };

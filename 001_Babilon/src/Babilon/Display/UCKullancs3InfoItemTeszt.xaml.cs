@@ -40,11 +40,11 @@ namespace Babilon.Display {
             // Unsubscribes first so the lookup runs only once, even if the card is unloaded and
             // loaded again.
             Loaded -= UCInfoItem_Loaded;
-            _deviceInforamtion = DataContext as TalsaTix.DatabaseManager.Entities.DeviceInformation;
+            _deviceInformation = DataContext as TalsaTix.DatabaseManager.Entities.DeviceInformation;
 
             // Throws if the DataContext is not a DeviceInformation, or if its device id has no
             // entry in DictParancsList. The label binds to the collection's Count.
-            lParancsCount.DataContext = DataSources.Instance.DictParancsList[_deviceInforamtion.DBDevice.Id].OC;
+            lParancsCount.DataContext = DataSources.Instance.DictParancsList[_deviceInformation.DBDevice.Id].OC;
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace Babilon.Display {
             try {
                 // This opens the Nyomkoveto settings window for this card, not the Router one.
                 // Show is modeless, so repeated clicks open more windows.
-                WindowKullancs3BeallitasNyomkoveto sbw = new WindowKullancs3BeallitasNyomkoveto(_deviceInforamtion) {
+                WindowKullancs3BeallitasNyomkoveto sbw = new WindowKullancs3BeallitasNyomkoveto(_deviceInformation) {
                     Owner = Application.Current.MainWindow,
                     ShowInTaskbar = false
                 };

@@ -38,7 +38,7 @@ namespace Babilon.Display
             // DataContext must already hold a DeviceInformation when Loaded fires; if it is null
             // or another type, the dictionary lookup below throws.
             DeviceInformation di = DataContext as DeviceInformation;
-            _deviceInforamtion = di;
+            _deviceInformation = di;
             // Throws KeyNotFoundException if the device id has no entry in DictParancsList, so the
             // entry must exist before the tile is loaded.
             lParancsCount.DataContext = DataSources.Instance.DictParancsList[di.DBDevice.Id].OC;

@@ -35,11 +35,11 @@ namespace Babilon.Display {
         void UCKullancsInfoItem_Loaded(object sender, RoutedEventArgs e) {
             // Unsubscribes first so the lookup runs only once, even if the card is loaded again.
             Loaded -= UCKullancsInfoItem_Loaded;
-            _deviceInforamtion = DataContext as TalsaTix.DatabaseManager.Entities.DeviceInformation;
+            _deviceInformation = DataContext as TalsaTix.DatabaseManager.Entities.DeviceInformation;
 
             // Throws if the DataContext is not a DeviceInformation, or if its device id has no
             // entry in DictParancsList.
-            lParancsCount.DataContext = DataSources.Instance.DictParancsList[_deviceInforamtion.DBDevice.Id].OC;
+            lParancsCount.DataContext = DataSources.Instance.DictParancsList[_deviceInformation.DBDevice.Id].OC;
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace Babilon.Display {
             try {
                 // Opens the report filtered to the electric battery. The window is modeless, so
                 // repeated clicks open more windows.
-                Windows.WindowEszkozKimutatas akku = new Windows.WindowEszkozKimutatas(_deviceInforamtion, Babilon.Display.Windows.EszkozKimutatasTipus.ElektromosAkku) {
+                Windows.WindowEszkozKimutatas akku = new Windows.WindowEszkozKimutatas(_deviceInformation, Babilon.Display.Windows.EszkozKimutatasTipus.ElektromosAkku) {
                     Owner = Application.Current.MainWindow,
                     ShowInTaskbar = false
                 };

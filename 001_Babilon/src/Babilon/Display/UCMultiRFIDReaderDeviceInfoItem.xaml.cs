@@ -35,11 +35,11 @@ namespace Babilon.Display {
         void UCDeviceInfoItem_Loaded(object sender, RoutedEventArgs e) {
             // Unsubscribes first so the lookup runs only once.
             Loaded -= UCDeviceInfoItem_Loaded;
-            _deviceInforamtion = DataContext as TalsaTix.DatabaseManager.Entities.DeviceInformation;
+            _deviceInformation = DataContext as TalsaTix.DatabaseManager.Entities.DeviceInformation;
 
             // Throws if the DataContext is not a DeviceInformation, or if its device id has no
             // entry in DictParancsList. The label binds to the collection's Count.
-            lParancsCount.DataContext = DataSources.Instance.DictParancsList[_deviceInforamtion.DBDevice.Id].OC;
+            lParancsCount.DataContext = DataSources.Instance.DictParancsList[_deviceInformation.DBDevice.Id].OC;
         }
     }
 }

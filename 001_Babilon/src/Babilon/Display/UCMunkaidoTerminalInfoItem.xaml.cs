@@ -36,7 +36,7 @@ namespace Babilon.Display
       // only once.
       Loaded -= UCInfoItem_Loaded;
       DeviceInformation di = DataContext as DeviceInformation;
-      _deviceInforamtion = di;
+      _deviceInformation = di;
       // Throws if DataContext is not a DeviceInformation or its device Id has no command list.
       lParancsCount.DataContext = DataSources.Instance.DictParancsList[di.DBDevice.Id].OC;
     }
@@ -53,7 +53,7 @@ namespace Babilon.Display
       {
         // Owned by the main window and kept out of the taskbar, so it minimises and closes with
         // the main window.
-        WindowMunkaidoTerminalBeallitas wmtb = new WindowMunkaidoTerminalBeallitas(_deviceInforamtion) { Owner = System.Windows.Application.Current.MainWindow, ShowInTaskbar = false };
+        WindowMunkaidoTerminalBeallitas wmtb = new WindowMunkaidoTerminalBeallitas(_deviceInformation) { Owner = System.Windows.Application.Current.MainWindow, ShowInTaskbar = false };
         wmtb.Show();
       }
       catch (Exception ex)

@@ -36,7 +36,7 @@ namespace Babilon.Display
       // only once.
       Loaded -= UCInfoItem_Loaded;
       DeviceInformation di = DataContext as DeviceInformation;
-      _deviceInforamtion = di;
+      _deviceInformation = di;
       // Throws if DataContext is not a DeviceInformation or its device Id has no command list.
       lParancsCount.DataContext = DataSources.Instance.DictParancsList[di.DBDevice.Id].OC;
     }
@@ -82,7 +82,7 @@ namespace Babilon.Display
       {
         // The window is modeless, so several can be open; a failure is logged and shown, and the
         // dashboard stays open.
-        WindowCALNETIAMeteorologiaBeallitas wvmb = new WindowCALNETIAMeteorologiaBeallitas(_deviceInforamtion) { Owner = System.Windows.Application.Current.MainWindow, ShowInTaskbar = false };
+        WindowCALNETIAMeteorologiaBeallitas wvmb = new WindowCALNETIAMeteorologiaBeallitas(_deviceInformation) { Owner = System.Windows.Application.Current.MainWindow, ShowInTaskbar = false };
         wvmb.Show();
       }
       catch (Exception ex)
@@ -96,7 +96,7 @@ namespace Babilon.Display
       try
       {
         // Opens the hourly report for this station as a modeless window owned by the main window.
-        Babilon.Display.Windows.WindowEszkozKimutatas eszKimutatas = new Babilon.Display.Windows.WindowEszkozKimutatas(_deviceInforamtion, Babilon.Display.Windows.EszkozKimutatasTipus.MeteorologiOrai) { Owner = System.Windows.Application.Current.MainWindow, ShowInTaskbar = false };
+        Babilon.Display.Windows.WindowEszkozKimutatas eszKimutatas = new Babilon.Display.Windows.WindowEszkozKimutatas(_deviceInformation, Babilon.Display.Windows.EszkozKimutatasTipus.MeteorologiOrai) { Owner = System.Windows.Application.Current.MainWindow, ShowInTaskbar = false };
         eszKimutatas.Show();
       }
       catch (Exception ex)

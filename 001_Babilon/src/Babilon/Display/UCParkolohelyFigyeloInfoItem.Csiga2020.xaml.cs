@@ -29,7 +29,7 @@ namespace Babilon.Display
             // after the first run keeps the lookup and rebinding to one time.
             this.Loaded -= new RoutedEventHandler(UCParkolohelyFigyeloInfoItem_Loaded);
             var di = this.DataContext as DeviceInformation;
-            _deviceInforamtion = di;
+            _deviceInformation = di;
             // Throws if no parancs list is registered under this device's Id, or if DataContext is
             // not a DeviceInformation.
             lParancsCount.DataContext = DataSources.Instance.DictParancsList[(di.DBDevice).Id].OC;

@@ -45,7 +45,7 @@ namespace Babilon.Display
 			// or inherited after construction. A non-DeviceInformation context gives null, and the
 			// next lines then throw.
 			DeviceInformation di = this.DataContext as DeviceInformation;
-			_deviceInforamtion = di;
+			_deviceInformation = di;
 
 			// Command Label DataContext
             lParancsCount.DataContext = DataSources.Instance.DictParancsList[di.DBDevice.Id].OC;
@@ -65,7 +65,7 @@ namespace Babilon.Display
 		{
 			try
 			{
-				TalsaTix.Devices.Patrol.WindowPatrolBeallitas wbeallitas = new TalsaTix.Devices.Patrol.WindowPatrolBeallitas(_deviceInforamtion);
+				TalsaTix.Devices.Patrol.WindowPatrolBeallitas wbeallitas = new TalsaTix.Devices.Patrol.WindowPatrolBeallitas(_deviceInformation);
                 wbeallitas.Owner = App.Current.MainWindow;
 				wbeallitas.ShowInTaskbar = false;
 				wbeallitas.Show();

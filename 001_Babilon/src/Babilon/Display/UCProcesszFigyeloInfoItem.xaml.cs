@@ -38,7 +38,7 @@ namespace Babilon.Display
             // A non-DeviceInformation context gives null, and the dictionary lookup then throws.
             // The device id must be a key in DictParancsList.
             DeviceInformation di = this.DataContext as DeviceInformation;
-            _deviceInforamtion = di;
+            _deviceInformation = di;
 
             // Command Label DataContext
             lParancsCount.DataContext = DataSources.Instance.DictParancsList[di.DBDevice.Id].OC;

@@ -40,7 +40,7 @@ namespace Babilon.Display
 			// A null cast result, or a device id missing from DictParancsList, makes the lookup
 			// below throw.
 			DeviceInformation di = this.DataContext as DeviceInformation;
-			_deviceInforamtion = di;
+			_deviceInformation = di;
 
 			// Command Label DataContext
             lParancsCount.DataContext = DataSources.Instance.DictParancsList[di.DBDevice.Id].OC;
@@ -61,7 +61,7 @@ namespace Babilon.Display
 		{
 			try
 			{
-				TalsaTix.Devices.RFIDReader4Pin.WindowRFIDReader4PinBeallitas wbeallitas = new TalsaTix.Devices.RFIDReader4Pin.WindowRFIDReader4PinBeallitas(_deviceInforamtion);
+				TalsaTix.Devices.RFIDReader4Pin.WindowRFIDReader4PinBeallitas wbeallitas = new TalsaTix.Devices.RFIDReader4Pin.WindowRFIDReader4PinBeallitas(_deviceInformation);
                 wbeallitas.Owner = App.Current.MainWindow;
 				wbeallitas.ShowInTaskbar = false;
 				wbeallitas.Show();

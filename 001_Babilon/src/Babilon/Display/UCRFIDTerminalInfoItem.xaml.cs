@@ -40,7 +40,7 @@ namespace Babilon.Display
         {
             Loaded -= UCInfoItem_Loaded;
             DeviceInformation di = DataContext as DeviceInformation;
-            _deviceInforamtion = di;
+            _deviceInformation = di;
             // Runs once, since the handler unsubscribes itself, so the binding to the device's
             // pending command collection is set a single time even if the tile is reloaded. The
             // lookup throws if the device has no entry in DictParancsList, and the cast yields
@@ -68,7 +68,7 @@ namespace Babilon.Display
         {
             try
             {
-                TalsaTix.Devices.RFIDTerminal.WindowRFIDTerminalBeallitas window = new TalsaTix.Devices.RFIDTerminal.WindowRFIDTerminalBeallitas(_deviceInforamtion);
+                TalsaTix.Devices.RFIDTerminal.WindowRFIDTerminalBeallitas window = new TalsaTix.Devices.RFIDTerminal.WindowRFIDTerminalBeallitas(_deviceInformation);
                 // Owned by the main window so the settings window stays above it and closes with
                 // it; it is shown modelessly.
                 window.Owner = Application.Current.MainWindow;

@@ -40,7 +40,7 @@ namespace Babilon.Display
         {
             Loaded -= UCInfoItem_Loaded;
             DeviceInformation di = DataContext as DeviceInformation;
-            _deviceInforamtion = di;
+            _deviceInformation = di;
             // Runs once, since the handler unsubscribes itself. The lookup throws if the device
             // has no entry in DictParancsList, and the cast yields null if the tile was built
             // without a DeviceInformation.
@@ -67,7 +67,7 @@ namespace Babilon.Display
         {
             try
             {
-                WindowRTKSentinelRemoteCanBeallitas window = new WindowRTKSentinelRemoteCanBeallitas(_deviceInforamtion);
+                WindowRTKSentinelRemoteCanBeallitas window = new WindowRTKSentinelRemoteCanBeallitas(_deviceInformation);
                 window.Owner = Application.Current.MainWindow;
                 // Centered on the main window and kept off the taskbar; the window is modeless, so
                 // several may be open at once.
@@ -120,7 +120,7 @@ namespace Babilon.Display
                 ParancsRepository pRepo = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo());
                 // Command.DictParancs must hold an entry for this ID, or the lookup throws and the
                 // error box is shown instead of the confirmation.
-                DBParancs parancs = pRepo.InsertParancs(_deviceInforamtion.DBDevice, Command.RELE_BE, Command.DictParancs[Command.RELE_BE].ParameterekString);
+                DBParancs parancs = pRepo.InsertParancs(_deviceInformation.DBDevice, Command.RELE_BE, Command.DictParancs[Command.RELE_BE].ParameterekString);
                 // Stores the new command as the current one in the shared data source, so the
                 // latest issued command replaces the previous one.
                 DataSources.Instance.DBParancsAct = parancs;
@@ -140,7 +140,7 @@ namespace Babilon.Display
             {
                 ParancsRepository pRepo = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo());
                 // Same flow as the relay-on command, with the relay-off command ID.
-                DBParancs parancs = pRepo.InsertParancs(_deviceInforamtion.DBDevice, Command.RELE_KI, Command.DictParancs[Command.RELE_KI].ParameterekString);
+                DBParancs parancs = pRepo.InsertParancs(_deviceInformation.DBDevice, Command.RELE_KI, Command.DictParancs[Command.RELE_KI].ParameterekString);
                 DataSources.Instance.DBParancsAct = parancs;
                 Program.ShowInformationMessageBox("Relé ki parancs kiadva!");
             }
@@ -156,7 +156,7 @@ namespace Babilon.Display
             {
                 ParancsRepository pRepo = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo());
                 // Same flow as the relay-on command, with the output-on command ID.
-                DBParancs parancs = pRepo.InsertParancs(_deviceInforamtion.DBDevice, Command.OC_BE, Command.DictParancs[Command.OC_BE].ParameterekString);
+                DBParancs parancs = pRepo.InsertParancs(_deviceInformation.DBDevice, Command.OC_BE, Command.DictParancs[Command.OC_BE].ParameterekString);
                 DataSources.Instance.DBParancsAct = parancs;
                 Program.ShowInformationMessageBox("OC be parancs kiadva!");
             }
@@ -172,7 +172,7 @@ namespace Babilon.Display
             {
                 ParancsRepository pRepo = new ParancsRepository(DataSources.Instance.CreateRepositoryInfo());
                 // Same flow as the relay-on command, with the output-off command ID.
-                DBParancs parancs = pRepo.InsertParancs(_deviceInforamtion.DBDevice, Command.OC_KI, Command.DictParancs[Command.OC_KI].ParameterekString);
+                DBParancs parancs = pRepo.InsertParancs(_deviceInformation.DBDevice, Command.OC_KI, Command.DictParancs[Command.OC_KI].ParameterekString);
                 DataSources.Instance.DBParancsAct = parancs;
                 Program.ShowInformationMessageBox("OC ki parancs kiadva!");
             }
@@ -187,7 +187,7 @@ namespace Babilon.Display
             try
             {
                 // Opens a modeless display window for this device, owned by the main window.
-                WindowGSDisplay window = new WindowGSDisplay(_deviceInforamtion);
+                WindowGSDisplay window = new WindowGSDisplay(_deviceInformation);
                 window.Owner = Application.Current.MainWindow;
                 window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 window.ShowInTaskbar = false;

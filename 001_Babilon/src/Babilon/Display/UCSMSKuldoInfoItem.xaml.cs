@@ -37,7 +37,7 @@ namespace Babilon.Display
         {
             Loaded -= InfoItem_Loaded;
             DeviceInformation di = DataContext as DeviceInformation;
-            _deviceInforamtion = di;
+            _deviceInformation = di;
             // Runs once, since the handler unsubscribes itself. The lookup throws if the device
             // has no entry in DictParancsList, and the cast yields null if the tile was built
             // without a DeviceInformation.
@@ -48,7 +48,7 @@ namespace Babilon.Display
             try
             {
                 // Modeless and owned by the main window, so each click opens a further SMS window.
-                Babilon.Display.Windows.WindowSMSKuldoCommand window = new Babilon.Display.Windows.WindowSMSKuldoCommand(_deviceInforamtion);
+                Babilon.Display.Windows.WindowSMSKuldoCommand window = new Babilon.Display.Windows.WindowSMSKuldoCommand(_deviceInformation);
                 window.Owner = Application.Current.MainWindow;
                 window.ShowInTaskbar = false;
                 window.Show();

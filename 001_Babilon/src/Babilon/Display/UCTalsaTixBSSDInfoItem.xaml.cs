@@ -83,7 +83,7 @@ namespace Babilon.Display
 			this.Loaded -= new RoutedEventHandler(UCInfoItem_Loaded);
 
 			DeviceInformation di = this.DataContext as DeviceInformation;
-			this._deviceInforamtion = di;
+			this._deviceInformation = di;
 
 			lParancsCount.DataContext = DataSources.Instance.DictParancsList[di.DBDevice.Id].OC;
 
@@ -121,7 +121,7 @@ namespace Babilon.Display
 		{
 			try
 			{
-				TalsaTix.Devices.TalsaTixBSSD.WindowTalsaTixBSSDBeallitas w = new TalsaTix.Devices.TalsaTixBSSD.WindowTalsaTixBSSDBeallitas(this._deviceInforamtion);
+				TalsaTix.Devices.TalsaTixBSSD.WindowTalsaTixBSSDBeallitas w = new TalsaTix.Devices.TalsaTixBSSD.WindowTalsaTixBSSDBeallitas(this._deviceInformation);
 				w.Owner = App.Current.MainWindow;
 				w.ShowInTaskbar = false;
 				w.Show();
@@ -136,7 +136,7 @@ namespace Babilon.Display
 		{
 			try
 			{
-				WindowTalsaTixBSSDDinamikusBeallitas w = new WindowTalsaTixBSSDDinamikusBeallitas(this._deviceInforamtion);
+				WindowTalsaTixBSSDDinamikusBeallitas w = new WindowTalsaTixBSSDDinamikusBeallitas(this._deviceInformation);
 				w.Owner = App.Current.MainWindow;
 				w.ShowInTaskbar = false;
 				w.ShowDialog();
@@ -185,7 +185,7 @@ namespace Babilon.Display
 			try
 			{
 				var pr = new BeallitasokDinamikusRepository(DataSources.Instance.CreateRepositoryInfo());
-				var dr = pr.Lekerdezes(this._deviceInforamtion.DBDevice.Id, "DATA");
+				var dr = pr.Lekerdezes(this._deviceInformation.DBDevice.Id, "DATA");
 				if (dr != null)
 					data = JsonConvert.DeserializeObject<TEE_Data_CS150_Visual>(dr.Ertek);
 			}
@@ -195,7 +195,7 @@ namespace Babilon.Display
 			}
 
 			DBParancs p = new TalsaTix.DatabaseManager.Entities.DBParancs();
-			WindowDeviceOutputStateParancs w = new WindowDeviceOutputStateParancs(this._deviceInforamtion.DBDevice, ix, data.Output[(ix - 1)].Name, p);
+			WindowDeviceOutputStateParancs w = new WindowDeviceOutputStateParancs(this._deviceInformation.DBDevice, ix, data.Output[(ix - 1)].Name, p);
 			w.Owner = App.Current.MainWindow;
 			w.ShowInTaskbar = false;
 			w.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
@@ -446,7 +446,7 @@ namespace Babilon.Display
 			//Lekérdezzük az aktuális kimenetek státuszát!
 			try
 			{
-				var dr = this._dinRepo.Lekerdezes(this._deviceInforamtion.DBDevice.Id, "DATA");
+				var dr = this._dinRepo.Lekerdezes(this._deviceInformation.DBDevice.Id, "DATA");
 				// Each assignment raises PropertyChanged, which refreshes the output tooltips.
 				this.TEE_Data_CS150_Visual = new TEE_Data_CS150_Visual();
 				if (dr != null)

@@ -37,7 +37,7 @@ namespace Babilon.Display
         {
             Loaded -= UCTotemOszlopInfoItem_Loaded;
             DeviceInformation di = DataContext as DeviceInformation;
-            _deviceInforamtion = di;
+            _deviceInformation = di;
             // Runs once, since the handler unsubscribes itself. It throws if the device has no
             // entry in DictParancsList or if the DataContext is not a DeviceInformation.
             lParancsCount.DataContext = DataSources.Instance.DictParancsList[di.DBDevice.Id].OC;

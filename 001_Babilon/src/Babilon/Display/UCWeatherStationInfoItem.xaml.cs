@@ -40,7 +40,7 @@ namespace Babilon.Display
         {
             Loaded -= UCInfoItem_Loaded;
             DeviceInformation di = DataContext as DeviceInformation;
-            _deviceInforamtion = di;
+            _deviceInformation = di;
             // Runs once, since the handler unsubscribes itself. The lookup throws if the device
             // has no entry in DictParancsList, and the cast yields null if the tile was built
             // without a DeviceInformation.
@@ -64,7 +64,7 @@ namespace Babilon.Display
         {
             try
             {
-                WindowWeatherStationBeallitas window = new WindowWeatherStationBeallitas(_deviceInforamtion);
+                WindowWeatherStationBeallitas window = new WindowWeatherStationBeallitas(_deviceInformation);
                 // Owned by the main window so the settings window stays above it; it is shown
                 // modelessly.
                 window.Owner = Application.Current.MainWindow;

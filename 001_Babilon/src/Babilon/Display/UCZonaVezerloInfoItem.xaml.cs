@@ -24,7 +24,7 @@ namespace Babilon.Display
             // re-parented, does not rebind the count.
             Loaded -= new RoutedEventHandler(UCZonaVezerloInfoItem_Loaded);
             DeviceInformation di = DataContext as DeviceInformation;
-            _deviceInforamtion = di;
+            _deviceInformation = di;
             // Throws when the DataContext is not a DeviceInformation or when the device id has no
             // entry in DictParancsList, so the tile must be built with a registered device.
             lParancsCount.DataContext = DataSources.Instance.DictParancsList[di.DBDevice.Id].OC;

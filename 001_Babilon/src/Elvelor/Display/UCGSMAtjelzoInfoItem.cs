@@ -54,7 +54,7 @@ namespace Elvelor.Display
             // DataContext must be a DeviceInformation whose device already has an entry in
             // DictParancsList; otherwise the lookup below throws on null or a missing key.
             TalsaTix.DatabaseManager.Entities.DeviceInformation di = this.DataContext as TalsaTix.DatabaseManager.Entities.DeviceInformation;
-            _deviceInforamtion = di;
+            _deviceInformation = di;
             lParancsCount.DataContext = DataSources.Instance.DictParancsList[di.DBDevice.Id].OC;
         }
 
@@ -88,7 +88,7 @@ namespace Elvelor.Display
             try
             {
                 TalsaTix.Devices.GsmAtjelzo.WindowGSMAtjelzoBeallitas win =
-                    new TalsaTix.Devices.GsmAtjelzo.WindowGSMAtjelzoBeallitas(_deviceInforamtion);
+                    new TalsaTix.Devices.GsmAtjelzo.WindowGSMAtjelzoBeallitas(_deviceInformation);
                 // With MainWindow as owner, the settings window stays above it and closes with it,
                 // while Show keeps it non-modal.
                 win.Owner = Application.Current.MainWindow;

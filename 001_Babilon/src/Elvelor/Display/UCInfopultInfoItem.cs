@@ -55,7 +55,7 @@ namespace Elvelor.Display
             // DataContext must be a DeviceInformation whose device already has an entry in
             // DictParancsList; otherwise the lookup below throws on null or a missing key.
             TalsaTix.DatabaseManager.Entities.DeviceInformation di = this.DataContext as TalsaTix.DatabaseManager.Entities.DeviceInformation;
-            _deviceInforamtion = di;
+            _deviceInformation = di;
 			lParancsCount.DataContext = DataSources.Instance.DictParancsList[di.DBDevice.Id].OC;
 		}
 
@@ -115,7 +115,7 @@ namespace Elvelor.Display
                 // are the default ones registered for the relay-on type in DictParancs, and that
                 // type must be present there or the lookup throws.
                 DataSources.Instance.DBParancsAct =
-                    repository.InsertParancs(this._deviceInforamtion.DBDevice, TalsaTix.Devices.Command.RELE_BE, TalsaTix.Devices.Command.DictParancs[TalsaTix.Devices.Command.RELE_BE].ParameterekString, 0);
+                    repository.InsertParancs(this._deviceInformation.DBDevice, TalsaTix.Devices.Command.RELE_BE, TalsaTix.Devices.Command.DictParancs[TalsaTix.Devices.Command.RELE_BE].ParameterekString, 0);
                 // The message only confirms that the command was saved; it says nothing about
                 // whether the device has run it.
                 Program.ShowInformationMessageBox("Relé be parancs kiadva!");
@@ -143,7 +143,7 @@ namespace Elvelor.Display
                 // The new command replaces the current one in DataSources. Its parameters are the
                 // defaults for the relay-off type, which must be present in DictParancs.
                 DataSources.Instance.DBParancsAct =
-                    repository.InsertParancs(this._deviceInforamtion.DBDevice, TalsaTix.Devices.Command.RELE_KI, TalsaTix.Devices.Command.DictParancs[TalsaTix.Devices.Command.RELE_KI].ParameterekString, 0);
+                    repository.InsertParancs(this._deviceInformation.DBDevice, TalsaTix.Devices.Command.RELE_KI, TalsaTix.Devices.Command.DictParancs[TalsaTix.Devices.Command.RELE_KI].ParameterekString, 0);
                 // The message only confirms that the command was saved, not that the device has
                 // run it.
                 Program.ShowInformationMessageBox("Relé ki parancs kiadva!");
@@ -172,7 +172,7 @@ namespace Elvelor.Display
                 // window.
                 popUpSmart.IsOpen = false;
 				TalsaTix.Devices.Infopult.WindowInfopultBeallitas win =
-					new TalsaTix.Devices.Infopult.WindowInfopultBeallitas(_deviceInforamtion);
+					new TalsaTix.Devices.Infopult.WindowInfopultBeallitas(_deviceInformation);
 				win.Owner = Application.Current.MainWindow;
 				win.ShowInTaskbar = false;
 				win.Show();

@@ -107,7 +107,7 @@ namespace Elvelor.Display
             // DataContext must be a DeviceInformation whose device already has an entry in
             // DictParancsList; otherwise the lookup below throws on null or a missing key.
             DeviceInformation di = this.DataContext as DeviceInformation;
-            _deviceInforamtion = di;
+            _deviceInformation = di;
             lParancsCount.DataContext = DataSources.Instance.DictParancsList[di.DBDevice.Id].OC;
 		}
 
@@ -129,7 +129,7 @@ namespace Elvelor.Display
             {
                 // An empty data list means the device has not yet reported its capabilities, so
                 // there is nothing to edit.
-                if (_deviceInforamtion.DBDevice.DataList.DataCount == 0)
+                if (_deviceInformation.DBDevice.DataList.DataCount == 0)
                 {
                     MessageBoxWindow.Show(string.Format("Az eszköz képessége ismeretlen, mert még nem csatlakozott a szerverhez."),
                         Program.ProgramName + " - Információ", MessageBoxButton.OK, MessageBoxImage.Information);
@@ -139,24 +139,24 @@ namespace Elvelor.Display
                 StrukturaRepository repository = new StrukturaRepository(DataSources.Instance.CreateRepositoryInfo());
                 // The collection works on copies of the device's lists, so editing them here never
                 // changes the live device until the save below.
-                TalsaTix.Devices.StructureCollection scol = new TalsaTix.Devices.StructureCollection(_deviceInforamtion.DBDevice.DataList.Copy(), _deviceInforamtion.DBDevice.ModeList.Copy());
+                TalsaTix.Devices.StructureCollection scol = new TalsaTix.Devices.StructureCollection(_deviceInformation.DBDevice.DataList.Copy(), _deviceInformation.DBDevice.ModeList.Copy());
                 // The most recently saved structure record is used if one exists; otherwise the
                 // collection is built fresh from the device's structure count.
-                DBStruktura str = repository.StrukturaUtolsoLekerdezes(_deviceInforamtion.DBDevice.Id);
+                DBStruktura str = repository.StrukturaUtolsoLekerdezes(_deviceInformation.DBDevice.Id);
                 if (str != null)
                     str.initXml();
                 if (str != null)
                     scol.LoadFromXml(str.Xml);
                 else
                 {
-                    scol.Init(_deviceInforamtion.DBDevice.StructureCount);
+                    scol.Init(_deviceInformation.DBDevice.StructureCount);
                 }
 
                 // A stored structure can have fewer entries than the device reports, so it is
                 // padded up to that count. A larger list is left as it is.
-                if (scol.StructureList.Count < _deviceInforamtion.DBDevice.StructureCount)
+                if (scol.StructureList.Count < _deviceInformation.DBDevice.StructureCount)
                 {
-                    scol.SetStructureCount(_deviceInforamtion.DBDevice.StructureCount);
+                    scol.SetStructureCount(_deviceInformation.DBDevice.StructureCount);
                 }
 
                 // Log-type entries are padded the same way when new dynamic log types have
@@ -165,7 +165,7 @@ namespace Elvelor.Display
                     scol.SetLogTypeStructureCount(Kullancs2LogType.DictDynamicLogType);
 
                 Babilon.Display.Windows.WindowStructure win =
-                    new Babilon.Display.Windows.WindowStructure(_deviceInforamtion, scol.Copy(), DBFelhasznaloBeallitasok.SettingsWindowKullancs2Struktura);
+                    new Babilon.Display.Windows.WindowStructure(_deviceInformation, scol.Copy(), DBFelhasznaloBeallitasok.SettingsWindowKullancs2Struktura);
                 win.Owner = Application.Current.MainWindow;
                 win.ShowInTaskbar = false;
                 if (win.ShowDialog() == true)
@@ -178,22 +178,22 @@ namespace Elvelor.Display
                         !scol.IsLogTypeStructureEqual(win.StructureCollection))
                     {
                         DBStruktura StrukturaRecord = new DBStruktura();
-                        StrukturaRecord.Eszkoz = this._deviceInforamtion.DBDevice;
+                        StrukturaRecord.Eszkoz = this._deviceInformation.DBDevice;
                         StrukturaRecord.XmlString = win.StructureCollection.SaveToXml().OuterXml;
                         repository.StrukturaRegisztracio(StrukturaRecord);
                     }
                     // The device's own data and mode lists are saved separately. They are written
                     // back to the entity and to the device's stored XML only when they differ.
-                    if (!_deviceInforamtion.DBDevice.DataList.IsDeviceEqual(win.StructureCollection.DataList) ||
-                        !_deviceInforamtion.DBDevice.ModeList.IsDeviceEqual(win.StructureCollection.ModeList))
+                    if (!_deviceInformation.DBDevice.DataList.IsDeviceEqual(win.StructureCollection.DataList) ||
+                        !_deviceInformation.DBDevice.ModeList.IsDeviceEqual(win.StructureCollection.ModeList))
                     {
                         // The lists are set on the entity before SaveToXml is called, so the
                         // stored XML includes the edited lists.
-                        _deviceInforamtion.DBDevice.DataList = win.StructureCollection.DataList;
-                        _deviceInforamtion.DBDevice.ModeList = win.StructureCollection.ModeList;
+                        _deviceInformation.DBDevice.DataList = win.StructureCollection.DataList;
+                        _deviceInformation.DBDevice.ModeList = win.StructureCollection.ModeList;
 
                         EszkozRepository eszkozRepository = new EszkozRepository(DataSources.Instance.CreateRepositoryInfo());
-                        eszkozRepository.EszkozXmlFrissites(_deviceInforamtion.DBDevice.Id, _deviceInforamtion.DBDevice.SaveToXml().OuterXml);
+                        eszkozRepository.EszkozXmlFrissites(_deviceInformation.DBDevice.Id, _deviceInformation.DBDevice.SaveToXml().OuterXml);
                     }
                 }
             }

@@ -36,7 +36,7 @@ namespace Elvelor.Display
             this.Loaded -= UCInfoItem_Loaded;
 
             var deviceInformation = this.DataContext as DeviceInformation;
-            _deviceInforamtion = deviceInformation;
+            _deviceInformation = deviceInformation;
 
             // DictParancsList must already hold an entry for this device Id, otherwise the indexer
             // throws. A null DataContext also fails here.
@@ -55,7 +55,7 @@ namespace Elvelor.Display
         {
             try
             {
-                Window w = ParserDisplay.GetWindowEszkozBeallitas(_deviceInforamtion);
+                Window w = ParserDisplay.GetWindowEszkozBeallitas(_deviceInformation);
                 w.Owner = System.Windows.Application.Current.MainWindow;
                 w.ShowInTaskbar = false;
                 w.Show();
@@ -104,7 +104,7 @@ namespace Elvelor.Display
             {
                 // A key that is missing from Command.DictParancs throws here and ends up in the
                 // catch below.
-                DataSources.Instance.DBParancsAct = new TalsaTix.DatabaseManager.ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(this._deviceInforamtion.DBDevice, (uint)Command.ONTOZES_BE, Command.DictParancs[(uint)Command.ONTOZES_BE].ParameterekString);
+                DataSources.Instance.DBParancsAct = new TalsaTix.DatabaseManager.ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(this._deviceInformation.DBDevice, (uint)Command.ONTOZES_BE, Command.DictParancs[(uint)Command.ONTOZES_BE].ParameterekString);
                 Program.ShowInformationMessageBox("Öntözés parancs kiadva!");
             }
             catch (Exception ex)
@@ -119,7 +119,7 @@ namespace Elvelor.Display
         {
             try
             {
-                DataSources.Instance.DBParancsAct = new TalsaTix.DatabaseManager.ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(this._deviceInforamtion.DBDevice, (uint)Command.ONTOZES_KI, Command.DictParancs[(uint)Command.ONTOZES_KI].ParameterekString);
+                DataSources.Instance.DBParancsAct = new TalsaTix.DatabaseManager.ParancsRepository(DataSources.Instance.CreateRepositoryInfo()).InsertParancs(this._deviceInformation.DBDevice, (uint)Command.ONTOZES_KI, Command.DictParancs[(uint)Command.ONTOZES_KI].ParameterekString);
                 Program.ShowInformationMessageBox("Öntözés kikapcsolás kiadva!");
             }
             catch (Exception ex)

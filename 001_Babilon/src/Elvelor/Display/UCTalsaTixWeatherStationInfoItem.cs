@@ -52,7 +52,7 @@ namespace Elvelor.Display
             // DataContext must be a DeviceInformation whose device already has an entry in
             // DictParancsList; otherwise the lookup below throws on null or a missing key.
             TalsaTix.DatabaseManager.Entities.DeviceInformation di = this.DataContext as TalsaTix.DatabaseManager.Entities.DeviceInformation;
-            _deviceInforamtion = di;
+            _deviceInformation = di;
             lParancsCount.DataContext = DataSources.Instance.DictParancsList[di.DBDevice.Id].OC;
         }
 
@@ -90,7 +90,7 @@ namespace Elvelor.Display
                 // Show is non-modal, so the window keeps its own reference to the device
                 // information while the tile stays usable.
                 TalsaTix.Devices.TalsaTixWeatherStation.WindowTalsaTixWeatherStationBeallitas win =
-                    new TalsaTix.Devices.TalsaTixWeatherStation.WindowTalsaTixWeatherStationBeallitas(_deviceInforamtion);
+                    new TalsaTix.Devices.TalsaTixWeatherStation.WindowTalsaTixWeatherStationBeallitas(_deviceInformation);
                 // With MainWindow as owner, the settings window stays above it and closes with it.
                 win.Owner = Application.Current.MainWindow;
                 win.ShowInTaskbar = false;

@@ -39,7 +39,7 @@ namespace Elvelor.Display
             this.Loaded -= UCInfoItem_Loaded;
 
             var deviceInformation = this.DataContext as DeviceInformation;
-            _deviceInforamtion = deviceInformation;
+            _deviceInformation = deviceInformation;
 
             // DictParancsList must already hold an entry for this device Id, otherwise the indexer
             // throws. A null DataContext also fails here.
@@ -58,7 +58,7 @@ namespace Elvelor.Display
         {
             try
             {
-                var w = new Babilon.Display.Windows.WindowEszkozKimutatas(_deviceInforamtion, Babilon.Display.Windows.EszkozKimutatasTipus.Naplo);
+                var w = new Babilon.Display.Windows.WindowEszkozKimutatas(_deviceInformation, Babilon.Display.Windows.EszkozKimutatasTipus.Naplo);
                 w.Owner = System.Windows.Application.Current.MainWindow;
                 w.ShowInTaskbar = false;
                 w.Show();
@@ -74,7 +74,7 @@ namespace Elvelor.Display
             {
                 // The small node has its own settings window rather than the one chosen by
                 // ParserDisplay.
-                var w = new WindowTalsaTixWeatherStationKisNodeBeallitas(_deviceInforamtion);
+                var w = new WindowTalsaTixWeatherStationKisNodeBeallitas(_deviceInformation);
                 w.Owner = System.Windows.Application.Current.MainWindow;
                 w.ShowInTaskbar = false;
                 w.Show();

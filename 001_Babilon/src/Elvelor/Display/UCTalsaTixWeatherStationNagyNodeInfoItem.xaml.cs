@@ -38,7 +38,7 @@ namespace Elvelor.Display
             this.Loaded -= UCInfoItem_Loaded;
 
             var deviceInformation = this.DataContext as DeviceInformation;
-            _deviceInforamtion = deviceInformation;
+            _deviceInformation = deviceInformation;
 
             // DictParancsList must already hold an entry for this device Id, otherwise the indexer
             // throws. A null DataContext also fails here.
@@ -57,7 +57,7 @@ namespace Elvelor.Display
         {
             try
             {
-                var w = new Babilon.Display.Windows.WindowEszkozKimutatas(_deviceInforamtion, Babilon.Display.Windows.EszkozKimutatasTipus.Naplo);
+                var w = new Babilon.Display.Windows.WindowEszkozKimutatas(_deviceInformation, Babilon.Display.Windows.EszkozKimutatasTipus.Naplo);
                 w.Owner = System.Windows.Application.Current.MainWindow;
                 w.ShowInTaskbar = false;
                 w.Show();
@@ -73,7 +73,7 @@ namespace Elvelor.Display
             {
                 // The large node has its own settings window rather than the one chosen by
                 // ParserDisplay.
-                var w = new WindowTalsaTixWeatherStationNagyNodeBeallitas(_deviceInforamtion);
+                var w = new WindowTalsaTixWeatherStationNagyNodeBeallitas(_deviceInformation);
                 w.Owner = System.Windows.Application.Current.MainWindow;
                 w.ShowInTaskbar = false;
                 w.Show();

@@ -36,7 +36,7 @@ namespace Elvelor.Display
             this.Loaded -= UCInfoItem_Loaded;
 
             var deviceInformation = this.DataContext as DeviceInformation;
-            _deviceInforamtion = deviceInformation;
+            _deviceInformation = deviceInformation;
 
             // DictParancsList must already hold an entry for this device Id, otherwise the indexer
             // throws.
@@ -52,7 +52,7 @@ namespace Elvelor.Display
             try
             {
                 // ParserDisplay chooses the settings window according to the device.
-                Window w = ParserDisplay.GetWindowEszkozBeallitas(_deviceInforamtion);
+                Window w = ParserDisplay.GetWindowEszkozBeallitas(_deviceInformation);
                 w.Owner = System.Windows.Application.Current.MainWindow;
                 w.ShowInTaskbar = false;
                 w.Show();
