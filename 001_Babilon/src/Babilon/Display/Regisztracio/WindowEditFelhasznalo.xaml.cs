@@ -520,7 +520,7 @@ namespace Babilon.Display.Regisztracio
         /// </summary>
         private void _lekerdezes(DBFelhasznalo entity)
         {
-            ObservableDictionary<uint, DBDevice> odDevcies = _repoFelhasznalo.SajatEszkozLekerdezes(entity);
+            ObservableDictionary<uint, DBDevice> odDevices = _repoFelhasznalo.SajatEszkozLekerdezes(entity);
 
             var repoCsatolo = new CsatoloRepository(DataSources.Instance.CreateRepositoryInfo());
             ObservableDictionary<short, DBCsatolo> odCsatolo = repoCsatolo.CsatoloLekerdezesFelhasznalohoz(entity);
@@ -532,7 +532,7 @@ namespace Babilon.Display.Regisztracio
             // data-bound.
             SendOrPostCallback postAction = delegate
             {
-                entity.ODEszkozok = odDevcies;
+                entity.ODEszkozok = odDevices;
                 entity.ListCsatolo = odCsatolo;
                 entity.ListEszkozCsoport = odEszkozCsoport;
             };
