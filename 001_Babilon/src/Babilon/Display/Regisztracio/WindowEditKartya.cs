@@ -343,7 +343,7 @@ namespace Babilon.Display.Regisztracio
             {
                 // Standard 254 has no PIN; the PIN field is also hidden for it. Clearing the text
                 // here means no PIN is saved below.
-                if (kartyaszabvany.Tipus == 254)
+                if (kartyaszabvany.Tipus == DBKartya.PIN.Tipus)
                 {
                     tbPin.Text = "";
                 }
@@ -581,7 +581,7 @@ namespace Babilon.Display.Regisztracio
             {
                 // Standard 254 hides the PIN row. The save handler also clears the PIN text for
                 // this standard.
-                if(kartyaszabvany.Tipus == 254)
+                if(kartyaszabvany.Tipus == DBKartya.PIN.Tipus)
                 {
                     lPin.Visibility = System.Windows.Visibility.Collapsed;
                     tbPin.Visibility = System.Windows.Visibility.Collapsed;
