@@ -219,8 +219,8 @@ namespace Babilon.Display.Kimutatas
 		#region - _changeTabItemIcon -
 		private void _changeTabItemIcon(TabItem ti)
         {
-            var entuty = (ti as TalsaTix.WPF.Controls.MyImageTabItem);
-            entuty.ChangeImage();
+            var tab = (ti as TalsaTix.WPF.Controls.MyImageTabItem);
+            tab.ChangeImage();
         }
 		#endregion
 		#endregion OnTab changed
