@@ -48,8 +48,8 @@ namespace Babilon.Display
             ODServer = new ObservableDictionary<string, DisplayPacketServerInfo>();
             ListAllDeviceInformation = new Dictionary<uint, DeviceInformation>();
             ListAllVirtualDeviceInformation = new Dictionary<uint, DeviceInformation>();
-            ListIDeviceInfoContol = new List<IDeviceInfoControl>();
-            ListIDeviceInfoContolSajat = new Dictionary<int, IDeviceInfoControl>();
+            ListIDeviceInfoControl = new List<IDeviceInfoControl>();
+            ListIDeviceInfoControlSajat = new Dictionary<int, IDeviceInfoControl>();
             DictParancsList = new Dictionary<uint, ObservableDictionary<uint, DBParancs>>();
             DictEszkozTipusSzoftverVerzio = new Dictionary<int, ObservableCollection<uint>>();
             ProgramStatusStack = new Stack<ProgramStatus>();
@@ -198,8 +198,8 @@ namespace Babilon.Display
         public ObservableDictionary<int, DBEszkozTipus> EszkozTipusok { get; private set; }
         public Dictionary<uint, DeviceInformation> ListAllDeviceInformation { get; private set; }
         public Dictionary<uint, DeviceInformation> ListAllVirtualDeviceInformation { get; private set; }
-        public List<IDeviceInfoControl> ListIDeviceInfoContol { get; private set; }
-        public Dictionary<int, IDeviceInfoControl> ListIDeviceInfoContolSajat { get; private set; }
+        public List<IDeviceInfoControl> ListIDeviceInfoControl { get; private set; }
+        public Dictionary<int, IDeviceInfoControl> ListIDeviceInfoControlSajat { get; private set; }
         public Dictionary<int, ObservableCollection<uint>> DictEszkozTipusSzoftverVerzio { get; private set; }
         public object ListFirmwareVersion { get; set; }
         public object ListSerialPortNames { get; set; }
@@ -244,8 +244,8 @@ namespace Babilon.Display
             if (Eszkozok.ContainsKey(d.Id)) Eszkozok.Remove(d.Id);
             if (SajatEszkozok.ContainsKey(d.Id)) SajatEszkozok.Remove(d.Id);
             ListAllDeviceInformation.Remove(d.Id);
-            foreach (IDeviceInfoControl c in ListIDeviceInfoContol) c.RemoveDeviceInfoItem(d.Id);
-            foreach (IDeviceInfoControl c in ListIDeviceInfoContolSajat.Values) c.RemoveDeviceInfoItem(d.Id);
+            foreach (IDeviceInfoControl c in ListIDeviceInfoControl) c.RemoveDeviceInfoItem(d.Id);
+            foreach (IDeviceInfoControl c in ListIDeviceInfoControlSajat.Values) c.RemoveDeviceInfoItem(d.Id);
         }
 
         /// <summary>
@@ -260,15 +260,15 @@ namespace Babilon.Display
             {
                 if (SajatEszkozok.ContainsKey(id)) SajatEszkozok.Remove(id);
                 ListAllDeviceInformation.Remove(id);
-                foreach (IDeviceInfoControl c in ListIDeviceInfoContol) c.RemoveDeviceInfoItem(id);
-                foreach (IDeviceInfoControl c in ListIDeviceInfoContolSajat.Values) c.RemoveDeviceInfoItem(id);
+                foreach (IDeviceInfoControl c in ListIDeviceInfoControl) c.RemoveDeviceInfoItem(id);
+                foreach (IDeviceInfoControl c in ListIDeviceInfoControlSajat.Values) c.RemoveDeviceInfoItem(id);
             }
             foreach (uint id in utana.ODEszkozok.Keys.Where(k => !elotte.ODEszkozok.ContainsKey(k)).ToList())
             {
                 if (!Eszkozok.ContainsKey(id)) continue;
                 if (!SajatEszkozok.ContainsKey(id)) SajatEszkozok.Add(id, Eszkozok[id]);
                 if (!ListAllDeviceInformation.ContainsKey(id)) ListAllDeviceInformation.Add(id, new DeviceInformation(Eszkozok[id].Copy()));
-                foreach (IDeviceInfoControl c in ListIDeviceInfoContol) c.RefreshDeviceInfoItem(ListAllDeviceInformation[id]);
+                foreach (IDeviceInfoControl c in ListIDeviceInfoControl) c.RefreshDeviceInfoItem(ListAllDeviceInformation[id]);
             }
         }
 

@@ -498,12 +498,12 @@ namespace Babilon.Display
                         DataSources.Instance.ListAllDeviceInformation[deviceInformation.DBDevice.Id].Refresh(
                             deviceInformation);
                     }
-                    foreach (IDeviceInfoControl item in DataSources.Instance.ListIDeviceInfoContol)
+                    foreach (IDeviceInfoControl item in DataSources.Instance.ListIDeviceInfoControl)
                     {
                         item.RefreshDeviceInfoItem(DataSources.Instance.ListAllDeviceInformation[deviceInformation.DBDevice.Id]);
                     }
 
-                    foreach (IDeviceInfoControl item in DataSources.Instance.ListIDeviceInfoContolSajat.Values)
+                    foreach (IDeviceInfoControl item in DataSources.Instance.ListIDeviceInfoControlSajat.Values)
                     {
                         item.RefreshDeviceInfoItem(DataSources.Instance.ListAllDeviceInformation[deviceInformation.DBDevice.Id]);
                     }

@@ -310,12 +310,12 @@ namespace Babilon.Display
                 _timerServerConnection.Start();
                 ucDigitClock.Start();
 
-                DataSources.Instance.ListIDeviceInfoContol.Add(_ucFormDevices.ucDeviceInfoAll);
-                DataSources.Instance.ListIDeviceInfoContol.Add(_ucFormDevices.ucDeviceInfoOnline);
-                DataSources.Instance.ListIDeviceInfoContol.Add(_ucFormDevices.ucDeviceInfoOffline);
-                DataSources.Instance.ListIDeviceInfoContol.Add(_ucFormDevices.ucDeviceInfoError);
-                DataSources.Instance.ListIDeviceInfoContol.Add(_ucFormDevices.ucDeviceInfoDataGrid);
-                DataSources.Instance.ListIDeviceInfoContol.Add(_ucFormDevices.ucDeviceInfoMap);
+                DataSources.Instance.ListIDeviceInfoControl.Add(_ucFormDevices.ucDeviceInfoAll);
+                DataSources.Instance.ListIDeviceInfoControl.Add(_ucFormDevices.ucDeviceInfoOnline);
+                DataSources.Instance.ListIDeviceInfoControl.Add(_ucFormDevices.ucDeviceInfoOffline);
+                DataSources.Instance.ListIDeviceInfoControl.Add(_ucFormDevices.ucDeviceInfoError);
+                DataSources.Instance.ListIDeviceInfoControl.Add(_ucFormDevices.ucDeviceInfoDataGrid);
+                DataSources.Instance.ListIDeviceInfoControl.Add(_ucFormDevices.ucDeviceInfoMap);
 
                 // The first connection attempt is made directly here. After that, the 1-second
                 // timer retries every 5 seconds for as long as _server is null.
@@ -813,7 +813,7 @@ namespace Babilon.Display
                 _dictSajatMenuItem.Add(eszkozCsoport.Id, miItem);
 
                 Babilon.Display.Controls.UCDeviceInfoSajat ucDeviceInfoItem = _ucFormDevices.AddUCDeviceInfoItemSajat(eszkozCsoport);
-                DataSources.Instance.ListIDeviceInfoContolSajat.Add(eszkozCsoport.Id, ucDeviceInfoItem);
+                DataSources.Instance.ListIDeviceInfoControlSajat.Add(eszkozCsoport.Id, ucDeviceInfoItem);
 
                 foreach (DeviceInformation di in DataSources.Instance.ListAllDeviceInformation.Values)
                 {
@@ -844,7 +844,7 @@ namespace Babilon.Display
 
                 _dictSajatMenuItem.Remove(eszkozCsoport.Id);
 
-                DataSources.Instance.ListIDeviceInfoContolSajat.Remove(eszkozCsoport.Id);
+                DataSources.Instance.ListIDeviceInfoControlSajat.Remove(eszkozCsoport.Id);
             }
             catch (Exception e)
             {
@@ -860,12 +860,12 @@ namespace Babilon.Display
         {
             try
             {
-                if (DataSources.Instance.ListIDeviceInfoContolSajat[eszkozCsoport.Id] is Babilon.Display.Controls.UCDeviceInfoSajat)
-                    ((Babilon.Display.Controls.UCDeviceInfoSajat)DataSources.Instance.ListIDeviceInfoContolSajat[eszkozCsoport.Id]).EszkozCsoport.Refresh(eszkozCsoport);
+                if (DataSources.Instance.ListIDeviceInfoControlSajat[eszkozCsoport.Id] is Babilon.Display.Controls.UCDeviceInfoSajat)
+                    ((Babilon.Display.Controls.UCDeviceInfoSajat)DataSources.Instance.ListIDeviceInfoControlSajat[eszkozCsoport.Id]).EszkozCsoport.Refresh(eszkozCsoport);
 
                 foreach (DeviceInformation di in DataSources.Instance.ListAllDeviceInformation.Values)
                 {
-                    DataSources.Instance.ListIDeviceInfoContolSajat[eszkozCsoport.Id].RefreshDeviceInfoItem(di);
+                    DataSources.Instance.ListIDeviceInfoControlSajat[eszkozCsoport.Id].RefreshDeviceInfoItem(di);
                 }
             }
             catch (Exception e)
@@ -1224,7 +1224,7 @@ namespace Babilon.Display
                 DataSources.Instance.SajatEszkozok.Clear();
                 DataSources.Instance.Ertesitesek.Clear();
 
-                foreach(IDeviceInfoControl ic in DataSources.Instance.ListIDeviceInfoContol)
+                foreach(IDeviceInfoControl ic in DataSources.Instance.ListIDeviceInfoControl)
                 {
                     ic.ClearAllDeviceInfoItem();
                 }
