@@ -84,7 +84,7 @@ namespace Babilon.Tests.Display
                 var repo = new BeallitasokRepository(new RepositoryInfo(db.DM));
                 var figyelo = new DBDevice { Id = 8, EszkozTipus = new DBEszkozTipus { Id = ParkolohelyFigyeloDeviceType.ID } };
 
-                // MainWindow._parkoloheylFigyeloUzemenKivulParameterAllitas: 1 takes it out of service, 0 puts it back.
+                // MainWindow._parkolohelyFigyeloUzemenKivulParameterAllitas: 1 takes it out of service, 0 puts it back.
                 repo.BeallitasSet(figyelo.Id, ParkolohelyFigyeloParameterName.UZEMEN_KIVUL.ToString(), (byte)1, "15", true);
                 Assert.True((repo.BeallitasokLekerdezes(figyelo) as ParkolohelyFigyeloParameters).IsUzemenKivul);
 

@@ -1348,7 +1348,7 @@ namespace Babilon.Display
                 {
                     DisplayPacketListFirmwareVersion firmwareVersions = o as DisplayPacketListFirmwareVersion;
 
-                    DataSources.Instance.ListFirmwareVersion = firmwareVersions.ListFirwareVersion;
+                    DataSources.Instance.ListFirmwareVersion = firmwareVersions.ListFirmwareVersion;
                 }
                 catch (Exception ex)
                 {
@@ -1367,7 +1367,7 @@ namespace Babilon.Display
                     DisplayPacketListEszkozTipusSzoftverVerzio firmwareVersions = o as DisplayPacketListEszkozTipusSzoftverVerzio;
 
                     DataSources.Instance.DictEszkozTipusSzoftverVerzio.Clear();
-                    foreach (DisplayPacketEszkozTipusSzoftverVerzio dispEleme in firmwareVersions.ListFirwareVersion)
+                    foreach (DisplayPacketEszkozTipusSzoftverVerzio dispEleme in firmwareVersions.ListFirmwareVersion)
                     {
                         if (DataSources.Instance.DictEszkozTipusSzoftverVerzio.ContainsKey((int)dispEleme.EszkozTipus))
                         {

@@ -972,7 +972,7 @@ namespace Babilon.Display
 
                 if (Program.ShowQuestionMessageBox(msg) == MessageBoxResult.Yes)
                 {
-                    _parkoloheylFigyeloUzemenKivulParameterAllitas(di.DBDevice.Id, val);
+                    _parkolohelyFigyeloUzemenKivulParameterAllitas(di.DBDevice.Id, val);
                 }               
             }
             catch (Exception exp)
@@ -988,7 +988,7 @@ namespace Babilon.Display
                 Button button = sender as Button;
                 DBDevice dbDev = button.DataContext as DBDevice;
 
-                _parkoloheylFigyeloUzemenKivulParameterAllitas(dbDev.Id, (byte)1);
+                _parkolohelyFigyeloUzemenKivulParameterAllitas(dbDev.Id, (byte)1);
             }
             catch (Exception exp)
             {
@@ -1003,7 +1003,7 @@ namespace Babilon.Display
                 Button button = sender as Button;
                 DBDevice dbDev = button.DataContext as DBDevice;
 
-                _parkoloheylFigyeloUzemenKivulParameterAllitas(dbDev.Id, (byte)0);
+                _parkolohelyFigyeloUzemenKivulParameterAllitas(dbDev.Id, (byte)0);
             }
             catch (Exception exp)
             {
@@ -1015,7 +1015,7 @@ namespace Babilon.Display
         /// Writes the UZEMEN_KIVUL parameter for the device through the settings repository. The
         /// caller chooses val: 0 puts the device into service, 1 takes it out.
         /// </summary>
-        private void _parkoloheylFigyeloUzemenKivulParameterAllitas(uint id, object val)
+        private void _parkolohelyFigyeloUzemenKivulParameterAllitas(uint id, object val)
         {
             BeallitasokRepository repBeallitasok = new BeallitasokRepository(DataSources.Instance.CreateRepositoryInfo());
             repBeallitasok.BeallitasSet(id, TalsaTix.Devices.ParkolohelyFigyelo.ParkolohelyFigyeloParameterName.UZEMEN_KIVUL.ToString(), val, "15", true);

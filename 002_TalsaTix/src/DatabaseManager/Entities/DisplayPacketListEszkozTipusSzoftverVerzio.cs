@@ -12,27 +12,27 @@ namespace TalsaTix.DatabaseManager.Entities
     /// </summary>
     public class DisplayPacketListEszkozTipusSzoftverVerzio : IPacket
     {
-        private List<DisplayPacketEszkozTipusSzoftverVerzio> _listFirwareVersion;
+        private List<DisplayPacketEszkozTipusSzoftverVerzio> _listFirmwareVersion;
 
         public DisplayPacketListEszkozTipusSzoftverVerzio()
         {
-            _listFirwareVersion = new List<DisplayPacketEszkozTipusSzoftverVerzio>();
+            _listFirmwareVersion = new List<DisplayPacketEszkozTipusSzoftverVerzio>();
         }
 
         public DisplayPacketListEszkozTipusSzoftverVerzio(List<DisplayPacketEszkozTipusSzoftverVerzio> list)
         {
-            _listFirwareVersion = list;
+            _listFirmwareVersion = list;
         }
 
-        public List<DisplayPacketEszkozTipusSzoftverVerzio> ListFirwareVersion
+        public List<DisplayPacketEszkozTipusSzoftverVerzio> ListFirmwareVersion
         {
             get
             {
-                return _listFirwareVersion;
+                return _listFirmwareVersion;
             }
             set
             {
-                _listFirwareVersion = value;
+                _listFirmwareVersion = value;
             }
         }
 
@@ -42,12 +42,12 @@ namespace TalsaTix.DatabaseManager.Entities
         {
             // Assumes every entry's ToBytes yields exactly 8 bytes, the same width FromBytes
             // reads.
-            return (_listFirwareVersion.Count * 8) + 2;
+            return (_listFirmwareVersion.Count * 8) + 2;
         }
 
         public int GetSizeFromBytes()
         {
-            return (_listFirwareVersion.Count * 4) + 2;
+            return (_listFirmwareVersion.Count * 4) + 2;
         }
 
         public byte[] ToBytes()
@@ -56,10 +56,10 @@ namespace TalsaTix.DatabaseManager.Entities
             {
                 var writer = new BinaryWriter(ms);
 
-                writer.Write((ushort)_listFirwareVersion.Count);
-                for (int i = 0; i < _listFirwareVersion.Count; i++)
+                writer.Write((ushort)_listFirmwareVersion.Count);
+                for (int i = 0; i < _listFirmwareVersion.Count; i++)
                 {
-                    writer.Write(_listFirwareVersion[i].ToBytes());
+                    writer.Write(_listFirmwareVersion[i].ToBytes());
                 }
 
                 writer.Flush();
@@ -88,7 +88,7 @@ namespace TalsaTix.DatabaseManager.Entities
                 {
                     DisplayPacketEszkozTipusSzoftverVerzio display = new DisplayPacketEszkozTipusSzoftverVerzio();
                     display.FromBytes(reader.ReadBytes(8));
-                    _listFirwareVersion.Add(display);
+                    _listFirmwareVersion.Add(display);
                 }
             }
         }

@@ -12,27 +12,27 @@ namespace TalsaTix.DatabaseManager.Entities
     /// </summary>
     public class DisplayPacketListFirmwareVersion : IPacket
     {
-        private List<uint> _listFirwareVersion;
+        private List<uint> _listFirmwareVersion;
 
 		public DisplayPacketListFirmwareVersion()
 		{
-			_listFirwareVersion = new List<uint>();
+			_listFirmwareVersion = new List<uint>();
 		}
 
 		public DisplayPacketListFirmwareVersion(List<uint> list)
 		{
-            _listFirwareVersion = list;
+            _listFirmwareVersion = list;
 		}
 
-        public List<uint> ListFirwareVersion
+        public List<uint> ListFirmwareVersion
 		{
 			get
 			{
-				return _listFirwareVersion;
+				return _listFirmwareVersion;
 			}
 			set
 			{
-                _listFirwareVersion = value;
+                _listFirmwareVersion = value;
 			}
 		}
 
@@ -40,12 +40,12 @@ namespace TalsaTix.DatabaseManager.Entities
 
 		public int GetSize()
 		{
-			return (_listFirwareVersion.Count * 4) + 2;
+			return (_listFirmwareVersion.Count * 4) + 2;
 		}
 
 		public int GetSizeFromBytes()
 		{
-			return (_listFirwareVersion.Count * 4) + 2;
+			return (_listFirmwareVersion.Count * 4) + 2;
 		}
 
 		public byte[] ToBytes()
@@ -54,10 +54,10 @@ namespace TalsaTix.DatabaseManager.Entities
 			{
 				var writer = new BinaryWriter(ms);
 
-				writer.Write((ushort)_listFirwareVersion.Count);
-                for (int i = 0; i < _listFirwareVersion.Count; i++)
+				writer.Write((ushort)_listFirmwareVersion.Count);
+                for (int i = 0; i < _listFirmwareVersion.Count; i++)
 				{
-					writer.Write(_listFirwareVersion[i]);
+					writer.Write(_listFirmwareVersion[i]);
 				}
 
 				writer.Flush();
@@ -84,7 +84,7 @@ namespace TalsaTix.DatabaseManager.Entities
 				Packets.ReadFromReader(reader, ref count);
 				for (int i = 0; i < count; i++)
 				{
-                    _listFirwareVersion.Add(reader.ReadUInt32());
+                    _listFirmwareVersion.Add(reader.ReadUInt32());
 				}
 			}
 		}
