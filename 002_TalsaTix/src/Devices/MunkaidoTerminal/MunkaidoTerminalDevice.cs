@@ -118,42 +118,42 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 					return result;
 				}
 				byte[] bytesFromString = Packets.GetBytesFromString("HEXENC");
-				bool flag = true;
+				bool isHexEnc = true;
 				for (int i = 0; i < bytesFromString.Length; i++)
 				{
 					if (firmwareData[i] != bytesFromString[i])
 					{
-						flag = false;
+						isHexEnc = false;
 						break;
 					}
 				}
-				if (flag)
+				if (isHexEnc)
 				{
 					// A file that starts with the "HEXENC" marker carries a 16-byte header, which
 					// is cut off here so that flashing starts at the first payload byte. Files
 					// without the marker are flashed whole.
-					byte[] array = new byte[firmwareData.Length - 16];
-					Buffer.BlockCopy(firmwareData, 16, array, 0, array.Length);
-					firmwareData = array;
+					byte[] hexEncData = new byte[firmwareData.Length - 16];
+					Buffer.BlockCopy(firmwareData, 16, hexEncData, 0, hexEncData.Length);
+					firmwareData = hexEncData;
 					this.DeviceLogger.AddLog(string.Format("DeviceID: {0}", this.GyariSzam), LogLevel.Debug, "A firmware elejerol a hexenc levagva!");
 				}
-				int num2 = 0;
-				bool flag2 = false;
-				while (num2 < 5)
+				int startCounter = 0;
+				bool syncLogic = false;
+				while (startCounter < 5)
 				{
 					if (this._pd._AddrSyncLogic(this.DeviceAddress, (ushort)base.DBDevice.EszkozTipus.Id, this.DBDevice.GyariSzam))
 					{
-						flag2 = true;
+						syncLogic = true;
 						break;
 					}
-					num2++;
+					startCounter++;
 				}
-				if (!flag2)
+				if (!syncLogic)
 				{
 					return false;
 				}
-				bool flag3 = false;
-				if (!flag3)
+				bool folytatas = false;
+				if (!folytatas)
 				{
 					BasePacket request = new BasePacket(6);
 					BasePacketWithDataArray basePacketWithDataArray = new BasePacketWithDataArray();
@@ -171,48 +171,48 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 					}
 				}
 				FlashWriteRequestPacket packet = new FlashWriteRequestPacket(0u, new byte[MunkaidoTerminalDevice.PACKETSIZE]);
-				BasePacketWithData basePacketWithData = new BasePacketWithData(packet);
-				basePacketWithData.Command = 10;
-				FlashWriteResponsePacket packet2 = new FlashWriteResponsePacket();
-				BasePacketWithData basePacketWithData2 = new BasePacketWithData(packet2);
-				int num3 = 0;
+				BasePacketWithData writeRequest = new BasePacketWithData(packet);
+				writeRequest.Command = 10;
+				FlashWriteResponsePacket responsePacket = new FlashWriteResponsePacket();
+				BasePacketWithData writeResponse = new BasePacketWithData(responsePacket);
+				int retryCount = 0;
 				using (MemoryStream memoryStream = new MemoryStream(firmwareData))
 				{
-					int num4 = memoryStream.Read(packet.Data, 0, MunkaidoTerminalDevice.PACKETSIZE);
-					int num5 = 1;
-					while (num4 > 0)
+					int count = memoryStream.Read(packet.Data, 0, MunkaidoTerminalDevice.PACKETSIZE);
+					int packetCount = 1;
+					while (count > 0)
 					{
-						if (flag3)
+						if (folytatas)
 						{
 							break;
 						}
-						if (num4 <= 0)
+						if (count <= 0)
 						{
 							break;
 						}
-						if (!base.CallCommand(basePacketWithData, basePacketWithData2, 10000, null))
+						if (!base.CallCommand(writeRequest, writeResponse, 10000, null))
 						{
 							this.DeviceLogger.AddLog(string.Format("DeviceID: {0}", this.GyariSzam), LogLevel.Error, "Szektor irasa sikertelen volt: PacketID:{0}, Address:{1}", new object[]
 							{
-								basePacketWithData.PacketID,
+								writeRequest.PacketID,
 								packet.FlashAddress
 							});
 							return result;
 						}
-						if (!packet2.IsSuccess)
+						if (!responsePacket.IsSuccess)
 						{
 							this.DeviceLogger.AddLog(string.Format("DeviceID: {0}", this.GyariSzam), LogLevel.Error, "Szektor irasa sikertelen: PacketID:{0}, Address:{1}, ValaszKod:{2}", new object[]
 							{
-								basePacketWithData.PacketID,
+								writeRequest.PacketID,
 								packet.FlashAddress,
-								packet2.IsSuccess
+								responsePacket.IsSuccess
 							});
 
 							// Up to 5 consecutive failed writes are retried. The counter resets
 							// after each success, and on the sixth failure in a row the update is
 							// abandoned.
-							num3++;
-							if (num3 > 5)
+							retryCount++;
+							if (retryCount > 5)
 							{
 								this.DeviceLogger.AddLog(string.Format("{0}", this.GyariSzam), LogLevel.Error, "Szektor irasa sikertelen volt, az SD kartya miatt.");
 								return result;
@@ -222,24 +222,24 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 						{
 							this.DeviceLogger.AddLog(string.Format("{0}", this.GyariSzam), LogLevel.Debug, "Szektor irasa sikeres: PacketID:{0}, Address:{1}, ByteTömbIndex: {2}", new object[]
 							{
-								basePacketWithData.PacketID,
+								writeRequest.PacketID,
 								packet.FlashAddress,
-								num5
+								packetCount
 							});
-							num3 = 0;
+							retryCount = 0;
 
 							// The flash address and the stream advance only after a successful
 							// write. A failed write resends the same data to the same address.
 							packet.FlashAddress += (uint)MunkaidoTerminalDevice.PACKETSIZE;
-							num4 = memoryStream.Read(packet.Data, 0, MunkaidoTerminalDevice.PACKETSIZE);
+							count = memoryStream.Read(packet.Data, 0, MunkaidoTerminalDevice.PACKETSIZE);
 							// Percent done is derived from packets sent times packet size over the
 							// firmware length. Example: packet 10 of a 19200-byte image gives 10 *
 							// 192 / 19200 * 100 = 10. It is kept as a byte, so it assumes the
 							// result stays below 256.
-							byte b = (byte)((double)(num5++) * (double)MunkaidoTerminalDevice.PACKETSIZE / (double)firmwareData.Length * 100.0);
+							byte allapot = (byte)((double)(packetCount++) * (double)MunkaidoTerminalDevice.PACKETSIZE / (double)firmwareData.Length * 100.0);
 							this.DeviceLogger.AddLog(string.Format("{0}", this.GyariSzam), LogLevel.Debug, "Letöltése állapota: {0}%", new object[]
 							{
-								b,
+								allapot,
 							});
 
 							try
@@ -252,7 +252,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 								{
 									verzio.ToString(),
 									MunkaidoTerminalDevice.PACKETSIZE.ToString(),
-									num5.ToString(),
+									packetCount.ToString(),
 								});
 							}
 							catch (Exception ex)
@@ -260,15 +260,15 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 								this.LogException(ex, "BootLoader", "Hiba a boot loader állapotának file-ba mentésekor!");
 							}
 
-							this._deviceInformation.DBDevice.FirmwareDownloadingProgress = (byte)b;
+							this._deviceInformation.DBDevice.FirmwareDownloadingProgress = (byte)allapot;
 							this._deviceInformation.Verzio += 1u;
 							this._form.AddDeviceInformation(this._dbpwd);
 						}
 
-						bool flag4 = false;
+						bool isHexEncFile = false;
 						// The firmware file is looked up again after every packet. If it is no
 						// longer found, the download is aborted and the progress file is removed.
-						if (this.GetFirmware(verzio, out FileInfo fileInfo, out flag4) < 0)
+						if (this.GetFirmware(verzio, out FileInfo fileInfo, out isHexEncFile) < 0)
 						{
 							this._deviceInformation.Verzio += 1u;
 							this._deviceInformation.DBDevice.FirmwareDownloadingProgress = 0;
@@ -325,11 +325,11 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 			// Returns the first index where value occurs in data, or -1 if it does not.
 			for (int i = 0; i < data.Length; i = checked(i + 1))
 			{
-				int num = 0;
-				while (i + num < data.Length && data[i + num] == value[num])
+				int j = 0;
+				while (i + j < data.Length && data[i + j] == value[j])
 				{
-					num = checked(num + 1);
-					if (num == value.Length)
+					j = checked(j + 1);
+					if (j == value.Length)
 					{
 						return i;
 					}
@@ -347,19 +347,19 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 		{
 			// Checksum over the data: a byte sum seeded with 194 and a byte XOR seeded with 179.
 			// Both wrap at 8 bits. Example: {1, 2} gives 197 and 176.
-			byte b = 194;
-			byte b2 = 179;
-			byte[] array = data;
-			for (int i = 0; i < array.Length; i = checked(i + 1))
+			byte osszeg = 194;
+			byte xorOsszeg = 179;
+			byte[] adatok = data;
+			for (int i = 0; i < adatok.Length; i = checked(i + 1))
 			{
-				byte b3 = array[i];
-				b += b3;
-				b2 ^= b3;
+				byte adat = adatok[i];
+				osszeg += adat;
+				xorOsszeg ^= adat;
 			}
 			byte[] result = new byte[]
 			{
-                b,
-                b2
+                osszeg,
+                xorOsszeg
 			};
 			return result;
 		}
@@ -429,20 +429,20 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 		{
 			// The version is the second dot-separated part of the file name. Example: "x.12.hex"
 			// gives 12. Names with fewer than three parts, or a part that does not parse, give 0.
-			string[] array = a.Name.Split(new char[]
+			string[] reszek = a.Name.Split(new char[]
 			{
 				'.'
 			});
 			int result;
-			if (array.Length < 3)
+			if (reszek.Length < 3)
 			{
 				result = 0;
 			}
 			else
 			{
-				int num = 0;
-				int.TryParse(array[1], out num);
-				result = num;
+				int verzio = 0;
+				int.TryParse(reszek[1], out verzio);
+				result = verzio;
 			}
 			return result;
 		}
@@ -455,7 +455,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 
 		public byte[] GetFirmwareData(byte verzio)
 		{
-			this.GetFirmware(verzio, out FileInfo fileInfo, out bool flag);
+			this.GetFirmware(verzio, out FileInfo fileInfo, out bool isHexEnc);
 
 			if (fileInfo == null || !fileInfo.Exists)
 			{
@@ -599,12 +599,12 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 			}
 			this._listCommands = this._repoParancs.EszkozParancsLekerdezes(this.EszkozRekordId);
 			this._ap = new MunkaidoTerminalAllapotPacket();
-			string text = this._repoEszkoz.EszkozAllapotLekerdezes(this.EszkozRekordId);
-			if (!string.IsNullOrEmpty(text))
+			string eszkozAllapotHexText = this._repoEszkoz.EszkozAllapotLekerdezes(this.EszkozRekordId);
+			if (!string.IsNullOrEmpty(eszkozAllapotHexText))
 			{
 				try
 				{
-					this._ap.FromBytes(Packets.GetByteArrayFromHexText(text));
+					this._ap.FromBytes(Packets.GetByteArrayFromHexText(eszkozAllapotHexText));
 				}
 				catch (Exception ex)
 				{
@@ -851,12 +851,12 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 						byte command = Command.GetCommand(dbparancs.Kod, this.DBDevice.EszkozTipus.Id);
 						BasePacketWithDataArray basePacketWithDataArray = new BasePacketWithDataArray();
 						basePacketWithDataArray.Adatok = new byte[0];
-						BasePacketWithDataArray packet = basePacketWithDataArray;
+						BasePacketWithDataArray response = basePacketWithDataArray;
 						// The relay time is sent as 4 bytes in BitConverter order after a leading
 						// byte of 5.
 						uint value = uint.Parse(this._settingsPacket[MunkaidoTerminalParameterName.RELE_IDO].Value);
 						byte[] bytes = BitConverter.GetBytes(value);
-						byte[] array = new byte[]
+						byte[] parancsAdat = new byte[]
 						{
 							5,
 							bytes[0],
@@ -864,14 +864,14 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 							bytes[2],
 							bytes[3]
 						};
-						this.CallCommand(new BasePacketWithDataArray(command, array), packet, this.Timeout, dbparancs);
+						this.CallCommand(new BasePacketWithDataArray(command, parancsAdat), response, this.Timeout, dbparancs);
 					}
 					else if (dbparancs.Kod < 255u)
 					{
 						BasePacketWithDataArray basePacketWithDataArray = new BasePacketWithDataArray();
 						basePacketWithDataArray.Adatok = new byte[0];
-						BasePacketWithDataArray packet2 = basePacketWithDataArray;
-						this.CallCommand(new BasePacketWithDataArray((byte)dbparancs.Kod, dbparancs.Parameterek), packet2, this.Timeout, dbparancs);
+						BasePacketWithDataArray response = basePacketWithDataArray;
+						this.CallCommand(new BasePacketWithDataArray((byte)dbparancs.Kod, dbparancs.Parameterek), response, this.Timeout, dbparancs);
 					}
 					else
 					{
@@ -880,7 +880,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 						{
 							BasePacketWithDataArray basePacketWithDataArray = new BasePacketWithDataArray();
 							basePacketWithDataArray.Adatok = new byte[0];
-							BasePacketWithDataArray packet3 = basePacketWithDataArray;
+							BasePacketWithDataArray response = basePacketWithDataArray;
 							this.CallCommand(new BasePacketWithDataArray(command, new byte[]
 							{
 								5,
@@ -888,13 +888,13 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 								byte.MaxValue,
 								byte.MaxValue,
 								byte.MaxValue
-							}), packet3, this.Timeout, dbparancs);
+							}), response, this.Timeout, dbparancs);
 						}
 						else if (dbparancs.Kod == 100012u)
 						{
 							BasePacketWithDataArray basePacketWithDataArray = new BasePacketWithDataArray();
 							basePacketWithDataArray.Adatok = new byte[0];
-							BasePacketWithDataArray packet4 = basePacketWithDataArray;
+							BasePacketWithDataArray response = basePacketWithDataArray;
 							this.CallCommand(new BasePacketWithDataArray(command, new byte[]
 							{
 								5,
@@ -902,14 +902,14 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 								0,
 								0,
 								0
-							}), packet4, this.Timeout, dbparancs);
+							}), response, this.Timeout, dbparancs);
 						}
 						else
 						{
 							BasePacketWithDataArray basePacketWithDataArray = new BasePacketWithDataArray();
 							basePacketWithDataArray.Adatok = new byte[0];
-							BasePacketWithDataArray packet5 = basePacketWithDataArray;
-							this.CallCommand(new BasePacketWithDataArray(command, dbparancs.Parameterek), packet5, this.Timeout, dbparancs);
+							BasePacketWithDataArray response = basePacketWithDataArray;
+							this.CallCommand(new BasePacketWithDataArray(command, dbparancs.Parameterek), response, this.Timeout, dbparancs);
 						}
 					}
 					// A command counts as done (state 2) only if nothing threw. Any reply text is
@@ -962,10 +962,10 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 			{
 				if (this.IsUjBeallitas)
 				{
-					ushort num = this._repoBeallitasok.BeallitasokVerzioLekerdezes(this.EszkozRekordId);
-					if (num != this._beallitasVerzio)
+					ushort ujVerzio = this._repoBeallitasok.BeallitasokVerzioLekerdezes(this.EszkozRekordId);
+					if (ujVerzio != this._beallitasVerzio)
 					{
-						this._beallitasVerzio = num;
+						this._beallitasVerzio = ujVerzio;
 						this._settingsPacket = (this._repoBeallitasok.BeallitasokLekerdezes(this.DBDevice) as MunkaidoTerminalParameters);
 					}
 					this.IsUjBeallitas = false;
@@ -1350,29 +1350,29 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 
 		private void _ismeretlenKartyaEsemenyRegisztracio(PacketKartyaSzam pk, DateTime dt)
 		{
-			List<IDbDataParameter> list = new List<IDbDataParameter>();
-			StringBuilder stringBuilder = new StringBuilder();
-			stringBuilder.Append(string.Format("insert into {0}(datum_ido, log_tipus, ", this._naploTablaNevSpec));
-			StringBuilder stringBuilder2 = new StringBuilder();
-			stringBuilder2.Append(" values (@par_datum_ido, @par_log_tipus ");
+			List<IDbDataParameter> parameters = new List<IDbDataParameter>();
+			StringBuilder oszlopok = new StringBuilder();
+			oszlopok.Append(string.Format("insert into {0}(datum_ido, log_tipus, ", this._naploTablaNevSpec));
+			StringBuilder ertekek = new StringBuilder();
+			ertekek.Append(" values (@par_datum_ido, @par_log_tipus ");
 			byte[] array = new byte[0];
-			list.Add(this._dm.DBPort.CreateDataParameter("@par_datum_ido", dt));
+			parameters.Add(this._dm.DBPort.CreateDataParameter("@par_datum_ido", dt));
 			// Unknown-card rows are written to the special log table with log type 535.
-			list.Add(this._dm.DBPort.CreateDataParameter("@par_log_tipus", 535));
-			stringBuilder.Append(string.Format("{0},", DBEszkozNaploAdat.KARTYA_SZAM.OszlopNev));
-			stringBuilder.Append(string.Format("{0},", DBEszkozNaploAdat.KARTYA_SZABVANY.OszlopNev));
-			stringBuilder.Append(string.Format("{0}", DBEszkozNaploAdat.MOZGAS_JOGCIM.OszlopNev));
-			list.Add(this._dm.DBPort.CreateDataParameter(string.Format("@par_{0}", DBEszkozNaploAdat.KARTYA_SZAM.OszlopNev), pk.GetKartyaSzam(TalsaTix.DatabaseManager.Entities.DBKartya.MIFARE.Tipus)));
-			list.Add(this._dm.DBPort.CreateDataParameter(string.Format("@par_{0}", DBEszkozNaploAdat.KARTYA_SZABVANY.OszlopNev), pk.GetKartyaSzabvany()));
-			list.Add(this._dm.DBPort.CreateDataParameter(string.Format("@par_{0}", DBEszkozNaploAdat.MOZGAS_JOGCIM.OszlopNev), pk.MozgasJogcim));
-			stringBuilder2.Append(string.Format(", @par_{0}", DBEszkozNaploAdat.KARTYA_SZAM.OszlopNev));
-			stringBuilder2.Append(string.Format(", @par_{0}", DBEszkozNaploAdat.KARTYA_SZABVANY.OszlopNev));
-			stringBuilder2.Append(string.Format(", @par_{0}", DBEszkozNaploAdat.MOZGAS_JOGCIM.OszlopNev));
-			list.Add(this._dm.DBPort.CreateDataParameter("@id", "", DbType.Int64, ParameterDirection.ReturnValue));
-			stringBuilder.Append(")");
-			stringBuilder2.Append(")");
-			string sql = string.Format("{0} {1} returning id", stringBuilder.ToString(), stringBuilder2.ToString());
-			this._repoNaplo.InsertNaploRekord(this.EszkozRekordId, sql, list);
+			parameters.Add(this._dm.DBPort.CreateDataParameter("@par_log_tipus", 535));
+			oszlopok.Append(string.Format("{0},", DBEszkozNaploAdat.KARTYA_SZAM.OszlopNev));
+			oszlopok.Append(string.Format("{0},", DBEszkozNaploAdat.KARTYA_SZABVANY.OszlopNev));
+			oszlopok.Append(string.Format("{0}", DBEszkozNaploAdat.MOZGAS_JOGCIM.OszlopNev));
+			parameters.Add(this._dm.DBPort.CreateDataParameter(string.Format("@par_{0}", DBEszkozNaploAdat.KARTYA_SZAM.OszlopNev), pk.GetKartyaSzam(TalsaTix.DatabaseManager.Entities.DBKartya.MIFARE.Tipus)));
+			parameters.Add(this._dm.DBPort.CreateDataParameter(string.Format("@par_{0}", DBEszkozNaploAdat.KARTYA_SZABVANY.OszlopNev), pk.GetKartyaSzabvany()));
+			parameters.Add(this._dm.DBPort.CreateDataParameter(string.Format("@par_{0}", DBEszkozNaploAdat.MOZGAS_JOGCIM.OszlopNev), pk.MozgasJogcim));
+			ertekek.Append(string.Format(", @par_{0}", DBEszkozNaploAdat.KARTYA_SZAM.OszlopNev));
+			ertekek.Append(string.Format(", @par_{0}", DBEszkozNaploAdat.KARTYA_SZABVANY.OszlopNev));
+			ertekek.Append(string.Format(", @par_{0}", DBEszkozNaploAdat.MOZGAS_JOGCIM.OszlopNev));
+			parameters.Add(this._dm.DBPort.CreateDataParameter("@id", "", DbType.Int64, ParameterDirection.ReturnValue));
+			oszlopok.Append(")");
+			ertekek.Append(")");
+			string sql = string.Format("{0} {1} returning id", oszlopok.ToString(), ertekek.ToString());
+			this._repoNaplo.InsertNaploRekord(this.EszkozRekordId, sql, parameters);
 		}
 
 		private void _naploFileAction(LogFileWithFileId logFile)
@@ -1407,63 +1407,63 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 			}
 			else if (baseLog.ILog is MunkaidoTerminalFullStatusPacket)
 			{
-				StringBuilder stringBuilder = new StringBuilder();
-				stringBuilder.Append(string.Format("insert into {0}(datum_ido, log_tipus, ", this._naploTablaNev));
-				StringBuilder stringBuilder2 = new StringBuilder();
-				stringBuilder2.Append(" values (@par_datum_ido, @par_log_tipus ");
+				StringBuilder oszlopok = new StringBuilder();
+				oszlopok.Append(string.Format("insert into {0}(datum_ido, log_tipus, ", this._naploTablaNev));
+				StringBuilder ertekek = new StringBuilder();
+				ertekek.Append(" values (@par_datum_ido, @par_log_tipus ");
 				parameters.Add(this._dm.DBPort.CreateDataParameter("@par_datum_ido", baseLog.DTDatumIdo));
 				parameters.Add(this._dm.DBPort.CreateDataParameter("@par_log_tipus", LogType.GetEszkozLogTipus(this.DBDevice.EszkozTipus.Id, baseLog.LogTipus)));
 				MunkaidoTerminalFullStatusPacket munkaidoTerminalFullStatusPacket = baseLog.ILog as MunkaidoTerminalFullStatusPacket;
-				stringBuilder.Append(string.Format("{0},", DBEszkozNaploAdat.STATUSZ_BITEK.OszlopNev));
-				stringBuilder.Append(string.Format("{0},", DBEszkozNaploAdat.HIBA_BYTE.OszlopNev));
-				stringBuilder.Append(string.Format("{0}", DBEszkozNaploAdat.RIASZTAS_BITEK.OszlopNev));
+				oszlopok.Append(string.Format("{0},", DBEszkozNaploAdat.STATUSZ_BITEK.OszlopNev));
+				oszlopok.Append(string.Format("{0},", DBEszkozNaploAdat.HIBA_BYTE.OszlopNev));
+				oszlopok.Append(string.Format("{0}", DBEszkozNaploAdat.RIASZTAS_BITEK.OszlopNev));
 				parameters.Add(this._dm.DBPort.CreateDataParameter(string.Format("@par_{0}", DBEszkozNaploAdat.STATUSZ_BITEK.OszlopNev), munkaidoTerminalFullStatusPacket.Allapot));
 				parameters.Add(this._dm.DBPort.CreateDataParameter(string.Format("@par_{0}", DBEszkozNaploAdat.HIBA_BYTE.OszlopNev), munkaidoTerminalFullStatusPacket.Error));
 				parameters.Add(this._dm.DBPort.CreateDataParameter(string.Format("@par_{0}", DBEszkozNaploAdat.RIASZTAS_BITEK.OszlopNev), munkaidoTerminalFullStatusPacket.Riasztas));
-				stringBuilder2.Append(string.Format(", @par_{0}", DBEszkozNaploAdat.STATUSZ_BITEK.OszlopNev));
-				stringBuilder2.Append(string.Format(", @par_{0}", DBEszkozNaploAdat.HIBA_BYTE.OszlopNev));
-				stringBuilder2.Append(string.Format(", @par_{0}", DBEszkozNaploAdat.RIASZTAS_BITEK.OszlopNev));
+				ertekek.Append(string.Format(", @par_{0}", DBEszkozNaploAdat.STATUSZ_BITEK.OszlopNev));
+				ertekek.Append(string.Format(", @par_{0}", DBEszkozNaploAdat.HIBA_BYTE.OszlopNev));
+				ertekek.Append(string.Format(", @par_{0}", DBEszkozNaploAdat.RIASZTAS_BITEK.OszlopNev));
 				parameters.Add(this._dm.DBPort.CreateDataParameter("@id", "", DbType.Int64, ParameterDirection.ReturnValue));
-				stringBuilder.Append(")");
-				stringBuilder2.Append(")");
-				result = string.Format("{0} {1} returning id", stringBuilder.ToString(), stringBuilder2.ToString());
+				oszlopok.Append(")");
+				ertekek.Append(")");
+				result = string.Format("{0} {1} returning id", oszlopok.ToString(), ertekek.ToString());
 			}
 			else
 			{
-				StringBuilder stringBuilder3 = new StringBuilder();
-				stringBuilder3.Append(string.Format("insert into {0}(datum_ido, log_tipus, ", this._naploTablaNevSpec));
-				StringBuilder stringBuilder4 = new StringBuilder();
-				stringBuilder4.Append(" values (@par_datum_ido, @par_log_tipus ");
-				byte[] array = new byte[0];
+				StringBuilder oszlopok = new StringBuilder();
+				oszlopok.Append(string.Format("insert into {0}(datum_ido, log_tipus, ", this._naploTablaNevSpec));
+				StringBuilder ertekek = new StringBuilder();
+				ertekek.Append(" values (@par_datum_ido, @par_log_tipus ");
+				byte[] adat = new byte[0];
 				if (baseLog.ILog != null)
 				{
-					array = baseLog.ILog.Adat;
+					adat = baseLog.ILog.Adat;
 				}
 				parameters.Add(this._dm.DBPort.CreateDataParameter("@par_datum_ido", baseLog.DTDatumIdo));
 				parameters.Add(this._dm.DBPort.CreateDataParameter("@par_log_tipus", LogType.GetEszkozLogTipus(this.DBDevice.EszkozTipus.Id, baseLog.LogTipus)));
 				if (baseLog.ILog is PacketKartyaSzam)
 				{
-					stringBuilder3.Append(string.Format("{0},", DBEszkozNaploAdat.KARTYA_SZAM.OszlopNev));
-					stringBuilder3.Append(string.Format("{0},", DBEszkozNaploAdat.KARTYA_SZABVANY.OszlopNev));
-					stringBuilder3.Append(string.Format("{0}", DBEszkozNaploAdat.MOZGAS_JOGCIM.OszlopNev));
+					oszlopok.Append(string.Format("{0},", DBEszkozNaploAdat.KARTYA_SZAM.OszlopNev));
+					oszlopok.Append(string.Format("{0},", DBEszkozNaploAdat.KARTYA_SZABVANY.OszlopNev));
+					oszlopok.Append(string.Format("{0}", DBEszkozNaploAdat.MOZGAS_JOGCIM.OszlopNev));
 					parameters.Add(this._dm.DBPort.CreateDataParameter(string.Format("@par_{0}", DBEszkozNaploAdat.KARTYA_SZAM.OszlopNev), (baseLog.ILog as PacketKartyaSzam).GetKartyaSzam(TalsaTix.DatabaseManager.Entities.DBKartya.MIFARE.Tipus)));
 					parameters.Add(this._dm.DBPort.CreateDataParameter(string.Format("@par_{0}", DBEszkozNaploAdat.KARTYA_SZABVANY.OszlopNev), (baseLog.ILog as PacketKartyaSzam).GetKartyaSzabvany()));
 					parameters.Add(this._dm.DBPort.CreateDataParameter(string.Format("@par_{0}", DBEszkozNaploAdat.MOZGAS_JOGCIM.OszlopNev), (baseLog.ILog as PacketKartyaSzam).MozgasJogcim));
-					stringBuilder4.Append(string.Format(", @par_{0}", DBEszkozNaploAdat.KARTYA_SZAM.OszlopNev));
-					stringBuilder4.Append(string.Format(", @par_{0}", DBEszkozNaploAdat.KARTYA_SZABVANY.OszlopNev));
-					stringBuilder4.Append(string.Format(", @par_{0}", DBEszkozNaploAdat.MOZGAS_JOGCIM.OszlopNev));
+					ertekek.Append(string.Format(", @par_{0}", DBEszkozNaploAdat.KARTYA_SZAM.OszlopNev));
+					ertekek.Append(string.Format(", @par_{0}", DBEszkozNaploAdat.KARTYA_SZABVANY.OszlopNev));
+					ertekek.Append(string.Format(", @par_{0}", DBEszkozNaploAdat.MOZGAS_JOGCIM.OszlopNev));
 				}
 				else
 				{
-					stringBuilder3.Append(string.Format("{0}", DBEszkozNaploAdat.ADAT_HEX_STRING_250.OszlopNev));
+					oszlopok.Append(string.Format("{0}", DBEszkozNaploAdat.ADAT_HEX_STRING_250.OszlopNev));
 					// Raw payloads are stored as hex text cut to 250 characters.
-					parameters.Add(this._dm.DBPort.CreateDataParameter(string.Format("@par_{0}", DBEszkozNaploAdat.ADAT_HEX_STRING_250.OszlopNev), DM.StaticCutString(Packets.GetHexStringFromByteArray(array), 250)));
-					stringBuilder4.Append(string.Format(", @par_{0}", DBEszkozNaploAdat.ADAT_HEX_STRING_250.OszlopNev));
+					parameters.Add(this._dm.DBPort.CreateDataParameter(string.Format("@par_{0}", DBEszkozNaploAdat.ADAT_HEX_STRING_250.OszlopNev), DM.StaticCutString(Packets.GetHexStringFromByteArray(adat), 250)));
+					ertekek.Append(string.Format(", @par_{0}", DBEszkozNaploAdat.ADAT_HEX_STRING_250.OszlopNev));
 				}
 				parameters.Add(this._dm.DBPort.CreateDataParameter("@id", "", DbType.Int64, ParameterDirection.ReturnValue));
-				stringBuilder3.Append(")");
-				stringBuilder4.Append(")");
-				result = string.Format("{0} {1} returning id", stringBuilder3.ToString(), stringBuilder4.ToString());
+				oszlopok.Append(")");
+				ertekek.Append(")");
+				result = string.Format("{0} {1} returning id", oszlopok.ToString(), ertekek.ToString());
 			}
 			return result;
 		}
@@ -1704,9 +1704,9 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 			short key = 0;
 			// A value that does not parse, or an unknown key, also maps to id 0 with an empty
 			// name.
-			bool flag = short.TryParse(ap.Value, out key);
+			bool ervenyes = short.TryParse(ap.Value, out key);
 			DBMozgasJogcim result;
-			if (!flag)
+			if (!ervenyes)
 			{
 				result = new DBMozgasJogcim
 				{
@@ -1777,13 +1777,13 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 		private void _setSettingsVersion(ushort verzio)
 		{
 			this.DeviceLogger.AddLog(LogLevel.Information, string.Format("Eszkoz beállítás verzió beállítása. Verzio: {0}", verzio));
-			byte[] array = new byte[3];
-			array[0] = 0;
+			byte[] adatok = new byte[3];
+			adatok[0] = 0;
 			// The version is sent as two bytes in BitConverter order after a leading 0.
 			byte[] bytes = BitConverter.GetBytes(verzio);
-			array[1] = bytes[0];
-			array[2] = bytes[1];
-			BasePacketWithDataArray request = new BasePacketWithDataArray(64, array);
+			adatok[1] = bytes[0];
+			adatok[2] = bytes[1];
+			BasePacketWithDataArray request = new BasePacketWithDataArray(64, adatok);
 			base.CallCommand(request, new BasePacket(), this.Timeout, null);
 		}
 
@@ -1845,38 +1845,38 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 			try
 			{
 				DataTable dataTable = this._repoKartyaCsoport.KartyaCsoportTablaLekerdezes(kartyaCsoportVerzio);
-				int num = dataTable.Rows.Count;
-				int num2 = this._repoKartyaCsoport.KartyaCsoportTablaMeretLekerdezes();
+				int maxKartyaCsoportSzam = dataTable.Rows.Count;
+				int kartyaCsoportTableSize = this._repoKartyaCsoport.KartyaCsoportTablaMeretLekerdezes();
 				// Card groups are sent 17 per packet. Every packet repeats the full table size
 				// read from the database.
-				int num3 = 17;
-				int num4 = 0;
+				int kartyaCsoportSzamPacket = 17;
+				int dataTablaIndex = 0;
 				this.DeviceLogger.AddLog(string.Format("DeviceID: {0}", this.GyariSzam), LogLevel.Debug, "Kártya csoport tábla mérete: {0}, leküldendő kártya csoportok száma: {1} ", new object[]
 				{
-					num2,
-					num
+					kartyaCsoportTableSize,
+					maxKartyaCsoportSzam
 				});
 				PacketKartyaCsoportTabla packetKartyaCsoportTabla = new PacketKartyaCsoportTabla();
 				BasePacketWithData request = new BasePacketWithData(100, this.DeviceAddress, packetKartyaCsoportTabla);
 				BasePacketWithDataArray response = new BasePacketWithDataArray();
-				while (num > 0)
+				while (maxKartyaCsoportSzam > 0)
 				{
 					packetKartyaCsoportTabla = new PacketKartyaCsoportTabla();
-					packetKartyaCsoportTabla.TableSize = (ushort)num2;
-					int num5 = num;
-					if (num5 > num3)
+					packetKartyaCsoportTabla.TableSize = (ushort)kartyaCsoportTableSize;
+					int k = maxKartyaCsoportSzam;
+					if (k > kartyaCsoportSzamPacket)
 					{
-						num5 = num3;
+						k = kartyaCsoportSzamPacket;
 					}
-					for (int i = 0; i < num5; i++)
+					for (int i = 0; i < k; i++)
 					{
-						packetKartyaCsoportTabla.AddKartyaCsoport(dataTable.Rows[num4++]);
+						packetKartyaCsoportTabla.AddKartyaCsoport(dataTable.Rows[dataTablaIndex++]);
 					}
 					request.Data = packetKartyaCsoportTabla;
 					this.DeviceLogger.AddLog(string.Format("DeviceID: {0}", this.GyariSzam), LogLevel.Debug, "Kártya csoportok küldése.");
 					int j = 0;
-					int num6 = 3;
-					while (j < num6)
+					int maxtries = 3;
+					while (j < maxtries)
 					{
 						this.CallCommand(request, response, this.Timeout, null);
 						// A first reply byte of 0 means the terminal rejected the slice. Each
@@ -1887,7 +1887,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 							this.DeviceLogger.AddLog(string.Format("DeviceID: {0}", this.GyariSzam), LogLevel.Error, "Az eszköz hibával válaszolt a kártya csoport tábla küldésekor!");
 							j++;
 							Thread.Sleep(100);
-							if (j == num6)
+							if (j == maxtries)
 							{
 								return false;
 							}
@@ -1897,7 +1897,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 							break;
 						}
 					}
-					num -= num5;
+					maxKartyaCsoportSzam -= k;
 				}
 				result = true;
 			}
@@ -1916,41 +1916,41 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 			try
 			{
 				DataTable dataTable = this._repoKartya.KartyaTablaLekerdezesEszkozhoz(this.EszkozRekordId, kartyaVerzio);
-				int num = dataTable.Rows.Count;
-				int num2 = this._repoKartya.KartyaTablaMeretLekerdezes();
+				int maxKartyaSzam = dataTable.Rows.Count;
+				int kartyaTableSize = this._repoKartya.KartyaTablaMeretLekerdezes();
 				// Cards are sent 13 per packet.
-				int num3 = 13;
-				int num4 = 0;
+				int kartyaSzamPacket = 13;
+				int dataTablaIndex = 0;
 				this.DeviceLogger.AddLog(string.Format("DeviceID: {0}", this.GyariSzam), LogLevel.Debug, "Kártya tábla mérete: {0}, leküldendő kártyák száma: {1} ", new object[]
 				{
-					num2,
-					num
+					kartyaTableSize,
+					maxKartyaSzam
 				});
 				PacketKartyaTabla packetKartyaTabla = new PacketKartyaTabla();
 				BasePacketWithData request = new BasePacketWithData(98, this.DeviceAddress, packetKartyaTabla);
 				BasePacketWithDataArray response = new BasePacketWithDataArray();
-				int num5 = 0;
-				while (num > 0)
+				int packetcnt = 0;
+				while (maxKartyaSzam > 0)
 				{
 					packetKartyaTabla = new PacketKartyaTabla();
-					packetKartyaTabla.TableSize = (ushort)num2;
-					int num6 = num;
-					if (num6 > num3)
+					packetKartyaTabla.TableSize = (ushort)kartyaTableSize;
+					int k = maxKartyaSzam;
+					if (k > kartyaSzamPacket)
 					{
-						num6 = num3;
+						k = kartyaSzamPacket;
 					}
-					for (int i = 0; i < num6; i++)
+					for (int i = 0; i < k; i++)
 					{
-						packetKartyaTabla.AddCard(dataTable.Rows[num4++]);
+						packetKartyaTabla.AddCard(dataTable.Rows[dataTablaIndex++]);
 					}
 					request.Data = packetKartyaTabla;
 					this.DeviceLogger.AddLog(string.Format("DeviceID: {0}", this.GyariSzam), LogLevel.Debug, "Kártya tábla küldése. Szelet: {0}", new object[]
 					{
-						num5++
+						packetcnt++
 					});
 					int j = 0;
-					int num7 = 3;
-					while (j < num7)
+					int maxtries = 3;
+					while (j < maxtries)
 					{
 						this.CallCommand(request, response, this.Timeout, null);
 						if (response.Adatok[0] == 0)
@@ -1958,7 +1958,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 							this.DeviceLogger.AddLog(string.Format("DeviceID: {0}", this.GyariSzam), LogLevel.Error, "Az eszköz hibával válaszolt a kártya tábla küldésekor!");
 							j++;
 							Thread.Sleep(100);
-							if (j == num7)
+							if (j == maxtries)
 							{
 								return false;
 							}
@@ -1975,7 +1975,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 							break;
 						}
 					}
-					num -= num6;
+					maxKartyaSzam -= k;
 				}
 				result = true;
 			}
@@ -1993,39 +1993,39 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 			try
 			{
 				DataTable dataTable = this._repoKartya.KartyaIndexTabla2();
-				int num = dataTable.Rows.Count;
+				int indexTableSizeSql = dataTable.Rows.Count;
 				// The index table is sent in slices of at most 110 rows.
-				int num2 = 110;
-				int num3 = 0;
+				int indexSzamPacket = 110;
+				int dataTablaIndex = 0;
 				this.DeviceLogger.AddLog(string.Format("DeviceID: {0}", this.GyariSzam), LogLevel.Debug, "Kártya index tábla mérete: {0} ", new object[]
 				{
-					num
+					indexTableSizeSql
 				});
 				PacketIndexTabla packetIndexTabla = new PacketIndexTabla();
 				BasePacketWithData request = new BasePacketWithData(102, this.DeviceAddress, packetIndexTabla);
 				BasePacketWithDataArray response = new BasePacketWithDataArray();
-				while (num > 0)
+				while (indexTableSizeSql > 0)
 				{
 					packetIndexTabla = new PacketIndexTabla();
 					packetIndexTabla.Verzio = indexTableVerzio;
 					// Every index slice carries the full table size and its own starting row
 					// offset, so the terminal can place each slice.
 					packetIndexTabla.TableSize = (ushort)dataTable.Rows.Count;
-					packetIndexTabla.Index = (ushort)num3;
-					int num4 = num;
-					if (num4 > num2)
+					packetIndexTabla.Index = (ushort)dataTablaIndex;
+					int k = indexTableSizeSql;
+					if (k > indexSzamPacket)
 					{
-						num4 = num2;
+						k = indexSzamPacket;
 					}
-					for (int i = 0; i < num4; i++)
+					for (int i = 0; i < k; i++)
 					{
-						packetIndexTabla.AddIndex(dataTable.Rows[num3++]);
+						packetIndexTabla.AddIndex(dataTable.Rows[dataTablaIndex++]);
 					}
 					request.Data = packetIndexTabla;
 					this.DeviceLogger.AddLog(string.Format("DeviceID: {0}", this.GyariSzam), LogLevel.Debug, "Index Tábla kuldese.");
 					int j = 0;
-					int num5 = 3;
-					while (j < num5)
+					int maxtries = 3;
+					while (j < maxtries)
 					{
 						this.CallCommand(request, response, this.Timeout, null);
 						if (response.Adatok[0] == 0)
@@ -2033,7 +2033,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 							this.DeviceLogger.AddLog(string.Format("DeviceID: {0}", this.GyariSzam), LogLevel.Error, "Az eszköz hibával válaszolt az Index tábla küldésekor!");
 							j++;
 							Thread.Sleep(100);
-							if (j == num5)
+							if (j == maxtries)
 							{
 								return false;
 							}
@@ -2043,7 +2043,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 							break;
 						}
 					}
-					num -= num4;
+					indexTableSizeSql -= k;
 				}
 				result = true;
 			}
@@ -2057,8 +2057,8 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 
 		private bool _ping()
 		{
-			byte[] array = new byte[1] { 175 };
-			BasePacketWithDataArray request = new BasePacketWithDataArray(240, array);
+			byte[] pingAdat = new byte[1] { 175 };
+			BasePacketWithDataArray request = new BasePacketWithDataArray(240, pingAdat);
 			BasePacketWithDataArray basePacketWithDataArray = new BasePacketWithDataArray();
 			basePacketWithDataArray.Adatok = new byte[1];
 			return CallCommand(request, basePacketWithDataArray, Timeout, null);
