@@ -260,7 +260,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 								this.LogException(ex, "BootLoader", "Hiba a boot loader állapotának file-ba mentésekor!");
 							}
 
-							this._deviceInformation.DBDevice.FirmwareDownloadingProgress = (byte)allapot;
+							this._deviceInformation.DBDevice.FirmwareDownloadingProgress = allapot;
 							this._deviceInformation.Verzio += 1u;
 							this._form.AddDeviceInformation(this._dbpwd);
 						}
@@ -349,10 +349,9 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 			// Both wrap at 8 bits. Example: {1, 2} gives 197 and 176.
 			byte osszeg = 194;
 			byte xorOsszeg = 179;
-			byte[] adatok = data;
-			for (int i = 0; i < adatok.Length; i = checked(i + 1))
+			for (int i = 0; i < data.Length; i = checked(i + 1))
 			{
-				byte adat = adatok[i];
+				byte adat = data[i];
 				osszeg += adat;
 				xorOsszeg ^= adat;
 			}
@@ -991,7 +990,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 			this._repoBeallitasok.BeallitasokSetAll(this.EszkozRekordId, this._settingsPacket);
 			this._beallitasVerzio = this._repoBeallitasok.BeallitasokVerzioLekerdezes(this.EszkozRekordId);
 			this._setSettingsVersion(this._beallitasVerzio);
-			this._statusExtendedPacket.StatusPacket.ParamsVersion = (ushort)this._beallitasVerzio;
+			this._statusExtendedPacket.StatusPacket.ParamsVersion = this._beallitasVerzio;
 		}
 
 		private void _setSettingsAll(MunkaidoTerminalParameters p, DBParancs parancs = null)
@@ -999,7 +998,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 			this._settingsPacket = p;
 			this._settingsPacket.Verzio = this._beallitasVerzio;
 			this._setSettings(this._settingsPacket, parancs);
-			this._statusExtendedPacket.StatusPacket.ParamsVersion = (ushort)this._beallitasVerzio;
+			this._statusExtendedPacket.StatusPacket.ParamsVersion = this._beallitasVerzio;
 		}
 
 		private void _eszkozFrisstioLogic()
@@ -1273,14 +1272,14 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 								{
 									DBTranzakcioEsemeny dbtranzakcioEsemeny = new DBTranzakcioEsemeny();
 									dbtranzakcioEsemeny.BelepesiAzonosito = (uint)dbkartyaIdVendegId.KartyaId;
-									dbtranzakcioEsemeny.Kartya.Id = (int)dbkartyaIdVendegId.KartyaId;
-									dbtranzakcioEsemeny.Kartya.Vendeg.Id = (int)dbkartyaIdVendegId.VendegId;
+									dbtranzakcioEsemeny.Kartya.Id = dbkartyaIdVendegId.KartyaId;
+									dbtranzakcioEsemeny.Kartya.Vendeg.Id = dbkartyaIdVendegId.VendegId;
 									dbtranzakcioEsemeny.Eszkoz.Id = this.DBDevice.Id;
 									dbtranzakcioEsemeny.Zona.Id = this.DBDevice.Zona.Id;
 									dbtranzakcioEsemeny.Tipus = 1;
 									dbtranzakcioEsemeny.NaploRekordId = baseLogPacket.NaploLogFileRekordId;
 									dbtranzakcioEsemeny.DatumIdo = baseLogPacket.DTDatumIdo;
-									dbtranzakcioEsemeny.MozgasJogcimId = (short)packetKartyaSzam.MozgasJogcim;
+									dbtranzakcioEsemeny.MozgasJogcimId = packetKartyaSzam.MozgasJogcim;
 									this._repoTranzakcioEsemeny.TranzakcioEsemenyRegisztracioMozgasJogcimmel(dbtranzakcioEsemeny);
 									this._repoBentlevo.VendegBelepes(dbkartyaIdVendegId.KartyaId, (uint)dbkartyaIdVendegId.KartyaId, this.DBDevice.Zona, baseLogPacket.DTDatumIdo);
 								}
@@ -1298,14 +1297,14 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 								{
 									DBTranzakcioEsemeny dbtranzakcioEsemeny2 = new DBTranzakcioEsemeny();
 									dbtranzakcioEsemeny2.BelepesiAzonosito = (uint)dbkartyaIdVendegId2.KartyaId;
-									dbtranzakcioEsemeny2.Kartya.Id = (int)dbkartyaIdVendegId2.KartyaId;
-									dbtranzakcioEsemeny2.Kartya.Vendeg.Id = (int)dbkartyaIdVendegId2.VendegId;
+									dbtranzakcioEsemeny2.Kartya.Id = dbkartyaIdVendegId2.KartyaId;
+									dbtranzakcioEsemeny2.Kartya.Vendeg.Id = dbkartyaIdVendegId2.VendegId;
 									dbtranzakcioEsemeny2.Eszkoz.Id = this.DBDevice.Id;
 									dbtranzakcioEsemeny2.Zona.Id = this.DBDevice.Zona.Id;
 									dbtranzakcioEsemeny2.Tipus = 4;
 									dbtranzakcioEsemeny2.NaploRekordId = baseLogPacket.NaploLogFileRekordId;
 									dbtranzakcioEsemeny2.DatumIdo = baseLogPacket.DTDatumIdo;
-									dbtranzakcioEsemeny2.MozgasJogcimId = (short)packetKartyaSzam2.MozgasJogcim;
+									dbtranzakcioEsemeny2.MozgasJogcimId = packetKartyaSzam2.MozgasJogcim;
 									this._repoTranzakcioEsemeny.TranzakcioEsemenyRegisztracioMozgasJogcimmel(dbtranzakcioEsemeny2);
 									this._repoBentlevo.VendegKilepes(dbkartyaIdVendegId2.KartyaId, (uint)dbkartyaIdVendegId2.KartyaId, this.DBDevice.Zona, baseLogPacket.DTDatumIdo);
 								}
@@ -1323,14 +1322,14 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 								{
 									DBTranzakcioEsemeny dbtranzakcioEsemeny3 = new DBTranzakcioEsemeny();
 									dbtranzakcioEsemeny3.BelepesiAzonosito = (uint)dbkartyaIdVendegId3.KartyaId;
-									dbtranzakcioEsemeny3.Kartya.Id = (int)dbkartyaIdVendegId3.KartyaId;
-									dbtranzakcioEsemeny3.Kartya.Vendeg.Id = (int)dbkartyaIdVendegId3.VendegId;
+									dbtranzakcioEsemeny3.Kartya.Id = dbkartyaIdVendegId3.KartyaId;
+									dbtranzakcioEsemeny3.Kartya.Vendeg.Id = dbkartyaIdVendegId3.VendegId;
 									dbtranzakcioEsemeny3.Eszkoz.Id = this.DBDevice.Id;
 									dbtranzakcioEsemeny3.Zona.Id = this.DBDevice.Zona.Id;
 									dbtranzakcioEsemeny3.Tipus = 3;
 									dbtranzakcioEsemeny3.NaploRekordId = baseLogPacket.NaploLogFileRekordId;
 									dbtranzakcioEsemeny3.DatumIdo = baseLogPacket.DTDatumIdo;
-									dbtranzakcioEsemeny3.MozgasJogcimId = (short)packetKartyaSzam3.MozgasJogcim;
+									dbtranzakcioEsemeny3.MozgasJogcimId = packetKartyaSzam3.MozgasJogcim;
 									this._repoTranzakcioEsemeny.TranzakcioEsemenyRegisztracioMozgasJogcimmel(dbtranzakcioEsemeny3);
 									this._repoBentlevo.VendegAthaladas(dbkartyaIdVendegId3.KartyaId, (uint)dbkartyaIdVendegId3.KartyaId, this.DBDevice.Zona, baseLogPacket.DTDatumIdo);
 								}
