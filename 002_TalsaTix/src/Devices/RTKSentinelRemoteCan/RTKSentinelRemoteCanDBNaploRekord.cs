@@ -84,8 +84,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
             {
                 // "X2" pads to at least two hex digits but never truncates, so a value above 0xFF
                 // gives more digits, e.g. 0x123 gives "123".
-                string str = Allapot.ToString("X2");
-                return str;
+                return Allapot.ToString("X2");
             }
         }
         /// <summary>
@@ -100,8 +99,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
         {
             get
             {
-                string str = Hiba.ToString("X2");
-                return str;
+                return Hiba.ToString("X2");
             }
         }
 
@@ -132,8 +130,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
         {
             get
             {
-                string str = Riasztas.ToString("X2");
-                return str;
+                return Riasztas.ToString("X2");
             }
         }
         /// <summary>
