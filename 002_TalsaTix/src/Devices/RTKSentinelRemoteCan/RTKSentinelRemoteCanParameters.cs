@@ -287,11 +287,11 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan {
         public override int GetSize() {
             // The first 2 bytes hold Verzio. The total is 2 plus the sum of every parameter's
             // size.
-            int num = 2;
+            int size = 2;
             foreach (AParameter parameter in this.DictParameters.Values) {
-                num += parameter.GetSize();
+                size += parameter.GetSize();
             }
-            return num;
+            return size;
         }//GetSize
 
         /// <summary>
@@ -299,10 +299,10 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan {
         /// would not count toward it.
         /// </summary>
         public override int GetSizeFromBytes() {
-            int num = 2;
+            int size = 2;
             int count = 1;
             foreach (AParameter param in this.DictParameters.Values) {
-                num += param.GetSize();
+                size += param.GetSize();
                 // At most MIN_PARAMETER_COUNT (30) parameters are counted. This class defines 16,
                 // so the cap is never reached and the result equals GetSize().
                 if (count == MIN_PARAMETER_COUNT) {
@@ -310,7 +310,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan {
                 }
                 count++;
             }
-            return num;
+            return size;
         }//GetSizeFromBytes
 
         public override byte[] ToBytes() {

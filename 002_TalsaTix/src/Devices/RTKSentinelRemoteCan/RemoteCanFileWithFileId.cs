@@ -193,14 +193,14 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
             try
             {
                 // LogFileCount is a byte, so a block holds at most 255 entries.
-                var array = new BaseLogPacket[(int)logFile.LogFileHeader.LogFileCount];
+                var baseLogArray = new BaseLogPacket[(int)logFile.LogFileHeader.LogFileCount];
 
                 using (var ms = new MemoryStream(logFile.RekordData))
                 {
                     var reader = new BinaryReader(ms);
                     var secOffsetExt = 0;
 
-                    for (var i = 0; i < array.Length; i++)
+                    for (var i = 0; i < baseLogArray.Length; i++)
                     {
                         // Peek at the type byte and step back one byte, because
                         // BaseLogPacket.FromBytes reads the type byte again itself.
@@ -215,11 +215,11 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
                         if(type == 10)
                             secOffsetExt += a.SecOffset;
                         
-                        array[i] = a;
+                        baseLogArray[i] = a;
                     }
                 }
 
-                logFile.BaseLogArray = array;       
+                logFile.BaseLogArray = baseLogArray;       
             }
             catch (Exception ex)
             {
