@@ -1783,14 +1783,14 @@ namespace TalsaTix.Devices.MultiRFIDReader
             // The payload is a 0 byte followed by the version in BitConverter byte order
             // (little-endian on the usual platforms). For example, 0x0102 becomes { 0x00, 0x02,
             // 0x01 }.
-            byte[] b1 = new byte[3];
-            b1[0] = 0;
-            byte[] b2 = BitConverter.GetBytes(verzio);
+            byte[] adatok = new byte[3];
+            adatok[0] = 0;
+            byte[] verzioBytes = BitConverter.GetBytes(verzio);
 
-            b1[1] = b2[0];
-            b1[2] = b2[1];
+            adatok[1] = verzioBytes[0];
+            adatok[2] = verzioBytes[1];
 
-            var sv = new BasePacketWithDataArray((byte)0x40, b1);
+            var sv = new BasePacketWithDataArray((byte)0x40, adatok);
 
             CallCommand(sv, new BasePacket(), Timeout);
         }
