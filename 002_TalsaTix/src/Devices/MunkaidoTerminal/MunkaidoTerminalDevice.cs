@@ -563,7 +563,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 				// A pending firmware command is run before status and settings are read, and the
 				// connection is closed afterwards whatever the result. On failure the command's
 				// state is reduced as in the command logic, so it is not retried forever.
-				if (dbparancs.Kod == 12u)
+				if (dbparancs.Kod == Command.BOOT_LOADER)
 				{
 					if (this.BootLoader(dbparancs.Parameterek[0]))
 					{
@@ -769,7 +769,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 				try
 				{
 					this.DeviceLogger.AddLog(string.Format("DeviceID: {0}", this.GyariSzam), LogLevel.Debug, string.Format("Parancs végrehajtása... Parancs kód (hex): {0}, Parancs Id: {1}", dbparancs.Kod.ToString("X2"), dbparancs.Id));
-					if (dbparancs.Kod == 12u)
+					if (dbparancs.Kod == Command.BOOT_LOADER)
 					{
 						if (!this.BootLoader(dbparancs.Parameterek[0]))
 						{
@@ -777,7 +777,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 						}
 						base.IsConnected = false;
 					}
-					else if (dbparancs.Kod == 34u)
+					else if (dbparancs.Kod == Command.GYARI_ALLAPOT)
 					{
 						try
 						{
@@ -788,7 +788,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 							base.IsConnected = false;
 						}
 					}
-					else if (dbparancs.Kod == 32u)
+					else if (dbparancs.Kod == Command.RESET)
 					{
 						try
 						{
@@ -799,7 +799,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 							base.IsConnected = false;
 						}
 					}
-					else if (dbparancs.Kod == 36u)
+					else if (dbparancs.Kod == Command.INICIALIZALAS)
 					{
 						try
 						{
@@ -810,24 +810,24 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 							base.IsConnected = false;
 						}
 					}
-					else if (dbparancs.Kod == 1u)
+					else if (dbparancs.Kod == Command.UJRAINDULASOK_SZAMANAK_NULLAZASA)
 					{
 						this._repoEszkoz.EszkozUjraindulasokSzamanakNullazasa(this.EszkozRekordId);
 						this._deviceInformation.DBDevice.UjraindulasokSzama = 0u;
 						this._isDeviceInformationChanged = true;
 					}
-					else if (dbparancs.Kod == 5u)
+					else if (dbparancs.Kod == Command.KULDOTT_FOGADOTT_CSOMAGOK_NULLAZASA)
 					{
 						this._repoEszkoz.EszkozKuldottFogadottCsomagokNullazasa(this.EszkozRekordId);
 						this._deviceInformation.DBDevice.KuldottCsomagok = 0u;
 						this._deviceInformation.DBDevice.FogadottCsomagok = 0u;
 						this._isDeviceInformationChanged = true;
 					}
-					else if (dbparancs.Kod == 72u)
+					else if (dbparancs.Kod == Command.SET_DATETIME)
 					{
 						this._sendDateTime(dbparancs);
 					}
-					else if (dbparancs.Kod == 68u)
+					else if (dbparancs.Kod == Command.SET_SETTINGS_ALL)
 					{
 						MunkaidoTerminalParameters munkaidoTerminalParameters = new MunkaidoTerminalParameters();
 						munkaidoTerminalParameters.FromBytes(dbparancs.Parameterek);
@@ -840,12 +840,12 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 							this._setSettingsAll(munkaidoTerminalParameters, dbparancs);
 						}
 					}
-					else if (dbparancs.Kod == 100024u)
+					else if (dbparancs.Kod == Command.SEND_MOZGAS_JOGCIM)
 					{
 						this._settingsPacketPC = this._repoBeallitasokPC.BeallitasokPCLekerdezes(this.DBDevice);
 						this._sendMozgasJogcim();
 					}
-					else if (dbparancs.Kod == 100010u)
+					else if (dbparancs.Kod == Command.RELE_BE)
 					{
 						byte command = Command.GetCommand(dbparancs.Kod, this.DBDevice.EszkozTipus.Id);
 						BasePacketWithDataArray basePacketWithDataArray = new BasePacketWithDataArray();
@@ -875,7 +875,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 					else
 					{
 						byte command = Command.GetCommand(dbparancs.Kod, this.DBDevice.EszkozTipus.Id);
-						if (dbparancs.Kod == 100010u)
+						if (dbparancs.Kod == Command.RELE_BE)
 						{
 							BasePacketWithDataArray basePacketWithDataArray = new BasePacketWithDataArray();
 							basePacketWithDataArray.Adatok = new byte[0];
@@ -889,7 +889,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 								byte.MaxValue
 							}), response, this.Timeout, dbparancs);
 						}
-						else if (dbparancs.Kod == 100012u)
+						else if (dbparancs.Kod == Command.RELE_KI)
 						{
 							BasePacketWithDataArray basePacketWithDataArray = new BasePacketWithDataArray();
 							basePacketWithDataArray.Adatok = new byte[0];

@@ -509,7 +509,7 @@ namespace TalsaTix.Devices.RFIDReader4
             foreach (var cmd in _listCommands)
             {
                 DeviceLogger.AddLog($"DeviceID: {GyariSzam}", LogLevel.Debug, $"Parancs vizsgálása, hogy szoftverfrissítés parancs-e. Parancs kód (hex): {cmd.Kod.ToString("X2")}, Parancs Id: {cmd.Id}");
-                if (cmd.Kod == 12)
+                if (cmd.Kod == Command.BOOT_LOADER)
                 {
                     if (BootLoader(cmd.Parameterek[0]))
                     {
@@ -766,7 +766,7 @@ namespace TalsaTix.Devices.RFIDReader4
                 {
                     DeviceLogger.AddLog($"DeviceID: {GyariSzam}", LogLevel.Debug, $"Parancs végrehajtása... Parancs kód (hex): {cmd.Kod.ToString("X2")}, Parancs Id: {cmd.Id}");
                     #region 12: Boot Loader
-                    if (cmd.Kod == 12)
+                    if (cmd.Kod == Command.BOOT_LOADER)
                     {
                         // A failed firmware update throws so the command's state is reduced. A
                         // successful one drops the connection so the device is found again.
@@ -776,7 +776,7 @@ namespace TalsaTix.Devices.RFIDReader4
                     #endregion
 
                     #region 34: Gyari allapot
-                    else if (cmd.Kod == 34)
+                    else if (cmd.Kod == Command.GYARI_ALLAPOT)
                     {
                         try
                         {
@@ -792,7 +792,7 @@ namespace TalsaTix.Devices.RFIDReader4
                     #endregion
 
                     #region 32: Reset
-                    else if (cmd.Kod == 32)
+                    else if (cmd.Kod == Command.RESET)
                     {
                         try
                         {
@@ -806,7 +806,7 @@ namespace TalsaTix.Devices.RFIDReader4
                     #endregion
 
                     #region 36: Inicializalas
-                    else if (cmd.Kod == 36)
+                    else if (cmd.Kod == Command.INICIALIZALAS)
                     {
                         try
                         {
@@ -820,7 +820,7 @@ namespace TalsaTix.Devices.RFIDReader4
                     #endregion
 
                     #region 1: Ujraindulasok szamanak nullazasa
-                    else if (cmd.Kod == 1)
+                    else if (cmd.Kod == Command.UJRAINDULASOK_SZAMANAK_NULLAZASA)
                     {
                         _repoEszkoz.EszkozUjraindulasokSzamanakNullazasa(EszkozRekordId);
                         _deviceInformation.DBDevice.UjraindulasokSzama = 0;
@@ -829,7 +829,7 @@ namespace TalsaTix.Devices.RFIDReader4
                     #endregion
 
                     #region 5: Kuldott FogadottCsomagok nullazasa
-                    else if (cmd.Kod == 5)
+                    else if (cmd.Kod == Command.KULDOTT_FOGADOTT_CSOMAGOK_NULLAZASA)
                     {
                         _repoEszkoz.EszkozKuldottFogadottCsomagokNullazasa(EszkozRekordId);
                         _deviceInformation.DBDevice.KuldottCsomagok = 0;
@@ -839,14 +839,14 @@ namespace TalsaTix.Devices.RFIDReader4
                     #endregion
 
                     #region 72: Dátum és idő beállítása
-                    else if (cmd.Kod == 72)
+                    else if (cmd.Kod == Command.SET_DATETIME)
                     {
                         _sendDateTime(cmd);
                     }
                     #endregion
 
                     #region 68: Parameter set
-                    else if (cmd.Kod == 68)
+                    else if (cmd.Kod == Command.SET_SETTINGS_ALL)
                     {
                         RFIDReader4Parameters p = new RFIDReader4Parameters();
                         p.FromBytes(cmd.Parameterek);
@@ -864,7 +864,7 @@ namespace TalsaTix.Devices.RFIDReader4
                     #endregion
 
                     #region 100010: Onallo relevezerles start
-                    else if (cmd.Kod == 100010)
+                    else if (cmd.Kod == Command.RELE_BE)
                     {
                         byte command = Command.GetCommand(cmd.Kod, DBDevice.EszkozTipus.Id);
                         BasePacketWithDataArray response = new BasePacketWithDataArray() { Adatok = new byte[0] };
@@ -899,7 +899,7 @@ namespace TalsaTix.Devices.RFIDReader4
                         else
                         {
                             byte command = Command.GetCommand(cmd.Kod, DBDevice.EszkozTipus.Id);
-                            if (cmd.Kod == 100012)
+                            if (cmd.Kod == Command.RELE_KI)
                             {
                                 // This extended command always gets the fixed block 5, 0, 0, 0, 0,
                                 // whatever the stored parameters are.

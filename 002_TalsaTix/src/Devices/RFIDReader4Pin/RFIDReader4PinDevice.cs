@@ -565,7 +565,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
             {
                 DeviceLogger.AddLog(String.Format("DeviceID: {0}",GyariSzam), LogLevel.Debug, String.Format("Parancs vizsgálása, hogy szoftverfrissítés parancs-e. Parancs kód (hex): {0}, Parancs Id: {1}",parancs.Kod.ToString("X2"),parancs.Id));
                 //szoftverfrissítés - új szoftvert tartalmazó EXE-s küldése az eszköz újraindítása
-                if (parancs.Kod == 0x0C)
+                if (parancs.Kod == Command.BOOT_LOADER)
                 {
                     if (BootLoader(parancs.Parameterek[0]))
                     {
@@ -832,13 +832,13 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                 {
                     DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, String.Format("Parancs végrehajtása... Parancs kód (hex): {0}, Parancs Id: {1}", parancs.Kod.ToString("X2"), parancs.Id));
                     //szoftverfrissítés - új szoftvert tartalmazó EXE-s küldése az eszköz újraindítása
-                    if (parancs.Kod == 0x0C)
+                    if (parancs.Kod == Command.BOOT_LOADER)
                     {
                         if (!BootLoader(parancs.Parameterek[0])) throw new Exception("Szoftverfrissítés sikertelen!");
                         IsConnected = false;
                     }
                     //Gyári állapot
-                    else if (parancs.Kod == 0x22)
+                    else if (parancs.Kod == Command.GYARI_ALLAPOT)
                     {
                         try
                         {
@@ -848,7 +848,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                         finally { IsConnected = false; }
                     }
                     //Reset
-                    else if (parancs.Kod == 0x20)
+                    else if (parancs.Kod == Command.RESET)
                     {
                         try
                         {
@@ -857,7 +857,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                         finally { IsConnected = false; }
                     }
                     //inic
-                    else if (parancs.Kod == 0x24)
+                    else if (parancs.Kod == Command.INICIALIZALAS)
                     {
                         try
                         {
@@ -866,14 +866,14 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                         finally { IsConnected = false; }
                     }
                     //reboot stat torles
-                    else if (parancs.Kod == 0x01)
+                    else if (parancs.Kod == Command.UJRAINDULASOK_SZAMANAK_NULLAZASA)
                     {
                         _repoEszkoz.EszkozUjraindulasokSzamanakNullazasa(EszkozRekordId);
                         _deviceInformation.DBDevice.UjraindulasokSzama = 0;
                         _isDeviceInformationChanged = true;
                     }
                     //küldött fogadott csomagok nullázása
-                    else if (parancs.Kod == 0x05)
+                    else if (parancs.Kod == Command.KULDOTT_FOGADOTT_CSOMAGOK_NULLAZASA)
                     {
                         _repoEszkoz.EszkozKuldottFogadottCsomagokNullazasa(EszkozRekordId);
                         _deviceInformation.DBDevice.KuldottCsomagok = 0;
@@ -881,13 +881,13 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                         _isDeviceInformationChanged = true;
                     }
                     //óra pontosítás        
-                    else if (parancs.Kod == 0x48)
+                    else if (parancs.Kod == Command.SET_DATETIME)
                     {
                         _sendDateTime(parancs);
 
                     }
                     //paraméter küldés
-                    else if (parancs.Kod == 0x44)
+                    else if (parancs.Kod == Command.SET_SETTINGS_ALL)
                     {
                         RFIDReader4PinParameters ep3p = new RFIDReader4PinParameters();
                         ep3p.FromBytes(parancs.Parameterek);
@@ -903,7 +903,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                         }
                     }
                     //CommandType.NYITNI
-                    else if (parancs.Kod == 100010)
+                    else if (parancs.Kod == Command.RELE_BE)
                     {
                         byte bParancs = Command.GetCommand(parancs.Kod, DBDevice.EszkozTipus.Id);
                         BasePacketWithDataArray bpr = new BasePacketWithDataArray();
@@ -939,7 +939,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                         {
                             byte bParancs = Command.GetCommand(parancs.Kod, DBDevice.EszkozTipus.Id);
 
-                            if (parancs.Kod == 100012)
+                            if (parancs.Kod == Command.RELE_KI)
                             {
                                 BasePacketWithDataArray bpr = new BasePacketWithDataArray();
                                 bpr.Adatok = new byte[0];
