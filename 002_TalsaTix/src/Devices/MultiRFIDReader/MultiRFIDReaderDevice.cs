@@ -539,7 +539,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
 
                 // A pending firmware update runs before any other startup step. If it succeeds,
                 // the device restarts, so startup ends and the connection is closed.
-                if (item.Kod == 0x0C)
+                if (item.Kod == Command.BOOT_LOADER)
                 {
                     if (BootLoader(item.Parameterek[0]))
                     {
@@ -743,7 +743,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
                 {
                     DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), TalsaTix.Log.LogLevel.Debug, String.Format("Parancs végrehajtása... Parancs kód: {0}", item.Kod));
 
-                    if (item.Kod == 0x0C)
+                    if (item.Kod == Command.BOOT_LOADER)
                     {
                         // A firmware update that returns false throws. The command then goes
                         // through the same failure handling as every other command.
@@ -756,7 +756,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
                     }
 
                     //Eszköz gyári állapotba helyezése
-                    else if (item.Kod == 0x22)
+                    else if (item.Kod == Command.GYARI_ALLAPOT)
                     {
                         // The marker is written before the factory reset command is sent, so it
                         // precedes everything the device logs after the reset.
@@ -775,7 +775,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
                     }
 
                     //Eszköz Reset
-                    else if (item.Kod == 0x20)
+                    else if (item.Kod == Command.RESET)
                     {
                         try
                         {
@@ -787,24 +787,24 @@ namespace TalsaTix.Devices.MultiRFIDReader
                         }
                     }
 
-                    else if (item.Kod == 0x01)
+                    else if (item.Kod == Command.UJRAINDULASOK_SZAMANAK_NULLAZASA)
                     {
                         _repoEszkoz.EszkozUjraindulasokSzamanakNullazasa(EszkozRekordId);
                         _deviceInformation.DBDevice.UjraindulasokSzama = 0;
                         _isDeviceInformationChanged = true;
                     }
-                    else if (item.Kod == 0x05)
+                    else if (item.Kod == Command.KULDOTT_FOGADOTT_CSOMAGOK_NULLAZASA)
                     {
                         _repoEszkoz.EszkozKuldottFogadottCsomagokNullazasa(EszkozRekordId);
                         _deviceInformation.DBDevice.KuldottCsomagok = 0;
                         _deviceInformation.DBDevice.FogadottCsomagok = 0;
                         _isDeviceInformationChanged = true;
                     }
-                    else if (item.Kod == 0x48)
+                    else if (item.Kod == Command.SET_DATETIME)
                     {
                         _sendDateTime(item);
                     }
-                    else if (item.Kod == 0x24)
+                    else if (item.Kod == Command.INICIALIZALAS)
                     {
                         // After initialisation, the device log starts again. The read position is
                         // taken from the device, and the clock timer is set to DateTime.MinValue
@@ -816,7 +816,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
                         _dtOraFrissitoLogic = DateTime.MinValue;
                     }
 
-                    else if (item.Kod == 0x44)
+                    else if (item.Kod == Command.SET_SETTINGS_ALL)
                     {
                         MultiRFIDReaderParameters newDp = new MultiRFIDReaderParameters();
                         newDp.FromBytes(item.Parameterek);

@@ -587,7 +587,7 @@ namespace TalsaTix.Devices.RFIDReader
                 {
 
                     DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, string.Format("Parancs végrehajtása... Parancs kód: {0}", p.Kod));
-                    if (p.Kod == 12)
+                    if (p.Kod == Command.BOOT_LOADER)
                     {
                         if (BootLoader(p.Parameterek[0]))
                         {
@@ -795,7 +795,7 @@ namespace TalsaTix.Devices.RFIDReader
                     //napló
                     DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, string.Format("Parancs végrehajtása... Parancs kód: {0}", p.Kod));
 
-                    if (p.Kod == 12)
+                    if (p.Kod == Command.BOOT_LOADER)
                     {
                         // A firmware update that returns false throws, so the command goes through
                         // the failure path below instead of being marked successful.
@@ -804,7 +804,7 @@ namespace TalsaTix.Devices.RFIDReader
 
                         IsConnected = false;
                     }
-                    else if (p.Kod == 0x22) //Gyári alapértelmezett beállítások
+                    else if (p.Kod == Command.GYARI_ALLAPOT) //Gyári alapértelmezett beállítások
                     {
                         _gyariAllapot(p);
 
@@ -814,30 +814,30 @@ namespace TalsaTix.Devices.RFIDReader
 
                         IsConnected = false;
                     }
-                    else if (p.Kod == 0x20) //Reset
+                    else if (p.Kod == Command.RESET) //Reset
                     {
                         _reset(p);
                         IsConnected = false;
                     }
-                    else if (p.Kod == 0x01)
+                    else if (p.Kod == Command.UJRAINDULASOK_SZAMANAK_NULLAZASA)
                     {
                         //uin eszközön ujraindulás számláló resetelése
                         _repoEszkoz.EszkozUjraindulasokSzamanakNullazasa(EszkozRekordId);
                         _deviceInformation.DBDevice.UjraindulasokSzama = 0;
                         _isDeviceInformationChanged = true;
                     }
-                    else if (p.Kod == 0x05) //kuldott/fogadott csomagok szamanak nullazasa
+                    else if (p.Kod == Command.KULDOTT_FOGADOTT_CSOMAGOK_NULLAZASA) //kuldott/fogadott csomagok szamanak nullazasa
                     {
                         _repoEszkoz.EszkozKuldottFogadottCsomagokNullazasa(EszkozRekordId);
                         _deviceInformation.DBDevice.KuldottCsomagok = 0;
                         _deviceInformation.DBDevice.FogadottCsomagok = 0;
                         _isDeviceInformationChanged = true;
                     }
-                    else if (p.Kod == 0x48) //ora pontositas
+                    else if (p.Kod == Command.SET_DATETIME) //ora pontositas
                     {
                         _sendDateTime(p);
                     }
-                    else if (p.Kod == 0x24) //inic parancs
+                    else if (p.Kod == Command.INICIALIZALAS) //inic parancs
                     {
                         _inic(p);
 
@@ -852,7 +852,7 @@ namespace TalsaTix.Devices.RFIDReader
                         // the server time right after init.
                         _dtOraFrissitoLogic = DateTime.MinValue;
                     }
-                    else if (p.Kod == 0x44) //Egyedi beallitasok (Parameters) mentese
+                    else if (p.Kod == Command.SET_SETTINGS_ALL) //Egyedi beallitasok (Parameters) mentese
                     {
                         RFIDReaderParameters rfidp = new RFIDReaderParameters();
 
