@@ -886,32 +886,32 @@ namespace TalsaTix.Devices.Patrol
                             IsConnected = false;
                         }
                     }
-                    else if (dbp.Kod == 1)
+                    else if (dbp.Kod == Command.UJRAINDULASOK_SZAMANAK_NULLAZASA)
                     {
                         _repoEszkoz.EszkozUjraindulasokSzamanakNullazasa(EszkozRekordId);
                         _deviceInformation.DBDevice.UjraindulasokSzama = 0;
                         _isDeviceInformationChanged = true;
                     }
-                    else if (dbp.Kod == 5)
+                    else if (dbp.Kod == Command.KULDOTT_FOGADOTT_CSOMAGOK_NULLAZASA)
                     {
                         _repoEszkoz.EszkozKuldottFogadottCsomagokNullazasa(EszkozRekordId);
                         _deviceInformation.DBDevice.KuldottCsomagok = 0;
                         _deviceInformation.DBDevice.FogadottCsomagok = 0;
                         _isDeviceInformationChanged = true;
                     }
-                    else if (dbp.Kod == 72)
+                    else if (dbp.Kod == (uint)CommandCodes.DATE_TIME_WRITE)
                     {
                         _sendDateTime(dbp);
                     }
-                    else if (dbp.Kod == 38)
+                    else if (dbp.Kod == (uint)CommandCodes.OFF)
                     {
                         _off(dbp);
                     }
-                    else if (dbp.Kod == 40)
+                    else if (dbp.Kod == (uint)CommandCodes.SLEEP)
                     {
                         _sleep(dbp);
                     }
-                    else if (dbp.Kod == 42)
+                    else if (dbp.Kod == (uint)CommandCodes.KEEP)
                     {
                         _keep(dbp);
                     }

@@ -496,24 +496,24 @@ namespace TalsaTix.Devices.ProcesszFigyelo
 
                     // Codes 1 and 5 are handled on the server alone and reset counters in both the
                     // database and the displayed record.
-                    if (parancs.Kod == 1)
+                    if (parancs.Kod == Command.UJRAINDULASOK_SZAMANAK_NULLAZASA)
                     {
                         _repoEszkoz.EszkozUjraindulasokSzamanakNullazasa(EszkozRekordId);
                         _deviceInformation.DBDevice.UjraindulasokSzama = 0;
                         _isDeviceInformationChanged = true;
                     }
-                    else if (parancs.Kod == 5)
+                    else if (parancs.Kod == Command.KULDOTT_FOGADOTT_CSOMAGOK_NULLAZASA)
                     {
                         _repoEszkoz.EszkozKuldottFogadottCsomagokNullazasa(EszkozRekordId);
                         _deviceInformation.DBDevice.KuldottCsomagok = 0;
                         _deviceInformation.DBDevice.FogadottCsomagok = 0;
                         _isDeviceInformationChanged = true;
                     }
-                    else if (parancs.Kod == 72)
+                    else if (parancs.Kod == Command.SET_DATETIME)
                     {
                         _sendDateTime(parancs);
                     }
-                    else if (parancs.Kod == 68)
+                    else if (parancs.Kod == Command.SET_SETTINGS_ALL)
                     {
                         var ps = new ProcesszFigyeloParameters();
                         ps.FromBytes(parancs.Parameterek);

@@ -470,7 +470,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
       foreach (DBParancs dbParancs in _listCommands)
       {
         DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, string.Format("Parancs vizsgálása, hogy szoftverfrissítés parancs-e. Parancs kód (hex): {0}, Parancs Id: {1}", dbParancs.Kod.ToString("X2"), dbParancs.Id));
-        if (dbParancs.Kod == 0x0C) //Firmware update Command
+        if (dbParancs.Kod == Command.BOOT_LOADER) //Firmware update Command
         {
           if (BootLoader(dbParancs.Parameterek[0]))
           {
@@ -745,13 +745,13 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
         try
         {
           DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, string.Format("Parancs végrehajtása... Parancs kód (hex): {0}, Parancs Id: {1}", parancs.Kod.ToString("X2"), parancs.Id));
-          if (parancs.Kod == 12) //Firmware update Command
+          if (parancs.Kod == Command.BOOT_LOADER) //Firmware update Command
           {
             if (!BootLoader(parancs.Parameterek[0]))
               throw new Exception("Szoftverfrissítés sikertelen!");
             IsConnected = false;
           }
-          else if (parancs.Kod == 34) // Gyari kukab
+          else if (parancs.Kod == Command.GYARI_ALLAPOT) // Gyari kukab
           {
               try
               {
@@ -762,7 +762,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
                 IsConnected = false;
               }
           }
-          else if (parancs.Kod == 32) // Reset kukab
+          else if (parancs.Kod == Command.RESET) // Reset kukab
           {
               try
               {
@@ -773,7 +773,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
                 IsConnected = false;
               }
           }
-          else if (parancs.Kod == 36) // Inicializálás
+          else if (parancs.Kod == Command.INICIALIZALAS) // Inicializálás
           {
               try
               {
@@ -784,36 +784,36 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
                 IsConnected = false;
               }
           }
-          else if (parancs.Kod == 0x01) //Eszköz újraindulásokSzáma nullázása
+          else if (parancs.Kod == Command.UJRAINDULASOK_SZAMANAK_NULLAZASA) //Eszköz újraindulásokSzáma nullázása
           {
             _repoEszkoz.EszkozUjraindulasokSzamanakNullazasa(EszkozRekordId);
             _deviceInformation.DBDevice.UjraindulasokSzama = 0;
             _isDeviceInformationChanged = true;
           }
-          else if (parancs.Kod == 0x05) //Eszköz küldött és fogadott csomagok nullázása
+          else if (parancs.Kod == Command.KULDOTT_FOGADOTT_CSOMAGOK_NULLAZASA) //Eszköz küldött és fogadott csomagok nullázása
           {
             _repoEszkoz.EszkozKuldottFogadottCsomagokNullazasa(EszkozRekordId);
             _deviceInformation.DBDevice.KuldottCsomagok = 0;
             _deviceInformation.DBDevice.FogadottCsomagok = 0;
             _isDeviceInformationChanged = true;
           }
-          else if (parancs.Kod == 0x48) // Ora pontosito
+          else if (parancs.Kod == Command.SET_DATETIME) // Ora pontosito
           {
             _sendDateTime(parancs);
           }
-          else if (parancs.Kod == 38) // Eszköz inaktivvá tétele
+          else if (parancs.Kod == Command.OFF) // Eszköz inaktivvá tétele
           {
             _off(parancs);
           }
-          else if (parancs.Kod == 40) // Eszköz mélyalvásban tartása
+          else if (parancs.Kod == Command.SLEEP) // Eszköz mélyalvásban tartása
           {
             _sleep(parancs);
           }
-          else if (parancs.Kod == 42) // Eszköz üzemben tartása
+          else if (parancs.Kod == Command.KEEP) // Eszköz üzemben tartása
           {
             _keep(parancs);
           }
-          else if (parancs.Kod == 0x44) // Új eszköz paraméter beállítása
+          else if (parancs.Kod == Command.SET_SETTINGS_ALL) // Új eszköz paraméter beállítása
           {
             RTKSentinelRemoteCanParameters rp = new RTKSentinelRemoteCanParameters();
             rp.FromBytes(parancs.Parameterek);
@@ -824,13 +824,13 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
               _setSettingsAll(rp, parancs);
             }
           }
-          else if (parancs.Kod == 0x012F) // Szoftverfrissítés router utáni eszközre
+          else if (parancs.Kod == Command.ROUTER_UTANI_SZOFTVERFRISSITES) // Szoftverfrissítés router utáni eszközre
           {
             RouterUtaniEszkozPacket rueP = new RouterUtaniEszkozPacket();
             rueP.FromBytes(parancs.Parameterek);
             _routerUtaniSzoftverFrissites(rueP);
           }
-          else if (parancs.Kod == 304) //Átküldés másik szerverre
+          else if (parancs.Kod == Command.ATKULDES_MASIK_SZERVERRE) //Átküldés másik szerverre
           {
             int port = BitConverter.ToInt32(parancs.Parameterek, 0);
             _atkuldesMasikSzerverre(port, parancs);
@@ -846,14 +846,14 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
             else //Konverziós parancsok
             {
               byte command = Command.GetCommand(parancs.Kod, DBDevice.EszkozTipus.Id);
-              if (parancs.Kod == 100010) //Be
+              if (parancs.Kod == Command.RELE_BE) //Be
               {
                 BasePacketWithDataArray basePacketResponse = new BasePacketWithDataArray();
                 basePacketResponse.Adatok = new byte[0];
                 BasePacketWithDataArray bpwdaPacket = new BasePacketWithDataArray(command, new byte[] { (byte)1, (byte)255, (byte)255, (byte)255, (byte)255 });
                 CallCommand(bpwdaPacket, basePacketResponse, Timeout, parancs);
               }
-              else if (parancs.Kod == 100012) //Ki
+              else if (parancs.Kod == Command.RELE_KI) //Ki
               {
                 BasePacketWithDataArray basePacketResponse = new BasePacketWithDataArray();
                 basePacketResponse.Adatok = new byte[0];
