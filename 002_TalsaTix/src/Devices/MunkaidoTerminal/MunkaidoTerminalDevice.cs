@@ -567,7 +567,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 				{
 					if (this.BootLoader(dbparancs.Parameterek[0]))
 					{
-						this._repoParancs.ParancsAllapot(dbparancs, 2);
+						this._repoParancs.ParancsAllapot(dbparancs, (short)DBParancsAllapot.Elvegezve);
 						base.IsConnected = false;
 						return;
 					}
@@ -591,9 +591,9 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 			if (this._idExtendedPacket.ParancsTablaRekordId != 0u && this._idExtendedPacket.ParancsTablaRekordId != 4294967295u)
 			{
 				DBParancs dbparancs = this._repoParancs.ParancsLekerdezes(this._idExtendedPacket.ParancsTablaRekordId);
-				if (dbparancs.Kod > 0u && (short)dbparancs.Allapot < 2)
+				if (dbparancs.Kod > 0u && (short)dbparancs.Allapot < (short)DBParancsAllapot.Elvegezve)
 				{
-					this._repoParancs.ParancsAllapot(dbparancs, 2);
+					this._repoParancs.ParancsAllapot(dbparancs, (short)DBParancsAllapot.Elvegezve);
 				}
 			}
 			this._listCommands = this._repoParancs.EszkozParancsLekerdezes(this.EszkozRekordId);
@@ -913,7 +913,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 					}
 					// A command counts as done (state 2) only if nothing threw. Any reply text is
 					// stored as well.
-					this._repoParancs.ParancsAllapot(dbparancs, 2);
+					this._repoParancs.ParancsAllapot(dbparancs, (short)DBParancsAllapot.Elvegezve);
 					if (!string.IsNullOrEmpty(dbparancs.Valasz))
 					{
 						this._repoParancs.ParancsValasz(dbparancs);

@@ -319,7 +319,7 @@ namespace TalsaTix.Devices.ParkolohelyFigyelo
                         _refreshUzemenKivul();
                     }
 
-                    _repoParancs.ParancsAllapot(parancs, 2);
+                    _repoParancs.ParancsAllapot(parancs, (short)DBParancsAllapot.Elvegezve);
                     if (!String.IsNullOrEmpty(parancs.Valasz))
                         _repoParancs.ParancsValasz(parancs);
                     

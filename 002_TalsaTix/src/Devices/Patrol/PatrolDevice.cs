@@ -554,12 +554,12 @@ namespace TalsaTix.Devices.Patrol
                 {
                     if (_idPacket.SzoftverVerzio == c.Parameterek[0])
                     {
-                        _repoParancs.ParancsAllapot(c, 2);
+                        _repoParancs.ParancsAllapot(c, (short)DBParancsAllapot.Elvegezve);
                         break;
                     }
                     if (BootLoader(c.Parameterek[0]))
                     {
-                        _repoParancs.ParancsAllapot(c, 2);
+                        _repoParancs.ParancsAllapot(c, (short)DBParancsAllapot.Elvegezve);
                         IsConnected = false;
                         return;
                     }
@@ -595,9 +595,9 @@ namespace TalsaTix.Devices.Patrol
             {
                 DBParancs tempParancs = _repoParancs.ParancsLekerdezes(_idExtendedPacket.ParancsTablaRekordId);
 
-                if (tempParancs.Kod > 0 && tempParancs.Allapot < 2)
+                if (tempParancs.Kod > 0 && tempParancs.Allapot < (short)DBParancsAllapot.Elvegezve)
                 {
-                    _repoParancs.ParancsAllapot(tempParancs, 2);
+                    _repoParancs.ParancsAllapot(tempParancs, (short)DBParancsAllapot.Elvegezve);
                 }
             }
             #endregion
@@ -978,7 +978,7 @@ namespace TalsaTix.Devices.Patrol
                         }
                     }
                     // State 2 is set for every command that finished without an exception.
-                    _repoParancs.ParancsAllapot(dbp, 2);
+                    _repoParancs.ParancsAllapot(dbp, (short)DBParancsAllapot.Elvegezve);
                     if (!String.IsNullOrEmpty(dbp.Valasz)) _repoParancs.ParancsValasz(dbp);
                 }
                 catch (Exception ex)

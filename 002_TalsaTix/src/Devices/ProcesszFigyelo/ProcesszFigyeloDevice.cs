@@ -542,7 +542,7 @@ namespace TalsaTix.Devices.ProcesszFigyelo
                     }
 
                     // State 2 is written only when the command completed without an exception.
-                    _repoParancs.ParancsAllapot(parancs, 2);
+                    _repoParancs.ParancsAllapot(parancs, (short)DBParancsAllapot.Elvegezve);
                     if (!String.IsNullOrEmpty(parancs.Valasz))
                         _repoParancs.ParancsValasz(parancs);
                 }

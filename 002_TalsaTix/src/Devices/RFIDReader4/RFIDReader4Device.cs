@@ -513,14 +513,14 @@ namespace TalsaTix.Devices.RFIDReader4
                 {
                     if (BootLoader(cmd.Parameterek[0]))
                     {
-                        _repoParancs.ParancsAllapot(cmd, 2);
+                        _repoParancs.ParancsAllapot(cmd, (short)DBParancsAllapot.Elvegezve);
                         IsConnected = false;
                         return;
                     }
 
                     if (_idPacket.SzoftverVerzio == cmd.Parameterek[0])
                     {
-                        _repoParancs.ParancsAllapot(cmd, 2);
+                        _repoParancs.ParancsAllapot(cmd, (short)DBParancsAllapot.Elvegezve);
                         break;
                     }
 
@@ -550,9 +550,9 @@ namespace TalsaTix.Devices.RFIDReader4
             if (_idExtendedPacket.ParancsTablaRekordId != 0 && _idExtendedPacket.ParancsTablaRekordId != uint.MaxValue)
             {
                 DBParancs p = _repoParancs.ParancsLekerdezes(_idExtendedPacket.ParancsTablaRekordId);
-                if (p.Kod > 0 && p.Allapot < 2)
+                if (p.Kod > 0 && p.Allapot < (short)DBParancsAllapot.Elvegezve)
                 {
-                    _repoParancs.ParancsAllapot(p, 2);
+                    _repoParancs.ParancsAllapot(p, (short)DBParancsAllapot.Elvegezve);
                 }
             }
             #endregion
@@ -916,7 +916,7 @@ namespace TalsaTix.Devices.RFIDReader4
 
                     // State 2 marks the command as done, and a response text is stored only when
                     // one was set.
-                    _repoParancs.ParancsAllapot(cmd, 2);
+                    _repoParancs.ParancsAllapot(cmd, (short)DBParancsAllapot.Elvegezve);
 
                     if (!string.IsNullOrEmpty(cmd.Valasz)) _repoParancs.ParancsValasz(cmd);
                 }

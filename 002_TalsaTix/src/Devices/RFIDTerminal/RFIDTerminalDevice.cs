@@ -490,13 +490,13 @@ namespace TalsaTix.Devices.RFIDTerminal
                     {
                         if (BootLoader(dbP.Parameterek[0]))
                         {
-                            _repoParancs.ParancsAllapot(dbP, 2);
+                            _repoParancs.ParancsAllapot(dbP, (short)DBParancsAllapot.Elvegezve);
                             IsConnected = false;
                             return;
                         }
                         else if (_idPacket.SzoftverVerzio == dbP.Parameterek[0])
                         {
-                            _repoParancs.ParancsAllapot(dbP, 2);
+                            _repoParancs.ParancsAllapot(dbP, (short)DBParancsAllapot.Elvegezve);
                             break;
                         }
                         else
@@ -523,9 +523,9 @@ namespace TalsaTix.Devices.RFIDTerminal
                 if(_idExtendedPacket.ParancsTablaRekordId > 0 && _idExtendedPacket.ParancsTablaRekordId != UInt32.MaxValue)
                 {
                     DBParancs parancs = _repoParancs.ParancsLekerdezes(_idExtendedPacket.ParancsTablaRekordId);
-                    if (parancs.Kod > 0 && parancs.Allapot < 2)
+                    if (parancs.Kod > 0 && parancs.Allapot < (short)DBParancsAllapot.Elvegezve)
                     {
-                        _repoParancs.ParancsAllapot(parancs, 2);
+                        _repoParancs.ParancsAllapot(parancs, (short)DBParancsAllapot.Elvegezve);
                     }
                 }
 
@@ -848,7 +848,7 @@ namespace TalsaTix.Devices.RFIDTerminal
                    
                     // State 2 marks a command done. A reply text is stored only when the call
                     // filled one in.
-                    _repoParancs.ParancsAllapot(dbP, 2);
+                    _repoParancs.ParancsAllapot(dbP, (short)DBParancsAllapot.Elvegezve);
                     if(!string.IsNullOrEmpty(dbP.Valasz))
                         _repoParancs.ParancsValasz(dbP);
                 }

@@ -480,7 +480,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
           }
           else if (_idPacket.SzoftverVerzio == dbParancs.Parameterek[0])
           {
-            _repoParancs.ParancsAllapot(dbParancs, 2);
+            _repoParancs.ParancsAllapot(dbParancs, (short)DBParancsAllapot.Elvegezve);
             break;
           }
           else
@@ -512,7 +512,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
       if (_idExtendedPacket.ParancsTablaRekordId != 0 && _idExtendedPacket.ParancsTablaRekordId != uint.MaxValue)
       {
         DBParancs egysegParancs = _repoParancs.ParancsLekerdezes(_idExtendedPacket.ParancsTablaRekordId);
-        if (egysegParancs.Kod > 0 && egysegParancs.Allapot < 2)
+        if (egysegParancs.Kod > 0 && egysegParancs.Allapot < (short)DBParancsAllapot.Elvegezve)
         {
           _repoParancs.ParancsAllapot((DBParancs)egysegParancs, 2);
         }
@@ -884,7 +884,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
 
             }
           }
-          _repoParancs.ParancsAllapot(parancs, 2);
+          _repoParancs.ParancsAllapot(parancs, (short)DBParancsAllapot.Elvegezve);
           if (!string.IsNullOrEmpty(parancs.Valasz))
             _repoParancs.ParancsValasz(parancs);
         }
