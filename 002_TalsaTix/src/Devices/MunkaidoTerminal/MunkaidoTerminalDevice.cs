@@ -155,7 +155,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 				bool folytatas = false;
 				if (!folytatas)
 				{
-					BasePacket request = new BasePacket(6);
+					BasePacket request = new BasePacket(Command.FLASH_TORLES);
 					BasePacketWithDataArray basePacketWithDataArray = new BasePacketWithDataArray();
 					// The clear command must succeed before any flash write. A missing reply or a
 					// first data byte of 0 stops the update.
@@ -172,7 +172,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 				}
 				FlashWriteRequestPacket packet = new FlashWriteRequestPacket(0u, new byte[MunkaidoTerminalDevice.PACKETSIZE]);
 				BasePacketWithData writeRequest = new BasePacketWithData(packet);
-				writeRequest.Command = 10;
+				writeRequest.Command = Command.FLASH_IRAS;
 				FlashWriteResponsePacket responsePacket = new FlashWriteResponsePacket();
 				BasePacketWithData writeResponse = new BasePacketWithData(responsePacket);
 				int retryCount = 0;
@@ -295,7 +295,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 				BasePacketWithDataArray i2 = new BasePacketWithDataArray();
 				// This final command is sent without waiting for a reply, and success is reported
 				// as soon as it has been sent.
-				this._pd.Send(this._pd.PacketInterpreter, new BasePacket(12, this.DeviceAddress).ToBytes(), null);
+				this._pd.Send(this._pd.PacketInterpreter, new BasePacket(Command.BOOT_LOADER, this.DeviceAddress).ToBytes(), null);
 				this.DeviceLogger.AddLog(string.Format("DeviceID: {0}", this.GyariSzam), LogLevel.Debug, "A frissites sikeres volt.");
 
 				result = true;
@@ -1751,14 +1751,14 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 			this.DeviceLogger.AddLog(LogLevel.Information, string.Format("Naplo logfile lekérdezése. file sorszám: {0}", fileSorszam));
 			LogReadResponseWithFileId logReadResponseWithFileId = new LogReadResponseWithFileId();
 			BasePacketWithData response = new BasePacketWithData(logReadResponseWithFileId);
-			base.CallCommand(new BasePacketWithDataArray(48, BitConverter.GetBytes(fileSorszam)), response, this.Timeout, null);
+			base.CallCommand(new BasePacketWithDataArray(Command.NAPLO, BitConverter.GetBytes(fileSorszam)), response, this.Timeout, null);
 			return logReadResponseWithFileId;
 		}
 
 		private bool _getSettings(AParameters settingsPacket)
 		{
 			this.DeviceLogger.AddLog(LogLevel.Debug, string.Format("Eszköz beállítások lekerdezese.", new object[0]));
-			BasePacket request = new BasePacket(70);
+			BasePacket request = new BasePacket(Command.GET_SETTINGS_ALL);
 			BasePacketWithData response = new BasePacketWithData(settingsPacket);
 			return base.CallCommand(request, response, this.Timeout, null);
 		}
@@ -1768,7 +1768,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 			this.DeviceLogger.AddLog(LogLevel.Debug, "Eszköz beállítások kuldese.");
 			BasePacketWithData request = new BasePacketWithData(settings);
 			request.Address = this.DeviceAddress;
-			request.Command = 68;
+			request.Command = Command.SET_SETTINGS_ALL;
 			BasePacket response = new BasePacket();
 			return base.CallCommand(request, response, this.Timeout, parancs);
 		}
@@ -1782,7 +1782,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 			byte[] bytes = BitConverter.GetBytes(verzio);
 			adatok[1] = bytes[0];
 			adatok[2] = bytes[1];
-			BasePacketWithDataArray request = new BasePacketWithDataArray(64, adatok);
+			BasePacketWithDataArray request = new BasePacketWithDataArray(Command.SET_SETTING, adatok);
 			base.CallCommand(request, new BasePacket(), this.Timeout, null);
 		}
 
@@ -1790,7 +1790,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 		{
 			this.DeviceLogger.AddLog(LogLevel.Debug, "Ora pontosito.");
 			PacketOraPontositoSzerver dataPacket = new PacketOraPontositoSzerver(DateTime.Now);
-			BasePacketWithData request = new BasePacketWithData(72, this.DeviceAddress, dataPacket);
+			BasePacketWithData request = new BasePacketWithData(Command.SET_DATETIME, this.DeviceAddress, dataPacket);
 			base.CallCommand(request, new BasePacket(), this.Timeout, parancs);
 		}
 
@@ -1798,7 +1798,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 		{
 			this.DeviceLogger.AddLog(LogLevel.Information, string.Format("Eszköz azonositó kibővített változatának lekérdezése.", new object[0]));
 			BasePacketWithData response = new BasePacketWithData(idExtendedPacket);
-			return base.CallCommand(new BasePacketWithDataArray(22, new byte[]
+			return base.CallCommand(new BasePacketWithDataArray(Command.ID_NEW, new byte[]
 			{
 				69
 			}), response, this.Timeout, null);
@@ -1807,7 +1807,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 		private bool _getStatusExtended(StatusExtendedPacket statusPacket)
 		{
 			BasePacketWithData response = new BasePacketWithData(statusPacket);
-			return base.CallCommand(new BasePacketWithDataArray(16, new byte[]
+			return base.CallCommand(new BasePacketWithDataArray(Command.STATUS, new byte[]
 			{
 				69
 			}), response, this.Timeout, null);
@@ -1815,7 +1815,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 
 		private void _reset(DBParancs parancs)
 		{
-			BasePacketWithData request = new BasePacketWithData(32, new ResetPacket(parancs.Id));
+			BasePacketWithData request = new BasePacketWithData(Command.RESET, new ResetPacket(parancs.Id));
 			BasePacket basePacket = new BasePacket();
 			base.CallCommand(request, basePacket, this.Timeout, parancs);
 		}
@@ -1824,7 +1824,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 		{
 			PacketGyariAllapotWithFileId packetGyariAllapotWithFileId = new PacketGyariAllapotWithFileId(parancs.Id, fileSorszam);
 			this.DeviceLogger.AddLog(LogLevel.Debug, string.Format("Eszköz gyári állapotba állítása. ParancsRecrodId: {0}, file sorszám: {1}", packetGyariAllapotWithFileId.RecordId, packetGyariAllapotWithFileId.FileIndex));
-			return base.CallCommand(new BasePacketWithData(34, packetGyariAllapotWithFileId), new BasePacket(), this.Timeout, parancs);
+			return base.CallCommand(new BasePacketWithData(Command.GYARI_ALLAPOT, packetGyariAllapotWithFileId), new BasePacket(), this.Timeout, parancs);
 		}
 
 		private void _inic(uint fileSorszam, DBParancs parancs)
@@ -1834,7 +1834,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 			this._setSettingsVersion(0);
 			PacketInicWithFileId packetInicWithFileId = new PacketInicWithFileId(fileSorszam, parancs.Id);
 			this.DeviceLogger.AddLog(LogLevel.Debug, string.Format("Inicializálás parancs. File sorszám: {0}", fileSorszam));
-			BasePacketWithData request = new BasePacketWithData(36, this.DeviceAddress, packetInicWithFileId);
+			BasePacketWithData request = new BasePacketWithData(Command.INICIALIZALAS, this.DeviceAddress, packetInicWithFileId);
 			base.CallCommand(request, new BasePacket(), this.Timeout, parancs);
 		}
 
@@ -2057,7 +2057,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 		private bool _ping()
 		{
 			byte[] pingAdat = new byte[1] { 175 };
-			BasePacketWithDataArray request = new BasePacketWithDataArray(240, pingAdat);
+			BasePacketWithDataArray request = new BasePacketWithDataArray(Command.PING, pingAdat);
 			BasePacketWithDataArray basePacketWithDataArray = new BasePacketWithDataArray();
 			basePacketWithDataArray.Adatok = new byte[1];
 			return CallCommand(request, basePacketWithDataArray, Timeout, null);
