@@ -185,11 +185,11 @@ namespace TalsaTix.Devices.MunkaidoTerminal
             using (var ms = new MemoryStream(GetSize()))
             {
                 var bw = new BinaryWriter(ms);
-                bw.Write((UInt16)Length);
-                bw.Write((UInt32)ReadIndex);
-                bw.Write((UInt32)WriteIndex);
-                bw.Write((UInt32)SzinkronizalatlanNaplokSzama);
-                bw.Write((UInt32)CiklusIdo);
+                bw.Write(Length);
+                bw.Write(ReadIndex);
+                bw.Write(WriteIndex);
+                bw.Write(SzinkronizalatlanNaplokSzama);
+                bw.Write(CiklusIdo);
                 bw.Write(DatumIdo.ToBytes());
                 bw.Write(StatusBasePacket.ToBytes());
                 bw.Flush();

@@ -329,10 +329,10 @@ namespace TalsaTix.Devices.MunkaidoTerminal
             using (var ms = new MemoryStream(GetSize()))
             {
                 var bw = new BinaryWriter(ms);
-                bw.Write((UInt32)Allapot);
-                bw.Write((UInt32)Error);
-                bw.Write((UInt32)Riasztas);
-                bw.Write((UInt16)MaxFileSzam);
+                bw.Write(Allapot);
+                bw.Write(Error);
+                bw.Write(Riasztas);
+                bw.Write(MaxFileSzam);
                 bw.Flush();
                 return ms.GetBuffer();
             }

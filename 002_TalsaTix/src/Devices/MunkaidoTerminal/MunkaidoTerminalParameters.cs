@@ -55,7 +55,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
                     case 3: val = maskok[3]; break;
                     case 4: val = maskok[4]; break;
                 }
-                bw.Write((byte)val);
+                bw.Write(val);
                 bw.Flush();
                 return ms.GetBuffer();
             }
@@ -72,7 +72,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
                 // Reads two bytes and maps the codes back: 4 becomes index 3, 8 becomes index 4,
                 // and any unknown code becomes 0.
                 var val = br.ReadUInt16();
-                switch ((UInt16)val)
+                switch (val)
                 {
                     case 0: this._value = 0; break;
                     case 1: this._value = 1; break;
@@ -129,7 +129,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
                     case 2: val = maskok[2]; break;
                     case 3: val = maskok[3]; break;
                 }
-                bw.Write((byte)val);
+                bw.Write(val);
                 bw.Flush();
                 return ms.GetBuffer();
             }
@@ -348,7 +348,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
                 var bw = new BinaryWriter(ms);
 
                 // VERSION
-                bw.Write((UInt16)Verzio);
+                bw.Write(Verzio);
 
                 // Writes in enum order 1 to 18, not dictionary order, so the byte layout follows
                 // the parameter indexes.

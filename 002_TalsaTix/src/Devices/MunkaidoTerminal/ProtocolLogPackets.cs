@@ -488,14 +488,14 @@ namespace TalsaTix.Devices.MunkaidoTerminal
             // bytes.
             for (int i = 0; i < LogFileHeader.Adat.Length; i++)
             {
-				crcData1 += (byte)LogFileHeader.Adat[i];
-                crcData2 ^= (byte)LogFileHeader.Adat[i];
+				crcData1 += LogFileHeader.Adat[i];
+                crcData2 ^= LogFileHeader.Adat[i];
             }
 
             for (int i = 0; i < RekordData.Length; i++)
             {
-                crcData1 += (byte)RekordData[i];
-                crcData2 ^= (byte)RekordData[i];
+                crcData1 += RekordData[i];
+                crcData2 ^= RekordData[i];
             }
 
             if (CRC[0] != crcData1 || CRC[1] != crcData2)
