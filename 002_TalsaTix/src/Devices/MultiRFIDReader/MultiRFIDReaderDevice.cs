@@ -971,12 +971,12 @@ namespace TalsaTix.Devices.MultiRFIDReader
                     lfwf = response.LogFile;
 
                     if (response.LogFile.Serult == 1)
-                        throw new LogException((byte)LogError.CRCError, LogError.GetLogErrorString((byte)LogError.CRCError));
+                        throw new LogException(LogError.CRCError, LogError.GetLogErrorString(LogError.CRCError));
 
                     // The device must answer with the slot that was requested. A mismatched slot
                     // is treated as a damaged entry rather than processed under the wrong index.
                     if (response.LogFile.LogFileHeader.WriteIndex != readIndex)
-                        throw new LogException((byte)LogError.WriteIndexNotEqualReadIndex, LogError.GetLogErrorString((byte)LogError.WriteIndexNotEqualReadIndex));
+                        throw new LogException(LogError.WriteIndexNotEqualReadIndex, LogError.GetLogErrorString(LogError.WriteIndexNotEqualReadIndex));
                     
                     _naploAction(response.LogFile);
 

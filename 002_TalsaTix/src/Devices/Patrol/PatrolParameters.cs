@@ -371,7 +371,7 @@ namespace TalsaTix.Devices.Patrol
                     ap.FromBytes(reader.ReadBytes(ap.GetSize()));
                 }
 
-                AParameter _ap = (AParameter)this[PatrolParameterName.WATCHDOG_BEKAPCSOLASA];
+                AParameter _ap = this[PatrolParameterName.WATCHDOG_BEKAPCSOLASA];
                 
                 // The enable flag is read through Packets.ReadFromReaderCheckLength instead of a
                 // plain ReadBytes.

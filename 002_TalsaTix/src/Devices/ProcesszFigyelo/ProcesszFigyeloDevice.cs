@@ -537,7 +537,7 @@ namespace TalsaTix.Devices.ProcesszFigyelo
                         {
                             byte cmd = Command.GetCommand(parancs.Kod, DBDevice.EszkozTipus.Id);
 
-                            CallCommand(new BasePacketWithDataArray((byte)cmd, parancs.Parameterek), new BasePacketWithDataArray() { Adatok = new byte[0] }, Timeout, parancs);
+                            CallCommand(new BasePacketWithDataArray(cmd, parancs.Parameterek), new BasePacketWithDataArray() { Adatok = new byte[0] }, Timeout, parancs);
                         }
                     }
 

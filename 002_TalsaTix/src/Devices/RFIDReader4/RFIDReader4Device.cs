@@ -247,7 +247,7 @@ namespace TalsaTix.Devices.RFIDReader4
                             #endregion
 
                             #region DeviceInformation frissítése
-                            _deviceInformation.DBDevice.FirmwareDownloadingProgress = (byte)progress;
+                            _deviceInformation.DBDevice.FirmwareDownloadingProgress = progress;
                             _deviceInformation.Verzio++;
                             _form.AddDeviceInformation(_dbpwd);
                             #endregion

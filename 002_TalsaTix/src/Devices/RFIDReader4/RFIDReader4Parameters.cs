@@ -199,7 +199,7 @@ namespace TalsaTix.Devices.RFIDReader4
             using (Stream s = new MemoryStream(data))
             {
                 var br = new BinaryReader(s);
-                Verzio = (ushort)br.ReadUInt16();
+                Verzio = br.ReadUInt16();
                 i = 1;
                 foreach (var item in DictParameters.Values)
                 {

@@ -64,8 +64,8 @@ namespace TalsaTix.Devices.RFIDTerminal
                 case 2:
                 case 3:
                     PacketResetLog logTypePacket = blp.ILog as PacketResetLog;
-                    ParancsRekordId = (uint)logTypePacket.RekordId;
-                    InicializalasFileSorszam = (uint)logTypePacket.InicializalasFileSorszam;
+                    ParancsRekordId = logTypePacket.RekordId;
+                    InicializalasFileSorszam = logTypePacket.InicializalasFileSorszam;
                     break;
                 case 7:
                     PacketDatumIdo pda = blp.ILog as PacketDatumIdo;

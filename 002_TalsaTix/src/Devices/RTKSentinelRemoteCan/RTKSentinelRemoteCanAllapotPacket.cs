@@ -156,7 +156,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
         {
             RTKSentinelRemoteCanAllapotPacket a = new RTKSentinelRemoteCanAllapotPacket();
             a.Refresh(this);
-            return (AAllapotPacket)a;
+            return a;
         }
 
         public override int GetSize()

@@ -239,7 +239,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
 
         DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "BootLoader parancs kuldese...");
         BasePacketWithDataArray basePacket12Response = new BasePacketWithDataArray();
-        _pd.Send(_pd.PacketInterpreter, (new BasePacket((byte)12, (byte)DeviceAddress)).ToBytes());
+        _pd.Send(_pd.PacketInterpreter, (new BasePacket((byte)12, DeviceAddress)).ToBytes());
         DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "A frissites sikeres volt.");
         result = true;
 
@@ -375,7 +375,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
       {
         DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Error, "Hiba a firmware file keresésekor! Verzio: {0}", verzio);
         DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Error, "Kérem ellenőrizze a file nevét! Az eszköz hardverazonosítója: {0}", _idPacket.HardverString);
-        return (byte[])null;
+        return null;
       }
       DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "Firmware file: {0}", fi.FullName);
 
@@ -474,7 +474,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
         {
           if (BootLoader(dbParancs.Parameterek[0]))
           {
-            _repoParancs.ParancsAllapot((DBParancs)dbParancs, 2);
+            _repoParancs.ParancsAllapot(dbParancs, 2);
             IsConnected = false;
             return;
           }
@@ -514,7 +514,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
         DBParancs egysegParancs = _repoParancs.ParancsLekerdezes(_idExtendedPacket.ParancsTablaRekordId);
         if (egysegParancs.Kod > 0 && egysegParancs.Allapot < (short)DBParancsAllapot.Elvegezve)
         {
-          _repoParancs.ParancsAllapot((DBParancs)egysegParancs, 2);
+          _repoParancs.ParancsAllapot(egysegParancs, 2);
         }
       }
 
@@ -1011,7 +1011,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
       {
         _getStatusExtended(_statusExtendedPacket);
         _refreshAllapotPacketFromStatusz();
-        _dtStatusLogic = DateTime.Now.AddSeconds((uint)_statuszLekerdezesPeriodusIdo);
+        _dtStatusLogic = DateTime.Now.AddSeconds(_statuszLekerdezesPeriodusIdo);
       }
     }
 
@@ -1549,7 +1549,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
       DeviceLogger.AddLog(LogLevel.Information, string.Format("Eszkoz beállítás verzió beállítása. Verzio: {0}", verzio));
       byte[] settingsVersion = new byte[3];
       settingsVersion[0] = 0;
-      byte[] temp = BitConverter.GetBytes((ushort)verzio);
+      byte[] temp = BitConverter.GetBytes(verzio);
       settingsVersion[1] = temp[0];
       settingsVersion[2] = temp[1];
       BasePacketWithDataArray requestPacket = new BasePacketWithDataArray(0x40, settingsVersion);
