@@ -474,7 +474,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
         {
           if (BootLoader(dbParancs.Parameterek[0]))
           {
-            _repoParancs.ParancsAllapot(dbParancs, 2);
+            _repoParancs.ParancsAllapot(dbParancs, (short)DBParancsAllapot.Elvegezve);
             IsConnected = false;
             return;
           }
@@ -514,7 +514,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
         DBParancs egysegParancs = _repoParancs.ParancsLekerdezes(_idExtendedPacket.ParancsTablaRekordId);
         if (egysegParancs.Kod > 0 && egysegParancs.Allapot < (short)DBParancsAllapot.Elvegezve)
         {
-          _repoParancs.ParancsAllapot(egysegParancs, 2);
+          _repoParancs.ParancsAllapot(egysegParancs, (short)DBParancsAllapot.Elvegezve);
         }
       }
 
