@@ -1082,28 +1082,28 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 								switch (logReadResponseWithFileId.Error)
 								{
 									case 1:
-										logFileWithFileId.Serult = 8;
+										logFileWithFileId.Serult = LogError.TulNagyIndex;
 										break;
 									case 2:
-										logFileWithFileId.Serult = 9;
+										logFileWithFileId.Serult = LogError.ElsodlegesMemoriaOlvasasiHiba;
 										break;
 									case 3:
-										logFileWithFileId.Serult = 10;
+										logFileWithFileId.Serult = LogError.ElsodlegesMemoriaFileIndexEltero;
 										break;
 									case 4:
-										logFileWithFileId.Serult = 11;
+										logFileWithFileId.Serult = LogError.BackupMemoriaOlvasasiHiba;
 										break;
 									case 5:
-										logFileWithFileId.Serult = 12;
+										logFileWithFileId.Serult = LogError.BackupMemoriaOlvasottFileIndexEltero;
 										break;
 									case 6:
-										logFileWithFileId.Serult = 15;
+										logFileWithFileId.Serult = LogError.ElsodlegesMemoriaKikapcsolva;
 										break;
 									case 7:
-										logFileWithFileId.Serult = 13;
+										logFileWithFileId.Serult = LogError.BackupMemoriaKikapcsolva;
 										break;
 									default:
-										logFileWithFileId.Serult = 254;
+										logFileWithFileId.Serult = LogError.Ismeretlen;
 										break;
 								}
 								throw new LogException(logFileWithFileId.Serult, LogError.GetLogErrorString(logFileWithFileId.Serult));

@@ -1149,28 +1149,28 @@ namespace TalsaTix.Devices.Patrol
                                 switch (logReadResponse.Error)
                                 {
                                     case 1:
-                                        logFile.Serult = 8;
+                                        logFile.Serult = LogError.TulNagyIndex;
                                         break;
                                     case 2:
-                                        logFile.Serult = 9;
+                                        logFile.Serult = LogError.ElsodlegesMemoriaOlvasasiHiba;
                                         break;
                                     case 3:
-                                        logFile.Serult = 10;
+                                        logFile.Serult = LogError.ElsodlegesMemoriaFileIndexEltero;
                                         break;
                                     case 4:
-                                        logFile.Serult = 11;
+                                        logFile.Serult = LogError.BackupMemoriaOlvasasiHiba;
                                         break;
                                     case 5:
-                                        logFile.Serult = 12;
+                                        logFile.Serult = LogError.BackupMemoriaOlvasottFileIndexEltero;
                                         break;
                                     case 6:
-                                        logFile.Serult = 15;
+                                        logFile.Serult = LogError.ElsodlegesMemoriaKikapcsolva;
                                         break;
                                     case 7:
-                                        logFile.Serult = 13;
+                                        logFile.Serult = LogError.BackupMemoriaKikapcsolva;
                                         break;
                                     default:
-                                        logFile.Serult = 254;
+                                        logFile.Serult = LogError.Ismeretlen;
                                         break;
                                 }
                                 throw new LogException(logFile.Serult, LogError.GetLogErrorString(logFile.Serult));

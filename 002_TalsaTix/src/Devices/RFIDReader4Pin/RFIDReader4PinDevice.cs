@@ -1186,14 +1186,14 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                             errorAdat = lr.FileAdat;
                             switch (lr.Error)
                             {
-                                case 1: logFile.Serult = 0x08; break;
-                                case 2: logFile.Serult = 0x09; break;
-                                case 3: logFile.Serult = 0x0A; break;
-                                case 4: logFile.Serult = 0x0B; break;
-                                case 5: logFile.Serult = 0x0C; break;
-                                case 6: logFile.Serult = 0x0F; break;
-                                case 7: logFile.Serult = 0x0D; break;
-                                default: logFile.Serult = 0xFE; break;
+                                case 1: logFile.Serult = LogError.TulNagyIndex; break;
+                                case 2: logFile.Serult = LogError.ElsodlegesMemoriaOlvasasiHiba; break;
+                                case 3: logFile.Serult = LogError.ElsodlegesMemoriaFileIndexEltero; break;
+                                case 4: logFile.Serult = LogError.BackupMemoriaOlvasasiHiba; break;
+                                case 5: logFile.Serult = LogError.BackupMemoriaOlvasottFileIndexEltero; break;
+                                case 6: logFile.Serult = LogError.ElsodlegesMemoriaKikapcsolva; break;
+                                case 7: logFile.Serult = LogError.BackupMemoriaKikapcsolva; break;
+                                default: logFile.Serult = LogError.Ismeretlen; break;
                             }
                             throw new LogException(logFile.Serult, LogError.GetLogErrorString(logFile.Serult));
                         }
