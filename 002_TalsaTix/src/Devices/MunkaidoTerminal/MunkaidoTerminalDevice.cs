@@ -1119,14 +1119,14 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 					{
 						this.DeviceLogger.AddLog(string.Format("{0}", this.GyariSzam), LogLevel.Error, string.Format("SÉRÜLT NAPLÓBEJEGYZÉS! fileSorszám: {0}", this._olvasasiFileSorszam));
 						this.DeviceLogger.AddLog(string.Format("{0}", this.GyariSzam), LogLevel.Debug, string.Format("_naploOlvasoLogic >> HIBA: {0}", ex.ToString()));
-						LogFileWithFileId logFileWithFileId2 = new LogFileWithFileId
+						LogFileWithFileId serultNaploFile = new LogFileWithFileId
 						{
 							Serult = ex.Serult
 						};
-						logFileWithFileId2.Adat = adat;
-						logFileWithFileId2.LogFileHeader.FileIndex = this._olvasasiFileSorszam;
-						logFileWithFileId2.LogFileHeader.DateTime = new MicroDateTime(DateTimeServer.Instance.DTNow);
-						logFileWithFileId2.LogFileHeader.DTDatumIdo = logFileWithFileId2.LogFileHeader.DateTime.ToDateTime();
+						serultNaploFile.Adat = adat;
+						serultNaploFile.LogFileHeader.FileIndex = this._olvasasiFileSorszam;
+						serultNaploFile.LogFileHeader.DateTime = new MicroDateTime(DateTimeServer.Instance.DTNow);
+						serultNaploFile.LogFileHeader.DTDatumIdo = serultNaploFile.LogFileHeader.DateTime.ToDateTime();
 						try
 						{
 							// A damaged file still gets a placeholder row and the stored last file
@@ -1134,7 +1134,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 							// position and the row stay consistent. The read position advances
 							// only after Commit.
 							this._dm.DBPort.BeginTransaction(true);
-							this._repoMunkaidoTerminalNaplo.MunkaidoTerminalInsertNaploFileWithFileId(this.EszkozRekordId, logFileWithFileId2);
+							this._repoMunkaidoTerminalNaplo.MunkaidoTerminalInsertNaploFileWithFileId(this.EszkozRekordId, serultNaploFile);
 							this._repoNaplo.EszkozUtolsoFileSorszamFrissites(this.EszkozRekordId, this._olvasasiFileSorszam);
 							this._dm.DBPort.Commit();
 							this._olvasasiFileSorszam += 1u;
@@ -1287,51 +1287,51 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 							}
 						case 120:
 							{
-								PacketKartyaSzam packetKartyaSzam2 = baseLogPacket.ILog as PacketKartyaSzam;
-								DBKartyaIdVendegId dbkartyaIdVendegId2 = this._repoVendeg.KartyaIdVendegIdLekerdezesKartyaszamAlapjan(packetKartyaSzam2.GetKartyaSzam(DBKartya.MIFARE.Tipus), packetKartyaSzam2.GetKartyaSzabvany());
-								if (dbkartyaIdVendegId2 == null)
+								PacketKartyaSzam packetKartyaSzam = baseLogPacket.ILog as PacketKartyaSzam;
+								DBKartyaIdVendegId dbkartyaIdVendegId = this._repoVendeg.KartyaIdVendegIdLekerdezesKartyaszamAlapjan(packetKartyaSzam.GetKartyaSzam(DBKartya.MIFARE.Tipus), packetKartyaSzam.GetKartyaSzabvany());
+								if (dbkartyaIdVendegId == null)
 								{
-									this._ismeretlenKartyaEsemenyRegisztracio(packetKartyaSzam2, baseLogPacket.DTDatumIdo);
+									this._ismeretlenKartyaEsemenyRegisztracio(packetKartyaSzam, baseLogPacket.DTDatumIdo);
 								}
 								else
 								{
-									DBTranzakcioEsemeny dbtranzakcioEsemeny2 = new DBTranzakcioEsemeny();
-									dbtranzakcioEsemeny2.BelepesiAzonosito = (uint)dbkartyaIdVendegId2.KartyaId;
-									dbtranzakcioEsemeny2.Kartya.Id = dbkartyaIdVendegId2.KartyaId;
-									dbtranzakcioEsemeny2.Kartya.Vendeg.Id = dbkartyaIdVendegId2.VendegId;
-									dbtranzakcioEsemeny2.Eszkoz.Id = this.DBDevice.Id;
-									dbtranzakcioEsemeny2.Zona.Id = this.DBDevice.Zona.Id;
-									dbtranzakcioEsemeny2.Tipus = 4;
-									dbtranzakcioEsemeny2.NaploRekordId = baseLogPacket.NaploLogFileRekordId;
-									dbtranzakcioEsemeny2.DatumIdo = baseLogPacket.DTDatumIdo;
-									dbtranzakcioEsemeny2.MozgasJogcimId = packetKartyaSzam2.MozgasJogcim;
-									this._repoTranzakcioEsemeny.TranzakcioEsemenyRegisztracioMozgasJogcimmel(dbtranzakcioEsemeny2);
-									this._repoBentlevo.VendegKilepes(dbkartyaIdVendegId2.KartyaId, (uint)dbkartyaIdVendegId2.KartyaId, this.DBDevice.Zona, baseLogPacket.DTDatumIdo);
+									DBTranzakcioEsemeny dbtranzakcioEsemeny = new DBTranzakcioEsemeny();
+									dbtranzakcioEsemeny.BelepesiAzonosito = (uint)dbkartyaIdVendegId.KartyaId;
+									dbtranzakcioEsemeny.Kartya.Id = dbkartyaIdVendegId.KartyaId;
+									dbtranzakcioEsemeny.Kartya.Vendeg.Id = dbkartyaIdVendegId.VendegId;
+									dbtranzakcioEsemeny.Eszkoz.Id = this.DBDevice.Id;
+									dbtranzakcioEsemeny.Zona.Id = this.DBDevice.Zona.Id;
+									dbtranzakcioEsemeny.Tipus = 4;
+									dbtranzakcioEsemeny.NaploRekordId = baseLogPacket.NaploLogFileRekordId;
+									dbtranzakcioEsemeny.DatumIdo = baseLogPacket.DTDatumIdo;
+									dbtranzakcioEsemeny.MozgasJogcimId = packetKartyaSzam.MozgasJogcim;
+									this._repoTranzakcioEsemeny.TranzakcioEsemenyRegisztracioMozgasJogcimmel(dbtranzakcioEsemeny);
+									this._repoBentlevo.VendegKilepes(dbkartyaIdVendegId.KartyaId, (uint)dbkartyaIdVendegId.KartyaId, this.DBDevice.Zona, baseLogPacket.DTDatumIdo);
 								}
 								break;
 							}
 						case 125:
 							{
-								PacketKartyaSzam packetKartyaSzam3 = baseLogPacket.ILog as PacketKartyaSzam;
-								DBKartyaIdVendegId dbkartyaIdVendegId3 = this._repoVendeg.KartyaIdVendegIdLekerdezesKartyaszamAlapjan(packetKartyaSzam3.GetKartyaSzam(DBKartya.MIFARE.Tipus), packetKartyaSzam3.GetKartyaSzabvany());
-								if (dbkartyaIdVendegId3 == null)
+								PacketKartyaSzam packetKartyaSzam = baseLogPacket.ILog as PacketKartyaSzam;
+								DBKartyaIdVendegId dbkartyaIdVendegId = this._repoVendeg.KartyaIdVendegIdLekerdezesKartyaszamAlapjan(packetKartyaSzam.GetKartyaSzam(DBKartya.MIFARE.Tipus), packetKartyaSzam.GetKartyaSzabvany());
+								if (dbkartyaIdVendegId == null)
 								{
-									this._ismeretlenKartyaEsemenyRegisztracio(packetKartyaSzam3, baseLogPacket.DTDatumIdo);
+									this._ismeretlenKartyaEsemenyRegisztracio(packetKartyaSzam, baseLogPacket.DTDatumIdo);
 								}
 								else
 								{
-									DBTranzakcioEsemeny dbtranzakcioEsemeny3 = new DBTranzakcioEsemeny();
-									dbtranzakcioEsemeny3.BelepesiAzonosito = (uint)dbkartyaIdVendegId3.KartyaId;
-									dbtranzakcioEsemeny3.Kartya.Id = dbkartyaIdVendegId3.KartyaId;
-									dbtranzakcioEsemeny3.Kartya.Vendeg.Id = dbkartyaIdVendegId3.VendegId;
-									dbtranzakcioEsemeny3.Eszkoz.Id = this.DBDevice.Id;
-									dbtranzakcioEsemeny3.Zona.Id = this.DBDevice.Zona.Id;
-									dbtranzakcioEsemeny3.Tipus = 3;
-									dbtranzakcioEsemeny3.NaploRekordId = baseLogPacket.NaploLogFileRekordId;
-									dbtranzakcioEsemeny3.DatumIdo = baseLogPacket.DTDatumIdo;
-									dbtranzakcioEsemeny3.MozgasJogcimId = packetKartyaSzam3.MozgasJogcim;
-									this._repoTranzakcioEsemeny.TranzakcioEsemenyRegisztracioMozgasJogcimmel(dbtranzakcioEsemeny3);
-									this._repoBentlevo.VendegAthaladas(dbkartyaIdVendegId3.KartyaId, (uint)dbkartyaIdVendegId3.KartyaId, this.DBDevice.Zona, baseLogPacket.DTDatumIdo);
+									DBTranzakcioEsemeny dbtranzakcioEsemeny = new DBTranzakcioEsemeny();
+									dbtranzakcioEsemeny.BelepesiAzonosito = (uint)dbkartyaIdVendegId.KartyaId;
+									dbtranzakcioEsemeny.Kartya.Id = dbkartyaIdVendegId.KartyaId;
+									dbtranzakcioEsemeny.Kartya.Vendeg.Id = dbkartyaIdVendegId.VendegId;
+									dbtranzakcioEsemeny.Eszkoz.Id = this.DBDevice.Id;
+									dbtranzakcioEsemeny.Zona.Id = this.DBDevice.Zona.Id;
+									dbtranzakcioEsemeny.Tipus = 3;
+									dbtranzakcioEsemeny.NaploRekordId = baseLogPacket.NaploLogFileRekordId;
+									dbtranzakcioEsemeny.DatumIdo = baseLogPacket.DTDatumIdo;
+									dbtranzakcioEsemeny.MozgasJogcimId = packetKartyaSzam.MozgasJogcim;
+									this._repoTranzakcioEsemeny.TranzakcioEsemenyRegisztracioMozgasJogcimmel(dbtranzakcioEsemeny);
+									this._repoBentlevo.VendegAthaladas(dbkartyaIdVendegId.KartyaId, (uint)dbkartyaIdVendegId.KartyaId, this.DBDevice.Zona, baseLogPacket.DTDatumIdo);
 								}
 								break;
 							}
