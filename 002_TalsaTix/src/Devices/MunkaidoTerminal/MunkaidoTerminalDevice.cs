@@ -1112,7 +1112,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 						catch (PacketException)
 						{
 							// A malformed reply is treated as damage code 4.
-							throw new LogException(4, LogError.GetLogErrorString(4));
+							throw new LogException(LogError.PacketException, LogError.GetLogErrorString(LogError.PacketException));
 						}
 					}
 					catch (LogException ex)

@@ -1178,7 +1178,7 @@ namespace TalsaTix.Devices.Patrol
                         }
                         catch (PacketException)
                         {
-                            throw new LogException(4, LogError.GetLogErrorString(4));
+                            throw new LogException(LogError.PacketException, LogError.GetLogErrorString(LogError.PacketException));
                         }
                     }
                     #region Hibakezelés

@@ -1164,7 +1164,7 @@ namespace TalsaTix.Devices.RFIDReader4
                     {
                         // Any packet-level failure while reading is recorded the same way as a
                         // damaged file, with code 4.
-                        throw new LogException(4, LogError.GetLogErrorString(4));
+                        throw new LogException(LogError.PacketException, LogError.GetLogErrorString(LogError.PacketException));
                     }
                 }
                 catch (LogException sluex)

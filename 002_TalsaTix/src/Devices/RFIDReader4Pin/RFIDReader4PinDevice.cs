@@ -1200,7 +1200,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                     }
                     catch (PacketException)
                     {
-                        throw new LogException(0x04, LogError.GetLogErrorString(0x04));
+                        throw new LogException(LogError.PacketException, LogError.GetLogErrorString(LogError.PacketException));
                     }
                     #endregion
 

@@ -1070,7 +1070,7 @@ namespace TalsaTix.Devices.RFIDTerminal
                     catch (PacketException e)
                     {
                         // A malformed reply is recorded as damage code 4.
-                        throw new LogException(4, LogError.GetLogErrorString(4));
+                        throw new LogException(LogError.PacketException, LogError.GetLogErrorString(LogError.PacketException));
                     }
                 }
                 catch (LogException le)

@@ -1077,7 +1077,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
           }
           catch (PacketException)
           {
-            throw new LogException(4, LogError.GetLogErrorString(4));
+            throw new LogException(LogError.PacketException, LogError.GetLogErrorString(LogError.PacketException));
           }
         }
         catch (LogException lex)
