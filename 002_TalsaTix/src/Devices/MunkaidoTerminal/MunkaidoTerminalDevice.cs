@@ -1276,7 +1276,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 									dbtranzakcioEsemeny.Kartya.Vendeg.Id = dbkartyaIdVendegId.VendegId;
 									dbtranzakcioEsemeny.Eszkoz.Id = this.DBDevice.Id;
 									dbtranzakcioEsemeny.Zona.Id = this.DBDevice.Zona.Id;
-									dbtranzakcioEsemeny.Tipus = 1;
+									dbtranzakcioEsemeny.Tipus = (int)TranzakcioEsemenyTipusEnum.Belepes;
 									dbtranzakcioEsemeny.NaploRekordId = baseLogPacket.NaploLogFileRekordId;
 									dbtranzakcioEsemeny.DatumIdo = baseLogPacket.DTDatumIdo;
 									dbtranzakcioEsemeny.MozgasJogcimId = packetKartyaSzam.MozgasJogcim;
@@ -1301,7 +1301,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 									dbtranzakcioEsemeny.Kartya.Vendeg.Id = dbkartyaIdVendegId.VendegId;
 									dbtranzakcioEsemeny.Eszkoz.Id = this.DBDevice.Id;
 									dbtranzakcioEsemeny.Zona.Id = this.DBDevice.Zona.Id;
-									dbtranzakcioEsemeny.Tipus = 4;
+									dbtranzakcioEsemeny.Tipus = (int)TranzakcioEsemenyTipusEnum.Kilepes;
 									dbtranzakcioEsemeny.NaploRekordId = baseLogPacket.NaploLogFileRekordId;
 									dbtranzakcioEsemeny.DatumIdo = baseLogPacket.DTDatumIdo;
 									dbtranzakcioEsemeny.MozgasJogcimId = packetKartyaSzam.MozgasJogcim;
@@ -1326,7 +1326,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 									dbtranzakcioEsemeny.Kartya.Vendeg.Id = dbkartyaIdVendegId.VendegId;
 									dbtranzakcioEsemeny.Eszkoz.Id = this.DBDevice.Id;
 									dbtranzakcioEsemeny.Zona.Id = this.DBDevice.Zona.Id;
-									dbtranzakcioEsemeny.Tipus = 3;
+									dbtranzakcioEsemeny.Tipus = (int)TranzakcioEsemenyTipusEnum.Athaladas;
 									dbtranzakcioEsemeny.NaploRekordId = baseLogPacket.NaploLogFileRekordId;
 									dbtranzakcioEsemeny.DatumIdo = baseLogPacket.DTDatumIdo;
 									dbtranzakcioEsemeny.MozgasJogcimId = packetKartyaSzam.MozgasJogcim;

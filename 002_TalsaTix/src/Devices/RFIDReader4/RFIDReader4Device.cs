@@ -1313,7 +1313,7 @@ namespace TalsaTix.Devices.RFIDReader4
                                 te.Kartya.Vendeg.Id = k.VendegId;
                                 te.Eszkoz.Id = DBDevice.Id;
                                 te.Zona.Id = DBDevice.Zona.Id;
-                                te.Tipus = 1;
+                                te.Tipus = (int)TranzakcioEsemenyTipusEnum.Belepes;
                                 te.NaploRekordId = baseLog.NaploLogFileRekordId;
                                 te.DatumIdo = baseLog.DTDatumIdo;
                                 _repoTranzakcioEsemeny.TranzakcioEsemenyRegisztracio(te);
@@ -1342,7 +1342,7 @@ namespace TalsaTix.Devices.RFIDReader4
                                 te.Kartya.Vendeg.Id = k.VendegId;
                                 te.Eszkoz.Id = DBDevice.Id;
                                 te.Zona.Id = DBDevice.Zona.Id;
-                                te.Tipus = 4;
+                                te.Tipus = (int)TranzakcioEsemenyTipusEnum.Kilepes;
                                 te.NaploRekordId = baseLog.NaploLogFileRekordId;
                                 te.DatumIdo = baseLog.DTDatumIdo;
                                 _repoTranzakcioEsemeny.TranzakcioEsemenyRegisztracio(te);
@@ -1370,7 +1370,7 @@ namespace TalsaTix.Devices.RFIDReader4
                                 te.Kartya.Vendeg.Id = k.VendegId;
                                 te.Eszkoz.Id = DBDevice.Id;
                                 te.Zona.Id = DBDevice.Zona.Id;
-                                te.Tipus = 3;
+                                te.Tipus = (int)TranzakcioEsemenyTipusEnum.Athaladas;
                                 te.NaploRekordId = baseLog.NaploLogFileRekordId;
                                 te.DatumIdo = baseLog.DTDatumIdo;
                                 _repoTranzakcioEsemeny.TranzakcioEsemenyRegisztracio(te);

@@ -1347,7 +1347,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                                 te.Kartya.Vendeg.Id = kartyaIdVendegId110.VendegId;
                                 te.Eszkoz.Id = DBDevice.Id;
                                 te.Zona.Id = DBDevice.Zona.Id;
-                                te.Tipus = 0x01;
+                                te.Tipus = (int)TranzakcioEsemenyTipusEnum.Belepes;
                                 te.NaploRekordId = baseLog.NaploLogFileRekordId;
                                 te.DatumIdo = baseLog.DTDatumIdo;
                                 _repoTranzakcioEsemeny.TranzakcioEsemenyRegisztracio(te);
@@ -1379,7 +1379,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                                 te.Kartya.Vendeg.Id = kartyaIdVendegId120.VendegId;
                                 te.Eszkoz.Id = DBDevice.Id;
                                 te.Zona.Id = DBDevice.Zona.Id;
-                                te.Tipus = 0x04;
+                                te.Tipus = (int)TranzakcioEsemenyTipusEnum.Kilepes;
                                 te.NaploRekordId = baseLog.NaploLogFileRekordId;
                                 te.DatumIdo = baseLog.DTDatumIdo;
                                 _repoTranzakcioEsemeny.TranzakcioEsemenyRegisztracio(te);
@@ -1411,7 +1411,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                                 te.Kartya.Vendeg.Id = kartyaIdVendegId.VendegId;
                                 te.Eszkoz.Id = DBDevice.Id;
                                 te.Zona.Id = DBDevice.Zona.Id;
-                                te.Tipus = 0x03;
+                                te.Tipus = (int)TranzakcioEsemenyTipusEnum.Athaladas;
                                 te.NaploRekordId = baseLog.NaploLogFileRekordId;
                                 te.DatumIdo = baseLog.DTDatumIdo;
                                 _repoTranzakcioEsemeny.TranzakcioEsemenyRegisztracio(te);
