@@ -1260,7 +1260,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 					// number not found in the database is stored as an unknown-card row instead.
 					switch (baseLogPacket.LogTipus)
 					{
-						case 110:
+						case (byte)enmLogTipus.Belepes:
 							{
 								PacketKartyaSzam packetKartyaSzam = baseLogPacket.ILog as PacketKartyaSzam;
 								DBKartyaIdVendegId dbkartyaIdVendegId = this._repoVendeg.KartyaIdVendegIdLekerdezesKartyaszamAlapjan(packetKartyaSzam.GetKartyaSzam(DBKartya.MIFARE.Tipus), packetKartyaSzam.GetKartyaSzabvany());
@@ -1285,7 +1285,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 								}
 								break;
 							}
-						case 120:
+						case (byte)enmLogTipus.Kilepes:
 							{
 								PacketKartyaSzam packetKartyaSzam = baseLogPacket.ILog as PacketKartyaSzam;
 								DBKartyaIdVendegId dbkartyaIdVendegId = this._repoVendeg.KartyaIdVendegIdLekerdezesKartyaszamAlapjan(packetKartyaSzam.GetKartyaSzam(DBKartya.MIFARE.Tipus), packetKartyaSzam.GetKartyaSzabvany());
@@ -1310,7 +1310,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 								}
 								break;
 							}
-						case 125:
+						case (byte)enmLogTipus.Athaladas:
 							{
 								PacketKartyaSzam packetKartyaSzam = baseLogPacket.ILog as PacketKartyaSzam;
 								DBKartyaIdVendegId dbkartyaIdVendegId = this._repoVendeg.KartyaIdVendegIdLekerdezesKartyaszamAlapjan(packetKartyaSzam.GetKartyaSzam(DBKartya.MIFARE.Tipus), packetKartyaSzam.GetKartyaSzabvany());
@@ -1382,7 +1382,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 				{
 					switch (baseLogPacket.LogTipus)
 					{
-						case 1:
+						case (byte)enmLogTipus.PowerReset:
 							this._deviceInformation.DBDevice.UjraindulasokSzama += 1u;
 							this._isDeviceInformationChanged = true;
 							break;
@@ -1400,7 +1400,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 			parameters = new List<IDbDataParameter>();
 			string result;
 			// Log type 10 produces no SQL, so the caller inserts no record for it.
-			if (baseLog.LogTipus == 10)
+			if (baseLog.LogTipus == (byte)enmLogTipus.IdoEltolas)
 			{
 				result = "";
 			}
