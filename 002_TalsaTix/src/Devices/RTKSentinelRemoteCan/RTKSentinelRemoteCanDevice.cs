@@ -134,14 +134,14 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
 
         if (!isBootLoaderReload)
         {
-          BasePacket basePacket6 = new BasePacket(6);
-          BasePacketWithDataArray basePacket6Response = new BasePacketWithDataArray();
-          if (!CallCommand(basePacket6, basePacket6Response, Timeout))
+          BasePacket clearRequest = new BasePacket(6);
+          BasePacketWithDataArray clearResponse = new BasePacketWithDataArray();
+          if (!CallCommand(clearRequest, clearResponse, Timeout))
           {
             DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Error, "Clear parancsra nem érkezett válasz.");
             return result;
           }
-          if (basePacket6Response.Adatok[0] == 0)
+          if (clearResponse.Adatok[0] == 0)
           {
             DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Error, "Clear parancs végrehajtása sikertelen volt.");
             return result;
@@ -150,11 +150,11 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
 
         // BootLoader elindítása
         FlashWriteRequestPacket flashPacket = new FlashWriteRequestPacket(0, new byte[PACKETSIZE]);
-        BasePacketWithData basePacketWithData6 = new BasePacketWithData(flashPacket);
-        basePacketWithData6.Command = 10;
+        BasePacketWithData writeRequest = new BasePacketWithData(flashPacket);
+        writeRequest.Command = 10;
 
         FlashWriteResponsePacket flashResponse = new FlashWriteResponsePacket();
-        BasePacketWithData basePacketWithData6Response = new BasePacketWithData(flashResponse);
+        BasePacketWithData writeResponse = new BasePacketWithData(flashResponse);
         int sdErrorCount = 0;
         using (MemoryStream ms = new MemoryStream(firmwareData))
         {
@@ -175,14 +175,14 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
 
             if (byteReadCount <= 0) break;
 
-            if (!CallCommand(basePacketWithData6, basePacketWithData6Response, 10000))
+            if (!CallCommand(writeRequest, writeResponse, 10000))
             {
-              DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Error, "Szektor irasa sikertelen volt: PacketID:{0}, Address:{1}", basePacketWithData6.PacketID, flashPacket.FlashAddress);
+              DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Error, "Szektor irasa sikertelen volt: PacketID:{0}, Address:{1}", writeRequest.PacketID, flashPacket.FlashAddress);
               return result;
             }
             else if (!flashResponse.IsSuccess)
             {
-              DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Error, "Szektor irasa sikertelen: PacketID:{0}, Address:{1}, ValaszKod:{2}", basePacketWithData6.PacketID, flashPacket.FlashAddress, flashResponse.IsSuccess);
+              DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Error, "Szektor irasa sikertelen: PacketID:{0}, Address:{1}, ValaszKod:{2}", writeRequest.PacketID, flashPacket.FlashAddress, flashResponse.IsSuccess);
               sdErrorCount++;
               if (sdErrorCount > 5)
               {
@@ -192,7 +192,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
             }
             else
             {
-              DeviceLogger.AddLog(string.Format("{0}", GyariSzam), LogLevel.Debug, "Szektor irasa sikeres: PacketID:{0}, Address:{1}, ByteTömbIndex: {2}", basePacketWithData6.PacketID, flashPacket.FlashAddress, byteArrayIndex);
+              DeviceLogger.AddLog(string.Format("{0}", GyariSzam), LogLevel.Debug, "Szektor irasa sikeres: PacketID:{0}, Address:{1}, ByteTömbIndex: {2}", writeRequest.PacketID, flashPacket.FlashAddress, byteArrayIndex);
 
               sdErrorCount = 0;
               flashPacket.FlashAddress += (uint)PACKETSIZE;
