@@ -134,7 +134,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
 
         if (!isBootLoaderReload)
         {
-          BasePacket clearRequest = new BasePacket(6);
+          BasePacket clearRequest = new BasePacket(Command.FLASH_TORLES);
           BasePacketWithDataArray clearResponse = new BasePacketWithDataArray();
           if (!CallCommand(clearRequest, clearResponse, Timeout))
           {
@@ -151,7 +151,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
         // BootLoader elindítása
         FlashWriteRequestPacket flashPacket = new FlashWriteRequestPacket(0, new byte[PACKETSIZE]);
         BasePacketWithData writeRequest = new BasePacketWithData(flashPacket);
-        writeRequest.Command = 10;
+        writeRequest.Command = Command.FLASH_IRAS;
 
         FlashWriteResponsePacket flashResponse = new FlashWriteResponsePacket();
         BasePacketWithData writeResponse = new BasePacketWithData(flashResponse);
@@ -239,7 +239,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
 
         DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "BootLoader parancs kuldese...");
         BasePacketWithDataArray basePacket12Response = new BasePacketWithDataArray();
-        _pd.Send(_pd.PacketInterpreter, (new BasePacket((byte)12, DeviceAddress)).ToBytes());
+        _pd.Send(_pd.PacketInterpreter, (new BasePacket(Command.BOOT_LOADER, DeviceAddress)).ToBytes());
         DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "A frissites sikeres volt.");
         result = true;
 
@@ -968,7 +968,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
       {
         if (_packetAsyncParamsVersion != null)
         {
-          CallCommand(new BasePacket(90), new BasePacket(), Timeout);
+          CallCommand(new BasePacket(Command.PARAMETER_VALASZ), new BasePacket(), Timeout);
           _statusExtendedPacket.StatusPacket.ParamsVersion = _packetAsyncParamsVersion.Verzio;
           _packetAsyncParamsVersion = null;
         }
@@ -1510,14 +1510,14 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
       DeviceLogger.AddLog(LogLevel.Information, string.Format("Naplo logfile lekérdezése. file sorszám: {0}", fileSorszam));
       LogReadResponseWithFileId lrwfidPacket = new LogReadResponseWithFileId();
       BasePacketWithData bpwd = new BasePacketWithData(lrwfidPacket);
-      CallCommand(new BasePacketWithDataArray(0x30, BitConverter.GetBytes(fileSorszam)), bpwd, Timeout);
+      CallCommand(new BasePacketWithDataArray(Command.NAPLO, BitConverter.GetBytes(fileSorszam)), bpwd, Timeout);
       return lrwfidPacket;
     }
 
     private bool _getSettings(AParameters settingsPacket)
     {
       DeviceLogger.AddLog(LogLevel.Debug, string.Format("Eszköz beállítások lekerdezese."));
-      BasePacket requestPacket = new BasePacket(0x46);
+      BasePacket requestPacket = new BasePacket(Command.GET_SETTINGS_ALL);
       BasePacketWithData responsePacket = new BasePacketWithData(settingsPacket);
       return CallCommand(requestPacket, responsePacket, Timeout);
     }
@@ -1527,7 +1527,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
       DeviceLogger.AddLog(LogLevel.Debug, "Eszköz beállítások kuldese.");
       BasePacketWithData bpwdRequest = new BasePacketWithData(settings);
       bpwdRequest.Address = DeviceAddress;
-      bpwdRequest.Command = 0x44;
+      bpwdRequest.Command = Command.SET_SETTINGS_ALL;
       BasePacket bpResponse = new BasePacket();
       return CallCommand(bpwdRequest, bpResponse, Timeout, parancs);
     }
@@ -1539,7 +1539,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
       byte[] value = BitConverter.GetBytes((ushort)port);
       BasePacketWithDataArray bpwdRequest = new BasePacketWithDataArray();
       bpwdRequest.Adatok = new byte[] { opcode, value[0], value[1] };
-      bpwdRequest.Command = 0x40;
+      bpwdRequest.Command = Command.SET_SETTING;
       BasePacket bpResponse = new BasePacket();
       return CallCommand(bpwdRequest, bpResponse, Timeout);
     }
@@ -1552,7 +1552,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
       byte[] temp = BitConverter.GetBytes(verzio);
       settingsVersion[1] = temp[0];
       settingsVersion[2] = temp[1];
-      BasePacketWithDataArray requestPacket = new BasePacketWithDataArray(0x40, settingsVersion);
+      BasePacketWithDataArray requestPacket = new BasePacketWithDataArray(Command.SET_SETTING, settingsVersion);
       CallCommand(requestPacket, new BasePacket(), Timeout);
     }
 
@@ -1560,7 +1560,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
     {
       DeviceLogger.AddLog(LogLevel.Debug, "Ora pontosito.");
       PacketOraPontositoSzerver packetOraPont = new PacketOraPontositoSzerver(DateTime.UtcNow);
-      BasePacketWithData basePacket = new BasePacketWithData(0x48, DeviceAddress, packetOraPont);
+      BasePacketWithData basePacket = new BasePacketWithData(Command.SET_DATETIME, DeviceAddress, packetOraPont);
       CallCommand(basePacket, new BasePacket(), Timeout, parancs);
     }
 
@@ -1568,18 +1568,18 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
     {
       DeviceLogger.AddLog(LogLevel.Information, string.Format("Eszköz azonositó kibővített változatának lekérdezése."));
       BasePacketWithData bpwd = new BasePacketWithData(idExtendedPacket);
-      return CallCommand(new BasePacketWithDataArray(0x16, new byte[] { 0x45 }), bpwd, Timeout);
+      return CallCommand(new BasePacketWithDataArray(Command.ID_NEW, new byte[] { 0x45 }), bpwd, Timeout);
     }
 
     private bool _getStatusExtended(StatusExtendedPacket statusPacket)
     {
       BasePacketWithData bpwd = new BasePacketWithData(statusPacket);
-      return CallCommand(new BasePacketWithDataArray(0x10, new byte[] { 0x45 }), bpwd, Timeout);
+      return CallCommand(new BasePacketWithDataArray(Command.STATUS, new byte[] { 0x45 }), bpwd, Timeout);
     }
 
     private void _reset(DBParancs parancs)
     {
-      BasePacketWithData bpwd = new BasePacketWithData(0x20, new ResetPacket(parancs.Id));
+      BasePacketWithData bpwd = new BasePacketWithData(Command.RESET, new ResetPacket(parancs.Id));
       BasePacket bp = new BasePacket();
       CallCommand(bpwd, bp, Timeout, parancs);
     }
@@ -1589,7 +1589,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
       PacketGyariAllapotWithFileId gaPacket = new PacketGyariAllapotWithFileId(parancs.Id, fileSorszam);
       DeviceLogger.AddLog(LogLevel.Debug, string.Format("Eszköz gyári állapotba állítása. ParancsRecrodId: {0}, file sorszám: {1}", gaPacket.RecordId, gaPacket.FileIndex));
       BasePacket bp = new BasePacket();
-      return CallCommand(new BasePacketWithData(0x22, gaPacket), bp, Timeout, parancs);
+      return CallCommand(new BasePacketWithData(Command.GYARI_ALLAPOT, gaPacket), bp, Timeout, parancs);
     }
 
     private void _inic(uint fileSorszam, DBParancs parancs)
@@ -1597,13 +1597,13 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
       _setSettingsVersion(0);
       PacketInicWithFileId inicPacket = new PacketInicWithFileId(fileSorszam, parancs.Id);
       DeviceLogger.AddLog(LogLevel.Debug, string.Format("Inicializálás parancs. File sorszám: {0}", fileSorszam));
-      BasePacketWithData bpwd = new BasePacketWithData(0x24, DeviceAddress, inicPacket);
+      BasePacketWithData bpwd = new BasePacketWithData(Command.INICIALIZALAS, DeviceAddress, inicPacket);
       CallCommand(bpwd, new BasePacket(), Timeout, parancs);
     }
 
     private bool _ping()
     {
-      BasePacketWithDataArray bpwdRequest = new BasePacketWithDataArray(0xF0, new byte[] { 0xAF });
+      BasePacketWithDataArray bpwdRequest = new BasePacketWithDataArray(Command.PING, new byte[] { 0xAF });
       BasePacketWithDataArray bpwdResponse = new BasePacketWithDataArray();
       bpwdResponse.Adatok = new byte[1];
       //Az eszköz válaszból leellenőrizhetjük a remote vagy service üzemmódot
@@ -1613,21 +1613,21 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
     private void _off(DBParancs parancs = null)
     {
       OffPacket packetOff = new OffPacket();
-      BasePacketWithData basePacket = new BasePacketWithData(0x26, DeviceAddress, packetOff);
+      BasePacketWithData basePacket = new BasePacketWithData(Command.OFF, DeviceAddress, packetOff);
       CallCommand(basePacket, new BasePacket(), Timeout, parancs);
     }
 
     private void _sleep(DBParancs parancs = null)
     {
       PacketSleep packetSleep = new PacketSleep();
-      BasePacketWithData basePacket = new BasePacketWithData(0x28, DeviceAddress, packetSleep);
+      BasePacketWithData basePacket = new BasePacketWithData(Command.SLEEP, DeviceAddress, packetSleep);
       CallCommand(basePacket, new BasePacket(), Timeout, parancs);
     }
 
     private void _keep(DBParancs parancs = null)
     {
       KeepPacket packetKeep = new KeepPacket();
-      BasePacketWithData basePacket = new BasePacketWithData(0x2A, DeviceAddress, packetKeep);
+      BasePacketWithData basePacket = new BasePacketWithData(Command.KEEP, DeviceAddress, packetKeep);
       CallCommand(basePacket, new BasePacket(), Timeout, parancs);
     }
     #endregion
