@@ -163,7 +163,7 @@ namespace TalsaTix.Devices.RFIDReader4
 
                 if (!isClearended)
                 {
-                    BasePacket clearPacket = new BasePacket((byte)6);
+                    BasePacket clearPacket = new BasePacket(Command.FLASH_TORLES);
                     BasePacketWithDataArray responseClear = new BasePacketWithDataArray();
 
                     if (!CallCommand(clearPacket, responseClear, Timeout, null))
@@ -189,7 +189,7 @@ namespace TalsaTix.Devices.RFIDReader4
                 // abort the update.
                 FlashWriteRequestPacket requestWrite = new FlashWriteRequestPacket((uint)0, new byte[PACKETSIZE]);
                 BasePacketWithData writeDataPacket = new BasePacketWithData(requestWrite);
-                writeDataPacket.Command = 10;
+                writeDataPacket.Command = Command.FLASH_IRAS;
 
                 FlashWriteResponsePacket responseWrite = new FlashWriteResponsePacket();
                 BasePacketWithData writeResponseData = new BasePacketWithData(responseWrite);
@@ -303,7 +303,7 @@ namespace TalsaTix.Devices.RFIDReader4
 
                 // The final command is sent without waiting for a response, and the device is not
                 // contacted afterwards.
-                _pd.Send(_pd.PacketInterpreter, new BasePacket((byte)12, DeviceAddress).ToBytes());
+                _pd.Send(_pd.PacketInterpreter, new BasePacket(Command.BOOT_LOADER, DeviceAddress).ToBytes());
 
                 DeviceLogger.AddLog($"DeviceID: {GyariSzam}", LogLevel.Debug, "A frissites sikeres volt.");
                 result = true;
@@ -1008,7 +1008,7 @@ namespace TalsaTix.Devices.RFIDReader4
             {
                 if (_packetAsyncParamsVersion != null)
                 {
-                    CallCommand(new BasePacket((byte)90), new BasePacket(), Timeout, null);
+                    CallCommand(new BasePacket(Command.PARAMETER_VALASZ), new BasePacket(), Timeout, null);
                     _statusExtendedPacket.StatusPacket.ParamsVersion = _packetAsyncParamsVersion.Verzio;
                     _packetAsyncParamsVersion = null;
                 }
@@ -1687,7 +1687,7 @@ namespace TalsaTix.Devices.RFIDReader4
             LogReadResponseWithFileId p = new LogReadResponseWithFileId();
             BasePacketWithData wp = new BasePacketWithData(p);
             // The file number is sent as its 4 BitConverter bytes.
-            CallCommand(new BasePacketWithDataArray((byte)48, BitConverter.GetBytes(fileSorszam)), wp, Timeout, null);
+            CallCommand(new BasePacketWithDataArray(Command.NAPLO, BitConverter.GetBytes(fileSorszam)), wp, Timeout, null);
 
             return p;
         }
@@ -1695,7 +1695,7 @@ namespace TalsaTix.Devices.RFIDReader4
         private bool _getSettings(AParameters settingsPacket)
         {
             DeviceLogger.AddLog(LogLevel.Debug, $"Eszköz beállítások lekerdezese.");
-            BasePacket request = new BasePacket((byte)70);
+            BasePacket request = new BasePacket(Command.GET_SETTINGS_ALL);
             BasePacketWithData response = new BasePacketWithData(settingsPacket);
             return CallCommand(request, response, Timeout, null);
         }
@@ -1705,7 +1705,7 @@ namespace TalsaTix.Devices.RFIDReader4
             DeviceLogger.AddLog(LogLevel.Debug, $"Eszköz beállítások kuldese.");
             BasePacketWithData request = new BasePacketWithData(settings);
             request.Address = DeviceAddress;
-            request.Command = 68;
+            request.Command = Command.SET_SETTINGS_ALL;
             BasePacket response = new BasePacket();
             return CallCommand(request, response, Timeout, parancs);
         }
@@ -1719,7 +1719,7 @@ namespace TalsaTix.Devices.RFIDReader4
             var verzioBytes = BitConverter.GetBytes(verzio);
             data[1] = verzioBytes[0];
             data[2] = verzioBytes[1];
-            BasePacketWithDataArray paramVerzio = new BasePacketWithDataArray((byte)64, data);
+            BasePacketWithDataArray paramVerzio = new BasePacketWithDataArray(Command.SET_SETTING, data);
             CallCommand(paramVerzio, new BasePacket(), Timeout, null);
         }
 
@@ -1728,7 +1728,7 @@ namespace TalsaTix.Devices.RFIDReader4
             DeviceLogger.AddLog(LogLevel.Debug, "Ora pontosito.");
             // Sends the server's local time.
             PacketOraPontositoSzerver packet = new PacketOraPontositoSzerver(DateTime.Now);
-            BasePacketWithData packetData = new BasePacketWithData((byte)72, DeviceAddress, packet);
+            BasePacketWithData packetData = new BasePacketWithData(Command.SET_DATETIME, DeviceAddress, packet);
 
             CallCommand(packetData, new BasePacket(), Timeout, parancs);
         }
@@ -1738,7 +1738,7 @@ namespace TalsaTix.Devices.RFIDReader4
             DeviceLogger.AddLog(LogLevel.Information, $"Eszköz azonositó lekérdezése.");
             BasePacketWithData p = new BasePacketWithData(idPacket);
 
-            return CallCommand(new BasePacket((byte)22), p, Timeout, null);
+            return CallCommand(new BasePacket(Command.ID_NEW), p, Timeout, null);
         }
 
         private bool _getIDExtended(IDExtendedPacket idExtendedPacket)
@@ -1748,18 +1748,18 @@ namespace TalsaTix.Devices.RFIDReader4
 
             // The extended ID uses the same command as the plain ID, with a one-byte parameter of
             // 69.
-            return CallCommand(new BasePacketWithDataArray((byte)22, new byte[] { 69 }), p, Timeout, null);
+            return CallCommand(new BasePacketWithDataArray(Command.ID_NEW, new byte[] { 69 }), p, Timeout, null);
         }
 
         private bool _getStatusExtended(StatusExtendedPacket statusPacket)
         {
             BasePacketWithData p = new BasePacketWithData(statusPacket);
-            return CallCommand(new BasePacketWithDataArray((byte)16, new byte[] { 69 }), p, Timeout, null);
+            return CallCommand(new BasePacketWithDataArray(Command.STATUS, new byte[] { 69 }), p, Timeout, null);
         }
 
         private void _reset(DBParancs parancs)
         {
-            BasePacketWithData p = new BasePacketWithData((byte)32, new ResetPacket(parancs.Id));
+            BasePacketWithData p = new BasePacketWithData(Command.RESET, new ResetPacket(parancs.Id));
             BasePacket response = new BasePacket();
             CallCommand(p, response, Timeout, parancs);
         }
@@ -1770,7 +1770,7 @@ namespace TalsaTix.Devices.RFIDReader4
 
             DeviceLogger.AddLog(LogLevel.Debug, $"Eszköz gyári állapotba állítása. ParancsRecrodId: {gaPacket.RecordId}, file sorszám: {gaPacket.FileIndex}");
             BasePacket response = new BasePacket();
-            return CallCommand(new BasePacketWithData((byte)34, gaPacket), response, Timeout, parancs);
+            return CallCommand(new BasePacketWithData(Command.GYARI_ALLAPOT, gaPacket), response, Timeout, parancs);
         }
 
         private void _inic(uint fileSorszam, DBParancs parancs)
@@ -1782,7 +1782,7 @@ namespace TalsaTix.Devices.RFIDReader4
             PacketInicWithFileId initPacket = new PacketInicWithFileId(fileSorszam, parancs.Id);
 
             DeviceLogger.AddLog(LogLevel.Debug, $"Inicializálás parancs. File sorszám: {fileSorszam}");
-            BasePacketWithData packetData = new BasePacketWithData((byte)36, DeviceAddress, initPacket);
+            BasePacketWithData packetData = new BasePacketWithData(Command.INICIALIZALAS, DeviceAddress, initPacket);
             BasePacket response = new BasePacket();
 
             CallCommand(packetData, response, Timeout, parancs);
@@ -2005,7 +2005,7 @@ namespace TalsaTix.Devices.RFIDReader4
 
         private bool _ping()
         {
-            BasePacketWithDataArray response = new BasePacketWithDataArray((byte)240, new byte[] { 175 });
+            BasePacketWithDataArray response = new BasePacketWithDataArray(Command.PING, new byte[] { 175 });
             BasePacketWithDataArray expectedResponse = new BasePacketWithDataArray();
             expectedResponse.Adatok = new byte[1];
             return CallCommand(response, expectedResponse, Timeout, null);

@@ -172,7 +172,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                 bool sikeresenFelaStorClear = false;
                 if (!sikeresenFelaStorClear)
                 {
-                    BasePacket clearPacket = new BasePacket((byte)0x06);
+                    BasePacket clearPacket = new BasePacket(Command.FLASH_TORLES);
                     BasePacketWithDataArray clearPacketResponse = new BasePacketWithDataArray();
                     // The clear command must be acknowledged with a nonzero first data byte before
                     // the flash is written. A zero byte or no reply at all stops the update.
@@ -195,7 +195,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                 FlashWriteRequestPacket fwreqp = new FlashWriteRequestPacket(0x00000000,
                     new byte[PACKETSIZE]);
                 BasePacketWithData fwreq = new BasePacketWithData(fwreqp);
-                fwreq.Command = 0x0A;
+                fwreq.Command = Command.FLASH_IRAS;
                 FlashWriteResponsePacket fwresp = new FlashWriteResponsePacket();
                 BasePacketWithData fwrep = new BasePacketWithData(fwresp);
 
@@ -311,7 +311,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                 DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "BootLoader parancs kuldese...");
                 // The command that starts the bootloader is sent without waiting for a reply,
                 // because the device restarts after receiving it.
-                _pd.Send(_pd.PacketInterpreter, new BasePacket(0x0C, DeviceAddress).ToBytes(), null);
+                _pd.Send(_pd.PacketInterpreter, new BasePacket(Command.BOOT_LOADER, DeviceAddress).ToBytes(), null);
 
                 DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "A frissites sikeres volt.");
                 success = true;
@@ -1046,7 +1046,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
             {
                 if (_packetAsyncParamsVersion != null)
                 {
-                    BasePacket acknowledgeResponse = new BasePacket((byte)0x5A);
+                    BasePacket acknowledgeResponse = new BasePacket(Command.PARAMETER_VALASZ);
                     BasePacket acknowledgeAnswerEmpty = new BasePacket();
                     this.CallCommand(acknowledgeResponse, acknowledgeAnswerEmpty, Timeout);
                     _statusExtendedPacket.StatusPacket.ParamsVersion = _packetAsyncParamsVersion.Verzio;
@@ -1754,14 +1754,14 @@ namespace TalsaTix.Devices.RFIDReader4Pin
             DeviceLogger.AddLog(LogLevel.Information, String.Format("Naplo logfile lekérdezése. file sorszám: {0}", fileSorszam));
             LogReadResponseWithFileId log = new LogReadResponseWithFileId();
             BasePacketWithData bprLogFile = new BasePacketWithData(log);
-            this.CallCommand(new BasePacketWithDataArray(0x30, BitConverter.GetBytes(fileSorszam)), bprLogFile, Timeout);
+            this.CallCommand(new BasePacketWithDataArray(Command.NAPLO, BitConverter.GetBytes(fileSorszam)), bprLogFile, Timeout);
             return log;
         }
 
         private bool _getSettings(AParameters settingsPacket)
         {
             DeviceLogger.AddLog(LogLevel.Debug, String.Format("Eszköz beállítások lekerdezese."));
-                BasePacket bprSettings = new BasePacket(0x46);
+                BasePacket bprSettings = new BasePacket(Command.GET_SETTINGS_ALL);
                 BasePacketWithData bprSettingsResponse = new BasePacketWithData(settingsPacket);
 
                 return CallCommand(bprSettings, bprSettingsResponse, Timeout);
@@ -1772,7 +1772,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
             DeviceLogger.AddLog(LogLevel.Debug, "Eszköz beállítások kuldese.");
             BasePacketWithData bpr = new BasePacketWithData(settings);
             bpr.Address = DeviceAddress;
-            bpr.Command = 0x44;
+            bpr.Command = Command.SET_SETTINGS_ALL;
             BasePacket bprResponse = new BasePacket();
 
             return this.CallCommand(bpr, bprResponse, Timeout, parancs);
@@ -1787,7 +1787,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
             byte[] versioumConv = BitConverter.GetBytes(verzio);
             verz[1] = versioumConv[0];
             verz[2] = versioumConv[1];
-            BasePacketWithDataArray bprVerzio = new BasePacketWithDataArray(0x40, verz);
+            BasePacketWithDataArray bprVerzio = new BasePacketWithDataArray(Command.SET_SETTING, verz);
 
             BasePacket bprVerzioResponse = new BasePacket();
             this.CallCommand(bprVerzio, bprVerzioResponse, Timeout);
@@ -1797,7 +1797,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
         {
             DeviceLogger.AddLog(LogLevel.Debug, "Ora pontosito.");
             PacketOraPontositoSzerver opsz = new PacketOraPontositoSzerver(DateTime.Now);
-            BasePacketWithData bprOra = new BasePacketWithData(0x48, DeviceAddress, opsz);
+            BasePacketWithData bprOra = new BasePacketWithData(Command.SET_DATETIME, DeviceAddress, opsz);
 
             BasePacket bprOraResponse = new BasePacket();
             this.CallCommand(bprOra, bprOraResponse, Timeout, parancs);
@@ -1807,23 +1807,23 @@ namespace TalsaTix.Devices.RFIDReader4Pin
         {
             DeviceLogger.AddLog(LogLevel.Information, String.Format("Eszköz azonositó lekérdezése."));
             BasePacketWithData bprIDResponse = new BasePacketWithData(idPacket);
-            return this.CallCommand(new BasePacket(0x16), bprIDResponse, Timeout);
+            return this.CallCommand(new BasePacket(Command.ID_NEW), bprIDResponse, Timeout);
         }
         private bool _getIDExtended(IDExtendedPacket idExtendedPacket)
         {
             DeviceLogger.AddLog(LogLevel.Information, String.Format("Eszköz azonositó kibővített változatának lekérdezése."));
             BasePacketWithData bprIDExtendedResponse = new BasePacketWithData(idExtendedPacket);
-            return this.CallCommand(new BasePacketWithDataArray(0x16, new byte[] { 69 }), bprIDExtendedResponse, Timeout);
+            return this.CallCommand(new BasePacketWithDataArray(Command.ID_NEW, new byte[] { 69 }), bprIDExtendedResponse, Timeout);
         }
         private bool _getStatusExtended(StatusExtendedPacket statusPacket)
         {
             BasePacketWithData bprStatusRD4PinResponse = new BasePacketWithData(statusPacket);
-            return this.CallCommand(new BasePacketWithDataArray(0x10, new byte[] { 69 }), bprStatusRD4PinResponse, Timeout);
+            return this.CallCommand(new BasePacketWithDataArray(Command.STATUS, new byte[] { 69 }), bprStatusRD4PinResponse, Timeout);
         }
 
         private void _reset(DBParancs parancs)
         {
-            BasePacketWithData bprReset = new BasePacketWithData(0x20,new ResetPacket(parancs.Id));
+            BasePacketWithData bprReset = new BasePacketWithData(Command.RESET,new ResetPacket(parancs.Id));
 
             BasePacket bprResetResponse = new BasePacket();
             this.CallCommand(bprReset, bprResetResponse, Timeout, parancs);
@@ -1833,7 +1833,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
             PacketGyariAllapotWithFileId pga = new PacketGyariAllapotWithFileId(parancs.Id, fileSorszam);
 
             DeviceLogger.AddLog(LogLevel.Debug, String.Format("Eszköz gyári állapotba állítása. ParancsRecrodId: {0}, file sorszám: {1}", pga.RecordId, pga.FileIndex)); 
-            BasePacketWithData bprGyAllapot = new BasePacketWithData(0x22, pga);
+            BasePacketWithData bprGyAllapot = new BasePacketWithData(Command.GYARI_ALLAPOT, pga);
 
             BasePacket bprGyAllapotResponse = new BasePacket();
             return this.CallCommand(bprGyAllapot, bprGyAllapotResponse, Timeout, parancs);
@@ -1845,7 +1845,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
             _setSettingsVersion(0);
             PacketInicWithFileId pic = new PacketInicWithFileId(fileSorszam, parancs.Id);
             DeviceLogger.AddLog(LogLevel.Debug, String.Format("Inicializálás parancs. File sorszám: {0}", fileSorszam));
-            BasePacketWithData bprInit = new BasePacketWithData(0x24, DeviceAddress, pic);
+            BasePacketWithData bprInit = new BasePacketWithData(Command.INICIALIZALAS, DeviceAddress, pic);
 
             BasePacket bprInitResponse = new BasePacket();
             this.CallCommand(bprInit, bprInitResponse, Timeout, parancs);
@@ -2073,7 +2073,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
 
         private bool _ping()
         {
-            BasePacketWithDataArray bprPing = new BasePacketWithDataArray(0xF0, new byte[] { 0xAF });
+            BasePacketWithDataArray bprPing = new BasePacketWithDataArray(Command.PING, new byte[] { 0xAF });
             BasePacketWithDataArray bprPingResponse = new BasePacketWithDataArray();
             bprPingResponse.Adatok = new byte[1];
             return CallCommand(bprPing, bprPingResponse, Timeout);
