@@ -174,7 +174,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
                 if (!isFolytatasBootLoader)
                 {
                     //Kódszelet törlés
-                    BasePacket SectorClearPacket = new BasePacket(0x06);
+                    BasePacket SectorClearPacket = new BasePacket(Command.FLASH_TORLES);
                     BasePacketWithDataArray valasz = new BasePacketWithDataArray();
                     if (!CallCommand(SectorClearPacket, valasz, Timeout))
                     {
@@ -192,7 +192,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
                 //KodSzelet írás
                 FlashWriteRequestPacket FlashWriteReqPacket = new FlashWriteRequestPacket(0, new byte[PACKETSIZE]);
                 BasePacketWithData FlashWritePacket = new BasePacketWithData(FlashWriteReqPacket);
-                FlashWritePacket.Command = 0x0A;
+                FlashWritePacket.Command = Command.FLASH_IRAS;
                 FlashWriteResponsePacket FlashWriteResPacket = new FlashWriteResponsePacket();
                 BasePacketWithData valasz1 = new BasePacketWithData(FlashWriteResPacket);
                 int errorCount = 0;
@@ -318,7 +318,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
 
                 // The final bootloader command is sent without waiting for a reply. After it, the
                 // device is expected to restart and close its connection.
-                _pd.Send(_pd.PacketInterpreter, new BasePacket(0x0C, this.DeviceAddress).ToBytes(), null);
+                _pd.Send(_pd.PacketInterpreter, new BasePacket(Command.BOOT_LOADER, this.DeviceAddress).ToBytes(), null);
 
                 DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), TalsaTix.Log.LogLevel.Debug, "A frissites sikeres volt.");
                 result = true;
@@ -1750,7 +1750,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
                            true : false;
 
             BasePacketWithData Packet = new BasePacketWithData(response);
-            CallCommand(new BasePacketWithDataArray(0x30, BitConverter.GetBytes(readIndex)), Packet, Timeout);
+            CallCommand(new BasePacketWithDataArray(Command.NAPLO, BitConverter.GetBytes(readIndex)), Packet, Timeout);
             return response;
         }
 
@@ -1758,7 +1758,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
         {
             DeviceLogger.AddLog(String.Format("DeviceID: {0}; ", GyariSzam), LogLevel.Debug,
                 String.Format("Eszkoz beallitasok lekerdezese."));
-            BasePacket bp = new BasePacket(0x46);
+            BasePacket bp = new BasePacket(Command.GET_SETTINGS_ALL);
             BasePacketWithData bpData = new BasePacketWithData(settingsPacket);
             return CallCommand(bp, bpData, Timeout);
         }
@@ -1770,7 +1770,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
 
             BasePacketWithData desair = new BasePacketWithData(settings);
             desair.Address = DeviceAddress;
-            desair.Command = 0x44;
+            desair.Command = Command.SET_SETTINGS_ALL;
             BasePacket gyari = new BasePacket();
 
             return CallCommand(desair, gyari, Timeout, parancs);
@@ -1790,7 +1790,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
             adatok[1] = verzioBytes[0];
             adatok[2] = verzioBytes[1];
 
-            var sv = new BasePacketWithDataArray((byte)0x40, adatok);
+            var sv = new BasePacketWithDataArray(Command.SET_SETTING, adatok);
 
             CallCommand(sv, new BasePacket(), Timeout);
         }
@@ -1799,7 +1799,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
         {
             DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "Ora pontosito.");
             PacketOraPontositoSzerver oop = new PacketOraPontositoSzerver(DateTime.Now);
-            BasePacketWithData bpd = new BasePacketWithData(0x48, DeviceAddress, oop);
+            BasePacketWithData bpd = new BasePacketWithData(Command.SET_DATETIME, DeviceAddress, oop);
             CallCommand(bpd, new BasePacket(), Timeout, parancs);
         }
 
@@ -1808,7 +1808,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
             DeviceLogger.AddLog(String.Format("DeviceID:{0}", GyariSzam), LogLevel.Information,
                     String.Format("Eszköz azonositó lekérdezése."));
             BasePacketWithData bpWithData = new BasePacketWithData(idPacket);
-            return CallCommand(new BasePacket(0x12), bpWithData, Timeout);
+            return CallCommand(new BasePacket(Command.ID), bpWithData, Timeout);
         }
 
         private bool _getIDExtended(IDExtendedPacket idExtendedPacket)
@@ -1818,20 +1818,20 @@ namespace TalsaTix.Devices.MultiRFIDReader
             BasePacketWithData bpWithData = new BasePacketWithData(idExtendedPacket);
             // The extra parameter byte 0x45 requests the extended ID answer rather than the plain
             // one.
-            return CallCommand(new BasePacketWithDataArray(0x12, new byte[] { 0x45 }), bpWithData, Timeout);
+            return CallCommand(new BasePacketWithDataArray(Command.ID, new byte[] { 0x45 }), bpWithData, Timeout);
         }
 
         private bool _getStatus(StatusPacket statusPacket)
         {
             BasePacketWithData bpData = new BasePacketWithData(statusPacket);
-            return CallCommand(new BasePacket(0x10), bpData, Timeout);
+            return CallCommand(new BasePacket(Command.STATUS), bpData, Timeout);
         }
 
         private void _inic(uint fileSorszam, uint rekordSorszam, DBParancs parancs = null)
         {
             PacketInicWithFileId inic = new PacketInicWithFileId(fileSorszam, rekordSorszam);
             DeviceLogger.AddLog(LogLevel.Debug, String.Format("Inicializálás parancs. Rekord sorszám: {0}, File sorszám: {1}", rekordSorszam, fileSorszam));
-            BasePacketWithData bpData = new BasePacketWithData(0x24, DeviceAddress, inic);
+            BasePacketWithData bpData = new BasePacketWithData(Command.INICIALIZALAS, DeviceAddress, inic);
             // Initialisation gets 12 seconds beyond the normal timeout, and the factory reset
             // below gets 15 seconds beyond it, because the device may take longer to respond to
             // these.
@@ -1840,7 +1840,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
 
         private void _reset(DBParancs parancs)
         {
-            BasePacketWithData bpData = new BasePacketWithData(0x20, new ResetPacket(parancs.Id));
+            BasePacketWithData bpData = new BasePacketWithData(Command.RESET, new ResetPacket(parancs.Id));
             BasePacket powerVoverPacket = new BasePacket();
 
             CallCommand(bpData, powerVoverPacket, Timeout, parancs);
@@ -1854,7 +1854,7 @@ namespace TalsaTix.Devices.MultiRFIDReader
                 "ParancsRecrodId: {0}, rekord Sorszám: {1}, file sorszám: {2}", ggyariP.RecordId, ggyariP.RecordIndex, ggyariP.FileIndex));
             BasePacket gyari = new BasePacket();
 
-            return CallCommand(new BasePacketWithData(0x22, ggyariP), gyari, Timeout + 15000, parancs);
+            return CallCommand(new BasePacketWithData(Command.GYARI_ALLAPOT, ggyariP), gyari, Timeout + 15000, parancs);
         }
 
     }

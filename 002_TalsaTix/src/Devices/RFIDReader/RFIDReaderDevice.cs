@@ -123,7 +123,7 @@ namespace TalsaTix.Devices.RFIDReader
                 // skipped, so blocks already written are kept.
                 if (!retry)
                 {
-                    BasePacket basePacket = new BasePacket(6);
+                    BasePacket basePacket = new BasePacket(Command.FLASH_TORLES);
                     BasePacketWithDataArray basePacketWithData = new BasePacketWithDataArray();
 
                     if (!CallCommand(basePacket, basePacketWithData, Timeout))
@@ -148,7 +148,7 @@ namespace TalsaTix.Devices.RFIDReader
                 FlashWriteRequestPacket _flashWriteRequestPacket = new FlashWriteRequestPacket(0, new byte[PACKETSIZE]);
 
                 BasePacketWithData _pwd = new BasePacketWithData(_flashWriteRequestPacket);
-                _pwd.Command = 10;
+                _pwd.Command = Command.FLASH_IRAS;
 
                 FlashWriteResponsePacket _flashWriteResponsePacket = new FlashWriteResponsePacket();
 
@@ -272,7 +272,7 @@ namespace TalsaTix.Devices.RFIDReader
                 DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "BootLoader parancs kuldese...");
 
                 //eszkoz ujraindul
-                _pd.Send(_pd.PacketInterpreter, new BasePacket((byte)12, DeviceAddress).ToBytes(), null);
+                _pd.Send(_pd.PacketInterpreter, new BasePacket(Command.BOOT_LOADER, DeviceAddress).ToBytes(), null);
                 #endregion
 
                 DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "A frissites sikeres volt.");
@@ -1715,7 +1715,7 @@ namespace TalsaTix.Devices.RFIDReader
             DeviceLogger.AddLog(string.Format("DeviceID:{0}", GyariSzam), LogLevel.Information, string.Format("Naplo logfile lekerdezese. readIndex: {0}", readIndex));
             LogReadResponse logReadResponse = new LogReadResponse();
             BasePacketWithData bpwd = new BasePacketWithData(logReadResponse);
-            CallCommand(new BasePacketWithDataArray(0x30, BitConverter.GetBytes(readIndex)), bpwd, Timeout);
+            CallCommand(new BasePacketWithDataArray(Command.NAPLO, BitConverter.GetBytes(readIndex)), bpwd, Timeout);
 
             return logReadResponse;
         }
@@ -1723,7 +1723,7 @@ namespace TalsaTix.Devices.RFIDReader
         private bool _getSettings(AParameters settingsPacket)
         {
             DeviceLogger.AddLog(string.Format("DeviceID: {0}; ", GyariSzam), LogLevel.Debug, string.Format("Eszkoz beallitasok lekerdezese."));
-            BasePacket bp = new BasePacket(0x46);
+            BasePacket bp = new BasePacket(Command.GET_SETTINGS_ALL);
             BasePacketWithData bpwd = new BasePacketWithData(settingsPacket);
 
             return CallCommand(bp, bpwd, Timeout);
@@ -1734,7 +1734,7 @@ namespace TalsaTix.Devices.RFIDReader
             DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "Eszkoz beallitasok kuldese.");
             BasePacketWithData pwd = new BasePacketWithData(settings);
             pwd.Address = DeviceAddress;
-            pwd.Command = 0x44;
+            pwd.Command = Command.SET_SETTINGS_ALL;
             BasePacket bp = new BasePacket();
 
             return CallCommand(pwd, bp, Timeout, parancs);
@@ -1752,7 +1752,7 @@ namespace TalsaTix.Devices.RFIDReader
             data[1] = tmp[0];
             data[2] = tmp[1];
 
-            BasePacketWithDataArray pw2s = new BasePacketWithDataArray(0x40, data);
+            BasePacketWithDataArray pw2s = new BasePacketWithDataArray(Command.SET_SETTING, data);
 
             CallCommand(pw2s, new BasePacket(), Timeout);
         }
@@ -1762,7 +1762,7 @@ namespace TalsaTix.Devices.RFIDReader
             DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "Ora pontosito.");
             PacketOraPontositoSzerver m = new PacketOraPontositoSzerver(DateTime.Now);
 
-            BasePacketWithData t2 = new BasePacketWithData((byte)0x48, DeviceAddress, m);
+            BasePacketWithData t2 = new BasePacketWithData(Command.SET_DATETIME, DeviceAddress, m);
 
             CallCommand(t2, new BasePacket(), Timeout, parancs);
         }
@@ -1771,7 +1771,7 @@ namespace TalsaTix.Devices.RFIDReader
         {
             DeviceLogger.AddLog(string.Format("DeviceID:{0}", GyariSzam), LogLevel.Information, string.Format("Eszköz azonositó lekérdezése."));
             BasePacketWithData pwd = new BasePacketWithData(idPacket);
-            return CallCommand(new BasePacket(0x12), pwd, Timeout);
+            return CallCommand(new BasePacket(Command.ID), pwd, Timeout);
         }
 
         private bool _getIDExtended(IDExtendedPacket idExtendedPacket)
@@ -1780,13 +1780,13 @@ namespace TalsaTix.Devices.RFIDReader
             BasePacketWithData pwd = new BasePacketWithData(idExtendedPacket);
             // Parameter 0x45 asks command 0x12 for the extended ID, not the basic one sent by
             // _getID.
-            return CallCommand(new BasePacketWithDataArray(0x12, new byte[] { 0x45 }), pwd, Timeout);
+            return CallCommand(new BasePacketWithDataArray(Command.ID, new byte[] { 0x45 }), pwd, Timeout);
         }
 
         private bool _getStatus(RFIDReaderStatusPacket statusPacket)
         {
             BasePacketWithData pwd = new BasePacketWithData(statusPacket);
-            return CallCommand(new BasePacket(0x10), pwd, Timeout);
+            return CallCommand(new BasePacket(Command.STATUS), pwd, Timeout);
         }
 
         private void _inic(DBParancs parancs = null)
@@ -1794,7 +1794,7 @@ namespace TalsaTix.Devices.RFIDReader
             DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "Inicializálás parancs.");
             PacketInic m = new PacketInic();
 
-            BasePacketWithData t2 = new BasePacketWithData(0x24, DeviceAddress, m);
+            BasePacketWithData t2 = new BasePacketWithData(Command.INICIALIZALAS, DeviceAddress, m);
 
             // Init gets 12 s on top of the normal timeout, and factory reset gets 15 s.
             CallCommand(t2, new BasePacket(), Timeout + 12000, parancs);
@@ -1802,7 +1802,7 @@ namespace TalsaTix.Devices.RFIDReader
 
         private void _reset(DBParancs parancs)
         {
-            BasePacketWithData pwd = new BasePacketWithData(0x20, new ResetPacket(parancs.Id));
+            BasePacketWithData pwd = new BasePacketWithData(Command.RESET, new ResetPacket(parancs.Id));
             BasePacket bp = new BasePacket();
 
             CallCommand(pwd, bp, Timeout, parancs);
@@ -1814,7 +1814,7 @@ namespace TalsaTix.Devices.RFIDReader
             DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, string.Format("Eszkoz gyári állapotba állítása. RecrodId: {0}", pga.RecordId));
             BasePacket bp = new BasePacket();
 
-            return CallCommand(new BasePacketWithData(0x22, pga), bp, Timeout + 15000, parancs);
+            return CallCommand(new BasePacketWithData(Command.GYARI_ALLAPOT, pga), bp, Timeout + 15000, parancs);
         }
         #endregion
     }
