@@ -154,7 +154,7 @@ namespace TalsaTix.Devices.Patrol
                 if (!folytatas)
                 {
                     #region Clear
-                    BasePacket reqCom = new BasePacket(6);
+                    BasePacket reqCom = new BasePacket(Command.FLASH_TORLES);
                     BasePacketWithDataArray respCom = new BasePacketWithDataArray();
 
                     if (!CallCommand(reqCom, respCom, Timeout))
@@ -293,7 +293,7 @@ namespace TalsaTix.Devices.Patrol
                 BasePacketWithDataArray respC = new BasePacketWithDataArray();
                 // The start command is only sent, with no response awaited, so success is reported
                 // as soon as it has gone out.
-                _pd.Send(_pd.PacketInterpreter, new BasePacket(12, DeviceAddress).ToBytes());
+                _pd.Send(_pd.PacketInterpreter, new BasePacket((byte)CommandCodes.BOOT_LOADER, DeviceAddress).ToBytes());
 
                 DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "A frissites sikeres volt.");
 
@@ -1065,7 +1065,7 @@ namespace TalsaTix.Devices.Patrol
                     // The async version notice is acknowledged with command 0x5A, and its version
                     // is then taken as the device's. This stops the settings loop from resending
                     // because of it.
-                    CallCommand(new BasePacket(0x5A), new BasePacket(), Timeout);
+                    CallCommand(new BasePacket(Command.PARAMETER_VALASZ), new BasePacket(), Timeout);
                     _statusExtendedPacket.StatusPacket.ParamsVersion = _packetAsyncParamsVersion.Verzio;
                     _packetAsyncParamsVersion = null;
                 }
@@ -1820,7 +1820,7 @@ namespace TalsaTix.Devices.Patrol
 
             BasePacketWithDataArray request = new BasePacketWithDataArray();
             request.Adatok = new byte[] { ujValtoztatasBitjei, portBehelyezettBytes[0], portBehelyezettBytes[1] };
-            request.Command = 0x40;
+            request.Command = Command.SET_SETTING;
             BasePacket response = new BasePacket();
             return CallCommand(request, response, Timeout);
         }
@@ -1833,7 +1833,7 @@ namespace TalsaTix.Devices.Patrol
             arr[0] = ujValtoztatasBitjei;
             arr[1] = verzioinc[0];
             arr[2] = verzioinc[1];
-            BasePacketWithDataArray rds = new BasePacketWithDataArray((byte)0x40, arr);
+            BasePacketWithDataArray rds = new BasePacketWithDataArray(Command.SET_SETTING, arr);
             CallCommand(rds, new BasePacket(), Timeout);
         }
         private void _sendDateTime(DBParancs parancs = null)

@@ -645,7 +645,7 @@ namespace TalsaTix.Devices.ProcesszFigyelo
         {
             DeviceLogger.AddLog(LogLevel.Debug, string.Format("Eszköz beállítások lekerdezese."));
 
-            BasePacket request = new BasePacket(70);
+            BasePacket request = new BasePacket(Command.GET_SETTINGS_ALL);
             var response = new BasePacketWithData(settingsPacket);
             return CallCommand(request, response, Timeout, null);
         }
@@ -656,7 +656,7 @@ namespace TalsaTix.Devices.ProcesszFigyelo
 
             var request = new BasePacketWithData(settings);
             request.Address = this.DeviceAddress;
-            request.Command = 68;
+            request.Command = Command.SET_SETTINGS_ALL;
 
             BasePacket response = new BasePacket();
 
@@ -676,7 +676,7 @@ namespace TalsaTix.Devices.ProcesszFigyelo
             data[1] = versionbytes[0];
             data[2] = versionbytes[1];
 
-            BasePacketWithDataArray request = new BasePacketWithDataArray(0x40, data);
+            BasePacketWithDataArray request = new BasePacketWithDataArray(Command.SET_SETTING, data);
 
             CallCommand(request, new BasePacket(), Timeout, null);
         }
@@ -688,7 +688,7 @@ namespace TalsaTix.Devices.ProcesszFigyelo
             // The clock is sent in UTC, not local time.
             var pots = new PacketOraPontositoSzerver(DateTime.UtcNow);
 
-            var request = new BasePacketWithData(72, DeviceAddress, pots);
+            var request = new BasePacketWithData(Command.SET_DATETIME, DeviceAddress, pots);
             CallCommand(request, new BasePacket(), Timeout, parancs);
         }
 
@@ -697,7 +697,7 @@ namespace TalsaTix.Devices.ProcesszFigyelo
             DeviceLogger.AddLog(LogLevel.Information, string.Format("Eszköz azonositó lekérdezése."));
 
             var response = new BasePacketWithData(idPacket);
-            return CallCommand(new BasePacket(18), response, Timeout, null);
+            return CallCommand(new BasePacket(Command.ID), response, Timeout, null);
         }
         #endregion
     }
