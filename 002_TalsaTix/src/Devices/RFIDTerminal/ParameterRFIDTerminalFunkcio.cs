@@ -47,31 +47,31 @@ namespace TalsaTix.Devices.RFIDTerminal
 			{
 				BinaryWriter writer = new BinaryWriter(ms);
                 // Values outside 0 to 4 match no case and are written as 0.
-                ushort temp = (ushort)_value;
-                byte temp2 = 0x00;
-                switch (temp)
+                ushort index = (ushort)_value;
+                byte kod = 0x00;
+                switch (index)
                 {
                     case 0x00:
-                        temp2 = 0x00;
+                        kod = 0x00;
                         break;
                     case 0x01:
-                        temp2 = 0x01;
+                        kod = 0x01;
                         break;
                     case 0x02:
-                        temp2 = 0x02;
+                        kod = 0x02;
                         break;
                     case 0x03:
-                        temp2 = 0x04;
+                        kod = 0x04;
                         break;
                     case 0x04:
-                        temp2 = 0x08;
+                        kod = 0x08;
                         break;
                 }
 
 
                 // One byte is written, but FromBytes reads a two-byte ushort. The two methods
                 // therefore do not handle the same width.
-                writer.Write(temp2);
+                writer.Write(kod);
 				writer.Flush();
 				return ms.GetBuffer();
 			}
@@ -90,8 +90,8 @@ namespace TalsaTix.Devices.RFIDTerminal
             {
                 BinaryReader reader = new BinaryReader(stream);
                 // Read as little-endian, so a code 0x04 followed by 0x00 gives 4.
-                ushort temp = reader.ReadUInt16();
-                switch (temp)
+                ushort kod = reader.ReadUInt16();
+                switch (kod)
 			    {
                     case 0x00: _value = 0x00;
                         break;

@@ -48,26 +48,26 @@ namespace TalsaTix.Devices.RFIDTerminal
 				BinaryWriter writer = new BinaryWriter(ms);
                 // Cast to byte before switching, so for example 259 becomes 3 and is written as 6.
                 // Other values not in the table are written as 0.
-                byte temp = (byte)_value;
-                byte temp2 = 0x00;
-                switch (temp)
+                byte index = (byte)_value;
+                byte kod = 0x00;
+                switch (index)
                 {
                     case 0x00:
-                        temp2 = 0x00;
+                        kod = 0x00;
                         break;
                     case 0x01:
-                        temp2 = 0x01;
+                        kod = 0x01;
                         break;
                     case 0x02:
-                        temp2 = 0x02;
+                        kod = 0x02;
                         break;
                     case 0x03:
-                        temp2 = 0x06;
+                        kod = 0x06;
                         break;
                 }
 
 
-                writer.Write(temp2);
+                writer.Write(kod);
 				writer.Flush();
 				return ms.GetBuffer();
 			}
@@ -85,8 +85,8 @@ namespace TalsaTix.Devices.RFIDTerminal
             using(Stream stream = new MemoryStream(data))
             {
                 BinaryReader reader = new BinaryReader(stream);
-                byte temp = reader.ReadByte();
-                switch (temp)
+                byte kod = reader.ReadByte();
+                switch (kod)
 			    {
                     case 0x00: _value = 0x00;
                         break;
