@@ -1425,7 +1425,7 @@ namespace TalsaTix.Devices.RFIDReader
                 int size;
 
                 PacketKartyaCsoportTabla kartyaCsoportTabla = new PacketKartyaCsoportTabla();
-                BasePacketWithData t2 = new BasePacketWithData(0x64, DeviceAddress, kartyaCsoportTabla);
+                BasePacketWithData request = new BasePacketWithData(0x64, DeviceAddress, kartyaCsoportTabla);
                 BasePacketWithDataArray ack = new BasePacketWithDataArray();
 
                 while (darabSzam > 0)
@@ -1443,7 +1443,7 @@ namespace TalsaTix.Devices.RFIDReader
                         kartyaCsoportTabla.AddKartyaCsoport(t.Rows[dataIndex++]);
                     }
 
-                    t2.Data = kartyaCsoportTabla;
+                    request.Data = kartyaCsoportTabla;
 
                     DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "Kártya csoportok küldése.");
 
@@ -1453,7 +1453,7 @@ namespace TalsaTix.Devices.RFIDReader
 
                     while (ki < kimax)
                     {
-                        CallCommand(t2, ack, Timeout);
+                        CallCommand(request, ack, Timeout);
 
                         // A first byte of 0 means the device rejected the slice. Each slice is
                         // tried at most three times, 100 ms apart, before the whole send fails.
@@ -1503,7 +1503,7 @@ namespace TalsaTix.Devices.RFIDReader
                 int size;
 
                 PacketKartyaTabla kartyaTabla = new PacketKartyaTabla();
-                BasePacketWithData t2 = new BasePacketWithData(0x62, DeviceAddress, kartyaTabla);
+                BasePacketWithData request = new BasePacketWithData(0x62, DeviceAddress, kartyaTabla);
                 BasePacketWithDataArray ack = new BasePacketWithDataArray();
 
 
@@ -1524,7 +1524,7 @@ namespace TalsaTix.Devices.RFIDReader
                         kartyaTabla.AddCard(t.Rows[dataIndex++]);
                     }
 
-                    t2.Data = kartyaTabla;
+                    request.Data = kartyaTabla;
 
                     DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "Kártya tábla küldése. Szelet: {0}", szelet++);
 
@@ -1534,7 +1534,7 @@ namespace TalsaTix.Devices.RFIDReader
 
                     while (ki < kimax)
                     {
-                        CallCommand(t2, ack, Timeout);
+                        CallCommand(request, ack, Timeout);
 
                         if (ack.Adatok[0] == 0)
                         {
@@ -1583,7 +1583,7 @@ namespace TalsaTix.Devices.RFIDReader
                 int size;
 
                 PacketIndexTabla indexTabla = new PacketIndexTabla();
-                BasePacketWithData t2 = new BasePacketWithData(0x66, DeviceAddress, indexTabla);
+                BasePacketWithData request = new BasePacketWithData(0x66, DeviceAddress, indexTabla);
                 BasePacketWithDataArray ack = new BasePacketWithDataArray();
 
                 while (darabSzam > 0)
@@ -1606,13 +1606,13 @@ namespace TalsaTix.Devices.RFIDReader
                         indexTabla.AddIndex(t.Rows[dataIndex++]);
                     }
 
-                    t2.Data = indexTabla;
+                    request.Data = indexTabla;
 
                     DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "Index Tábla kuldese.");
 
                     // The first send happens before the loop. Inside the loop the slice is only
                     // resent after a rejection.
-                    CallCommand(t2, ack, Timeout);
+                    CallCommand(request, ack, Timeout);
 
                     int ki = 0;
                     int kimax = 3;
@@ -1629,7 +1629,7 @@ namespace TalsaTix.Devices.RFIDReader
                             if (ki == kimax)
                                 return false;
 
-                            CallCommand(t2, ack, Timeout);
+                            CallCommand(request, ack, Timeout);
                         }
                         else
                         {
@@ -1664,7 +1664,7 @@ namespace TalsaTix.Devices.RFIDReader
                 int size;
 
                 PacketBentlevoTabla bentlevoTabla = new PacketBentlevoTabla();
-                BasePacketWithData t2 = new BasePacketWithData(0x60, DeviceAddress, bentlevoTabla);
+                BasePacketWithData request = new BasePacketWithData(0x60, DeviceAddress, bentlevoTabla);
                 BasePacketWithDataArray ack = new BasePacketWithDataArray();
 
 
@@ -1683,11 +1683,11 @@ namespace TalsaTix.Devices.RFIDReader
                         bentlevoTabla.AddVendeg(t.Rows[dataIndex++]);
                     }
 
-                    t2.Data = bentlevoTabla;
+                    request.Data = bentlevoTabla;
 
                     DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "Bentlévő adatok küldése.");
 
-                    CallCommand(t2, ack, Timeout);
+                    CallCommand(request, ack, Timeout);
 
                     // Rejections here are only logged. There is no retry and no failure result, so
                     // the caller still advances the version.
@@ -1762,9 +1762,9 @@ namespace TalsaTix.Devices.RFIDReader
             DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "Ora pontosito.");
             PacketOraPontositoSzerver m = new PacketOraPontositoSzerver(DateTime.Now);
 
-            BasePacketWithData t2 = new BasePacketWithData(Command.SET_DATETIME, DeviceAddress, m);
+            BasePacketWithData request = new BasePacketWithData(Command.SET_DATETIME, DeviceAddress, m);
 
-            CallCommand(t2, new BasePacket(), Timeout, parancs);
+            CallCommand(request, new BasePacket(), Timeout, parancs);
         }
 
         private bool _getID(IDPacket idPacket)
@@ -1794,10 +1794,10 @@ namespace TalsaTix.Devices.RFIDReader
             DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "Inicializálás parancs.");
             PacketInic m = new PacketInic();
 
-            BasePacketWithData t2 = new BasePacketWithData(Command.INICIALIZALAS, DeviceAddress, m);
+            BasePacketWithData request = new BasePacketWithData(Command.INICIALIZALAS, DeviceAddress, m);
 
             // Init gets 12 s on top of the normal timeout, and factory reset gets 15 s.
-            CallCommand(t2, new BasePacket(), Timeout + 12000, parancs);
+            CallCommand(request, new BasePacket(), Timeout + 12000, parancs);
         }
 
         private void _reset(DBParancs parancs)
