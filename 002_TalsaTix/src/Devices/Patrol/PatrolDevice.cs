@@ -935,10 +935,10 @@ namespace TalsaTix.Devices.Patrol
                         // The record holds 8 bytes: the old value, then the new value, each as a
                         // 4-byte integer in BitConverter byte order.
                         byte[] arr = new byte[8];
-                        byte[] arr2 = BitConverter.GetBytes(regiErtek);
-                        Buffer.BlockCopy(arr2, 0, arr, 0, arr2.Length);
-                        arr2 = BitConverter.GetBytes(ujErtek);
-                        Buffer.BlockCopy(arr2, 0, arr, arr2.Length, arr2.Length);
+                        byte[] bytes = BitConverter.GetBytes(regiErtek);
+                        Buffer.BlockCopy(bytes, 0, arr, 0, bytes.Length);
+                        bytes = BitConverter.GetBytes(ujErtek);
+                        Buffer.BlockCopy(bytes, 0, arr, bytes.Length, bytes.Length);
                         DeviceLogger.AddLog(LogLevel.Information, String.Format("Kilóméteróra korrekció {0} értékről {1} értékre", regiErtek, ujErtek));
                         string sqlKilometerora = String.Format(@"insert into {0}(datum_ido, log_tipus, {1}) values ('{2}', {3}, '{4}')",
                             _naploTablaNevSpec, DBEszkozNaploAdat.ADAT_HEX_STRING_250.OszlopNev, DateTime.Now, (uint)LogTypeCodes.KILOMETERORA, Packets.GetHexStringFromByteArray(arr));
