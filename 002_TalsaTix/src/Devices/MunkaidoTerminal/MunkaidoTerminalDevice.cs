@@ -156,15 +156,15 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 				if (!folytatas)
 				{
 					BasePacket request = new BasePacket(Command.FLASH_TORLES);
-					BasePacketWithDataArray basePacketWithDataArray = new BasePacketWithDataArray();
+					BasePacketWithDataArray response = new BasePacketWithDataArray();
 					// The clear command must succeed before any flash write. A missing reply or a
 					// first data byte of 0 stops the update.
-					if (!base.CallCommand(request, basePacketWithDataArray, this.Timeout, null))
+					if (!base.CallCommand(request, response, this.Timeout, null))
 					{
 						this.DeviceLogger.AddLog(string.Format("DeviceID: {0}", this.GyariSzam), LogLevel.Error, "Clear parancsra nem érkezett válasz.");
 						return result;
 					}
-					if (basePacketWithDataArray.Adatok[0] == 0)
+					if (response.Adatok[0] == 0)
 					{
 						this.DeviceLogger.AddLog(string.Format("DeviceID: {0}", this.GyariSzam), LogLevel.Error, "Clear parancs végrehajtása sikertelen volt.");
 						return result;
@@ -848,9 +848,8 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 					else if (dbparancs.Kod == Command.RELE_BE)
 					{
 						byte command = Command.GetCommand(dbparancs.Kod, this.DBDevice.EszkozTipus.Id);
-						BasePacketWithDataArray basePacketWithDataArray = new BasePacketWithDataArray();
-						basePacketWithDataArray.Adatok = new byte[0];
-						BasePacketWithDataArray response = basePacketWithDataArray;
+						BasePacketWithDataArray response = new BasePacketWithDataArray();
+						response.Adatok = new byte[0];
 						// The relay time is sent as 4 bytes in BitConverter order after a leading
 						// byte of 5.
 						uint value = uint.Parse(this._settingsPacket[MunkaidoTerminalParameterName.RELE_IDO].Value);
@@ -867,9 +866,8 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 					}
 					else if (dbparancs.Kod < 255u)
 					{
-						BasePacketWithDataArray basePacketWithDataArray = new BasePacketWithDataArray();
-						basePacketWithDataArray.Adatok = new byte[0];
-						BasePacketWithDataArray response = basePacketWithDataArray;
+						BasePacketWithDataArray response = new BasePacketWithDataArray();
+						response.Adatok = new byte[0];
 						this.CallCommand(new BasePacketWithDataArray((byte)dbparancs.Kod, dbparancs.Parameterek), response, this.Timeout, dbparancs);
 					}
 					else
@@ -877,9 +875,8 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 						byte command = Command.GetCommand(dbparancs.Kod, this.DBDevice.EszkozTipus.Id);
 						if (dbparancs.Kod == Command.RELE_BE)
 						{
-							BasePacketWithDataArray basePacketWithDataArray = new BasePacketWithDataArray();
-							basePacketWithDataArray.Adatok = new byte[0];
-							BasePacketWithDataArray response = basePacketWithDataArray;
+							BasePacketWithDataArray response = new BasePacketWithDataArray();
+							response.Adatok = new byte[0];
 							this.CallCommand(new BasePacketWithDataArray(command, new byte[]
 							{
 								5,
@@ -891,9 +888,8 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 						}
 						else if (dbparancs.Kod == Command.RELE_KI)
 						{
-							BasePacketWithDataArray basePacketWithDataArray = new BasePacketWithDataArray();
-							basePacketWithDataArray.Adatok = new byte[0];
-							BasePacketWithDataArray response = basePacketWithDataArray;
+							BasePacketWithDataArray response = new BasePacketWithDataArray();
+							response.Adatok = new byte[0];
 							this.CallCommand(new BasePacketWithDataArray(command, new byte[]
 							{
 								5,
@@ -905,9 +901,8 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 						}
 						else
 						{
-							BasePacketWithDataArray basePacketWithDataArray = new BasePacketWithDataArray();
-							basePacketWithDataArray.Adatok = new byte[0];
-							BasePacketWithDataArray response = basePacketWithDataArray;
+							BasePacketWithDataArray response = new BasePacketWithDataArray();
+							response.Adatok = new byte[0];
 							this.CallCommand(new BasePacketWithDataArray(command, dbparancs.Parameterek), response, this.Timeout, dbparancs);
 						}
 					}
@@ -2058,9 +2053,9 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 		{
 			byte[] pingAdat = new byte[1] { 175 };
 			BasePacketWithDataArray request = new BasePacketWithDataArray(Command.PING, pingAdat);
-			BasePacketWithDataArray basePacketWithDataArray = new BasePacketWithDataArray();
-			basePacketWithDataArray.Adatok = new byte[1];
-			return CallCommand(request, basePacketWithDataArray, Timeout, null);
+			BasePacketWithDataArray response = new BasePacketWithDataArray();
+			response.Adatok = new byte[1];
+			return CallCommand(request, response, Timeout, null);
 		}
 	}
 }
