@@ -292,7 +292,6 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 				this._deviceInformation.DBDevice.FirmwareDownloadingProgress = 0;
 				this._form.AddDeviceInformation(this._dbpwd);
 				this.DeviceLogger.AddLog(string.Format("DeviceID: {0}", this.GyariSzam), LogLevel.Debug, "BootLoader parancs kuldese...");
-				BasePacketWithDataArray i2 = new BasePacketWithDataArray();
 				// This final command is sent without waiting for a reply, and success is reported
 				// as soon as it has been sent.
 				this._pd.Send(this._pd.PacketInterpreter, new BasePacket(Command.BOOT_LOADER, this.DeviceAddress).ToBytes(), null);
@@ -1349,7 +1348,6 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 			oszlopok.Append(string.Format("insert into {0}(datum_ido, log_tipus, ", this._naploTablaNevSpec));
 			StringBuilder ertekek = new StringBuilder();
 			ertekek.Append(" values (@par_datum_ido, @par_log_tipus ");
-			byte[] array = new byte[0];
 			parameters.Add(this._dm.DBPort.CreateDataParameter("@par_datum_ido", dt));
 			// Unknown-card rows are written to the special log table with log type 535.
 			parameters.Add(this._dm.DBPort.CreateDataParameter("@par_log_tipus", 535));
