@@ -354,12 +354,11 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 				osszeg += adat;
 				xorOsszeg ^= adat;
 			}
-			byte[] result = new byte[]
+			return new byte[]
 			{
                 osszeg,
                 xorOsszeg
 			};
-			return result;
 		}
 
 		private int GetFirmware(byte verzio, out FileInfo fi, out bool isHexEnc)
@@ -471,8 +470,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 			{
 				fileInfo.FullName
 			});
-			byte[] result = File.ReadAllBytes(fileInfo.FullName);
-			return result;
+			return File.ReadAllBytes(fileInfo.FullName);
 		}
 
 		public MunkaidoTerminalDevice(DBDevice device)
