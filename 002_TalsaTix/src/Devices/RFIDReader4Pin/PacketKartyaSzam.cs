@@ -64,8 +64,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
             UInt64 bitMask = KartyaSzamSzabvany & 0xFF00000000000000;
             // After masking, only byte 7 of the little-endian bytes can be non-zero, and that is
             // the standard.
-            Byte b = BitConverter.GetBytes(bitMask)[7];
-            return b;
+            return BitConverter.GetBytes(bitMask)[7];
         }
 
         public int GetSize()

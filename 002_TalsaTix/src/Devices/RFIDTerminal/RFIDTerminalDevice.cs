@@ -2066,8 +2066,7 @@ namespace TalsaTix.Devices.RFIDTerminal
             BasePacketWithDataArray rxPacket = new BasePacketWithDataArray();
             // The reply buffer holds the single byte the ping returns.
             rxPacket.Adatok = new byte[1];
-            bool b = CallCommand(txPacket, rxPacket, Timeout);
-            return b;
+            return CallCommand(txPacket, rxPacket, Timeout);
         }
 
     }
