@@ -1048,7 +1048,7 @@ namespace TalsaTix.Devices.MunkaidoTerminal
 							LogReadResponseWithFileId logReadResponseWithFileId = this._getLogFileWithFileId(this._olvasasiFileSorszam);
 							// Received packets of type 228 still in the list are dropped after
 							// each log read.
-							this._pd._clearReceivedPacketList(228);
+							this._pd._clearReceivedPacketList(Command.ASYNC_WRITE_INDEX);
 							this._statusExtendedPacket.StatusPacket.WriteFileIndex = logReadResponseWithFileId.WriteIndex;
 							// Terminal error codes are mapped to damage codes. Codes outside 1 to
 							// 7 map to 254. Every error path is recorded as a damaged file.

@@ -1099,7 +1099,7 @@ namespace TalsaTix.Devices.RFIDReader4
                     try
                     {
                         LogReadResponseWithFileId response = _getLogFileWithFileId(_olvasasiFileSorszam);
-                        _pd._clearReceivedPacketList(228);
+                        _pd._clearReceivedPacketList(Command.ASYNC_WRITE_INDEX);
                         // The write index in the read response replaces the one from the last
                         // status, so the loop bound stays current between status polls.
                         _statusExtendedPacket.StatusPacket.WriteFileIndex = response.WriteIndex;

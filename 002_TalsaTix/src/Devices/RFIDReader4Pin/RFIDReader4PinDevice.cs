@@ -1158,7 +1158,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
                         LogReadResponseWithFileId lr = _getLogFileWithFileId(_olvasasiFileSorszam);
                         // Any leftover 0xE4 packets are cleared after the read, so they are not
                         // taken for the reply to the next request.
-                        _pd._clearReceivedPacketList(0xE4);
+                        _pd._clearReceivedPacketList(Command.ASYNC_WRITE_INDEX);
 
                         _statusExtendedPacket.StatusPacket.WriteFileIndex = lr.WriteIndex;
 

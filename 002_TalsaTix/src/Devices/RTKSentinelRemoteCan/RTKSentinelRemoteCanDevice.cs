@@ -656,7 +656,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
     public override void DeviceReceivedPacketListProcess(ReceivedPacket rp)
     {
       DBDevice.FogadottCsomagok++;
-      if (rp.Packet.Length > 0 && rp.Packet[0] == 228)
+      if (rp.Packet.Length > 0 && rp.Packet[0] == Command.ASYNC_WRITE_INDEX)
       {
         PacketAsyncWriteIndex asyncWriteIndex = new PacketAsyncWriteIndex();
         BasePacketWithData bpwd = new BasePacketWithData(asyncWriteIndex);
@@ -666,7 +666,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
         if (asyncWriteIndex.WriteIndex > _statusExtendedPacket.StatusPacket.WriteFileIndex)
           _statusExtendedPacket.StatusPacket.WriteFileIndex = asyncWriteIndex.WriteIndex;
       }
-      else if (rp.Packet.Length > 0 && rp.Packet[0] == 224)
+      else if (rp.Packet.Length > 0 && rp.Packet[0] == Command.ASYNC_PARAMETER_VERZIO)
       {
         PacketAsyncParamsVersion asyncParameterVersion = new PacketAsyncParamsVersion();
         BasePacketWithData bpwd = new BasePacketWithData(asyncParameterVersion);
@@ -1028,7 +1028,7 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
           try
           {
             responsePacket = _getLogFileWithFileId(_olvasasiFileSorszam);
-            _pd._clearReceivedPacketList(228);
+            _pd._clearReceivedPacketList(Command.ASYNC_WRITE_INDEX);
             _statusExtendedPacket.StatusPacket.WriteFileIndex = responsePacket.WriteIndex;
             if (responsePacket.Error == 0)
             {
