@@ -49,24 +49,24 @@ namespace TalsaTix.Devices.Kullancs
             // status payload.
             switch (LogTipus)
             {
-                case 1:
-                case 17:
-                case 33:
-                case 49:
-                case 65:
+                case KullancsLogType.STATUS:
+                case KullancsLogType.TERULETFIGYELES_BE:
+                case KullancsLogType.TERULETFIGYELES_KI:
+                case KullancsLogType.HIBA_TERULET:
+                case KullancsLogType.HIBA_TERULET_OK:
                     ILog = new KullancsStatusBasePacket();
                     break;
-                case 5:
+                case KullancsLogType.STATUS_EXTENDED:
                     ILog = new KullancsStatusBaseExtendedPacket();
                     break;
-                case 6:
+                case KullancsLogType.STATUS_EXTENDED_2:
                     ILog = new KullancsStatusBaseExtended2Packet();
                     break;
-                case 2:
+                case KullancsLogType.DEBUG:
                     ILog = new DebugPacket();
                     break;
-                case 3:
-                case 4:
+                case KullancsLogType.RESET:
+                case KullancsLogType.FACTORY:
                     ILog = new PacketResetLog();
                     break;
                 
@@ -232,27 +232,27 @@ namespace TalsaTix.Devices.Kullancs
                 Packets.ReadFromReader(br, UDatumIdo);
                 // Only the types listed in the constructor get a payload here; for any other type
                 // ILog keeps its previous value and is not read.
-                if (LogTipus == 1 || LogTipus == 17 || LogTipus == 33 || LogTipus == 49 || LogTipus == 65)
+                if (LogTipus == KullancsLogType.STATUS || LogTipus == KullancsLogType.TERULETFIGYELES_BE || LogTipus == KullancsLogType.TERULETFIGYELES_KI || LogTipus == KullancsLogType.HIBA_TERULET || LogTipus == KullancsLogType.HIBA_TERULET_OK)
                 {
                     ILog = new KullancsStatusBasePacket();
                     Packets.ReadFromReader(br, ILog);
                 }
-                if (LogTipus == 5)
+                if (LogTipus == KullancsLogType.STATUS_EXTENDED)
                 {
                     ILog = new KullancsStatusBaseExtendedPacket();
                     Packets.ReadFromReader(br, ILog);
                 }
-                if (LogTipus == 6)
+                if (LogTipus == KullancsLogType.STATUS_EXTENDED_2)
                 {
                     ILog = new KullancsStatusBaseExtended2Packet();
                     Packets.ReadFromReader(br, ILog);
                 }
-                if (LogTipus == 2)
+                if (LogTipus == KullancsLogType.DEBUG)
                 {
                     ILog = new DebugPacket();
                     Packets.ReadFromReader(br, ILog);
                 }
-                if (LogTipus == 3 || LogTipus == 4)
+                if (LogTipus == KullancsLogType.RESET || LogTipus == KullancsLogType.FACTORY)
                 {
                     ILog = new PacketResetLog();
                     Packets.ReadFromReader(br, ILog);
