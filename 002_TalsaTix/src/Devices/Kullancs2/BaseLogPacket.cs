@@ -37,15 +37,15 @@ namespace TalsaTix.Devices.Kullancs2
 
             switch( LogTipus )
             {
-                case 9:
+                case Kullancs2LogType.DEBUG:
                     ILog = new DebugPacket();
                     break;
-                case 1:
-                case 2:
+                case Kullancs2LogType.RESET:
+                case Kullancs2LogType.FACTORY:
                     ILog = new PacketResetLog();
                     break;
-                case 30:
-                case 32:
+                case Kullancs2LogType.STRUCTURE_VERSION:
+                case Kullancs2LogType.STRUCTURE_VERSIO_CHANGED:
                     ILog = new PacketStructureVersion();
                     break;
             }
@@ -212,7 +212,7 @@ namespace TalsaTix.Devices.Kullancs2
 
                 // Only type 20 gets a new body on the database path. Every other type keeps whatever
                 // ILog the constructor assigned, and its body bytes are read into it when present.
-                if ( this.LogTipus == 20 )
+                if ( this.LogTipus == Kullancs2LogType.STATUS )
                 {
                     this.ILog = new Kullancs2StatusBasePacket();
                     Packets.ReadFromReader( reader, this.ILog );
