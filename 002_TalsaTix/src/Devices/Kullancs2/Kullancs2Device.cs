@@ -502,15 +502,15 @@ namespace TalsaTix.Devices.Kullancs2
             _dtNaploLyukLekerdezesLogic = DateTime.Now;
 
             _hibaItemList = new HibaItemList();
-            HibaItem hi1 = new HibaItem(256);
+            HibaItem hi1 = new HibaItem(LogType.HIBA_STRUKTURA);
 
             _hibaItemList.DictHibaItem.Add(hi1.Tipus, hi1);
 
-            hi1 = new HibaItem(258);
+            hi1 = new HibaItem(LogType.HIBA_TERULET_PC);
 
             _hibaItemList.DictHibaItem.Add(hi1.Tipus, hi1);
 
-            hi1 = new HibaItem(259);
+            hi1 = new HibaItem(LogType.HIBA_TERULET_PC_OK);
 
             _hibaItemList.DictHibaItem.Add(hi1.Tipus, hi1);
 
@@ -1219,23 +1219,23 @@ namespace TalsaTix.Devices.Kullancs2
 						{
 							// Leaving raises notification 258 once. Returning raises 259 and
 							// clears the flag, so each leave and return is reported exactly once.
-							if (!this._hibaItemList[258].IsGenerated)
+							if (!this._hibaItemList[LogType.HIBA_TERULET_PC].IsGenerated)
 							{
 								string msgShort = string.Format("A(z) {0} eszkoz elhagyta a teruletet! GPS: {1}", DBDevice.Nev, string.Format("{0}, {1}", k2sbp.GPSSzelesseg, k2sbp.GPSHosszusag));
-								this._repoErtesites.ErtesitesRegisztracio(this.EszkozRekordId, 258, _ap.DTDatumIdo, msgShort, "");
+								this._repoErtesites.ErtesitesRegisztracio(this.EszkozRekordId, LogType.HIBA_TERULET_PC, _ap.DTDatumIdo, msgShort, "");
 
-								this._hibaItemList[258].IsGenerated = true;
+								this._hibaItemList[LogType.HIBA_TERULET_PC].IsGenerated = true;
 								DeviceLogger.AddLog(Log.LogLevel.Information, msgShort);
 							}
 						}
 						else
 						{
-							if (this._hibaItemList[258].IsGenerated)
+							if (this._hibaItemList[LogType.HIBA_TERULET_PC].IsGenerated)
 							{
 								string msgShort = string.Format("A(z) {0} eszkoz visszatert a teruletre! GPS: {1}", DBDevice.Nev, string.Format("{0}, {1}", k2sbp.GPSSzelesseg, k2sbp.GPSHosszusag));
-								this._repoErtesites.ErtesitesRegisztracio(this.EszkozRekordId, 259, _ap.DTDatumIdo, msgShort, "");
+								this._repoErtesites.ErtesitesRegisztracio(this.EszkozRekordId, LogType.HIBA_TERULET_PC_OK, _ap.DTDatumIdo, msgShort, "");
 
-								this._hibaItemList[258].IsGenerated = false;
+								this._hibaItemList[LogType.HIBA_TERULET_PC].IsGenerated = false;
 								DeviceLogger.AddLog(Log.LogLevel.Information, msgShort);
 							}
 						}
@@ -1243,7 +1243,7 @@ namespace TalsaTix.Devices.Kullancs2
 					
 				}
 				else
-					this._hibaItemList[258].IsGenerated = false;
+					this._hibaItemList[LogType.HIBA_TERULET_PC].IsGenerated = false;
 
                 this._dtTeruletFigyelesLogic = DateTime.Now.AddSeconds(5);
             }
@@ -1552,23 +1552,23 @@ namespace TalsaTix.Devices.Kullancs2
                         baseLog.Sorszam = rekordIndex++;
                         switch (baseLog.LogTipus)
                         {
-                            case 1:
+                            case Kullancs2LogType.RESET:
                                 this._deviceInformation.DBDevice.UjraindulasokSzama++;
                                 _isDeviceInformationChanged = true;
                                 break;
                             // These log types raise a stored notification of the same number with
                             // the record's time. Type 1 counts as a device restart.
-                            case 44:
-                                _repoErtesites.ErtesitesRegisztracio(this.EszkozRekordId, 44, baseLog.DTDatumIdo, "", "");
+                            case LogType.K2_HIBA_MOZGAS:
+                                _repoErtesites.ErtesitesRegisztracio(this.EszkozRekordId, LogType.K2_HIBA_MOZGAS, baseLog.DTDatumIdo, "", "");
                                 break;
-                            case 45:
-                                _repoErtesites.ErtesitesRegisztracio(this.EszkozRekordId, 45, baseLog.DTDatumIdo, "", "");
+                            case LogType.K2_HIBA_MOZGAS_OK:
+                                _repoErtesites.ErtesitesRegisztracio(this.EszkozRekordId, LogType.K2_HIBA_MOZGAS_OK, baseLog.DTDatumIdo, "", "");
                                 break;
-                            case 60:
-                                _repoErtesites.ErtesitesRegisztracio(this.EszkozRekordId, 60, baseLog.DTDatumIdo, "", "");
+                            case LogType.K2_SZAKADO_SZAL_RIASZTAS:
+                                _repoErtesites.ErtesitesRegisztracio(this.EszkozRekordId, LogType.K2_SZAKADO_SZAL_RIASZTAS, baseLog.DTDatumIdo, "", "");
                                 break;
-                            case 61:
-                                _repoErtesites.ErtesitesRegisztracio(this.EszkozRekordId, 61, baseLog.DTDatumIdo, "", "");
+                            case LogType.K2_SZAKADO_SZAL_MEGSZUNES:
+                                _repoErtesites.ErtesitesRegisztracio(this.EszkozRekordId, LogType.K2_SZAKADO_SZAL_MEGSZUNES, baseLog.DTDatumIdo, "", "");
                                 break;
                         }
 
@@ -1712,7 +1712,7 @@ namespace TalsaTix.Devices.Kullancs2
                         // file gets its time from that total.
                         if (logTipus < 0x80)
                         {
-                            if (logTipus == 0x0A)
+                            if (logTipus == Kullancs2LogType.SEC_OFFSET_EXT)
                             {
                                 secOffset += baseLog.SecOffset;
                             }
@@ -1966,21 +1966,21 @@ namespace TalsaTix.Devices.Kullancs2
 						baseLog.Sorszam = rekordIndex++;
 						switch (baseLog.LogTipus)
 						{
-							case 1:
+							case Kullancs2LogType.RESET:
 								this._deviceInformation.DBDevice.UjraindulasokSzama++;
 								_isDeviceInformationChanged = true;
 								break;
-                            case 44:
-                                _repoErtesites.ErtesitesRegisztracio(this.EszkozRekordId, 44, baseLog.DTDatumIdo, "", "");
+                            case LogType.K2_HIBA_MOZGAS:
+                                _repoErtesites.ErtesitesRegisztracio(this.EszkozRekordId, LogType.K2_HIBA_MOZGAS, baseLog.DTDatumIdo, "", "");
                                 break;
-                            case 45:
-                                _repoErtesites.ErtesitesRegisztracio(this.EszkozRekordId, 45, baseLog.DTDatumIdo, "", "");
+                            case LogType.K2_HIBA_MOZGAS_OK:
+                                _repoErtesites.ErtesitesRegisztracio(this.EszkozRekordId, LogType.K2_HIBA_MOZGAS_OK, baseLog.DTDatumIdo, "", "");
                                 break;
-							case 60:
-								_repoErtesites.ErtesitesRegisztracio(this.EszkozRekordId, 60, baseLog.DTDatumIdo, "", "");
+							case LogType.K2_SZAKADO_SZAL_RIASZTAS:
+								_repoErtesites.ErtesitesRegisztracio(this.EszkozRekordId, LogType.K2_SZAKADO_SZAL_RIASZTAS, baseLog.DTDatumIdo, "", "");
 								break;
-							case 61:
-								_repoErtesites.ErtesitesRegisztracio(this.EszkozRekordId, 61, baseLog.DTDatumIdo, "", "");
+							case LogType.K2_SZAKADO_SZAL_MEGSZUNES:
+								_repoErtesites.ErtesitesRegisztracio(this.EszkozRekordId, LogType.K2_SZAKADO_SZAL_MEGSZUNES, baseLog.DTDatumIdo, "", "");
 								break;
                                 
 						}
@@ -2091,7 +2091,7 @@ namespace TalsaTix.Devices.Kullancs2
                         Packets.ReadFromReader(r, baseLog);
                         if (logTipus < 0x80)
                         {
-                            if (logTipus == 0x0A)
+                            if (logTipus == Kullancs2LogType.SEC_OFFSET_EXT)
                             {
                                 secOffset += baseLog.SecOffset;
                             }
@@ -2483,7 +2483,7 @@ namespace TalsaTix.Devices.Kullancs2
                             this._statusPacket.StructureVersion = this._utolsoStruktura.Id;
                             this._dtStrukturaSend = DateTime.Now;
                             this._structureErrorCounter = 0;
-                            this._hibaItemList[256].IsGenerated = false;
+                            this._hibaItemList[LogType.HIBA_STRUKTURA].IsGenerated = false;
                         }
                         else
                         {
@@ -2492,7 +2492,7 @@ namespace TalsaTix.Devices.Kullancs2
                             if (addTime > 300)
                                 addTime = 300;
                             this._dtStrukturaSend = DateTime.Now.AddSeconds(addTime);
-                            if (!this._hibaItemList[256].IsGenerated)
+                            if (!this._hibaItemList[LogType.HIBA_STRUKTURA].IsGenerated)
                             {
                                 try
                                 {
@@ -2503,7 +2503,7 @@ namespace TalsaTix.Devices.Kullancs2
                                 {
                                     LogException(ex, "EndProcess", string.Format("Exception >> Hiba a {0} END Processzben", NAME));
                                 }
-                                this._hibaItemList[256].IsGenerated = true;
+                                this._hibaItemList[LogType.HIBA_STRUKTURA].IsGenerated = true;
                             }
                         }
                     }
