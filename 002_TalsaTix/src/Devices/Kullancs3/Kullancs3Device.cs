@@ -583,47 +583,47 @@ namespace TalsaTix.Devices.Kullancs3
 
             _hibaItemList = new HibaItemList();
 
-            HibaItem hi = new HibaItem(258); //Területelhagyás   
+            HibaItem hi = new HibaItem(LogType.HIBA_TERULET_PC); //Területelhagyás   
 
             _hibaItemList.DictHibaItem.Add(hi.Tipus, hi);
 
-            hi = new HibaItem(259);          //Területreérkezés
+            hi = new HibaItem(LogType.HIBA_TERULET_PC_OK);          //Területreérkezés
 
             _hibaItemList.DictHibaItem.Add(hi.Tipus, hi);
 
-            hi = new HibaItem(508);          //Mozgás érzékelő riasztás
+            hi = new HibaItem(LogType.MOZGAS_RIASZTAS_BE);          //Mozgás érzékelő riasztás
 
             _hibaItemList.DictHibaItem.Add(hi.Tipus, hi);
 
-            hi = new HibaItem(526);          //Tápfeszültség kimaradás riasztás     
+            hi = new HibaItem(LogType.TAPFESZULTSEG_BE);          //Tápfeszültség kimaradás riasztás     
 
             _hibaItemList.DictHibaItem.Add(hi.Tipus, hi);
 
-            hi = new HibaItem(512);          //Hívás riasztás                   
+            hi = new HibaItem(LogType.HIVAS_RIASZTAS_BE);          //Hívás riasztás                   
 
             _hibaItemList.DictHibaItem.Add(hi.Tipus, hi);
 
-            hi = new HibaItem(504);          //Gomb riasztás               
+            hi = new HibaItem(LogType.GOMB_BE);          //Gomb riasztás               
 
             _hibaItemList.DictHibaItem.Add(hi.Tipus, hi);
 
-            hi = new HibaItem(514);          //Jelzés bemenet riasztás              
+            hi = new HibaItem(LogType.GYUJTAS_BE);          //Jelzés bemenet riasztás              
 
             _hibaItemList.DictHibaItem.Add(hi.Tipus, hi);
 
-            hi = new HibaItem(516);          //Fényérzékelő riasztás              
+            hi = new HibaItem(LogType.FENYERZEKELO_BE);          //Fényérzékelő riasztás              
 
             _hibaItemList.DictHibaItem.Add(hi.Tipus, hi);
 
-            hi = new HibaItem(520);          //Szabotázs riasztás                 
+            hi = new HibaItem(LogType.SZABOTAZS_BE);          //Szabotázs riasztás                 
 
             _hibaItemList.DictHibaItem.Add(hi.Tipus, hi);
 
-            hi = new HibaItem(522);          //Sebességhatár riasztás             
+            hi = new HibaItem(LogType.SEBESSEG_HATAR_BE);          //Sebességhatár riasztás             
 
             _hibaItemList.DictHibaItem.Add(hi.Tipus, hi);
 
-            hi = new HibaItem(524);          //Felborult riasztás                 
+            hi = new HibaItem(LogType.FELBORULT_BE);          //Felborult riasztás                 
 
             _hibaItemList.DictHibaItem.Add(hi.Tipus, hi);
 
@@ -1684,7 +1684,7 @@ namespace TalsaTix.Devices.Kullancs3
 
                     switch (blp.LogTipus)
                     {
-                        case 0x3C: // ID 60
+                        case LogType.KULLANCS3_MOZGAS_RIASZTAS_BE: // ID 60
                             if (_isMozgasRiasztas)
                             {
                                 // Alarms are edge-triggered through IsGenerated. A raise notifies
@@ -1692,32 +1692,32 @@ namespace TalsaTix.Devices.Kullancs3
                                 // notifies only if it is. Each pair therefore gives at most one
                                 // notification each way, and nothing at all while the alarm type
                                 // is switched off in the PC settings.
-                                if (!_hibaItemList[508].IsGenerated)
+                                if (!_hibaItemList[LogType.MOZGAS_RIASZTAS_BE].IsGenerated)
                                 {
-                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(508, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, 508, blp.DTDatumIdo, "", "");
+                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(LogType.MOZGAS_RIASZTAS_BE, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, LogType.MOZGAS_RIASZTAS_BE, blp.DTDatumIdo, "", "");
 
-                                    _hibaItemList[508].IsGenerated = true;
+                                    _hibaItemList[LogType.MOZGAS_RIASZTAS_BE].IsGenerated = true;
                                     DeviceLogger.AddLog(LogLevel.Information, uzenetRiasztas);
                                 }
                             }
                             break;
 
-                        case 0x3D: // ID 61 - GeneraltBoardLogTipus.MOZGAS_RIASZTAS_TOROLVE
+                        case LogType.KULLANCS3_MOZGAS_RIASZTAS_KI: // ID 61 - GeneraltBoardLogTipus.MOZGAS_RIASZTAS_TOROLVE
                             if (_isMozgasRiasztas)
                             {
-                                if (_hibaItemList[508].IsGenerated)
+                                if (_hibaItemList[LogType.MOZGAS_RIASZTAS_BE].IsGenerated)
                                 {
-                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(509, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, 509, blp.DTDatumIdo, "", "");
+                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(LogType.MOZGAS_RIASZTAS_KI, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, LogType.MOZGAS_RIASZTAS_KI, blp.DTDatumIdo, "", "");
 
-                                    _hibaItemList[508].IsGenerated = false;
+                                    _hibaItemList[LogType.MOZGAS_RIASZTAS_BE].IsGenerated = false;
                                     DeviceLogger.AddLog(LogLevel.Information, uzenetRiasztas);
                                 }
                             }
                             break;
 
-                        case 0x3E:   // 62 - GeneraltBoardLogTipus.POWER_ON
+                        case LogType.KULLANCS3_TAPFESZULTSEG_VALTOZAS_BE:   // 62 - GeneraltBoardLogTipus.POWER_ON
                             Kullancs3FullStatusPacket fs = blp.ILog as Kullancs3FullStatusPacket;
 
                             // In a power-on record, IsTap set raises the supply alarm (526) and
@@ -1726,12 +1726,12 @@ namespace TalsaTix.Devices.Kullancs3
                             {
                                 if (_isTapfeszultsegRiasztas)
                                 {
-                                    if (!_hibaItemList[526].IsGenerated)
+                                    if (!_hibaItemList[LogType.TAPFESZULTSEG_BE].IsGenerated)
                                     {
-                                        string uzenetRiasztas = LogType.GetErtesitesUzenet(526, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                                        _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, 526, blp.DTDatumIdo, "", "");
+                                        string uzenetRiasztas = LogType.GetErtesitesUzenet(LogType.TAPFESZULTSEG_BE, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                                        _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, LogType.TAPFESZULTSEG_BE, blp.DTDatumIdo, "", "");
 
-                                        _hibaItemList[526].IsGenerated = true;
+                                        _hibaItemList[LogType.TAPFESZULTSEG_BE].IsGenerated = true;
                                         DeviceLogger.AddLog(LogLevel.Information, uzenetRiasztas);
                                     }
                                 }
@@ -1740,209 +1740,209 @@ namespace TalsaTix.Devices.Kullancs3
                             {
                                 if (_isTapfeszultsegRiasztas)
                                 {
-                                    if (_hibaItemList[526].IsGenerated)
+                                    if (_hibaItemList[LogType.TAPFESZULTSEG_BE].IsGenerated)
                                     {
-                                        string uzenetRiasztas = LogType.GetErtesitesUzenet(527, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                                        _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, 527, blp.DTDatumIdo, "", "");
+                                        string uzenetRiasztas = LogType.GetErtesitesUzenet(LogType.TAPFESZULTSEG_KI, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                                        _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, LogType.TAPFESZULTSEG_KI, blp.DTDatumIdo, "", "");
 
-                                        _hibaItemList[526].IsGenerated = false;
+                                        _hibaItemList[LogType.TAPFESZULTSEG_BE].IsGenerated = false;
                                         DeviceLogger.AddLog(LogLevel.Information, uzenetRiasztas);
                                     }
                                 }
                             }
                             break;
 
-                        case 0x40:    // ID 64 - GeneraltBoardLogTipus.CALL_RIASZTAS
+                        case LogType.KULLANCS3_HIVAS_RIASZTAS_BE:    // ID 64 - GeneraltBoardLogTipus.CALL_RIASZTAS
                             if (_isHivasRiasztas)
                             {
-                                if (!_hibaItemList[512].IsGenerated)
+                                if (!_hibaItemList[LogType.HIVAS_RIASZTAS_BE].IsGenerated)
                                 {
-                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(512, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, 512, blp.DTDatumIdo, "", "");
+                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(LogType.HIVAS_RIASZTAS_BE, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, LogType.HIVAS_RIASZTAS_BE, blp.DTDatumIdo, "", "");
 
-                                    _hibaItemList[512].IsGenerated = true;
+                                    _hibaItemList[LogType.HIVAS_RIASZTAS_BE].IsGenerated = true;
                                     DeviceLogger.AddLog(LogLevel.Information, uzenetRiasztas);
                                 }
                             }
                             break;
 
-                        case 0x41:     // ID 65 - GeneraltBoardLogTipus.CALL_RIASZTAS_TOROLVE
+                        case LogType.KULLANCS3_HIVAS_RIASZTAS_KI:     // ID 65 - GeneraltBoardLogTipus.CALL_RIASZTAS_TOROLVE
                             if (_isHivasRiasztas)
                             {
-                                if (_hibaItemList[512].IsGenerated)
+                                if (_hibaItemList[LogType.HIVAS_RIASZTAS_BE].IsGenerated)
                                 {
-                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(513, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, 513, blp.DTDatumIdo, "", "");
+                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(LogType.HIVAS_RIASZTAS_KI, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, LogType.HIVAS_RIASZTAS_KI, blp.DTDatumIdo, "", "");
 
-                                    _hibaItemList[512].IsGenerated = false;
+                                    _hibaItemList[LogType.HIVAS_RIASZTAS_BE].IsGenerated = false;
                                     DeviceLogger.AddLog(LogLevel.Information, uzenetRiasztas);
                                 }
                             }
                             break;
 
-                        case 0x42:     // ID 66 - GeneraltBoardLogTipus.GOMB_RIASZTAS
+                        case LogType.KULLANCS3_GOMB_BE:     // ID 66 - GeneraltBoardLogTipus.GOMB_RIASZTAS
                             if (_isGombRiasztas)
                             {
-                                if (!_hibaItemList[504].IsGenerated)
+                                if (!_hibaItemList[LogType.GOMB_BE].IsGenerated)
                                 {
-                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(504, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, 504, blp.DTDatumIdo, "", "");
+                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(LogType.GOMB_BE, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, LogType.GOMB_BE, blp.DTDatumIdo, "", "");
 
-                                    _hibaItemList[504].IsGenerated = true;
+                                    _hibaItemList[LogType.GOMB_BE].IsGenerated = true;
                                     DeviceLogger.AddLog(LogLevel.Information, uzenetRiasztas);
                                 }
                             }
                             break;
 
-                        case 0x43:       // ID 67 - GeneraltBoardLogTipus.GOMB_RIASZTAS_TOROLVE
+                        case LogType.KULLANCS3_GOMB_KI:       // ID 67 - GeneraltBoardLogTipus.GOMB_RIASZTAS_TOROLVE
                             if (_isGombRiasztas)
                             {
-                                if (_hibaItemList[504].IsGenerated)
+                                if (_hibaItemList[LogType.GOMB_BE].IsGenerated)
                                 {
-                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(505, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, 505, blp.DTDatumIdo, "", "");
+                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(LogType.GOMB_KI, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, LogType.GOMB_KI, blp.DTDatumIdo, "", "");
 
-                                    _hibaItemList[504].IsGenerated = false;
+                                    _hibaItemList[LogType.GOMB_BE].IsGenerated = false;
                                     DeviceLogger.AddLog(LogLevel.Information, uzenetRiasztas);
                                 }
                             }
                             break;
 
-                        case 0x44:    // ID 68 - GeneraltBoardLogTipus.GYUJTAS_RIASZTAS
+                        case LogType.KULLANCS3_GYUJTAS_BE:    // ID 68 - GeneraltBoardLogTipus.GYUJTAS_RIASZTAS
                             if (_isGyujtasRiasztas)
                             {
-                                if (!_hibaItemList[514].IsGenerated)
+                                if (!_hibaItemList[LogType.GYUJTAS_BE].IsGenerated)
                                 {
-                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(514, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, 514, blp.DTDatumIdo, "", "");
+                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(LogType.GYUJTAS_BE, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, LogType.GYUJTAS_BE, blp.DTDatumIdo, "", "");
 
-                                    _hibaItemList[514].IsGenerated = true;
+                                    _hibaItemList[LogType.GYUJTAS_BE].IsGenerated = true;
                                     DeviceLogger.AddLog(LogLevel.Information, uzenetRiasztas);
                                 }
                             }
                             break;
 
-                        case 0x45:     // ID 69 - GeneraltBoardLogTipus.GYUJTAS_RIASZTAS_TOROLVE
+                        case LogType.KULLANCS3_GYUJTAS_KI:     // ID 69 - GeneraltBoardLogTipus.GYUJTAS_RIASZTAS_TOROLVE
                             if (_isGyujtasRiasztas)
                             {
-                                if (_hibaItemList[514].IsGenerated)
+                                if (_hibaItemList[LogType.GYUJTAS_BE].IsGenerated)
                                 {
-                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(515, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, 515, blp.DTDatumIdo, "", "");
+                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(LogType.GYUJTAS_KI, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, LogType.GYUJTAS_KI, blp.DTDatumIdo, "", "");
 
-                                    _hibaItemList[514].IsGenerated = false;
+                                    _hibaItemList[LogType.GYUJTAS_BE].IsGenerated = false;
                                     DeviceLogger.AddLog(LogLevel.Information, uzenetRiasztas);
                                 }
                             }
                             break;
 
-                        case 0x46: // ID 70 - GeneraltBoardLogTipus.FENY_RIASZTAS
+                        case LogType.KULLANCS3_FENYERZEKELO_BE: // ID 70 - GeneraltBoardLogTipus.FENY_RIASZTAS
                             if (_isFenyerzekeloRiasztas)
                             {
-                                if (!_hibaItemList[516].IsGenerated)
+                                if (!_hibaItemList[LogType.FENYERZEKELO_BE].IsGenerated)
                                 {
-                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(516, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, 516, blp.DTDatumIdo, "", "");
+                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(LogType.FENYERZEKELO_BE, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, LogType.FENYERZEKELO_BE, blp.DTDatumIdo, "", "");
 
-                                    _hibaItemList[516].IsGenerated = true;
+                                    _hibaItemList[LogType.FENYERZEKELO_BE].IsGenerated = true;
                                     DeviceLogger.AddLog(LogLevel.Information, uzenetRiasztas);
                                 }
                             }
                             break;
 
-                        case 0x47: // ID 71 - GeneraltBoardLogTipus.FENY_RIASZTAS_TOROLVE
+                        case LogType.KULLANCS3_FENYERZEKELO_KI: // ID 71 - GeneraltBoardLogTipus.FENY_RIASZTAS_TOROLVE
                             if (_isFenyerzekeloRiasztas)
                             {
-                                if (_hibaItemList[516].IsGenerated)
+                                if (_hibaItemList[LogType.FENYERZEKELO_BE].IsGenerated)
                                 {
-                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(517, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, 517, blp.DTDatumIdo, "", "");
+                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(LogType.FENYERZEKELO_KI, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, LogType.FENYERZEKELO_KI, blp.DTDatumIdo, "", "");
 
-                                    _hibaItemList[516].IsGenerated = false;
+                                    _hibaItemList[LogType.FENYERZEKELO_BE].IsGenerated = false;
                                     DeviceLogger.AddLog(LogLevel.Information, uzenetRiasztas);
                                 }
                             }
                             break;
 
-                        case 0x48: //ID 72 - GeneraltBoardLogTipus.SZABOTAZS_RIASZTAS
+                        case LogType.KULLANCS3_ZONA_BE: //ID 72 - GeneraltBoardLogTipus.SZABOTAZS_RIASZTAS
                             if (_isSzabotazsRiasztas)
                             {
-                                if (!_hibaItemList[520].IsGenerated)
+                                if (!_hibaItemList[LogType.SZABOTAZS_BE].IsGenerated)
                                 {
-                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(520, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, 520, blp.DTDatumIdo, "", "");
+                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(LogType.SZABOTAZS_BE, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, LogType.SZABOTAZS_BE, blp.DTDatumIdo, "", "");
 
-                                    _hibaItemList[520].IsGenerated = true;
+                                    _hibaItemList[LogType.SZABOTAZS_BE].IsGenerated = true;
                                     DeviceLogger.AddLog(LogLevel.Information, uzenetRiasztas);
                                 }
                             }
                             break;
 
-                        case 0x49: //ID 73 - GeneraltBoardLogTipus.SZABOTAZS_RIASZTAS_TOROLVE
+                        case LogType.KULLANCS3_ZONA_KI: //ID 73 - GeneraltBoardLogTipus.SZABOTAZS_RIASZTAS_TOROLVE
                             if (_isSzabotazsRiasztas)
                             {
-                                if (_hibaItemList[520].IsGenerated)
+                                if (_hibaItemList[LogType.SZABOTAZS_BE].IsGenerated)
                                 {
-                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(521, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, 521, blp.DTDatumIdo, "", "");
+                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(LogType.SZABOTAZS_KI, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, LogType.SZABOTAZS_KI, blp.DTDatumIdo, "", "");
 
-                                    _hibaItemList[520].IsGenerated = false;
+                                    _hibaItemList[LogType.SZABOTAZS_BE].IsGenerated = false;
                                     DeviceLogger.AddLog(LogLevel.Information, uzenetRiasztas);
                                 }
                             }
                             break;
 
-                        case 0x4A:  // ID 74 - GeneraltBoardLogTipus.SEBESSEG_HATAR_RIASZTAS
+                        case LogType.KULLANCS3_SEBESSEG_HATAR_BE:  // ID 74 - GeneraltBoardLogTipus.SEBESSEG_HATAR_RIASZTAS
                             if (_isSebessegHatarRiasztas)
                             {
-                                if (!_hibaItemList[522].IsGenerated)
+                                if (!_hibaItemList[LogType.SEBESSEG_HATAR_BE].IsGenerated)
                                 {
-                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(522, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, 522, blp.DTDatumIdo, "", "");
+                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(LogType.SEBESSEG_HATAR_BE, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, LogType.SEBESSEG_HATAR_BE, blp.DTDatumIdo, "", "");
 
-                                    _hibaItemList[522].IsGenerated = true;
+                                    _hibaItemList[LogType.SEBESSEG_HATAR_BE].IsGenerated = true;
                                     DeviceLogger.AddLog(LogLevel.Information, uzenetRiasztas);
                                 }
                             }
                             break;
 
-                        case 0x4B:     // ID 75 - GeneraltBoardLogTipus.SEBESSEG_HATAR_RIASZTAS_TOROLVE
+                        case LogType.KULLANCS3_SEBESSEG_HATAR_KI:     // ID 75 - GeneraltBoardLogTipus.SEBESSEG_HATAR_RIASZTAS_TOROLVE
                             if (_isSebessegHatarRiasztas)
                             {
-                                if (_hibaItemList[522].IsGenerated)
+                                if (_hibaItemList[LogType.SEBESSEG_HATAR_BE].IsGenerated)
                                 {
-                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(523, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, 523, blp.DTDatumIdo, "", "");
+                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(LogType.SEBESSEG_HATAR_KI, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, LogType.SEBESSEG_HATAR_KI, blp.DTDatumIdo, "", "");
 
-                                    _hibaItemList[522].IsGenerated = false;
+                                    _hibaItemList[LogType.SEBESSEG_HATAR_BE].IsGenerated = false;
                                     DeviceLogger.AddLog(LogLevel.Information, uzenetRiasztas);
                                 }
                             }
                             break;
 
-                        case 0x4C:  // ID 76 - GeneraltBoardLogTipus.FELBORULT_RIASZTAS
+                        case LogType.KULLANCS3_FELBORULT_BE:  // ID 76 - GeneraltBoardLogTipus.FELBORULT_RIASZTAS
                             if (_isFelborultRiasztas)
                             {
-                                if (!_hibaItemList[524].IsGenerated)
+                                if (!_hibaItemList[LogType.FELBORULT_BE].IsGenerated)
                                 {
-                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(524, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, 524, blp.DTDatumIdo, "", "");
+                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(LogType.FELBORULT_BE, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, LogType.FELBORULT_BE, blp.DTDatumIdo, "", "");
 
-                                    _hibaItemList[524].IsGenerated = true;
+                                    _hibaItemList[LogType.FELBORULT_BE].IsGenerated = true;
                                     DeviceLogger.AddLog(LogLevel.Information, uzenetRiasztas);
                                 }
                             }
                             break;
 
-                        case 0x4D: // ID 77 - GeneraltBoardLogTipus.FELBORULT_RIASZTAS_TOROLVE
+                        case LogType.KULLANCS3_FELBORULT_KI: // ID 77 - GeneraltBoardLogTipus.FELBORULT_RIASZTAS_TOROLVE
                             if (_isFelborultRiasztas)
                             {
-                                if (_hibaItemList[524].IsGenerated)
+                                if (_hibaItemList[LogType.FELBORULT_BE].IsGenerated)
                                 {
-                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(525, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
-                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, 525, blp.DTDatumIdo, "", "");
+                                    string uzenetRiasztas = LogType.GetErtesitesUzenet(LogType.FELBORULT_KI, DBDevice.Nev, DateTimeServer.Instance.DTNowString);
+                                    _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, LogType.FELBORULT_KI, blp.DTDatumIdo, "", "");
 
-                                    _hibaItemList[524].IsGenerated = false;
+                                    _hibaItemList[LogType.FELBORULT_BE].IsGenerated = false;
                                     DeviceLogger.AddLog(LogLevel.Information, uzenetRiasztas);
                                 }
                             }
@@ -1975,7 +1975,7 @@ namespace TalsaTix.Devices.Kullancs3
                     switch (baseLog.LogTipus)
                     {
                         // LOG TIPUS = 20
-                        case 0x14:
+                        case LogType.STATUS:
                             Kullancs3FullStatusPacket fp = (Kullancs3FullStatusPacket)baseLog.ILog;
 
                             if (!fp.IsTap)
@@ -1984,12 +1984,12 @@ namespace TalsaTix.Devices.Kullancs3
                             }
                             break;
                         // LOG TIPUS = 1 
-                        case 0x01:
+                        case LogType.RESET:
                             _deviceInformation.DBDevice.UjraindulasokSzama++;
                             _isDeviceInformationChanged = true;
                             break;
                         // LOG TIPUS = 102
-                        case 0x66:
+                        case LogType.KULLANCS3_KARTYA_ERKEZETT:
                             PacketKartya pk = (PacketKartya)baseLog.ILog;
 
                             DBVendeg vendeg = _repoVendeg.VendegLekerdezesKartyaszamAlapjan(pk.KartyaSzam, pk.KartyaSzabvany);
@@ -2000,11 +2000,11 @@ namespace TalsaTix.Devices.Kullancs3
                             }
                             break;
                         // LOG TIPUS = 128
-                        case 0x80:
+                        case LogType.KULLANCS3_MERES_128:
                             (_ap.StatusBasePacket as Kullancs3DisplayStatusBasePacket).RefreshFromMeasure128Packet(baseLog.ILog as Kullancs3Measure128Packet);
                             break;
                         // LOG TIPUS = 129
-                        case 0x81:
+                        case LogType.KULLANCS3_MERES_129:
                             (_ap.StatusBasePacket as Kullancs3DisplayStatusBasePacket).RefreshFromMeasure129Packet(baseLog.ILog as Kullancs3Measure129Packet);
                             break;
 
@@ -2028,7 +2028,7 @@ namespace TalsaTix.Devices.Kullancs3
             //SYS_EVENT_REPORT_LOGTIPUS 
             if (baseLog.LogTipus == 0x0a)
                 return "";
-            else if (baseLog.LogTipus == 0x80)
+            else if (baseLog.LogTipus == LogType.KULLANCS3_MERES_128)
             {
                 // Measurement records go to the measurement table only when the active template
                 // lists their log type.
@@ -2088,7 +2088,7 @@ namespace TalsaTix.Devices.Kullancs3
 
                 return $"{sql.ToString()} {sqlInsert.ToString()} returning id";
             }
-            else if (baseLog.LogTipus == 0x81) // Mérés log tipus 129
+            else if (baseLog.LogTipus == LogType.KULLANCS3_MERES_129) // Mérés log tipus 129
             {
                 if (!Template.ListLogTipus.Contains(baseLog.LogTipus))
                     return "";
@@ -2199,7 +2199,7 @@ namespace TalsaTix.Devices.Kullancs3
 
                 // Card records (0x66) keep the card number and card standard in their own columns.
                 // Every other type keeps its raw payload as hex.
-                if (baseLog.LogTipus == 0x66)
+                if (baseLog.LogTipus == LogType.KULLANCS3_KARTYA_ERKEZETT)
                 {
                     sql.Append($"{DBEszkozNaploAdat.KARTYA_SZAM.OszlopNev},");
                     sql.Append($"{DBEszkozNaploAdat.KARTYA_SZABVANY.OszlopNev}");
@@ -2300,34 +2300,34 @@ namespace TalsaTix.Devices.Kullancs3
                         // crossing gives one log row and one notification.
                         if (_checkTeruletElhagyas(kullancs3State.GPSSzelesseg, kullancs3State.GPSHosszusag))
                         {
-                            if (!_hibaItemList[258].IsGenerated)
+                            if (!_hibaItemList[LogType.HIBA_TERULET_PC].IsGenerated)
                             {
                                 string uzenetRiasztas = $"A(z) {DBDevice.Nev} eszkoz elhagyta a teruletet! GPS: {string.Format("{0}, {1}", kullancs3State.GPSSzelesseg, kullancs3State.GPSHosszusag)}";
 
                                 _repoNaplo.InsertNaploRekordTeruletelhagyas(_naploTablaNevSpec, _ap.DTDatumIdo);
-                                _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, 258, _ap.DTDatumIdo, "", "");
+                                _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, LogType.HIBA_TERULET_PC, _ap.DTDatumIdo, "", "");
 
-                                _hibaItemList[258].IsGenerated = true;
+                                _hibaItemList[LogType.HIBA_TERULET_PC].IsGenerated = true;
                                 DeviceLogger.AddLog(LogLevel.Information, uzenetRiasztas);
                             }
                         }
                         else
                         {
-                            if (_hibaItemList[258].IsGenerated)
+                            if (_hibaItemList[LogType.HIBA_TERULET_PC].IsGenerated)
                             {
                                 string uzenetRiasztas = $"A(z) {DBDevice.Nev} eszkoz visszatert a teruletre! GPS: {string.Format("{0}, {1}", kullancs3State.GPSSzelesseg, kullancs3State.GPSHosszusag)}";
 
                                 _repoNaplo.InsertNaploRekordTeruletreVisszateres(_naploTablaNevSpec, _ap.DTDatumIdo);
-                                _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, 259, _ap.DTDatumIdo, "", "");
+                                _repoErtesites.ErtesitesRegisztracio(EszkozRekordId, LogType.HIBA_TERULET_PC_OK, _ap.DTDatumIdo, "", "");
 
-                                _hibaItemList[258].IsGenerated = false;
+                                _hibaItemList[LogType.HIBA_TERULET_PC].IsGenerated = false;
                                 DeviceLogger.AddLog(LogLevel.Information, uzenetRiasztas);
                             }
                         }
                     }
                 }
                 else
-                    _hibaItemList[258].IsGenerated = false;
+                    _hibaItemList[LogType.HIBA_TERULET_PC].IsGenerated = false;
 
                 _dtTeruletFigyelesLogic = DateTime.Now.AddSeconds(5);
             }
