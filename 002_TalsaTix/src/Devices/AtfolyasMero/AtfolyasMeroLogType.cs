@@ -141,13 +141,13 @@ namespace TalsaTix.Devices.AtfolyasMero
         /// </summary>
         public static List<EnumEntity> GetEszkozOsszesLogTipusEnum()
         {
-            List<EnumEntity> list2 = new List<EnumEntity>();
+            List<EnumEntity> logTipusList = new List<EnumEntity>();
             foreach (var item in DictLogTypeWithStructures)
             {
                 EnumEntity ee = new EnumEntity(item.Key, item.Value);
-                list2.Add(ee);
+                logTipusList.Add(ee);
             }
-            return list2;
+            return logTipusList;
         }
         #endregion
     }
