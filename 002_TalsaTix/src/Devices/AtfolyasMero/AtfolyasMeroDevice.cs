@@ -1152,11 +1152,11 @@ namespace TalsaTix.Devices.AtfolyasMero
                         DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "A firmware elejerol a hexenc levagva!");
                     }
 
-                    int syncafelem = 0;
+                    int szinkronProbak = 0;
                     bool isSync = false;
 
                     // Tries address sync up to 5 times before it gives up.
-                    while (syncafelem < 5)
+                    while (szinkronProbak < 5)
                     {
                         if (_pd._AddrSyncLogic(this.DeviceAddress, (ushort)DBDevice.EszkozTipus.Id, DBDevice.GyariSzam))
                         {
@@ -1164,7 +1164,7 @@ namespace TalsaTix.Devices.AtfolyasMero
                             break;
                         }
                         else
-                            syncafelem++;
+                            szinkronProbak++;
                     }
 
                     if (!isSync)
