@@ -434,9 +434,9 @@ namespace TalsaTix.Devices.Kullancs2
 			string[] parts = a.Name.Split(new[] { '.' });
 			if (parts.Length < 3)
 				return 0;
-			int aa = 0;
-			int.TryParse(parts[1], out aa);
-			return aa;
+			int verzio = 0;
+			int.TryParse(parts[1], out verzio);
+			return verzio;
 		}
 		/// <summary>
 		/// Negative when `a` has the higher version, so sorting with it puts the newest version
