@@ -448,9 +448,9 @@ namespace TalsaTix.Devices.Kullancs3
                 return -1;
 
             List<FileInfo> list = GetHexFirmwareFiles(di, DBDevice.EszkozTipus.Id);
-            List<FileInfo> list2 = GetHexencFirmwareFiles(di, DBDevice.EszkozTipus.Id);
+            List<FileInfo> hexencList = GetHexencFirmwareFiles(di, DBDevice.EszkozTipus.Id);
 
-            if (list.Count == 0 && list2.Count == 0)
+            if (list.Count == 0 && hexencList.Count == 0)
                 return -1;
 
             foreach (FileInfo file in list)
@@ -470,7 +470,7 @@ namespace TalsaTix.Devices.Kullancs3
                 }
             }
 
-            foreach (FileInfo file in list2)
+            foreach (FileInfo file in hexencList)
             {
                 try
                 {
