@@ -127,9 +127,9 @@ namespace TalsaTix.Devices.Kullancs
         private static double FokPerc(byte fok, uint fokperc)
         {
             // Formatting, splitting and parsing use the invariant culture.
-            string num = ((float)fokperc / 600000).ToString("0.00000000", System.Globalization.CultureInfo.InvariantCulture);
+            string perc = ((float)fokperc / 600000).ToString("0.00000000", System.Globalization.CultureInfo.InvariantCulture);
 
-            return double.Parse(string.Format("{0}.{1}", fok.ToString(), num.Split('.')[1]), System.Globalization.CultureInfo.InvariantCulture);
+            return double.Parse(string.Format("{0}.{1}", fok.ToString(), perc.Split('.')[1]), System.Globalization.CultureInfo.InvariantCulture);
         }
         #endregion
 

@@ -88,8 +88,8 @@ namespace TalsaTix.Devices.Kullancs2
         /// </summary>
         private static string FokPerc(byte fok, uint fokperc)
         {
-            var szejkettOs = ((float)fokperc/600000).ToString("0.00000000", System.Globalization.CultureInfo.InvariantCulture);
-            return string.Format("{0}.{1}", fok.ToString(), szejkettOs.Split('.')[1]);
+            var perc = ((float)fokperc/600000).ToString("0.00000000", System.Globalization.CultureInfo.InvariantCulture);
+            return string.Format("{0}.{1}", fok.ToString(), perc.Split('.')[1]);
         }
 
         #endregion
