@@ -127,8 +127,7 @@ namespace TalsaTix.Devices.Kullancs3
                 UInt64 part_high = (UInt64)_kartya & 0xff00000000000000;
                 // On a little-endian machine, index 7 of the 8 bytes is the most significant byte.
                 // For example 0x0500000012345678 gives standard 5 and number 0x12345678.
-                byte byte_highers = BitConverter.GetBytes(part_high)[7];
-                KartyaSzabvany = byte_highers;
+                KartyaSzabvany = BitConverter.GetBytes(part_high)[7];
             }
             // The raw input, including any bytes past the 8 that were read, is kept for later
             // storage.

@@ -96,9 +96,8 @@ namespace TalsaTix.Devices.Kullancs3NS
                 KartyaSzam = (uint)(_kartya & 0xFFFFFFFF);
                 // The top byte is masked and then taken as byte index 7 of the little-endian
                 // bytes, so 0x0200000000001234 gives standard 2.
-                var tempkk = _kartya & 0xFF00000000000000;
-                var abv = BitConverter.GetBytes(tempkk)[7];
-                KartyaSzabvany = abv;
+                var felsoBajt = _kartya & 0xFF00000000000000;
+                KartyaSzabvany = BitConverter.GetBytes(felsoBajt)[7];
 
             }
             // The raw input is kept as given, including any bytes past SIZE.
