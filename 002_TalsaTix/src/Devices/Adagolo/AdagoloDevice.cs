@@ -413,8 +413,7 @@ namespace TalsaTix.Devices.Adagolo
             }
 
             DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "Firmware file: {0}", fi.FullName);
-            byte[] firmware = File.ReadAllBytes(fi.FullName);
-            return firmware;
+            return File.ReadAllBytes(fi.FullName);
         }
         #endregion
 
