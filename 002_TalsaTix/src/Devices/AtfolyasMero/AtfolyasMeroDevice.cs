@@ -1439,8 +1439,7 @@ namespace TalsaTix.Devices.AtfolyasMero
             }
 
             DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "Firmware file: {0}", fi.FullName);
-            byte[] data = File.ReadAllBytes(fi.FullName);
-            return data;
+            return File.ReadAllBytes(fi.FullName);
         }
 
         #endregion

@@ -132,8 +132,7 @@ namespace TalsaTix.Devices.AtfolyasMero
         {
             List<AData> list = new List<AData>();
 
-            DataList dl = new DataList(list);
-            return dl;
+            return new DataList(list);
         }
 
         /// <summary>

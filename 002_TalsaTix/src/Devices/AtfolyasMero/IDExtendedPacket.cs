@@ -143,8 +143,7 @@ namespace TalsaTix.Devices.AtfolyasMero
         /// </summary>
         public int GetSize()
         {
-            int size = BaseSize + this.IDPacket.GetSize();
-            return size;
+            return BaseSize + this.IDPacket.GetSize();
         }
 
         /// <summary>
@@ -153,8 +152,7 @@ namespace TalsaTix.Devices.AtfolyasMero
         /// </summary>
         public int GetSizeFromBytes()
         {
-            int size = BaseSize + this.IDPacket.GetSize();
-            return size;
+            return BaseSize + this.IDPacket.GetSize();
         }
 
         public byte[] ToBytes()
