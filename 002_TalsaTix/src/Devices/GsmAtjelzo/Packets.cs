@@ -260,14 +260,12 @@ namespace TalsaTix.Devices.GsmAtjelzo
 
 		public int GetSize()
 		{
-			int size = PacketDefault.Size;
-			return size;
+			return PacketDefault.Size;
 		}
 
 		public int GetSizeFromBytes()
 		{
-			int size = PacketDefault.Size;
-			return size;
+			return PacketDefault.Size;
 		}
 
 		public byte[] ToBytes()
@@ -321,14 +319,12 @@ namespace TalsaTix.Devices.GsmAtjelzo
 
 		public int GetSize()
 		{
-			int size = PacketInic.Size;
-			return size;
+			return PacketInic.Size;
 		}
 
 		public int GetSizeFromBytes()
 		{
-			int size = PacketInic.Size;
-			return size;
+			return PacketInic.Size;
 		}
 
 		public byte[] ToBytes()
