@@ -381,8 +381,7 @@ namespace TalsaTix.Devices.Infopult
                 return null;
             }
             DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "Firmware file: {0}", fi.FullName);
-            byte[] rBytes = File.ReadAllBytes(fi.FullName);
-            return rBytes;
+            return File.ReadAllBytes(fi.FullName);
         }
 
         public InfopultDevice(DBDevice device)
