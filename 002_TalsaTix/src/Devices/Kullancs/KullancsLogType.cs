@@ -216,8 +216,7 @@ namespace TalsaTix.Devices.Kullancs
 			defaultHiba.DataCommunicationType = (byte)DataDatabaseCommunicationType.Short;
 			listDefaultDbIrasok.Add(defaultHiba);
 
-			DataList dataList = new DataList(listDefaultDbIrasok);
-			return dataList;
+			return new DataList(listDefaultDbIrasok);
 		}
 
 		/// <summary>
