@@ -463,8 +463,7 @@ namespace TalsaTix.Devices.Kullancs2
                 return null;
             }
 
-            Byte[] firmware = File.ReadAllBytes(fileInfo.FullName);
-            return firmware;
+            return File.ReadAllBytes(fileInfo.FullName);
 		}
 
 
@@ -1659,9 +1658,7 @@ namespace TalsaTix.Devices.Kullancs2
             sb1.Append(")");
             sb2.Append(")");
 
-            string sql = string.Format("{0} {1} returning id", sb1.ToString(), sb2.ToString());
-
-            return sql;
+            return string.Format("{0} {1} returning id", sb1.ToString(), sb2.ToString());
         }
 
         /// <summary>
@@ -2048,9 +2045,7 @@ namespace TalsaTix.Devices.Kullancs2
             sb1.Append(")");
             sb2.Append(")");
 
-            string sql = string.Format("{0} {1} returning id", sb1.ToString(), sb2.ToString());
-
-            return sql;
+            return string.Format("{0} {1} returning id", sb1.ToString(), sb2.ToString());
         }
 
         /// <summary>

@@ -377,8 +377,7 @@ namespace TalsaTix.Devices.Kullancs2
                 _adatListWithouthLists.Add(data);
             }
 
-            DataList result = new DataList(_adatListWithouthLists); 
-            return result;
+            return new DataList(_adatListWithouthLists);
         }
 
     }
