@@ -537,9 +537,7 @@ namespace TalsaTix.Devices.Kullancs3
 
             DeviceLogger.AddLog($"DeviceID: {GyariSzam}", LogLevel.Debug, "Firmware file: {0}", fi.FullName);
 
-            byte[] data = File.ReadAllBytes(fi.FullName);
-
-            return data;
+            return File.ReadAllBytes(fi.FullName);
         }
 
         #endregion

@@ -1277,8 +1277,7 @@ namespace TalsaTix.Devices.Kullancs3
 				bw.Write(StatusBasePacket.ToBytes());
 
 				bw.Flush();
-				byte[] byteArray = ms.GetBuffer();
-				return byteArray;
+				return ms.GetBuffer();
 			}
 		}
 
