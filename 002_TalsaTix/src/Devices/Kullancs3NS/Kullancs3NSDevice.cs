@@ -545,8 +545,7 @@ namespace TalsaTix.Devices.Kullancs3NS
                 DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "Firmware file: {0}", fi.FullName);
             }
 
-            byte[] ret = File.ReadAllBytes(fi.FullName);
-            return ret;
+            return File.ReadAllBytes(fi.FullName);
         }
 
         #region Device Base
