@@ -124,7 +124,7 @@ namespace TalsaTix.Devices.Adagolo
                 bool clearWasPerformed = false;
                 if (!clearWasPerformed)
                 {
-                    BasePacket bpClearRequest = new BasePacket(6);
+                    BasePacket bpClearRequest = new BasePacket(Command.FLASH_TORLES);
                     BasePacketWithDataArray bpwdClearResponse = new BasePacketWithDataArray();
                     if (!CallCommand(bpClearRequest, bpwdClearResponse, Timeout)) //nincs válasz
                     {
@@ -143,7 +143,7 @@ namespace TalsaTix.Devices.Adagolo
                 FlashWriteRequestPacket fwreqp = new FlashWriteRequestPacket(0x00, new byte[PACKETSIZE]);
                 BasePacketWithData fwreq = new BasePacketWithData(fwreqp)
                 {
-                    Command = 10
+                    Command = Command.FLASH_IRAS
                 };
                 FlashWriteResponsePacket fwresp = new FlashWriteResponsePacket();
                 BasePacketWithData fwres = new BasePacketWithData(fwresp);
@@ -246,7 +246,7 @@ namespace TalsaTix.Devices.Adagolo
                 BasePacketWithDataArray bpwdaota = new BasePacketWithDataArray();
                 // The boot command is sent without waiting for a response, since success is
                 // reported as soon as it is handed to the link.
-                _pd.Send(_pd.PacketInterpreter, new BasePacket(0x0C, DeviceAddress).ToBytes());
+                _pd.Send(_pd.PacketInterpreter, new BasePacket(Command.BOOT_LOADER, DeviceAddress).ToBytes());
 
                 DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "A frissites sikeres volt.");
                 retValue = true;
@@ -955,7 +955,7 @@ namespace TalsaTix.Devices.Adagolo
                 {
                     // The async version notification is acknowledged first; only then is the
                     // reported version taken over and the notice cleared.
-                    this.CallCommand(new BasePacket(0x5A), new BasePacket(), Timeout);
+                    this.CallCommand(new BasePacket(Command.PARAMETER_VALASZ), new BasePacket(), Timeout);
                     _statusExtendedPacket.StatusPacket.ParamsVersion = _packetAsyncParamsVersion.Verzio;
                     _packetAsyncParamsVersion = null;
                 }
@@ -1111,7 +1111,7 @@ namespace TalsaTix.Devices.Adagolo
         private void _sendData(DataPacket dp)
         {
             DeviceLogger.AddLog(LogLevel.Debug, string.Format("Data packet, NUM: {0}", dp.Num));
-            BasePacketWithData data = new BasePacketWithData(0x50, DeviceAddress, dp);
+            BasePacketWithData data = new BasePacketWithData(Command.ADAGOLO_SET_DATA, DeviceAddress, dp);
             this.CallCommand(data, new BasePacket(), Timeout);
         }
 
@@ -1119,7 +1119,7 @@ namespace TalsaTix.Devices.Adagolo
         {
             DeviceLogger.AddLog(LogLevel.Debug, string.Format("Eszköz beállítások lekerdezese."));
 
-            BasePacket request = new BasePacket(0x46);
+            BasePacket request = new BasePacket(Command.GET_SETTINGS_ALL);
             BasePacketWithData response = new BasePacketWithData(settingsPacket);
             return this.CallCommand(request, response, Timeout);
         }
@@ -1129,7 +1129,7 @@ namespace TalsaTix.Devices.Adagolo
             DeviceLogger.AddLog(LogLevel.Debug, string.Format("Eszköz beállítások kuldese."));
             BasePacketWithData request = new BasePacketWithData(settings);
             request.Address = this.DeviceAddress;
-            request.Command = 0x44;
+            request.Command = Command.SET_SETTINGS_ALL;
             return this.CallCommand(request, new BasePacket(), Timeout, parancs);
         }
 
@@ -1143,7 +1143,7 @@ namespace TalsaTix.Devices.Adagolo
             byte[] versionBytes = BitConverter.GetBytes(verzio);
             buffer[1] = versionBytes[0];
             buffer[2] = versionBytes[1];
-            BasePacketWithDataArray request = new BasePacketWithDataArray(0x40, buffer);
+            BasePacketWithDataArray request = new BasePacketWithDataArray(Command.SET_SETTING, buffer);
             this.CallCommand(request, new BasePacket(), Timeout);
         }
 
@@ -1152,7 +1152,7 @@ namespace TalsaTix.Devices.Adagolo
             DeviceLogger.AddLog(LogLevel.Debug, string.Format("Ora pontosito."));
 
             PacketOraPontositoSzerver datetime = new PacketOraPontositoSzerver(DateTime.Now);
-            BasePacketWithData request = new BasePacketWithData(0x48, DeviceAddress, datetime);
+            BasePacketWithData request = new BasePacketWithData(Command.SET_DATETIME, DeviceAddress, datetime);
             this.CallCommand(request, new BasePacket(), Timeout, parancs);
 
         }
@@ -1162,18 +1162,18 @@ namespace TalsaTix.Devices.Adagolo
         {
             DeviceLogger.AddLog(LogLevel.Information, string.Format("Eszköz azonositó kibővített változatának lekérdezése."));
             BasePacketWithData response = new BasePacketWithData(idExtendedPacket);
-            return this.CallCommand(new BasePacketWithDataArray(0x16, new byte[] { 0x45 }), response, Timeout);
+            return this.CallCommand(new BasePacketWithDataArray(Command.ID_NEW, new byte[] { 0x45 }), response, Timeout);
         }
 
         private bool _getStatusExtended(StatusExtendedPacket statusPacket)
         {
             BasePacketWithData response = new BasePacketWithData(statusPacket);
-            return this.CallCommand(new BasePacketWithDataArray(0x10, new byte[] { 0x45 }), response, Timeout);
+            return this.CallCommand(new BasePacketWithDataArray(Command.STATUS, new byte[] { 0x45 }), response, Timeout);
         }
 
         private void _reset(DBParancs parancs)
         {
-            BasePacketWithData request = new BasePacketWithData(0x20, new ResetPacket(parancs.Id));
+            BasePacketWithData request = new BasePacketWithData(Command.RESET, new ResetPacket(parancs.Id));
             this.CallCommand(request, new BasePacket(), Timeout, parancs);
         }
 
@@ -1181,14 +1181,14 @@ namespace TalsaTix.Devices.Adagolo
         {
             PacketGyariAllapotWithFileId gyariAllapot = new PacketGyariAllapotWithFileId(parancs.Id, fileSorszam);
             DeviceLogger.AddLog(LogLevel.Debug, string.Format("Eszköz gyári állapotba állítása. ParancsRecrodId: {0}, file sorszám: {1}", gyariAllapot.RecordId, gyariAllapot.FileIndex));
-            return this.CallCommand(new BasePacketWithData(0x22, gyariAllapot), new BasePacket(), Timeout, parancs);
+            return this.CallCommand(new BasePacketWithData(Command.GYARI_ALLAPOT, gyariAllapot), new BasePacket(), Timeout, parancs);
         }
 
         private void _inic(uint fileSorszam, DBParancs parancs)
         {
             PacketInicWithFileId inic = new PacketInicWithFileId(fileSorszam, parancs.Id);
             DeviceLogger.AddLog(LogLevel.Debug, string.Format("Inicializálás parancs. File sorszám: {0}", fileSorszam));
-            BasePacketWithData request = new BasePacketWithData(0x24, DeviceAddress, inic);
+            BasePacketWithData request = new BasePacketWithData(Command.INICIALIZALAS, DeviceAddress, inic);
             this.CallCommand(request, new BasePacket(), Timeout, parancs);
         }
 
@@ -1197,7 +1197,7 @@ namespace TalsaTix.Devices.Adagolo
         /// </summary>
         private bool _ping()
         {
-            BasePacketWithDataArray request = new BasePacketWithDataArray(0xF0, new byte[] { 0xAF });
+            BasePacketWithDataArray request = new BasePacketWithDataArray(Command.PING, new byte[] { 0xAF });
             BasePacketWithDataArray response = new BasePacketWithDataArray { Adatok = new byte[1] };
             return this.CallCommand(request, response, Timeout);
         }
@@ -1205,21 +1205,21 @@ namespace TalsaTix.Devices.Adagolo
         private void _off(DBParancs parancs = null)
         {
             OffPacket offp = new OffPacket();
-            BasePacketWithData request = new BasePacketWithData(0x26, DeviceAddress, offp);
+            BasePacketWithData request = new BasePacketWithData(Command.OFF, DeviceAddress, offp);
             this.CallCommand(request, new BasePacket(), Timeout, parancs);
         }
 
         private void _sleep(DBParancs parancs = null)
         {
             PacketSleep sleepp = new PacketSleep();
-            BasePacketWithData request = new BasePacketWithData(0x28, DeviceAddress, sleepp);
+            BasePacketWithData request = new BasePacketWithData(Command.SLEEP, DeviceAddress, sleepp);
             this.CallCommand(request, new BasePacket(), Timeout, parancs);
         }
 
         private void _keep(DBParancs parancs = null)
         {
             KeepPacket keepp = new KeepPacket();
-            BasePacketWithData request = new BasePacketWithData(0x2A, DeviceAddress, keepp);
+            BasePacketWithData request = new BasePacketWithData(Command.KEEP, DeviceAddress, keepp);
             this.CallCommand(request, new BasePacket(), Timeout, parancs);
         }
         #endregion
