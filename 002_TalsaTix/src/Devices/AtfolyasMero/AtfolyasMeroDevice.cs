@@ -996,7 +996,7 @@ namespace TalsaTix.Devices.AtfolyasMero
             LogFileWithFileId logFile = new LogFileWithFileId();
 
             BasePacketWithData packet = new BasePacketWithData(logFile);
-            CallCommand(new BasePacketWithDataArray(0x32, BitConverter.GetBytes(fileSorszam)), packet, Timeout, null);
+            CallCommand(new BasePacketWithDataArray(Command.GET_NAPLO_BACKUP, BitConverter.GetBytes(fileSorszam)), packet, Timeout, null);
             return logFile;
         }
 
@@ -1004,7 +1004,7 @@ namespace TalsaTix.Devices.AtfolyasMero
         {
             DeviceLogger.AddLog(LogLevel.Debug, String.Format("Eszköz beállítások lekerdezese."));
 
-            BasePacket source = new BasePacket(0x46);
+            BasePacket source = new BasePacket(Command.GET_SETTINGS_ALL);
             BasePacketWithData destination = new BasePacketWithData(settingsPacket);
             return CallCommand(source, destination, Timeout, null);
         }
@@ -1015,7 +1015,7 @@ namespace TalsaTix.Devices.AtfolyasMero
 
             BasePacketWithData source = new BasePacketWithData(settings);
             source.Address = DeviceAddress;
-            source.Command = 0x44;
+            source.Command = Command.SET_SETTINGS_ALL;
             BasePacket destination = new BasePacket();
             return CallCommand(source, destination, Timeout, parancs);
         }
@@ -1032,7 +1032,7 @@ namespace TalsaTix.Devices.AtfolyasMero
             data[1] = verzioBytes[0];
             data[2] = verzioBytes[1];
 
-            BasePacketWithDataArray packet = new BasePacketWithDataArray(0x40, data);
+            BasePacketWithDataArray packet = new BasePacketWithDataArray(Command.SET_SETTING, data);
 
             CallCommand(packet, new BasePacket(), Timeout, null);
         }
@@ -1042,14 +1042,14 @@ namespace TalsaTix.Devices.AtfolyasMero
             DeviceLogger.AddLog(LogLevel.Debug, "Ora pontosito.");
 
             PacketOraPontositoSzerver packet = new PacketOraPontositoSzerver(DateTime.Now);
-            BasePacketWithData prank = new BasePacketWithData(0x48, DeviceAddress, packet);
+            BasePacketWithData prank = new BasePacketWithData(Command.SET_DATETIME, DeviceAddress, packet);
             CallCommand(prank, new BasePacket(), Timeout, parancs);
         }
 
         private void _sendFileIndex(uint fileSorszam)
         {
             DeviceLogger.AddLog(LogLevel.Debug, String.Format("File index küldése: {0}", fileSorszam));
-            BasePacketWithDataArray packet = new BasePacketWithDataArray(0x36, DeviceAddress, BitConverter.GetBytes(fileSorszam));
+            BasePacketWithDataArray packet = new BasePacketWithDataArray(Command.SEND_FILE_INDEX, DeviceAddress, BitConverter.GetBytes(fileSorszam));
             CallCommand(packet, new BasePacket(), Timeout, null);
         }
 
@@ -1057,27 +1057,27 @@ namespace TalsaTix.Devices.AtfolyasMero
         {
             DeviceLogger.AddLog(LogLevel.Information, String.Format("Eszköz azonositó lekérdezése."));
             BasePacketWithData destination = new BasePacketWithData(idPacket);
-            return CallCommand(new BasePacket(0x16), destination, Timeout, null);
+            return CallCommand(new BasePacket(Command.ID_NEW), destination, Timeout, null);
         }
 
         private bool _getIDExtended(IDExtendedPacket idExtendedPacket)
         {
             DeviceLogger.AddLog(LogLevel.Information, String.Format("Eszköz azonositó kibővített változatának lekérdezése."));
             BasePacketWithData destination = new BasePacketWithData(idExtendedPacket);
-            return CallCommand(new BasePacketWithDataArray(0x16, new byte[] { 0x45 }), destination, Timeout, null);
+            return CallCommand(new BasePacketWithDataArray(Command.ID_NEW, new byte[] { 0x45 }), destination, Timeout, null);
         }
 
         ///<summary>Statusz csomagot kér le az eszközről</summary>
         private bool _getStatus(StatusPacket statusPacket)
         {
             BasePacketWithData destination = new BasePacketWithData(statusPacket);
-            return CallCommand(new BasePacket(0x10), destination, Timeout, null);
+            return CallCommand(new BasePacket(Command.STATUS), destination, Timeout, null);
         }
 
         ///<summary>Reseteli az eszközt</summary>
         private void _reset(DBParancs parancs)
         {
-            BasePacketWithData prank = new BasePacketWithData(0x20, new ResetPacket(parancs.Id));
+            BasePacketWithData prank = new BasePacketWithData(Command.RESET, new ResetPacket(parancs.Id));
             BasePacket kurva = new BasePacket();
             CallCommand(prank, kurva, Timeout, parancs);
         }
@@ -1087,20 +1087,20 @@ namespace TalsaTix.Devices.AtfolyasMero
             PacketGyariAllapotWithFileId gyariAllapot = new PacketGyariAllapotWithFileId(parancs.Id, rekordSorszam, fileSorszam);
             DeviceLogger.AddLog(LogLevel.Debug, String.Format("Eszköz gyári állapotba állítása. ParancsRecrodId: {0}, rekord Sorszám: {1}, file sorszám: {2}", gyariAllapot.RecordId, gyariAllapot.RecordIndex, gyariAllapot.FileIndex));
             BasePacket kurva = new BasePacket();
-            return CallCommand(new BasePacketWithData(0x22, gyariAllapot), kurva, this.Timeout + 15000, parancs);
+            return CallCommand(new BasePacketWithData(Command.GYARI_ALLAPOT, gyariAllapot), kurva, this.Timeout + 15000, parancs);
         }
 
         private void _inic(uint fileSorszam, uint rekordSorszam, DBParancs parancs = null)
         {
             PacketInicWithFileId packet = new PacketInicWithFileId(fileSorszam, rekordSorszam);
             DeviceLogger.AddLog(LogLevel.Debug, String.Format("Inicializálás parancs. Rekord sorszám: {0}, File sorszám: {1}", rekordSorszam, fileSorszam));
-            BasePacketWithData prank = new BasePacketWithData(0x24, DeviceAddress, packet);
+            BasePacketWithData prank = new BasePacketWithData(Command.INICIALIZALAS, DeviceAddress, packet);
             CallCommand(prank, new BasePacket(), Timeout + 12000, parancs);
         }
 
         private bool _ping()
         {
-            BasePacketWithDataArray prank = new BasePacketWithDataArray(0xF0, new byte[] { 0xAF });
+            BasePacketWithDataArray prank = new BasePacketWithDataArray(Command.PING, new byte[] { 0xAF });
             BasePacketWithDataArray kurva = new BasePacketWithDataArray
             {
                 Adatok = new byte[1]
@@ -1174,7 +1174,7 @@ namespace TalsaTix.Devices.AtfolyasMero
                     bool BootLoaderAlreadyOn = false;
                     if (!BootLoaderAlreadyOn)
                     {
-                        BasePacket clearPacket = new BasePacket(0x06);
+                        BasePacket clearPacket = new BasePacket(Command.FLASH_TORLES);
                         BasePacketWithDataArray clearValaszPacket = new BasePacketWithDataArray();
                         if (!this.CallCommand(clearPacket, clearValaszPacket, Timeout))
                         {
@@ -1191,7 +1191,7 @@ namespace TalsaTix.Devices.AtfolyasMero
                     FlashWriteRequestPacket fwriteRequest = new FlashWriteRequestPacket(0x00, new byte[PACKETSIZE]);
 
                     BasePacketWithData fwrite = new BasePacketWithData(fwriteRequest);
-                    fwrite.Command = 0x0A;
+                    fwrite.Command = Command.FLASH_IRAS;
 
                     FlashWriteResponsePacket fwriteresponse = new FlashWriteResponsePacket();
                     BasePacketWithData fwriteBase = new BasePacketWithData(fwriteresponse);
@@ -1288,7 +1288,7 @@ namespace TalsaTix.Devices.AtfolyasMero
                     BasePacketWithDataArray nullApacket = new BasePacketWithDataArray();
                     // The command that starts the new firmware is sent without waiting for a
                     // reply.
-                    _pd.Send(_pd.PacketInterpreter, new BasePacket(0x0C, DeviceAddress).ToBytes());
+                    _pd.Send(_pd.PacketInterpreter, new BasePacket(Command.BOOT_LOADER, DeviceAddress).ToBytes());
                     DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "A frissites sikeres volt.");
                     ret = true;
                 }
