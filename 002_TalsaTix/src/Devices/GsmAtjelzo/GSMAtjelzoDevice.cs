@@ -171,7 +171,7 @@ namespace TalsaTix.Devices.GsmAtjelzo
                 // bootloader mode, and a first reply byte of zero means it refused.
                 if (!vane)
                 {
-                    BasePacket clear = new BasePacket(0x06);
+                    BasePacket clear = new BasePacket(Command.FLASH_TORLES);
                     BasePacketWithDataArray bp = new BasePacketWithDataArray();
                     // ez a clear, hogy az eszközt bootloader üzemmódba teszem
                     if (!CallCommand(clear, bp, 8000, null))
@@ -187,7 +187,7 @@ namespace TalsaTix.Devices.GsmAtjelzo
                 }
 
                 FlashWriteRequestPacket p1 = new FlashWriteRequestPacket(0, new byte[packetSize]);
-                BasePacketWithData bp1 = new BasePacketWithData(0x0A, p1);
+                BasePacketWithData bp1 = new BasePacketWithData(Command.FLASH_IRAS, p1);
                 FlashWriteResponsePacket p2 = new FlashWriteResponsePacket();
                 BasePacketWithData bp2 = new BasePacketWithData(p2);
                 int veszteseg = 0;
@@ -289,7 +289,7 @@ namespace TalsaTix.Devices.GsmAtjelzo
                 BootLoaderLog(LogLevel.Information, "Lezáró parancs kuldese...");
                 // The closing command gets no reply, so it is sent directly instead of through
                 // CallCommand, which would wait for a reply and time out.
-                _pd.Send(_pd.PacketInterpreter, (new BasePacket(0x0C, DeviceAddress)).ToBytes(), null); // ez után nem jön válasz
+                _pd.Send(_pd.PacketInterpreter, (new BasePacket(Command.BOOT_LOADER, DeviceAddress)).ToBytes(), null); // ez után nem jön válasz
 
                 BootLoaderMessage("Szoftverfrissítés sikeres");
 
@@ -868,7 +868,7 @@ namespace TalsaTix.Devices.GsmAtjelzo
             {
                 if (this._packetAsyncParamsChanged != null)
                 {
-                    this.CallCommand(new BasePacket(0x5A), new BasePacket(), this.Timeout, null);
+                    this.CallCommand(new BasePacket(Command.PARAMETER_VALASZ), new BasePacket(), this.Timeout, null);
                     this._packetStatusExtended.ParamsVersion = _packetAsyncParamsChanged.Verzio;
                     this._packetAsyncParamsChanged = null;
                 }
@@ -1366,65 +1366,65 @@ namespace TalsaTix.Devices.GsmAtjelzo
             LogDebug(String.Format("Naplo logfile lekérdezése. fileSorszam: {0}", fileSorszam));
             // The file number goes out as 4 bytes in BitConverter order.
             byte[] adat = BitConverter.GetBytes(fileSorszam);
-            CallCommand(new BasePacketWithDataArray(0x30, adat), new BasePacketWithData(data), Timeout, null);
+            CallCommand(new BasePacketWithDataArray(Command.NAPLO, adat), new BasePacketWithData(data), Timeout, null);
         }
 
         private void _CmdGetParamsAll(AParameters settingsPacket)
         {
             LogDebug(String.Format("Eszköz beállítások lekerdezese."));
-            CallCommand(new BasePacket(0x46), new BasePacketWithData(settingsPacket), Timeout, null);
+            CallCommand(new BasePacket(Command.GET_SETTINGS_ALL), new BasePacketWithData(settingsPacket), Timeout, null);
         }
         public void _CmdSetParamsAll(AParameters settings, DBParancs parancs = null)
         {
             LogDebug(String.Format("Eszköz beállítások kuldese."));
-            CallCommand(new BasePacketWithData(0x44, settings), new BasePacket(), Timeout, parancs);
+            CallCommand(new BasePacketWithData(Command.SET_SETTINGS_ALL, settings), new BasePacket(), Timeout, parancs);
         }
         public void _CmdSetParamsPort(int port)
         {
             LogDebug(String.Format("Eszköz beállítás port beállítás. {0}", port));
             PacketParamSet pP = new PacketParamSet(2, BitConverter.GetBytes((ushort)port));
-            CallCommand(new BasePacketWithData(0x40, pP), new BasePacket(), Timeout, null);
+            CallCommand(new BasePacketWithData(Command.SET_SETTING, pP), new BasePacket(), Timeout, null);
         }
         private void _CmdSetParamsVersion(ushort verzio)
         {
             LogDebug(String.Format("Eszkoz beállítás verzió beállítása. {0}", verzio));
             PacketParamSet pP = new PacketParamSet(0, BitConverter.GetBytes(verzio));
-            CallCommand(new BasePacketWithData(0x40, pP), new BasePacket(), Timeout, null);
+            CallCommand(new BasePacketWithData(Command.SET_SETTING, pP), new BasePacket(), Timeout, null);
         }
 
         private void _CmdSetDateTime(DBParancs parancs = null)
         {
             LogDebug(String.Format("Óra pontositás"));
             PacketDateTime pA = new PacketDateTime(DateTime.Now);
-            CallCommand(new BasePacketWithData(0x48, pA), new BasePacket(), Timeout, parancs);
+            CallCommand(new BasePacketWithData(Command.SET_DATETIME, pA), new BasePacket(), Timeout, parancs);
         }
 
         private void _CmdIdExtended(PacketIDExtended resp)
         {
             LogDebug(String.Format("Eszköz azonositó bővített."));
             byte[] cmd = new byte[] { 0x45 };
-            CallCommand(new BasePacketWithDataArray(0x16, cmd), new BasePacketWithData(resp), Timeout, null);
+            CallCommand(new BasePacketWithDataArray(Command.ID_NEW, cmd), new BasePacketWithData(resp), Timeout, null);
         }
 
         private void _CmdStatusExtended(PacketStatusExtended resp)
         {
             LogDebug(String.Format("Státusz bővített."));
             byte[] cmd = new byte[] { 0x45 };
-            CallCommand(new BasePacketWithDataArray(0x10, cmd), new BasePacketWithData(resp), Timeout, null);
+            CallCommand(new BasePacketWithDataArray(Command.STATUS, cmd), new BasePacketWithData(resp), Timeout, null);
         }
 
         private void _CmdReset(DBParancs parancs)
         {
             LogDebug(String.Format("Reset. parancs.id: {0} ", parancs.Id));
             PacketReset pr = new PacketReset(parancs.Id);
-            CallCommand(new BasePacketWithData(0x20, pr), new BasePacket(), Timeout, parancs);
+            CallCommand(new BasePacketWithData(Command.RESET, pr), new BasePacket(), Timeout, parancs);
         }
 
         private void _CmdDefault(uint fileSorszam, DBParancs parancs)
         {
             LogDebug(String.Format("Gyári Állapot. parancs.id: {0}, fileSorszam: {1}", parancs.Id, fileSorszam));
             PacketDefault pr = new PacketDefault(parancs.Id, fileSorszam);
-            CallCommand(new BasePacketWithData(0x22, pr), new BasePacket(), Timeout, parancs);
+            CallCommand(new BasePacketWithData(Command.GYARI_ALLAPOT, pr), new BasePacket(), Timeout, parancs);
         }
 
         /// <summary>
@@ -1436,7 +1436,7 @@ namespace TalsaTix.Devices.GsmAtjelzo
             this._CmdSetParamsVersion(0);
             LogDebug(String.Format("Inicializálás. parancs.id: {0}, fileSorszam: {1}", parancs.Id, fileSorszam));
             PacketInic pr = new PacketInic(parancs.Id, fileSorszam);
-            CallCommand(new BasePacketWithData(0x24, pr), new BasePacket(), Timeout, parancs);
+            CallCommand(new BasePacketWithData(Command.INICIALIZALAS, pr), new BasePacket(), Timeout, parancs);
         }
 
         private void _CmdPing()
@@ -1444,7 +1444,7 @@ namespace TalsaTix.Devices.GsmAtjelzo
             LogDebug(String.Format("Ping Parancs."));
             byte nullPacket = 0xAF;
             PacketPing pa = new PacketPing(new byte[]{ nullPacket });
-            CallCommand(new BasePacketWithData(0x0F0, pa), new BasePacketWithDataArray(0x00, 0x00, new byte[1]), Timeout, null);
+            CallCommand(new BasePacketWithData(Command.PING, pa), new BasePacketWithDataArray(0x00, 0x00, new byte[1]), Timeout, null);
         }
 
         /// <summary>
@@ -1455,7 +1455,7 @@ namespace TalsaTix.Devices.GsmAtjelzo
             this._CmdSetParamsVersion(0);
             LogDebug(String.Format("Control. parancs.id: {0}, index: {1} time: {2}", parancs.Id, index, time));
             PacketControl pr = new PacketControl(index, time);
-            CallCommand(new BasePacketWithData(0x50, pr), new BasePacket(), Timeout, parancs);
+            CallCommand(new BasePacketWithData(GSMAtjelzo.GSM_ATJELZO_CONTROL, pr), new BasePacket(), Timeout, parancs);
         }
 
         #endregion
