@@ -461,7 +461,7 @@ namespace TalsaTix.Devices.Kullancs
 			DeviceLogger.AddLog(Log.LogLevel.Information, string.Format("Naplo logfile lekérdezése. readIndex: {0}", readIndex));
 			LogReadResponse lrr = new LogReadResponse();
 			BasePacketWithData pwd = new BasePacketWithData(lrr);
-			this.CallCommand(new BasePacketWithDataArray(0x30, BitConverter.GetBytes(readIndex)), pwd, Timeout, null);
+			this.CallCommand(new BasePacketWithDataArray(Command.NAPLO, BitConverter.GetBytes(readIndex)), pwd, Timeout, null);
 			return lrr;
 		}
 
@@ -469,13 +469,13 @@ namespace TalsaTix.Devices.Kullancs
 		{
 			DeviceLogger.AddLog(Log.LogLevel.Information, string.Format("Eszköz azonositó lekérdezése."));
 			BasePacketWithData bpwd = new BasePacketWithData(idPacket);
-			return CallCommand(new BasePacket(0x12), bpwd, this.Timeout, null);
+			return CallCommand(new BasePacket(Command.ID), bpwd, this.Timeout, null);
 		}
 
 		bool _getStatus(StatusPacket statusPacket)
 		{
 			BasePacketWithData bpwd = new BasePacketWithData(statusPacket);
-			return CallCommand(new BasePacket(0x10), bpwd, this.Timeout, null);
+			return CallCommand(new BasePacket(Command.STATUS), bpwd, this.Timeout, null);
 		}
 		#endregion
 	}
