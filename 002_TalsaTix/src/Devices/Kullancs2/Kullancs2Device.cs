@@ -169,7 +169,7 @@ namespace TalsaTix.Devices.Kullancs2
                 // update.
                 if (!isBootLoaderFileLetezik)
                 {
-                    BasePacket bp = new BasePacket(0x06);
+                    BasePacket bp = new BasePacket(Command.FLASH_TORLES);
                     BasePacketWithDataArray rp = new BasePacketWithDataArray();
                     if (!CallCommand(bp, rp, this.Timeout, null))
                     {
@@ -188,7 +188,7 @@ namespace TalsaTix.Devices.Kullancs2
                 // `FlashAddress` and refilling `Data` in place is what moves the transfer forward.
                 FlashWriteRequestPacket fwreqp = new FlashWriteRequestPacket(0x0000, new Byte[PACKETSIZE]);
                 BasePacketWithData bpwd = new BasePacketWithData(fwreqp);
-                bpwd.Command = 0x0A;
+                bpwd.Command = Command.FLASH_IRAS;
 
                 FlashWriteResponsePacket fwrespp = new FlashWriteResponsePacket();
                 BasePacketWithData rpwd = new BasePacketWithData(fwrespp);
@@ -308,7 +308,7 @@ namespace TalsaTix.Devices.Kullancs2
                 BasePacketWithDataArray bootloader = new BasePacketWithDataArray();
                 // The boot command is sent without waiting for an answer, and success is reported
                 // as soon as it is sent.
-                _pd.Send(_pd.PacketInterpreter, new BasePacket(0x0C, base.DeviceAddress).ToBytes(), null);
+                _pd.Send(_pd.PacketInterpreter, new BasePacket(Command.BOOT_LOADER, base.DeviceAddress).ToBytes(), null);
 
                 DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), Log.LogLevel.Debug, "A frissites sikeres volt.");
 
@@ -1159,7 +1159,7 @@ namespace TalsaTix.Devices.Kullancs2
 				if (this._packetAsyncParamsVersion != null)
 				{
 					BasePacket rp = new BasePacket();
-					this.CallCommand(new BasePacket(0x5A), rp, this.Timeout, null);
+					this.CallCommand(new BasePacket(Command.PARAMETER_VALASZ), rp, this.Timeout, null);
 					this._statusPacket.ParamsVersion = this._packetAsyncParamsVersion.Verzio;
 					this._packetAsyncParamsVersion = null;
 				}
@@ -2587,7 +2587,7 @@ namespace TalsaTix.Devices.Kullancs2
             DeviceLogger.AddLog(Log.LogLevel.Information, string.Format("Naplo logfile lekérdezése. readIndex: {0}", readIndex));
             LogReadResponse lrr = new LogReadResponse();
             BasePacketWithData pwd = new BasePacketWithData(lrr);
-            this.CallCommand(new BasePacketWithDataArray(0x30, BitConverter.GetBytes(readIndex)), pwd, Timeout, null);
+            this.CallCommand(new BasePacketWithDataArray(Command.NAPLO, BitConverter.GetBytes(readIndex)), pwd, Timeout, null);
             return lrr;
         }
 
@@ -2596,7 +2596,7 @@ namespace TalsaTix.Devices.Kullancs2
             DeviceLogger.AddLog(Log.LogLevel.Information, string.Format("Naplo logfile lekérdezése. readIndex: {0}", readIndex));
             LogReadResponseWithFileId lrr = new LogReadResponseWithFileId();
             BasePacketWithData pwd = new BasePacketWithData(lrr);
-            this.CallCommand(new BasePacketWithDataArray(0x30, BitConverter.GetBytes(readIndex)), pwd, Timeout, null);
+            this.CallCommand(new BasePacketWithDataArray(Command.NAPLO, BitConverter.GetBytes(readIndex)), pwd, Timeout, null);
             return lrr;
 
         }
@@ -2606,14 +2606,14 @@ namespace TalsaTix.Devices.Kullancs2
             DeviceLogger.AddLog(Log.LogLevel.Information, string.Format("Naplo logfile lekérdezése SD kártyáról. fileSorszam: {0}", fileSorszam));
             LogFileWithFileId lrr = new LogFileWithFileId();
             BasePacketWithData pwd = new BasePacketWithData(lrr);
-            this.CallCommand(new BasePacketWithDataArray(0x32, BitConverter.GetBytes(fileSorszam)), pwd, Timeout, null);
+            this.CallCommand(new BasePacketWithDataArray(Command.GET_NAPLO_BACKUP, BitConverter.GetBytes(fileSorszam)), pwd, Timeout, null);
             return lrr;
         }
         bool _getSettings(AParameters settingsPacket)
         {
 			DeviceLogger.AddLog(Log.LogLevel.Debug, string.Format("Eszköz beállítások lekerdezese."));
 
-            BasePacket bp = new BasePacket(0x46);
+            BasePacket bp = new BasePacket(Command.GET_SETTINGS_ALL);
             var packetWithData = new BasePacketWithData(settingsPacket);
             return CallCommand(bp, packetWithData, this.Timeout, null);
         }
@@ -2622,7 +2622,7 @@ namespace TalsaTix.Devices.Kullancs2
             DeviceLogger.AddLog(Log.LogLevel.Debug, "Eszköz beállítások kuldese.");
             BasePacketWithData bpwd = new BasePacketWithData(settings);
             bpwd.Address = this.DeviceAddress;
-            bpwd.Command = 0x44;
+            bpwd.Command = Command.SET_SETTINGS_ALL;
             BasePacket bp = new BasePacket();
             
             return CallCommand(bpwd, bp, this.Timeout, parancs);
@@ -2637,7 +2637,7 @@ namespace TalsaTix.Devices.Kullancs2
         public bool _sendStructure(DBStruktura struktura, DBParancs parancs = null)
         {
             DeviceLogger.AddLog(Log.LogLevel.Debug, "Eszköz struktúra küldés Start parancs.");
-            BasePacket bp = new BasePacket(0x66);
+            BasePacket bp = new BasePacket(Command.START_STRUCTURE);
             BasePacket rp = new BasePacket();
             this.CallCommand(bp, rp, this.Timeout, parancs);
 
@@ -2650,7 +2650,7 @@ namespace TalsaTix.Devices.Kullancs2
                 if(bp1.Length > 0)
                     bp1[0] = 0; //STRUKTURA PARAMETER TIPUS
                 Buffer.BlockCopy(stParamTypes, 0, bp1, 1, stParamTypes.Length);
-                BasePacketWithDataArray bp2 = new BasePacketWithDataArray(0x60, bp1);
+                BasePacketWithDataArray bp2 = new BasePacketWithDataArray(Command.SET_STRUCTURE_PARAMETER, bp1);
                 BasePacketWithDataArray rp2 = new BasePacketWithDataArray();
                 this.CallCommand(bp2, rp2, this.Timeout, parancs);
                 
@@ -2669,7 +2669,7 @@ namespace TalsaTix.Devices.Kullancs2
                 if (bp1.Length > 0)
                     bp1[0] = 1; //STRUKTURA PARAMETER TIPUS
                 Buffer.BlockCopy(stParamOffsets, 0, bp1, 1, stParamOffsets.Length);
-                BasePacketWithDataArray bp2 = new BasePacketWithDataArray(0x60, bp1);
+                BasePacketWithDataArray bp2 = new BasePacketWithDataArray(Command.SET_STRUCTURE_PARAMETER, bp1);
                 BasePacketWithDataArray rp2 = new BasePacketWithDataArray();
                 this.CallCommand(bp2, rp2, this.Timeout, parancs);
 
@@ -2688,7 +2688,7 @@ namespace TalsaTix.Devices.Kullancs2
                 if (bp1.Length > 0)
                     bp1[0] = 2; //STRUKTURA PARAMETER TIPUS
                 Buffer.BlockCopy(stParamDividers, 0, bp1, 1, stParamDividers.Length);
-                BasePacketWithDataArray bp2 = new BasePacketWithDataArray(0x60, bp1);
+                BasePacketWithDataArray bp2 = new BasePacketWithDataArray(Command.SET_STRUCTURE_PARAMETER, bp1);
                 BasePacketWithDataArray rp2 = new BasePacketWithDataArray();
                 this.CallCommand(bp2, rp2, this.Timeout, parancs);
 
@@ -2707,7 +2707,7 @@ namespace TalsaTix.Devices.Kullancs2
                 if(bp1.Length > 0)
                     bp1[0] = 3; //STRUKTURA PARAMETER TIPUS
                 Buffer.BlockCopy(stParamTypeLengths, 0, bp1, 1, stParamTypeLengths.Length);
-                BasePacketWithDataArray bp2 = new BasePacketWithDataArray(0x60, bp1);
+                BasePacketWithDataArray bp2 = new BasePacketWithDataArray(Command.SET_STRUCTURE_PARAMETER, bp1);
                 BasePacketWithDataArray rp2 = new BasePacketWithDataArray();
                 this.CallCommand(bp2, rp2, this.Timeout, parancs);
 
@@ -2726,7 +2726,7 @@ namespace TalsaTix.Devices.Kullancs2
                 if(bp1.Length > 0)
                     bp1[0] = 4; //STRUKTURA PARAMETER TIPUS
                 Buffer.BlockCopy(stParamDataOffsets, 0, bp1, 1, stParamDataOffsets.Length);
-                BasePacketWithDataArray bp2 = new BasePacketWithDataArray(0x60, bp1);
+                BasePacketWithDataArray bp2 = new BasePacketWithDataArray(Command.SET_STRUCTURE_PARAMETER, bp1);
                 BasePacketWithDataArray rp2 = new BasePacketWithDataArray();
                 this.CallCommand(bp2, rp2, this.Timeout, parancs);
 
@@ -2757,7 +2757,7 @@ namespace TalsaTix.Devices.Kullancs2
                     }
                     else
                     {
-                        BasePacketWithData bpwd = new BasePacketWithData(0x62, ps);
+                        BasePacketWithData bpwd = new BasePacketWithData(Command.SET_STRUCTURE, ps);
                         BasePacketWithDataArray rpwda = new BasePacketWithDataArray();
                         this.CallCommand(bpwd, rpwda, this.Timeout, parancs);
 
@@ -2774,7 +2774,7 @@ namespace TalsaTix.Devices.Kullancs2
                 }
                 if (ps.ListStructure.Count > 0)
                 {
-                    BasePacketWithData bpwd = new BasePacketWithData(0x62, ps);
+                    BasePacketWithData bpwd = new BasePacketWithData(Command.SET_STRUCTURE, ps);
                     BasePacketWithDataArray rpwda = new BasePacketWithDataArray();
                     this.CallCommand(bpwd, rpwda, this.Timeout, parancs);
 
@@ -2787,7 +2787,7 @@ namespace TalsaTix.Devices.Kullancs2
             }
 
             DeviceLogger.AddLog(Log.LogLevel.Debug, string.Format("Eszköz struktúra verzió küldése. Verzió: {0}", struktura.Id));
-            BasePacketWithDataArray bp3 = new BasePacketWithDataArray(0x64, BitConverter.GetBytes(struktura.Id));
+            BasePacketWithDataArray bp3 = new BasePacketWithDataArray(Command.SET_STRUCTURE_VERSION, BitConverter.GetBytes(struktura.Id));
             PacketStructureVersionResponse psv = new PacketStructureVersionResponse();
             BasePacketWithData bpwd1 = new BasePacketWithData(psv);
             this.CallCommand(bp3, bpwd1, this.Timeout, parancs);
@@ -2814,7 +2814,7 @@ namespace TalsaTix.Devices.Kullancs2
             sendData[1] = verzioBytes[0];
 			sendData[2] = verzioBytes[1];
 
-			BasePacketWithDataArray bp = new BasePacketWithDataArray(0x40, sendData);
+			BasePacketWithDataArray bp = new BasePacketWithDataArray(Command.SET_SETTING, sendData);
 			this.CallCommand(bp, new BasePacket(), this.Timeout, null);
             
         }
@@ -2822,7 +2822,7 @@ namespace TalsaTix.Devices.Kullancs2
         {
             DeviceLogger.AddLog(Log.LogLevel.Debug, "Ora pontosito.");
             PacketOraPontositoSzerver opu = new PacketOraPontositoSzerver(DateTime.UtcNow);
-            BasePacketWithData pwd = new BasePacketWithData(0x48, base.DeviceAddress, opu);
+            BasePacketWithData pwd = new BasePacketWithData(Command.SET_DATETIME, base.DeviceAddress, opu);
             this.CallCommand(pwd, new BasePacket(), this.Timeout, parancs);
 
         }
@@ -2831,28 +2831,28 @@ namespace TalsaTix.Devices.Kullancs2
         {
             DeviceLogger.AddLog(Log.LogLevel.Information, string.Format("Eszköz azonositó lekérdezése."));
             BasePacketWithData bpwd = new BasePacketWithData(idPacket);
-            return CallCommand(new BasePacket(0x12), bpwd, this.Timeout, null);
+            return CallCommand(new BasePacket(Command.ID), bpwd, this.Timeout, null);
          }
         bool _getIDExtended(IDExtendedPacket idExtendedPacket)
         {
             DeviceLogger.AddLog(Log.LogLevel.Information, string.Format("Eszköz azonositó kibővített változatának lekérdezése."));
             BasePacketWithData bpwd = new BasePacketWithData(idExtendedPacket);
-            return CallCommand(new BasePacketWithDataArray(0x12, new Byte[] {0x45}), bpwd, this.Timeout, null);
+            return CallCommand(new BasePacketWithDataArray(Command.ID, new Byte[] {0x45}), bpwd, this.Timeout, null);
         }
 		bool _getStatus(StatusPacket statusPacket)
 		{
             BasePacketWithData bpwd = new BasePacketWithData(statusPacket);
-            return CallCommand(new BasePacket(0x10), bpwd, this.Timeout, null);
+            return CallCommand(new BasePacket(Command.STATUS), bpwd, this.Timeout, null);
 		}
         bool _getStatusExtended(StatusExtendedPacket statusPacket)
         {
             BasePacketWithData bpwd = new BasePacketWithData(statusPacket);
-            return CallCommand(new BasePacketWithDataArray(0x10, new Byte[] { 0x45 }), bpwd, this.Timeout, null);
+            return CallCommand(new BasePacketWithDataArray(Command.STATUS, new Byte[] { 0x45 }), bpwd, this.Timeout, null);
         }
         void _reset(DBParancs parancs)
         {
 
-            BasePacketWithData bpwd = new BasePacketWithData(0x20, new ResetPacket(parancs.Id));
+            BasePacketWithData bpwd = new BasePacketWithData(Command.RESET, new ResetPacket(parancs.Id));
             BasePacket bp = new BasePacket();
             CallCommand(bpwd, bp, this.Timeout, parancs);
         }
@@ -2862,7 +2862,7 @@ namespace TalsaTix.Devices.Kullancs2
             DeviceLogger.AddLog(Log.LogLevel.Debug, string.Format("Eszköz gyári állapotba állítása. RecrodId: {0}", gyariAllapot.RecordId));
             BasePacket bp = new BasePacket();
             // Factory reset gets 15 seconds more than the normal timeout.
-            return CallCommand(new BasePacketWithData(0x22, gyariAllapot), bp, this.Timeout + 15000, parancs);
+            return CallCommand(new BasePacketWithData(Command.GYARI_ALLAPOT, gyariAllapot), bp, this.Timeout + 15000, parancs);
         }
 
 		bool _gyariAllapot(UInt32 fileSorszam, UInt32 rekordSorszam, DBParancs parancs)
@@ -2871,13 +2871,13 @@ namespace TalsaTix.Devices.Kullancs2
 			DeviceLogger.AddLog(Log.LogLevel.Debug, string.Format("Eszköz gyári állapotba állítása. ParancsRecrodId: {0}, rekord Sorszám: {1}, file sorszám: {2}",
 				gyariAllapot.RecordId, gyariAllapot.RecordIndex, gyariAllapot.FileIndex));
 			BasePacket bp = new BasePacket();
-			return CallCommand(new BasePacketWithData(0x22, gyariAllapot), bp, this.Timeout + 15000, parancs);
+			return CallCommand(new BasePacketWithData(Command.GYARI_ALLAPOT, gyariAllapot), bp, this.Timeout + 15000, parancs);
 		}
         void _inic(UInt32 rekordSorszam, DBParancs parancs = null)
         {
             PacketInic inic = new PacketInic(rekordSorszam);
             DeviceLogger.AddLog(Log.LogLevel.Debug, string.Format("Inicializálás parancs. RekordId: {0}", rekordSorszam));
-            BasePacketWithData bpwd = new BasePacketWithData(0x24, this.DeviceAddress, inic);
+            BasePacketWithData bpwd = new BasePacketWithData(Command.INICIALIZALAS, this.DeviceAddress, inic);
             // Initialization gets 12 seconds more than the normal timeout.
             this.CallCommand(bpwd, new BasePacket(), this.Timeout + 12000, parancs);
 
@@ -2887,14 +2887,14 @@ namespace TalsaTix.Devices.Kullancs2
 		{
 			PacketInicWithFileId inic = new PacketInicWithFileId(fileSorszam, rekordSorszam);
 			DeviceLogger.AddLog(Log.LogLevel.Debug, string.Format("Inicializálás parancs. Rekord sorszám: {0}, File sorszám: {1}", rekordSorszam, fileSorszam));
-			BasePacketWithData bpwd = new BasePacketWithData(0x24, this.DeviceAddress, inic);
+			BasePacketWithData bpwd = new BasePacketWithData(Command.INICIALIZALAS, this.DeviceAddress, inic);
 			this.CallCommand(bpwd, new BasePacket(), this.Timeout + 12000, parancs);
 
 		}
 
 		bool _ping()
 		{
-			BasePacketWithDataArray bp = new BasePacketWithDataArray(0xF0, new Byte[] { 0xAF });
+			BasePacketWithDataArray bp = new BasePacketWithDataArray(Command.PING, new Byte[] { 0xAF });
 			BasePacketWithDataArray rp = new BasePacketWithDataArray();
 			rp.Adatok = new Byte[1];
 			return CallCommand(bp, rp, this.Timeout, null);
@@ -2902,13 +2902,13 @@ namespace TalsaTix.Devices.Kullancs2
 		void _off(DBParancs parancs = null)
 		{
 		    OffPacket offPacket = new OffPacket();
-		    BasePacketWithData bpwd = new BasePacketWithData(0x26, DeviceAddress, offPacket);
+		    BasePacketWithData bpwd = new BasePacketWithData(Command.OFF, DeviceAddress, offPacket);
             this.CallCommand(bpwd, new BasePacket(), this.Timeout, parancs);
 		}
 		void _sleep(DBParancs parancs = null)
 		{
 		    PacketSleep sleepPacket = new PacketSleep();
-		    BasePacketWithData bpwd = new BasePacketWithData(0x28, DeviceAddress, sleepPacket);
+		    BasePacketWithData bpwd = new BasePacketWithData(Command.SLEEP, DeviceAddress, sleepPacket);
             this.CallCommand(bpwd, new BasePacket(), this.Timeout, parancs);
 		}
 		#endregion 
