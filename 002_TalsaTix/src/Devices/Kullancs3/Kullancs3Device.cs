@@ -196,7 +196,7 @@ namespace TalsaTix.Devices.Kullancs3
                 // byte means the device refused it, and nothing is written.
                 if (!isletoltesFolytatasa)
                 {
-                    BasePacket packetClear = new BasePacket(6);
+                    BasePacket packetClear = new BasePacket(Command.FLASH_TORLES);
 
                     BasePacketWithDataArray dataClear = new BasePacketWithDataArray();
 
@@ -221,7 +221,7 @@ namespace TalsaTix.Devices.Kullancs3
                 FlashWriteRequestPacket flashWrite = new FlashWriteRequestPacket(0, new byte[PACKETSIZE]);
                 BasePacketWithData flashWriteData = new BasePacketWithData(flashWrite)
                 {
-                    Command = 0x0A   //Gyári kód jelentése: SPI flash writing
+                    Command = Command.FLASH_IRAS   //Gyári kód jelentése: SPI flash writing
                 };
 
                 FlashWriteResponsePacket flashWriteResponse = new FlashWriteResponsePacket();
@@ -357,7 +357,7 @@ namespace TalsaTix.Devices.Kullancs3
                 BasePacketWithDataArray dataBootLoaderDevice = new BasePacketWithDataArray();
 
                 // The boot command is sent without waiting for an answer.
-                _pd.Send(_pd.PacketInterpreter, new BasePacket(0x0C, DeviceAddress).ToBytes());
+                _pd.Send(_pd.PacketInterpreter, new BasePacket(Command.BOOT_LOADER, DeviceAddress).ToBytes());
 
                 DeviceLogger.AddLog($"DeviceID: {GyariSzam}", LogLevel.Debug, "A frissites sikeres volt.");
 
@@ -1345,7 +1345,7 @@ namespace TalsaTix.Devices.Kullancs3
                 // becomes the cached one.
                 if (_packetAsyncParamsVersion != null)
                 {
-                    CallCommand(new BasePacket(90), new BasePacket(), Timeout);
+                    CallCommand(new BasePacket(Command.PARAMETER_VALASZ), new BasePacket(), Timeout);
                     _statusExtendedPacket.StatusPacket.ParamsVersion = _packetAsyncParamsVersion.Verzio;
                     _packetAsyncParamsVersion = null;
                 }
@@ -2456,7 +2456,7 @@ namespace TalsaTix.Devices.Kullancs3
             BasePacketWithData pwdWIA = new BasePacketWithData(parameters);
 
             // The file index goes out as 4 bytes in BitConverter order.
-            CallCommand(new BasePacketWithDataArray(0x30, BitConverter.GetBytes(fileSorszam)), pwdWIA, Timeout);
+            CallCommand(new BasePacketWithDataArray(Command.NAPLO, BitConverter.GetBytes(fileSorszam)), pwdWIA, Timeout);
 
             return parameters;
         }
@@ -2469,7 +2469,7 @@ namespace TalsaTix.Devices.Kullancs3
         {
             DeviceLogger.AddLog(LogLevel.Debug, $"Eszköz beállítások lekerdezese.");
 
-            BasePacket bp = new BasePacket(0x46);
+            BasePacket bp = new BasePacket(Command.GET_SETTINGS_ALL);
             BasePacketWithData pwdWIA = new BasePacketWithData(settingsPacket);
 
             return CallCommand(bp, pwdWIA, Timeout);
@@ -2485,7 +2485,7 @@ namespace TalsaTix.Devices.Kullancs3
 
             BasePacketWithData pwdswi = new BasePacketWithData(settings);
             pwdswi.Address = DeviceAddress;
-            pwdswi.Command = 0x44;
+            pwdswi.Command = Command.SET_SETTINGS_ALL;
 
             BasePacket wp = new BasePacket();
 
@@ -2507,7 +2507,7 @@ namespace TalsaTix.Devices.Kullancs3
 
             BasePacketWithDataArray bp = new BasePacketWithDataArray();
             bp.Adatok = new byte[] { portCim, socketPort[0], socketPort[1] };
-            bp.Command = 0x40;
+            bp.Command = Command.SET_SETTING;
 
             BasePacket wp = new BasePacket();
 
@@ -2534,7 +2534,7 @@ namespace TalsaTix.Devices.Kullancs3
             verzioTomb[1] = b[0];
             verzioTomb[2] = b[1];
 
-            BasePacketWithDataArray bpwd = new BasePacketWithDataArray(0x40, verzioTomb);
+            BasePacketWithDataArray bpwd = new BasePacketWithDataArray(Command.SET_SETTING, verzioTomb);
 
             this.CallCommand(bpwd, new BasePacket(), this.Timeout);
         }
@@ -2549,7 +2549,7 @@ namespace TalsaTix.Devices.Kullancs3
 
             // The device clock is set from UTC, not local time.
             PacketOraPontositoSzerver dt = new PacketOraPontositoSzerver(DateTime.UtcNow);
-            BasePacketWithData bpwd = new BasePacketWithData(0x48, DeviceAddress, dt);
+            BasePacketWithData bpwd = new BasePacketWithData(Command.SET_DATETIME, DeviceAddress, dt);
 
             this.CallCommand(bpwd, new BasePacket(), this.Timeout, parancs);
         }
@@ -2564,7 +2564,7 @@ namespace TalsaTix.Devices.Kullancs3
 
             BasePacketWithData bpwd = new BasePacketWithData(idExtendedPacket);
 
-            return CallCommand(new BasePacketWithDataArray(0x16, new byte[] { 0x45 }), bpwd, Timeout);
+            return CallCommand(new BasePacketWithDataArray(Command.ID_NEW, new byte[] { 0x45 }), bpwd, Timeout);
         }
 
         /// <summary>
@@ -2574,7 +2574,7 @@ namespace TalsaTix.Devices.Kullancs3
         {
             BasePacketWithData pwdWIA = new BasePacketWithData(statusPacket);
 
-            return CallCommand(new BasePacketWithDataArray(0x10, new byte[] { 0x45 }), pwdWIA, Timeout);
+            return CallCommand(new BasePacketWithDataArray(Command.STATUS, new byte[] { 0x45 }), pwdWIA, Timeout);
         }
 
         /// <summary> 
@@ -2583,7 +2583,7 @@ namespace TalsaTix.Devices.Kullancs3
         /// </summary> 
         private void _reset(DBParancs parancs)
         {
-            BasePacketWithData bpwd = new BasePacketWithData(0x20, new ResetPacket(parancs.Id));
+            BasePacketWithData bpwd = new BasePacketWithData(Command.RESET, new ResetPacket(parancs.Id));
             BasePacket bp = new BasePacket();
 
             this.CallCommand(bpwd, bp, this.Timeout, parancs);
@@ -2600,7 +2600,7 @@ namespace TalsaTix.Devices.Kullancs3
 
             BasePacket valasz = new BasePacket();
 
-            return CallCommand(new BasePacketWithData(0x22, pgaParam), valasz, this.Timeout, parancs);
+            return CallCommand(new BasePacketWithData(Command.GYARI_ALLAPOT, pgaParam), valasz, this.Timeout, parancs);
         }
 
         /// <summary>
@@ -2616,7 +2616,7 @@ namespace TalsaTix.Devices.Kullancs3
 
             DeviceLogger.AddLog(LogLevel.Debug, $"Inicializálás parancs. File sorszám: {fileSorszam}");
 
-            BasePacketWithData bpwd = new BasePacketWithData(0x24, DeviceAddress, pip);
+            BasePacketWithData bpwd = new BasePacketWithData(Command.INICIALIZALAS, DeviceAddress, pip);
 
             this.CallCommand(bpwd, new BasePacket(), this.Timeout, parancs);
         }
@@ -2626,7 +2626,7 @@ namespace TalsaTix.Devices.Kullancs3
         /// </summary>
         private bool _ping()
         {
-            BasePacketWithDataArray bpwdSend = new BasePacketWithDataArray(0xF0, new byte[] { 0xAF });
+            BasePacketWithDataArray bpwdSend = new BasePacketWithDataArray(Command.PING, new byte[] { 0xAF });
             BasePacketWithDataArray bpwdReceive = new BasePacketWithDataArray();
             bpwdReceive.Adatok = new byte[1];
 
@@ -2637,7 +2637,7 @@ namespace TalsaTix.Devices.Kullancs3
         {
             OffPacket op = new OffPacket();
 
-            BasePacketWithData bpwd = new BasePacketWithData(0x26, DeviceAddress, op);
+            BasePacketWithData bpwd = new BasePacketWithData(Command.OFF, DeviceAddress, op);
 
             CallCommand(bpwd, new BasePacket(), this.Timeout, parancs);
         }
@@ -2646,7 +2646,7 @@ namespace TalsaTix.Devices.Kullancs3
         {
             PacketSleep sp = new PacketSleep();
 
-            BasePacketWithData bpwd = new BasePacketWithData(0x28, DeviceAddress, sp);
+            BasePacketWithData bpwd = new BasePacketWithData(Command.SLEEP, DeviceAddress, sp);
 
             CallCommand(bpwd, new BasePacket(), this.Timeout, parancs);
         }
@@ -2655,7 +2655,7 @@ namespace TalsaTix.Devices.Kullancs3
         {
             KeepPacket kp = new KeepPacket();
 
-            BasePacketWithData bpwd = new BasePacketWithData(0x2A, DeviceAddress, kp);
+            BasePacketWithData bpwd = new BasePacketWithData(Command.KEEP, DeviceAddress, kp);
 
             CallCommand(bpwd, new BasePacket(), this.Timeout, parancs);
         }
