@@ -194,7 +194,7 @@ namespace TalsaTix.Devices.Kullancs3NS
                 //EraseFlash
                 if (!isFromFile)
                 {
-                    BasePacket clearPacket = new BasePacket((byte)6);
+                    BasePacket clearPacket = new BasePacket(Command.FLASH_TORLES);
                     BasePacketWithDataArray clearResponsePacket = new BasePacketWithDataArray();
                     if (!CallCommand(clearPacket, clearResponsePacket, Timeout))
                     {
@@ -214,7 +214,7 @@ namespace TalsaTix.Devices.Kullancs3NS
 
                 FlashWriteRequestPacket flashWriteRequestPacket = new FlashWriteRequestPacket(0, new byte[PACKETSIZE]);
                 BasePacketWithData flashWritePacket = new BasePacketWithData(flashWriteRequestPacket);
-                flashWritePacket.Command = 10;
+                flashWritePacket.Command = Command.FLASH_IRAS;
 
                 FlashWriteResponsePacket flashWriteResponsePacket = new FlashWriteResponsePacket();
                 BasePacketWithData flashWriteResponse = new BasePacketWithData(flashWriteResponsePacket);
@@ -372,7 +372,7 @@ namespace TalsaTix.Devices.Kullancs3NS
 
                 // Command 12 is sent without waiting for a reply; the update counts as successful
                 // once it has been sent.
-                _pd.Send(_pd.PacketInterpreter, new BasePacket((byte)12, DeviceAddress).ToBytes(), null);
+                _pd.Send(_pd.PacketInterpreter, new BasePacket(Command.BOOT_LOADER, DeviceAddress).ToBytes(), null);
 
                 DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "A frissites sikeres volt.");
                 ret = true;
@@ -1721,7 +1721,7 @@ namespace TalsaTix.Devices.Kullancs3NS
             BasePacketWithData bpd = new BasePacketWithData(idExtendedPacket);
             // ID 22 and status 16 are sent with a one-byte argument of 69, selecting the extended
             // reply.
-            return CallCommand(new BasePacketWithDataArray((byte)22, new byte[] { 69 }), bpd, Timeout);
+            return CallCommand(new BasePacketWithDataArray(Command.ID_NEW, new byte[] { 69 }), bpd, Timeout);
         }
 
         /// <summary>
@@ -1731,7 +1731,7 @@ namespace TalsaTix.Devices.Kullancs3NS
         bool _getStatusExtended(StatusExtendedPacket statusPacket)
         {
             BasePacketWithData bpd = new BasePacketWithData(statusPacket);
-            return CallCommand(new BasePacketWithDataArray((byte)16, new byte[] { 69 }), bpd, Timeout);
+            return CallCommand(new BasePacketWithDataArray(Command.STATUS, new byte[] { 69 }), bpd, Timeout);
         }
 
         void _reset(DBParancs parancs)
