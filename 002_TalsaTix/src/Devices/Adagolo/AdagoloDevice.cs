@@ -513,7 +513,7 @@ namespace TalsaTix.Devices.Adagolo
             foreach (DBParancs parancs in _listCommands)
             {
                 DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, string.Format("Parancs vizsgálása, hogy szoftverfrissítés parancs-e. Parancs kód (hex): {0}, Parancs Id: {1}", parancs.Kod.ToString("X2"), parancs.Id));
-                if (parancs.Kod == 0x0C)
+                if (parancs.Kod == Command.BOOT_LOADER)
                 {
                     if (this.BootLoader(parancs.Parameterek[0]))
                     {
@@ -758,7 +758,7 @@ namespace TalsaTix.Devices.Adagolo
                 {
                     DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, string.Format("Parancs végrehajtása... Parancs kód (hex): {0}, Parancs Id: {1}", parancs.Kod.ToString("X2"), parancs.Id));
 
-                    if (parancs.Kod == 0x0C) //SW frissites
+                    if (parancs.Kod == Command.BOOT_LOADER) //SW frissites
                     {
                         if (!this.BootLoader(parancs.Parameterek[0]))
                             throw new Exception("Szoftverfrissítés sikertelen!");
@@ -766,7 +766,7 @@ namespace TalsaTix.Devices.Adagolo
                         // they fail, but the rest of the current list is still processed.
                         this.IsConnected = false;
                     }
-                    else if (parancs.Kod == 0x22) //GyariAllapot
+                    else if (parancs.Kod == Command.GYARI_ALLAPOT) //GyariAllapot
                     {
                         try
                         {
@@ -777,7 +777,7 @@ namespace TalsaTix.Devices.Adagolo
                             this.IsConnected = false;
                         }
                     }
-                    else if (parancs.Kod == 0x20) //Reset
+                    else if (parancs.Kod == Command.RESET) //Reset
                     {
                         try
                         {
@@ -788,7 +788,7 @@ namespace TalsaTix.Devices.Adagolo
                             this.IsConnected = false;
                         }
                     }
-                    else if (parancs.Kod == 0x24) //INIC
+                    else if (parancs.Kod == Command.INICIALIZALAS) //INIC
                     {
                         try
                         {
@@ -799,24 +799,24 @@ namespace TalsaTix.Devices.Adagolo
                             this.IsConnected = false;
                         }
                     }
-                    else if (parancs.Kod == 0x01)
+                    else if (parancs.Kod == Command.UJRAINDULASOK_SZAMANAK_NULLAZASA)
                     {
                         _repoEszkoz.EszkozUjraindulasokSzamanakNullazasa(EszkozRekordId);
                         _deviceInformation.DBDevice.UjraindulasokSzama = 0;
                         _isDeviceInformationChanged = true;
                     }
-                    else if (parancs.Kod == 0x05)
+                    else if (parancs.Kod == Command.KULDOTT_FOGADOTT_CSOMAGOK_NULLAZASA)
                     {
                         _repoEszkoz.EszkozKuldottFogadottCsomagokNullazasa(EszkozRekordId);
                         _deviceInformation.DBDevice.KuldottCsomagok = 0;
                         _deviceInformation.DBDevice.FogadottCsomagok = 0;
                         _isDeviceInformationChanged = true;
                     }
-                    else if (parancs.Kod == 0x48) // Idő beállítása
+                    else if (parancs.Kod == Command.SET_DATETIME) // Idő beállítása
                     {
                         _sendDateTime(parancs);
                     }
-                    else if (parancs.Kod == 0x44) // Eszköz paraméter beállítása
+                    else if (parancs.Kod == Command.SET_SETTINGS_ALL) // Eszköz paraméter beállítása
                     {
                         AdagoloParameters p = new AdagoloParameters();
                         p.FromBytes(parancs.Parameterek);
@@ -830,7 +830,7 @@ namespace TalsaTix.Devices.Adagolo
                             _setSettingsAll(p, parancs);
                         }
                     }
-                    else if (parancs.Kod == 100018) // Beallitások PC beállítása
+                    else if (parancs.Kod == Command.SEND_DATAS) // Beallitások PC beállítása
                     {
                         _settingsPacketPC = _repoBeallitasokPC.BeallitasokPCLekerdezes(DBDevice);
                         _sendDatas();
@@ -845,11 +845,11 @@ namespace TalsaTix.Devices.Adagolo
                         {
                             #region CommandParameterek (0xFF)
                             byte c = Command.GetCommand(parancs.Kod, this.DBDevice.EszkozTipus.Id);
-                            if (parancs.Kod == 100010)
+                            if (parancs.Kod == Command.RELE_BE)
                             {
                                 this.CallCommand(new BasePacketWithDataArray(c, new byte[] { 0x01, 0xFF, 0xFF, 0xFF, 0xFF }), new BasePacketWithDataArray() { Adatok = new byte[] { } }, Timeout, parancs);
                             }
-                            else if (parancs.Kod == 100012)
+                            else if (parancs.Kod == Command.RELE_KI)
                             {
                                 this.CallCommand(new BasePacketWithDataArray(c, new byte[] { 0x00, 0xFF, 0xFF, 0xFF, 0xFF }), new BasePacketWithDataArray() { Adatok = new byte[] { } }, Timeout, parancs);
                             }
