@@ -134,7 +134,7 @@ namespace TalsaTix.Devices.AtfolyasMero
                 // connection, a device already on that version has the command marked done, and a
                 // failure lowers the command's state as in the command logic and throws out of
                 // StartProcess.
-                if (parancs.Kod == 0x0C) //Szoftverfrissítés
+                if (parancs.Kod == Command.BOOT_LOADER) //Szoftverfrissítés
                 {
                     if (BootLoader(parancs.Parameterek[0]))
                     {
@@ -359,7 +359,7 @@ namespace TalsaTix.Devices.AtfolyasMero
                 try
                 {
                     DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, String.Format("Parancs végrehajtása... Parancs kód (hex): {0}, Parancs Id: {1}", parancs.Kod.ToString("X2"), parancs.Id));
-                    if (parancs.Kod == 0x0C) //Szoftverfrissítés
+                    if (parancs.Kod == Command.BOOT_LOADER) //Szoftverfrissítés
                     {
                         try
                         {
@@ -376,18 +376,18 @@ namespace TalsaTix.Devices.AtfolyasMero
                             throw ex;
                         }
                     }
-                    else if (parancs.Kod == 34) //Gyari allapotba all
+                    else if (parancs.Kod == Command.GYARI_ALLAPOT) //Gyari allapotba all
                     {
                         _insertJeloloNaploFile();
                         _gyariAllapot(_fileSorszam, _rekordSorszam, parancs);
                         IsConnected = false;
                     }
-                    else if (parancs.Kod == 32) //frissítés esetén kell   
+                    else if (parancs.Kod == Command.RESET) //frissítés esetén kell   
                     {
                         _reset(parancs);
                         IsConnected = false;
                     }
-                    else if (parancs.Kod == 36)
+                    else if (parancs.Kod == Command.INICIALIZALAS)
                     {
                         _inic(_fileSorszam, _rekordSorszam, parancs);
                         _insertJeloloNaploFile();
@@ -403,24 +403,24 @@ namespace TalsaTix.Devices.AtfolyasMero
                             IsConnected = false;
                         }
                     }
-                    else if (parancs.Kod == 1)
+                    else if (parancs.Kod == Command.UJRAINDULASOK_SZAMANAK_NULLAZASA)
                     {
                         _repoEszkoz.EszkozUjraindulasokSzamanakNullazasa(EszkozRekordId);
                         _deviceInformation.DBDevice.UjraindulasokSzama = 0;
                         _isDeviceInformationChanged = true;
                     }
-                    else if (parancs.Kod == 5)
+                    else if (parancs.Kod == Command.KULDOTT_FOGADOTT_CSOMAGOK_NULLAZASA)
                     {
                         _repoEszkoz.EszkozKuldottFogadottCsomagokNullazasa(EszkozRekordId);
                         _deviceInformation.DBDevice.KuldottCsomagok = 0;
                         _deviceInformation.DBDevice.FogadottCsomagok = 0;
                         _isDeviceInformationChanged = true;
                     }
-                    else if (parancs.Kod == 0x48)
+                    else if (parancs.Kod == Command.SET_DATETIME)
                     {
                         _sendDateTime(parancs);
                     }
-                    else if (parancs.Kod == 0x44)
+                    else if (parancs.Kod == Command.SET_SETTINGS_ALL)
                     {
                         AtfolyasMeroParameters settings = new AtfolyasMeroParameters();
 
