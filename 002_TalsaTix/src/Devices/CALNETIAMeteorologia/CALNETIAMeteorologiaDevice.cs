@@ -203,10 +203,10 @@ namespace TalsaTix.Devices.CALNETIAMeteorologia
                     switch (c.Kod)
                     {
                         // Code 12 does nothing but is still marked done below.
-                        case 12:
+                        case Command.BOOT_LOADER:
                             break;
 
-                        case 34:
+                        case Command.GYARI_ALLAPOT:
                             try
                             {
                             }
@@ -216,7 +216,7 @@ namespace TalsaTix.Devices.CALNETIAMeteorologia
                             }
                             break;
 
-                        case 32:
+                        case Command.RESET:
                             try
                             {
                             }
@@ -226,7 +226,7 @@ namespace TalsaTix.Devices.CALNETIAMeteorologia
                             }
                             break;
 
-                        case 36:
+                        case Command.INICIALIZALAS:
                             try
                             {
                             }
@@ -238,13 +238,13 @@ namespace TalsaTix.Devices.CALNETIAMeteorologia
 
                         // Resets the restart counter both in the database and in the in-memory
                         // copy, so the next publish shows 0 without reloading.
-                        case 1:
+                        case Command.UJRAINDULASOK_SZAMANAK_NULLAZASA:
                             _repoEszkoz.EszkozUjraindulasokSzamanakNullazasa(EszkozRekordId);
                             _deviceInformation.DBDevice.UjraindulasokSzama = 0;
                             _isDeviceInformationChanged = true;
                             break;
 
-                        case 5:
+                        case Command.KULDOTT_FOGADOTT_CSOMAGOK_NULLAZASA:
                             _repoEszkoz.EszkozKuldottFogadottCsomagokNullazasa(EszkozRekordId);
                             _deviceInformation.DBDevice.KuldottCsomagok = 0;
                             _deviceInformation.DBDevice.FogadottCsomagok = 0;
@@ -253,8 +253,8 @@ namespace TalsaTix.Devices.CALNETIAMeteorologia
 
                         default:
                             // Codes 72 and 68 are skipped and still marked done.
-                            if (c.Kod == 72 || 
-                                    c.Kod == 68)
+                            if (c.Kod == Command.SET_DATETIME || 
+                                    c.Kod == Command.SET_SETTINGS_ALL)
                                 break;
                             byte command;
                             // Codes below 255 are sent as raw device commands; larger codes are
