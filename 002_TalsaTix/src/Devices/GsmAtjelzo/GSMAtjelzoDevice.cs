@@ -672,14 +672,14 @@ namespace TalsaTix.Devices.GsmAtjelzo
                     LogDebug(String.Format("Parancs végrehajtása... Parancs kód (hex): {0}, Parancs Id: {1}", dbParancs.Kod.ToString("X2"), dbParancs.Id));
                     switch (dbParancs.Kod)
                     {
-                        case 0x01:
+                        case Command.UJRAINDULASOK_SZAMANAK_NULLAZASA:
                             //Újraindulások számának nullázása
                             _repoEszkoz.EszkozUjraindulasokSzamanakNullazasa(EszkozRekordId);
                             this._deviceInformation.DBDevice.UjraindulasokSzama = 0;
                             this._isDeviceInformationChanged = true;
                             break;
 
-                        case 0x05:
+                        case Command.KULDOTT_FOGADOTT_CSOMAGOK_NULLAZASA:
                             //Send-Receive counter
                             _repoEszkoz.EszkozKuldottFogadottCsomagokNullazasa(EszkozRekordId);
                             this._deviceInformation.DBDevice.KuldottCsomagok = 0;
@@ -687,7 +687,7 @@ namespace TalsaTix.Devices.GsmAtjelzo
                             this._isDeviceInformationChanged = true;
                             break;
 
-                        case 0x0C:
+                        case Command.BOOT_LOADER:
                             // A failed update throws, so the command goes through the failure
                             // branch below and its state is lowered.
                             if (!this.BootLoader((int)dbParancs.Parameterek[0])) throw new Exception("Szoftverfrissítés sikertelen!");
@@ -697,7 +697,7 @@ namespace TalsaTix.Devices.GsmAtjelzo
 
                         // Reset, factory default and init end the session, so the disconnect sits
                         // in finally and happens even when the call throws.
-                        case 0x20:
+                        case Command.RESET:
                             try
                             {
                                 _CmdReset(dbParancs);
@@ -710,7 +710,7 @@ namespace TalsaTix.Devices.GsmAtjelzo
                             break;
 
                         //fileSzam nem memóriacím!
-                        case 0x22:
+                        case Command.GYARI_ALLAPOT:
                             try
                             {
                                 // The next file number to store is sent, not a memory address.
@@ -724,7 +724,7 @@ namespace TalsaTix.Devices.GsmAtjelzo
                             break;
 
                         //fileSzam nem memóriacím!
-                        case 0x24:
+                        case Command.INICIALIZALAS:
                             try
                             {
                                 _CmdInic(_adatbazisFileSorszam, dbParancs);
@@ -738,12 +738,12 @@ namespace TalsaTix.Devices.GsmAtjelzo
 
                         // The first four parameter bytes hold the new port, read with BitConverter
                         // in machine byte order.
-                        case 0x130:
+                        case Command.ATKULDES_MASIK_SZERVERRE:
                             int port = BitConverter.ToInt32(dbParancs.Parameterek, 0);
                             _atkuldesMasikSzerverre(port, dbParancs);
                             break;
 
-                        case 0x48:
+                        case Command.SET_DATETIME:
                             _CmdSetDateTime(dbParancs);
                             break;
 
