@@ -623,7 +623,7 @@ namespace TalsaTix.Devices.Kullancs2
 				// A pending firmware update runs before anything else. On success the command is
 				// marked done and the connection is ended so the device can restart into the new
 				// firmware. On failure setup continues normally.
-				if (parancs.Kod == 0x0C)
+				if (parancs.Kod == Command.BOOT_LOADER)
 				{
 					if (BootLoader(parancs.Parameterek[0]))
 					{
@@ -929,7 +929,7 @@ namespace TalsaTix.Devices.Kullancs2
                         parancs.Kod.ToString("X2"), parancs.Id));
 
                     #region Ha a parancs rendszerparancs
-                    if (parancs.Kod == 0x0C)
+                    if (parancs.Kod == Command.BOOT_LOADER)
                     {
                         
                         // A failed update throws, so the command goes through the failure
@@ -937,7 +937,7 @@ namespace TalsaTix.Devices.Kullancs2
                         if (!BootLoader(parancs.Parameterek[0]))
                             throw new Exception("Szoftverfrissítés sikertelen!");
                     }
-                    else if (parancs.Kod == 0x22)
+                    else if (parancs.Kod == Command.GYARI_ALLAPOT)
                     {
                         // The marker goes in before the factory reset so that data stored before
                         // the reset stays separated from data logged after it.
@@ -949,12 +949,12 @@ namespace TalsaTix.Devices.Kullancs2
 
                         IsConnected = false;
                     }
-                    else if (parancs.Kod == 0x20)
+                    else if (parancs.Kod == Command.RESET)
                     {
                         _reset(parancs);
                         IsConnected = false;
                     }
-                    else if (parancs.Kod == 0x24)
+                    else if (parancs.Kod == Command.INICIALIZALAS)
                     {
                         // Initialization clears all known SD-card holes, because the device's file
                         // numbering restarts from the numbers sent with the command.
@@ -985,33 +985,33 @@ namespace TalsaTix.Devices.Kullancs2
                         }
 
                     }
-                    else if (parancs.Kod == 0x01)
+                    else if (parancs.Kod == Command.UJRAINDULASOK_SZAMANAK_NULLAZASA)
                     {
                         _repoEszkoz.EszkozUjraindulasokSzamanakNullazasa(EszkozRekordId);
                         _deviceInformation.DBDevice.UjraindulasokSzama = 0;
                         _isDeviceInformationChanged = true;
                     }
-                    else if (parancs.Kod == 0x05)
+                    else if (parancs.Kod == Command.KULDOTT_FOGADOTT_CSOMAGOK_NULLAZASA)
                     {
                         _repoEszkoz.EszkozKuldottFogadottCsomagokNullazasa(EszkozRekordId);
                         _deviceInformation.DBDevice.KuldottCsomagok = 0;
                         _deviceInformation.DBDevice.FogadottCsomagok = 0;
                         _isDeviceInformationChanged = true;
                     }
-                    else if (parancs.Kod == 0x48)
+                    else if (parancs.Kod == Command.SET_DATETIME)
                     {
                         _sendDateTime(parancs);
                     }
-                    else if (parancs.Kod == 0x26)
+                    else if (parancs.Kod == Command.OFF)
                     {
                         _off(parancs);
 
                     }
-                    else if (parancs.Kod == 0x28)
+                    else if (parancs.Kod == Command.SLEEP)
                     {
                         _sleep(parancs);
                     }
-                    else if (parancs.Kod == 0x44)
+                    else if (parancs.Kod == Command.SET_SETTINGS_ALL)
                     {
                         Kullancs2Parameters p1 = new Kullancs2Parameters();
 						p1.FromBytes(parancs.Parameterek);
