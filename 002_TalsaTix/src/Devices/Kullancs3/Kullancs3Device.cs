@@ -704,7 +704,7 @@ namespace TalsaTix.Devices.Kullancs3
                 {
                     DeviceLogger.AddLog($"DeviceID: {GyariSzam}", LogLevel.Debug, string.Format("Parancs vizsgálása, hogy szoftverfrissítés parancs-e. Parancs kód (hex): {0}, Parancs Id: {1}", dbpcurrent.Kod.ToString("X2"), dbpcurrent.Id));
 
-                    if (dbpcurrent.Kod == 0x0C)
+                    if (dbpcurrent.Kod == Command.BOOT_LOADER)
                     {
                         if (BootLoader(dbpcurrent.Parameterek[0]))
                         {
@@ -1041,14 +1041,14 @@ namespace TalsaTix.Devices.Kullancs3
 
                     // A firmware command ends the connection whether or not it succeeds. Failure
                     // throws so the error path updates the command state.
-                    if (dbp.Kod == 0x0C)
+                    if (dbp.Kod == Command.BOOT_LOADER)
                     {
                         if (!BootLoader(dbp.Parameterek[0]))
                             throw new Exception("Szoftverfrissítés sikertelen!");
 
                         IsConnected = false;
                     }
-                    else if (dbp.Kod == 0x22)
+                    else if (dbp.Kod == Command.GYARI_ALLAPOT)
                     {
                         // Factory reset, reset and init all end the connection, even when the call
                         // throws, because the device restarts.
@@ -1062,7 +1062,7 @@ namespace TalsaTix.Devices.Kullancs3
                         }
 
                     }
-                    else if (dbp.Kod == 0x20)
+                    else if (dbp.Kod == Command.RESET)
                     {
                         try
                         {
@@ -1073,7 +1073,7 @@ namespace TalsaTix.Devices.Kullancs3
                             IsConnected = false;
                         }
                     }
-                    else if (dbp.Kod == 0x24)
+                    else if (dbp.Kod == Command.INICIALIZALAS)
                     {
                         try
                         {
@@ -1084,13 +1084,13 @@ namespace TalsaTix.Devices.Kullancs3
                             IsConnected = false;
                         }
                     }
-                    else if (dbp.Kod == 0x01)
+                    else if (dbp.Kod == Command.UJRAINDULASOK_SZAMANAK_NULLAZASA)
                     {
                         _repoEszkoz.EszkozUjraindulasokSzamanakNullazasa(EszkozRekordId);
                         _deviceInformation.DBDevice.UjraindulasokSzama = 0;
                         _isDeviceInformationChanged = true;
                     }
-                    else if (dbp.Kod == 0x05)
+                    else if (dbp.Kod == Command.KULDOTT_FOGADOTT_CSOMAGOK_NULLAZASA)
                     {
                         _repoEszkoz.EszkozKuldottFogadottCsomagokNullazasa(EszkozRekordId);
                         _deviceInformation.DBDevice.KuldottCsomagok = 0;
@@ -1098,27 +1098,27 @@ namespace TalsaTix.Devices.Kullancs3
                         _isDeviceInformationChanged = true;
                     }
                     //ora beállítása
-                    else if (dbp.Kod == 0x48)
+                    else if (dbp.Kod == Command.SET_DATETIME)
                     {
                         _sendDateTime(dbp);
                     }
                     //off parancs
-                    else if (dbp.Kod == 0x26)
+                    else if (dbp.Kod == Command.OFF)
                     {
                         _off(dbp);
                     }
                     //sleep parancs
-                    else if (dbp.Kod == 0x28)
+                    else if (dbp.Kod == Command.SLEEP)
                     {
                         _sleep(dbp);
                     }
                     //keep parancs
-                    else if (dbp.Kod == 0x2A)
+                    else if (dbp.Kod == Command.KEEP)
                     {
                         _keep(dbp);
                     }
                     //beállítás küldése
-                    else if (dbp.Kod == 0x44)
+                    else if (dbp.Kod == Command.SET_SETTINGS_ALL)
                     {
                         Kullancs3Parameters kullancsPacket = new Kullancs3Parameters();
 
@@ -1136,7 +1136,7 @@ namespace TalsaTix.Devices.Kullancs3
                             _setSettingsAll(kullancsPacket, dbp);
                         }
                     }
-                    else if (dbp.Kod == 302)
+                    else if (dbp.Kod == Command.KILOMETERORA_KORREKCIO)
                     {
                         // Odometer correction. The first 4 bytes of the parameters are the new
                         // reading. A special log row stores the old reading in bytes 0–3 and the
@@ -1174,14 +1174,14 @@ namespace TalsaTix.Devices.Kullancs3
                         _deviceInformation.Verzio++;
                         _form.AddDeviceInformation(_dbpwd);
                     }
-                    else if (dbp.Kod == 303)
+                    else if (dbp.Kod == Command.ROUTER_UTANI_SZOFTVERFRISSITES)
                     {
                         RouterUtaniEszkozPacket packet = new RouterUtaniEszkozPacket();
                         packet.FromBytes(dbp.Parameterek);
 
                         _routerUtaniSzoftverFrissites(packet);
                     }
-                    else if (dbp.Kod == 304)
+                    else if (dbp.Kod == Command.ATKULDES_MASIK_SZERVERRE)
                     {
                         int port = BitConverter.ToInt32(dbp.Parameterek, 0);
 
