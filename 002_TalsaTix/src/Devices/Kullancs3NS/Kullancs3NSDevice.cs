@@ -614,7 +614,7 @@ namespace TalsaTix.Devices.Kullancs3NS
             {
                 DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, string.Format("Parancs vizsgálása, hogy szoftverfrissítés parancs-e. Parancs kód (hex): {0}, Parancs Id: {1}", k.Kod.ToString("X2"), k.Id));
 
-                if (k.Kod == 12)
+                if (k.Kod == Command.BOOT_LOADER)
                 {
                     if (_idPacket.SzoftverVerzio == k.Parameterek[0])
                     {
@@ -897,7 +897,7 @@ namespace TalsaTix.Devices.Kullancs3NS
                 {
                     DeviceLogger.AddLog(string.Format("DeviceID: {0}", GyariSzam), LogLevel.Information, string.Format("Parancs végrehajtása... Parancs kód (hex): {0}, Parancs Id: {1}", k.Kod.ToString("X2"), k.Id));
 
-                    if (k.Kod == 12)
+                    if (k.Kod == Command.BOOT_LOADER)
                     {
                         if (!BootLoader(k.Parameterek[0]))
                         {
@@ -977,7 +977,7 @@ namespace TalsaTix.Devices.Kullancs3NS
                             _setSettingsAll(a, k);
                         }
                     }
-                    else if (k.Kod == 302)
+                    else if (k.Kod == Command.KILOMETERORA_KORREKCIO)
                     {
                         uint kilometerora = BitConverter.ToUInt32(k.Parameterek, 0);
                         uint regi = ((Kullancs3NSDisplayStatusBasePacket)_ap.StatusBasePacket).Kilometerora;
