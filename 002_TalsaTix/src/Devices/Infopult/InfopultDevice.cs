@@ -111,7 +111,7 @@ namespace TalsaTix.Devices.Infopult
                 bool isClear = false;
                 if (!isClear)
                 {
-                    BasePacket bp1 = new BasePacket((byte)ParancsUzenet.FirstPackage.CLEAR);
+                    BasePacket bp1 = new BasePacket(ParancsUzenet.FirstPackage.CLEAR);
                     BasePacketWithDataArray bpwd1 = new BasePacketWithDataArray();
                     if (!CallCommand(bp1, bpwd1, Timeout))
                     {
@@ -129,7 +129,7 @@ namespace TalsaTix.Devices.Infopult
                 }
                 FlashWriteRequestPacket fwrpte = new FlashWriteRequestPacket(0, new byte[PACKETSIZE]);
                 BasePacketWithData fwrpt = new BasePacketWithData(fwrpte);
-                fwrpt.Command = (byte)ParancsUzenet.FirstPackage.FLASHWRITE;
+                fwrpt.Command = ParancsUzenet.FirstPackage.FLASHWRITE;
 
                 FlashWriteResponsePacket fwrp = new FlashWriteResponsePacket();
                 BasePacketWithData fwrpd = new BasePacketWithData(fwrp);
@@ -227,7 +227,7 @@ namespace TalsaTix.Devices.Infopult
                 DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "BootLoader parancs kuldese...");
                 // BOOT is sent with no reply expected, because the device leaves its current
                 // program to start the new image.
-                BasePacket bp = new BasePacket((byte)ParancsUzenet.EljarasParancs.BOOT, DeviceAddress);
+                BasePacket bp = new BasePacket(ParancsUzenet.EljarasParancs.BOOT, DeviceAddress);
                 _pd.Send(_pd.PacketInterpreter, bp.ToBytes(), null);
 
                 DeviceLogger.AddLog(String.Format("DeviceID: {0}", GyariSzam), LogLevel.Debug, "A frissites sikeres volt.");
@@ -287,7 +287,7 @@ namespace TalsaTix.Devices.Infopult
             sum = 0xB3;
             foreach (byte b in data)
             {
-                xor += (byte)b;
+                xor += b;
                 sum ^= b;
             }
             return new byte[] { xor, sum };
@@ -792,7 +792,7 @@ namespace TalsaTix.Devices.Infopult
                             _setSettingsAll(infopultSettings, parancs);
                         }
                     }
-                    else if (parancs.Kod == (uint)ParancsUzenet.BDNSZConfig.EPA)
+                    else if (parancs.Kod == ParancsUzenet.BDNSZConfig.EPA)
                     {
                         _settingsPacketPC = _repoBeallitasokPC.BeallitasokPCLekerdezes(DBDevice);
                         _sendDatas();
@@ -811,7 +811,7 @@ namespace TalsaTix.Devices.Infopult
                         else
                         {
                             byte kod = Command.GetCommand(parancs.Kod, this.DBDevice.EszkozTipus.Id);
-                            if (parancs.Kod == (uint)ParancsUzenet.FirstDirectParancs.STARTFILEWRITE)
+                            if (parancs.Kod == ParancsUzenet.FirstDirectParancs.STARTFILEWRITE)
                             {
                                 BasePacketWithDataArray bpwda = new BasePacketWithDataArray();
                                 bpwda.Adatok = new byte[0];
@@ -820,7 +820,7 @@ namespace TalsaTix.Devices.Infopult
                                 // bytes.
                                 CallCommand(new BasePacketWithDataArray(kod, new byte[]{ 1, 0xFF, 0xFF, 0xFF, 0xFF}), bpwda, Timeout, parancs);
                             }
-                            else if (parancs.Kod == (uint)ParancsUzenet.FirstDirectParancs.STOPFILEWRITE)
+                            else if (parancs.Kod == ParancsUzenet.FirstDirectParancs.STOPFILEWRITE)
                             {
                                 BasePacketWithDataArray bpwda = new BasePacketWithDataArray();
                                 bpwda.Adatok = new byte[0];
@@ -937,7 +937,7 @@ namespace TalsaTix.Devices.Infopult
                     // Acknowledges the device's asynchronous version report, then adopts that
                     // version locally. The pending report is dropped only after the reply call
                     // returns.
-                    CallCommand(new BasePacket((byte)ParancsUzenet.Config.ASYNC_ANSWER), new BasePacket(), Timeout);
+                    CallCommand(new BasePacket(ParancsUzenet.Config.ASYNC_ANSWER), new BasePacket(), Timeout);
 
                     _statusExtendedPacket.StatusPacket.ParamsVersion = _packetAsyncParamsVersion.Verzio;
                     _packetAsyncParamsVersion = null;
@@ -1548,7 +1548,7 @@ namespace TalsaTix.Devices.Infopult
         private void _sendData(DataPacket dp)
         {
             DeviceLogger.AddLog(LogLevel.Debug, String.Format("Data packet, NUM: {0}", dp.Num));
-            BasePacketWithData bpwda = new BasePacketWithData((byte)ParancsUzenet.Config.SETDATA, DeviceAddress, dp);
+            BasePacketWithData bpwda = new BasePacketWithData(ParancsUzenet.Config.SETDATA, DeviceAddress, dp);
             CallCommand(bpwda, new BasePacket(), Timeout);
         }
 
@@ -1563,7 +1563,7 @@ namespace TalsaTix.Devices.Infopult
             BasePacketWithData bpwd = new BasePacketWithData(nr);
             // The file index is sent as the 4 bytes from BitConverter, least significant first on
             // Windows x86.
-            CallCommand(new BasePacketWithDataArray((byte)ParancsUzenet.NaploKeres.FILENAPLOOLVASAS, BitConverter.GetBytes(fileSorszam)), bpwd, Timeout);
+            CallCommand(new BasePacketWithDataArray(ParancsUzenet.NaploKeres.FILENAPLOOLVASAS, BitConverter.GetBytes(fileSorszam)), bpwd, Timeout);
             return nr;
         }
 
@@ -1579,14 +1579,14 @@ namespace TalsaTix.Devices.Infopult
             DeviceLogger.AddLog(TalsaTix.Log.LogLevel.Information, String.Format("Naplo logfile lekérdezése SD kártyáról. fileSorszam: {0}", fileSorszam));
             LogReadResponseWithFileId nr = new LogReadResponseWithFileId();
             BasePacketWithData bpwd = new BasePacketWithData(nr);
-            CallCommand(new BasePacketWithDataArray((byte)ParancsUzenet.NaploKeres.GETLOGFILE, BitConverter.GetBytes(fileSorszam)), bpwd, Timeout);
+            CallCommand(new BasePacketWithDataArray(ParancsUzenet.NaploKeres.GETLOGFILE, BitConverter.GetBytes(fileSorszam)), bpwd, Timeout);
             return nr;
         }
 
         private bool _getSettings(AParameters settingsPacket)
         {
             DeviceLogger.AddLog(TalsaTix.Log.LogLevel.Debug, String.Format("Eszköz beállítások lekerdezese."));
-            BasePacket bp = new BasePacket((byte)ParancsUzenet.SetGet.SHORTGETPARAMS);
+            BasePacket bp = new BasePacket(ParancsUzenet.SetGet.SHORTGETPARAMS);
             BasePacketWithData bpwd = new BasePacketWithData(settingsPacket);
             return CallCommand(bp, bpwd, Timeout);
         }
@@ -1596,7 +1596,7 @@ namespace TalsaTix.Devices.Infopult
             DeviceLogger.AddLog(TalsaTix.Log.LogLevel.Debug, "Eszköz beállítások kuldese.");
             BasePacketWithData bpwd = new BasePacketWithData(settings);
             bpwd.Address = DeviceAddress;
-            bpwd.Command = (byte)ParancsUzenet.SetGet.SETALLSETTINGS;
+            bpwd.Command = ParancsUzenet.SetGet.SETALLSETTINGS;
             BasePacket bp = new BasePacket();
             return CallCommand(bpwd, bp, Timeout, parancs);
 
@@ -1612,7 +1612,7 @@ namespace TalsaTix.Devices.Infopult
             byte[] temp = BitConverter.GetBytes(verzio);
             data[1] = temp[0];
             data[2] = temp[1];
-            BasePacketWithDataArray bpwda = new BasePacketWithDataArray((byte)ParancsUzenet.SetGet.SHORTSETPARAM, data);
+            BasePacketWithDataArray bpwda = new BasePacketWithDataArray(ParancsUzenet.SetGet.SHORTSETPARAM, data);
 
             CallCommand(bpwda, new BasePacket(), Timeout);
         }
@@ -1621,7 +1621,7 @@ namespace TalsaTix.Devices.Infopult
         {
             DeviceLogger.AddLog(TalsaTix.Log.LogLevel.Debug, "Ora pontosito.");
             PacketOraPontositoSzerver opp = new PacketOraPontositoSzerver(DateTime.Now);
-            BasePacketWithData bpwda = new BasePacketWithData((byte)ParancsUzenet.BDNSZConfig.SETIDO, DeviceAddress, opp);
+            BasePacketWithData bpwda = new BasePacketWithData(ParancsUzenet.BDNSZConfig.SETIDO, DeviceAddress, opp);
             CallCommand(bpwda, new BasePacket(), Timeout, parancs);
         }
 
@@ -1629,19 +1629,19 @@ namespace TalsaTix.Devices.Infopult
         {
             DeviceLogger.AddLog(TalsaTix.Log.LogLevel.Information, String.Format("Eszköz azonositó kibővített változatának lekérdezése."));
             BasePacketWithData bpwd = new BasePacketWithData(idExtendedPacket);
-            return CallCommand(new BasePacketWithDataArray((byte)ParancsUzenet.ANY.ID, new byte[] { 69 }), bpwd, Timeout);
+            return CallCommand(new BasePacketWithDataArray(ParancsUzenet.ANY.ID, new byte[] { 69 }), bpwd, Timeout);
         }
 
         private bool _getStatusExtended(StatusExtendedPacket statusPacket)
         {
             BasePacketWithData bpwd = new BasePacketWithData(statusPacket);
-            return CallCommand(new BasePacketWithDataArray((byte)ParancsUzenet.ANY.STATUS, new byte[] { 69 }), bpwd, Timeout);
+            return CallCommand(new BasePacketWithDataArray(ParancsUzenet.ANY.STATUS, new byte[] { 69 }), bpwd, Timeout);
         }
 
         private void _reset(DBParancs parancs)
         {
             // The command id goes to the device so that it can report it back after the restart.
-            BasePacketWithData bpwda = new BasePacketWithData((byte)ParancsUzenet.EljarasParancs.RESET, new ResetPacket(parancs.Id));
+            BasePacketWithData bpwda = new BasePacketWithData(ParancsUzenet.EljarasParancs.RESET, new ResetPacket(parancs.Id));
             BasePacket bp = new BasePacket();
             CallCommand(bpwda, bp, Timeout, parancs);
         }
@@ -1651,20 +1651,20 @@ namespace TalsaTix.Devices.Infopult
             PacketGyariAllapotWithFileId t = new PacketGyariAllapotWithFileId(parancs.Id, fileSorszam);
             DeviceLogger.AddLog(TalsaTix.Log.LogLevel.Debug, String.Format("Eszköz gyári állapotba állítása. ParancsRecrodId: {0}, file sorszám: {1}", t.RecordId, t.FileIndex));
             BasePacket bp = new BasePacket();
-            return CallCommand(new BasePacketWithData((byte)ParancsUzenet.BDNSZConfig.GYARI, t), bp, Timeout, parancs);
+            return CallCommand(new BasePacketWithData(ParancsUzenet.BDNSZConfig.GYARI, t), bp, Timeout, parancs);
         }
 
         private void _inic(UInt32 fileSorszam, DBParancs parancs)
         {
             PacketInicWithFileId t = new PacketInicWithFileId(fileSorszam, parancs.Id);
             DeviceLogger.AddLog(TalsaTix.Log.LogLevel.Debug, String.Format("Inicializálás parancs. File sorszám: {0}", fileSorszam));
-            BasePacketWithData bpwd = new BasePacketWithData((byte)ParancsUzenet.BDNSZConfig.INIC, DeviceAddress, t);
+            BasePacketWithData bpwd = new BasePacketWithData(ParancsUzenet.BDNSZConfig.INIC, DeviceAddress, t);
             CallCommand(bpwd, new BasePacket(), Timeout, parancs);
         }
 
         private bool _ping()
         {
-            BasePacketWithDataArray temp = new BasePacketWithDataArray((byte)ParancsUzenet.ANY.PING, new byte[] { 175 });
+            BasePacketWithDataArray temp = new BasePacketWithDataArray(ParancsUzenet.ANY.PING, new byte[] { 175 });
             BasePacketWithDataArray p = new BasePacketWithDataArray();
             p.Adatok = new byte[1];
             return CallCommand(temp, p, Timeout);
