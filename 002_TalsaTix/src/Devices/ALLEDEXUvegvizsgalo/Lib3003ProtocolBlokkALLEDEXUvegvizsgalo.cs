@@ -625,7 +625,7 @@ namespace TalsaTix.Devices.ALLEDEXUvegvizsgalo
 			// The type byte packs the glass-colour id into the low nibble and the strip id into
 			// the high nibble. For colour 3 and strip 2 the result is 0x23. A colour id above 15
 			// spills into the strip bits.
-			Tipus = (byte)UvegszinId;
+			Tipus = UvegszinId;
 			byte h = (byte)(DiszlecId << 4);
 			Tipus |= h;
 
