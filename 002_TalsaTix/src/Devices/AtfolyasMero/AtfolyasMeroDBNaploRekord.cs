@@ -322,7 +322,7 @@ namespace TalsaTix.Devices.AtfolyasMero
         }
         public void SetReadIndexFromRow(DataRow dr)
         {
-            this.ReadIndex = DataRowValue.GetRowValue(dr, "READ_INDEX", (int)0);
+            this.ReadIndex = DataRowValue.GetRowValue(dr, "READ_INDEX", 0);
         }
         public void SetKiadoFromRow(DataRow dr)
         {

@@ -157,7 +157,7 @@ namespace TalsaTix.Devices.AtfolyasMero
                 byte fokSzelesseg = bytes[3];
 
                 var byteArray = new byte[4];
-                System.Buffer.BlockCopy(bytes, 0, (byte[])byteArray, 0, 3);
+                System.Buffer.BlockCopy(bytes, 0, byteArray, 0, 3);
                 //Az irány kinyerése a byte tömbből
                 byte iranySzelesseg = (byte)(byteArray[2] & (byte)128);
                 // The direction bit is cleared so it does not inflate the minutes value.
@@ -177,7 +177,7 @@ namespace TalsaTix.Devices.AtfolyasMero
                 bytes = BitConverter.GetBytes(HosszusagRaw);
                 byte fokHosszusag = bytes[3];
                 byteArray = new byte[4];
-                System.Buffer.BlockCopy(bytes, 0, (byte[])byteArray, 0, 3);
+                System.Buffer.BlockCopy(bytes, 0, byteArray, 0, 3);
                 byte iranyHosszusag = (byte)(byteArray[2] & (byte)128);
                 byteArray[2] &= (byte)127;
                 uint percHosszusag = BitConverter.ToUInt32(byteArray, 0);
