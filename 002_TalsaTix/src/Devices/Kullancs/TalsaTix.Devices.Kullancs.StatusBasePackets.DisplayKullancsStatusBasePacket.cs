@@ -357,7 +357,7 @@ namespace TalsaTix.Devices.Kullancs
                 // Both branches leave only the low 7 bits, so 0x85 gives an acceleration of 5 with
                 // the interrupt flag set.
                 if (this._gyorsulasEsMegszakitas < 0x80)
-                    this._gyorsulas = (byte)(this._gyorsulasEsMegszakitas);
+                    this._gyorsulas = this._gyorsulasEsMegszakitas;
                 else
                     this._gyorsulas = (byte)(this._gyorsulasEsMegszakitas - 0x80);
                 this.GyorsulasMegszakitas = ((_gyorsulasEsMegszakitas & 0x80) > 0) ? (byte)1 : (byte)0;
