@@ -233,7 +233,7 @@ namespace TalsaTix.Devices.Kullancs3
 
         	}
         	// Adat keeps the caller's array itself rather than a copy.
-        	this.Adat = (byte[])data;
+        	this.Adat = data;
         }
         #endregion
         

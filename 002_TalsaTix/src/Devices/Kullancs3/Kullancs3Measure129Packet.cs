@@ -125,7 +125,7 @@ namespace TalsaTix.Devices.Kullancs3
 				this._convertSzintjel1();
 
         	}
-        	this.Adat = (byte[])data;
+        	this.Adat = data;
         }
         #endregion
         

@@ -124,7 +124,7 @@ namespace TalsaTix.Devices.Kullancs3
                 KartyaSzam = (uint)(_kartya & 0x00000000ffffffff);
                 
                 //a legfelső bájt a szabvány
-                UInt64 part_high = (UInt64)_kartya & 0xff00000000000000;
+                UInt64 part_high = _kartya & 0xff00000000000000;
                 // On a little-endian machine, index 7 of the 8 bytes is the most significant byte.
                 // For example 0x0500000012345678 gives standard 5 and number 0x12345678.
                 KartyaSzabvany = BitConverter.GetBytes(part_high)[7];
