@@ -645,7 +645,7 @@ namespace TalsaTix.Devices.Kullancs3NS
             {
                 var l = DataRowValue.GetRowValue(dr, "KILOMETERORA", (uint)0);
                 // The stored value is divided by 1000, so 123456 becomes 123.456.
-                this.Kilometerora = (double)((double)l / 1000.0d);
+                this.Kilometerora = (double)l / 1000.0d;
             }
         }
         public void SetKartyaSzamFromRow(DataRow dr)

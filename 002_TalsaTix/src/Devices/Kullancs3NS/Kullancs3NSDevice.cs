@@ -1085,7 +1085,7 @@ namespace TalsaTix.Devices.Kullancs3NS
                 }
                 else if (_statusExtendedPacket.StatusPacket.ParamsVersion != _beallitasVerzio)
                 {
-                    _setSettingsAll(_settingsPacket as Kullancs3NSParameters);
+                    _setSettingsAll(_settingsPacket);
                 }
 
                 _dtBeallitasLogic = DateTime.Now.AddSeconds(5);
