@@ -276,21 +276,21 @@ namespace TalsaTix.Devices.Infopult
         }
 
         /// <summary>
-        /// Despite the names, "xor" is an additive byte sum seeded with 0xC2 (mod 256), and "sum"
-        /// is an XOR seeded with 0xB3. For example, {0x01} gives {0xC3, 0xB2}, and empty data gives
+        /// "sum" is an additive byte sum seeded with 0xC2 (mod 256), and "xor" is an XOR seeded
+        /// with 0xB3. For example, {0x01} gives {0xC3, 0xB2}, and empty data gives
         /// {0xC2, 0xB3}.
         /// </summary>
         public byte[] GetCRCBytes(byte[] data)
         {
-            byte sum;
-            byte xor = 0xC2;
-            sum = 0xB3;
+            byte xor;
+            byte sum = 0xC2;
+            xor = 0xB3;
             foreach (byte b in data)
             {
-                xor += b;
-                sum ^= b;
+                sum += b;
+                xor ^= b;
             }
-            return new byte[] { xor, sum };
+            return new byte[] { sum, xor };
         }
 
         /// <summary>
