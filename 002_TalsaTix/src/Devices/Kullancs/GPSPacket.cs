@@ -289,7 +289,7 @@ namespace TalsaTix.Devices.Kullancs
             return sb.ToString();
         }
 
-        public string ToString2()
+        public string ToStringWithTurns()
         {
             StringBuilder sb = new StringBuilder();
             sb.AppendFormat("{0}, ", Valos);
@@ -300,7 +300,7 @@ namespace TalsaTix.Devices.Kullancs
             return sb.ToString();
         }
 
-        public string ToString3()
+        public string ToStringCsv()
         {
             StringBuilder sb = new StringBuilder();
             sb.AppendFormat("{0};", Valos);

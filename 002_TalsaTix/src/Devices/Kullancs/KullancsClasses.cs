@@ -501,7 +501,7 @@ namespace TalsaTix.Devices.Kullancs {
 
         public byte[] Adat { get; set; }
         public override string ToString() {
-            return string.Format("{0};{1};{2};{3};{4};{5};{6};{7};{8}", AkkumulatorSzintSzazalek, Tap, GSMTerero, GSMPowerOn, GSMConnectionActive, GPRSConnectionActive, Sebesseg, Gyorsulas, GPSPacket.ToString3());
+            return string.Format("{0};{1};{2};{3};{4};{5};{6};{7};{8}", AkkumulatorSzintSzazalek, Tap, GSMTerero, GSMPowerOn, GSMConnectionActive, GPRSConnectionActive, Sebesseg, Gyorsulas, GPSPacket.ToStringCsv());
         }
 
         public virtual void Refresh(KullancsStatusBasePacket sbp) {

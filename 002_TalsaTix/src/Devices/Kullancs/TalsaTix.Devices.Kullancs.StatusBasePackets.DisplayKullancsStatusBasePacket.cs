@@ -150,7 +150,7 @@ namespace TalsaTix.Devices.Kullancs
                 this.GPRSConnectionActive,
                 this.Sebesseg,
                 this.Gyorsulas,
-                this.GPSPacket.ToString3());
+                this.GPSPacket.ToStringCsv());
         }
 
         /// <summary>

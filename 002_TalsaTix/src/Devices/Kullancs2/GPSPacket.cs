@@ -255,7 +255,7 @@ namespace TalsaTix.Devices.Kullancs2
             return sb.ToString();
         }
 
-        public string ToString2()
+        public string ToStringWithTurns()
         {
             var sb = new StringBuilder();
 
@@ -268,7 +268,7 @@ namespace TalsaTix.Devices.Kullancs2
             return sb.ToString();
         }
 
-        public string ToString3()
+        public string ToStringCsv()
         {
             var sb = new StringBuilder();
 
