@@ -301,7 +301,7 @@ namespace TalsaTix.Devices.Kullancs {
         private byte _error;
         private string _errorString;
 
-        private byte _akkumultaorSzintSzazalek;
+        private byte _akkumulatorSzintSzazalek;
         private byte _tap;
 
         private byte _sebesseg;
@@ -365,10 +365,10 @@ namespace TalsaTix.Devices.Kullancs {
         }
 
         public byte AkkumulatorSzintSzazalek {
-            get { return _akkumultaorSzintSzazalek; }
+            get { return _akkumulatorSzintSzazalek; }
             set {
-                if (_akkumultaorSzintSzazalek != value) {
-                    _akkumultaorSzintSzazalek = value;
+                if (_akkumulatorSzintSzazalek != value) {
+                    _akkumulatorSzintSzazalek = value;
                     OnPropertyChanged("AkkumulatorSzintSzazalek");
                 }
             }

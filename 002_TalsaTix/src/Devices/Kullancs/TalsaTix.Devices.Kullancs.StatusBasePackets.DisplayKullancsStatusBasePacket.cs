@@ -34,7 +34,7 @@ namespace TalsaTix.Devices.Kullancs
 
         #region Calculated
 
-        byte _akkumultaorSzintSzazalek, _tap, _sebesseg, _gsmTerero, _gsmPowerOn, _gsmConnectionActive, _gprsConnectionActive, _gyorsulas, _gyorsulasMegszakitas;
+        byte _akkumulatorSzintSzazalek, _tap, _sebesseg, _gsmTerero, _gsmPowerOn, _gsmConnectionActive, _gprsConnectionActive, _gyorsulas, _gyorsulasMegszakitas;
         byte _gsmTereroSzazalek;
 
         bool _isTeruletFigyeles;
@@ -60,7 +60,7 @@ namespace TalsaTix.Devices.Kullancs
 
         #region Calculated
 
-        public System.Byte AkkumulatorSzintSzazalek { get { return _akkumultaorSzintSzazalek; } set { if (_akkumultaorSzintSzazalek != value) { _akkumultaorSzintSzazalek = value; OnPropertyChanged("AkkumulatorSzintSzazalek"); } } }
+        public System.Byte AkkumulatorSzintSzazalek { get { return _akkumulatorSzintSzazalek; } set { if (_akkumulatorSzintSzazalek != value) { _akkumulatorSzintSzazalek = value; OnPropertyChanged("AkkumulatorSzintSzazalek"); } } }
 
         public System.Byte Tap { get { return _tap; } set { if (_tap != value) { _tap = value; OnPropertyChanged("Tap"); } } }
 
