@@ -13,19 +13,19 @@ namespace TalsaTix.Devices.Kullancs
     {
         #region Constructors
 
-        public ParameterGPSAlertDistance(string name, byte index, string value, ParameterType pt, string labelName, string tooltip, VisualType dt, bool isEnabled, long minValue, long maxValue)
-            :base(name, index, value, pt, labelName, tooltip, dt, isEnabled, minValue, maxValue)
+        public ParameterGPSAlertDistance(string name, byte index, string value, ParameterType pt, string labelName, string tooltip, VisualType dt, bool isVisible, long minValue, long maxValue)
+            :base(name, index, value, pt, labelName, tooltip, dt, isVisible, minValue, maxValue)
         {
 
         }
 
-        public ParameterGPSAlertDistance(string name, byte index, string value, ParameterType pt, string labelName, string tooltip, VisualType dt, bool isEnabeld)
-            : base(name, index, value, pt, labelName, tooltip, dt, isEnabeld)
+        public ParameterGPSAlertDistance(string name, byte index, string value, ParameterType pt, string labelName, string tooltip, VisualType dt, bool isVisible)
+            : base(name, index, value, pt, labelName, tooltip, dt, isVisible)
         {
         }
 
-        public ParameterGPSAlertDistance(string name, byte index, string value, ParameterType pt, string labelName, string tooltip, VisualType dt, bool isEnabled, List<string> comboboxItems)
-            :base(name, index, value, pt, labelName, tooltip, dt, isEnabled, comboboxItems)
+        public ParameterGPSAlertDistance(string name, byte index, string value, ParameterType pt, string labelName, string tooltip, VisualType dt, bool isVisible, List<string> comboboxItems)
+            :base(name, index, value, pt, labelName, tooltip, dt, isVisible, comboboxItems)
         {
         }
 

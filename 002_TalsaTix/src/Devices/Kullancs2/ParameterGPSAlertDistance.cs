@@ -14,22 +14,22 @@ namespace TalsaTix.Devices.Kullancs2
         /// and combo items behave exactly as for a plain number.
         /// </summary>
         public ParameterGPSAlertDistance(string name, byte index, string value, ParameterType pt, string labelName
-                                        , string tooltip, VisualType dt, bool isEnabled, long minValue, long maxValue)
-            : base(name, index, value, pt, labelName, tooltip, dt, isEnabled, minValue, maxValue)
+                                        , string tooltip, VisualType dt, bool isVisible, long minValue, long maxValue)
+            : base(name, index, value, pt, labelName, tooltip, dt, isVisible, minValue, maxValue)
         {
     
         }
 
         public ParameterGPSAlertDistance(string name, byte index, string value, ParameterType pt, string labelName
-                                      , string tooltip, VisualType dt, bool isEnabeld)
-            : base(name, index, value, pt, labelName, tooltip, dt, isEnabeld )
+                                      , string tooltip, VisualType dt, bool isVisible)
+            : base(name, index, value, pt, labelName, tooltip, dt, isVisible )
         {
             
         }
 
         public ParameterGPSAlertDistance(string name, byte index, string value, ParameterType pt, string labelName
-                                        , string tooltip, VisualType dt, bool isEnabled, List<string> comboboxItems)
-            : base(name, index, value, pt, labelName, tooltip, dt, isEnabled, comboboxItems)
+                                        , string tooltip, VisualType dt, bool isVisible, List<string> comboboxItems)
+            : base(name, index, value, pt, labelName, tooltip, dt, isVisible, comboboxItems)
         {
           
         }
