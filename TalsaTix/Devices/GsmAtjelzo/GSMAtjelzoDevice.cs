@@ -547,7 +547,7 @@ namespace TalsaTix.Devices.GsmAtjelzo
             DBDevice.FogadottCsomagok++;
 	        // 0xE4 tells that the unit has a new log file. The write index only ever moves
 	        // forward, so a late notice cannot hide files that are already known.
-	        if (rp.Packet.Length > 0 && (rp.Packet[0] == 0xE4))
+	        if (rp.Packet.Length > 0 && (rp.Packet[0] == Command.ASYNC_WRITE_INDEX))
             {
 			    //aszinkron új naplóbejegyzés üzenet érkezett
 			    PacketAsyncIndexChanged pac = new PacketAsyncIndexChanged();
@@ -557,7 +557,7 @@ namespace TalsaTix.Devices.GsmAtjelzo
 			    if (pac.WriteIndex > this._packetStatusExtended.WriteFileIndex)
 				    this._packetStatusExtended.WriteFileIndex = pac.WriteIndex;
 	        }
-	        else if (rp.Packet.Length > 0 && rp.Packet[0] == 0xE0)
+	        else if (rp.Packet.Length > 0 && rp.Packet[0] == Command.ASYNC_PARAMETER_VERZIO)
             {
 
                 PacketAsyncParamsChanged papc = new PacketAsyncParamsChanged();
@@ -976,7 +976,7 @@ namespace TalsaTix.Devices.GsmAtjelzo
                         _CmdLogRead(this._olvasasiFileSorszam, spl);
                         // The read reply already carries the write index, so queued 0xE4 notices
                         // are dropped instead of handled again.
-                        _pd._clearReceivedPacketList(0xE4);
+                        _pd._clearReceivedPacketList(Command.ASYNC_WRITE_INDEX);
                         this._packetStatusExtended.WriteFileIndex = spl.WriteIndex;
                         if (spl.Error == 0)
                         {

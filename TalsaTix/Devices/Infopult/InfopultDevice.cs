@@ -1005,7 +1005,7 @@ namespace TalsaTix.Devices.Infopult
                         try
                         {
                             LogReadResponseWithFileId lg1 = _getLogFileWithFileId(_olvasasiFileSorszam);
-                            _pd._clearReceivedPacketList(228);
+                            _pd._clearReceivedPacketList(Command.ASYNC_WRITE_INDEX);
                             //Placeholder logban 0 bájtos adatokat tölt -> figyelni kell rá
                             _statusExtendedPacket.StatusPacket.WriteFileIndex = lg1.WriteIndex;
                             if (lg1.Error == 0)

@@ -190,7 +190,7 @@ namespace TalsaTix.Devices.Kullancs
 		{
 			this.DBDevice.FogadottCsomagok++;
 
-			if (rp.Packet.Length > 0 && rp.Packet[0] == 0xE4)
+			if (rp.Packet.Length > 0 && rp.Packet[0] == Command.ASYNC_WRITE_INDEX)
 			{
 				_isUjNaplo = true;
 				DeviceLogger.AddLog(string.Format("{0}", GyariSzam), Log.LogLevel.Debug, string.Format("Aszinkron Új napló bejegyzés értesítés érkezett!"));
@@ -283,7 +283,7 @@ namespace TalsaTix.Devices.Kullancs
 				{
 					LogReadResponse lrr = _getLogFile(readIndex);
 
-					_pd._clearReceivedPacketList(0xE4);
+					_pd._clearReceivedPacketList(Command.ASYNC_WRITE_INDEX);
 					_statusPacket.WriteIndex = lrr.WriteIndex;
 
 					logFile = lrr.LogFile;

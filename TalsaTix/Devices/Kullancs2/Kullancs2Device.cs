@@ -853,7 +853,7 @@ namespace TalsaTix.Devices.Kullancs2
             this.DBDevice.FogadottCsomagok++;
 
             //KIESETT PARANCS
-            if (rp.Packet.Length > 0 && rp.Packet[0] == 0xE4)
+            if (rp.Packet.Length > 0 && rp.Packet[0] == Command.ASYNC_WRITE_INDEX)
             {
                 _isUjNaplo = true;
                 DeviceLogger.AddLog(string.Format("{0}", GyariSzam), Log.LogLevel.Debug, string.Format("Aszinkron Új napló bejegyzés értesítés érkezett!"));
@@ -864,7 +864,7 @@ namespace TalsaTix.Devices.Kullancs2
                 return;
             }
             // PARAMS VERSION NOTIFICATION PARANCS
-            else if (rp.Packet.Length > 0 && rp.Packet[0] == 0xE0)
+            else if (rp.Packet.Length > 0 && rp.Packet[0] == Command.ASYNC_PARAMETER_VERZIO)
             {
                 PacketAsyncParamsVersion packet = new PacketAsyncParamsVersion();
                 BasePacketWithData bpwd = new BasePacketWithData(packet);
@@ -975,7 +975,7 @@ namespace TalsaTix.Devices.Kullancs2
                             this._lastReadIndex = this._statusPacket.ReadIndex - 1;
                             // After initialization the read position follows the device, and stale
                             // new-log notices are dropped.
-                            _pd._clearReceivedPacketList(0xE4);
+                            _pd._clearReceivedPacketList(Command.ASYNC_WRITE_INDEX);
                             this._isUjNaplo = false;
                         }
                         catch (Exception ex)
@@ -1339,7 +1339,7 @@ namespace TalsaTix.Devices.Kullancs2
                     // The file has just been fetched, so queued new-log notices (0xE4) are
                     // dropped. They would otherwise trigger another read of a slot that is already
                     // handled.
-                    _pd._clearReceivedPacketList(0xE4);
+                    _pd._clearReceivedPacketList(Command.ASYNC_WRITE_INDEX);
                     // The response carries the device's current write index, which keeps the
                     // unread count accurate without a separate status query.
                     _statusPacket.WriteIndex = lrr.WriteIndex;
@@ -1776,7 +1776,7 @@ namespace TalsaTix.Devices.Kullancs2
                     LogReadResponse lrr = _getLogFile(readIndex);
 
                     fileADat = lrr.LogFile.Adat;
-                    _pd._clearReceivedPacketList(0xE4);
+                    _pd._clearReceivedPacketList(Command.ASYNC_WRITE_INDEX);
                     _statusPacket.WriteIndex = lrr.WriteIndex;
 
                     logFile = lrr.LogFile;

@@ -957,7 +957,7 @@ namespace TalsaTix.Devices.Kullancs3
         {
             DBDevice.FogadottCsomagok++;
 
-            if (rp.Packet.Length != 0 && rp.Packet[0] == 0xE4)
+            if (rp.Packet.Length != 0 && rp.Packet[0] == Command.ASYNC_WRITE_INDEX)
             {
                 PacketAsyncWriteIndex pawi = new PacketAsyncWriteIndex();
                 BasePacketWithData pwdWIA = new BasePacketWithData(pawi);
@@ -969,7 +969,7 @@ namespace TalsaTix.Devices.Kullancs3
                 if (pawi.WriteIndex > _statusExtendedPacket.StatusPacket.WriteFileIndex)
                     _statusExtendedPacket.StatusPacket.WriteFileIndex = pawi.WriteIndex;
             }
-            else if (rp.Packet.Length != 0 && rp.Packet[0] == 0xE0)
+            else if (rp.Packet.Length != 0 && rp.Packet[0] == Command.ASYNC_PARAMETER_VERZIO)
             {
                 PacketAsyncParamsVersion papv = new PacketAsyncParamsVersion();
                 BasePacketWithData pwdPAPV = new BasePacketWithData(papv);
@@ -1410,7 +1410,7 @@ namespace TalsaTix.Devices.Kullancs3
                         // Drops any queued async new-log notifications (228 = 0xE4). The write
                         // index was just refreshed from the reply, so those notifications carry
                         // nothing newer.
-                        _pd._clearReceivedPacketList(228);
+                        _pd._clearReceivedPacketList(Command.ASYNC_WRITE_INDEX);
 
                         _statusExtendedPacket.StatusPacket.WriteFileIndex = lfwfi.WriteIndex;
 

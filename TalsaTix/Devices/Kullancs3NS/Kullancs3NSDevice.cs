@@ -814,7 +814,7 @@ namespace TalsaTix.Devices.Kullancs3NS
             DBDevice.FogadottCsomagok++;
 
             // Ha új napló érkezett, feljegyzése
-            if (rp.Packet.Length > 0 && rp.Packet[0] == 228)
+            if (rp.Packet.Length > 0 && rp.Packet[0] == Command.ASYNC_WRITE_INDEX)
             {
                 PacketAsyncWriteIndex pac = new PacketAsyncWriteIndex();
                 BasePacketWithData bpd = new BasePacketWithData(pac);
@@ -825,7 +825,7 @@ namespace TalsaTix.Devices.Kullancs3NS
                     _statusExtendedPacket.StatusPacket.WriteFileIndex = pac.WriteIndex;
             }
             // Ha paraméter verzió aszinkron válasz
-            else if (rp.Packet.Length > 0 && rp.Packet[0] == 224)
+            else if (rp.Packet.Length > 0 && rp.Packet[0] == Command.ASYNC_PARAMETER_VERZIO)
             {
                 PacketAsyncParamsVersion pac = new PacketAsyncParamsVersion();
                 BasePacketWithData bpd = new BasePacketWithData(pac);
@@ -928,7 +928,7 @@ namespace TalsaTix.Devices.Kullancs3NS
                         try
                         {
                             _getStatusExtended(_statusExtendedPacket);
-                            _pd._clearReceivedPacketList(228);
+                            _pd._clearReceivedPacketList(Command.ASYNC_WRITE_INDEX);
                         }
                         catch (Exception e)
                         {
@@ -1192,7 +1192,7 @@ namespace TalsaTix.Devices.Kullancs3NS
                     {
 
                         LogReadResponseWithFileId lr = _getLogFileWithFileId(_olvasasiFileSorszam);
-                        _pd._clearReceivedPacketList(228);
+                        _pd._clearReceivedPacketList(Command.ASYNC_WRITE_INDEX);
                         // The read reply brings the current write index, which supersedes any
                         // queued 228 notices.
                         _statusExtendedPacket.StatusPacket.WriteFileIndex = lr.WriteIndex;

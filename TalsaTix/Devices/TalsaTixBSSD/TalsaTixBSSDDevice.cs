@@ -1423,7 +1423,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
                         #region Aszinkron index váltás
                         // Leftover 0xE4 messages are discarded because the log reply already
                         // carries the current write index.
-                        _pd._clearReceivedPacketList(0xE4);
+                        _pd._clearReceivedPacketList(Command.ASYNC_WRITE_INDEX);
                         _statusExtendedPacket.StatusPacket.WriteFileIndex = logReadResponseWithFileId.WriteIndex;
                         #endregion
                         #region Fájl értelmezés

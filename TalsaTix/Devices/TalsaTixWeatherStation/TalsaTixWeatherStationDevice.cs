@@ -1373,7 +1373,7 @@ namespace TalsaTix.Devices.TalsaTixWeatherStation
             LogReadResponseWithFileId valasz = _getLogFileWithFileId(_olvasasiFileSorszam);
             // Queued asynchronous write-index notifications are dropped here because the response
             // itself carries the current write index on the next line.
-            _pd._clearReceivedPacketList(228);
+            _pd._clearReceivedPacketList(Command.ASYNC_WRITE_INDEX);
             // The write index is taken from every response, even an error response, so the loop
             // bound stays current.
             _statusExtendedPacket.StatusPacket.WriteFileIndex = valasz.WriteIndex;

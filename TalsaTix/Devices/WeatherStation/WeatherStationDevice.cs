@@ -1601,7 +1601,7 @@ namespace TalsaTix.Devices.WeatherStation
 
                         // Drop any queued async 0xE4 write-index notices. The reply to the read
                         // already carries the current write index (see the next line).
-                        _pd._clearReceivedPacketList(0xE4);
+                        _pd._clearReceivedPacketList(Command.ASYNC_WRITE_INDEX);
 
                         // The device's write index from the read reply replaces the cached one, so
                         // the loop condition above uses fresh data.

@@ -549,7 +549,7 @@ namespace TalsaTix.Devices.ZonaVezerlo
                             // After init, reading restarts from the device's fresh ReadIndex.
                             this._lastReadIndex = this._statusPacket.ReadIndex - 1;
 
-                            this._pd._clearReceivedPacketList(228);
+                            this._pd._clearReceivedPacketList(Command.ASYNC_WRITE_INDEX);
 
                             _isUjNaplo = false;
                         }
@@ -1255,7 +1255,7 @@ namespace TalsaTix.Devices.ZonaVezerlo
 
                     // Drops queued packets of type 228 after a log read, presumably so stale
                     // copies are not taken as later responses. The same is done after init.
-                    this._pd._clearReceivedPacketList(228);
+                    this._pd._clearReceivedPacketList(Command.ASYNC_WRITE_INDEX);
                     this._statusPacket.WriteIndex = logFileResponse.WriteIndex;
 
                     serultLogFile = logFileResponse.LogFile;
