@@ -156,8 +156,8 @@ namespace Babilon.Display.Controls
                     }
                     if (ucGV.IsDataPagerVisible)
                     {
-                        string count = _createSqlCount();
-                        _isRefresh = false;
+                        ucGV.ItemsCount = DataSources.Instance.DataManager.TablaMeretLekerdezes(_createSqlCount());
+                        LekerdezesAsync(CreateSql(ucGV.ItemPerSeat(), (ucGV.Index() - 1) * ucGV.ItemPerSeat()), ucGV.ItemPerSeat());
                     }
                     else
                     {
