@@ -319,9 +319,6 @@ namespace Babilon.Display.Controls
                 catch (Exception ex)
                 {
                     Program.LogExceptionAndMessageBox(ex, "LekerdezesKepekCallbackMethod", string.Format("Hiba a kép lekérdezésekor!"));
-                    // Runs inside Send, so the rethrown exception surfaces on the worker thread
-                    // that called Send.
-                    throw ex;
                 }
                 finally
                 {
@@ -385,8 +382,7 @@ namespace Babilon.Display.Controls
                 }
                 catch (Exception ex)
                 {
-                    // Unlike the event query, failures here are only logged, with no message box
-                    // and no rethrow.
+                    // Unlike the event query, failures here are only logged, with no message box.
                     Program.LogException(ex, "LekerdezesKameraKepCallbackMethod", string.Format("Hiba a kép lekérdezésekor!"));
                 }
                 finally
