@@ -350,12 +350,13 @@ namespace Babilon.Display.Kimutatas
 
         private void _showWindowTranzakcioEsemeny(List<DBTranzakcio> tranzakciok = null)
         {
-            WindowTranzakcioEsemenyRegisztracio _ablak = new WindowTranzakcioEsemenyRegisztracio(DateTime.MinValue, DateTime.MaxValue, -1, -1, 0, 0, _selectedVendeg, null, WindowTranzakcioEsemenyRegisztracioTipus.Altalanos)
-            {
-                Owner = System.Windows.Application.Current.MainWindow,
-                WindowStartupLocation = WindowStartupLocation.CenterScreen,
-                ShowInTaskbar = false,
-            };
+            DBTranzakcio _tr = tranzakciok != null && tranzakciok.Count > 0 ? tranzakciok[0] : null;
+            WindowTranzakcioEsemenyRegisztracio _ablak = _tr != null
+                ? new WindowTranzakcioEsemenyRegisztracio(_tr.KezdoDatumIdo, _tr.VegDatumIdo, _tr.KezdoRekordId, _tr.VegRekordId, _tr.MozgasJogcimId, _tr.KilepesMozgasJogcimId, _tr.Kartya.Vendeg, _tr.Kartya, WindowTranzakcioEsemenyRegisztracioTipus.Altalanos)
+                : new WindowTranzakcioEsemenyRegisztracio(DateTime.MinValue, DateTime.MaxValue, -1, -1, 0, 0, _selectedVendeg, null, WindowTranzakcioEsemenyRegisztracioTipus.Altalanos);
+            _ablak.Owner = System.Windows.Application.Current.MainWindow;
+            _ablak.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+            _ablak.ShowInTaskbar = false;
             _ablak.IsMozgasJogcim = false;
             if (_ablak.ShowDialog() == true) 
 

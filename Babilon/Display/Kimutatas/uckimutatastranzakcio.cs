@@ -329,7 +329,10 @@ namespace Babilon.Display.Kimutatas
 
         private void _showWindowTranzakcioEsemeny(List<DBTranzakcio> tranzakciok = null)
         {
-            var w = new WindowTranzakcioEsemenyRegisztracio(DateTime.MinValue, DateTime.MaxValue, -1, -1, 0, 0, _selectedVendeg, null, WindowTranzakcioEsemenyRegisztracioTipus.Altalanos);
+            DBTranzakcio tr = tranzakciok != null && tranzakciok.Count > 0 ? tranzakciok[0] : null;
+            var w = tr != null
+                ? new WindowTranzakcioEsemenyRegisztracio(tr.KezdoDatumIdo, tr.VegDatumIdo, tr.KezdoRekordId, tr.VegRekordId, (int)tr.MozgasJogcimId, (int)tr.KilepesMozgasJogcimId, tr.Kartya.Vendeg, tr.Kartya, WindowTranzakcioEsemenyRegisztracioTipus.Altalanos)
+                : new WindowTranzakcioEsemenyRegisztracio(DateTime.MinValue, DateTime.MaxValue, -1, -1, 0, 0, _selectedVendeg, null, WindowTranzakcioEsemenyRegisztracioTipus.Altalanos);
             w.IsMozgasJogcim = false;
             w.Owner = System.Windows.Application.Current.MainWindow;
             w.WindowStartupLocation = WindowStartupLocation.CenterScreen;
