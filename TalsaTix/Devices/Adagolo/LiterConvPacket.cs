@@ -78,8 +78,9 @@ namespace TalsaTix.Devices.Adagolo
                 if (d2 != 0) mul = d1 / d2;
                 LiterConvItem newitem = new LiterConvItem();
                 newitem.ADC = twt1.ADC;
-                // The cast drops the fractional part. For example, 7.9 becomes 7.
-                newitem.Liter = (ushort)mul;
+                // The cast drops the fractional part. For example, 7.9 becomes 7. Through int a
+                // negative slope keeps its signed 16-bit form, so -20 goes as 0xFFEC.
+                newitem.Liter = (ushort)(int)mul;
                 List.Add(newitem);
             }
         }

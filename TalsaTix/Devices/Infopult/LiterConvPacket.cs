@@ -203,8 +203,9 @@ namespace TalsaTix.Devices.Infopult
                     mul = (double)(liter / (double)adc);
                 LiterConvItem literConvItem = new LiterConvItem();
                 literConvItem.ADC = row0.ADC;
-                // The cast drops any fraction, so 20.9 becomes 20.
-                literConvItem.Liter = (UInt16)mul;
+                // The cast drops any fraction, so 20.9 becomes 20; through int a negative slope
+                // keeps its signed 16-bit form, so -20 goes as 0xFFEC.
+                literConvItem.Liter = (UInt16)(int)mul;
                 List.Add(literConvItem);
             }
         }
