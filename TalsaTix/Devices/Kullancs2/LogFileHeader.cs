@@ -146,11 +146,9 @@ namespace TalsaTix.Devices.Kullancs2
                 Packets.ReadFromReader( reader, ref _logFileLength );
                 Packets.ReadFromReader( reader, ref _structureId );
 
-                // The device time is converted to local time, and DateTime is then rebuilt from
-                // it. After a read, DateTime therefore holds local time, and writing the header
-                // again does not reproduce the bytes that were read.
+                // The device time is converted to local time. DateTime keeps the value read, so
+                // writing the header again reproduces the bytes that were read.
                 DTDatumIdo = DateTime.ToDateTime().ToLocalTime();
-                DateTime = new MicroDateTime( DTDatumIdo );
             }
         }
     }

@@ -154,10 +154,8 @@ namespace TalsaTix.Devices.Kullancs2
                 Packets.ReadFromReader( reader, ref _logFileLength );
                 Packets.ReadFromReader( reader, ref _structureId );
 
-                // The time is stored as local time. DateTime is replaced by a value built from
-                // that local time, so it no longer holds the raw device time.
+                // The time is stored as local time. DateTime keeps the raw device time.
                 DTDatumIdo = DateTime.ToDateTime().ToLocalTime();
-                DateTime = new MicroDateTime( DTDatumIdo );
             }
         }
     }

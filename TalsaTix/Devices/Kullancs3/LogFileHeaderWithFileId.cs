@@ -170,10 +170,6 @@ namespace TalsaTix.Devices.Kullancs3
                 // The device time is treated as UTC and turned into local time. Entry times in
                 // BaseLogPacket are built on this local value.
                 this.DTDatumIdo = this.DateTime.ToDateTime().ToLocalTime();
-
-                // DateTime is replaced with the local-time value, so serialising again writes
-                // local time rather than the time that was received.
-                this.DateTime = new MicroDateTime(DTDatumIdo);
             }
         }
     }

@@ -130,9 +130,6 @@ namespace TalsaTix.Devices.Kullancs3NS
                 // The device time is turned into local time. DTDatumIdo becomes the base time for
                 // every record.
                 DTDatumIdo = DateTime.ToDateTime().ToLocalTime();
-                // DateTime is replaced with the local-time value, so ToBytes afterwards writes the
-                // local time and not the value that was received.
-                DateTime = new MicroDateTime(DTDatumIdo);
 
 
             }

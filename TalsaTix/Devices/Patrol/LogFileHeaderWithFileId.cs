@@ -152,10 +152,6 @@ namespace TalsaTix.Devices.Patrol
 
                 // Amikor felbontjuk a dátumot, akkor azt helyi időre bontjuk fel!
                 this.DTDatumIdo = this.DateTime.ToDateTime().ToLocalTime();
-
-                // DateTime is overwritten with the local time, so ToBytes afterwards writes local
-                // time, not the device's original value.
-                this.DateTime = new MicroDateTime(this.DTDatumIdo);
             }
         }
 

@@ -151,10 +151,9 @@ namespace TalsaTix.Devices.RTKSentinelRemoteCan
                 Packets.ReadFromReader(reader, ref _logFileLength);
                 Packets.ReadFromReader(reader, ref _szoftverVerzio);
 
-                // The raw time is turned into local time, then stored back, so DateTime no longer
-                // holds the value as received. Entry times are built on DTDatumIdo.
+                // The raw time is turned into local time; DateTime keeps the value as received.
+                // Entry times are built on DTDatumIdo.
                 DTDatumIdo = DateTime.ToDateTime().ToLocalTime();
-                DateTime = new MicroDateTime(DTDatumIdo);
 
             }
         }

@@ -145,10 +145,9 @@
                     Packets.ReadFromReader(rd, ref _logFileCount);
                     Packets.ReadFromReader(rd, ref _logFileLength);
                     Packets.ReadFromReader(rd, ref _szoftverVerzio);
-                    // The device time is converted to local time. DateTime is then rebuilt from
-                    // the local value, so later ToBytes writes the local time.
+                    // The device time is converted to local time. DateTime keeps the value read,
+                    // so ToBytes writes the device time back.
                     DTDatumIdo = DateTime.ToDateTime().ToLocalTime();
-                    DateTime = new MicroDateTime(DTDatumIdo);
                 }
             }
 

@@ -166,10 +166,8 @@ namespace TalsaTix.Devices.TalsaTixWeatherStationCommon
                 Packets.ReadFromReader(reader, ref _szoftverVerzio);
 
                 // The device time is taken as UTC and converted to local time; the MicroDateTime
-                // is then rebuilt from the local value, so both time properties afterwards hold
-                // local time.
+                // keeps the value read.
                 DTDatumIdo = DateTime.ToDateTime().ToLocalTime();
-                DateTime = new MicroDateTime(DTDatumIdo);
             }
         }
     }

@@ -1275,11 +1275,9 @@ namespace TalsaTix.Devices.WeatherStation
                 Packets.ReadFromReader(reader, ref _logFileCount);
                 Packets.ReadFromReader(reader, ref _logFileLength);
                 Packets.ReadFromReader(reader, ref _szoftverVerzio);
-                // The device time is converted to local time, and DateTime is then rebuilt from
-                // that local value. After parsing, both DTDatumIdo and DateTime hold local time,
-                // and all entry times derive from it.
+                // The device time is converted to local time, and all entry times derive from
+                // DTDatumIdo. DateTime keeps the value read.
                 DTDatumIdo = DateTime.ToDateTime().ToLocalTime();
-                DateTime = new MicroDateTime(DTDatumIdo);
             }
         }
         #endregion

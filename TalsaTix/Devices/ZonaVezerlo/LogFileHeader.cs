@@ -199,10 +199,9 @@ namespace TalsaTix.Devices.ZonaVezerlo
                 Packets.ReadFromReader(br, ref _logFileCount);
                 Packets.ReadFromReader(br, ref _logFileLength);
                 Packets.ReadFromReader(br, ref _structureId);
-                // The timestamp is turned into local time, and DateTime is then rebuilt from that
-                // value, so after parsing it no longer holds the value read from the device.
+                // The timestamp is turned into local time; DateTime keeps the value read from
+                // the device.
                 DTDatumIdo = DateTime.ToDateTime().ToLocalTime();
-                DateTime = new MicroDateTime(DTDatumIdo); //jelenlegi HostDateTime
             }
 		}
 	}

@@ -215,10 +215,9 @@ namespace TalsaTix.Devices.ZonaVezerlo
                 Packets.ReadFromReader(br, ref _logFileCount);
                 Packets.ReadFromReader(br, ref _logFileLength);
                 Packets.ReadFromReader(br, ref _structureId);
-                // The value read is turned into local time and DateTime is rebuilt from it, so
-                // ToBytes afterwards writes the local time, not the value read.
+                // The value read is turned into local time; DateTime keeps the value read, so
+                // ToBytes writes it back.
                 DTDatumIdo = DateTime.ToDateTime().ToLocalTime();
-                DateTime = new MicroDateTime(DTDatumIdo); //jelenlegi HostDateTime
             }
 		}
 	}
