@@ -7,8 +7,7 @@ namespace TalsaTix.Devices.RFIDReader4Pin
     public class LogFileHeaderWithFileId : IPacket
     {
         /// <summary>
-        /// 4 + 4 + 8 for the time + 1 + 2 + 1 = 18 bytes, which assumes MicroDateTime serializes to
-        /// 8 bytes.
+        /// 4 + 4 + 6 for the time (MicroDateTime.SIZE) + 1 + 2 + 1 = 18 bytes.
         /// </summary>
         public const int Size = 18;
 
