@@ -23,7 +23,7 @@ namespace TalsaTix.Devices.TalsaTixBSSD
         /// </summary>
         public static int Size = 11;
         /// <summary>
-        /// Declared but not filled by FromBytes.
+        /// The first byte of the packet.
         /// </summary>
         public byte Interface;
         
@@ -86,8 +86,10 @@ namespace TalsaTix.Devices.TalsaTixBSSD
             {
                 BinaryReader br = new BinaryReader(ms);
 
-                // Reading starts with AlertDsTemp, then each of the four flags is one full byte
-                // here, unlike the packed bits of the status packet.
+                // The fields are read in declared order, 11 bytes in all; each of the four flags
+                // is one full byte here, unlike the packed bits of the status packet.
+                Packets.ReadFromReader(br, ref this.Interface);
+                Packets.ReadFromReader(br, ref this.AlertInput);
                 Packets.ReadFromReader(br, ref this.AlertDsTemp);
                 Packets.ReadFromReader(br, ref this.AlertShtHum);
                 Packets.ReadFromReader(br, ref this.AlertShtTemp);

@@ -39,5 +39,22 @@ namespace Babilon.Tests.Devices.TalsaTixBSSD
             Assert.Equal(start.AddSeconds(40000), blp.DTDatumIdo);
             Assert.Equal(record, blp.ToBytes());
         }
+
+        [Fact]
+        public void Acknowledge_record_reads_every_alert_field_of_its_11_bytes()
+        {
+            // Type 22, offset 0, length 11, then interface 2, input 0x0102, DsTemp 0x8000, humidity
+            // 1, temperature 2 and the door, ping, charge and power flags.
+            byte[] record = { 22, 0, 0, 11, 0, 2, 0x02, 0x01, 0x00, 0x80, 1, 2, 1, 0, 1, 0 };
+
+            var blp = new BaseLogPacket(22, new DateTime(2024, 7, 1), 0);
+            blp.FromBytes(record);
+
+            var ack = Assert.IsType<TalsaTixBSSDAcknowledgePacket>(blp.ILog);
+            Assert.Equal(2, ack.Interface);
+            Assert.Equal(0x0102, ack.AlertInput);
+            Assert.Equal(0x8000, ack.AlertDsTemp);
+            Assert.Equal(new byte[] { 1, 2, 1, 0, 1, 0 }, new[] { ack.AlertShtHum, ack.AlertShtTemp, ack.AlertDoor, ack.AlertPing, ack.AlertChargeError, ack.AlertPowerError });
+        }
     }
 }
