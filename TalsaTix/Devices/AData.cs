@@ -1041,6 +1041,8 @@ namespace TalsaTix.Devices
                 switch ((DataCommunicationTypes)DataCommunicationType)
                 {
                     case DataCommunicationTypes.Byte:
+                    case DataCommunicationTypes.Time:
+                    case DataCommunicationTypes.Bool:
                         _value = reader.ReadByte();
                         break;
                     case DataCommunicationTypes.SByte:

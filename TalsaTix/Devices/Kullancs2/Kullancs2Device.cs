@@ -2168,6 +2168,8 @@ namespace TalsaTix.Devices.Kullancs2
                         case 11:
                         case 12:
                         case 13:
+                        case 14:
+                        case 15:
                             Byte[] loggedData = Packets.ReadFromReaderReturnValue(r, ad);
                             for(int i = 0; i < loggedData.Length; i++)
 							{
