@@ -731,8 +731,8 @@ namespace TalsaTix.Devices
             DictEszkozTipusParancsList[70].Add(DictParancs[SLEEP]);
             DictEszkozTipusParancsList[70].Add(DictParancs[GET_NODE_STATUSZ]);
             DictEszkozTipusParancsList[70].Add(DictParancs[(UInt32)WEATHER_STATION_INSTALL]);
-            // Type 12 gets relay commands in its list, but no conversion entries are added for it
-            // in the block above.
+            // Type 12 gets relay commands in its list without conversion entries: GSMAtjelzoDevice
+            // sends them itself as its control packet.
             DictEszkozTipusParancsList[12].Add(DictParancs[RELE_BE]);
             DictEszkozTipusParancsList[12].Add(DictParancs[RELE_KI]);
             DictEszkozTipusParancsList[145].Add(DictParancs[OFF]);

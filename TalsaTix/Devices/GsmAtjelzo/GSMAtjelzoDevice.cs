@@ -747,11 +747,11 @@ namespace TalsaTix.Devices.GsmAtjelzo
                             _CmdSetDateTime(dbParancs);
                             break;
 
-                        case 0x186EA:
+                        case Command.RELE_BE:
                             _CmdControl(1, UInt32.MaxValue, dbParancs);
                             break;
 
-                        case 0x186EC:
+                        case Command.RELE_KI:
                             _CmdControl(0, UInt32.MaxValue, dbParancs);
                             break;
 

@@ -256,6 +256,27 @@ namespace Babilon.Tests.Server
         }
 
         /// <summary>
+        /// The relay on command its command list offers reaches the GSM alarm relay as its control
+        /// packet (0x50) and is done.
+        /// </summary>
+        [Fact]
+        public void GsmAtjelzoRelayOnIsSentAsItsControlPacket()
+        {
+            Program.Logger = new NullLogger();
+            using (TestDatabase db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                Assert.Contains(Command.GetCommandList(GSMAtjelzoDeviceType.ID), p => p.Kod == Command.RELE_BE);
+                byte[] newId = new IDPacketNew { EszkozTipus = GSMAtjelzoDeviceType.ID, GyariSzam = 1213 }.ToBytes();
+                byte[] status = new byte[10].Concat(new GSM.LogEventStatusGSMAtjelzo().ToBytes()).ToArray();
+                byte[] control = null;
+                _job(db, _eszkoz(GSMAtjelzoDeviceType.ID, 1213), Command.RELE_BE, _device(null, newId, newId.Concat(new byte[6]).ToArray(), status,
+                    r => { if (r[0] == GSM.GSMAtjelzo.GSM_ATJELZO_CONTROL) Volatile.Write(ref control, r); return null; }), () => Volatile.Read(ref control) != null);
+                Assert.Equal(1, control[3]);
+            }
+        }
+
+        /// <summary>
         /// The SMS sender (new ID and plain status reads) is identified, its queued command is
         /// sent and done, and its GSM state from the status is stored when it leaves.
         /// </summary>
