@@ -899,11 +899,13 @@ namespace TalsaTix.Devices
                 DeviceLogger.AddLog(LogLevel.Information, String.Format("_bootLoader - START"));
                 int ver = 0;
                 // When FirmwareSettings carries no file, the latest version matching the hardware
-                // string is searched first, then the one matching the project string.
+                // string is searched first, then the one matching the project string, among the
+                // plain .hex files that GetFirmwareFile also searches first.
+                string kiterjesztes = fs.FirmwareFile == null ? ".hex" : fs.FirmwareFile.Extension;
                 if (fs.FirmwareFile == null)
                 {
-                    if (ver < 1) ver = BootLoaderHelper.GetLatestFirmwareVersion(idp.HardwareString, fs.FirmwareFolderPath, fs.FirmwareFile.Extension);
-                    if (ver < 1) ver = BootLoaderHelper.GetLatestFirmwareVersion(idp.ProjectString, fs.FirmwareFolderPath, fs.FirmwareFile.Extension);
+                    if (ver < 1) ver = BootLoaderHelper.GetLatestFirmwareVersion(idp.HardwareString, fs.FirmwareFolderPath, kiterjesztes);
+                    if (ver < 1) ver = BootLoaderHelper.GetLatestFirmwareVersion(idp.ProjectString, fs.FirmwareFolderPath, kiterjesztes);
                     if (ver < 1)
                     {
                         message = "Nem található firmware a megadott eszközhöz!";
@@ -946,8 +948,8 @@ namespace TalsaTix.Devices
                 DeviceLogger.AddLog(LogLevel.Information, String.Format("Szoftverfrissítés... új verzió: {0}", ver));
 
                 byte[] binaryData = null;
-                if (binaryData == null) binaryData = BootLoaderHelper.GetFirmwareData((byte)ver, idp.HardwareString, fs.FirmwareFolderPath, fs.FirmwareFile.Extension);
-                if (binaryData == null) binaryData = BootLoaderHelper.GetFirmwareData((byte)ver, idp.ProjectString, fs.FirmwareFolderPath, fs.FirmwareFile.Extension);
+                if (binaryData == null) binaryData = BootLoaderHelper.GetFirmwareData((byte)ver, idp.HardwareString, fs.FirmwareFolderPath, kiterjesztes);
+                if (binaryData == null) binaryData = BootLoaderHelper.GetFirmwareData((byte)ver, idp.ProjectString, fs.FirmwareFolderPath, kiterjesztes);
                 if (binaryData == null)
                 {
 
@@ -1125,10 +1127,10 @@ namespace TalsaTix.Devices
                         // If the file is removed mid-upload, the transfer stops and the resume
                         // state is discarded.
                         FileInfo fiOut;
-                        int eredmeny = BootLoaderHelper.GetFirmware((byte)ver, idp.HardwareString, fs.FirmwareFolderPath, fs.FirmwareFile.Extension, out fiOut);
+                        int eredmeny = BootLoaderHelper.GetFirmware((byte)ver, idp.HardwareString, fs.FirmwareFolderPath, kiterjesztes, out fiOut);
                         if (eredmeny < 0)
                         {
-                            eredmeny = BootLoaderHelper.GetFirmware((byte)ver, idp.ProjectString, fs.FirmwareFolderPath, fs.FirmwareFile.Extension, out fiOut);
+                            eredmeny = BootLoaderHelper.GetFirmware((byte)ver, idp.ProjectString, fs.FirmwareFolderPath, kiterjesztes, out fiOut);
                         }
 
                         if (eredmeny < 0)

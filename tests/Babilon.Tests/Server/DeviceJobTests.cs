@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -13,6 +14,7 @@ using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using TalsaTix.Devices;
 using TalsaTix.Devices.Patrol;
+using TalsaTix.Devices.ProcesszFigyelo;
 using TalsaTix.Log;
 using Xunit;
 using static Babilon.Tests.Server.FormSzerverJobTests;
@@ -295,6 +297,24 @@ namespace Babilon.Tests.Server
                     Assert.Equal(7, ((PatrolDisplayStatusBasePacket)stored.StatusBasePacket).GPSMuholdakSzama);
                 }
             }
+        }
+
+        /// <summary>
+        /// A firmware upgrade whose settings name no file looks for the latest .hex firmware of the
+        /// device's hardware in the firmware folder (6 of 4 and 6), and writes nothing to a device
+        /// that already runs it.
+        /// </summary>
+        [Fact]
+        public void FirmwareUpgradeWithoutFileFindsTheLatestOfTheHardware()
+        {
+            string folder = _tempFolder("babilon-firmware-test");
+            File.WriteAllText(Path.Combine(folder, "1_0_0.4.hex"), "");
+            File.WriteAllText(Path.Combine(folder, "1_0_0.6.hex"), "");
+            Device device = new ProcesszFigyeloDevice(new DBDevice());
+            typeof(Device).GetField("DeviceLogger", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(device, new NullLogger());
+            object[] args = { new FirmwareSettings { FirmwareFolderPath = folder }, new IDPacketHybrid { HardwareString = "1_0_0", SoftwareVersion = 6 }, null };
+            Assert.False((bool)typeof(Device).GetMethod("_bootLoader", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(device, args));
+            Assert.Equal("Az eszközön levő szoftver verzió és a file-ban található verzió megegyezik!", args[2]);
         }
     }
 }
