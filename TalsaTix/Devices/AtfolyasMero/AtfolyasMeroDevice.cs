@@ -389,8 +389,8 @@ namespace TalsaTix.Devices.AtfolyasMero
                     }
                     else if (parancs.Kod == Command.INICIALIZALAS)
                     {
-                        _inic(_fileSorszam, _rekordSorszam, parancs);
                         _insertJeloloNaploFile();
+                        _inic(_fileSorszam, _rekordSorszam, parancs);
                         _statusPacket.ParamsVersion = 0;
                         _statusPacket.StructureVersion = 0;
                         try
@@ -904,7 +904,7 @@ namespace TalsaTix.Devices.AtfolyasMero
 
         /// <summary>
         /// Writes a marker file and a marker record with type 0xFF and read index -1. The marker
-        /// goes before factory reset and after init, so the database shows the point where the
+        /// goes before factory reset and init, so the database shows the point where the
         /// device's counters were restarted. It takes the next _rekordSorszam.
         /// </summary>
         private void _insertJeloloNaploFile()

@@ -959,12 +959,13 @@ namespace TalsaTix.Devices.Kullancs2
                         // Initialization clears all known SD-card holes, because the device's file
                         // numbering restarts from the numbers sent with the command.
                         _repoNaplo.EszkozOsszesNaploFileLyukTorles(EszkozRekordId);
+                        // The marker takes its record number before the numbers go to the device,
+                        // as for the factory reset.
+                        _insertJeloloNaploFile();
                         if (_idPacket.SoftwareVersion < NAPLO_FILE_HEADER_VALTOZAS_SZOFTVER_VERZIO)
                             _inic(_rekordSorszam, parancs);
                         else
                             _inic(_fileSorszam, _rekordSorszam, parancs);
-
-                        _insertJeloloNaploFile();
                         
                         //ALLAPOT REKORD
                         _statusPacket.ParamsVersion = 0;

@@ -535,10 +535,11 @@ namespace TalsaTix.Devices.ZonaVezerlo
                     }
                     else if (dbp.Kod == 0x24)
                     {
-                        // Init sends the sequence numbers first, then writes the marker. Version 0
-                        // below forces the settings and structure to be pushed again.
-                        this._inic(this._fileSorszam, this._rekordSorszam, dbp);
+                        // As for the factory reset, the marker takes its record number before the
+                        // sequence numbers go to the device. Version 0 below forces the settings
+                        // and structure to be pushed again.
                         this._insertJeloloNaploFile();
+                        this._inic(this._fileSorszam, this._rekordSorszam, dbp);
 
                         this._statusPacket.ParamsVersion = 0;
                         this._statusPacket.StructureVersion = 0;

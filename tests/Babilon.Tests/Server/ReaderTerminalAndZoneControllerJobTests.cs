@@ -290,6 +290,31 @@ namespace Babilon.Tests.Server
         }
 
         /// <summary>
+        /// ZonaVezerlo init (0x24): the marker record stored for it takes the next record number,
+        /// and the device is told the one after it, so its next record does not repeat the
+        /// marker's.
+        /// </summary>
+        [Fact]
+        public void ZonaVezerloInitTellsTheDeviceTheRecordNumberAfterTheMarker()
+        {
+            byte[] inic = null;
+            _job(new[] { ZonaVezerloDeviceType.ID }, 0x24, 0, (tipus, gyariSzam) =>
+            {
+                ZV.IDExtendedPacket id = new ZV.IDExtendedPacket { MaxNaploIndex = 100 };
+                ZV.StatusExtendedPacket status = new ZV.StatusExtendedPacket();
+                status.StatusPacket.ReadIndex = 2;
+                status.StatusPacket.WriteIndex = 2;
+                // After the init its plain status is read.
+                return _answer(_idNew(id.IDPacket, tipus, gyariSzam).ToBytes(), null, id.ToBytes(), status.StatusPacket.ToBytes(), status.ToBytes(), new Dictionary<byte, Func<byte[], byte[]>>
+                {
+                    { 0x52, r => new ZV.MeroModulPacket(new List<DBMeroModul>()).ToBytes() },
+                    { 0x24, r => { inic = r; return new byte[] { 1 }; } },
+                });
+            }, tipus => new ZV.ZonaVezerloAllapotPacket(), (r, e) => (EntityDBOperationResponse)typeof(EszkozRepository).GetMethod("EszkozRegisztracioBase", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(r, new object[] { e }),
+            online: (form, scalar) => Assert.Equal(scalar("select sorszam from naplo_rekord_zona_vez where log_tipus = 255") + 1, BitConverter.ToInt32(inic, 8)));
+        }
+
+        /// <summary>
         /// A new-protocol device: the ID, extended ID and status given, and log file reads (48)
         /// answered with error 0, write index 2, the header and records given.
         /// </summary>
