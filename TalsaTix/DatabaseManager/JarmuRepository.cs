@@ -492,11 +492,14 @@ namespace TalsaTix.DatabaseManager
                 parList.Add(_dataProvider.CreateDataParameter("@par_mettol2", mettol));
                 parList.Add(_dataProvider.CreateDataParameter("@par_meddig2", meddig));
                 parList.Add(_dataProvider.CreateDataParameter("@par_meddig3", meddig));
+                parList.Add(_dataProvider.CreateDataParameter("@par_mettol3", mettol));
+                parList.Add(_dataProvider.CreateDataParameter("@par_meddig4", meddig));
 
                 string query = string.Format("SELECT t1.eszkoz_id, t1.kezdo_datum_ido, t1.veg_datum_ido FROM rel_eszkoz_jarmu t1 inner join eszkoz t2 on (t1.eszkoz_id = t2.id) "+ 
                     "WHERE (t1.jarmu_id = @par_jarmu_id and t2.d = 0 and t1.eszkoz_id <> 0) "+
                     "and ((t1.kezdo_datum_ido >= @par_mettol1 and t1.kezdo_datum_ido <= @par_meddig1) or " +
                     " (t1.veg_datum_ido >= @par_mettol2 and t1.veg_datum_ido <= @par_meddig2) or " +
+                    " (t1.kezdo_datum_ido <= @par_mettol3 and t1.veg_datum_ido >= @par_meddig4) or " +
                     " (t1.veg_datum_ido is null and t1.kezdo_datum_ido <= @par_meddig3)) " +
                     " ORDER BY t1.kezdo_datum_ido");
 

@@ -520,7 +520,8 @@ namespace TalsaTix.DatabaseManager
 
         /// <summary>
         /// Returns vehicle periods that overlap [mettol, meddig]: the period starts or ends inside
-        /// the range, or it is open-ended and starts before meddig. Results are ordered by start.
+        /// the range, spans it, or it is open-ended and starts before meddig. Results are ordered
+        /// by start.
         /// </summary>
         public List<DBRelVendegJarmu> VendegJarmuLekerdezesIdoszak(DBVendeg entity, DateTime mettol, DateTime meddig)
         {
@@ -529,15 +530,18 @@ namespace TalsaTix.DatabaseManager
                 var lLRVJ = new List<DBRelVendegJarmu>();
                 _log.Debug("Vendéghez tartozó járművek lekérdezése. vendég: {0}", entity.ToStringAll());
 
-                // The dates are formatted with the current culture's ToString() and embedded as
-                // literals, so the server culture must produce a format Firebird can parse.
+                // The dates go as parameters, so they parse in any culture.
+                List<IDbDataParameter> parList = new List<IDbDataParameter>();
+                parList.Add(_dataProvider.CreateDataParameter("@par_mettol", mettol, DbType.DateTime));
+                parList.Add(_dataProvider.CreateDataParameter("@par_meddig", meddig, DbType.DateTime));
                 string lQr = string.Format("SELECT t1.jarmu_id, t1.kezdo_datum_ido, t1.veg_datum_ido FROM rel_vendeg_jarmu t1 inner join jarmu t2 on (t1.jarmu_id = t2.id) "
                                          + "WHERE (t1.vendeg_id = {0} and t2.d = 0 and t1.jarmu_id <> 0) "
-                                         + "and ((t1.kezdo_datum_ido >= '{1}' and t1.kezdo_datum_ido <= '{2}') "
-                                         + "or  (t1.veg_datum_ido >= '{1}' and t1.veg_datum_ido <= '{2}') "
-                                         + "or  (t1.veg_datum_ido is null and t1.kezdo_datum_ido <= '{2}')) "
-                                         + " ORDER BY t1.kezdo_datum_ido", entity.Id, mettol.ToString(), meddig.ToString());
-                DataTable lDT = _dataProvider.ReadDataTable(lQr);
+                                         + "and ((t1.kezdo_datum_ido >= @par_mettol and t1.kezdo_datum_ido <= @par_meddig) "
+                                         + "or  (t1.veg_datum_ido >= @par_mettol and t1.veg_datum_ido <= @par_meddig) "
+                                         + "or  (t1.kezdo_datum_ido <= @par_mettol and t1.veg_datum_ido >= @par_meddig) "
+                                         + "or  (t1.veg_datum_ido is null and t1.kezdo_datum_ido <= @par_meddig)) "
+                                         + " ORDER BY t1.kezdo_datum_ido", entity.Id);
+                DataTable lDT = _dataProvider.ReadDataTable(lQr, parList);
 
                 foreach (DataRow row in lDT.Rows)
                 {

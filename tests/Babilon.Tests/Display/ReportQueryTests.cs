@@ -225,5 +225,24 @@ namespace Babilon.Tests.Display
                 });
             }
         }
+
+        /// <summary>The monthly driver report (UCKimutatasVendegKullancs3NSHavi) finds a vehicle, and the vehicle's device, whose period spans the whole range.</summary>
+        [Fact]
+        public void Vehicle_and_device_periods_spanning_the_range_are_listed()
+        {
+            using (var db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                Szemelyek(db);
+                var ri = new RepositoryInfo(db.DM);
+                db.DM.DBPort.ExecuteCommand("insert into jarmu (id, ossztomeg, sajat_tomeg, uzemanyag_norma, rogzitett_kilometerora, rogzitett_kilometerora_dt, rendszam, verzio, datum_ido, d) values (1, 0, 0, 0, 0, current_timestamp, 'ABC-123', 0, current_timestamp, 0)");
+                db.DM.DBPort.ExecuteCommand("insert into eszkoz (id, nev) values (900, 'Kullancs')");
+                Sql(db, "insert into rel_vendeg_jarmu (id, vendeg_id, jarmu_id, kezdo_datum_ido, veg_datum_ido) values (gen_id(gen_rel_vendeg_jarmu_id, 1), 21, 1, @p0, @p1)", Nap.AddDays(-1), Nap.AddDays(2));
+                Sql(db, "insert into rel_eszkoz_jarmu (id, eszkoz_id, jarmu_id, kezdo_datum_ido, veg_datum_ido) values (gen_id(gen_rel_eszkoz_jarmu_id, 1), 900, 1, @p0, @p1)", Nap.AddDays(-1), Nap.AddDays(2));
+
+                Assert.Equal(1, new VendegRepository(ri).VendegJarmuLekerdezesIdoszak(new DBVendeg { Id = 21 }, Nap, Nap.AddDays(1)).Single().JarmuId);
+                Assert.Equal(900u, new JarmuRepository(ri).JarmuEszkozLekerdezesIdoszak(new DBJarmu { Id = 1 }, Nap, Nap.AddDays(1)).Single().EszkozId);
+            }
+        }
     }
 }
