@@ -225,9 +225,9 @@ namespace TalsaTix.DatabaseManager.Entities
         /// </summary>
         public void SetBelepesiAzonositoFromRow(DataRow dr) {
             BelepesiAzonosito = uint.Parse(dr["BELEPESI_AZONOSITO"].ToString());
-            // The entry time is the server clock at load time, not a value from the row, so
-            // reloading the same row moves it.
-            BelepesDatumIdo = DateTimeServer.Instance.DTNow;
+            // The entry time is the row's DATUM_IDO, written when the guest entered (or passed
+            // into this zone).
+            BelepesDatumIdo = DataRowValue.GetRowValue(dr, "DATUM_IDO", DateTime.MinValue);
             BelepesDatumIdoString = BelepesDatumIdo.ToString("yyyy.MM.dd HH:mm:ss");
             // Must follow the entry time, since the stay is measured from it.
             SetBenttartozkodasiIdo();

@@ -90,6 +90,32 @@ namespace Babilon.Tests.Database
             }
         }
 
+        /// <summary>A guest inside, as the card board lists them, is inside since the entry stored in the row, not since the list was loaded.</summary>
+        [Fact]
+        public void Bentlevo_entry_time_is_the_stored_entry()
+        {
+            using (var db = new TestDatabase())
+            {
+                db.DM.UpdateDatabase();
+                foreach (var sql in new[]
+                {
+                    "insert into zona (id, nev, megjegyzes, kapacitas, datum_ido, d, s) values (1, 'Bejárat', '', 10, current_timestamp, 0, 0)",
+                    "insert into vendeg_csoport (id, nev, megjegyzes, csatolo_id, d, s) values (11, 'Iroda', '', 1, 0, 0)",
+                    "insert into vendeg (id, vendeg_csoport_id, nev, megjegyzes, d, s) values (21, 11, 'Anna', '', 0, 0)",
+                    "insert into kartya (id, szam, szabvany, vendeg_id, megjegyzes, d, s) values (101, 1001, 0, 21, '', 0, 0)",
+                })
+                    db.DM.DBPort.ExecuteCommand(sql);
+                var repo = new BentlevoRepository(new RepositoryInfo(db.DM));
+                repo.BentlevoTablaEpites(2);
+                var belepes = DateTime.Today.AddHours(-16);
+                repo.VendegBelepes(101, 1, new DBZona { Id = 1 }, belepes);
+
+                DBBentlevo bent = repo.BentlevoLekerdezes(0).Single(b => b.IsBent);
+                Assert.Equal(belepes, bent.BelepesDatumIdo);
+                Assert.True(bent.BenttartozkodasiIdo >= TimeSpan.FromHours(16));
+            }
+        }
+
         [Fact]
         public void A_rolled_back_DBPort_transaction_leaves_nothing_behind()
         {
