@@ -2298,6 +2298,7 @@ namespace TalsaTix.DatabaseManager
                         sbSelect.Append(String.Format(" , t1.{0} ", DBEszkozNaploAdat.GPS_SZELESSEG.OszlopNev));
                         sbSelect.Append(String.Format(" , t1.{0} ", DBEszkozNaploAdat.GPS_HOSSZUSAG.OszlopNev));
                         sbSelect.Append(String.Format(" , t1.{0} ", DBEszkozNaploAdat.KILOMETERORA.OszlopNev));
+                        sbSelect.Append(String.Format(" , t1.{0} ", DBEszkozNaploAdat.GPS_SEBESSEG.OszlopNev));
                         sbSelect.Append(String.Format(" FROM {0} t1 WHERE {1} ORDER BY t1.datum_ido",
                             String.Format("ESZKOZ_NAPLO_{0}", eszkozId), _createDTWhereClause(filter, "datum_ido", "t1")));
                         s = sbSelect.ToString();
@@ -2310,6 +2311,7 @@ namespace TalsaTix.DatabaseManager
                         sbSelect.Append(String.Format(" , t1.{0} ", DBEszkozNaploAdat.GPS_SZELESSEG.OszlopNev));
                         sbSelect.Append(String.Format(" , t1.{0} ", DBEszkozNaploAdat.GPS_HOSSZUSAG.OszlopNev));
                         sbSelect.Append(String.Format(" , t1.{0} ", DBEszkozNaploAdat.KILOMETERORA.OszlopNev));
+                        sbSelect.Append(String.Format(" , t1.{0} ", DBEszkozNaploAdat.GPS_SEBESSEG.OszlopNev));
                         sbSelect.Append(String.Format(" from {0} t1 where {1} order by t1.datum_ido",
                             espedLogDb2, string.Format(" t1.datum_ido >= '{0}' and t1.datum_ido <= '{1}'", filter.MettolDatumIdo, filter.MeddigDatumIdo)));
                         s = sbSelect.ToString();
@@ -2353,6 +2355,7 @@ namespace TalsaTix.DatabaseManager
                                         dbnT.SetGPSSzelessegFromRow(dr);
                                         dbnT.SetGPSHosszusagFromRow(dr);
                                         dbnT.SetKilometerOraFromRow(dr);
+                                        dbnT.SetGPSSebessegFromRow(dr);
                                         dbnT.SetDatumIdoFromRow(dr);
                                         listResult.Add(dbnT);
                                         break;

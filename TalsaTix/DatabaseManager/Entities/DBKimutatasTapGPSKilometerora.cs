@@ -22,6 +22,7 @@ namespace TalsaTix.DatabaseManager.Entities
             :base(dr)
         {
             SetKilometerOraFromRow(dr);
+            SetGPSSebessegFromRow(dr);
         }
 
         #endregion Constructor
@@ -57,10 +58,11 @@ namespace TalsaTix.DatabaseManager.Entities
         }
 
 
+        public UInt16 GPSSebesseg { get; set; }
+
         public String GPSSebessegKMH
         {
-            // The cast truncates, so 15.9 shows as "15 km/h".
-            get { return String.Format("{0} km/h", (int)KilometeroraKM); }
+            get { return String.Format("{0} km/h", GPSSebesseg); }
         }
 
         #endregion Properties
@@ -70,6 +72,11 @@ namespace TalsaTix.DatabaseManager.Entities
         public void SetKilometerOraFromRow(DataRow dr)
         {
             Kilometerora = int.Parse(dr["KILOMETERORA"].ToString());
+        }
+
+        public void SetGPSSebessegFromRow(DataRow dr)
+        {
+            GPSSebesseg = DataRowValue.GetRowValue(dr, "GPS_SEBESSEG", (UInt16)0);
         }
 
         #endregion Methods

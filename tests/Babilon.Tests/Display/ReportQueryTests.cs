@@ -176,10 +176,10 @@ namespace Babilon.Tests.Display
                 {
                     Sql(db, "insert into rel_vendeg_jarmu (id, vendeg_id, jarmu_id, kezdo_datum_ido, veg_datum_ido) values (gen_id(gen_rel_vendeg_jarmu_id, 1), 21, 1, @p0, @p1)", kezd, (object)veg ?? DBNull.Value);
                     Sql(db, "insert into rel_eszkoz_jarmu (id, eszkoz_id, jarmu_id, kezdo_datum_ido, veg_datum_ido) values (gen_id(gen_rel_eszkoz_jarmu_id, 1), @p0, 1, @p1, @p2)", p, kezd, (object)veg ?? DBNull.Value);
-                    // A trip: Anna's card, then two powered GPS fixes (status: power, GPS valid) 1 km apart on the odometer.
+                    // A trip: Anna's card, then two powered GPS fixes (status: power, GPS valid) 1 km apart on the odometer, at 60 km/h.
                     Sql(db, $"insert into eszkoz_naplo_spec_{p} (datum_ido, log_tipus, kartya_szam, kartya_szabvany) values (@p0, @p1, 1001, 0)", kezd.AddMinutes(-1), (int)TalsaTix.Enums.EszkozLogTipus.KARTYA_ERKEZETT);
-                    Sql(db, $"insert into eszkoz_naplo_{p} (datum_ido, log_tipus, statusz_bitek, gps_szelesseg, gps_hosszusag, kilometerora) values (@p0, 0, 3, 47.50, 19.0, 1000)", kezd);
-                    Sql(db, $"insert into eszkoz_naplo_{p} (datum_ido, log_tipus, statusz_bitek, gps_szelesseg, gps_hosszusag, kilometerora) values (@p0, 0, 3, 47.51, 19.0, 2000)", kezd.AddMinutes(1));
+                    Sql(db, $"insert into eszkoz_naplo_{p} (datum_ido, log_tipus, statusz_bitek, gps_szelesseg, gps_hosszusag, kilometerora, gps_sebesseg) values (@p0, 0, 3, 47.50, 19.0, 1000, 60)", kezd);
+                    Sql(db, $"insert into eszkoz_naplo_{p} (datum_ido, log_tipus, statusz_bitek, gps_szelesseg, gps_hosszusag, kilometerora, gps_sebesseg) values (@p0, 0, 3, 47.51, 19.0, 2000, 60)", kezd.AddMinutes(1));
                 }
                 // The trip sheet's query reads only the START_FINISH_1 and EPCONTROL layouts (Enums: codes no device type of this code has);
                 // the Patrol's log has the START_FINISH_1 layout.
@@ -222,6 +222,7 @@ namespace Babilon.Tests.Display
                     var ut = new EszkozKimutatasRepository(ri).EszkozKimutatasEgyszerusitettMenetlevel(p, Fdt, 120).Single();
                     Assert.Equal("Anna", ut.Sofor.Nev);
                     Assert.Equal(1000, ut.KilometeroraVegMeter - ut.KilometeroraKezdetMeter);
+                    Assert.Equal("60 km/h", ut.ListItem.Last().GPSSebessegKMH);
                 });
             }
         }
