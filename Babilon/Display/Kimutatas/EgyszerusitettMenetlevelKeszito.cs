@@ -396,8 +396,9 @@ namespace Babilon.Display.Kimutatas
             foreach (DBRelEszkozJarmu reljE in res)
             {
                 // An open-ended assignment (MinValue end) is closed at the requested end, and the
-                // start is clamped to the requested start. This changes the passed-in objects.
-                if (reljE.DatumIdoVeg == DateTime.MinValue)
+                // start and end are clamped to the requested range. This changes the passed-in
+                // objects.
+                if (reljE.DatumIdoVeg == DateTime.MinValue || reljE.DatumIdoVeg > meddig)
                     reljE.DatumIdoVeg = meddig;
 
                 if (reljE.DatumIdoKezdet < mettol) reljE.DatumIdoKezdet = mettol;
