@@ -1473,6 +1473,7 @@ namespace Babilon.Display
                 catch (Exception ex)
                 {
                     LogException(ex, "_refreshDatabaseInfo", "Hiba az adatbázis információk frissitesekor!");
+                    Disconnect();
                 }
             });
 

@@ -76,9 +76,10 @@ namespace Babilon.Tests.Display
                 SocketClientLowLevelServer client = null;
                 try
                 {
-                    // The client gives up when the server is not listening yet; it is started again, as
-                    // the display starts it again when it stopped.
-                    for (DateTime end = DateTime.Now.AddSeconds(10); client == null || (client.Thread.Join(1000) && DateTime.Now < end); )
+                    // The client gives up when the server is not listening yet, and drops the connection
+                    // after a failed database login; it is started again, as the display starts it again
+                    // when it stopped.
+                    for (DateTime end = DateTime.Now.AddSeconds(10); client == null || (client.Thread.Join(3000) && DateTime.Now < end); )
                     {
                         client = new SocketClientLowLevelServer(new Elvelor.Display.DisplayDeviceImplementation(new Elvelor.Display.DisplayInterpreterImplementation(), context), IPAddress.Loopback, port, "Server", logFolder, 1024 * 1024, 2);
                         client.Start();
@@ -172,6 +173,38 @@ namespace Babilon.Tests.Display
                     DM.Felhasznalo = dmFelhasznalo;
                 }
             }
+        }
+
+        /// <summary>
+        /// Runs the display's own database login (DataSources.ConnectToDatabase) once on a port where
+        /// nothing listens, as when the database refuses that one connection.
+        /// </summary>
+        private class FailingDatabaseLoginContext : SynchronizationContext
+        {
+            private bool _info, _failed;
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                if (state is DisplayPacketDatabaseInfoFull) _info = true;
+                else if (_info && !_failed && state == null)
+                {
+                    _failed = true;
+                    string port = DataSources.Instance.DBPort;
+                    DataSources.Instance.DBPort = "1";
+                    try { base.Send(d, state); } finally { DataSources.Instance.DBPort = port; }
+                    return;
+                }
+                base.Send(d, state);
+            }
+        }
+
+        /// <summary>
+        /// A failed database login of the display is made again (on the connection MainWindow starts
+        /// again), so the display still gets its database.
+        /// </summary>
+        [Fact]
+        public void Display_logs_into_the_database_again_after_a_failed_login()
+        {
+            _loggedIn(new FailingDatabaseLoginContext(), (form, eszkoz, device) => Assert.NotNull(DataSources.Instance.DataManager));
         }
 
         /// <summary>
