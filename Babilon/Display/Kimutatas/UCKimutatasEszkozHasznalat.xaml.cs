@@ -130,6 +130,9 @@ namespace Babilon.Display.Kimutatas
                     Program.ShowWarningMessageBox("Kérem válasszon eszközt!", "Figyelmeztetés");
                     return;
                 }
+                // The filter is refreshed from the selector first, so the check below reads the
+                // dates the user picked.
+                dts.RefreshDateTimeFilter();
                 // Both sides are compared by date only; for example 01.01 to 03.04 is 62 days
                 // apart and passes, while 01.01 to 03.05 is rejected.
                 if (FDT.MettolDatum.Date.AddDays(62) < FDT.MeddigDatum.Date)
@@ -137,9 +140,6 @@ namespace Babilon.Display.Kimutatas
                     Program.ShowWarningMessageBox("Legfeljebb 62 napos intervallum adható meg!", "Figyelmeztetés");
                     return;
                 }
-                // Runs after validation, so an invalid range returns before the filter is
-                // refreshed or the query starts.
-                dts.RefreshDateTimeFilter();
                 LekerdezesAsync(eszkoz, FDT);
             }
             catch (Exception ex)
