@@ -213,6 +213,19 @@ namespace Babilon.Display.Windows
                 var repoMeroModul = new MeroModulRepository(DataSources.Instance.CreateRepositoryInfo());
                 repoMeroModul.MeroModulokPozicioFrissites(listEntity);
 
+                // A tab's background is the picture of its device's area (TERULET_ID), where _init
+                // reads it from, so a changed background is stored as that area's picture.
+                var repoTerulet = new TeruletRepository(DataSources.Instance.CreateRepositoryInfo());
+                foreach (var item in dictBackground)
+                {
+                    var paramParkolo = _repoBeallitasok.BeallitasokLekerdezes(item.Key) as ParkolohelyFigyeloParameters;
+                    var terulet = repoTerulet.TeruletOsszesLekerdezes()[(int)((TalsaTix.Devices.ParameterNumber)paramParkolo[ParkolohelyFigyeloParameterName.TERULET_ID]).GetValue()];
+                    var teruletUj = terulet.Copy();
+                    teruletUj.KepBitmap = item.Value;
+                    teruletUj.SetKepBytesFromKepBitmap();
+                    repoTerulet.TeruletFrissites(terulet, teruletUj);
+                }
+
                 SendOrPostCallback method = (list) =>
                 {
                     try
