@@ -205,6 +205,7 @@ typeof(UCKimutatasKullancs3Naplo), new PropertyMetadata(new ObservableCollection
                     Program.ShowWarningMessageBox("Kérem válasszon eszközt!", "Figyelmeztetés");
                     return;
                 }
+                _deviceInformation = DataSources.Instance.ListAllDeviceInformation[_device.Id];
 
                 List<int> listLogTipus = new List<int>();
                 // If no log type is selected, an empty list is passed to the query.
