@@ -62,6 +62,7 @@ namespace TalsaTix.DatabaseManager
 
                 // Fetches the single latest event before the range start. This lets a visit that
                 // was entered before the range, and ends inside it, start from its real entry.
+                // An exit there means the guest was outside at the range start, so it is left out.
                 // With no earlier event the list starts with the first in-range event.
                 string sqlCmd = string.Format(
                     @"select FIRST 1 t1.id, t1.kartya_id, t1.vendeg_id, t1.belepesi_azonosito, t1.tipus, t1.zona_id, 
@@ -80,7 +81,7 @@ namespace TalsaTix.DatabaseManager
                 {
 
                     DBTranzakcioEsemeny entity = new DBTranzakcioEsemeny(rc);
-                    tranzakcioEsemenyList.Add(entity);
+                    if (entity.Tipus != (int)TranzakcioEsemenyTipusEnum.Kilepes) tranzakcioEsemenyList.Add(entity);
 
                 }
                 #endregion
