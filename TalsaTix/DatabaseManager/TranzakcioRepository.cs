@@ -283,7 +283,13 @@ namespace TalsaTix.DatabaseManager
                     entity.SetMozgasJogcimNevFromRow(rc);
                     entity.SetMozgasJogcimSzinFromRow(rc);
 
-                    tranzakcioEsemenyList.Add(entity);
+                    // An exit without a reason (or with the unused one) means the guest was outside
+                    // at the range start, so it is left out. An exit with a reason stays, as
+                    // DBTranzakcio.CreateTranzakcioListMozgasJogcimmel builds its reason period from
+                    // it, which may run into the range.
+                    if (entity.Tipus != (int)TranzakcioEsemenyTipusEnum.Kilepes
+                        || (entity.MozgasJogcimId != DBMozgasJogcim.KILEPES.Id && entity.MozgasJogcimId != DBMozgasJogcim.NINCS_JOGCIM.Id))
+                        tranzakcioEsemenyList.Add(entity);
 
                 }
                 #endregion

@@ -115,6 +115,24 @@ namespace Babilon.Tests.Display
         }
 
         [Fact]
+        public void Movements_with_reason_count_no_visit_or_day_for_a_plain_exit_before_the_range()
+        {
+            using (var db = new TestDatabase())
+            {
+                Adatok(db);
+                var nap = new DateTime(2026, 3, 2);
+                Esemeny(db, 1, 101, 21, 5, 1, nap.AddHours(-16));
+                Esemeny(db, 2, 101, 21, 5, 4, nap.AddHours(-8));
+                Esemeny(db, 3, 101, 21, 6, 1, nap.AddHours(8));
+                Esemeny(db, 4, 101, 21, 6, 4, nap.AddHours(16));
+
+                DBMunkaido anna = new VendegKimutatasRepository(new RepositoryInfo(db.DM)).MunkaidoLekerdezesVendegIdMozgasJogcimmel(new FilterDateTime(nap, nap.AddDays(1)), new DBVendeg { Id = 21 });
+                Assert.Equal(nap.AddHours(8), anna.ListTranzakcio.Single().KezdoDatumIdo);
+                Assert.Equal(1, anna.LedolgozottNapokSzama);
+            }
+        }
+
+        [Fact]
         public void Stored_transaction_procedure_pairs_a_cards_entry_and_exit_within_the_range()
         {
             using (var db = new TestDatabase())
