@@ -16,6 +16,11 @@ namespace TalsaTix.Database
         /// deserialize, because the quote is the field separator.
         /// </summary>
         private const string REPLACE = "-|@";
+        /// <summary>
+        /// A line break inside a value is replaced by this marker in the same way, because the
+        /// line break is the row separator.
+        /// </summary>
+        private const string REPLACE_NEWLINE = "-|#";
 
         public static Byte GetRowValue(DataRow row, string column, Byte defaultValue)
         {
@@ -342,7 +347,7 @@ namespace TalsaTix.Database
                             w.Write(Convert.ToBase64String((byte[])row[i]));
                         }
                         else
-                            w.Write(row[i].ToString().Replace("'", REPLACE));
+                            w.Write(row[i].ToString().Replace("'", REPLACE).Replace("\n", REPLACE_NEWLINE));
                         w.Write("'");
                     }
                     w.Write("\n");
@@ -387,8 +392,8 @@ namespace TalsaTix.Database
                     }
                     else if (string.IsNullOrEmpty(row[j + 1]) && result.Columns[j].DataType != typeof(string))
                         d[j] = System.DBNull.Value;
-                    else if (row[j + 1].Contains(REPLACE))
-                        d[j] = row[j + 1].Replace(REPLACE, "'");
+                    else if (row[j + 1].Contains(REPLACE) || row[j + 1].Contains(REPLACE_NEWLINE))
+                        d[j] = row[j + 1].Replace(REPLACE, "'").Replace(REPLACE_NEWLINE, "\n");
                     else
                         d[j] = row[j + 1];
                 }

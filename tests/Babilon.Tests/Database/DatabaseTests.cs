@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using TalsaTix.Database;
 using TalsaTix.DatabaseManager;
 using TalsaTix.DatabaseManager.Entities;
 using Xunit;
@@ -131,6 +132,21 @@ namespace Babilon.Tests.Database
                 Assert.False(port.IsTransactionOpen);
                 Assert.Equal("0", port.ReadOneData("select count(*) from zona"));
             }
+        }
+
+        [Fact]
+        public void A_serialized_table_with_a_multi_line_note_reads_back_the_same_rows()
+        {
+            var dt = new DataTable();
+            dt.Columns.Add("ID", typeof(int));
+            dt.Columns.Add("MEGJEGYZES", typeof(string));
+            dt.Rows.Add(1, "Első sor\nmásodik sor");
+            dt.Rows.Add(2, "Egy sor");
+
+            DataTable vissza = DataRowValue.DeserializeDataTable(DataRowValue.SerializeDataTable(dt));
+
+            Assert.Equal(2, vissza.Rows.Count);
+            Assert.Equal("Első sor\nmásodik sor", vissza.Rows[0]["MEGJEGYZES"]);
         }
     }
 }
