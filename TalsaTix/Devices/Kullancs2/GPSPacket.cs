@@ -364,7 +364,9 @@ namespace TalsaTix.Devices.Kullancs2
                 bw.Write(Latitude);                
                 bw.Write(Longitude);
 
-                bw.Write(Sebesseg);
+                // Sebesseg holds km/h cut down from the knots the device sends; rounding up gives
+                // those knots back.
+                bw.Write((byte)Math.Ceiling(Sebesseg / KNOT_TO_KMH));
 
                 bw.Flush();
                 return ms.GetBuffer();

@@ -64,6 +64,18 @@ namespace Babilon.Tests.Devices
         }
 
         [Fact]
+        public void Kullancs2GpsFix_WrittenBackWithTheKnotsRead()
+        {
+            // Valid fix, north and east, 5 satellites, 47.5 and 19.25 degrees, 34 knots.
+            byte[] data = { 0xE5, 0xE0, 0x93, 0x04, 47, 0xF0, 0x49, 0x02, 19, 34 };
+            TalsaTix.Devices.Kullancs2.GPSPacket gps = new TalsaTix.Devices.Kullancs2.GPSPacket();
+            gps.FromBytes(data);
+
+            Assert.Equal(62, gps.Sebesseg);
+            Assert.Equal(data, gps.ToBytes());
+        }
+
+        [Fact]
         public void StatusAnswer_Short_Refused()
         {
             Assert.Throws<PacketException>(() => new StatusExtendedPacket().FromBytes(new byte[StatusExtendedPacket.Size - 1]));
