@@ -72,7 +72,7 @@ namespace Babilon.Tests.Display
         }
 
         [Fact]
-        public void Work_time_counts_no_visit_or_day_for_an_exit_before_the_range()
+        public void Work_time_counts_no_visit_or_day_for_a_plain_exit_before_the_range()
         {
             using (var db = new TestDatabase())
             {
@@ -85,6 +85,11 @@ namespace Babilon.Tests.Display
                 Esemeny(db, 4, 101, 21, 6, 4, nap.AddHours(16));
 
                 DBMunkaido anna = new VendegKimutatasRepository(new RepositoryInfo(db.DM)).MunkaidoLekerdezesVendegId(new FilterDateTime(nap, nap.AddDays(1)), new DBVendeg { Id = 21 });
+                Assert.Equal(nap.AddHours(8), anna.ListTranzakcio.Single().KezdoDatumIdo);
+                Assert.Equal(1, anna.LedolgozottNapokSzama);
+
+                // The same with movement reasons: the exit has no reason, so it starts no reason period.
+                anna = new VendegKimutatasRepository(new RepositoryInfo(db.DM)).MunkaidoLekerdezesVendegIdMozgasJogcimmel(new FilterDateTime(nap, nap.AddDays(1)), new DBVendeg { Id = 21 });
                 Assert.Equal(nap.AddHours(8), anna.ListTranzakcio.Single().KezdoDatumIdo);
                 Assert.Equal(1, anna.LedolgozottNapokSzama);
             }
@@ -111,24 +116,6 @@ namespace Babilon.Tests.Display
                 Assert.Equal("Orvos", lista[0].KilepesMozgasJogcimNev);
                 Assert.Equal(TimeSpan.FromHours(4), lista[0].Idotartam);
                 Assert.Equal(DBMozgasJogcim.KILEPES.Id, lista[1].KilepesMozgasJogcimId);
-            }
-        }
-
-        [Fact]
-        public void Movements_with_reason_count_no_visit_or_day_for_a_plain_exit_before_the_range()
-        {
-            using (var db = new TestDatabase())
-            {
-                Adatok(db);
-                var nap = new DateTime(2026, 3, 2);
-                Esemeny(db, 1, 101, 21, 5, 1, nap.AddHours(-16));
-                Esemeny(db, 2, 101, 21, 5, 4, nap.AddHours(-8));
-                Esemeny(db, 3, 101, 21, 6, 1, nap.AddHours(8));
-                Esemeny(db, 4, 101, 21, 6, 4, nap.AddHours(16));
-
-                DBMunkaido anna = new VendegKimutatasRepository(new RepositoryInfo(db.DM)).MunkaidoLekerdezesVendegIdMozgasJogcimmel(new FilterDateTime(nap, nap.AddDays(1)), new DBVendeg { Id = 21 });
-                Assert.Equal(nap.AddHours(8), anna.ListTranzakcio.Single().KezdoDatumIdo);
-                Assert.Equal(1, anna.LedolgozottNapokSzama);
             }
         }
 
